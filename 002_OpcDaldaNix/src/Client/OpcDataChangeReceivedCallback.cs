@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Opc.DaldaNix.Client
+{
+    /// <summary>
+    /// Receives a whole batch of data changes per call rather than one item each.
+    /// </summary>
+    public delegate void OpcDataChangeReceivedCallback(
+        IEnumerable<OpcDataChangeDataSetItem> dataChanges);
+}

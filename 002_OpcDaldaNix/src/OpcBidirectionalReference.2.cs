@@ -1,0 +1,7 @@
+namespace Opc.DaldaNix {
+    /// <summary>
+    /// Represents a bidirectional reference between a source node and a target node.
+    /// </summary>
+    public class OpcBidirectionalReference : IOpcNodeReferenceAware {
+    }
+}

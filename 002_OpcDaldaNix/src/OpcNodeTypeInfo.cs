@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using Opc.Ua;
+
+namespace Opc.DaldaNix
+{
+	public abstract partial class OpcNodeTypeInfo : IOpcType, IOpcNodeTypeInfo, IOpcNodeInfo
+	{
+		/// <summary>
+		/// Type descriptions have no child nodes, so this always yields an empty sequence whatever
+		/// references are passed.
+		/// </summary>
+		IEnumerable<IOpcNodeInfo> IOpcNodeInfo.GetChildren(OpcReferenceCollection references)
+		{
+			yield break;
+		}
+
+		/// <summary>
+		/// Members come only from the base type; a type with no base type yields none.
+		/// </summary>
+		IEnumerable<OpcNodeMemberInfo> IOpcNodeTypeInfo.GetMembers()
+		{
+			OpcNodeTypeInfo baseType = this.BaseType;
+			if (baseType != null)
+			{
+				OpcNodeMemberInfo[] members = baseType.GetMembers();
+				int num;
+				for (int i = 0; i < members.Length; i = num + 1)
+				{
+					// Each inherited member is passed this type before it is yielded, so callers
+					// see it through the derived type.
+					yield return members[i].y48akdk54egcumbjkt4qdh6snva355e9JBQ(this);
+					num = i;
+				}
+			}
+			yield break;
+		}
+
+		IEnumerable<OpcReference> IOpcNodeTypeInfo.GetReferences()
+		{
+			yield break;
+		}
+	}
+}

@@ -1,0 +1,23 @@
+namespace Opc.DaldaNix
+{
+    /// <summary>
+    /// Represents a method that handles an OPC UA server state property value
+    /// read and provides a new value if requested.
+    /// </summary>
+    /// <param name="context">
+    /// The implementation context the callback belongs to.
+    /// </param>
+    /// <param name="value">
+    /// The property value assigned to the property.
+    /// </param>
+    /// <returns>
+    /// The actual server state value assigned to the property.
+    /// </returns>
+    /// <exception cref="T:System.InvalidCastException">
+    /// <para>
+    /// The <paramref name="value"/> cannot be assigned and is no property value
+    /// with a server state value.
+    /// </para>
+    /// </exception>
+    public delegate OpcPropertyValue<OpcServerState> OpcReadServerStatePropertyValueCallback(OpcReadPropertyValueContext<OpcServerStatePropertyNode> context, OpcPropertyValue<OpcServerState> value);
+}

@@ -1,0 +1,23 @@
+namespace Opc.DaldaNix
+{
+    /// <summary>
+    /// Represents a method that handles an OPC UA text array property value
+    /// write before the property value is actually assigned.
+    /// </summary>
+    /// <param name="context">
+    /// The implementation context the callback belongs to.
+    /// </param>
+    /// <param name="value">
+    /// The property value assigned to the property.
+    /// </param>
+    /// <returns>
+    /// The actual text array value assigned to the property.
+    /// </returns>
+    /// <exception cref="T:System.InvalidCastException">
+    /// <para>
+    /// The <paramref name="value"/> cannot be assigned and is no property value
+    /// with a text array value.
+    /// </para>
+    /// </exception>
+    public delegate OpcPropertyValue<OpcText[]> OpcWriteTextArrayPropertyValueCallback(OpcWritePropertyValueContext<OpcTextArrayPropertyNode> context, OpcPropertyValue<OpcText[]> value);
+}

@@ -1,0 +1,24 @@
+namespace Opc.DaldaNix.Server
+{
+    using System.Collections.Generic;
+    using System.Collections.ObjectModel;
+
+    /// <summary>
+    /// Represents a read-only collection of the <see cref="OpcAccessControlList"/> class.
+    /// </summary>
+    public class OpcAccessControlListReadOnlyCollection : ReadOnlyCollection<OpcAccessControlList>
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="OpcAccessControlListReadOnlyCollection"/> class.
+        /// </summary>
+        /// <param name="list">
+        /// The list of entries in the collection.
+        /// </param>
+        /// <exception cref="System.ArgumentNullException">
+        /// <paramref name="list"/> is <c>null</c> (<c>Nothing</c> in Visual Basic.NET).
+        /// </exception>
+        public OpcAccessControlListReadOnlyCollection(IList<OpcAccessControlList> list) : base(list)
+        {
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+
+namespace Opc.DaldaNix
+{
+    /// <summary>
+    /// Specifies what the model spans.
+    /// </summary>
+    public enum OpcEnumType
+    {
+        /// <summary>
+        /// The text format. Decides the model on the values adding strings.
+        /// </summary>
+        Default = 0x0000,
+
+        /// <summary>
+        /// The values only format. Ignores all strings and span the model over the values.
+        /// </summary>
+        Values = 0x0001,
+
+        /// <summary>
+        /// The text only format. Span the model over the strings and let the values strim.
+        /// </summary>
+        Strings = 0x0002
+    }
+}

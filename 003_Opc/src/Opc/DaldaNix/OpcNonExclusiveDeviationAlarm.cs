@@ -1,0 +1,19 @@
+using Android.Runtime;
+
+namespace Opc.DaldaNix {
+    /// <summary>
+    /// Represents a non-exclusive alarm whose limits are relative to a setpoint.
+    /// </summary>
+    public class OpcNonExclusiveDeviationAlarm : OpcNonExclusiveLimitAlarm {
+
+        /// <summary>Initializes a new instance of the <see cref="OpcNonExclusiveDeviationAlarm"/> class.</summary>
+        /// <param name="dataStore">The node data store to get the node information and other associated values from.</param>
+        [Preserve]
+        public OpcNonExclusiveDeviationAlarm(IOpcReadOnlyNodeDataStore dataStore) : base(dataStore) { }
+
+
+        /// <summary>Gets the identifier of the setpoint node.</summary>
+        public OpcNodeId SetpointNodeId => 
+            DataStore.Get<OpcNodeId>("SetpointNode");
+    }
+}

@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using System.CodeDom.Compiler;
+namespace Opc.Ua
+{
+	#region BrokerReaderTransportState Class
+        #if (!OPCUA_EXCLUDE_BrokerReaderTransportState)
+
+	/// <summary>
+	/// Stores an instance of the BrokerReaderTransportType ObjectType.
+	/// </summary>
+    [Android.Runtime.Preserve()]
+    [GeneratedCodeAttribute("Opc.Ua.ModelCompiler", "1.0.0.0")]
+	public partial class BrokerReaderTransportState : DataSetReaderTransportState
+	{
+	#region IEnumerable Methods
+        protected override IEnumerable<NodeState> GetChildren()
+        {
+            if (QueueName != null)
+            {
+                yield return QueueName;
+            }
+
+            if (ResourceUri != null)
+            {
+                yield return ResourceUri;
+            }
+
+            if (AuthenticationProfileUri != null)
+            {
+                yield return AuthenticationProfileUri;
+            }
+
+            foreach (NodeState child in base.GetChildren())
+            {
+                yield return child;
+            }
+        }
+	#endregion
+	}
+    #endif
+		#endregion
+}
