@@ -10,7 +10,7 @@ namespace Opc.DaldaNix {
     using Opc.Ua.Server;
 
     [DebuggerDisplay("Add.Node: {Category} as {Name} (Id = {NodeId})")]
-    public abstract class OpcAddNode : OpcNodeServiceCommand {
+    public abstract partial class OpcAddNode : OpcNodeServiceCommand {
 
         /// <summary>
         /// Root of the chain: contributes no extra attributes, so derived overrides yield only what

@@ -9,7 +9,7 @@ namespace Opc.DaldaNix
     /// <summary>
     ///   Provides the neutral base class for all OPC node type informations.
     /// </summary>
-    public abstract class OpcNodeTypeInfo : IOpcType, IOpcNodeInfo
+    public abstract partial class OpcNodeTypeInfo : IOpcType, IOpcNodeInfo
     {
         #region Static Fields
 

@@ -99,7 +99,7 @@ internal sealed class ExceptionMonitor : IDisposable
 		}
 	}
 }
-internal class DataTypeInfoAdapter : OpcDataTypeInfo
+internal partial class DataTypeInfoAdapter : OpcDataTypeInfo
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private readonly ReflectedDataType dataType;

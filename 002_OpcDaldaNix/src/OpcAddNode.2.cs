@@ -11,7 +11,7 @@ namespace Opc.DaldaNix
     /// </summary>
     /// <inheritdoc/>
     [DebuggerDisplay("Add.Node: {Category} as {Name} (Id = {NodeId})")]
-    public abstract class OpcAddNode : OpcNodeServiceCommand
+    public abstract partial class OpcAddNode : OpcNodeServiceCommand
     {
         /// <inheritdoc />
         private protected virtual IEnumerable<(String, OpcAttribute, Object, Func<OpcNodeId, OpcAddNode>)> EnumerateCommands()

@@ -11,7 +11,7 @@ namespace Opc.DaldaNix
     /// invoked and enqueued by an <see cref="OpcNodeServiceCommand{TResponse}"/>.
     /// </summary>
     [DebuggerDisplay("Add.Node: {Category} as {Name} (Id = {NodeId})")]
-    public abstract class OpcAddNode : OpcNodeServiceCommand
+    public abstract partial class OpcAddNode : OpcNodeServiceCommand
     {
         /// <summary>
         /// Returns all attributes defined by the current node.

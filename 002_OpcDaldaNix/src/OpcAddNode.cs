@@ -9,7 +9,7 @@ namespace Opc.DaldaNix
     /// Represents the base of all node addition commands supported by the OPC UA server.
     /// </summary>
     [DebuggerDisplay("Add.Node: {Category} as {Name} (Id = {NodeId})")]
-    public abstract class OpcAddNode : OpcNodeServiceCommand
+    public abstract partial class OpcAddNode : OpcNodeServiceCommand
     {
         #region Private methods for PROPERTIES
 

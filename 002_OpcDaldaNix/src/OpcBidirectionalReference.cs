@@ -12,7 +12,7 @@ namespace Opc.DaldaNix
     /// References are one-directional, but for convenience it is also possible 
     /// to specify a reverse reference that must be contained in the other direction.
     /// </remarks>
-    public class OpcBidirectionalReference : IOpcNodeReferenceAware
+    public partial class OpcBidirectionalReference : IOpcNodeReferenceAware
     {
         #region Fields
 

@@ -10,7 +10,7 @@ namespace Opc.DaldaNix {
     /// <see cref="OpcDataTypeSystem"/> using a dictionary.
     /// <http://reference.opcfoundation.org/Core/Part3/v104/5.2.7/>
     /// </summary>
-    public abstract class OpcDataTypeDictionary : IOpcTypeProvider {
+    public abstract partial class OpcDataTypeDictionary : IOpcTypeProvider {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private static volatile OpcDataTypeDictionary emptyInstance;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]

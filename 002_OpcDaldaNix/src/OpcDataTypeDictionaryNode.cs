@@ -6,7 +6,7 @@ namespace Opc.DaldaNix {
     /// Represents the node of a server`s dictionary content.
     /// <http://reference.opcfoundation.org/Core/Part5/v104/5.3.2/>
     /// </summary>
-    public class OpcDataTypeDictionaryNode : OpcDataVariableNode<ByteString>, IOpcContainer<Opc.Ua.BaseDataVariableState<ByteString>>, IOpcContainer {
+    public partial class OpcDataTypeDictionaryNode : OpcDataVariableNode<ByteString>, IOpcContainer<Opc.Ua.BaseDataVariableState<ByteString>>, IOpcContainer {
         private OpcDataTypeDictionary typeDictionary;
         private BinaryDataTypeDictionary namespaceNode;
 

@@ -13,7 +13,7 @@ namespace Opc.DaldaNix
     /// Provides methods and properties to obtain information about Data Type Definition (Specification Part 3) attributes
     /// of a <see cref="OpcDataTypeNode"/> reference and the underlying object.
     /// </summary>
-    public abstract class OpcDataTypeInfo : IOpcType, IOpcDataTypeInfo
+    public abstract partial class OpcDataTypeInfo : IOpcType, IOpcDataTypeInfo
     {
         /// <summary>
         /// Created lazily by the Empty property and then shared by all callers.

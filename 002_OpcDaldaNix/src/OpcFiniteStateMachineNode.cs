@@ -10,7 +10,7 @@ namespace Opc.DaldaNix
     /// A finite state machine is a restricted form of a state machine.
     /// </remarks>
     /// <seealso cref="OpcFiniteStateVariableNode"/>
-    public class OpcFiniteStateMachineNode : OpcStateMachineNode, IStateBacked<Opc.Ua.FiniteStateMachineState>, IOpcContainer<Opc.Ua.FiniteStateMachineState>, IOpcContainer
+    public partial class OpcFiniteStateMachineNode : OpcStateMachineNode, IStateBacked<Opc.Ua.FiniteStateMachineState>, IOpcContainer<Opc.Ua.FiniteStateMachineState>, IOpcContainer
     {
         /// <summary>
         /// This field caches the text of the current state. It is returned as-is when the node is

@@ -9,7 +9,7 @@ namespace Opc.DaldaNix
     ///   Represents an OPC UA model that is a part of the current address space.
     /// </summary>
     [DebuggerDisplay("Model = {Name}, Uri = {UriValue}, Version = {VersionValue}")]
-    public class OpcModel : IOpcContainer<Ua.Export.ModelTableEntry>
+    public partial class OpcModel : IOpcContainer<Ua.Export.ModelTableEntry>
     {
         private readonly Ua.Export.ModelTableEntry modelEntry;
 

@@ -11,7 +11,7 @@ namespace Opc.DaldaNix
     /// Encapsulates an OPC UA node state object to provide additional application support.
     /// </summary>
     [DebuggerDisplay("{Category}, Name = {DisplayName}")]
-    public class OpcNode : IOpcNode, IOpcNodeInfo, IStateBacked<NodeState>, IOpcContainer<NodeState>, IOpcContainer, INodeDisplayNameProvider, INodeDescriptionProvider, INodeUserWriteMaskProvider, INodeWriteMaskProvider, INodeConditionRefreshProvider, INodeChangeMaskObserver
+    public partial class OpcNode : IOpcNode, IOpcNodeInfo, IStateBacked<NodeState>, IOpcContainer<NodeState>, IOpcContainer, INodeDisplayNameProvider, INodeDescriptionProvider, INodeUserWriteMaskProvider, INodeWriteMaskProvider, INodeConditionRefreshProvider, INodeChangeMaskObserver
     {
         /// <summary>
         /// Template factories keyed by the exact NodeState subtype they build. Only the first
@@ -946,6 +946,10 @@ namespace Opc.DaldaNix
         private protected T GetState<T>()
             where T : NodeState =>
             this.nodeState as T;
+
+        private protected T GetContent<T>()
+            where T : NodeState =>
+            GetState<T>();
 
         /// <inheritdoc/>
         protected virtual void InitializeDefaults()

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Opc.DaldaNix
 {
-    public class OpcNodeReference : IOpcNodeReferenceAware
+    public partial class OpcNodeReference : IOpcNodeReferenceAware
     {
         private IEnumerable<OpcNodeReference> EnumerateReferences()
         {

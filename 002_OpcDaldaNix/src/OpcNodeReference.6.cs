@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Opc.DaldaNix
 {
-    public class OpcNodeReference: IOpcNodeReferenceAware
+    public partial class OpcNodeReference: IOpcNodeReferenceAware
     {
         /// <summary>
         ///     Gets this reference as a sequence.

@@ -10,7 +10,7 @@ namespace Opc.DaldaNix
 	/// Represents a OPC UA address space reference from a node to another nodes
 	/// and provides a source of references.
 	/// </summary>
-	public class OpcNodeReference : IOpcNodeReferenceAware
+	public partial class OpcNodeReference : IOpcNodeReferenceAware
 	{
 		#region Fields
 

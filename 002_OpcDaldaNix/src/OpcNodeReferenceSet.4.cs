@@ -5,7 +5,7 @@ using System.Diagnostics;
 namespace Opc.DaldaNix
 {
     [DebuggerDisplay("References")]
-    public class OpcNodeReferenceSet: IOpcNodeReferenceAware
+    public partial class OpcNodeReferenceSet: IOpcNodeReferenceAware
     {
         /// <summary>
         ///     Validates <paramref name="references" /> and yields no reference.

@@ -7,7 +7,7 @@ namespace Opc.DaldaNix {
     /// A set of node references a node is involved in.
     /// </summary>
     [DebuggerDisplay("References")]
-    public class OpcNodeReferenceSet : IOpcNodeReferenceAware {
+    public partial class OpcNodeReferenceSet : IOpcNodeReferenceAware {
         #region Private Members
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace Opc.DaldaNix
     /// Represents metadata loaded from an OPC UA XML nodeset file (v1.02 or v1.03), which defines one or more OPC UA server models.
     /// </summary>
     [DebuggerDisplay("Name = {Name}, Namespaces = {Namespaces.Count}")]
-    public class OpcNodeSet
+    public partial class OpcNodeSet
     {
         private readonly UANodeSet exportedNodeSet;
         private readonly NamespaceTable namespaceTable;

@@ -13,7 +13,7 @@ namespace Opc.DaldaNix
     /// <summary>
     /// Represents a reference on an OPC UA node.
     /// </summary>
-    public class OpcReference : IOpcContainer<IReference>, IOpcNodeReferenceAware
+    public partial class OpcReference : IOpcContainer<IReference>, IOpcNodeReferenceAware
     {
         #region Private Fields
 

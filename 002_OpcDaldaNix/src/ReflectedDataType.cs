@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using Opc.Ua;
 using Opc.DaldaNix;
+using MemberMetadata = DataFieldInfoAdapter.MemberMetadata;
 
 /// <summary>
 /// Provides information about an OPC UA data type.

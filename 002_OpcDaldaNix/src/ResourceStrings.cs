@@ -3,7 +3,7 @@ using System.Resources;
 
 [System.Diagnostics.DebuggerNonUserCode]
 [System.CodeDom.Compiler.GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
-internal sealed class ResourceStrings {
+internal sealed partial class ResourceStrings {
     private static ResourceManager resourceManager;
     private static CultureInfo culture;
 

@@ -1,4 +1,4 @@
-internal static class Guard
+internal static partial class Guard
 {
     public static void ThrowIfInvalidEnum(
         System.Enum value,

@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 /// <summary>
 /// Process-wide license values held in static fields; only this class can set them.
 /// </summary>
-internal sealed class LicenseState
+internal sealed partial class LicenseState
 {
     /// <summary>
     /// All values start unset: null date, null count, null tag and false flag.

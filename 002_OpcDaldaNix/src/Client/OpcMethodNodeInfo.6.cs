@@ -6,7 +6,7 @@ namespace Opc.DaldaNix.Client
     /// <summary>
     /// Provides access to a method node of the OPC UA server's namespace.
     /// </summary>
-    public class OpcMethodNodeInfo : OpcNodeInfo
+    public partial class OpcMethodNodeInfo : OpcNodeInfo
     {
         /// <summary>
         /// Yields the arguments stored in the HasProperty child whose browse name matches; no match

@@ -9,7 +9,7 @@ namespace Opc.DaldaNix.Client
     /// <summary>
     /// Specifies a method node from the address space of an OPC server.
     /// </summary>
-    public class OpcMethodNodeInfo : OpcNodeInfo
+    public partial class OpcMethodNodeInfo : OpcNodeInfo
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private List<OpcArgumentInfo> inputArguments;

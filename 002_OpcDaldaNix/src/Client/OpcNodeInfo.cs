@@ -11,7 +11,7 @@ namespace Opc.DaldaNix.Client
     /// use and caches them, with the browse context as the lock object.
     /// </summary>
     [DebuggerDisplay("{Category}, Name = {Name}")]
-    public class OpcNodeInfo
+    public partial class OpcNodeInfo
         : IOpcNodeInfo
     {
         IOpcNodeInfo parent;

@@ -8,7 +8,7 @@ namespace Opc.DaldaNix
     /// own property child only when set.
     /// </summary>
     [DebuggerDisplay("Add.AnalogItemNode: {DisplayName} = {Value} (Id = {NodeId})")]
-    public class OpcAddAnalogItemNode : OpcAddDataItemNode
+    public partial class OpcAddAnalogItemNode : OpcAddDataItemNode
     {
         private OpcEngineeringUnitInfo engineeringUnitInfo;
         private OpcValueRange engineeringUnitRangeValue;

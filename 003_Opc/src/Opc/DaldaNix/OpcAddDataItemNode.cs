@@ -8,7 +8,7 @@ namespace Opc.DaldaNix
     /// when set.
     /// </summary>
     [DebuggerDisplay("Add.DataItemNode: {DisplayName} = {Value} (Id = {NodeId})")]
-    public class OpcAddDataItemNode : OpcAddVariableNode
+    public partial class OpcAddDataItemNode : OpcAddVariableNode
     {
         private string definitionValue;
         private double? valuePrecisionValue;

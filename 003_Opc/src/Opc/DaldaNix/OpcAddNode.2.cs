@@ -9,7 +9,7 @@ namespace Opc.DaldaNix
     /// Represents a OPC UA node that can be added.
     /// </summary>
     [System.Diagnostics.DebuggerDisplay("Add.Node: {Category} as {Name} (Id = {NodeId})")]
-    public abstract class OpcAddNode : OpcNodeServiceCommand
+    public abstract partial class OpcAddNode : OpcNodeServiceCommand
     {
         /// <summary>
         /// Gets the attribute container to be passed to the OPC UA server during the add node command.

@@ -9,7 +9,7 @@ namespace Opc.DaldaNix
     /// Represents a command that adds a node to the OPC UA server namespace.
     /// </summary>
     [DebuggerDisplay("Add.Node: {Category} as {Name} (Id = {NodeId})")]
-    public abstract class OpcAddNode : OpcNodeServiceCommand
+    public abstract partial class OpcAddNode : OpcNodeServiceCommand
     {
         /// <summary>
         /// A plain added node yields no child entries; derived item nodes override this and chain

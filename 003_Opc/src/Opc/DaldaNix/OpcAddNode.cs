@@ -13,7 +13,7 @@ namespace Opc.DaldaNix
     /// space that needs to be added.
     /// </summary>
     [DebuggerDisplay("Add.Node: {Category} as {Name} (Id = {NodeId})")]
-    public abstract class OpcAddNode : OpcNodeServiceCommand
+    public abstract partial class OpcAddNode : OpcNodeServiceCommand
     {
         /// <summary>
         /// SpecifiedAttributes is a bit mask of which attributes are sent to the server; only

@@ -8,7 +8,7 @@ namespace Opc.DaldaNix.Services {
 	/// Serves as the base class for service responses created by a server.
 	/// </summary>
 	/// <seealso cref="IOpcServiceResponse"/>
-	public abstract class OpcServiceResponse : IOpcServiceResponse, IOpcContainer<Opc.Ua.IServiceResponse>, IOpcContainer {
+	public abstract partial class OpcServiceResponse : IOpcServiceResponse, IOpcContainer<Opc.Ua.IServiceResponse>, IOpcContainer {
 
 		/// <summary>
 		/// One result for each item of the response. GetResultExceptions turns the bad ones into

@@ -1,0 +1,20 @@
+using System;
+
+namespace Opc.DaldaNix
+{
+    /// <summary>
+    /// Represents the value of an attribute of a node.
+    /// </summary>
+    public interface IOpcNodeAttribute
+    {
+        /// <summary>
+        /// Gets the attribute.
+        /// </summary>
+        OpcAttribute Attribute { get; }
+
+        /// <summary>
+        /// Gets the identifier of the node.
+        /// </summary>
+        OpcNodeId NodeId { get; }
+    }
+}

@@ -1,0 +1,11 @@
+using Opc.DaldaNix;
+
+/// <summary>
+/// Converts between the node identifiers of the SDK and of the OPC UA stack.
+/// </summary>
+internal static class NodeIdExtensions
+{
+    public static OpcNodeId ToOpcNodeId(Opc.Ua.NodeId nodeId) => nodeId == null ? null : (OpcNodeId)nodeId;
+
+    public static Opc.Ua.NodeId ToNodeId(OpcNodeId nodeId) => (object)nodeId == null ? null : (Opc.Ua.NodeId)nodeId;
+}

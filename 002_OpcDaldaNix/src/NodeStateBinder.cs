@@ -1,0 +1,44 @@
+using Opc.DaldaNix;
+
+/// <summary>
+/// Binds the node states of the OPC UA stack to the nodes of the SDK that wrap them (the node is the handle
+/// of its state).
+/// </summary>
+internal static class NodeStateBinder
+{
+    /// <summary>
+    /// Gets the node that wraps the parent of the state specified, or <c>null</c>.
+    /// </summary>
+    public static IOpcNode GetParentNode(Opc.Ua.NodeState state)
+    {
+        return ToOpcNode((state as Opc.Ua.BaseInstanceState)?.Parent);
+    }
+
+    /// <summary>
+    /// Gets the state wrapped by the node specified, or <c>null</c>.
+    /// </summary>
+    public static Opc.Ua.NodeState ToNodeState(IOpcNode node)
+    {
+        return (node as IOpcContainer)?.Content as Opc.Ua.NodeState;
+    }
+
+    /// <summary>
+    /// Gets the node that wraps the state specified, or <c>null</c>.
+    /// </summary>
+    public static IOpcNode ToOpcNode(Opc.Ua.NodeState state)
+    {
+        return state?.Handle as IOpcNode;
+    }
+}
+
+/// <summary>
+/// The same as <see cref="NodeStateBinder"/>.
+/// </summary>
+internal static class NodeStateExtensions
+{
+    public static IOpcNode GetParentNode(Opc.Ua.NodeState state) => NodeStateBinder.GetParentNode(state);
+
+    public static Opc.Ua.NodeState ToNodeState(IOpcNode node) => NodeStateBinder.ToNodeState(node);
+
+    public static IOpcNode ToOpcNode(Opc.Ua.NodeState state) => NodeStateBinder.ToOpcNode(state);
+}

@@ -1,0 +1,231 @@
+// Stand-in of the OPC UA stack, written from this project's callers (not the stack's source):
+// files, history configuration, server capabilities, PubSub groups, event snapshots and node collections.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace Opc.Ua
+{
+    #region Files
+    /// <summary>A file object: its size, access and the methods to read and write it.</summary>
+    public partial class FileState : BaseObjectState
+    {
+        public FileState(NodeState parent) : base(parent) { }
+        public PropertyState<ulong> Size { get => GetChild<PropertyState<ulong>>(); set => SetChild(value); }
+        public PropertyState<bool> Writable { get => GetChild<PropertyState<bool>>(); set => SetChild(value); }
+        public PropertyState<bool> UserWritable { get => GetChild<PropertyState<bool>>(); set => SetChild(value); }
+        public PropertyState<ushort> OpenCount { get => GetChild<PropertyState<ushort>>(); set => SetChild(value); }
+        public PropertyState<string> MimeType { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
+        public OpenMethodState Open { get => GetChild<OpenMethodState>(); set => SetChild(value); }
+        public CloseMethodState Close { get => GetChild<CloseMethodState>(); set => SetChild(value); }
+        public ReadMethodState Read { get => GetChild<ReadMethodState>(); set => SetChild(value); }
+        public WriteMethodState Write { get => GetChild<WriteMethodState>(); set => SetChild(value); }
+        public GetPositionMethodState GetPosition { get => GetChild<GetPositionMethodState>(); set => SetChild(value); }
+        public SetPositionMethodState SetPosition { get => GetChild<SetPositionMethodState>(); set => SetChild(value); }
+        protected override NodeId GetDefaultTypeDefinitionId(NamespaceTable namespaceUris) => ObjectTypeIds.FileType;
+    }
+
+    public partial class OpenMethodState : MethodState { public OpenMethodState(NodeState parent) : base(parent) { } }
+    public partial class CloseMethodState : MethodState { public CloseMethodState(NodeState parent) : base(parent) { } }
+    public partial class ReadMethodState : MethodState { public ReadMethodState(NodeState parent) : base(parent) { } }
+    public partial class WriteMethodState : MethodState { public WriteMethodState(NodeState parent) : base(parent) { } }
+    public partial class GetPositionMethodState : MethodState { public GetPositionMethodState(NodeState parent) : base(parent) { } }
+    public partial class SetPositionMethodState : MethodState { public SetPositionMethodState(NodeState parent) : base(parent) { } }
+    #endregion
+
+    #region History configuration
+    /// <summary>How a variable's history is kept.</summary>
+    public partial class HistoricalDataConfigurationState : BaseObjectState
+    {
+        public HistoricalDataConfigurationState(NodeState parent) : base(parent) { }
+        public AggregateConfigurationState AggregateConfiguration { get => GetChild<AggregateConfigurationState>(); set => SetChild(value); }
+        public FolderState AggregateFunctions { get => GetChild<FolderState>(); set => SetChild(value); }
+        public PropertyState<bool> Stepped { get => GetChild<PropertyState<bool>>(); set => SetChild(value); }
+        public PropertyState<string> Definition { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
+        public PropertyState<double> MaxTimeInterval { get => GetChild<PropertyState<double>>(); set => SetChild(value); }
+        public PropertyState<double> MinTimeInterval { get => GetChild<PropertyState<double>>(); set => SetChild(value); }
+        public PropertyState<double> ExceptionDeviation { get => GetChild<PropertyState<double>>(); set => SetChild(value); }
+        public PropertyState<ExceptionDeviationFormat> ExceptionDeviationFormat { get => GetChild<PropertyState<ExceptionDeviationFormat>>(); set => SetChild(value); }
+        public PropertyState<DateTime> StartOfArchive { get => GetChild<PropertyState<DateTime>>(); set => SetChild(value); }
+        public PropertyState<DateTime> StartOfOnlineArchive { get => GetChild<PropertyState<DateTime>>(); set => SetChild(value); }
+        protected override NodeId GetDefaultTypeDefinitionId(NamespaceTable namespaceUris) => ObjectTypeIds.HistoricalDataConfigurationType;
+
+        protected override void Initialize(ISystemContext context)
+        {
+            if (AggregateConfiguration == null) AggregateConfiguration = new AggregateConfigurationState(this);
+            if (Stepped == null) Stepped = new PropertyState<bool>(this);
+            base.Initialize(context);
+        }
+    }
+
+    /// <summary>How aggregates over a variable's history are worked out.</summary>
+    public partial class AggregateConfigurationState : BaseObjectState
+    {
+        public AggregateConfigurationState(NodeState parent) : base(parent) { }
+        public PropertyState<bool> TreatUncertainAsBad { get => GetChild<PropertyState<bool>>(); set => SetChild(value); }
+        public PropertyState<byte> PercentDataBad { get => GetChild<PropertyState<byte>>(); set => SetChild(value); }
+        public PropertyState<byte> PercentDataGood { get => GetChild<PropertyState<byte>>(); set => SetChild(value); }
+        public PropertyState<bool> UseSlopedExtrapolation { get => GetChild<PropertyState<bool>>(); set => SetChild(value); }
+        protected override NodeId GetDefaultTypeDefinitionId(NamespaceTable namespaceUris) => ObjectTypeIds.AggregateConfigurationType;
+
+        protected override void Initialize(ISystemContext context)
+        {
+            if (TreatUncertainAsBad == null) TreatUncertainAsBad = new PropertyState<bool>(this);
+            if (PercentDataBad == null) PercentDataBad = new PropertyState<byte>(this);
+            if (PercentDataGood == null) PercentDataGood = new PropertyState<byte>(this);
+            if (UseSlopedExtrapolation == null) UseSlopedExtrapolation = new PropertyState<bool>(this);
+            base.Initialize(context);
+        }
+    }
+    #endregion
+
+    #region Server capabilities
+    /// <summary>The limits of one call a server accepts.</summary>
+    public partial class OperationLimitsState : FolderState
+    {
+        public OperationLimitsState(NodeState parent) : base(parent) { }
+        public PropertyState<uint> MaxNodesPerRead { get => GetChild<PropertyState<uint>>(); set => SetChild(value); }
+        public PropertyState<uint> MaxNodesPerHistoryReadData { get => GetChild<PropertyState<uint>>(); set => SetChild(value); }
+        public PropertyState<uint> MaxNodesPerHistoryReadEvents { get => GetChild<PropertyState<uint>>(); set => SetChild(value); }
+        public PropertyState<uint> MaxNodesPerWrite { get => GetChild<PropertyState<uint>>(); set => SetChild(value); }
+        public PropertyState<uint> MaxNodesPerHistoryUpdateData { get => GetChild<PropertyState<uint>>(); set => SetChild(value); }
+        public PropertyState<uint> MaxNodesPerHistoryUpdateEvents { get => GetChild<PropertyState<uint>>(); set => SetChild(value); }
+        public PropertyState<uint> MaxNodesPerMethodCall { get => GetChild<PropertyState<uint>>(); set => SetChild(value); }
+        public PropertyState<uint> MaxNodesPerBrowse { get => GetChild<PropertyState<uint>>(); set => SetChild(value); }
+        public PropertyState<uint> MaxNodesPerRegisterNodes { get => GetChild<PropertyState<uint>>(); set => SetChild(value); }
+        public PropertyState<uint> MaxNodesPerTranslateBrowsePathsToNodeIds { get => GetChild<PropertyState<uint>>(); set => SetChild(value); }
+        public PropertyState<uint> MaxNodesPerNodeManagement { get => GetChild<PropertyState<uint>>(); set => SetChild(value); }
+        public PropertyState<uint> MaxMonitoredItemsPerCall { get => GetChild<PropertyState<uint>>(); set => SetChild(value); }
+        protected override NodeId GetDefaultTypeDefinitionId(NamespaceTable namespaceUris) => ObjectTypeIds.OperationLimitsType;
+
+        protected override void Initialize(ISystemContext context)
+        {
+            foreach (var property in GetType().GetProperties().Where(p => p.PropertyType == typeof(PropertyState<uint>)))
+            {
+                if (property.GetValue(this) == null) property.SetValue(this, new PropertyState<uint>(this));
+            }
+
+            base.Initialize(context);
+        }
+    }
+
+    /// <summary>What a server supports.</summary>
+    public partial class ServerCapabilitiesState : BaseObjectState
+    {
+        public ServerCapabilitiesState(NodeState parent) : base(parent) { }
+        public PropertyState<uint> MaxArrayLength { get => GetChild<PropertyState<uint>>(); set => SetChild(value); }
+        public PropertyState<uint> MaxStringLength { get => GetChild<PropertyState<uint>>(); set => SetChild(value); }
+        public PropertyState<uint> MaxByteStringLength { get => GetChild<PropertyState<uint>>(); set => SetChild(value); }
+        public OperationLimitsState OperationLimits { get => GetChild<OperationLimitsState>(); set => SetChild(value); }
+        protected override NodeId GetDefaultTypeDefinitionId(NamespaceTable namespaceUris) => ObjectTypeIds.ServerCapabilitiesType;
+
+        protected override void Initialize(ISystemContext context)
+        {
+            if (MaxArrayLength == null) MaxArrayLength = new PropertyState<uint>(this);
+            if (MaxStringLength == null) MaxStringLength = new PropertyState<uint>(this);
+            if (MaxByteStringLength == null) MaxByteStringLength = new PropertyState<uint>(this);
+            if (OperationLimits == null) OperationLimits = new OperationLimitsState(this);
+            base.Initialize(context);
+            OperationLimits.Create(context, null, OperationLimits.BrowseName, null, false);
+        }
+    }
+    #endregion
+
+    #region PubSub
+    public partial class PubSubGroupState : BaseObjectState
+    {
+        public PubSubGroupState(NodeState parent) : base(parent) { }
+        protected override NodeId GetDefaultTypeDefinitionId(NamespaceTable namespaceUris) => new NodeId(14232u);
+    }
+
+    public partial class PubSubConnectionState : BaseObjectState
+    {
+        public PubSubConnectionState(NodeState parent) : base(parent) { }
+        public PropertyState<object> PublisherId { get => GetChild<PropertyState<object>>(); set => SetChild(value); }
+        protected override NodeId GetDefaultTypeDefinitionId(NamespaceTable namespaceUris) => new NodeId(14209u);
+    }
+
+    public partial class DataSetWriterTransportState : BaseObjectState
+    {
+        public DataSetWriterTransportState(NodeState parent) : base(parent) { }
+    }
+
+    public partial class DataSetReaderTransportState : BaseObjectState
+    {
+        public DataSetReaderTransportState(NodeState parent) : base(parent) { }
+    }
+
+    public partial class BrokerGroupState
+    {
+        public BrokerGroupState(NodeState parent) : base(parent) { }
+        public PropertyState<string> QueueName { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
+        public PropertyState<string> ResourceUri { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
+        public PropertyState<string> AuthenticationProfileUri { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
+    }
+
+    public partial class BrokerConnectionState
+    {
+        public BrokerConnectionState(NodeState parent) : base(parent) { }
+        public PropertyState<string> ResourceUri { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
+    }
+
+    public partial class BrokerReaderTransportState
+    {
+        public BrokerReaderTransportState(NodeState parent) : base(parent) { }
+        public PropertyState<string> QueueName { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
+        public PropertyState<string> ResourceUri { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
+        public PropertyState<string> AuthenticationProfileUri { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
+    }
+
+    public partial class BrokerWriterTransportState
+    {
+        public BrokerWriterTransportState(NodeState parent) : base(parent) { }
+        public PropertyState<string> QueueName { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
+        public PropertyState<string> ResourceUri { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
+        public PropertyState<string> AuthenticationProfileUri { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
+        public PropertyState<BrokerTransportQualityOfService> RequestedDeliveryGuarantee { get => GetChild<PropertyState<BrokerTransportQualityOfService>>(); set => SetChild(value); }
+        public PropertyState<string> MetaDataQueueName { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
+    }
+
+    public partial class BuildInfoVariableState
+    {
+        public BuildInfoVariableState(NodeState parent) : base(parent) { }
+        public BaseDataVariableState<string> ProductUri { get => GetChild<BaseDataVariableState<string>>(); set => SetChild(value); }
+        public BaseDataVariableState<string> ManufacturerName { get => GetChild<BaseDataVariableState<string>>(); set => SetChild(value); }
+        public BaseDataVariableState<string> ProductName { get => GetChild<BaseDataVariableState<string>>(); set => SetChild(value); }
+        public BaseDataVariableState<string> SoftwareVersion { get => GetChild<BaseDataVariableState<string>>(); set => SetChild(value); }
+        public BaseDataVariableState<string> BuildNumber { get => GetChild<BaseDataVariableState<string>>(); set => SetChild(value); }
+        public BaseDataVariableState<DateTime> BuildDate { get => GetChild<BaseDataVariableState<DateTime>>(); set => SetChild(value); }
+    }
+
+    /// <summary>Makes the data set content mask of a UADP writer.</summary>
+    [Flags]
+    public enum DataSetContentMask : uint
+    {
+        None = 0
+    }
+    #endregion
+
+    #region Snapshots and collections
+    /// <summary>A list of nodes.</summary>
+    public partial class NodeStateCollection : List<NodeState>
+    {
+        public NodeStateCollection()
+        {
+        }
+
+        public NodeStateCollection(IEnumerable<NodeState> nodes) : base(nodes)
+        {
+        }
+
+        /// <summary>
+        /// Loads the nodes encoded in an embedded resource of the assembly. The stand-in embeds no
+        /// encoded node sets, so no node is added.
+        /// </summary>
+        public void LoadFromBinaryResource(ISystemContext context, string resourcePath, Assembly assembly, bool updateTables)
+        {
+        }
+    }
+    #endregion
+}
