@@ -5,7 +5,7 @@ using Opc.DaldaNix;
 /// </summary>
 internal static class BrowseNameConverter
 {
-    public static OpcName ToOpcName(Opc.Ua.QualifiedName name) => name == null ? null : (OpcName)name;
+    public static OpcName ToOpcName(this Opc.Ua.QualifiedName name) => name == null ? null : (OpcName)name;
 
     public static OpcName a(Opc.Ua.QualifiedName name) => ToOpcName(name);
 }

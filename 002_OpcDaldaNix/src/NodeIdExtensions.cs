@@ -5,7 +5,7 @@ using Opc.DaldaNix;
 /// </summary>
 internal static class NodeIdExtensions
 {
-    public static OpcNodeId ToOpcNodeId(Opc.Ua.NodeId nodeId) => nodeId == null ? null : (OpcNodeId)nodeId;
+    public static OpcNodeId ToOpcNodeId(this Opc.Ua.NodeId nodeId) => nodeId == null ? null : (OpcNodeId)nodeId;
 
-    public static Opc.Ua.NodeId ToNodeId(OpcNodeId nodeId) => (object)nodeId == null ? null : (Opc.Ua.NodeId)nodeId;
+    public static Opc.Ua.NodeId ToNodeId(this OpcNodeId nodeId) => (object)nodeId == null ? null : (Opc.Ua.NodeId)nodeId;
 }

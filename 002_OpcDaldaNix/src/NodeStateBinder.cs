@@ -1,34 +1,25 @@
 using Opc.DaldaNix;
 
 /// <summary>
-/// Binds the node states of the OPC UA stack to the nodes of the SDK that wrap them (the node is the handle
-/// of its state).
+/// Binds the node states of the OPC UA stack to the nodes of the SDK that wrap them (the same as the
+/// extensions in <c>NodeExtensions</c>: the node is the handle of its state).
 /// </summary>
 internal static class NodeStateBinder
 {
     /// <summary>
-    /// Gets the node that wraps the parent of the state specified, or <c>null</c>.
+    /// Gets the parent of the node that wraps the state specified, or <c>null</c>.
     /// </summary>
-    public static IOpcNode GetParentNode(Opc.Ua.NodeState state)
-    {
-        return ToOpcNode((state as Opc.Ua.BaseInstanceState)?.Parent);
-    }
+    public static IOpcNode GetParentNode(Opc.Ua.NodeState state) => NodeExtensions.GetParentNode(state);
 
     /// <summary>
     /// Gets the state wrapped by the node specified, or <c>null</c>.
     /// </summary>
-    public static Opc.Ua.NodeState ToNodeState(IOpcNode node)
-    {
-        return (node as IOpcContainer)?.Content as Opc.Ua.NodeState;
-    }
+    public static Opc.Ua.NodeState ToNodeState(IOpcNode node) => NodeExtensions.ToNodeState(node);
 
     /// <summary>
     /// Gets the node that wraps the state specified, or <c>null</c>.
     /// </summary>
-    public static IOpcNode ToOpcNode(Opc.Ua.NodeState state)
-    {
-        return state?.Handle as IOpcNode;
-    }
+    public static IOpcNode ToOpcNode(Opc.Ua.NodeState state) => NodeExtensions.ToOpcNode(state);
 }
 
 /// <summary>

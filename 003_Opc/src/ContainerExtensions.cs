@@ -37,13 +37,13 @@ internal static class ContainerExtensions
     }
 
     [DebuggerStepThrough]
-    public static T GetNodeContentAs<T>(this NodeContainer<T> container) where T : NodeState
+    public static T GetNodeContentAs<T>(this Opc.DaldaNix.IOpcNodeContainer<T> container) where T : NodeState
     {
         return ContainerExtensions.GetContent<T>((Opc.DaldaNix.IOpcContainer<T>) container);
     }
 
     [DebuggerStepThrough]
-    public static NodeState GetNodeState(this NodeContainer<NodeState> container)
+    public static NodeState GetNodeState(this Opc.DaldaNix.IOpcNodeContainer<NodeState> container)
     {
         return ContainerExtensions.GetContent<NodeState>((Opc.DaldaNix.IOpcContainer<NodeState>) container);
     }

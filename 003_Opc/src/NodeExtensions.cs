@@ -31,7 +31,7 @@ static class NodeExtensions
     internal static NodeState ToNodeState(this IOpcNode node)
     {
         // Null when the node is neither a state nor a container of one.
-        return node as NodeState ?? ContainerExtensions.GetNodeState(node as NodeContainer<NodeState>);
+        return node as NodeState ?? ContainerExtensions.GetNodeState(node as IOpcNodeContainer<NodeState>);
     }
 
     [DebuggerStepThrough]

@@ -108,7 +108,7 @@ namespace Opc.DaldaNix.Client
             get
             {
                 // A missing attribute or value gives false through the null-conditional chain.
-                OpcAttributeDefinition attribute = Attribute(OpcAttribute.IsAbstract);
+                OpcAttributeInfo attribute = Attribute(OpcAttribute.IsAbstract);
                 OpcValue? value = attribute?.Value;
                 bool? result = value?.As(false);
 

@@ -60,7 +60,7 @@ namespace Opc.DaldaNix.Client
         {
             get
             {
-                OpcAttributeDefinition attribute = Attribute(OpcAttribute.AccessLevel);
+                OpcAttributeInfo attribute = Attribute(OpcAttribute.AccessLevel);
                 OpcValue? value = attribute?.Value;
                 OpcAccessLevel? result = value?.As<OpcAccessLevel>();
 
@@ -75,7 +75,7 @@ namespace Opc.DaldaNix.Client
         {
             get
             {
-                OpcAttributeDefinition attribute = Attribute(OpcAttribute.ArrayDimensions);
+                OpcAttributeInfo attribute = Attribute(OpcAttribute.ArrayDimensions);
                 OpcValue? value = attribute?.Value;
                 // Null means the variable has no array dimensions, which IsArray and ArrayRank
                 // rely on.
@@ -130,7 +130,7 @@ namespace Opc.DaldaNix.Client
         {
             get
             {
-                OpcAttributeDefinition attribute = Attribute(OpcAttribute.IsHistorizing);
+                OpcAttributeInfo attribute = Attribute(OpcAttribute.IsHistorizing);
                 OpcValue? value = attribute?.Value;
                 bool? result = value?.As(false);
 
@@ -144,7 +144,7 @@ namespace Opc.DaldaNix.Client
         {
             get
             {
-                OpcAttributeDefinition attribute = Attribute(OpcAttribute.UserAccessLevel);
+                OpcAttributeInfo attribute = Attribute(OpcAttribute.UserAccessLevel);
                 OpcValue? value = attribute?.Value;
                 OpcAccessLevel? result = value?.As<OpcAccessLevel>();
 
@@ -158,7 +158,7 @@ namespace Opc.DaldaNix.Client
         {
             get
             {
-                OpcAttributeDefinition attribute = Attribute(OpcAttribute.UserWriteAccess);
+                OpcAttributeInfo attribute = Attribute(OpcAttribute.UserWriteAccess);
                 OpcValue? value = attribute?.Value;
                 OpcAttributeWriteAccess? result = value?.As<OpcAttributeWriteAccess>();
 
@@ -172,7 +172,7 @@ namespace Opc.DaldaNix.Client
         {
             get
             {
-                OpcAttributeDefinition attribute = Attribute(OpcAttribute.WriteAccess);
+                OpcAttributeInfo attribute = Attribute(OpcAttribute.WriteAccess);
                 OpcValue? value = attribute?.Value;
                 OpcAttributeWriteAccess? result = value?.As<OpcAttributeWriteAccess>();
 

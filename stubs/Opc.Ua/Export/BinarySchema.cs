@@ -67,7 +67,7 @@ namespace Opc.Ua.Schema.Binary
     [XmlInclude(typeof(OpaqueType))]
     [XmlInclude(typeof(EnumeratedType))]
     [XmlType(Namespace = TypeDictionary.Ns)]
-    public abstract partial class TypeDescription
+    public partial class TypeDescription
     {
         public Documentation Documentation { get; set; }
 

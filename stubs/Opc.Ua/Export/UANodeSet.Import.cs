@@ -40,6 +40,7 @@ namespace Opc.Ua.Export
 
         private QualifiedName ImportQualifiedName(string text, NamespaceTable namespaceUris)
         {
+            if (string.IsNullOrEmpty(text)) return null;
             var name = QualifiedName.Parse(text);
             return name == null ? null : new QualifiedName(name.Name, ImportNamespaceIndex(name.NamespaceIndex, namespaceUris));
         }
@@ -59,6 +60,15 @@ namespace Opc.Ua.Export
         public Opc.Ua.DataTypeDefinition Import(DataTypeDefinition source, NamespaceTable namespaceUris)
         {
             if (source == null) return null;
+            var definition = ImportStructureOrEnumeration(source, namespaceUris);
+            definition.Name = ImportQualifiedName(source.Name, namespaceUris);
+            definition.SymbolicName = source.SymbolicName;
+            definition.BaseType = ImportQualifiedName(source.BaseType, namespaceUris);
+            return definition;
+        }
+
+        private Opc.Ua.DataTypeDefinition ImportStructureOrEnumeration(DataTypeDefinition source, NamespaceTable namespaceUris)
+        {
             var fields = source.Field ?? new DataTypeField[0];
             if (fields.Length > 0 && fields.All(f => f.Value != -1))
             {
@@ -89,7 +99,7 @@ namespace Opc.Ua.Export
         private UADataTypeDefinition ImportDefinition(DataTypeDefinition source, NamespaceTable namespaceUris)
         {
             if (source == null) return null;
-            var definition = new UADataTypeDefinition { Name = ImportQualifiedName(source.Name, namespaceUris), SymbolicName = source.SymbolicName };
+            var definition = new UADataTypeDefinition { Name = ImportQualifiedName(source.Name, namespaceUris), SymbolicName = source.SymbolicName, BaseType = ImportQualifiedName(source.BaseType, namespaceUris) };
             foreach (var field in source.Field ?? new DataTypeField[0])
             {
                 definition.Fields.Add(new DataTypeDefinitionField

@@ -349,6 +349,9 @@ namespace Opc.Ua.Export
         public string SymbolicName { get; set; }
 
         [XmlAttribute]
+        public string BaseType { get; set; }
+
+        [XmlAttribute]
         [DefaultValue(false)]
         public bool IsUnion { get; set; }
 

@@ -232,7 +232,7 @@ namespace Opc.Ua
         /// Initializes the node from an encoded initialization string of the model compiler. The
         /// stand-in keeps the node as its constructor and Initialize made it.
         /// </summary>
-        protected void Initialize(ISystemContext context, string initializationString)
+        public void Initialize(ISystemContext context, string initializationString)
         {
         }
 

@@ -336,7 +336,7 @@ namespace Opc.Ua.Server
                     value = new DataValue(errors[i].StatusCode);
                 }
                 else if (value == null) {
-                    value = new DataValue(StatusCodes.BadNodeIdUnknown);
+                    value = new DataValue((StatusCode)StatusCodes.BadNodeIdUnknown);
                 }
                 if (timestampsToReturn == TimestampsToReturn.Neither || timestampsToReturn == TimestampsToReturn.Server) {
                     value.SourceTimestamp = DateTime.MinValue;

@@ -9,11 +9,15 @@ namespace Opc.Ua
     {
         public const string Xsd = "http://opcfoundation.org/UA/2008/02/Types.xsd";
 
-        /// <summary>Compares two field values: encodeables by IsEqual, lists and byte strings item by item.</summary>
+        /// <summary>
+        /// Compares two field values: encodeables by IsEqual, lists and byte strings item by item; null
+        /// equals what equals null (a null node id, an empty text).
+        /// </summary>
         public static bool Eq(object a, object b)
         {
             if (ReferenceEquals(a, b)) return true;
-            if (a == null || b == null) return false;
+            if (a == null) return b.Equals(null);
+            if (b == null) return a.Equals(null);
             if (a is IEncodeable e) return b is IEncodeable f && e.IsEqual(f);
             if (a is IList x && b is IList y && !(a is string))
             {

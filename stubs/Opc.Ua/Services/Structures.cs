@@ -2163,6 +2163,7 @@ namespace Opc.Ua
         public DiagnosticInfoCollection InputArgumentDiagnosticInfos { get => m_inputArgumentDiagnosticInfos; set => m_inputArgumentDiagnosticInfos = value ?? new DiagnosticInfoCollection(); }
         private VariantCollection m_outputArguments = new VariantCollection();
         public VariantCollection OutputArguments { get => m_outputArguments; set => m_outputArguments = value ?? new VariantCollection(); }
+        public ServiceResult CallResult { get; set; }
         public virtual ExpandedNodeId TypeId => new ExpandedNodeId(707u);
         public virtual ExpandedNodeId BinaryEncodingId => new ExpandedNodeId(709u);
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(708u);
@@ -2926,6 +2927,7 @@ namespace Opc.Ua
         private UInt32Collection m_arrayDimensions = new UInt32Collection();
         public UInt32Collection ArrayDimensions { get => m_arrayDimensions; set => m_arrayDimensions = value ?? new UInt32Collection(); }
         public LocalizedText Description { get; set; }
+        public object Value { get; set; }
         public virtual ExpandedNodeId TypeId => new ExpandedNodeId(296u);
         public virtual ExpandedNodeId BinaryEncodingId => new ExpandedNodeId(298u);
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(297u);
@@ -3130,6 +3132,9 @@ namespace Opc.Ua
     #region DataTypeDefinition Class
     public partial class DataTypeDefinition : IEncodeable, ICloneable
     {
+        public QualifiedName Name { get; set; }
+        public string SymbolicName { get; set; }
+        public QualifiedName BaseType { get; set; }
         public virtual ExpandedNodeId TypeId => new ExpandedNodeId(97u);
         public virtual ExpandedNodeId BinaryEncodingId => ExpandedNodeId.Null;
         public virtual ExpandedNodeId XmlEncodingId => ExpandedNodeId.Null;

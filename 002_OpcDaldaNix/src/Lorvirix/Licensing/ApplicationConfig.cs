@@ -148,22 +148,21 @@ internal sealed class ApplicationConfig
         {
             if (this.firstUse == null)
             {
+                string name = string.Concat(this.Product.Name.Split(Path.GetInvalidFileNameChars())) + ".firstuse";
                 string folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
 
-                if (string.IsNullOrEmpty(folder))
-                    folder = Path.GetTempPath();
-
-                string name = string.Concat(this.Product.Name.Split(Path.GetInvalidFileNameChars()));
-                string path = Path.Combine(folder, "Opc.DaldaNix", name + ".firstuse");
-
-                this.firstUse = ReadFirstUse(path);
+                // The temporary folder stands in where the local application data folder cannot
+                // be written; where neither can, the evaluation counts from now.
+                this.firstUse = (string.IsNullOrEmpty(folder) ? null : ReadFirstUse(Path.Combine(folder, "Opc.DaldaNix", name)))
+                    ?? ReadFirstUse(Path.Combine(Path.GetTempPath(), "Opc.DaldaNix", name))
+                    ?? DateTime.UtcNow;
             }
 
             return this.firstUse.Value;
         }
     }
 
-    private static DateTime ReadFirstUse(string path)
+    private static DateTime? ReadFirstUse(string path)
     {
         try
         {
@@ -183,8 +182,7 @@ internal sealed class ApplicationConfig
         }
         catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
         {
-            // Nothing can be recorded on this machine: the evaluation counts from now.
-            return DateTime.UtcNow;
+            return null;
         }
 
         // A record that cannot be read counts as an evaluation that has ended.
