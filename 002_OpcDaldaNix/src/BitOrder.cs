@@ -1,9 +1,9 @@
 namespace Opc.DaldaNix
 {
 	/// <summary>
-	/// LittleEndian is the zero member, so default(BitOrder) selects it.
+	/// LittleEndian is the zero member, so default(ByteOrder) selects it.
 	/// </summary>
-	internal enum BitOrder
+	internal enum ByteOrder
 	{
 		LittleEndian,
 		BigEndian

@@ -19,9 +19,9 @@ namespace Opc.DaldaNix
         OpcApplicationType ApplicationType { get; }
 
         /// <summary>
-        /// Gets the URI of the application.
+        /// Gets or sets the URI of the application.
         /// </summary>
-        Uri ApplicationUri { get; }
+        Uri ApplicationUri { get; set; }
 
         /// <summary>
         /// Gets the configuration of the application.

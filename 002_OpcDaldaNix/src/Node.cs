@@ -583,7 +583,7 @@ namespace Opc.DaldaNix
     /// <summary>
     ///   Provides the neutral base class for all OPC node type systems.
     /// </summary>
-    public abstract class OpcNodeTypeSystem : OpcTypeSystem<OpcNodeTypeInfo>
+    public abstract partial class OpcNodeTypeSystem : OpcTypeSystem<OpcNodeTypeInfo>
     {
         /// <summary>
         /// The scope covers both object and variable types.

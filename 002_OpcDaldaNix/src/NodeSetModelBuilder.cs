@@ -238,7 +238,7 @@ internal sealed class NodeSetModelBuilder
                         // turns into an empty dictionary.
                         try
                         {
-                            result = BinaryDataTypeDictionary.Load(memoryStream);
+                            result = BinaryDataTypeDictionary.LoadTypeDictionary(memoryStream);
                         }
                         catch
                         {

@@ -720,7 +720,7 @@ internal sealed class DataFieldInfoAdapter : IOpcDataFieldInfo
 				{
 					this.dataType = this.GetMemberType();
 				}
-				Type type;
+				Type type = null;
 				// Collection types not marked as data types are normalized to a one-dimensional
 				// array of their element type.
 				bool flag3 = AttributeExtensions.GetAttribute<OpcDataTypeAttribute>(this.dataType) == null && UaTypeConverter.TryGetElementType(this.dataType, out type);

@@ -299,7 +299,7 @@ namespace Opc.DaldaNix
                 // uninitialised node still reports a type matching T.
                 if (type == default(OpcDataType))
                 {
-                    type = (OpcDataType)TypeInfo.Construct(UaTypeConverter.MakeGenericWithArgument(typeof(T))).BuiltInType;
+                    type = (OpcDataType)TypeInfo.Construct(UaTypeConverter.ToUaType(typeof(T))).BuiltInType;
                 }
                 return type;
             }

@@ -845,7 +845,7 @@ namespace Opc.DaldaNix
         /// <summary>
         /// The data type is resolved from T and never from the current value.
         /// </summary>
-        private protected override Type ResolveDataType()
+        private protected override Type GetValueSystemType()
         {
             return typeof(T);
         }

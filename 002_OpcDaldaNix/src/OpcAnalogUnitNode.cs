@@ -1033,7 +1033,7 @@ namespace Opc.DaldaNix
         /// wrapper that matches the current property state. A matching name returns that getter's
         /// result even when it is null, and base is not asked.
         /// </summary>
-        private protected override IOpcNode ChildCore(OpcContext context, OpcName name)
+        private protected override IOpcNode FindChildNode(OpcContext context, OpcName name)
         {
             if (name == ChildEngineeringUnitNodeName)
             {
@@ -1048,16 +1048,16 @@ namespace Opc.DaldaNix
                 return this.InstrumentRangeNode;
             }
 
-            return base.ChildCore(context, name);
+            return base.FindChildNode(context, name);
         }
 
         /// <summary>
         /// base.Create must run first so that the content and its property states exist before they
         /// are read below.
         /// </summary>
-        private protected override void Create(OpcContext context)
+        private protected override void PreserveAndCreate(OpcContext context)
         {
-            base.Create(context);
+            base.PreserveAndCreate(context);
 
             // Ranges are derived from the data type id only when neither range was set beforehand.
             // Setting just one of them before creation suppresses the derivation for the other.

@@ -350,7 +350,7 @@ namespace Opc.DaldaNix
         /// <summary>
         /// The data type is resolved from T rather than from a value at runtime.
         /// </summary>
-        private protected override Type ResolveDataType()
+        private protected override Type GetValueSystemType()
         {
             return typeof(T);
         }

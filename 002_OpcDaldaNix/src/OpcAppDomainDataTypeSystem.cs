@@ -10,7 +10,7 @@ namespace Opc.DaldaNix
     private OpcAppDomainDataTypeSystem(AppDomain domain, OpcNodeId nodeId, OpcName name, OpcEncodingType encodingType)
       : base(nodeId, name, encodingType)
     {
-      Assert.Argument.NotNull(domain, nameof(domain));
+      Guard.NotNull(domain, nameof(domain));
 
       Domain = domain;
     }
@@ -239,7 +239,7 @@ namespace Opc.DaldaNix
               reflectedDictionary = new OpcAssemblyDataTypeDictionary(thisAssembly, this, id, thisName, thisNamespace);
               // A dictionary built here already holds all its types, so it is marked as fully
               // cached.
-              reflectedDictionary.HasCachingCompleted = true;
+              reflectedDictionary.SetCachingCompleted(true);
             }
 
             foreach (Type type in types)

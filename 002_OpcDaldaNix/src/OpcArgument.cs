@@ -12,7 +12,7 @@ namespace Opc.DaldaNix
     /// Describes an argument that may be passed to or returned from a method.
     /// </summary>
     [DebuggerDisplay("Name = {Name}")]
-    public class OpcArgument
+    public partial class OpcArgument
         : IOpcContainer<Argument>, IOpcContainer
     {
         #region Private Fields

@@ -187,10 +187,10 @@ namespace Opc.DaldaNix
             var primary = this;
 
             // Yields the forward reference first and then the inverse one that points back at the
-            // source. When the instance was built from a node id, TargetNode is null.
-            yield return new OpcNodeReference(this.TypeId, primary.TargetNode);
+            // source.
+            yield return new OpcNodeReference(node, new OpcReference(primary.TargetNodeId, OpcReferenceDirection.ParentToChild, this.TypeId));
 
-            yield return new OpcNodeReference(primary.TypeId.InverseId, node);
+            yield return new OpcNodeReference(primary.TargetNodeId, new OpcReference(node, OpcReferenceDirection.ChildToParent, primary.TypeId));
         }
 
         /// <summary>
@@ -207,11 +207,10 @@ namespace Opc.DaldaNix
         {
             var primary = this;
 
-            yield return new OpcNodeReference(this.TypeId, primary.TargetNode);
+            yield return new OpcNodeReference(nodeId, new OpcReference(primary.TargetNodeId, OpcReferenceDirection.ParentToChild, this.TypeId));
 
-            // The inverse reference uses InverseId of the type and points back at the given source
-            // node id.
-            yield return new OpcNodeReference(primary.TypeId.InverseId, nodeId);
+            // The inverse reference points back at the given source node id.
+            yield return new OpcNodeReference(primary.TargetNodeId, new OpcReference(nodeId, OpcReferenceDirection.ChildToParent, primary.TypeId));
         }
 
         #endregion

@@ -130,7 +130,7 @@ namespace Opc.DaldaNix
                 // unset node still reports a type matching T.
                 if (dataType == default)
                 {
-                    dataType = (OpcDataType)TypeInfo.Construct(UaTypeConverter.MakeGenericWithArgument(typeof(T))).BuiltInType;
+                    dataType = (OpcDataType)TypeInfo.Construct(UaTypeConverter.ToUaType(typeof(T))).BuiltInType;
                 }
 
                 return dataType;

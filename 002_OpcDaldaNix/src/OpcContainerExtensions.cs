@@ -2,7 +2,7 @@ namespace Opc.DaldaNix
 {
 	using System.Diagnostics;
 
-	internal static class OpcContainerExtensions
+	internal static partial class OpcContainerExtensions
 	{
 		/// <summary>
 		/// A null container gives default instead of throwing.

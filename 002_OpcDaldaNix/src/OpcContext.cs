@@ -13,7 +13,7 @@ namespace Opc.DaldaNix
     /// Wraps one stack system context and exposes its identity, session, locales, namespaces and
     /// node-id factory. Instances are created through GetOrCreate, Empty or WithOwner.
     /// </summary>
-    public class OpcContext : IOpcContainer<ISystemContext>, IOpcContainer, IOpcNamespaceResolver
+    public partial class OpcContext : IOpcContainer<ISystemContext>, IOpcContainer, IOpcNamespaceResolver
     {
         private static readonly ConditionalWeakTable<ISystemContext, OpcContext> ContextTable = new ConditionalWeakTable<ISystemContext, OpcContext>();
         private static readonly Object SyncRoot = new Object();
@@ -74,9 +74,9 @@ namespace Opc.DaldaNix
                         break;
                     }
 
-                    case NodeIdFactoryHolder holder:
+                    case OpcNodeIdFactoryProxy holder:
                     {
-                        m_nodeIdFactory = holder.CreateNodeIdFactory();
+                        m_nodeIdFactory = holder.Target;
 
                         break;
                     }
@@ -87,7 +87,7 @@ namespace Opc.DaldaNix
 
                     default:
                     {
-                        m_nodeIdFactory = new WrappedNodeIdFactory(nodeIdFactory);
+                        m_nodeIdFactory = new OpcFoundationNodeIdFactory(nodeIdFactory);
 
                         break;
                     }

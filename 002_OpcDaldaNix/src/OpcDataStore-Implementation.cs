@@ -61,7 +61,7 @@ namespace Opc.DaldaNix
 			/// <summary>
 			/// Gets data type information of this object.
 			/// </summary>
-			public IOpcDataTypeInfo ResolveTypeInfo()
+			protected virtual IOpcDataTypeInfo ResolveTypeInfo()
 			{
 				// The type info is cached until TypeId is set.
 				if (this._typeInfo == null) {

@@ -642,7 +642,7 @@ namespace Opc.DaldaNix {
         /// <returns>
         /// The list of data types.
         /// </returns>
-        protected virtual IEnumerable<OpcDataTypeInfo> RetrieveTypesCore(IDictionary<XmlQualifiedName, OpcDataTypeInfo> knownTypes) {
+        protected internal virtual IEnumerable<OpcDataTypeInfo> RetrieveTypesCore(IDictionary<XmlQualifiedName, OpcDataTypeInfo> knownTypes) {
             return new OpcDataTypeInfo[0];
         }
 

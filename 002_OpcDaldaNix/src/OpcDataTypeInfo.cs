@@ -198,7 +198,7 @@ namespace Opc.DaldaNix
             {
                 // The type reports the default mask when at least one field has a switch bit other
                 // than -1; a null Switch counts as -1.
-                return this.LoadFields().Any(field => (field.Switch?.Bit ?? -1) != -1)
+                return this.LoadFields().Any(@field => (@field.Switch?.Bit ?? -1) != -1)
                     ? OpcEncodingMask.Default
                     : null;
             }

@@ -77,7 +77,7 @@ namespace Opc.DaldaNix
             // cache, and only then the stack's own type info on the wrapped generic form.
             return (UaTypeConverter.GetDataTypeId(type) ??
                     (ReflectedDataType.GetCachedNodeId(type) ??
-                     Opc.Ua.TypeInfo.GetDataTypeId(UaTypeConverter.MakeGenericWithArgument(type))));
+                     Opc.Ua.TypeInfo.GetDataTypeId(UaTypeConverter.ToUaType(type))));
         }
 
         /// <summary>
@@ -680,7 +680,7 @@ namespace Opc.DaldaNix
                 }
                 else
                 {
-                    rank = Opc.Ua.TypeInfo.GetValueRank(UaTypeConverter.MakeGenericWithArgument(type));
+                    rank = Opc.Ua.TypeInfo.GetValueRank(UaTypeConverter.ToUaType(type));
                 }
             }
             else if (value is Byte[])

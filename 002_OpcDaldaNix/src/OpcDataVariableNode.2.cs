@@ -232,7 +232,7 @@ namespace Opc.DaldaNix
                 {
                     // Discover the data type from the generic type.
                     Opc.Ua.BuiltInType builtInType =
-                        Opc.Ua.TypeInfo.Construct(UaTypeConverter.MakeGenericWithArgument(typeof(T))).BuiltInType;
+                        Opc.Ua.TypeInfo.Construct(UaTypeConverter.ToUaType(typeof(T))).BuiltInType;
 
                     // The built-in type number is cast directly to OpcDataType. This relies on
                     // both enumerations sharing the same numeric values.

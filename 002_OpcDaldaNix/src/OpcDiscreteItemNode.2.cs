@@ -690,7 +690,7 @@ namespace Opc.DaldaNix
         /// for the <see cref="P:Opc.DaldaNix.OpcDiscreteItemNode.DataType"/>
         /// property.
         /// </returns>
-        private protected override Type ResolveDataType()
+        private protected override Type GetValueSystemType()
             => typeof(T);
 
         #endregion

@@ -5,7 +5,7 @@ namespace Opc.DaldaNix
 	/// <summary>
 	/// Represents the encoding mask type of a value and its explicit size.
 	/// </summary>
-	public class OpcEncodingMask
+	public partial class OpcEncodingMask
 	{
 		/// <summary>
 		/// Created on first read and cached, with the same first-read race as any lazy static.

@@ -75,7 +75,7 @@ namespace Opc.DaldaNix
         /// <requirement feature="Supported Features">Create Nodes</requirement>
         /// </requirements>
         public OpcExclusiveLimitStateMachineNode(OpcName name, OpcNodeId id)
-            : this(null, name, id)
+            : this((IOpcNode)null, name, id)
         {
         }
         

@@ -140,7 +140,7 @@ namespace Opc.DaldaNix
         /// <requirement feature="Supported Features">Methods</requirement>
         /// </requirements>
         public OpcFileCloseMethodNode(OpcName name, OpcNodeId id, FileCloseCallback callback)
-            : this(null, name, id, callback)
+            : this((IOpcNode)null, name, id, callback)
         {
         }
 
@@ -160,7 +160,7 @@ namespace Opc.DaldaNix
         /// <requirement feature="Supported Features">Methods</requirement>
         /// </requirements>
         public OpcFileCloseMethodNode(OpcName name, OpcNodeId id, FileCloseExCallback callback)
-            : this(null, name, id, callback)
+            : this((IOpcNode)null, name, id, callback)
         {
         }
 

@@ -14,7 +14,7 @@ using ObjectTypeIds = Opc.Ua.ObjectTypeIds;
 
 namespace Opc.DaldaNix
 {
-    public class OpcFileNode
+    public partial class OpcFileNode
         : OpcObjectNode, IStateHolder<FileState>, IOpcContainer<FileState>
     {
         #region Fields
@@ -1319,6 +1319,10 @@ namespace Opc.DaldaNix
             }
 
             public event EventHandler Closed;
+
+            void ClosableResource.AddDataChangeListener(EventHandler handler) => Closed += handler;
+
+            void ClosableResource.RemoveDataChangeListener(EventHandler handler) => Closed -= handler;
 
             public long GetPosition()
             {

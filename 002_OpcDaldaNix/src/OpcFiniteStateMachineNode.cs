@@ -130,10 +130,10 @@ namespace Opc.DaldaNix
                 // class are always updated, so the value survives even before the node is applied.
                 if (this.IsApplied())
                 {
-                    var field = this.GetState<Opc.Ua.FiniteStateMachineState>()?.CurrentState;
-                    if (field != null)
+                    var @field = this.GetState<Opc.Ua.FiniteStateMachineState>()?.CurrentState;
+                    if (@field != null)
                     {
-                        field.Value = (LocalizedText) value;
+                        @field.Value = (LocalizedText) value;
                     }
                 }
 
@@ -194,10 +194,10 @@ namespace Opc.DaldaNix
             {
                 if (this.IsApplied())
                 {
-                    var field = this.GetState<Opc.Ua.FiniteStateMachineState>()?.LastTransition;
-                    if (field != null)
+                    var @field = this.GetState<Opc.Ua.FiniteStateMachineState>()?.LastTransition;
+                    if (@field != null)
                     {
-                        field.Value = (LocalizedText) value;
+                        @field.Value = (LocalizedText) value;
                     }
                 }
 
@@ -216,19 +216,19 @@ namespace Opc.DaldaNix
         {
             get
             {
-                var field = this.GetState<Opc.Ua.FiniteStateMachineState>()?.LastTransition;
+                var @field = this.GetState<Opc.Ua.FiniteStateMachineState>()?.LastTransition;
 
                 // The LastTransition wrapper is rebuilt only when the underlying child object
                 // changes, and a missing child gives null.
-                if (ContainerUnwrapper.ContentOrDefault((IOpcContainer) this.lastTransisionNode) != (object) field)
+                if (ContainerUnwrapper.ContentOrDefault((IOpcContainer) this.lastTransisionNode) != (object) @field)
                 {
-                    if (field == null)
+                    if (@field == null)
                     {
                         this.lastTransisionNode = null;
                     }
                     else
                     {
-                        this.lastTransisionNode = new OpcFiniteTransitionVariableNode(field);
+                        this.lastTransisionNode = new OpcFiniteTransitionVariableNode(@field);
                     }
                 }
 

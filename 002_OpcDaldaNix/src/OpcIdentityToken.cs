@@ -5,7 +5,7 @@ namespace Opc.DaldaNix
     /// <summary>
     ///   Represents an identity token attached to a user.
     /// </summary>
-    public abstract class OpcIdentityToken : IOpcContainer<UserIdentityToken>
+    public abstract partial class OpcIdentityToken : IOpcContainer<UserIdentityToken>
     {
         private protected readonly UserIdentityToken Token;
 

@@ -820,7 +820,7 @@ namespace Opc.DaldaNix
                 var outputArgs = new List<OpcArgument>();
 
                 var methodInfo = _method.Method;
-                var methodInfoInvoke = _method.GetType().GetMethod(nameof(Delegate.Invoke));
+                var methodInfoInvoke = _method.GetType().GetMethod(nameof(Action.Invoke));
 
                 // A list of parameters from the Delegate.Method.
                 var methodInfoParameters = methodInfo.GetParameters();

@@ -8,7 +8,7 @@ namespace Opc.DaldaNix
     ///   Represents a result returned by the OPC UA server for a request to read the raw historic
     ///   events for an OPC UA node.
     /// </summary>
-    public class OpcModifiedHistoryValue : OpcHistoryValue, IOpcContainer<Ua.ModificationInfo>
+    public partial class OpcModifiedHistoryValue : OpcHistoryValue, IOpcContainer<Ua.ModificationInfo>
     {
         /// <summary>
         /// Never null after construction, because every constructor passes the value through the

@@ -299,7 +299,7 @@ namespace Opc.DaldaNix
         }
 
         // Refer to base class for further information.
-        private protected override System.Type ResolveDataType()
+        private protected override System.Type GetValueSystemType()
         {
             // Ties the resolved CLR type to the type argument rather than to the current value.
             return typeof(T);

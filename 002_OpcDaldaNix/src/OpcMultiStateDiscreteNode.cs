@@ -503,7 +503,7 @@ namespace Opc.DaldaNix
 
         #region Non-Public Methods
 
-        private protected override IOpcNode ChildCore(OpcContext context, OpcName name)
+        private protected override IOpcNode FindChildNode(OpcContext context, OpcName name)
         {
             // Routes lookups of the EnumStrings child to the cached wrapper, so the same instance
             // is returned as from EnumStringsNode.
@@ -511,14 +511,14 @@ namespace Opc.DaldaNix
                 return EnumStringsNode;
             }
 
-            return base.ChildCore(context, name);
+            return base.FindChildNode(context, name);
         }
 
-        private protected override void Create(OpcContext context)
+        private protected override void PreserveAndCreate(OpcContext context)
         {
             // The base creation runs first; the wrapped content is read from this node only after
             // it.
-            base.Create(context);
+            base.PreserveAndCreate(context);
 
             // No null check here: the content must be a MultiStateDiscreteState at this point.
             var enumStringsContent = this.GetContent<Opc.Ua.MultiStateDiscreteState>().EnumStrings;

@@ -539,7 +539,7 @@ namespace Opc.DaldaNix
         /// <summary>
         /// Tells the base class that the .NET type of this variable is T.
         /// </summary>
-        private protected override Type ResolveDataType()
+        private protected override Type GetValueSystemType()
         {
             return typeof(T);
         }

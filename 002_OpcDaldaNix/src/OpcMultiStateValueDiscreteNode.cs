@@ -420,25 +420,25 @@ namespace Opc.DaldaNix
         protected override OpcNodeId DefaultTypeDefinitionId => OpcVariableTypes.MultiStateValueDiscreteId;
 
         // Refer to base class for further information.
-        private protected override IOpcNode ChildCore(OpcContext context, OpcName name)
+        private protected override IOpcNode FindChildNode(OpcContext context, OpcName name)
         {
             // The two standard child names resolve to the property nodes so that they share the
             // instances cached here. Any other name goes to the base lookup.
-            if (name == new OpcQualifiedName(OpcQualifiedNames.EnumValues))
+            if (name == "EnumValues")
                 return EnumValuesNode;
 
-            if (name == new OpcQualifiedName(OpcQualifiedNames.ValueAsText))
+            if (name == "ValueAsText")
                 return ValueAsTextNode;
 
-            return base.ChildCore(context, name);
+            return base.FindChildNode(context, name);
         }
 
         // Refer to base class for further information.
-        private protected override void Create(OpcContext context)
+        private protected override void PreserveAndCreate(OpcContext context)
         {
             // The base creation runs first so the wrapped state and its children exist before the
             // property nodes are wrapped.
-            base.Create(context);
+            base.PreserveAndCreate(context);
 
             // Initializes all nodes of the container.
             var content = GetContent<Opc.Ua.MultiStateValueDiscreteState>();

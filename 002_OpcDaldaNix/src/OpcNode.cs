@@ -857,7 +857,7 @@ namespace Opc.DaldaNix
 
         /// <inheritdoc />
         IOpcNodeInfo IOpcNodeInfo.Child(OpcName name) =>
-            Child(ResolveContext() ?? OpcContext.Empty, name);
+            (IOpcNodeInfo)Child(ResolveContext() ?? OpcContext.Empty, name);
 
         /// <inheritdoc />
         IOpcNodeInfo IOpcNodeInfo.Child(OpcNamePath path)
@@ -887,7 +887,7 @@ namespace Opc.DaldaNix
 
         /// <inheritdoc />
         IEnumerable<IOpcNodeInfo> IOpcNodeInfo.Children() =>
-            Children(ResolveContext() ?? OpcContext.Empty);
+            System.Linq.Enumerable.Cast<IOpcNodeInfo>(Children(ResolveContext() ?? OpcContext.Empty));
 
         /// <inheritdoc/>
         public bool IsChangePending(OpcNodeChanges change) =>
@@ -950,6 +950,15 @@ namespace Opc.DaldaNix
         private protected T GetContent<T>()
             where T : NodeState =>
             GetState<T>();
+
+        private protected bool IsInitialized =>
+            this.isApplied || this.wasInitialized;
+
+        private protected IOpcNode ChildModel(QualifiedName browseName) =>
+            this;
+
+        private protected OpcNodeId GetChildNodeId(NodeState child) =>
+            child?.NodeId.ToOpcNodeId();
 
         /// <inheritdoc/>
         protected virtual void InitializeDefaults()

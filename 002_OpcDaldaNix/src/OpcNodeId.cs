@@ -9,7 +9,7 @@ namespace Opc.DaldaNix
 	/// The unique identifier for a node in an address space.
 	/// </summary>
 	[OpcDataType(17)]
-	public class OpcNodeId :
+	public partial class OpcNodeId :
 		IOpcContainer<Opc.Ua.NodeId>,
 		IOpcContainer,
 		IOpcContainer<Opc.Ua.ExpandedNodeId>,
@@ -856,8 +856,7 @@ namespace Opc.DaldaNix
                         // For string identifiers the value is rebuilt without the path part, so a
                         // parsed path suffix after the path separator is not stored twice in the
                         // identifier.
-                        content = new Opc.Ua.NodeId(parsedId.CreateValueAsString());
-                        content.NamespaceIndex = parsedId.content.NamespaceIndex;
+                        content = new Opc.Ua.NodeId(parsedId.CreateValueAsString(), parsedId.content.NamespaceIndex);
                     }
                     else
                     {
@@ -880,7 +879,7 @@ namespace Opc.DaldaNix
                         }
                         if (content.NamespaceIndex == 0)
                         {
-                            content.NamespaceIndex = (UInt16)this.ownerNamespace.Index;
+                            content = new Opc.Ua.NodeId(content.Identifier, (UInt16)this.ownerNamespace.Index);
                         }
                     }
                 }
@@ -890,8 +889,7 @@ namespace Opc.DaldaNix
                     // taken from the parsed text and the caller's index wins.
                     if (parsedId.Type == OpcNodeIdType.String)
                     {
-                        content = new Opc.Ua.NodeId(parsedId.CreateValueAsString());
-                        content.NamespaceIndex = content.NamespaceIndex;
+                        content = new Opc.Ua.NodeId(parsedId.CreateValueAsString(), content.NamespaceIndex);
                     }
                     else
                     {
@@ -914,7 +912,7 @@ namespace Opc.DaldaNix
                         }
                         if (content.NamespaceIndex == 0)
                         {
-                            content.NamespaceIndex = (UInt16)this.ownerNamespace.Index;
+                            content = new Opc.Ua.NodeId(content.Identifier, (UInt16)this.ownerNamespace.Index);
                         }
                     }
                 }
@@ -1634,7 +1632,7 @@ namespace Opc.DaldaNix
 			var buffo = other.content.Identifier as Byte[];
 			if (buffn != null && buffo != null)
 			{
-				var seq = new ReadOnlySpan<byte>(buffn).SequenceCompareTo(new ReadOnlySpan<byte>(buffo));
+				var seq = CompareBytes(buffn, buffo);
 				if (seq != 0)
 					return seq;
 			}
@@ -1757,7 +1755,7 @@ namespace Opc.DaldaNix
 			var buffo = other.content.Identifier as Byte[];
 			if (buffn != null && buffo != null)
 			{
-				var seq = new ReadOnlySpan<byte>(buffn).SequenceCompareTo(new ReadOnlySpan<byte>(buffo));
+				var seq = CompareBytes(buffn, buffo);
 				if (seq != 0)
 					return false;
 			}
@@ -1963,7 +1961,7 @@ namespace Opc.DaldaNix
 			Int32 colon = value.IndexOf(':');
 			// Only text before the first colon that fits an unsigned 16-bit number counts as an
 			// index; for "2:s=Pump" the index is 2 and "s=Pump" is parsed further.
-			if (colon != -1 && UInt16.TryParse(value[0..colon], out UInt16 index))
+			if (colon != -1 && UInt16.TryParse(value.Substring(0, colon), out UInt16 index))
 			{
 				value = value.Substring(colon + 1);
 
@@ -2217,7 +2215,7 @@ namespace Opc.DaldaNix
 					prefix = "s=";
 				}
 			}
-			else if (OpcNodeIdType.UInt32 == type)
+			else if (OpcNodeIdType.Numeric == type)
 			{
 				prefix = "i=";
 			}
@@ -2265,7 +2263,7 @@ namespace Opc.DaldaNix
 					prefix = "s=";
 				}
 			}
-			else if (OpcNodeIdType.UInt32 == type)
+			else if (OpcNodeIdType.Numeric == type)
 			{
 				prefix = "i=";
 			}

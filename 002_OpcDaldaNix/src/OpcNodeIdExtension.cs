@@ -27,7 +27,7 @@ namespace Opc.DaldaNix
             }
 
             OpcNodeId opcNodeId = new OpcNodeId(nodeId);
-            return opcNodeId.AsFixed();
+            return opcNodeId.SetFlagOne();
         }
 
         /// <summary>
@@ -45,9 +45,9 @@ namespace Opc.DaldaNix
                 return null;
             }
 
-            // The null name path and false flag go to the constructor unchanged; unlike the fixed
-            // and placeholder forms, no further conversion follows.
-            return new OpcNodeId(nodeId, (OpcNamePath)null, false);
+            // The null name path goes to the constructor unchanged; unlike the fixed and
+            // placeholder forms, no further conversion follows.
+            return new OpcNodeId(nodeId, (OpcNamePath)null);
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace Opc.DaldaNix
             }
 
             OpcNodeId opcNodeId = new OpcNodeId(nodeId);
-            return opcNodeId.AsPlaceholder();
+            return opcNodeId.SetFlagTwo();
         }
 
         [DebuggerStepThrough]

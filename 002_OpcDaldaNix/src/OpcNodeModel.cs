@@ -176,7 +176,7 @@ namespace Opc.DaldaNix
         /// </returns>
         public static OpcNodeModel Of(IOpcNodeTypeInfo nodeType)
         {
-            OpcValidation.CheckParameter(nodeType);
+            Guard.NotNull(nodeType);
 
             // The root model gets no rule and the Default directive. Only its members are turned
             // into children.
@@ -188,7 +188,7 @@ namespace Opc.DaldaNix
         /// </summary>
         public OpcNodeModel Child(OpcName name)
         {
-            OpcValidation.CheckParameter(name);
+            Guard.NotNull(name);
 
             // Models without explicit children still answer lookups through their default, so this
             // method returns a model even for unknown names.
@@ -261,7 +261,7 @@ namespace Opc.DaldaNix
         /// </returns>
         public OpcNodeModel Create(OpcName name)
         {
-            OpcValidation.CheckParameter(name);
+            Guard.NotNull(name);
 
             OpcNodeModel.SetDirective(this, name, OpcModellingDirective.Create, false);
 
@@ -279,7 +279,7 @@ namespace Opc.DaldaNix
         /// </returns>
         public OpcNodeModel Create(OpcName name, bool recursive)
         {
-            OpcValidation.CheckParameter(name);
+            Guard.NotNull(name);
 
             OpcNodeModel.SetDirective(this, name, OpcModellingDirective.Create, recursive);
 
@@ -323,7 +323,7 @@ namespace Opc.DaldaNix
         /// </returns>
         public OpcNodeModel CreateIf(Func<OpcName, bool> predicate)
         {
-            OpcValidation.CheckParameter(predicate);
+            Guard.NotNull(predicate);
 
             // The path passed in is the root path combined with one child name, so FirstOrDefault
             // is that child's name.
@@ -344,7 +344,7 @@ namespace Opc.DaldaNix
         /// </returns>
         public OpcNodeModel CreateIf(Func<OpcNamePath, bool> predicate, bool recursive)
         {
-            OpcValidation.CheckParameter(predicate);
+            Guard.NotNull(predicate);
 
             // The predicate is given only the first name of the path, converted back to a path,
             // including during recursive descent.
@@ -358,7 +358,7 @@ namespace Opc.DaldaNix
         /// </summary>
         public OpcNodeModel CreateLike(IOpcNodeInfo node)
         {
-            OpcValidation.CheckParameter(node);
+            Guard.NotNull(node);
 
             // Requires a model built from a node type or node; models with a null children
             // dictionary throw here.
@@ -560,7 +560,7 @@ namespace Opc.DaldaNix
 
         private static OpcNodeModel OfNode(IOpcNodeInfo node)
         {
-            OpcValidation.CheckParameter(node);
+            Guard.NotNull(node);
 
             // Nodes that do not implement IOpcNodeModellingOrder get a null rule.
             OpcModellingRule? rule = default;

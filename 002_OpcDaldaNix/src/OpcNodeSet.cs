@@ -1234,7 +1234,7 @@ namespace Opc.DaldaNix
                 return null;
             }
 
-            protected override IEnumerable<OpcDataTypeInfo> RetrieveTypesCore(IDictionary<XmlQualifiedName, OpcDataTypeInfo> existingTypes)
+            protected internal override IEnumerable<OpcDataTypeInfo> RetrieveTypesCore(IDictionary<XmlQualifiedName, OpcDataTypeInfo> existingTypes)
             {
                 foreach (var typeInfo in base.RetrieveTypesCore(existingTypes))
                     yield return typeInfo;
@@ -1261,7 +1261,7 @@ namespace Opc.DaldaNix
                 this.dataTypeSystemInfo = typeSystemInfo;
             }
 
-            protected override IEnumerable<OpcDataTypeDictionary> RetrieveDictionariesCore(IList<OpcDataTypeDictionary> predefinedDictionaries)
+            protected internal override IEnumerable<OpcDataTypeDictionary> RetrieveDictionariesCore(IList<OpcDataTypeDictionary> predefinedDictionaries)
             {
                 foreach (var dictionary in base.RetrieveDictionariesCore(predefinedDictionaries))
                     yield return dictionary;
@@ -1623,7 +1623,7 @@ namespace Opc.DaldaNix
                     // ReferenceType would fail to parse here.
                     this.referenceCache = references
                         .Select(w => new { Reference = w, TargetNodeId = OpcNodeId.Parse(w.Value)})
-                        .Select(w => new { Owner = w, IsForward = w.Reference.IsForward ? OpcReferenceDirection.Forward : OpcReferenceDirection.Inverse})
+                        .Select(w => new { Owner = w, IsForward = w.Reference.IsForward ? OpcReferenceDirection.ParentToChild : OpcReferenceDirection.ChildToParent})
                         .Select(w => new { Owner = w, ReferenceType = OpcNodeId.Parse(w.Owner.Reference.ReferenceType)})
                         .Select(w => new OpcReference(w.Owner.Owner.TargetNodeId, w.Owner.IsForward, w.ReferenceType))
                         .ToArray();
@@ -1631,7 +1631,7 @@ namespace Opc.DaldaNix
                 return this.referenceCache;
             }
 
-            internal override OpcNodeId CreateId(OpcContext context)
+            internal override OpcNodeId AsVariableTypeId(OpcContext context)
             {
                 var nodeTypeSystem = ((NodeTypeSystem)this.TypeSystem);
                 return nodeTypeSystem.GetOrImportDataTypeNodeId(context, this.TypeId);
@@ -1803,9 +1803,9 @@ namespace Opc.DaldaNix
                 return this.typeInfo.References();
             }
 
-            internal override OpcNodeId CreateId(OpcContext context)
+            internal override OpcNodeId AsVariableTypeId(OpcContext context)
             {
-                return this.typeInfo.CreateId(context);
+                return this.typeInfo.AsVariableTypeId(context);
             }
         }
 
@@ -2011,9 +2011,9 @@ namespace Opc.DaldaNix
                 return this.typeInfo.References();
             }
 
-            internal override OpcNodeId CreateId(OpcContext context)
+            internal override OpcNodeId AsVariableTypeId(OpcContext context)
             {
-                return this.typeInfo.CreateId(context);
+                return this.typeInfo.AsVariableTypeId(context);
             }
         }
         #endregion

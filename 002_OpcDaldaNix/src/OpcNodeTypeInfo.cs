@@ -9,7 +9,7 @@ namespace Opc.DaldaNix
 		/// Type descriptions have no child nodes, so this always yields an empty sequence whatever
 		/// references are passed.
 		/// </summary>
-		IEnumerable<IOpcNodeInfo> IOpcNodeInfo.GetChildren(OpcReferenceCollection references)
+		private IEnumerable<IOpcNodeInfo> GetChildren(OpcReferenceCollection references)
 		{
 			yield break;
 		}
@@ -17,7 +17,7 @@ namespace Opc.DaldaNix
 		/// <summary>
 		/// Members come only from the base type; a type with no base type yields none.
 		/// </summary>
-		IEnumerable<OpcNodeMemberInfo> IOpcNodeTypeInfo.GetMembers()
+		protected virtual IEnumerable<OpcNodeMemberInfo> GetMembersCore()
 		{
 			OpcNodeTypeInfo baseType = this.BaseType;
 			if (baseType != null)
@@ -28,14 +28,14 @@ namespace Opc.DaldaNix
 				{
 					// Each inherited member is passed this type before it is yielded, so callers
 					// see it through the derived type.
-					yield return members[i].y48akdk54egcumbjkt4qdh6snva355e9JBQ(this);
+					yield return members[i].AsInherited(this);
 					num = i;
 				}
 			}
 			yield break;
 		}
 
-		IEnumerable<OpcReference> IOpcNodeTypeInfo.GetReferences()
+		private IEnumerable<OpcReference> GetReferences()
 		{
 			yield break;
 		}

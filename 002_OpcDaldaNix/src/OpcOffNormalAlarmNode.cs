@@ -48,7 +48,7 @@ namespace Opc.DaldaNix
         /// An object that specifies the <see cref="OpcNodeId"/> of the node.
         /// </param>
         public OpcOffNormalAlarmNode(OpcName name, OpcNodeId id)
-            : this(null, name, id)
+            : this((IOpcNode)null, name, id)
         { }
 
         /// <summary>

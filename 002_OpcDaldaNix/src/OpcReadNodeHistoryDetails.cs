@@ -11,7 +11,7 @@ namespace Opc.DaldaNix
     /// <summary>
     /// Represents details describing the reading of an OPC UA node's history.
     /// </summary>
-    public abstract class OpcReadNodeHistoryDetails : OpcReadHistoryDetails,
+    public abstract partial class OpcReadNodeHistoryDetails : OpcReadHistoryDetails,
         IOpcContainer<ReadRawModifiedDetails>
     {
         #region Private Fields

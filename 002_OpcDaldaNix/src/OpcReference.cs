@@ -264,7 +264,7 @@ namespace Opc.DaldaNix
             foreach (var reference in this.GetReferences())
             {
                 // Compares references, not node identity by ID.
-                if (reference.TargetNode == node)
+                if (reference.Node == node)
                 {
                     yield return reference;
                 }
@@ -281,7 +281,7 @@ namespace Opc.DaldaNix
         {
             foreach (var reference in this.GetReferences())
             {
-                if (reference.TargetNodeId == nodeId)
+                if (reference.NodeId == nodeId)
                 {
                     yield return reference;
                 }

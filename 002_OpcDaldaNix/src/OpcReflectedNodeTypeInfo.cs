@@ -21,7 +21,7 @@ namespace Opc.DaldaNix
             OpcNodeTypeSystem typeSystem)
             : base(typeSystem, type?.TypeId ?? OpcNodeId.Null, type?.Name ?? OpcName.Null)
         {
-            OpcFaultHelper.ThrowIfNull(type, nameof(type));
+            Guard.ThrowIfNull(type, nameof(type));
 
             this.type = type;
         }

@@ -20,7 +20,7 @@ namespace Opc.DaldaNix
             OpcReflectedNodeType declaringType,
             IOpcNodeTypeInfo memberType)
         {
-            OpcFaultHelper.ThrowIfNull(slim, nameof(slim));
+            Guard.ThrowIfNull(slim, nameof(slim));
 
             this.slim = slim;
 
@@ -203,7 +203,7 @@ namespace Opc.DaldaNix
 
             public Slim(MemberInfo member)
             {
-                OpcFaultHelper.ThrowIfNull(member, nameof(member));
+                Guard.ThrowIfNull(member, nameof(member));
 
                 Member = member;
             }

@@ -11,7 +11,7 @@ namespace Opc.DaldaNix
     {
         private OpcReflectedNodeTypeSystem(AppDomain domain)
         {
-            OpcFaultHelper.ThrowIfNull(domain, nameof(domain));
+            Guard.ThrowIfNull(domain, nameof(domain));
 
             Domain = domain;
             // Each instance gets its own new context.
@@ -21,7 +21,7 @@ namespace Opc.DaldaNix
         private OpcReflectedNodeTypeSystem(AppDomain domain, Assembly assembly)
             : this(domain)
         {
-            OpcFaultHelper.ThrowIfNull(assembly, nameof(assembly));
+            Guard.ThrowIfNull(assembly, nameof(assembly));
 
             Assembly = assembly;
         }
@@ -61,7 +61,7 @@ namespace Opc.DaldaNix
 
         internal OpcNodeTypeInfo AddType(OpcReflectedNodeType reflectedType)
         {
-            OpcFaultHelper.ThrowIfNull(reflectedType, nameof(reflectedType));
+            Guard.ThrowIfNull(reflectedType, nameof(reflectedType));
 
             // Lookup by type id first, then by name. An existing entry is returned as is, so
             // repeated calls register a type only once.
@@ -79,7 +79,7 @@ namespace Opc.DaldaNix
 
         internal OpcNodeTypeInfo RemoveType(OpcReflectedNodeType reflectedType)
         {
-            OpcFaultHelper.ThrowIfNull(reflectedType, nameof(reflectedType));
+            Guard.ThrowIfNull(reflectedType, nameof(reflectedType));
 
             // Same lookup order as AddType. Returns null and removes nothing when neither id nor
             // name matches.

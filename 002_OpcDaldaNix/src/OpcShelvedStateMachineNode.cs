@@ -51,7 +51,7 @@ public class OpcShelvedStateMachineNode : OpcFiniteStateMachineNode, IStateHolde
     /// <param name="id">
     /// The qualified node identifier of this node.
     /// </param>
-    public OpcShelvedStateMachineNode(OpcName name, OpcNodeId id) : this(null, name, id)
+    public OpcShelvedStateMachineNode(OpcName name, OpcNodeId id) : this((IOpcNode)null, name, id)
     {
     }
 

@@ -37,7 +37,7 @@ public class OpcStateMachineNode : OpcObjectNode, IStateHolder<StateMachineState
     /// <param name="id">
     /// The qualified node identifier of this node.
     /// </param>
-    public OpcStateMachineNode(OpcName name, OpcNodeId id) : this(null, name, id)
+    public OpcStateMachineNode(OpcName name, OpcNodeId id) : this((IOpcNode)null, name, id)
     {
     }
 

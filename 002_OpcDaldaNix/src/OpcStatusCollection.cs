@@ -100,6 +100,13 @@ namespace Opc.DaldaNix
         { }
 
         /// <summary>
+        /// Wraps the stack's status codes; every item gets the service kind.
+        /// </summary>
+        internal OpcStatusCollection(Opc.Ua.StatusCodeCollection content, ServiceKind? serviceKind)
+            : base(content, collection => ((OpcStatusCollection)collection)._serviceKind = serviceKind)
+        { }
+
+        /// <summary>
         /// Creates and adds a new <see cref="OpcStatus"/> to the end of the current collection.
         /// </summary>
         /// <param name="statusCode">The status code for this new item.</param>

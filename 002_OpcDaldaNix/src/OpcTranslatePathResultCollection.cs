@@ -42,6 +42,6 @@ namespace Opc.DaldaNix
         /// Results built here carry no command until SetCommand attaches one. A null content throws
         /// from the result constructor.
         /// </summary>
-        private protected override OpcTranslatePathResult CreateResult(Opc.Ua.BrowsePathResult content) => new OpcTranslatePathResult(content);
+        private protected override OpcTranslatePathResult CreateItem(Opc.Ua.BrowsePathResult content) => new OpcTranslatePathResult(content);
     }
 }

@@ -236,7 +236,7 @@ namespace Opc.DaldaNix
         /// <summary>
         /// The two label properties are resolved by browse name before the base lookup.
         /// </summary>
-        private protected override IOpcNode ChildCore(OpcContext context, OpcName name)
+        private protected override IOpcNode FindChildNode(OpcContext context, OpcName name)
         {
             if (name == "FalseState")
             {
@@ -248,16 +248,16 @@ namespace Opc.DaldaNix
                 return TrueStateNode;
             }            
 
-            return base.ChildCore(context, name);
+            return base.FindChildNode(context, name);
         }
 
         /// <summary>
         /// base.Create must run first so the stack content exists. A label set before creation
         /// overrides the property value; otherwise the property value seeds the cache.
         /// </summary>
-        private protected override void Create(OpcContext context)
+        private protected override void PreserveAndCreate(OpcContext context)
         {
-            base.Create(context);
+            base.PreserveAndCreate(context);
 
             var content = GetContent<OpcUa>();
 

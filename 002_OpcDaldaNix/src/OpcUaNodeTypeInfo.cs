@@ -25,8 +25,8 @@ namespace Opc.DaldaNix
             OpcName name )
             : base( typeSystem, typeId, name )
         {
-            OpcValidation.Validate( content, nameof( content ) );
-            OpcValidation.Validate( memberRetrieval, nameof( memberRetrieval ) );
+            Guard.ThrowIfNull( content, nameof( content ) );
+            Guard.ThrowIfNull( memberRetrieval, nameof( memberRetrieval ) );
 
             this.content = content;
             this.memberRetrieval = memberRetrieval;
@@ -138,7 +138,7 @@ namespace Opc.DaldaNix
                 // instead of null.
                 if ( memberType == null )
                 {
-                    memberType = OpcNodeTypeInfo.CreateUnknown( typeSystem, memberTypeId );
+                    memberType = OpcNodeTypeInfo.CreateWithId( typeSystem, memberTypeId );
                 }
             }
 

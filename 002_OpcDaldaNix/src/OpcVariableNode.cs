@@ -15,7 +15,7 @@ namespace Opc.DaldaNix
     ///   SDK</b>.
     /// </summary>
     [DebuggerDisplay("{DisplayName} = {Value}")]
-    public abstract class OpcVariableNode
+    public abstract partial class OpcVariableNode
         : OpcInstanceNode
         , IStateBacked<Opc.Ua.BaseVariableState>
         , IOpcContainer<Opc.Ua.BaseVariableState>
@@ -944,6 +944,17 @@ namespace Opc.DaldaNix
             }
 
             return value;
+        }
+
+        /// <summary>
+        /// Rank and dimensions are taken from the initial value before it is stored; a null value
+        /// gets the type's default.
+        /// </summary>
+        private protected void InitializeVariableDefaultsByValue<T>(T value)
+        {
+            this.ArrayDimensions = OpcDataTypes.GetArrayDimensions(value);
+            this.ValueRank = OpcDataTypes.GetValueRank(value);
+            this.Value = Object.Equals(value, null) ? OpcDataTypes.GetDefaultValue(value) : value;
         }
 
         /// <summary>

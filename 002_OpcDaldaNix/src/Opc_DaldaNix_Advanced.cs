@@ -504,7 +504,7 @@ internal static class OpcAttributeExtensions
 {
     public static IEnumerable<OpcAttribute> AsEnumerable(this OpcAttributes attributes)
     {
-        foreach (OpcAttribute attribute in attributes.all_ids)
+        foreach (OpcAttribute attribute in attributes.GetAttributeValues())
         {
             if (attribute != null)
             {

@@ -8,7 +8,7 @@ using Opc.DaldaNix.Server;
 /// Event manager.
 /// </summary>
 /// <seealso cref="Opc.Ua.Server.EventManager" />
-internal sealed class ServerEventManager : EventManager
+internal sealed class OpcEventManager : EventManager
 {
 	/// <summary>
 	/// Set once in the constructor and returned by GetServer.
@@ -16,10 +16,10 @@ internal sealed class ServerEventManager : EventManager
 	private OpcServer server;
 
 	/// <summary>
-	/// Initializes a new instance of the <see cref="ServerEventManager" /> class.
+	/// Initializes a new instance of the <see cref="OpcEventManager" /> class.
 	/// </summary>
 	/// <param name="server">The server.</param>
-	public ServerEventManager(OpcServer server)
+	public OpcEventManager(OpcServer server)
 		: base(server.ValidateLicense().ezj(), (uint)server.ValidateLicense().ezi().ServerConfiguration.MaxEventQueueSize)
 		=> this.server = server;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace Opc.DaldaNix
@@ -372,7 +373,7 @@ namespace Opc.DaldaNix
 
 		static public OpcNodeId GetEventTypeId(
 			this Type type)
-			=> type.GetFirstCustomAttribute<OpcEventTypeAttribute>(inherit: true)?.Id;
+			=> type.GetCustomAttribute<OpcEventTypeAttribute>(inherit: true)?.Id;
 
 
 		static public Type GetGenericInterfaceArgument(

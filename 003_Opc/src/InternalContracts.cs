@@ -24,11 +24,23 @@ internal interface ContextualHeader
     void Attach(OpcContext context);
 
     EndPoint GetEndPoint();
+
+    OpcContext GetContext();
+
+    void SetContext(OpcContext context);
 }
 
 internal interface OwnedRequestHeader : ContextualHeader
 {
     void ProcessRequest(OpcServiceRequest request);
+
+    EndPoint LocalEndpoint { get; }
+
+    EndPoint RemoteEndpoint { get; }
+
+    OpcContext Context { get; set; }
+
+    OpcServiceRequest Request { get; set; }
 }
 
 [System.Reflection.Preserve]
@@ -42,4 +54,12 @@ internal interface IHeaderRequestResponseHolder : ContextualHeader
     void HandleRequest(OpcServiceRequest request);
 
     void HandleResponse(OpcServiceResponse response);
+
+    OpcServiceRequest GetRequest();
+
+    void SetRequest(OpcServiceRequest request);
+
+    OpcServiceResponse GetResponse();
+
+    void SetResponse(OpcServiceResponse response);
 }

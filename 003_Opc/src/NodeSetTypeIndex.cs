@@ -31,33 +31,33 @@ internal sealed class NodeSetTypeIndex
     }
 
     public String DataTypeEncodingTypeId()
-    { return this.nodeSet.GetAlias(ObjectTypeIds.DataTypeEncodingType); }
+    { return this.nodeSet.GetNodeIdString(ObjectTypeIds.DataTypeEncodingType); }
     public String DataTypeEncodingTypeName()
     { return ObjectTypeIds.DataTypeEncodingType.ToString(); }
     public String DataTypeDescriptionTypeId()
-    { return this.nodeSet.GetAlias(VariableTypeIds.DataTypeDescriptionType); }
+    { return this.nodeSet.GetNodeIdString(VariableTypeIds.DataTypeDescriptionType); }
     public String DataTypeDescriptionTypeName()
     { return VariableTypeIds.DataTypeDescriptionType.ToString(); }
     public String DataTypeDictionaryTypeId()
-    { return this.nodeSet.GetAlias(VariableTypeIds.DataTypeDictionaryType); }
+    { return this.nodeSet.GetNodeIdString(VariableTypeIds.DataTypeDictionaryType); }
     public String DataTypeDictionaryTypeName()
     { return VariableTypeIds.DataTypeDictionaryType.ToString(); }
     public String PropertyTypeId()
-    { return this.nodeSet.GetAlias(VariableTypeIds.PropertyType); }
+    { return this.nodeSet.GetNodeIdString(VariableTypeIds.PropertyType); }
     public String PropertyTypeName()
     { return VariableTypeIds.PropertyType.ToString(); }
     public String HasComponentId()
-    { return this.nodeSet.GetAlias(ReferenceTypeIds.HasComponent); }
+    { return this.nodeSet.GetNodeIdString(ReferenceTypeIds.HasComponent); }
     public String HasDescriptionId()
-    { return this.nodeSet.GetAlias(ReferenceTypeIds.HasDescription); }
+    { return this.nodeSet.GetNodeIdString(ReferenceTypeIds.HasDescription); }
     public String HasEncodingId()
-    { return this.nodeSet.GetAlias(ReferenceTypeIds.HasEncoding); }
+    { return this.nodeSet.GetNodeIdString(ReferenceTypeIds.HasEncoding); }
     public String HasPropertyId()
-    { return this.nodeSet.GetAlias(ReferenceTypeIds.HasProperty); }
+    { return this.nodeSet.GetNodeIdString(ReferenceTypeIds.HasProperty); }
     public String HasSubtypeId()
-    { return this.nodeSet.GetAlias(ReferenceTypeIds.HasSubtype); }
+    { return this.nodeSet.GetNodeIdString(ReferenceTypeIds.HasSubtype); }
     public String HasTypeDefinitionId()
-    { return this.nodeSet.GetAlias(ReferenceTypeIds.HasTypeDefinition); }
+    { return this.nodeSet.GetNodeIdString(ReferenceTypeIds.HasTypeDefinition); }
 
     /// <summary>
     /// Matches nodes whose type definition is the encoding type, given either as its alias or its
@@ -122,7 +122,7 @@ internal sealed class NodeSetTypeIndex
     /// </summary>
     private void ExtractNodes()
     {
-        foreach (UANode nodeInfo in this.nodeSet.GetItems())
+        foreach (UANode nodeInfo in this.nodeSet.GetExportedNodes())
         {
             DataTypeEntry dataType;
             if (this.TryGetDataType(nodeInfo, out dataType))

@@ -9,7 +9,7 @@ namespace Opc.DaldaNix.Classic
         /// <summary>
         /// The interface category contains a list of alarm event supporting interfaces.
         /// </summary>
-        AlarmEvents = 0,
+        AlarmsAndEvents = 0,
 
         /// <summary>
         /// The interface category contains a list of data access supporting interfaces.

@@ -5,13 +5,14 @@ using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
 using Opc.Ua;
 using Opc.Ua.Com;
+using Opc.DaldaNix.Client.Classic;
 
 namespace Opc.DaldaNix.Classic
 {
     /// <summary>
     ///     Configuration options for the OPC wrapper.
     /// </summary>
-    internal class OpcClassicWrapperSetup
+    internal partial class OpcClassicWrapperSetup
     {
 
         /// <summary>

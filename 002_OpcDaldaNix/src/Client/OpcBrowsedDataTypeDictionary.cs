@@ -41,7 +41,7 @@ namespace Opc.DaldaNix.Client
             if (dictionaryData == null)
             {
                 // The dictionary could not be read at all.
-                typeDictionary = OpcDataTypeDictionary.CreateEmpty(typeSystem, node.NodeId, node.Name);
+                typeDictionary = OpcDataTypeDictionary.CreateNamed(typeSystem, node.NodeId, node.Name);
             }
             else
             {
@@ -54,7 +54,7 @@ namespace Opc.DaldaNix.Client
                     }
                     catch
                     {
-                        typeDictionary = OpcDataTypeDictionary.CreateEmpty(typeSystem, node.NodeId, node.Name);
+                        typeDictionary = OpcDataTypeDictionary.CreateNamed(typeSystem, node.NodeId, node.Name);
                     }
 
                     // Here typeDictionary is set only if deserialization threw. Any
@@ -63,7 +63,7 @@ namespace Opc.DaldaNix.Client
                     {
                         if (content == null)
                         {
-                            typeDictionary = OpcDataTypeDictionary.CreateEmpty(typeSystem, node.NodeId, node.Name);
+                            typeDictionary = OpcDataTypeDictionary.CreateNamed(typeSystem, node.NodeId, node.Name);
                         }
                         else
                         {

@@ -42,7 +42,7 @@ namespace Opc.DaldaNix.Client
             // every service error surfaces there before any id is yielded.
             try
             {
-                internalSession.TranslateBrowsePathsToNodeIds(
+                session.TranslateBrowsePathsToNodeIds(
                     requestHeader: null,
                     browsePaths: browsePaths,
                     out browsePathResults,
@@ -56,7 +56,7 @@ namespace Opc.DaldaNix.Client
             catch (ServiceResultException exc)
             {
                 // Only service faults are wrapped; other exceptions propagate unchanged.
-                throw new OpcException(exc);
+                throw new OpcException(SystemContext, exc);
             }
 
             // Results with a non-good status are skipped silently, so the output may hold fewer
@@ -74,7 +74,7 @@ namespace Opc.DaldaNix.Client
                         // local node id.
                         OpcNodeId nodeId = ExpandedNodeId.ToNodeId(
                             browsePathTargets[j].TargetId,
-                            internalSession.NamespaceUris);
+                            session.NamespaceUris);
 
                         yield return nodeId;
                     }
@@ -95,17 +95,17 @@ namespace Opc.DaldaNix.Client
 
             // Runs after the two deny checks, which reject a disposed or disconnected client
             // first.
-            EnsureConnected();
+            CheckLicense();
 
             foreach (OpcBrowseNode node in nodes)
             {
-                NodeId nodeId = node.NodeId;
+                NodeId nodeId = (NodeId)node.NodeId;
 
                 // A node missing from the cache gives null, which falls through every class check
                 // to the plain OpcNodeInfo.
-                INode referenceNode = internalSession.NodeCache.Find(nodeId);
-                OpcBrowseNodeContext referenceContext = node.CreateContext(this);
-                OpcReferenceDescription referenceDescription = OpcReferenceDescription.Create(referenceNode, nodeId);
+                INode referenceNode = session.NodeCache.Find(nodeId);
+                OpcBrowseNodeContext referenceContext = new OpcBrowseNodeContext(this, node);
+                OpcReferenceDescription referenceDescription = OpcReferenceDescription.FromNode(referenceNode, nodeId);
 
                 if (referenceNode != null && referenceNode.NodeClass == NodeClass.Method)
                 {

@@ -78,19 +78,19 @@ namespace Opc.DaldaNix.Client
 
             this.DenyIfIsDisposed();
             this.DenyIfNotConnected();
-            this.P();
+            this.CheckLicense();
 
             foreach (var browseNode in nodes)
             {
-                NodeId nodeId = browseNode.NodeId;
+                NodeId nodeId = (NodeId)browseNode.NodeId;
 
                 // A node missing from the node cache still produces a plain node info, so the
                 // output always has one entry per input node.
-                var node = this.csy.NodeCache.Find(nodeId);
+                var node = this.session.NodeCache.Find(nodeId);
                 var context = new OpcBrowseNodeContext(this, browseNode);
                 // Built before the null check because both branches need it, including the branch
                 // where the node is null.
-                var referenceDescription = OpcReferenceDescription.Q(node, nodeId);
+                var referenceDescription = OpcReferenceDescription.FromNode(node, nodeId);
 
                 if (node != null)
                 {
@@ -162,13 +162,13 @@ namespace Opc.DaldaNix.Client
 
             // The scope may be null when no tracing is set up; the null-conditional calls keep the
             // service call working without it.
-            using (var scope = this.cti?.fjj())
+            using (var scope = this.clientAutomatism?.CreateCollector())
             {
                 try
                 {
                     // A service failure is turned into an OpcException below, while per-path
                     // failures only show up in each result's status code.
-                    this.csy.TranslateBrowsePathsToNodeIds(null, browsePaths, out results, out diagnosticInfos);
+                    this.session.TranslateBrowsePathsToNodeIds(null, browsePaths, out results, out diagnosticInfos);
 
                     // Checks that the server returned one result and one diagnostic entry per
                     // requested path before results are indexed.
@@ -178,7 +178,7 @@ namespace Opc.DaldaNix.Client
                 catch (ServiceResultException exception)
                 {
                     throw new OpcException(this.SystemContext, exception)
-                            .Q(scope?.Q());
+                            .WithInnerExceptions(scope?.GetExceptions());
                 }
 
                 // ITERATE OVER EACH BROWSE PATH
@@ -204,7 +204,7 @@ namespace Opc.DaldaNix.Client
 
                         // Target ids are expanded ids, so the namespace table converts them to
                         // local identifiers.
-                        yield return ExpandedNodeId.ToNodeId(target.TargetId, this.csy.NamespaceUris);
+                        yield return (OpcNodeId)ExpandedNodeId.ToNodeId(target.TargetId, this.session.NamespaceUris);
                     }
                 }
             }

@@ -47,7 +47,7 @@ namespace Opc.DaldaNix.Client {
             // The method is an iterator, so the scope is created only when enumeration starts and
             // stays open until the caller finishes or disposes the enumerator, not when
             // BrowseNodes returns.
-            using (var scope = this.diagnosticsScopeProvider?.CreateScope()) {
+            using (var scope = this.clientAutomatism?.CreateCollector()) {
                 try {
                     this.session.TranslateBrowsePathsToNodeIds(
                         requestHeader: null,
@@ -108,9 +108,8 @@ namespace Opc.DaldaNix.Client {
             DenyIfIsDisposed();
             DenyIfNotConnected();
 
-            // The cache is refreshed once before the loop, so every lookup below uses that state
-            // rather than one refreshed per node.
-            CheckAndUpdateNodeCache();
+            // The licence is checked once before the loop.
+            CheckLicense();
 
             foreach (var node in nodes) {
                 var nodeId = (NodeId)node.NodeId;
@@ -119,7 +118,7 @@ namespace Opc.DaldaNix.Client {
                 var rawNode = this.session.NodeCache.Find((ExpandedNodeId)nodeId);
 
                 var browseContext = new OpcBrowseNodeContext(this, node);
-                var referenceDescription = OpcReferenceDescription.Create(rawNode, nodeId);
+                var referenceDescription = OpcReferenceDescription.FromNode(rawNode, nodeId);
 
                 // Select the correct node wrapper, depending on the node class
                 // of the node. This is used to initialize the wrapper with correct

@@ -228,7 +228,7 @@ namespace Opc.DaldaNix.Client
                     // before, rather than leaving it in Connecting.
                     var initialState = this.clientState;
 
-                    using (var timeoutHandle = this.clientAutomatism?.ekh())
+                    using (var timeoutHandle = this.clientAutomatism?.CreateCollector())
                     {
                         try
                         {
@@ -332,7 +332,7 @@ namespace Opc.DaldaNix.Client
                 {
                     var initialState = this.clientState;
 
-                    using (var timeoutHandle = this.clientAutomatism?.ekh())
+                    using (var timeoutHandle = this.clientAutomatism?.CreateCollector())
                     {
                         try
                         {
@@ -1126,7 +1126,7 @@ namespace Opc.DaldaNix.Client
 
                     // Only a first attach, when no session was kept, sets these up. DetachSession
                     // above sets the session to null, so every new session passes through here.
-                    this.namespaceCollection.a(this.session.NamespaceUris);
+                    this.namespaceCollection.BindNamespaceTable(this.session.NamespaceUris);
                     this.ConfigureTypeResolvers();
 
                     this.EnsureDefaultSubscription();
@@ -1145,7 +1145,7 @@ namespace Opc.DaldaNix.Client
 
                 // Keep-alive monitoring restarts for every new session, but not when the same
                 // session object comes back.
-                this.keepAliveHandler.a();
+                this.keepAliveHandler.Subscribe();
             }
         }
 
@@ -1163,7 +1163,7 @@ namespace Opc.DaldaNix.Client
             // Browse type system for hierarchy references of type dictionaries. Example: Opc.Ua, Opc.Ua.Di, etc...
             if (this.BrowseNode((OpcNodeId)tsid, new[] { OpcReferenceType.HasComponent }) is OpcDataTypeSystemNodeInfo tslist)
             {
-                return new NodeSetDataTypeSystem(tslist, encoding);
+                return new OpcBrowsedDataTypeSystem(tslist, encoding);
             }
 
             // Returns null when the browse result is not a data type system node.
@@ -1173,7 +1173,7 @@ namespace Opc.DaldaNix.Client
 
         OpcNodeTypeSystem CreateNodeTypeSystem()
         {
-            return new ClientNodeTypeSystem(this);
+            return new OpcClientNodeTypeSystem(this);
         }
 
         void CloseFileHandles()
@@ -1346,7 +1346,7 @@ namespace Opc.DaldaNix.Client
             lock (this.namespacesLock)
             {
                 var initialState  = this.clientState;
-                var timeoutHandle = this.clientAutomatism?.ekh();
+                var timeoutHandle = this.clientAutomatism?.CreateCollector();
 
                 #region Invoke service synchronously.
 
@@ -1467,7 +1467,7 @@ namespace Opc.DaldaNix.Client
             {
                 // Keep-alive monitoring stops before the events are unhooked, so no break is
                 // reported while the session is closing.
-                this.keepAliveHandler.b();
+                this.keepAliveHandler.Unsubscribe();
 
                 this.session.KeepAlive    -= this.HandleKeepAlive;
                 this.session.Notification -= this.HandleNotification;

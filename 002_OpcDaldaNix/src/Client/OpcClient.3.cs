@@ -292,7 +292,7 @@ namespace Opc.DaldaNix.Client {
             for (var i = 0; i < command.Commands.Count; i += 1) {
                 var commandCurrent = command.Commands[i];
                 ArgumentGuard.NotNull(commandCurrent, string.Format(StringResources.Lookup(414794656), StringResources.Lookup(414793846), i), false);
-                coreCommandCollection.Add(commandCurrent.ToCore(this));
+                coreCommandCollection.Add(commandCurrent.ToServiceItem(this));
             }
             responseHeader = InvokeSessionService(currentSession => {
                 return currentSession.AddNodes(null, coreCommandCollection, out results, out diagnosticInfos);
@@ -328,12 +328,12 @@ namespace Opc.DaldaNix.Client {
 
                 // The result must be mapped from its request before surrogate node ids can be
                 // replaced, since that step reads from the mapped request.
-                addNodeResult.MapFromRequest(requestCommands[i]);
+                addNodeResult.Assign(requestCommands[i]);
 
                 // Only good results are followed up; failed adds contribute no child adds or
                 // property writes.
                 if (addNodeResult.IsGood) {
-                    var (children, properties) = addNodeResult.UpdateNodeIdsFromSurrogates(resolver.CreateChildResolver);
+                    var (children, properties) = addNodeResult.GetDeferredNodes(resolver.CreateChildResolver);
                     // Empty arrays are skipped so DistributeResults receives only results with
                     // work; each tuple keeps its own command count for later slicing.
                     if (children.Length != 0) {
@@ -389,14 +389,14 @@ namespace Opc.DaldaNix.Client {
             return AddNodes((IEnumerable<OpcAddNode>)commands);
         }
 
-        // Wraps a write call that yields statuses so DistributeResults can treat it like any other
-        // batched call; the results are materialised into an array once.
+        // Wraps a write call that yields statuses, turned into write results, so DistributeResults can
+        // treat it like any other batched call; the results are materialised into an array once.
         static void WriteNodeStatuses<TResult, TCommand>(List<(TResult addNodeResult, TCommand[] commands)> writes, Func<TCommand[], IEnumerable<OpcStatus>> nodeCommand)
             where TResult : OpcAddNodeResult
             where TCommand : OpcNodeServiceCommand {
 
             DistributeResults<TResult, TCommand, OpcResult>(writes, (commands) => {
-                return nodeCommand(commands).ToArray();
+                return nodeCommand(commands).Select(status => new OpcResult(status.Code, ServiceKind.Write)).ToArray();
             });
         }
 
@@ -425,7 +425,7 @@ namespace Opc.DaldaNix.Client {
                 // Each entry owns the half-open range [first, first + count). For example, with
                 // entries holding 2 and 3 commands, the first maps results 0 to 2 and the second 2
                 // to 5.
-                addNodeResult.MapFromNodeCommandResults(results, first, first + currentCommands.Length);
+                addNodeResult.AddResults(results, first, first + currentCommands.Length);
 
                 // Moves the offset past the current entry's commands so the next entry starts
                 // right after them.
@@ -700,7 +700,7 @@ namespace Opc.DaldaNix.Client {
             for (var i = 0; i < command.Commands.Count; i += 1) {
                 var commandCurrent = command.Commands[i];
                 ArgumentGuard.NotNull(commandCurrent, string.Format(StringResources.Lookup(414794656), StringResources.Lookup(414793846), i), false);
-                coreCommandCollection.Add(commandCurrent.ToCore(this));
+                coreCommandCollection.Add(commandCurrent.ToReferencesItem(this));
             }
             responseHeader = InvokeSessionService(currentSession => {
                 return currentSession.AddReferences(null, coreCommandCollection, out results, out diagnosticInfos);
@@ -862,7 +862,7 @@ namespace Opc.DaldaNix.Client {
             // The enumerator may send several Browse requests for one call, so the results of all
             // responses are concatenated in order into a single collection.
             using (var splitter = new BrowseEnumerator(this, commands)) {
-                foreach (var response in splitter.Invoke()) {
+                foreach (var response in splitter.Execute()) {
                     references.AddRange(response.Results);
                 }
             }
@@ -878,7 +878,7 @@ namespace Opc.DaldaNix.Client {
         BrowseResultCollection IOpcBrowseService.Browse(OpcViewDescription view, IEnumerable<OpcBrowseNode> commands) {
             var references = new BrowseResultCollection();
             using (var splitter = new BrowseEnumerator(this, view, commands)) {
-                foreach (var response in splitter.Invoke()) {
+                foreach (var response in splitter.Execute()) {
                     references.AddRange(response.Results);
                 }
             }

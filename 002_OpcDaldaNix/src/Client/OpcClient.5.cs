@@ -1646,7 +1646,7 @@ namespace Opc.DaldaNix.Client
             }
 
             // Return result as an enumerable read view object...
-            return NodeHistoryNavigator<OpcHistoryValue>.Create(this, details, nodesToReadIds.ToArray(), ProcessReadHistoryValuesResult, OnGetResultCount);
+            return OpcNodeHistoryNavigator<OpcHistoryValue>.Create(this, details, nodesToReadIds.ToArray(), ProcessReadHistoryValuesResult, OnGetResultCount);
         }
         internal IOpcNodeHistoryNavigator<OpcHistoryValue> ReadNodesHistory(OpcReadHistoryDetails details, OpcReadNodeHistory[] commands)
         {
@@ -1789,7 +1789,7 @@ namespace Opc.DaldaNix.Client
             }
 
             // Return result as an enumerable read view object...
-            return NodeHistoryNavigator<OpcModifiedHistoryValue>.Create(this, details, nodesToReadIds.ToArray(), OnProcessReadModifiedHistoryValuesResult, OnGetResultCount);
+            return OpcNodeHistoryNavigator<OpcModifiedHistoryValue>.Create(this, details, nodesToReadIds.ToArray(), OnProcessReadModifiedHistoryValuesResult, OnGetResultCount);
         }
         internal IOpcNodeHistoryNavigator<OpcModifiedHistoryValue> HistoryReadModified(OpcReadHistoryDetails details, OpcReadNodeHistory[] commands)
         {

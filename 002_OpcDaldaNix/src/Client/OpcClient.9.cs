@@ -480,7 +480,7 @@ namespace Opc.DaldaNix.Client
 
             // The first attempt. If it succeeds with no bad codes, InvokeWriteService stores the
             // source, and the loop below is skipped.
-            var responseHeader = InvokeWriteService(ContainerUnwrapper.ContentOrDefault<RequestHeader>(request.Header), writeValues, hasValueAttribute, ResultConverter.GetValueOrDefault(), ref statusCodes, ref diagnosticInfos);
+            var responseHeader = InvokeWriteService(ContainerUnwrapper.ContentOf<RequestHeader>(request.Header), writeValues, hasValueAttribute, ResultConverter.GetValueOrDefault(), ref statusCodes, ref diagnosticInfos);
 
             // Probing only happens when the first attempt did not settle a source and the batch
             // contains Value writes.
@@ -492,7 +492,7 @@ namespace Opc.DaldaNix.Client
                 foreach (var timestampSource in Enum.GetValues(typeof(OpcTimestampSource)).Cast<OpcTimestampSource>().Skip(1))
                 {
                     // Try to resend the write requests with different timestamp source until the bad status code is gone.
-                    responseHeader = InvokeWriteService(ContainerUnwrapper.ContentOrDefault<RequestHeader>(request.Header), writeValues, hasValueAttribute, timestampSource, ref statusCodes, ref diagnosticInfos);
+                    responseHeader = InvokeWriteService(ContainerUnwrapper.ContentOf<RequestHeader>(request.Header), writeValues, hasValueAttribute, timestampSource, ref statusCodes, ref diagnosticInfos);
 
                     if (ResultConverter.HasValue)
                     {
@@ -527,7 +527,7 @@ namespace Opc.DaldaNix.Client
 
             using (var dispatcher = new WriteNodesBatch(this, commands))
             {
-                foreach (var response in dispatcher.Dispatch())
+                foreach (var response in dispatcher.Execute())
                 {
                     results.AddRange(response.Results);
                 }
@@ -722,7 +722,7 @@ namespace Opc.DaldaNix.Client
         // timestamps left by the attempt before it.
         private static void ApplyTimestampSource(WriteValueCollection valuesToWrite, OpcTimestampSource timestampSource)
         {
-            if (timestampSource == OpcTimestampSource.Default)
+            if (timestampSource == OpcTimestampSource.Value)
             {
                 return;
             }

@@ -552,7 +552,7 @@ namespace Opc.DaldaNix.Client
                 // Each command converts itself and is given this client. Conversion can only
                 // happen after the disposal, connection and license checks have run. Any exception
                 // from the conversion propagates straight to the caller and ends the loop early.
-                monitoredItems.Add(command.ToMonitoredItem(this));
+                monitoredItems.Add(command.CreateMonitoredItem(this));
             }
 
             // All commands given in one call end up in a single CreateSubscription call. Each

@@ -101,7 +101,7 @@ namespace Opc.DaldaNix.Client
             if (state == OpcClientState.Connected || state == OpcClientState.Connecting)
                 throw new InvalidOperationException(StringResources.Lookup(414794392));
 
-            if (state == OpcClientState.Disconnected || state == OpcClientState.New)
+            if (state == OpcClientState.Disconnected || state == OpcClientState.Created)
             {
                 if (Environment.UserInteractive)
                     Console.Write(StringResources.Lookup(414794428));

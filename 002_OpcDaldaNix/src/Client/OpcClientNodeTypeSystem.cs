@@ -44,9 +44,9 @@ namespace Opc.DaldaNix.Client
             {
                 if (this.eventTypes.Count == 0)
                 {
-                    foreach (var eventType in GetTypes(ObjectTypeIds.BaseEventType))
+                    foreach (var type in GetTypes(ObjectTypeIds.BaseEventType))
                     {
-                        this.eventTypes.Add(eventType.TypeId, eventType);
+                        this.eventTypes.Add(type.TypeId, type);
                     }
                 }
 

@@ -79,7 +79,7 @@ namespace Opc.DaldaNix.Client
                 // The parent is resolved only for nodes reached by a forward reference; for a node
                 // reached by an inverse browse the parent-node link would point the wrong way, so
                 // null is returned until a value is cached.
-                if (this.parent == null && this.Reference.Direction == OpcBrowseDirection.Forward)
+                if (this.parent == null && this.Reference.Direction == OpcReferenceDirection.ParentToChild)
                 {
                     this.parent = this.GetParentNode();
                 }
@@ -163,7 +163,7 @@ namespace Opc.DaldaNix.Client
                 {
                     // The cache does not exist yet, so a lazy enumerator is returned that reads
                     // the attributes instead of an empty list.
-                    return new AttributeEnumerator(this);
+                    return new OpcAttributeInfoEnumerable(this);
                 }
 
                 return new ReadOnlyCollection<OpcAttributeInfo>(

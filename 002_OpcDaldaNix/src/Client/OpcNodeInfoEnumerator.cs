@@ -86,7 +86,7 @@ namespace Opc.DaldaNix.Client
             {
                 Browse();
 
-                if (Context.Attributes != OpcAttribute.None)
+                if (Context.Attributes != OpcAttributes.None)
                 {
                     ReadAttributes();
                 }
@@ -171,11 +171,11 @@ namespace Opc.DaldaNix.Client
                     // browsed in this direction.
                     if (isForward)
                     {
-                        nodeToBrowse.InternalChildrenBrowsed = true;
+                        nodeToBrowse.SetChildrenLoaded(true);
                     }
                     else
                     {
-                        nodeToBrowse.InternalParentsBrowsed = true;
+                        nodeToBrowse.SetParentsLoaded(true);
                     }
                 }
 
@@ -554,7 +554,7 @@ namespace Opc.DaldaNix.Client
 
             for (var i = 0; i < browseNodes.Length; i++)
             {
-                var attributesInfo = browseNodes[i].InternalAttributes;
+                var attributesInfo = browseNodes[i].EnsureAttributes();
 
                 for (var j = 0; j < attributes.Length; j++)
                 {

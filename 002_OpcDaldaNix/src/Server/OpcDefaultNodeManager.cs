@@ -26,7 +26,7 @@ namespace Opc.DaldaNix.Server
         /// <param name="serverAddress">The URI of the server address.</param>
         private static string GetNamespaceUri(Uri serverAddress)
         {
-            Require.NotNull(serverAddress, nameof(serverAddress));
+            Guard.NotNull(serverAddress, nameof(serverAddress));
 
             var uriString = new UriBuilder()
             {

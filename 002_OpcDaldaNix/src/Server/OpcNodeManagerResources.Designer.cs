@@ -1,5 +1,5 @@
 namespace Opc.DaldaNix.Server {
-    using MC = global::Opc.DaldaNix.Server.MultiCulture;
+    using MC = global::ResourceStringCache;
 
 
     /// <summary>

@@ -175,7 +175,7 @@ namespace Opc.DaldaNix.Server
             if (opContext != null) {
                 iRequestType = (OpcRequestType)opContext.RequestType;
                 iRequestID = opContext.RequestId;
-                iEndpointIdentity = OpcEndpointIdentity.a(opContext.ChannelContext);
+                iEndpointIdentity = OpcEndpointIdentity.FromChannelContext(opContext.ChannelContext);
                 iClientID = opContext.ClientHandle;
                 iSession = (OpcSession)opContext.Session;
             }

@@ -10,7 +10,7 @@ namespace Opc.DaldaNix.Server
                                                           owner.Instance.InternalConfiguration)
         {
             this.Owner = owner;
-            Owner.Globalization.Configure(this);
+            Owner.Globalization.FlushPendingResources(this);
         }
 
         public OpcServer Owner { get; }

@@ -416,7 +416,7 @@ namespace Opc.DaldaNix.Server
         /// <returns>The sessions of the server.</returns>
         public IEnumerable<OpcSession> GetSessions()
         {
-            return GetSessionsCore();
+            return this.Sessions;
         }
 
         /// <summary>
@@ -425,7 +425,7 @@ namespace Opc.DaldaNix.Server
         /// <returns>The subscriptions of the server.</returns>
         public IEnumerable<OpcSubscription> GetSubscription()
         {
-            return GetSubscriptionCore();
+            return this.Subscriptions;
         }
 
         /// <summary>
@@ -463,7 +463,7 @@ namespace Opc.DaldaNix.Server
         {
             // The operation context is reused for the system context if one exists, so validating
             // and validated handlers see the same context.
-            var context = OpcOperationContext.GetOrCreate(systemContext, this);
+            var context = OpcOperationContext.GetOrCreate(systemContext.OperationContext, this);
 
             var e = new OpcRequestValidatedEventArgs(context, request, context.RequestType);
 
@@ -472,7 +472,7 @@ namespace Opc.DaldaNix.Server
 
         internal ServiceResult ValidateRequest(SystemContext systemContext, IOpcServiceRequest request, ServiceResult result)
         {
-            var context = OpcOperationContext.GetOrCreate(systemContext, this);
+            var context = OpcOperationContext.GetOrCreate(systemContext.OperationContext, this);
 
             var e = new OpcRequestValidatingEventArgs(context, request, context.RequestType, new OpcResult(result));
 
@@ -547,7 +547,7 @@ namespace Opc.DaldaNix.Server
             this.OnSubscriptionDeleted(new OpcSubscriptionEventArgs((OpcSubscription)subscription));
         }
 
-        internal void IsDisposed()
+        internal void Setup()
         {
             // Security is initialized before the limits are published.
             Security.Initialize();
@@ -697,7 +697,7 @@ namespace Opc.DaldaNix.Server
 
             foreach (var acl in Security.AccessControlLists)
             {
-                var tokenType = (UserTokenType)acl.GetUserTokenType();
+                var tokenType = (UserTokenType)acl.GetUserTokenTypeValue();
 
                 // An enabled list whose token type has no configured policy gets a new policy for
                 // that type. A disabled list that is configured has every policy of its type

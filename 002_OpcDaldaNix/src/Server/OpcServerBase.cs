@@ -11,7 +11,7 @@ namespace Opc.DaldaNix.Server
     /// Represents base class for an OPC server.
     /// </summary>
     [DebuggerDisplay("Name = {Name}, Address = {Address}")]
-    public abstract class OpcServerBase : OpcApplicationInstance<OpcTransport, OpcServerSecurity>, IOpcNamespaceResolver
+    public abstract partial class OpcServerBase : OpcApplicationInstance<OpcTransport, OpcServerSecurity>, IOpcNamespaceResolver
     {
         /// <summary>
         /// Chosen once in the constructor from the licensing attributes and used by every

@@ -5,7 +5,7 @@ namespace Opc.DaldaNix.Server
     /// <summary>
     /// Represents an OPC server binding.
     /// </summary>
-    public class OpcServerBinding
+    public partial class OpcServerBinding
     {
         private readonly IPAddressCollection _addresses;
         private OpcAddressScope _scope;

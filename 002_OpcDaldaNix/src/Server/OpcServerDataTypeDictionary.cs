@@ -39,19 +39,19 @@ namespace Opc.DaldaNix.Server
                     try {
                         dictionary = OpcUaDataTypeDictionary.Deserialize(typeSystem.Context, stream);
                     } catch {
-                        typeDictionary = OpcDataTypeDictionary.CreateEmpty(typeSystem, node.NodeId, node.BrowseName);
+                        typeDictionary = OpcDataTypeDictionary.CreateNamed(typeSystem, node.NodeId, node.BrowseName);
                     }
 
                     if (typeDictionary == null) {
                         if (dictionary == null) {
-                            typeDictionary = OpcDataTypeDictionary.CreateEmpty(typeSystem, node.NodeId, node.BrowseName);
+                            typeDictionary = OpcDataTypeDictionary.CreateNamed(typeSystem, node.NodeId, node.BrowseName);
                         } else {
                             typeDictionary = new OpcServerDataTypeDictionary(dictionary, node, typeSystem);
                         }
                     }
                 }
             } else {
-                typeDictionary = OpcDataTypeDictionary.CreateEmpty(typeSystem, node.NodeId, node.BrowseName);
+                typeDictionary = OpcDataTypeDictionary.CreateNamed(typeSystem, node.NodeId, node.BrowseName);
             }
 
             return typeDictionary;

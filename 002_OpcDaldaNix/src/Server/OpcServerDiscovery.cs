@@ -6,19 +6,19 @@ namespace Opc.DaldaNix.Server
 
 		internal OpcServerDiscovery(OpcServer owner)
 		{
-			Helpers.CheckForNull(owner, "OpcServer.Discovery", false);
+			Guard.NotNull(owner, "OpcServer.Discovery", false);
 			this.owner = owner;
 		}
 
 		public int RegistrationInterval
 		{
-			get { return owner.ServerConfiguration.MaxRegistrationInterval; }
+			get { return owner.Configuration.ServerConfiguration.MaxRegistrationInterval; }
 			set
 			{
 				// Negative intervals are rejected before storing; zero and any positive int pass
 				// this check.
-				Helpers.CheckRange(value, "OpcServerMdns.RegistrationInterval", 0, int.MaxValue);
-				owner.ServerConfiguration.MaxRegistrationInterval = value;
+				Guard.InRange(value, "OpcServerMdns.RegistrationInterval", 0, int.MaxValue);
+				owner.Configuration.ServerConfiguration.MaxRegistrationInterval = value;
 			}
 		}
 	}

@@ -9,7 +9,7 @@ namespace Opc.DaldaNix.Server
 	/// <summary>
 	/// Provides general information about a server.
 	/// </summary>
-	public class OpcServerInfo
+	public partial class OpcServerInfo
 	{
 		#region Private Fields
 

@@ -30,7 +30,7 @@ namespace Opc.DaldaNix.Server
         /// </summary>
         public OpcServerInstance(OpcServer owner)
         {
-            Ensure.NotNull(owner, nameof(owner));
+            Guard.NotNull(owner, nameof(owner));
 
             this.owner = owner;
             this.owner.AcquireMessageContext(MessageContext);
@@ -112,7 +112,7 @@ namespace Opc.DaldaNix.Server
             {
                 // Taken when the request has no header to wrap. ProcessCompleted then cannot
                 // unwrap it and builds its own context.
-                serviceRequest = new OpcServiceRequest.Abstract(request);
+                serviceRequest = new OpcServiceRequest.UnknownServiceRequest(request);
             }
 
             // raise event
@@ -131,11 +131,11 @@ namespace Opc.DaldaNix.Server
                 // TryUnwrap needs both context and request set in the wrapper. Otherwise both are
                 // rebuilt here.
                 context = GetContext();
-                serviceRequest = new OpcServiceRequest.Abstract(request);
+                serviceRequest = new OpcServiceRequest.UnknownServiceRequest(request);
             }
 
             // create servicee response object
-            var serviceResponse = serviceRequest.CreateResponse(response);
+            var serviceResponse = serviceRequest.ProcessResponse(response);
 
             // aggregate response header
             if (DaldaNixResponseHeader.TryWrap(context, response, data, out var header))
@@ -368,13 +368,13 @@ namespace Opc.DaldaNix.Server
         /// </summary>
         protected sealed override void ValidateRequest(RequestHeader header)
         {
-            var serviceRequest = OpcServiceRequest.Get(header);
+            var serviceRequest = OpcServiceRequest.CreateFromHeader(header);
             ValidateRequest(serviceRequest, RequestType.Unknown, false);
         }
 
         protected sealed override OperationContext ValidateRequest(RequestHeader header, RequestType requestType)
         {
-            var serviceRequest = OpcServiceRequest.Get(header);
+            var serviceRequest = OpcServiceRequest.CreateFromHeader(header);
             var validation = ValidateRequest(serviceRequest, requestType);
             return validation.OperationContext;
         }
@@ -403,13 +403,13 @@ namespace Opc.DaldaNix.Server
         /// </summary>
         private OpcContext GetContext()
         {
-            OpcContext.Current = OpcContext.Of(InternalData.DefaultSystemContext.Copy(), this.owner);
+            OpcContext.Current = OpcContext.GetOrCreate(InternalData.DefaultSystemContext.Copy(), this.owner);
             return OpcContext.Current;
         }
 
         private OpcOperationContext GetContext(OperationContext operationContext)
         {
-            return OpcOperationContext.Of(InternalData.DefaultSystemContext.Copy(operationContext), this.owner);
+            return OpcOperationContext.GetOrCreate(operationContext, this.owner);
         }
 
         /// <summary>
@@ -497,7 +497,7 @@ namespace Opc.DaldaNix.Server
             // NewIdentity must be an OpcIdentityToken. The cast throws for any other token type.
             var identityToken = (OpcIdentityToken)e.NewIdentity;
             var authenticationLimits = this.owner.AuthenticationLimits;
-            var context = OpcOperationContext.Of(e.Context);
+            var context = OpcOperationContext.GetOrCreate(e.Context);
 
             // reject any empty user name
             if (identityToken is OpcUserNameIdentityToken userIdentity && String.IsNullOrEmpty(userIdentity.UserName))
@@ -527,7 +527,7 @@ namespace Opc.DaldaNix.Server
 
             try
             {
-                var authentication = owner.Security.Authenticate(context, identityToken);
+                var authentication = owner.Security.Authenticate(identityToken);
                 if (authentication is OpcPrincipal principal)
                 {
                     // A principal whose endpoint is disabled is refused even though its
@@ -710,7 +710,7 @@ namespace Opc.DaldaNix.Server
                     if (serviceHeader != null)
                     {
                         // generate context for deriving classes
-                        serviceHeader.Context = OpcOperationContext.Of(context, this.owner);
+                        serviceHeader.SetContext(OpcOperationContext.GetOrCreate(context.OperationContext, this.owner));
                     }
                 }
             }
@@ -756,7 +756,7 @@ namespace Opc.DaldaNix.Server
                 // The result returned by the hook replaces the computed one. Handlers can
                 // therefore turn a rejection into success, or success into a rejection. Only the
                 // returned value decides what follows.
-                result = this.owner.RaiseRequestValidating(systemContext, request, result);
+                result = this.owner.ValidateRequest(systemContext, request, result);
                 if (ServiceResult.IsGood(result))
                 {
                     // send request to request manager for bootstrap
@@ -817,7 +817,7 @@ namespace Opc.DaldaNix.Server
                     var diagnosticsData = nodeManager.ServerDiagnostics;
                     diagnosticsData.RejectedRequestsCount++;
                     // Security-related codes also raise the separate security rejection count.
-                    if (IsSecurityError((StatusCode)ex.Code))
+                    if (IsSecurityError((StatusCode)(uint)ex.Code))
                     {
                         diagnosticsData.SecurityRejectedRequestsCount++;
                     }
@@ -866,7 +866,7 @@ namespace Opc.DaldaNix.Server
         /// </summary>
         private void AddNodes(ServerSystemContext systemContext, AddNodesItemCollection commands, AddNodesResultCollection results, DiagnosticInfoCollection diagnosticInfos)
         {
-            var context = OpcContext.Of(systemContext, this.owner);
+            var context = OpcContext.GetOrCreate(systemContext, this.owner);
             var validation = systemContext.OperationContext;
             var internalData = InternalData;
 
@@ -919,7 +919,7 @@ namespace Opc.DaldaNix.Server
             // determine the node manager which manages the node
             var mananger = child.Item1 ?? parent.Item1;
             // is it a UA node manager proxy
-            if (mananger is OpcNodeManagerProxy proxy)
+            if (mananger is NodeHistoryManager proxy)
             {
                 // define and registrate node
                 proxy.Target.AddNode(context, node);
@@ -1104,7 +1104,7 @@ namespace Opc.DaldaNix.Server
             if (NodeId.IsNull(command.RequestedNewNodeId))
             {
                 nodeNamespace = OpcNamespace.Get(command.ParentNodeId.NamespaceIndex);
-                nodeId = context.NodeIdFactory.Create(context, nodeNamespace, node)?.GetContent();
+                nodeId = context.NodeIdFactory.Create(context, nodeNamespace, OpcNode.WrapNodeState(nodeState))?.ToNodeId();
             }
             else // create the node by requested identifier
             {
@@ -1127,8 +1127,8 @@ namespace Opc.DaldaNix.Server
         {
             foreach (var childNodeState in nodeState.GetChildren())
             {
-                var nodeInfo = OpcNode.GetNodeInfo(childNodeState);
-                childNodeState.NodeId = context.NodeIdFactory.Create(context, nodeNamespace, nodeInfo)?.GetContent();
+                var nodeInfo = OpcNode.WrapNodeState(childNodeState);
+                childNodeState.NodeId = context.NodeIdFactory.Create(context, nodeNamespace, nodeInfo)?.ToNodeId();
                 AssignNodeIdentifiersToChildren(context, nodeNamespace, childNodeState);
             }
         }
@@ -1235,7 +1235,7 @@ namespace Opc.DaldaNix.Server
                 // assigns only parent and type attributes
                 AssignNodeAttributes(context, command, child.Item2);
                 // node initialization may add child nodes
-                nodeWrapper.Initialize(context);
+                nodeWrapper.AttachToOwnNamespace(context);
                 // assigns rest of attributes
                 AssignNodeAttributes(context, command, child.Item2);
                 nodeWrapper.ApplyChanges(context);
@@ -1564,7 +1564,7 @@ namespace Opc.DaldaNix.Server
                 {
                     var diagnosticsData = nodeManager.ServerDiagnostics;
                     diagnosticsData.RejectedRequestsCount++;
-                    if (IsSecurityError((StatusCode)ex.Code))
+                    if (IsSecurityError((StatusCode)(uint)ex.Code))
                     {
                         diagnosticsData.SecurityRejectedRequestsCount++;
                     }
@@ -1871,7 +1871,7 @@ namespace Opc.DaldaNix.Server
                 {
                     var diagnosticsData = nodeManager.ServerDiagnostics;
                     diagnosticsData.RejectedRequestsCount++;
-                    if (IsSecurityError((StatusCode)ex.Code))
+                    if (IsSecurityError((StatusCode)(uint)ex.Code))
                     {
                         diagnosticsData.SecurityRejectedRequestsCount++;
                     }
@@ -1916,7 +1916,7 @@ namespace Opc.DaldaNix.Server
         /// </summary>
         private void DeleteNodes(ServerSystemContext systemContext, DeleteNodesItemCollection commands, StatusCodeCollection results, DiagnosticInfoCollection diagnosticInfos)
         {
-            var context = OpcContext.Of(systemContext, this.owner);
+            var context = OpcContext.GetOrCreate(systemContext, this.owner);
             var validation = systemContext.OperationContext;
             var internalData = InternalData;
 
@@ -2010,7 +2010,7 @@ namespace Opc.DaldaNix.Server
                 {
                     var diagnosticsData = nodeManager.ServerDiagnostics;
                     diagnosticsData.RejectedRequestsCount++;
-                    if (IsSecurityError((StatusCode)ex.Code))
+                    if (IsSecurityError((StatusCode)(uint)ex.Code))
                     {
                         diagnosticsData.SecurityRejectedRequestsCount++;
                     }
@@ -2482,7 +2482,7 @@ namespace Opc.DaldaNix.Server
                     header = new DaldaNixRequestHeader(origin, data);
                     request.RequestHeader = header;
                     // create request at once
-                    header.Request = new OpcServiceRequest.Abstract(request);
+                    header.Request = new OpcServiceRequest.UnknownServiceRequest(request);
                 }
 
                 if (header != null)
@@ -2696,7 +2696,7 @@ namespace Opc.DaldaNix.Server
                     header = new DaldaNixResponseHeader(origin, data);
                     response.ResponseHeader = header;
                     // create request at once
-                    header.Response = new OpcServiceResponse.Abstract(response);
+                    header.Response = new OpcServiceResponse.EmptyServiceResponse(response);
                 }
 
                 // Same context rule as the request wrapper: a stored context of a more derived

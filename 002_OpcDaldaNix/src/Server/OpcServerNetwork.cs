@@ -14,7 +14,7 @@ namespace Opc.DaldaNix.Server
             // this is an iterator method.
             this.DenyIfIsDisposed();
             this.DenyIfNotStarted();
-            this.CheckIsInitialized();
+            this.CheckLicense();
 
             // Any missing link in the host, server or manager chain gives an empty sequence
             // instead of an exception.
@@ -37,7 +37,7 @@ namespace Opc.DaldaNix.Server
         {
             this.DenyIfIsDisposed();
             this.DenyIfNotStarted();
-            this.CheckIsInitialized();
+            this.CheckLicense();
 
             IList<Opc.Ua.Server.Subscription> subscriptions = null;
             try
@@ -48,7 +48,7 @@ namespace Opc.DaldaNix.Server
             }
             catch (ServiceResultException ex)
             {
-                throw new OpcException(ex);
+                throw new OpcException(this.SystemContext, ex);
             }
 
             foreach (Opc.Ua.Server.Subscription subscription in subscriptions)

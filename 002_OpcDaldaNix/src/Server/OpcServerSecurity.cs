@@ -9,7 +9,7 @@ namespace Opc.DaldaNix.Server
     using System.Security.Authentication;
 
     /// <summary>Represents the security configuration of a server.</summary>
-    public class OpcServerSecurity : OpcSecurity
+    public class OpcServerSecurity : Opc.DaldaNix.OpcSecurity
     {
         // This fields are used to accumulate the ACLs which make the server enable or
         // disable endpoints or operations. The entries are checked in the order they were added.
@@ -222,12 +222,12 @@ namespace Opc.DaldaNix.Server
         }
 
         /// <summary>Resets all <see cref="OpcAccessControlList"/> objects.</summary>
-        internal void ResetAll()
+        internal void Initialize()
         {
             // Resets every list, including disabled ones.
             foreach (OpcAccessControlList container in m_accessControlLists)
             {
-                container.Reset();
+                container.Configure();
             }
         }
 

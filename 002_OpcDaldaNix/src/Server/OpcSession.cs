@@ -310,7 +310,7 @@ namespace Opc.DaldaNix.Server
         {
             if (m_session.Server.SessionManager is SessionJudgeManager sessionManager)
             {
-                OpcServiceRequest serviceRequest = OpcServiceRequest.Create(requestHeader);
+                OpcServiceRequest serviceRequest = OpcServiceRequest.CreateFromHeader(requestHeader);
                 // Inverted: returns true, meaning the session is kept, when the timeout policy
                 // does not validate the request.
                 return !sessionManager.GetSessionTimeoutPolicy().Validate(serviceRequest, (OpcRequestImpeachment)impeachment, (OpcResult)timeoutHint);

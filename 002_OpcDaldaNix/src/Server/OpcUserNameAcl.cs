@@ -18,7 +18,7 @@ namespace Opc.DaldaNix.Server {
         /// Tells the base list which authentication kind this list handles. The meaning of the
         /// value is defined by the base class.
         /// </summary>
-        internal override int GetAuthenticationKind() { return 1; }
+        internal override int GetUserTokenTypeValue() { return 1; }
 
         /// <summary>
         /// Adds an access control entry for an identity with the specified <paramref name="userName"/> and <paramref name="password"/>

@@ -33,7 +33,7 @@ namespace Opc.DaldaNix.Services
 		/// Only the header is carried back, because the stack message holds nothing else for this
 		/// service.
 		/// </summary>
-		private protected override IServiceResponse ToServiceResponse()
+		private protected override IServiceResponse CreateContent()
 		{
 			return new UnregisterNodesResponse()
 			{

@@ -55,7 +55,7 @@ namespace Opc.DaldaNix.Services
 		/// <summary>
 		/// Results and diagnostics are passed through unchanged; only the header is unwrapped.
 		/// </summary>
-		private protected override IServiceResponse ToServiceResponse()
+		private protected override IServiceResponse CreateContent()
 		{
 			return new HistoryUpdateResponse()
 			{

@@ -61,7 +61,7 @@ namespace Opc.DaldaNix.Services
 		/// A null Results becomes null Results in the stack message rather than an empty
 		/// collection.
 		/// </summary>
-		private protected override IServiceResponse ToServiceResponse()
+		private protected override IServiceResponse CreateContent()
 		{
 			StatusCodeCollection statusCodeCollection = null;
 			OpcStatusCollection results = this.Results;

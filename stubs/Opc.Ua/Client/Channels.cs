@@ -31,6 +31,7 @@ namespace Opc.Ua
         private static int lastChannelId;
         private readonly string channelId;
         private volatile bool closed;
+        private volatile bool reached;
 
         protected SessionChannel(EndpointDescription description, EndpointConfiguration configuration, X509Certificate2 clientCertificate, ServiceMessageContext messageContext)
         {
@@ -63,17 +64,24 @@ namespace Opc.Ua
             return channel;
         }
 
-        /// <summary>The server of the endpoint URL (BadNotConnected when none is started there, BadSecureChannelClosed once closed).</summary>
+        /// <summary>
+        /// The server of the endpoint URL: BadNotConnected when none is started there, BadConnectionClosed when
+        /// the server it reached was stopped since, BadSecureChannelClosed once the channel is closed.
+        /// </summary>
         public SessionServerBase GetServer()
         {
             if (closed)
                 throw new ServiceResultException(StatusCodes.BadSecureChannelClosed);
 
-            var server = InProcessServers.Find(EndpointDescription.EndpointUrl);
+            var server = InProcessServers.FindForClient(EndpointDescription.EndpointUrl);
+
+            if (server == null && reached)
+                throw new ServiceResultException(StatusCodes.BadConnectionClosed, "The server at " + EndpointDescription.EndpointUrl + " was stopped.");
 
             if (server == null)
                 throw new ServiceResultException(StatusCodes.BadNotConnected, "No server is listening at " + EndpointDescription.EndpointUrl + ".");
 
+            reached = true;
             return server;
         }
 

@@ -573,7 +573,7 @@ namespace Opc.Ua.Client
         /// <summary>Activates the session again on a new channel (true when the server still knows it).</summary>
         internal bool Reactivate()
         {
-            if (SessionId == null || InProcessServers.Find(ConfiguredEndpoint.Description.EndpointUrl) == null)
+            if (SessionId == null || InProcessServers.FindForClient(ConfiguredEndpoint.Description.EndpointUrl) == null)
                 return false;
 
             try
@@ -650,10 +650,13 @@ namespace Opc.Ua.Client
                     {
                         reconnected = Session;
                     }
-                    else if (InProcessServers.Find(Session.ConfiguredEndpoint.Description.EndpointUrl) != null)
+                    else if (InProcessServers.FindForClient(Session.ConfiguredEndpoint.Description.EndpointUrl) != null)
                     {
                         reconnected = Session.Recreate(Session);
                         reconnected.TakeSubscriptions(Session);
+
+                        // the old session stops its keep-alive; the server no longer knows it.
+                        Session.Close(0);
                     }
                 }
                 catch (Exception e)

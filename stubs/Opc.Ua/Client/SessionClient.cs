@@ -20,7 +20,7 @@ namespace Opc.Ua
         {
             get
             {
-                return SessionId != null && !Disposed && TransportChannel is SessionChannel channel && InProcessServers.Find(channel.EndpointDescription.EndpointUrl) != null;
+                return SessionId != null && !Disposed && TransportChannel is SessionChannel channel && InProcessServers.FindForClient(channel.EndpointDescription.EndpointUrl) != null;
             }
         }
 

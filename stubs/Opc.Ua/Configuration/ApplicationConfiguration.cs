@@ -216,6 +216,32 @@ namespace Opc.Ua
             return CertificateValidator.Update(this);
         }
 
+        /// <summary>The host names of the server's base addresses (localhost as this machine's name).</summary>
+        public IList<string> GetServerDomainNames()
+        {
+            var names = new List<string>();
+            var addresses = ServerConfiguration?.BaseAddresses ?? DiscoveryServerConfiguration?.BaseAddresses;
+
+            if (addresses == null)
+                return names;
+
+            foreach (var address in addresses)
+            {
+                if (!Uri.TryCreate(address, UriKind.Absolute, out Uri url))
+                    continue;
+
+                string name = url.DnsSafeHost;
+
+                if (string.Equals(name, "localhost", StringComparison.OrdinalIgnoreCase))
+                    name = Dns.GetHostName();
+
+                if (!names.Exists(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)))
+                    names.Add(name);
+            }
+
+            return names;
+        }
+
         /// <summary>The first extension whose element name is the type's name (or the given name), decoded.</summary>
         public T ParseExtension<T>()
         {
@@ -237,7 +263,8 @@ namespace Opc.Ua
                 if (elementName != null && !string.IsNullOrEmpty(elementName.Namespace) && element.NamespaceURI != elementName.Namespace)
                     continue;
 
-                using (var reader = new XmlNodeReader(element))
+                // read from the element's text (it declares its namespaces), so that type names resolve.
+                using (var reader = XmlReader.Create(new StringReader(element.OuterXml)))
                 {
                     var serializer = new DataContractSerializer(typeof(T), element.LocalName, element.NamespaceURI);
                     return (T)serializer.ReadObject(reader);
@@ -268,10 +295,12 @@ namespace Opc.Ua
 
             var document = new XmlDocument();
 
-            using (var writer = document.CreateNavigator().AppendChild())
+            using (var buffer = new MemoryStream())
             {
                 var serializer = new DataContractSerializer(typeof(T), elementName.Name, elementName.Namespace);
-                serializer.WriteObject(writer, value);
+                serializer.WriteObject(buffer, value);
+                buffer.Position = 0;
+                document.Load(buffer);
             }
 
             Extensions.Add(document.DocumentElement);

@@ -324,13 +324,16 @@ namespace Opc.Ua
             return store;
         }
 
-        /// <summary>The store path as a local directory: environment variables expanded, separators of this platform.</summary>
+        /// <summary>The store path as a local directory: special folders and environment variables expanded, separators of this platform.</summary>
         internal static string LocalPath(string path)
         {
             if (string.IsNullOrEmpty(path))
                 return path;
 
-            path = Environment.ExpandEnvironmentVariables(path);
+            if (path.StartsWith("%CurrentDirectory%", StringComparison.OrdinalIgnoreCase))
+                path = System.IO.Directory.GetCurrentDirectory() + path.Substring("%CurrentDirectory%".Length);
+
+            path = Environment.ExpandEnvironmentVariables(Utils.ReplaceSpecialFolderNames(path));
 
             if (Path.DirectorySeparatorChar != '\\')
                 path = path.Replace('\\', Path.DirectorySeparatorChar);
@@ -360,6 +363,12 @@ namespace Opc.Ua
         public CertificateIdentifier(X509Certificate2 certificate)
         {
             Certificate = certificate;
+        }
+
+        public CertificateIdentifier(X509Certificate2 certificate, CertificateValidationOptions validationOptions)
+        {
+            Certificate = certificate;
+            ValidationOptions = validationOptions;
         }
 
         public CertificateIdentifier(byte[] rawData)

@@ -2,6 +2,7 @@
 // configurations, configured endpoints and the server's product properties.
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Runtime.Serialization;
 
 namespace Opc.Ua
@@ -60,6 +61,14 @@ namespace Opc.Ua
         }
     }
 
+    /// <summary>The kind of addresses a server listens on.</summary>
+    public enum EndpointAddressScope
+    {
+        IPvX = 0,
+        IPv4 = 1,
+        IPv6 = 2
+    }
+
     /// <summary>The channel settings of an endpoint.</summary>
     [DataContract(Namespace = Namespaces.OpcUaConfig)]
     public partial class EndpointConfiguration
@@ -90,6 +99,15 @@ namespace Opc.Ua
 
         [DataMember(Order = 8)]
         public int SecurityTokenLifetime { get; set; }
+
+        /// <summary>The kind of addresses a server listens on.</summary>
+        public EndpointAddressScope AddressScope { get; set; }
+
+        /// <summary>The addresses a server listens on (none: every address of its scope).</summary>
+        public List<IPAddress> Addresses { get; } = new List<IPAddress>();
+
+        /// <summary>True when a server's sockets take their addresses exclusively.</summary>
+        public bool UseExclusiveAddress { get; set; }
 
         /// <summary>The default settings.</summary>
         public static EndpointConfiguration Create()

@@ -9,7 +9,7 @@ using System.Runtime.Serialization;
 namespace Opc.Ua.Security
 {
     /// <summary>A certificate named in another application's configuration file.</summary>
-    public partial class CertificateIdentifier
+    public partial class SecuredCertificateIdentifier
     {
         public string StoreType { get; set; }
 
@@ -21,7 +21,7 @@ namespace Opc.Ua.Security
     }
 
     /// <summary>A certificate store named in another application's configuration file.</summary>
-    public partial class CertificateStoreIdentifier
+    public partial class SecuredStoreIdentifier
     {
         public string StoreType { get; set; }
 
@@ -37,15 +37,15 @@ namespace Opc.Ua.Security
 
         public string ConfigurationFile { get; set; }
 
-        public CertificateIdentifier ApplicationCertificate { get; set; }
+        public SecuredCertificateIdentifier ApplicationCertificate { get; set; }
 
-        public CertificateStoreIdentifier TrustedCertificateStore { get; set; }
+        public SecuredStoreIdentifier TrustedCertificateStore { get; set; }
 
-        public CertificateStoreIdentifier IssuerCertificateStore { get; set; }
+        public SecuredStoreIdentifier IssuerCertificateStore { get; set; }
 
-        public CertificateStoreIdentifier RejectedCertificatesStore { get; set; }
+        public SecuredStoreIdentifier RejectedCertificatesStore { get; set; }
 
-        public static Opc.Ua.CertificateIdentifier FromCertificateIdentifier(CertificateIdentifier input)
+        public static Opc.Ua.CertificateIdentifier FromCertificateIdentifier(SecuredCertificateIdentifier input)
         {
             if (input == null)
                 return null;
@@ -58,7 +58,7 @@ namespace Opc.Ua.Security
             };
         }
 
-        public static Opc.Ua.CertificateStoreIdentifier FromCertificateStoreIdentifier(CertificateStoreIdentifier input)
+        public static Opc.Ua.CertificateStoreIdentifier FromCertificateStoreIdentifier(SecuredStoreIdentifier input)
         {
             if (input == null)
                 return null;
@@ -69,9 +69,9 @@ namespace Opc.Ua.Security
             };
         }
 
-        internal static CertificateStoreIdentifier ToStore(Opc.Ua.CertificateStoreIdentifier input)
+        internal static SecuredStoreIdentifier ToStore(Opc.Ua.CertificateStoreIdentifier input)
         {
-            return input == null ? null : new CertificateStoreIdentifier { StoreType = input.StoreType, StorePath = input.StorePath };
+            return input == null ? null : new SecuredStoreIdentifier { StoreType = input.StoreType, StorePath = input.StorePath };
         }
     }
 
@@ -109,7 +109,7 @@ namespace Opc.Ua.Security
                 ApplicationName = configuration.ApplicationName,
                 ApplicationUri = configuration.ApplicationUri,
                 ConfigurationFile = filePath,
-                ApplicationCertificate = certificate == null ? null : new CertificateIdentifier {
+                ApplicationCertificate = certificate == null ? null : new SecuredCertificateIdentifier {
                     StoreType = certificate.StoreType,
                     StorePath = certificate.StorePath,
                     SubjectName = certificate.SubjectName,

@@ -181,8 +181,19 @@ namespace Opc.Ua
             if (factory is not null) lock (factory.m_lock) m_types = new Dictionary<ExpandedNodeId, Type>(factory.m_types);
         }
 
-        /// <summary>The factory every context uses unless it is given another one.</summary>
-        public static EncodeableFactory GlobalFactory { get; } = new EncodeableFactory();
+        /// <summary>The factory every context uses unless it is given another one; it knows the structures of the stack.</summary>
+        public static EncodeableFactory GlobalFactory => s_globalFactory.Value;
+
+        private static readonly Lazy<EncodeableFactory> s_globalFactory = new Lazy<EncodeableFactory>(() =>
+        {
+            var factory = new EncodeableFactory();
+            Type[] types;
+            try { types = typeof(EncodeableFactory).Assembly.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { types = Array.FindAll(e.Types, type => type is not null); }
+            foreach (Type type in types)
+                if (type.Namespace == "Opc.Ua" && !type.IsGenericTypeDefinition) factory.AddEncodeableType(type);
+            return factory;
+        });
 
         /// <summary>Asked, when the factory knows no type for an id, with the id and the encoding (null: any).</summary>
         public static Func<ExpandedNodeId, EncodingType?, Type> TypeResolver { get; set; }
@@ -201,6 +212,7 @@ namespace Opc.Ua
             IEncodeable instance;
             try { instance = (IEncodeable)Activator.CreateInstance(systemType); }
             catch (TargetInvocationException) { return; }
+            catch (MemberAccessException) { return; }
             AddEncodeableType(instance.TypeId, systemType);
             AddEncodeableType(instance.BinaryEncodingId, systemType);
             AddEncodeableType(instance.XmlEncodingId, systemType);

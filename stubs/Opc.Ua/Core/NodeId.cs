@@ -98,7 +98,12 @@ namespace Opc.Ua
         #region Properties
         public static NodeId Null { get; } = new NodeId();
 
-        public ushort NamespaceIndex => m_namespaceIndex;
+        /// <summary>The namespace index; callers that bind an id to its namespace late set it.</summary>
+        public ushort NamespaceIndex
+        {
+            get => m_namespaceIndex;
+            set => m_namespaceIndex = value;
+        }
 
         public IdType IdType => m_identifierType;
 

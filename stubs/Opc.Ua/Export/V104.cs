@@ -46,10 +46,9 @@ namespace Opc.Ua.v104
         public bool IsOptional { get; set; }
         public virtual ExpandedNodeId TypeId => new ExpandedNodeId(101u);
         public virtual ExpandedNodeId BinaryEncodingId => new ExpandedNodeId(14844u);
-        public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(14797u);
+        public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(14796u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteString("Name", Name);
             encoder.WriteLocalizedText("Description", Description);
             encoder.WriteNodeId("DataType", DataType);
@@ -57,11 +56,9 @@ namespace Opc.Ua.v104
             encoder.WriteUInt32Array("ArrayDimensions", ArrayDimensions);
             encoder.WriteUInt32("MaxStringLength", MaxStringLength);
             encoder.WriteBoolean("IsOptional", IsOptional);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Name = decoder.ReadString("Name");
             Description = decoder.ReadLocalizedText("Description");
             DataType = decoder.ReadNodeId("DataType");
@@ -69,7 +66,6 @@ namespace Opc.Ua.v104
             ArrayDimensions = decoder.ReadUInt32Array("ArrayDimensions");
             MaxStringLength = decoder.ReadUInt32("MaxStringLength");
             IsOptional = decoder.ReadBoolean("IsOptional");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -102,26 +98,22 @@ namespace Opc.Ua.v104
         public StructureFieldCollection Fields { get => m_fields; set => m_fields = value ?? new StructureFieldCollection(); }
         public override ExpandedNodeId TypeId => new ExpandedNodeId(99u);
         public override ExpandedNodeId BinaryEncodingId => new ExpandedNodeId(122u);
-        public override ExpandedNodeId XmlEncodingId => new ExpandedNodeId(14798u);
+        public override ExpandedNodeId XmlEncodingId => new ExpandedNodeId(14797u);
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("DefaultEncodingId", DefaultEncodingId);
             encoder.WriteNodeId("BaseDataType", BaseDataType);
             encoder.WriteEnumerated("StructureType", StructureType);
             encoder.WriteEncodeableArray("Fields", Fields.ToArray(), typeof(StructureField));
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             DefaultEncodingId = decoder.ReadNodeId("DefaultEncodingId");
             BaseDataType = decoder.ReadNodeId("BaseDataType");
             StructureType = (StructureType)decoder.ReadEnumerated("StructureType", typeof(StructureType));
             Fields = ServicesCodec.ToList<StructureFieldCollection, StructureField>(decoder.ReadEncodeableArray("Fields", typeof(StructureField)));
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -149,20 +141,16 @@ namespace Opc.Ua.v104
         public EnumFieldCollection Fields { get => m_fields; set => m_fields = value ?? new EnumFieldCollection(); }
         public override ExpandedNodeId TypeId => new ExpandedNodeId(100u);
         public override ExpandedNodeId BinaryEncodingId => new ExpandedNodeId(123u);
-        public override ExpandedNodeId XmlEncodingId => new ExpandedNodeId(14799u);
+        public override ExpandedNodeId XmlEncodingId => new ExpandedNodeId(14798u);
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeableArray("Fields", Fields.ToArray(), typeof(EnumField));
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Fields = ServicesCodec.ToList<EnumFieldCollection, EnumField>(decoder.ReadEncodeableArray("Fields", typeof(EnumField)));
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {

@@ -34,6 +34,12 @@ namespace Opc.Ua
 
         protected override void Initialize(ISystemContext context)
         {
+            ApplyDefaults(context);
+            base.Initialize(context);
+        }
+
+        internal override void ApplyDefaults(ISystemContext context)
+        {
             if (NodeId.IsNull(TypeDefinitionId))
             {
                 TypeDefinitionId = GetDefaultTypeDefinitionId(context?.NamespaceUris);
@@ -43,17 +49,15 @@ namespace Opc.Ua
             {
                 ReferenceTypeId = DefaultReferenceTypeId();
             }
-
-            base.Initialize(context);
         }
 
         protected override void Initialize(ISystemContext context, NodeState source)
         {
             if (source is BaseInstanceState instance)
             {
-                ReferenceTypeId = instance.ReferenceTypeId;
-                TypeDefinitionId = instance.TypeDefinitionId;
-                ModellingRuleId = instance.ModellingRuleId;
+                ReferenceTypeId = ReferenceTypeId ?? instance.ReferenceTypeId;
+                TypeDefinitionId = TypeDefinitionId ?? instance.TypeDefinitionId;
+                ModellingRuleId = ModellingRuleId ?? instance.ModellingRuleId;
             }
 
             base.Initialize(context, source);
@@ -260,6 +264,18 @@ namespace Opc.Ua
 
         protected override NodeId GetDefaultTypeDefinitionId(NamespaceTable namespaceUris) => VariableTypeIds.BaseVariableType;
 
+        /// <summary>Gives the variable the data type and rank of T, and the default value of a value type.</summary>
+        protected void SetTypeOf<T>()
+        {
+            m_dataType = VariableTypes.GetDataTypeId(typeof(T));
+            m_valueRank = VariableTypes.GetValueRank(typeof(T));
+
+            if (typeof(T).IsValueType)
+            {
+                m_value = default(T);
+            }
+        }
+
         protected override void Initialize(ISystemContext context, NodeState source)
         {
             if (source is BaseVariableState variable)
@@ -279,6 +295,14 @@ namespace Opc.Ua
             base.Initialize(context, source);
         }
 
+        /// <summary>The (user) access level as read: the Handle may answer for the node.</summary>
+        private byte GetAccessLevel(ISystemContext context, bool user)
+        {
+            object value = null;
+            var result = ReadNonValueAttribute(context, user ? Attributes.UserAccessLevel : Attributes.AccessLevel, ref value);
+            return !ServiceResult.IsBad(result) && value is byte level ? level : user ? m_userAccessLevel : m_accessLevel;
+        }
+
         /// <summary>A copy of a value that callers could change in place (arrays).</summary>
         internal static object CopyValue(object value)
         {
@@ -288,12 +312,12 @@ namespace Opc.Ua
         #region Value read and write
         protected override ServiceResult ReadValueAttribute(ISystemContext context, NumericRange indexRange, QualifiedName dataEncoding, ref object value, ref DateTime sourceTimestamp)
         {
-            if ((m_accessLevel & AccessLevels.CurrentRead) == 0)
+            if ((GetAccessLevel(context, false) & AccessLevels.CurrentRead) == 0)
             {
                 return new ServiceResult(StatusCodes.BadNotReadable);
             }
 
-            if ((m_userAccessLevel & AccessLevels.CurrentRead) == 0)
+            if ((GetAccessLevel(context, true) & AccessLevels.CurrentRead) == 0)
             {
                 return new ServiceResult(StatusCodes.BadUserAccessDenied);
             }
@@ -341,12 +365,12 @@ namespace Opc.Ua
 
         protected override ServiceResult WriteValueAttribute(ISystemContext context, NumericRange indexRange, object value, StatusCode statusCode, DateTime sourceTimestamp)
         {
-            if ((m_accessLevel & AccessLevels.CurrentWrite) == 0)
+            if ((GetAccessLevel(context, false) & AccessLevels.CurrentWrite) == 0)
             {
                 return new ServiceResult(StatusCodes.BadNotWritable);
             }
 
-            if ((m_userAccessLevel & AccessLevels.CurrentWrite) == 0)
+            if ((GetAccessLevel(context, true) & AccessLevels.CurrentWrite) == 0)
             {
                 return new ServiceResult(StatusCodes.BadUserAccessDenied);
             }
@@ -389,10 +413,10 @@ namespace Opc.Ua
                 return result;
             }
 
-            m_value = value;
+            // Set through the property, so the Handle hears of the new value.
+            Value = value;
             m_statusCode = statusCode;
             m_timestamp = sourceTimestamp == DateTime.MinValue ? DateTime.UtcNow : sourceTimestamp;
-            ChangeMasks |= NodeStateChangeMasks.Value;
             return ServiceResult.Good;
         }
 
@@ -609,6 +633,7 @@ namespace Opc.Ua
             if (value is Variant variant) value = variant.Value;
             if (value == null) return default(T);
             if (value is T typed) return typed;
+            if (typeof(T) == typeof(LocalizedText) && value is string text) return (T)(object)new LocalizedText(text);
 
             var target = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
 
@@ -653,13 +678,11 @@ namespace Opc.Ua
         public static NodeState Construct(NodeState parent) => new BaseDataVariableState(parent);
 
         /// <summary>The names of the values of an enumerated variable.</summary>
-        public PropertyState<LocalizedText[]> EnumStrings
-        {
-            get => GetChild<PropertyState<LocalizedText[]>>();
-            set => SetChild(value);
-        }
+        public PropertyState<LocalizedText[]> EnumStrings { get => m_enumStrings; set => SetChild(ref m_enumStrings, value); }
 
         protected override NodeId GetDefaultTypeDefinitionId(NamespaceTable namespaceUris) => VariableTypeIds.BaseDataVariableType;
+
+        private PropertyState<LocalizedText[]> m_enumStrings;
     }
 
     /// <summary>A data variable holding values of T.</summary>
@@ -667,8 +690,7 @@ namespace Opc.Ua
     {
         public BaseDataVariableState(NodeState parent) : base(parent)
         {
-            DataType = VariableTypes.GetDataTypeId(typeof(T));
-            ValueRank = VariableTypes.GetValueRank(typeof(T));
+            SetTypeOf<T>();
         }
 
         public new static NodeState Construct(NodeState parent) => new BaseDataVariableState<T>(parent);
@@ -699,8 +721,7 @@ namespace Opc.Ua
     {
         public PropertyState(NodeState parent) : base(parent)
         {
-            DataType = VariableTypes.GetDataTypeId(typeof(T));
-            ValueRank = VariableTypes.GetValueRank(typeof(T));
+            SetTypeOf<T>();
         }
 
         public new static NodeState Construct(NodeState parent) => new PropertyState<T>(parent);

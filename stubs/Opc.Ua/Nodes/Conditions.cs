@@ -45,15 +45,15 @@ namespace Opc.Ua
         {
         }
 
-        public PropertyState<byte[]> EventId { get => GetChild<PropertyState<byte[]>>(); set => SetChild(value); }
-        public PropertyState<NodeId> EventType { get => GetChild<PropertyState<NodeId>>(); set => SetChild(value); }
-        public PropertyState<NodeId> SourceNode { get => GetChild<PropertyState<NodeId>>(); set => SetChild(value); }
-        public PropertyState<string> SourceName { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
-        public PropertyState<DateTime> Time { get => GetChild<PropertyState<DateTime>>(); set => SetChild(value); }
-        public PropertyState<DateTime> ReceiveTime { get => GetChild<PropertyState<DateTime>>(); set => SetChild(value); }
-        public PropertyState<TimeZoneDataType> LocalTime { get => GetChild<PropertyState<TimeZoneDataType>>(); set => SetChild(value); }
-        public PropertyState<LocalizedText> Message { get => GetChild<PropertyState<LocalizedText>>(); set => SetChild(value); }
-        public PropertyState<ushort> Severity { get => GetChild<PropertyState<ushort>>(); set => SetChild(value); }
+        public PropertyState<byte[]> EventId { get => m_eventId; set => SetChild(ref m_eventId, value); }
+        public PropertyState<NodeId> EventType { get => m_eventType; set => SetChild(ref m_eventType, value); }
+        public PropertyState<NodeId> SourceNode { get => m_sourceNode; set => SetChild(ref m_sourceNode, value); }
+        public PropertyState<string> SourceName { get => m_sourceName; set => SetChild(ref m_sourceName, value); }
+        public PropertyState<DateTime> Time { get => m_time; set => SetChild(ref m_time, value); }
+        public PropertyState<DateTime> ReceiveTime { get => m_receiveTime; set => SetChild(ref m_receiveTime, value); }
+        public PropertyState<TimeZoneDataType> LocalTime { get => m_localTime; set => SetChild(ref m_localTime, value); }
+        public PropertyState<LocalizedText> Message { get => m_message; set => SetChild(ref m_message, value); }
+        public PropertyState<ushort> Severity { get => m_severity; set => SetChild(ref m_severity, value); }
 
         protected override NodeId GetDefaultTypeDefinitionId(NamespaceTable namespaceUris) => ObjectTypeIds.BaseEventType;
 
@@ -93,6 +93,16 @@ namespace Opc.Ua
                 SourceName.Value = source.BrowseName?.Name;
             }
         }
+
+        private PropertyState<byte[]> m_eventId;
+        private PropertyState<NodeId> m_eventType;
+        private PropertyState<NodeId> m_sourceNode;
+        private PropertyState<string> m_sourceName;
+        private PropertyState<DateTime> m_time;
+        private PropertyState<DateTime> m_receiveTime;
+        private PropertyState<TimeZoneDataType> m_localTime;
+        private PropertyState<LocalizedText> m_message;
+        private PropertyState<ushort> m_severity;
     }
 
     public partial class AuditEventState : BaseEventState
@@ -132,7 +142,9 @@ namespace Opc.Ua
     public partial class AuditUrlMismatchEventState : AuditCreateSessionEventState
     {
         public AuditUrlMismatchEventState(NodeState parent) : base(parent) { }
-        public PropertyState<string> EndpointUrl { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
+        public PropertyState<string> EndpointUrl { get => m_endpointUrl; set => SetChild(ref m_endpointUrl, value); }
+
+        private PropertyState<string> m_endpointUrl;
     }
 
     public partial class AuditUpdateEventState : AuditEventState
@@ -144,24 +156,35 @@ namespace Opc.Ua
     public partial class AuditWriteUpdateEventState : AuditUpdateEventState
     {
         public AuditWriteUpdateEventState(NodeState parent) : base(parent) { }
-        public PropertyState<uint> AttributeId { get => GetChild<PropertyState<uint>>(); set => SetChild(value); }
-        public PropertyState<string> IndexRange { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
-        public PropertyState OldValue { get => GetChild<PropertyState>(); set => SetChild(value); }
-        public PropertyState NewValue { get => GetChild<PropertyState>(); set => SetChild(value); }
+        public PropertyState<uint> AttributeId { get => m_attributeId; set => SetChild(ref m_attributeId, value); }
+        public PropertyState<string> IndexRange { get => m_indexRange; set => SetChild(ref m_indexRange, value); }
+        public PropertyState OldValue { get => m_oldValue; set => SetChild(ref m_oldValue, value); }
+        public PropertyState NewValue { get => m_newValue; set => SetChild(ref m_newValue, value); }
+
+        private PropertyState<uint> m_attributeId;
+        private PropertyState<string> m_indexRange;
+        private PropertyState m_oldValue;
+        private PropertyState m_newValue;
     }
 
     public partial class AuditUpdateMethodEventState : AuditEventState
     {
         public AuditUpdateMethodEventState(NodeState parent) : base(parent) { }
-        public PropertyState<NodeId> MethodId { get => GetChild<PropertyState<NodeId>>(); set => SetChild(value); }
-        public PropertyState<Variant[]> InputArguments { get => GetChild<PropertyState<Variant[]>>(); set => SetChild(value); }
+        public PropertyState<NodeId> MethodId { get => m_methodId; set => SetChild(ref m_methodId, value); }
+        public PropertyState<Variant[]> InputArguments { get => m_inputArguments; set => SetChild(ref m_inputArguments, value); }
+
+        private PropertyState<NodeId> m_methodId;
+        private PropertyState<Variant[]> m_inputArguments;
     }
 
     public partial class AuditUpdateStateEventState : AuditUpdateMethodEventState
     {
         public AuditUpdateStateEventState(NodeState parent) : base(parent) { }
-        public PropertyState OldStateId { get => GetChild<PropertyState>(); set => SetChild(value); }
-        public PropertyState NewStateId { get => GetChild<PropertyState>(); set => SetChild(value); }
+        public PropertyState OldStateId { get => m_oldStateId; set => SetChild(ref m_oldStateId, value); }
+        public PropertyState NewStateId { get => m_newStateId; set => SetChild(ref m_newStateId, value); }
+
+        private PropertyState m_oldStateId;
+        private PropertyState m_newStateId;
     }
     #endregion
 
@@ -189,8 +212,7 @@ namespace Opc.Ua
     {
         public ConditionVariableState(NodeState parent) : base(parent)
         {
-            DataType = VariableTypes.GetDataTypeId(typeof(T));
-            ValueRank = VariableTypes.GetValueRank(typeof(T));
+            SetTypeOf<T>();
         }
 
         public new T Value
@@ -322,12 +344,17 @@ namespace Opc.Ua
                 }
             }
 
-            Enable.OnCallMethod2 = (c, m, o, i, r) => OnEnableCalled(c, m, i, r);
-            Disable.OnCallMethod2 = (c, m, o, i, r) => OnDisableCalled(c, m, i, r);
-            AddComment.OnCall = OnAddCommentCalled;
             ConditionClassId.Value = ConditionClassId.Value ?? ObjectTypeIds.BaseConditionClassType;
             Quality.Value = StatusCodes.Good;
             SetEnableState(context, true);
+        }
+
+        protected override void OnAfterCreate(ISystemContext context, NodeState node)
+        {
+            base.OnAfterCreate(context, node);
+            if (Enable != null) Enable.OnCallMethod2 = (c, m, o, i, r) => OnEnableCalled(c, m, i, r);
+            if (Disable != null) Disable.OnCallMethod2 = (c, m, o, i, r) => OnDisableCalled(c, m, i, r);
+            if (AddComment != null) AddComment.OnCall = OnAddCommentCalled;
         }
 
         /// <summary>Whether the condition is enabled.</summary>
@@ -362,7 +389,7 @@ namespace Opc.Ua
             if (Comment != null)
             {
                 Comment.Value = comment;
-                Comment.SourceTimestamp?.SetValue(DateTime.UtcNow);
+                if (Comment.SourceTimestamp != null) Comment.SourceTimestamp.Value = DateTime.UtcNow;
             }
 
             if (ClientUserId != null)
@@ -466,8 +493,13 @@ namespace Opc.Ua
 
         internal static string GetUserName(ISystemContext context)
         {
-            return context?.UserIdentity?.ToString();
+            string name = null;
+            ReadUserName(context, ref name);
+            return name;
         }
+
+        /// <summary>Gives the display name of the context's user.</summary>
+        static partial void ReadUserName(ISystemContext context, ref string name);
 
         internal static bool AreEqual(byte[] a, byte[] b)
         {
@@ -500,9 +532,14 @@ namespace Opc.Ua
             if (AckedState == null) AckedState = new TwoStateVariableState(this);
             if (Acknowledge == null) Acknowledge = new AddCommentMethodState(this);
             base.Initialize(context);
-            Acknowledge.OnCall = OnAcknowledgeCalled;
-            if (Confirm != null) Confirm.OnCall = OnConfirmCalled;
             SetAcknowledgedState(context, true);
+        }
+
+        protected override void OnAfterCreate(ISystemContext context, NodeState node)
+        {
+            base.OnAfterCreate(context, node);
+            if (Acknowledge != null) Acknowledge.OnCall = OnAcknowledgeCalled;
+            if (Confirm != null) Confirm.OnCall = OnConfirmCalled;
         }
 
         public virtual void SetAcknowledgedState(ISystemContext context, bool acknowledged)
@@ -591,6 +628,13 @@ namespace Opc.Ua
             if (InputNode == null) InputNode = new PropertyState<NodeId>(this);
             if (SuppressedOrShelved == null) SuppressedOrShelved = new PropertyState<bool>(this);
             base.Initialize(context);
+            SetActiveState(context, false);
+            SetShelvingState(context, false, false, 0);
+        }
+
+        protected override void OnAfterCreate(ISystemContext context, NodeState node)
+        {
+            base.OnAfterCreate(context, node);
 
             if (ShelvingState != null)
             {
@@ -598,9 +642,6 @@ namespace Opc.Ua
                 if (ShelvingState.Unshelve != null) ShelvingState.Unshelve.OnCallMethod2 = (c, m, o, i, r) => OnUnshelve(c, m, i, r);
                 if (ShelvingState.TimedShelve != null) ShelvingState.TimedShelve.OnCall = OnTimedShelve;
             }
-
-            SetActiveState(context, false);
-            SetShelvingState(context, false, false, 0);
         }
 
         public bool IsActive => ActiveState?.Id?.Value == true;
@@ -901,8 +942,13 @@ namespace Opc.Ua
             if (LastResponse == null) LastResponse = new PropertyState<int>(this);
             if (Respond == null) Respond = new DialogResponseMethodState(this);
             base.Initialize(context);
-            Respond.OnCall = OnRespondCalled;
             DialogState.SetState(context, false, "Active", "Inactive");
+        }
+
+        protected override void OnAfterCreate(ISystemContext context, NodeState node)
+        {
+            base.OnAfterCreate(context, node);
+            if (Respond != null) Respond.OnCall = OnRespondCalled;
         }
 
         public bool IsActive => DialogState?.Id?.Value == true;
@@ -959,13 +1005,4 @@ namespace Opc.Ua
         }
     }
     #endregion
-
-    /// <summary>Sets a property's value without naming its type.</summary>
-    internal static partial class PropertyValues
-    {
-        public static void SetValue<T>(this PropertyState<T> property, T value)
-        {
-            property.Value = value;
-        }
-    }
 }

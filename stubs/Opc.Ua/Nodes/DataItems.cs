@@ -16,8 +16,7 @@ namespace Opc.Ua
     {
         public DataItemState(NodeState parent) : base(parent)
         {
-            DataType = VariableTypes.GetDataTypeId(typeof(T));
-            ValueRank = VariableTypes.GetValueRank(typeof(T));
+            SetTypeOf<T>();
         }
 
         public new T Value { get => VariableTypes.As<T>(base.Value); set => base.Value = value; }
@@ -49,8 +48,7 @@ namespace Opc.Ua
     {
         public AnalogItemState(NodeState parent) : base(parent)
         {
-            DataType = VariableTypes.GetDataTypeId(typeof(T));
-            ValueRank = VariableTypes.GetValueRank(typeof(T));
+            SetTypeOf<T>();
         }
 
         public new T Value { get => VariableTypes.As<T>(base.Value); set => base.Value = value; }
@@ -72,8 +70,7 @@ namespace Opc.Ua
     {
         public AnalogUnitState(NodeState parent) : base(parent)
         {
-            DataType = VariableTypes.GetDataTypeId(typeof(T));
-            ValueRank = VariableTypes.GetValueRank(typeof(T));
+            SetTypeOf<T>();
         }
 
         public new T Value { get => VariableTypes.As<T>(base.Value); set => base.Value = value; }
@@ -95,8 +92,7 @@ namespace Opc.Ua
     {
         public AnalogUnitRangeState(NodeState parent) : base(parent)
         {
-            DataType = VariableTypes.GetDataTypeId(typeof(T));
-            ValueRank = VariableTypes.GetValueRank(typeof(T));
+            SetTypeOf<T>();
         }
 
         public new T Value { get => VariableTypes.As<T>(base.Value); set => base.Value = value; }
@@ -114,8 +110,7 @@ namespace Opc.Ua
     {
         public DiscreteItemState(NodeState parent) : base(parent)
         {
-            DataType = VariableTypes.GetDataTypeId(typeof(T));
-            ValueRank = VariableTypes.GetValueRank(typeof(T));
+            SetTypeOf<T>();
         }
 
         public new T Value { get => VariableTypes.As<T>(base.Value); set => base.Value = value; }
@@ -159,8 +154,7 @@ namespace Opc.Ua
     {
         public MultiStateDiscreteState(NodeState parent) : base(parent)
         {
-            DataType = VariableTypes.GetDataTypeId(typeof(T));
-            ValueRank = VariableTypes.GetValueRank(typeof(T));
+            SetTypeOf<T>();
         }
 
         public new T Value { get => VariableTypes.As<T>(base.Value); set => base.Value = value; }
@@ -186,8 +180,7 @@ namespace Opc.Ua
     {
         public MultiStateValueDiscreteState(NodeState parent) : base(parent)
         {
-            DataType = VariableTypes.GetDataTypeId(typeof(T));
-            ValueRank = VariableTypes.GetValueRank(typeof(T));
+            SetTypeOf<T>();
         }
 
         public new T Value { get => VariableTypes.As<T>(base.Value); set => base.Value = value; }

@@ -57,7 +57,8 @@ namespace Opc.Ua
                 return true;
             }
 
-            return context?.TypeTree != null && context.TypeTree.IsTypeOf(m_typeDefinitionId, typeDefinitionId);
+            return (context?.TypeTree ?? TypeTable.Standard).IsTypeOf(m_typeDefinitionId, typeDefinitionId)
+                || TypeTable.Standard.IsTypeOf(m_typeDefinitionId, typeDefinitionId);
         }
 
         /// <summary>The value of an attribute of the node at the browse path (NodeId of the root for an empty path).</summary>

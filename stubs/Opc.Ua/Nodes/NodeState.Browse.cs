@@ -2,6 +2,7 @@
 // browsing the references of a node.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Opc.Ua
 {
@@ -88,6 +89,10 @@ namespace Opc.Ua
         public void Add(IReference reference)
         {
             if (reference is NodeStateReference held && held.Target != null && !IsRequired(held.Target)) return;
+
+            // A reference reported twice (held and implied) is kept once.
+            if (m_references.Any(r => r.IsInverse == reference.IsInverse && r.ReferenceTypeId == reference.ReferenceTypeId && SameTarget(r, reference))) return;
+
             m_references.Add(reference);
         }
 
@@ -99,6 +104,19 @@ namespace Opc.Ua
         public void Add(NodeId referenceTypeId, bool isInverse, ExpandedNodeId targetId)
         {
             Add(new NodeStateReference(referenceTypeId, isInverse, targetId));
+        }
+
+        private static bool SameTarget(IReference a, IReference b)
+        {
+            var x = (a as NodeStateReference)?.Target;
+            var y = (b as NodeStateReference)?.Target;
+
+            if (x != null && y != null)
+            {
+                return ReferenceEquals(x, y);
+            }
+
+            return a.TargetId != null && a.TargetId == b.TargetId;
         }
 
         /// <summary>Takes the next reference, or null when all were taken.</summary>

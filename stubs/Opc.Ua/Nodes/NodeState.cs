@@ -102,6 +102,11 @@ namespace Opc.Ua
         ExpandedNodeId INode.NodeId => m_nodeId;
         ExpandedNodeId INode.TypeDefinitionId => (this as BaseInstanceState)?.TypeDefinitionId;
 
+        /// <summary>The order in which the node was made among all nodes.</summary>
+        public long SequenceId { get; } = System.Threading.Interlocked.Increment(ref s_sequence);
+
+        private static long s_sequence;
+
         /// <summary>Any object the owner of the node attaches to it.</summary>
         public object Handle { get; set; }
 
@@ -183,6 +188,7 @@ namespace Opc.Ua
 
             Initialized = true;
             ChangeMasks |= NodeStateChangeMasks.NonValue | NodeStateChangeMasks.Children;
+            OnAfterCreate(context, this);
         }
 
         /// <summary>Sets up the node as a copy of the source (its attributes and children).</summary>
@@ -200,6 +206,12 @@ namespace Opc.Ua
 
             Initialized = true;
             ChangeMasks |= NodeStateChangeMasks.NonValue | NodeStateChangeMasks.Children;
+            OnAfterCreate(context, this);
+        }
+
+        /// <summary>Called when Create is done, however the node was made.</summary>
+        protected virtual void OnAfterCreate(ISystemContext context, NodeState node)
+        {
         }
 
         /// <summary>Gives default values and the mandatory children. Subtypes add theirs.</summary>
@@ -211,10 +223,11 @@ namespace Opc.Ua
         /// <summary>Copies the attributes of the source. Subtypes copy theirs.</summary>
         protected virtual void Initialize(ISystemContext context, NodeState source)
         {
-            SymbolicName = source.SymbolicName;
-            m_nodeId = source.m_nodeId;
-            m_browseName = source.m_browseName;
-            m_displayName = source.m_displayName;
+            // The node keeps its own identity; the source gives what the node has none of.
+            SymbolicName = SymbolicName ?? source.SymbolicName;
+            m_nodeId = m_nodeId ?? source.m_nodeId;
+            m_browseName = m_browseName ?? source.m_browseName;
+            m_displayName = m_displayName ?? source.m_displayName;
             m_description = source.m_description;
             m_writeMask = source.m_writeMask;
             m_userWriteMask = source.m_userWriteMask;
@@ -230,9 +243,15 @@ namespace Opc.Ua
 
         /// <summary>
         /// Initializes the node from an encoded initialization string of the model compiler. The
-        /// stand-in keeps the node as its constructor and Initialize made it.
+        /// stand-in decodes none: the node gets its default attributes only.
         /// </summary>
         public void Initialize(ISystemContext context, string initializationString)
+        {
+            ApplyDefaults(context);
+        }
+
+        /// <summary>Gives the attributes a node has by default (for instances: type definition and reference type).</summary>
+        internal virtual void ApplyDefaults(ISystemContext context)
         {
         }
 
@@ -308,8 +327,8 @@ namespace Opc.Ua
             }
         }
 
-        /// <summary>Every child of the node. A child may come more than once from overrides.</summary>
-        protected virtual IEnumerable<NodeState> GetChildren()
+        /// <summary>Every child of the node: those held in its properties, then those added.</summary>
+        protected internal virtual IEnumerable<NodeState> GetChildren()
         {
             foreach (var child in GetStaticChildren())
             {
@@ -384,6 +403,15 @@ namespace Opc.Ua
                 {
                     m_slots[slot.Key] = null;
                 }
+
+                // A child kept in a field is taken out through its property.
+                foreach (var property in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+                {
+                    if (property.CanWrite && property.GetIndexParameters().Length == 0 && typeof(BaseInstanceState).IsAssignableFrom(property.PropertyType) && ReferenceEquals(property.GetValue(this), child))
+                    {
+                        property.SetValue(this, null);
+                    }
+                }
             }
 
             child.ChangeMasks |= NodeStateChangeMasks.Deleted;
@@ -394,6 +422,19 @@ namespace Opc.Ua
         public BaseInstanceState FindChild(ISystemContext context, QualifiedName browseName)
         {
             return FindChild(context, browseName, false, null);
+        }
+
+        /// <summary>Follows the browse path from the given index down the children.</summary>
+        public BaseInstanceState FindChild(ISystemContext context, IList<QualifiedName> browsePath, int index)
+        {
+            if (browsePath == null || index < 0 || index >= browsePath.Count)
+            {
+                return null;
+            }
+
+            var child = FindChild(context, browsePath[index]);
+
+            return child == null || index == browsePath.Count - 1 ? child : child.FindChild(context, browsePath, index + 1);
         }
 
         /// <summary>Finds a child by browse name, creating it (or putting the replacement in its place) when asked.</summary>
@@ -469,11 +510,28 @@ namespace Opc.Ua
         {
             m_slots.TryGetValue(name, out var old);
 
-            if (ReferenceEquals(old, value))
+            if (!ReferenceEquals(old, value))
             {
-                return;
+                Adopt(value, name);
+                m_slots[name] = value;
             }
+        }
 
+        /// <summary>
+        /// Puts a child in the field of the calling property, for properties whose children the
+        /// class itself lists in GetChildren.
+        /// </summary>
+        protected void SetChild<T>(ref T field, T value, [CallerMemberName] string name = null) where T : BaseInstanceState
+        {
+            if (!ReferenceEquals(field, value))
+            {
+                Adopt(value, name);
+                field = value;
+            }
+        }
+
+        private void Adopt(BaseInstanceState value, string name)
+        {
             if (value != null)
             {
                 if (value.Parent == null) value.Parent = this;
@@ -482,8 +540,19 @@ namespace Opc.Ua
                 if (NodeId.IsNull(value.ReferenceTypeId)) value.ReferenceTypeId = value.DefaultReferenceTypeId();
             }
 
-            m_slots[name] = value;
             ChangeMasks |= NodeStateChangeMasks.Children;
+        }
+
+        /// <summary>The child with the node id, or null.</summary>
+        public BaseInstanceState GetChild(NodeId nodeId)
+        {
+            return NodeId.IsNull(nodeId) ? null : EnumerateChildren().OfType<BaseInstanceState>().FirstOrDefault(c => c.NodeId == nodeId);
+        }
+
+        /// <summary>Whether the node is a child of this one.</summary>
+        public bool HasChild(BaseInstanceState child)
+        {
+            return child != null && EnumerateChildren().Any(c => ReferenceEquals(c, child));
         }
         #endregion
 
@@ -632,18 +701,22 @@ namespace Opc.Ua
             }
         }
 
-        /// <summary>Whether the node or a node it reports to has events monitored.</summary>
-        public bool AreEventsMonitored
-        {
-            get
-            {
-                if (m_areEventsMonitored > 0)
-                {
-                    return true;
-                }
+        /// <summary>Whether events are monitored on the node or on a node its events reach (parent or notifier).</summary>
+        public bool AreEventsMonitored => IsMonitored(new HashSet<NodeState>(ReferenceComparer.Instance));
 
-                return m_notifiers.Any(n => n.IsInverse && n.Node.m_areEventsMonitored > 0);
+        private bool IsMonitored(HashSet<NodeState> visited)
+        {
+            if (!visited.Add(this))
+            {
+                return false;
             }
+
+            if (m_areEventsMonitored > 0 || m_notifiers.Any(n => n.IsInverse && n.Node.IsMonitored(visited)))
+            {
+                return true;
+            }
+
+            return this is BaseInstanceState instance && instance.Parent != null && instance.Parent.IsMonitored(visited);
         }
 
         /// <summary>Counts a monitoring of the events of the node up or down.</summary>
@@ -958,15 +1031,5 @@ namespace Opc.Ua
         private readonly List<IReference> m_references = new List<IReference>();
         private readonly List<Notifier> m_notifiers = new List<Notifier>();
         #endregion
-    }
-
-    /// <summary>Gives the public child enumeration of a node.</summary>
-    public static partial class NodeStateChildExtensions
-    {
-        /// <summary>Each child of the node once.</summary>
-        public static IEnumerable<NodeState> GetChildren(this NodeState node)
-        {
-            return node?.EnumerateChildren() ?? Enumerable.Empty<NodeState>();
-        }
     }
 }

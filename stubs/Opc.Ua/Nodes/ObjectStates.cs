@@ -24,6 +24,21 @@ namespace Opc.Ua
         public GetPositionMethodState GetPosition { get => GetChild<GetPositionMethodState>(); set => SetChild(value); }
         public SetPositionMethodState SetPosition { get => GetChild<SetPositionMethodState>(); set => SetChild(value); }
         protected override NodeId GetDefaultTypeDefinitionId(NamespaceTable namespaceUris) => ObjectTypeIds.FileType;
+
+        protected override void Initialize(ISystemContext context)
+        {
+            if (Size == null) Size = new PropertyState<ulong>(this);
+            if (Writable == null) Writable = new PropertyState<bool>(this);
+            if (UserWritable == null) UserWritable = new PropertyState<bool>(this);
+            if (OpenCount == null) OpenCount = new PropertyState<ushort>(this);
+            if (Open == null) Open = new OpenMethodState(this);
+            if (Close == null) Close = new CloseMethodState(this);
+            if (Read == null) Read = new ReadMethodState(this);
+            if (Write == null) Write = new WriteMethodState(this);
+            if (GetPosition == null) GetPosition = new GetPositionMethodState(this);
+            if (SetPosition == null) SetPosition = new SetPositionMethodState(this);
+            base.Initialize(context);
+        }
     }
 
     public partial class OpenMethodState : MethodState { public OpenMethodState(NodeState parent) : base(parent) { } }
@@ -159,44 +174,67 @@ namespace Opc.Ua
     public partial class BrokerGroupState
     {
         public BrokerGroupState(NodeState parent) : base(parent) { }
-        public PropertyState<string> QueueName { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
-        public PropertyState<string> ResourceUri { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
-        public PropertyState<string> AuthenticationProfileUri { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
+        public PropertyState<string> QueueName { get => m_queueName; set => SetChild(ref m_queueName, value); }
+        public PropertyState<string> ResourceUri { get => m_resourceUri; set => SetChild(ref m_resourceUri, value); }
+        public PropertyState<string> AuthenticationProfileUri { get => m_authenticationProfileUri; set => SetChild(ref m_authenticationProfileUri, value); }
+
+        private PropertyState<string> m_queueName;
+        private PropertyState<string> m_resourceUri;
+        private PropertyState<string> m_authenticationProfileUri;
     }
 
     public partial class BrokerConnectionState
     {
         public BrokerConnectionState(NodeState parent) : base(parent) { }
-        public PropertyState<string> ResourceUri { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
+        public PropertyState<string> ResourceUri { get => m_resourceUri; set => SetChild(ref m_resourceUri, value); }
+
+        private PropertyState<string> m_resourceUri;
     }
 
     public partial class BrokerReaderTransportState
     {
         public BrokerReaderTransportState(NodeState parent) : base(parent) { }
-        public PropertyState<string> QueueName { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
-        public PropertyState<string> ResourceUri { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
-        public PropertyState<string> AuthenticationProfileUri { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
+        public PropertyState<string> QueueName { get => m_queueName; set => SetChild(ref m_queueName, value); }
+        public PropertyState<string> ResourceUri { get => m_resourceUri; set => SetChild(ref m_resourceUri, value); }
+        public PropertyState<string> AuthenticationProfileUri { get => m_authenticationProfileUri; set => SetChild(ref m_authenticationProfileUri, value); }
+
+        private PropertyState<string> m_queueName;
+        private PropertyState<string> m_resourceUri;
+        private PropertyState<string> m_authenticationProfileUri;
     }
 
     public partial class BrokerWriterTransportState
     {
         public BrokerWriterTransportState(NodeState parent) : base(parent) { }
-        public PropertyState<string> QueueName { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
-        public PropertyState<string> ResourceUri { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
-        public PropertyState<string> AuthenticationProfileUri { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
-        public PropertyState<BrokerTransportQualityOfService> RequestedDeliveryGuarantee { get => GetChild<PropertyState<BrokerTransportQualityOfService>>(); set => SetChild(value); }
-        public PropertyState<string> MetaDataQueueName { get => GetChild<PropertyState<string>>(); set => SetChild(value); }
+        public PropertyState<string> QueueName { get => m_queueName; set => SetChild(ref m_queueName, value); }
+        public PropertyState<string> ResourceUri { get => m_resourceUri; set => SetChild(ref m_resourceUri, value); }
+        public PropertyState<string> AuthenticationProfileUri { get => m_authenticationProfileUri; set => SetChild(ref m_authenticationProfileUri, value); }
+        public PropertyState<BrokerTransportQualityOfService> RequestedDeliveryGuarantee { get => m_requestedDeliveryGuarantee; set => SetChild(ref m_requestedDeliveryGuarantee, value); }
+        public PropertyState<string> MetaDataQueueName { get => m_metaDataQueueName; set => SetChild(ref m_metaDataQueueName, value); }
+
+        private PropertyState<string> m_queueName;
+        private PropertyState<string> m_resourceUri;
+        private PropertyState<string> m_authenticationProfileUri;
+        private PropertyState<BrokerTransportQualityOfService> m_requestedDeliveryGuarantee;
+        private PropertyState<string> m_metaDataQueueName;
     }
 
     public partial class BuildInfoVariableState
     {
         public BuildInfoVariableState(NodeState parent) : base(parent) { }
-        public BaseDataVariableState<string> ProductUri { get => GetChild<BaseDataVariableState<string>>(); set => SetChild(value); }
-        public BaseDataVariableState<string> ManufacturerName { get => GetChild<BaseDataVariableState<string>>(); set => SetChild(value); }
-        public BaseDataVariableState<string> ProductName { get => GetChild<BaseDataVariableState<string>>(); set => SetChild(value); }
-        public BaseDataVariableState<string> SoftwareVersion { get => GetChild<BaseDataVariableState<string>>(); set => SetChild(value); }
-        public BaseDataVariableState<string> BuildNumber { get => GetChild<BaseDataVariableState<string>>(); set => SetChild(value); }
-        public BaseDataVariableState<DateTime> BuildDate { get => GetChild<BaseDataVariableState<DateTime>>(); set => SetChild(value); }
+        public BaseDataVariableState<string> ProductUri { get => m_productUri; set => SetChild(ref m_productUri, value); }
+        public BaseDataVariableState<string> ManufacturerName { get => m_manufacturerName; set => SetChild(ref m_manufacturerName, value); }
+        public BaseDataVariableState<string> ProductName { get => m_productName; set => SetChild(ref m_productName, value); }
+        public BaseDataVariableState<string> SoftwareVersion { get => m_softwareVersion; set => SetChild(ref m_softwareVersion, value); }
+        public BaseDataVariableState<string> BuildNumber { get => m_buildNumber; set => SetChild(ref m_buildNumber, value); }
+        public BaseDataVariableState<DateTime> BuildDate { get => m_buildDate; set => SetChild(ref m_buildDate, value); }
+
+        private BaseDataVariableState<string> m_productUri;
+        private BaseDataVariableState<string> m_manufacturerName;
+        private BaseDataVariableState<string> m_productName;
+        private BaseDataVariableState<string> m_softwareVersion;
+        private BaseDataVariableState<string> m_buildNumber;
+        private BaseDataVariableState<DateTime> m_buildDate;
     }
 
     /// <summary>Makes the data set content mask of a UADP writer.</summary>
@@ -220,11 +258,37 @@ namespace Opc.Ua
         }
 
         /// <summary>
-        /// Loads the nodes encoded in an embedded resource of the assembly. The stand-in embeds no
-        /// encoded node sets, so no node is added.
+        /// Loads the nodes of an embedded encoded node set. The stand-in embeds none, so it loads
+        /// the standard types of namespace 0 instead: one type node for each id of the id tables,
+        /// named after it, with the super type the standard type table knows.
         /// </summary>
         public void LoadFromBinaryResource(ISystemContext context, string resourcePath, Assembly assembly, bool updateTables)
         {
+            var tables = new[]
+            {
+                (typeof(ObjectTypeIds), NodeClass.ObjectType), (typeof(VariableTypeIds), NodeClass.VariableType),
+                (typeof(DataTypeIds), NodeClass.DataType), (typeof(ReferenceTypeIds), NodeClass.ReferenceType)
+            };
+
+            foreach (var (table, nodeClass) in tables)
+            {
+                foreach (var field in table.GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.FieldType == typeof(NodeId)))
+                {
+                    var nodeId = (NodeId)field.GetValue(null);
+                    var node = (BaseTypeState)context?.NodeStateFactory?.CreateInstance(context, null, nodeClass, null, null, null)
+                        ?? (nodeClass == NodeClass.ObjectType ? new BaseObjectTypeState()
+                            : nodeClass == NodeClass.VariableType ? new BaseVariableTypeState()
+                            : nodeClass == NodeClass.DataType ? (BaseTypeState)new DataTypeState() : new ReferenceTypeState());
+
+                    node.NodeId = nodeId;
+                    node.BrowseName = new QualifiedName(field.Name);
+                    node.DisplayName = new LocalizedText(field.Name);
+                    node.SymbolicName = field.Name;
+                    node.SuperTypeId = TypeTable.Standard.FindSuperType(nodeId);
+                    node.Initialized = true;
+                    Add(node);
+                }
+            }
         }
     }
     #endregion

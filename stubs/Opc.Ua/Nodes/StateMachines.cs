@@ -2,6 +2,7 @@
 // state variables, transition variables and state machines.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Opc.Ua
 {
@@ -179,6 +180,16 @@ namespace Opc.Ua
             public uint Number { get; }
         }
 
+        /// <summary>The states of the machine (none for a machine whose states are not known in advance).</summary>
+        protected virtual ElementInfo[] StateTable => new ElementInfo[0];
+
+        /// <summary>Moves the machine to the state with the id given (a node id of the standard namespace).</summary>
+        public void SetState(ISystemContext context, uint newState)
+        {
+            var state = StateTable.FirstOrDefault(s => s.Id == newState);
+            SetState(context, new NodeId(newState), new QualifiedName(state?.Name ?? newState.ToString()), state?.Number ?? newState, null, null);
+        }
+
         /// <summary>Moves the machine to a state (and names the transition, when given).</summary>
         public void SetState(ISystemContext context, NodeId stateId, QualifiedName stateName, uint stateNumber, NodeId transitionId, QualifiedName transitionName)
         {
@@ -212,6 +223,12 @@ namespace Opc.Ua
         }
 
         protected override NodeId GetDefaultTypeDefinitionId(NamespaceTable namespaceUris) => ObjectTypeIds.ExclusiveLimitStateMachineType;
+
+        protected override ElementInfo[] StateTable => new[]
+        {
+            new ElementInfo(9329, "HighHigh", 9329), new ElementInfo(9331, "High", 9331),
+            new ElementInfo(9333, "Low", 9333), new ElementInfo(9335, "LowLow", 9335)
+        };
     }
 
     /// <summary>The shelving state machine of an alarm.</summary>
@@ -227,6 +244,11 @@ namespace Opc.Ua
         public MethodState OneShotShelve { get => GetChild<MethodState>(); set => SetChild(value); }
 
         protected override NodeId GetDefaultTypeDefinitionId(NamespaceTable namespaceUris) => ObjectTypeIds.ShelvedStateMachineType;
+
+        protected override ElementInfo[] StateTable => new[]
+        {
+            new ElementInfo(2930, "Unshelved", 2930), new ElementInfo(2932, "TimedShelved", 2932), new ElementInfo(2933, "OneShotShelved", 2933)
+        };
 
         protected override void Initialize(ISystemContext context)
         {

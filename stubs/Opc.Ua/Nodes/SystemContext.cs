@@ -19,8 +19,9 @@ namespace Opc.Ua
         NamespaceTable NamespaceUris { get; }
         StringTable ServerUris { get; }
         ITypeTable TypeTable { get; }
-        IEncodeableFactory EncodeableFactory { get; }
+        EncodeableFactory EncodeableFactory { get; }
         INodeIdFactory NodeIdFactory { get; }
+        NodeStateFactory NodeStateFactory { get; }
     }
 
     /// <summary>A context that can be filled in.</summary>
@@ -39,8 +40,48 @@ namespace Opc.Ua
         public StringTable ServerUris { get; set; }
         public ITypeTable TypeTable { get; set; }
         public IEncodeableFactory EncodeableFactory { get; set; }
+        EncodeableFactory ISystemContext.EncodeableFactory => EncodeableFactory as EncodeableFactory;
         public INodeIdFactory NodeIdFactory { get; set; }
+        public NodeStateFactory NodeStateFactory { get; set; } = new NodeStateFactory();
 
+    }
+
+    /// <summary>Makes the node state for a node of a class and type (the registered class of the type, else a plain one).</summary>
+    public partial class NodeStateFactory
+    {
+        /// <summary>Makes the given class stand for instances of the type.</summary>
+        public void RegisterType(NodeId typeDefinitionId, Type type)
+        {
+            if (!NodeId.IsNull(typeDefinitionId) && type != null) m_types[typeDefinitionId] = type;
+        }
+
+        public virtual NodeState CreateInstance(ISystemContext context, NodeState parent, NodeClass nodeClass, QualifiedName browseName, NodeId referenceTypeId, NodeId typeDefinitionId)
+        {
+            if (!NodeId.IsNull(typeDefinitionId) && m_types.TryGetValue(typeDefinitionId, out var type))
+            {
+                var registered = NodeState.CreateInstanceOf(type, parent);
+                if (registered != null) return registered;
+            }
+
+            switch (nodeClass)
+            {
+                case NodeClass.Object:
+                    return typeDefinitionId == ObjectTypeIds.FolderType ? new FolderState(parent) : new BaseObjectState(parent);
+                case NodeClass.Variable:
+                    return typeDefinitionId == VariableTypeIds.PropertyType || referenceTypeId == ReferenceTypeIds.HasProperty
+                        ? new PropertyState(parent)
+                        : (NodeState)new BaseDataVariableState(parent);
+                case NodeClass.Method: return new MethodState(parent);
+                case NodeClass.ObjectType: return new BaseObjectTypeState();
+                case NodeClass.VariableType: return new BaseVariableTypeState();
+                case NodeClass.DataType: return new DataTypeState();
+                case NodeClass.ReferenceType: return new ReferenceTypeState();
+            }
+
+            return null;
+        }
+
+        private readonly Dictionary<NodeId, Type> m_types = new Dictionary<NodeId, Type>();
     }
 
     /// <summary>Makes node ids for new nodes.</summary>
@@ -158,21 +199,40 @@ namespace Opc.Ua
         {
             m_namespaceUris = namespaceUris;
 
-            // The standard reference type tree (part 5 of the specification).
-            uint[,] tree =
+            // The standard type trees of namespace 0 (parts 3, 5, 8 and 9 of the specification), as
+            // pairs of a type and its super type: reference types, data types, object types
+            // (events, conditions, state machines) and variable types.
+            uint[] tree =
             {
-                { 32, 31 }, { 33, 31 }, { 34, 33 }, { 35, 33 }, { 36, 33 }, { 44, 34 }, { 45, 34 },
-                { 46, 44 }, { 47, 44 }, { 48, 36 }, { 56, 47 }, { 37, 32 }, { 38, 32 }, { 39, 32 },
-                { 40, 32 }, { 41, 32 }, { 51, 32 }, { 52, 32 }, { 53, 32 }, { 54, 32 }, { 117, 47 }, { 129, 32 }
+                32, 31, 33, 31, 34, 33, 35, 33, 36, 33, 44, 34, 45, 34, 46, 44, 47, 44, 48, 36, 56, 47,
+                37, 32, 38, 32, 39, 32, 40, 32, 41, 32, 51, 32, 52, 32, 53, 32, 54, 32, 117, 47, 129, 32,
+                1, 24, 26, 24, 27, 26, 28, 26, 10, 26, 11, 26, 2, 27, 4, 27, 6, 27, 8, 27, 3, 28, 5, 28,
+                7, 28, 9, 28, 12, 24, 13, 24, 14, 24, 15, 24, 16, 24, 17, 24, 18, 24, 19, 24, 20, 24,
+                21, 24, 22, 24, 23, 24, 25, 24, 29, 24, 30, 15, 290, 11, 294, 13, 295, 12,
+                61, 58, 2041, 58, 2052, 2041, 2058, 2052, 2069, 2058, 2071, 2069, 2748, 2071, 2099, 2052,
+                2100, 2099, 2127, 2052, 2315, 2127, 2782, 2041, 2830, 2782, 2881, 2782, 2915, 2881,
+                2955, 2915, 9341, 2955, 9482, 9341, 9764, 9341, 9623, 9341, 9906, 2955, 10060, 9906,
+                10368, 9906, 10214, 9906, 10523, 2915, 10637, 10523, 10751, 10637, 11753, 10637,
+                2299, 58, 2771, 2299, 2929, 2771, 9318, 2771, 2132, 2041, 2133, 2132, 2738, 2041,
+                2130, 2041, 11436, 2041, 11163, 58,
+                63, 62, 68, 62, 2365, 63, 15318, 2365, 2368, 15318, 2372, 2365, 2373, 2372, 2376, 2372,
+                11238, 2372, 2755, 63, 2762, 63, 2760, 2755, 2767, 2762, 8995, 2755, 9002, 63,
+                17497, 15318, 17570, 2368
             };
 
-            Add(new NodeId(31u), null);
-
-            for (int i = 0; i < tree.GetLength(0); i++)
+            foreach (var root in new uint[] { 31, 24, 58, 62 })
             {
-                AddSubtype(new NodeId(tree[i, 0]), new NodeId(tree[i, 1]));
+                Add(new NodeId(root), null);
+            }
+
+            for (int i = 0; i < tree.Length; i += 2)
+            {
+                AddSubtype(new NodeId(tree[i]), new NodeId(tree[i + 1]));
             }
         }
+
+        /// <summary>A table of the standard types alone.</summary>
+        internal static TypeTable Standard { get; } = new TypeTable(new NamespaceTable());
 
         public NamespaceTable NamespaceUris => m_namespaceUris;
 

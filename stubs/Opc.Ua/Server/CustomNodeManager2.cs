@@ -49,13 +49,13 @@ namespace Opc.Ua.Server
         }
 
         /// <summary>The nodes of the manager by node id.</summary>
-        protected NodeIdDictionary<NodeState> PredefinedNodes
+        protected internal NodeIdDictionary<NodeState> PredefinedNodes
         {
             get { return predefinedNodes; }
         }
 
         /// <summary>The notifiers the manager linked to the Server object.</summary>
-        protected List<NodeState> RootNotifiers
+        protected internal List<NodeState> RootNotifiers
         {
             get { return rootNotifiers; }
         }
@@ -259,6 +259,11 @@ namespace Opc.Ua.Server
             }
         }
 
+        internal void CollectReverseReferences(IDictionary<NodeId, IList<IReference>> externalReferences)
+        {
+            AddReverseReferences(externalReferences);
+        }
+
         /// <summary>Adds the references whose source node belongs to this manager (and takes them out of the table).</summary>
         public virtual void AddReferences(IDictionary<NodeId, IList<IReference>> references)
         {
@@ -314,8 +319,8 @@ namespace Opc.Ua.Server
             }
         }
 
-        /// <summary>Deletes the node, removes it from its parent and the reverse references from the targets.</summary>
-        protected virtual bool DeleteNode(ServerSystemContext context, NodeId nodeId)
+        /// <summary>Deletes the node and removes it from its parent; with deleteReferences also the reverse references from the targets.</summary>
+        protected internal virtual bool DeleteNode(ServerSystemContext context, NodeId nodeId, bool deleteReferences = true)
         {
             var node = Find(nodeId);
             if (node == null) {
@@ -330,6 +335,9 @@ namespace Opc.Ua.Server
             }
 
             foreach (var reference in referencesToRemove) {
+                if (!deleteReferences) {
+                    break;
+                }
                 var target = Find(reference.TargetId);
                 if (target == null && Server.NodeManager != null) {
                     INodeManager manager;
@@ -808,70 +816,75 @@ namespace Opc.Ua.Server
             var createdItems = new List<IMonitoredItem>();
 
             for (var i = 0; i < itemsToCreate.Count; i++) {
-                var request = itemsToCreate[i];
-                var itemToMonitor = request.ItemToMonitor;
-                NodeHandle handle;
-                lock (lockObject) {
-                    handle = GetManagerHandle(systemContext, itemToMonitor.NodeId, null);
-                }
-                if (handle == null || handle.Node == null) {
-                    errors[i] = StatusCodes.BadNodeIdUnknown;
-                    continue;
-                }
-
-                var parameters = request.RequestedParameters ?? new MonitoringParameters();
-                var filter = parameters.Filter?.Body as MonitoringFilter;
-                var isEvent = itemToMonitor.AttributeId == Attributes.EventNotifier;
-
-                if (isEvent) {
-                    if (handle.Node.NodeClass != NodeClass.Object && handle.Node.NodeClass != NodeClass.View) {
-                        errors[i] = StatusCodes.BadAttributeIdInvalid;
-                        continue;
-                    }
-                    if (filter != null && !(filter is EventFilter)) {
-                        errors[i] = StatusCodes.BadFilterNotAllowed;
-                        continue;
-                    }
-                }
-                else {
-                    if (filter != null && !(filter is DataChangeFilter)) {
-                        errors[i] = StatusCodes.BadFilterNotAllowed;
-                        continue;
-                    }
-                    var probe = new DataValue();
-                    ServiceResult probeResult;
+                try {
+                    var request = itemsToCreate[i];
+                    var itemToMonitor = request.ItemToMonitor;
+                    NodeHandle handle;
                     lock (lockObject) {
-                        probeResult = handle.Node.ReadAttribute(systemContext, itemToMonitor.AttributeId, NumericRange.Parse(itemToMonitor.IndexRange), itemToMonitor.DataEncoding, probe);
+                        handle = GetManagerHandle(systemContext, itemToMonitor.NodeId, null);
                     }
-                    if (probeResult != null && (probeResult.StatusCode == StatusCodes.BadAttributeIdInvalid || probeResult.StatusCode == StatusCodes.BadNodeIdUnknown)) {
-                        errors[i] = probeResult;
+                    if (handle == null || handle.Node == null) {
+                        errors[i] = StatusCodes.BadNodeIdUnknown;
                         continue;
                     }
-                }
 
-                var samplingInterval = parameters.SamplingInterval < 0 ? publishingInterval : parameters.SamplingInterval;
-                var item = new MonitoredItem(Server, this, handle, subscriptionId, Subscription.NextMonitoredItemId(), context.Session, itemToMonitor, context.DiagnosticsMask, timestampsToReturn, request.MonitoringMode, parameters.ClientHandle, filter, filter, null, samplingInterval, parameters.QueueSize, parameters.DiscardOldest, 0);
+                    var parameters = request.RequestedParameters ?? new MonitoringParameters();
+                    var filter = parameters.Filter?.Body as MonitoringFilter;
+                    var isEvent = itemToMonitor.AttributeId == Attributes.EventNotifier;
 
-                lock (lockObject) {
-                    List<MonitoredItem> items;
-                    if (!monitoredNodes.TryGetValue(handle.Node, out items)) {
-                        monitoredNodes[handle.Node] = items = new List<MonitoredItem>();
-                        handle.Node.OnReportEvent += OnReportEvent;
+                    if (isEvent) {
+                        if (handle.Node.NodeClass != NodeClass.Object && handle.Node.NodeClass != NodeClass.View) {
+                            errors[i] = StatusCodes.BadAttributeIdInvalid;
+                            continue;
+                        }
+                        if (filter != null && !(filter is EventFilter)) {
+                            errors[i] = StatusCodes.BadFilterNotAllowed;
+                            continue;
+                        }
                     }
-                    items.Add(item);
-                }
-                if (isEvent) {
-                    handle.Node.SetAreEventsMonitored(systemContext, true, true);
-                }
+                    else {
+                        if (filter != null && !(filter is DataChangeFilter)) {
+                            errors[i] = StatusCodes.BadFilterNotAllowed;
+                            continue;
+                        }
+                        var probe = new DataValue();
+                        ServiceResult probeResult;
+                        lock (lockObject) {
+                            probeResult = handle.Node.ReadAttribute(systemContext, itemToMonitor.AttributeId, NumericRange.Parse(itemToMonitor.IndexRange), itemToMonitor.DataEncoding, probe);
+                        }
+                        if (probeResult != null && (probeResult.StatusCode == StatusCodes.BadAttributeIdInvalid || probeResult.StatusCode == StatusCodes.BadNodeIdUnknown)) {
+                            errors[i] = probeResult;
+                            continue;
+                        }
+                    }
 
-                monitoredItems[i] = item;
-                errors[i] = ServiceResult.Good;
-                createdHandles.Add(handle);
-                createdItems.Add(item);
+                    var samplingInterval = parameters.SamplingInterval < 0 ? publishingInterval : parameters.SamplingInterval;
+                    var item = new MonitoredItem(Server, this, handle, subscriptionId, Subscription.NextMonitoredItemId(), context.Session, itemToMonitor, context.DiagnosticsMask, timestampsToReturn, request.MonitoringMode, parameters.ClientHandle, filter, filter, null, samplingInterval, parameters.QueueSize, parameters.DiscardOldest, 0);
 
-                OnMonitoredItemCreated(systemContext, handle, item);
-                if (!isEvent) {
-                    ReadInitialValue(systemContext, handle, item);
+                    lock (lockObject) {
+                        List<MonitoredItem> items;
+                        if (!monitoredNodes.TryGetValue(handle.Node, out items)) {
+                            monitoredNodes[handle.Node] = items = new List<MonitoredItem>();
+                            handle.Node.OnReportEvent += OnReportEvent;
+                        }
+                        items.Add(item);
+                    }
+                    if (isEvent) {
+                        handle.Node.SetAreEventsMonitored(systemContext, true, true);
+                    }
+
+                    monitoredItems[i] = item;
+                    errors[i] = ServiceResult.Good;
+                    createdHandles.Add(handle);
+                    createdItems.Add(item);
+
+                    OnMonitoredItemCreated(systemContext, handle, item);
+                    if (!isEvent) {
+                        ReadInitialValue(systemContext, handle, item);
+                    }
+                }
+                catch (ServiceResultException e) {
+                    errors[i] = e.Result;
                 }
             }
 

@@ -78,7 +78,7 @@ namespace Opc.Ua.Server
             Filter = filterToUse;
             Range = range;
             SamplingInterval = samplingInterval < minimumSamplingInterval ? minimumSamplingInterval : samplingInterval;
-            QueueSize = queueSize == 0 ? 1 : queueSize;
+            QueueSize = queueSize != 0 ? queueSize : itemToMonitor.AttributeId == Attributes.EventNotifier ? 1000u : 1u;
             DiscardOldest = discardOldest;
         }
 
@@ -141,7 +141,7 @@ namespace Opc.Ua.Server
                 Filter = filterToUse;
                 Range = range;
                 SamplingInterval = samplingInterval;
-                QueueSize = queueSize == 0 ? 1 : queueSize;
+                QueueSize = queueSize != 0 ? queueSize : IsEventItem ? 1000u : 1u;
                 DiscardOldest = discardOldest;
             }
             return ServiceResult.Good;

@@ -56,7 +56,7 @@ namespace Opc.Ua.Server
     }
 
     /// <summary>A reference between two nodes of the server.</summary>
-    public partial struct LocalReference
+    public partial class LocalReference
     {
         public LocalReference(NodeId sourceId, NodeId referenceTypeId, bool isInverse, NodeId targetId)
         {
@@ -167,6 +167,10 @@ namespace Opc.Ua.Server
             var externalReferences = new Dictionary<NodeId, IList<IReference>>();
             foreach (var manager in nodeManagers.ToArray()) {
                 manager.CreateAddressSpace(externalReferences);
+            }
+            // the reverse of each reference into another manager (e.g. a folder organized by Objects).
+            foreach (var manager in nodeManagers.OfType<CustomNodeManager2>()) {
+                manager.CollectReverseReferences(externalReferences);
             }
             AddReferences(externalReferences);
         }

@@ -75,7 +75,7 @@ namespace Opc.Ua
 
             endpointUrls.Clear();
             endpoints.Clear();
-            var baseAddresses = configuration.ServerConfiguration?.BaseAddresses;
+            var baseAddresses = configuration.ServerConfiguration?.BaseAddresses ?? configuration.DiscoveryServerConfiguration?.BaseAddresses;
             if (baseAddresses != null) {
                 foreach (var address in baseAddresses) {
                     endpointUrls.Add(address);
@@ -88,7 +88,7 @@ namespace Opc.Ua
                             ApplicationType = configuration.ApplicationType
                         }
                     };
-                    var policies = configuration.ServerConfiguration.UserTokenPolicies;
+                    var policies = configuration.ServerConfiguration?.UserTokenPolicies;
                     if (policies != null) {
                         endpoint.UserIdentityTokens.AddRange(policies);
                     }

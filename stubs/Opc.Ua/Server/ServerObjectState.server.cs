@@ -30,7 +30,7 @@ namespace Opc.Ua
         public BaseDataVariableState<DateTime> StartTime { get => GetChild<BaseDataVariableState<DateTime>>(); set => SetChild(value); }
         public BaseDataVariableState<DateTime> CurrentTime { get => GetChild<BaseDataVariableState<DateTime>>(); set => SetChild(value); }
         public BaseDataVariableState<ServerState> State { get => GetChild<BaseDataVariableState<ServerState>>(); set => SetChild(value); }
-        public BaseDataVariableState BuildInfo { get => GetChild<BaseDataVariableState>(); set => SetChild(value); }
+        public BuildInfoVariableState BuildInfo { get => GetChild<BuildInfoVariableState>(); set => SetChild(value); }
 
         protected override NodeId GetDefaultTypeDefinitionId(NamespaceTable namespaceUris) => VariableTypeIds.ServerStatusType;
     }

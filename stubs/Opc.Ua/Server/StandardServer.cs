@@ -72,7 +72,7 @@ namespace Opc.Ua.Server
                 var masterNodeManager = CreateMasterNodeManager(serverInternal, configuration);
                 serverInternal.SetNodeManager(masterNodeManager);
                 masterNodeManager.Startup();
-                serverInternal.ServerObject = (masterNodeManager.CoreNodeManager as StandardNodeManager)?.ServerObject;
+                serverInternal.ServerObject = (masterNodeManager.CoreNodeManager as StandardNodeManager)?.ServerObject ?? serverInternal.ServerObject;
 
                 sessionManager = CreateSessionManager(serverInternal, configuration);
                 subscriptionManager = CreateSubscriptionManager(serverInternal, configuration);
@@ -336,7 +336,7 @@ namespace Opc.Ua.Server
         {
             var context = ValidateRequest(requestHeader, RequestType.Cancel);
             try {
-                cancelCount = 0;
+                ServerInternal.RequestManager.CancelRequests(requestHandle, out cancelCount);
                 return CreateResponse(requestHeader, context.StringTable);
             }
             finally {

@@ -134,16 +134,6 @@ namespace Opc.Ua
         public object Clone() => ServicesCodec.Copy(this);
     }
 
-    public partial class ContentFilterElementResultCollection : List<ContentFilterElementResult>, ICloneable
-    {
-        public ContentFilterElementResultCollection() { }
-        public ContentFilterElementResultCollection(int capacity) : base(capacity) { }
-        public ContentFilterElementResultCollection(IEnumerable<ContentFilterElementResult> collection) : base(collection) { }
-        public static implicit operator ContentFilterElementResultCollection(ContentFilterElementResult[] values) => values == null ? new ContentFilterElementResultCollection() : new ContentFilterElementResultCollection(values);
-        public static explicit operator ContentFilterElementResult[](ContentFilterElementResultCollection values) => values?.ToArray();
-        public object Clone() => ServicesCodec.Copy(this);
-    }
-
     public partial class DeleteNodesItemCollection : List<DeleteNodesItem>, ICloneable
     {
         public DeleteNodesItemCollection() { }

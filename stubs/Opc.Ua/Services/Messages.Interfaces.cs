@@ -30,5 +30,5 @@ namespace Opc.Ua
     public partial class DeleteNodesResponse : IServiceResponse { }
     public partial class DeleteReferencesRequest : IServiceRequest { }
     public partial class DeleteReferencesResponse : IServiceResponse { }
-    public partial class ServiceFault : IServiceResponse { }
+    public partial class OpenSecureChannelRequest : IServiceRequest { }
 }

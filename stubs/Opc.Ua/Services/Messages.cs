@@ -17,21 +17,17 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(630u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("RequestHeader", RequestHeader, typeof(RequestHeader));
             encoder.WriteDouble("MaxAge", MaxAge);
             encoder.WriteEnumerated("TimestampsToReturn", TimestampsToReturn);
             encoder.WriteEncodeableArray("NodesToRead", NodesToRead.ToArray(), typeof(ReadValueId));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             RequestHeader = (RequestHeader)decoder.ReadEncodeable("RequestHeader", typeof(RequestHeader));
             MaxAge = decoder.ReadDouble("MaxAge");
             TimestampsToReturn = (TimestampsToReturn)decoder.ReadEnumerated("TimestampsToReturn", typeof(TimestampsToReturn));
             NodesToRead = ServicesCodec.ToList<ReadValueIdCollection, ReadValueId>(decoder.ReadEncodeableArray("NodesToRead", typeof(ReadValueId)));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -65,19 +61,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(633u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("ResponseHeader", ResponseHeader, typeof(ResponseHeader));
             encoder.WriteDataValueArray("Results", Results);
             encoder.WriteDiagnosticInfoArray("DiagnosticInfos", DiagnosticInfos);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ResponseHeader = (ResponseHeader)decoder.ReadEncodeable("ResponseHeader", typeof(ResponseHeader));
             Results = decoder.ReadDataValueArray("Results");
             DiagnosticInfos = decoder.ReadDiagnosticInfoArray("DiagnosticInfos");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -112,23 +104,19 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(663u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("RequestHeader", RequestHeader, typeof(RequestHeader));
             encoder.WriteExtensionObject("HistoryReadDetails", HistoryReadDetails);
             encoder.WriteEnumerated("TimestampsToReturn", TimestampsToReturn);
             encoder.WriteBoolean("ReleaseContinuationPoints", ReleaseContinuationPoints);
             encoder.WriteEncodeableArray("NodesToRead", NodesToRead.ToArray(), typeof(HistoryReadValueId));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             RequestHeader = (RequestHeader)decoder.ReadEncodeable("RequestHeader", typeof(RequestHeader));
             HistoryReadDetails = decoder.ReadExtensionObject("HistoryReadDetails");
             TimestampsToReturn = (TimestampsToReturn)decoder.ReadEnumerated("TimestampsToReturn", typeof(TimestampsToReturn));
             ReleaseContinuationPoints = decoder.ReadBoolean("ReleaseContinuationPoints");
             NodesToRead = ServicesCodec.ToList<HistoryReadValueIdCollection, HistoryReadValueId>(decoder.ReadEncodeableArray("NodesToRead", typeof(HistoryReadValueId)));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -164,19 +152,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(666u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("ResponseHeader", ResponseHeader, typeof(ResponseHeader));
             encoder.WriteEncodeableArray("Results", Results.ToArray(), typeof(HistoryReadResult));
             encoder.WriteDiagnosticInfoArray("DiagnosticInfos", DiagnosticInfos);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ResponseHeader = (ResponseHeader)decoder.ReadEncodeable("ResponseHeader", typeof(ResponseHeader));
             Results = ServicesCodec.ToList<HistoryReadResultCollection, HistoryReadResult>(decoder.ReadEncodeableArray("Results", typeof(HistoryReadResult)));
             DiagnosticInfos = decoder.ReadDiagnosticInfoArray("DiagnosticInfos");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -208,17 +192,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(672u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("RequestHeader", RequestHeader, typeof(RequestHeader));
             encoder.WriteEncodeableArray("NodesToWrite", NodesToWrite.ToArray(), typeof(WriteValue));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             RequestHeader = (RequestHeader)decoder.ReadEncodeable("RequestHeader", typeof(RequestHeader));
             NodesToWrite = ServicesCodec.ToList<WriteValueCollection, WriteValue>(decoder.ReadEncodeableArray("NodesToWrite", typeof(WriteValue)));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -250,19 +230,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(675u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("ResponseHeader", ResponseHeader, typeof(ResponseHeader));
             encoder.WriteStatusCodeArray("Results", Results);
             encoder.WriteDiagnosticInfoArray("DiagnosticInfos", DiagnosticInfos);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ResponseHeader = (ResponseHeader)decoder.ReadEncodeable("ResponseHeader", typeof(ResponseHeader));
             Results = decoder.ReadStatusCodeArray("Results");
             DiagnosticInfos = decoder.ReadDiagnosticInfoArray("DiagnosticInfos");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -294,17 +270,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(699u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("RequestHeader", RequestHeader, typeof(RequestHeader));
             encoder.WriteExtensionObjectArray("HistoryUpdateDetails", HistoryUpdateDetails);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             RequestHeader = (RequestHeader)decoder.ReadEncodeable("RequestHeader", typeof(RequestHeader));
             HistoryUpdateDetails = decoder.ReadExtensionObjectArray("HistoryUpdateDetails");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -336,19 +308,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(702u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("ResponseHeader", ResponseHeader, typeof(ResponseHeader));
             encoder.WriteEncodeableArray("Results", Results.ToArray(), typeof(HistoryUpdateResult));
             encoder.WriteDiagnosticInfoArray("DiagnosticInfos", DiagnosticInfos);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ResponseHeader = (ResponseHeader)decoder.ReadEncodeable("ResponseHeader", typeof(ResponseHeader));
             Results = ServicesCodec.ToList<HistoryUpdateResultCollection, HistoryUpdateResult>(decoder.ReadEncodeableArray("Results", typeof(HistoryUpdateResult)));
             DiagnosticInfos = decoder.ReadDiagnosticInfoArray("DiagnosticInfos");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -380,17 +348,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(711u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("RequestHeader", RequestHeader, typeof(RequestHeader));
             encoder.WriteEncodeableArray("MethodsToCall", MethodsToCall.ToArray(), typeof(CallMethodRequest));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             RequestHeader = (RequestHeader)decoder.ReadEncodeable("RequestHeader", typeof(RequestHeader));
             MethodsToCall = ServicesCodec.ToList<CallMethodRequestCollection, CallMethodRequest>(decoder.ReadEncodeableArray("MethodsToCall", typeof(CallMethodRequest)));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -422,19 +386,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(714u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("ResponseHeader", ResponseHeader, typeof(ResponseHeader));
             encoder.WriteEncodeableArray("Results", Results.ToArray(), typeof(CallMethodResult));
             encoder.WriteDiagnosticInfoArray("DiagnosticInfos", DiagnosticInfos);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ResponseHeader = (ResponseHeader)decoder.ReadEncodeable("ResponseHeader", typeof(ResponseHeader));
             Results = ServicesCodec.ToList<CallMethodResultCollection, CallMethodResult>(decoder.ReadEncodeableArray("Results", typeof(CallMethodResult)));
             DiagnosticInfos = decoder.ReadDiagnosticInfoArray("DiagnosticInfos");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -468,21 +428,17 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(526u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("RequestHeader", RequestHeader, typeof(RequestHeader));
             encoder.WriteEncodeable("View", View, typeof(ViewDescription));
             encoder.WriteUInt32("RequestedMaxReferencesPerNode", RequestedMaxReferencesPerNode);
             encoder.WriteEncodeableArray("NodesToBrowse", NodesToBrowse.ToArray(), typeof(BrowseDescription));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             RequestHeader = (RequestHeader)decoder.ReadEncodeable("RequestHeader", typeof(RequestHeader));
             View = (ViewDescription)decoder.ReadEncodeable("View", typeof(ViewDescription));
             RequestedMaxReferencesPerNode = decoder.ReadUInt32("RequestedMaxReferencesPerNode");
             NodesToBrowse = ServicesCodec.ToList<BrowseDescriptionCollection, BrowseDescription>(decoder.ReadEncodeableArray("NodesToBrowse", typeof(BrowseDescription)));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -517,19 +473,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(529u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("ResponseHeader", ResponseHeader, typeof(ResponseHeader));
             encoder.WriteEncodeableArray("Results", Results.ToArray(), typeof(BrowseResult));
             encoder.WriteDiagnosticInfoArray("DiagnosticInfos", DiagnosticInfos);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ResponseHeader = (ResponseHeader)decoder.ReadEncodeable("ResponseHeader", typeof(ResponseHeader));
             Results = ServicesCodec.ToList<BrowseResultCollection, BrowseResult>(decoder.ReadEncodeableArray("Results", typeof(BrowseResult)));
             DiagnosticInfos = decoder.ReadDiagnosticInfoArray("DiagnosticInfos");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -562,19 +514,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(532u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("RequestHeader", RequestHeader, typeof(RequestHeader));
             encoder.WriteBoolean("ReleaseContinuationPoints", ReleaseContinuationPoints);
             encoder.WriteByteStringArray("ContinuationPoints", ContinuationPoints);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             RequestHeader = (RequestHeader)decoder.ReadEncodeable("RequestHeader", typeof(RequestHeader));
             ReleaseContinuationPoints = decoder.ReadBoolean("ReleaseContinuationPoints");
             ContinuationPoints = decoder.ReadByteStringArray("ContinuationPoints");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -607,19 +555,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(535u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("ResponseHeader", ResponseHeader, typeof(ResponseHeader));
             encoder.WriteEncodeableArray("Results", Results.ToArray(), typeof(BrowseResult));
             encoder.WriteDiagnosticInfoArray("DiagnosticInfos", DiagnosticInfos);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ResponseHeader = (ResponseHeader)decoder.ReadEncodeable("ResponseHeader", typeof(ResponseHeader));
             Results = ServicesCodec.ToList<BrowseResultCollection, BrowseResult>(decoder.ReadEncodeableArray("Results", typeof(BrowseResult)));
             DiagnosticInfos = decoder.ReadDiagnosticInfoArray("DiagnosticInfos");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -651,17 +595,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(553u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("RequestHeader", RequestHeader, typeof(RequestHeader));
             encoder.WriteEncodeableArray("BrowsePaths", BrowsePaths.ToArray(), typeof(BrowsePath));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             RequestHeader = (RequestHeader)decoder.ReadEncodeable("RequestHeader", typeof(RequestHeader));
             BrowsePaths = ServicesCodec.ToList<BrowsePathCollection, BrowsePath>(decoder.ReadEncodeableArray("BrowsePaths", typeof(BrowsePath)));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -693,19 +633,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(556u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("ResponseHeader", ResponseHeader, typeof(ResponseHeader));
             encoder.WriteEncodeableArray("Results", Results.ToArray(), typeof(BrowsePathResult));
             encoder.WriteDiagnosticInfoArray("DiagnosticInfos", DiagnosticInfos);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ResponseHeader = (ResponseHeader)decoder.ReadEncodeable("ResponseHeader", typeof(ResponseHeader));
             Results = ServicesCodec.ToList<BrowsePathResultCollection, BrowsePathResult>(decoder.ReadEncodeableArray("Results", typeof(BrowsePathResult)));
             DiagnosticInfos = decoder.ReadDiagnosticInfoArray("DiagnosticInfos");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -737,17 +673,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(559u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("RequestHeader", RequestHeader, typeof(RequestHeader));
             encoder.WriteNodeIdArray("NodesToRegister", NodesToRegister);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             RequestHeader = (RequestHeader)decoder.ReadEncodeable("RequestHeader", typeof(RequestHeader));
             NodesToRegister = decoder.ReadNodeIdArray("NodesToRegister");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -777,17 +709,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(562u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("ResponseHeader", ResponseHeader, typeof(ResponseHeader));
             encoder.WriteNodeIdArray("RegisteredNodeIds", RegisteredNodeIds);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ResponseHeader = (ResponseHeader)decoder.ReadEncodeable("ResponseHeader", typeof(ResponseHeader));
             RegisteredNodeIds = decoder.ReadNodeIdArray("RegisteredNodeIds");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -817,17 +745,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(565u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("RequestHeader", RequestHeader, typeof(RequestHeader));
             encoder.WriteNodeIdArray("NodesToUnregister", NodesToUnregister);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             RequestHeader = (RequestHeader)decoder.ReadEncodeable("RequestHeader", typeof(RequestHeader));
             NodesToUnregister = decoder.ReadNodeIdArray("NodesToUnregister");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -855,15 +779,11 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(568u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("ResponseHeader", ResponseHeader, typeof(ResponseHeader));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ResponseHeader = (ResponseHeader)decoder.ReadEncodeable("ResponseHeader", typeof(ResponseHeader));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -891,17 +811,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(487u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("RequestHeader", RequestHeader, typeof(RequestHeader));
             encoder.WriteEncodeableArray("NodesToAdd", NodesToAdd.ToArray(), typeof(AddNodesItem));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             RequestHeader = (RequestHeader)decoder.ReadEncodeable("RequestHeader", typeof(RequestHeader));
             NodesToAdd = ServicesCodec.ToList<AddNodesItemCollection, AddNodesItem>(decoder.ReadEncodeableArray("NodesToAdd", typeof(AddNodesItem)));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -933,19 +849,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(490u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("ResponseHeader", ResponseHeader, typeof(ResponseHeader));
             encoder.WriteEncodeableArray("Results", Results.ToArray(), typeof(AddNodesResult));
             encoder.WriteDiagnosticInfoArray("DiagnosticInfos", DiagnosticInfos);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ResponseHeader = (ResponseHeader)decoder.ReadEncodeable("ResponseHeader", typeof(ResponseHeader));
             Results = ServicesCodec.ToList<AddNodesResultCollection, AddNodesResult>(decoder.ReadEncodeableArray("Results", typeof(AddNodesResult)));
             DiagnosticInfos = decoder.ReadDiagnosticInfoArray("DiagnosticInfos");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -977,17 +889,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(493u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("RequestHeader", RequestHeader, typeof(RequestHeader));
             encoder.WriteEncodeableArray("ReferencesToAdd", ReferencesToAdd.ToArray(), typeof(AddReferencesItem));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             RequestHeader = (RequestHeader)decoder.ReadEncodeable("RequestHeader", typeof(RequestHeader));
             ReferencesToAdd = ServicesCodec.ToList<AddReferencesItemCollection, AddReferencesItem>(decoder.ReadEncodeableArray("ReferencesToAdd", typeof(AddReferencesItem)));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -1019,19 +927,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(496u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("ResponseHeader", ResponseHeader, typeof(ResponseHeader));
             encoder.WriteStatusCodeArray("Results", Results);
             encoder.WriteDiagnosticInfoArray("DiagnosticInfos", DiagnosticInfos);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ResponseHeader = (ResponseHeader)decoder.ReadEncodeable("ResponseHeader", typeof(ResponseHeader));
             Results = decoder.ReadStatusCodeArray("Results");
             DiagnosticInfos = decoder.ReadDiagnosticInfoArray("DiagnosticInfos");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -1063,17 +967,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(499u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("RequestHeader", RequestHeader, typeof(RequestHeader));
             encoder.WriteEncodeableArray("NodesToDelete", NodesToDelete.ToArray(), typeof(DeleteNodesItem));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             RequestHeader = (RequestHeader)decoder.ReadEncodeable("RequestHeader", typeof(RequestHeader));
             NodesToDelete = ServicesCodec.ToList<DeleteNodesItemCollection, DeleteNodesItem>(decoder.ReadEncodeableArray("NodesToDelete", typeof(DeleteNodesItem)));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -1105,19 +1005,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(502u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("ResponseHeader", ResponseHeader, typeof(ResponseHeader));
             encoder.WriteStatusCodeArray("Results", Results);
             encoder.WriteDiagnosticInfoArray("DiagnosticInfos", DiagnosticInfos);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ResponseHeader = (ResponseHeader)decoder.ReadEncodeable("ResponseHeader", typeof(ResponseHeader));
             Results = decoder.ReadStatusCodeArray("Results");
             DiagnosticInfos = decoder.ReadDiagnosticInfoArray("DiagnosticInfos");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -1149,17 +1045,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(505u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("RequestHeader", RequestHeader, typeof(RequestHeader));
             encoder.WriteEncodeableArray("ReferencesToDelete", ReferencesToDelete.ToArray(), typeof(DeleteReferencesItem));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             RequestHeader = (RequestHeader)decoder.ReadEncodeable("RequestHeader", typeof(RequestHeader));
             ReferencesToDelete = ServicesCodec.ToList<DeleteReferencesItemCollection, DeleteReferencesItem>(decoder.ReadEncodeableArray("ReferencesToDelete", typeof(DeleteReferencesItem)));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -1191,19 +1083,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(508u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("ResponseHeader", ResponseHeader, typeof(ResponseHeader));
             encoder.WriteStatusCodeArray("Results", Results);
             encoder.WriteDiagnosticInfoArray("DiagnosticInfos", DiagnosticInfos);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ResponseHeader = (ResponseHeader)decoder.ReadEncodeable("ResponseHeader", typeof(ResponseHeader));
             Results = decoder.ReadStatusCodeArray("Results");
             DiagnosticInfos = decoder.ReadDiagnosticInfoArray("DiagnosticInfos");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -1224,35 +1112,52 @@ namespace Opc.Ua
     }
     #endregion
 
-    #region ServiceFault Class
-    public partial class ServiceFault : IEncodeable, ICloneable
+    #region OpenSecureChannelRequest Class
+    public partial class OpenSecureChannelRequest : IEncodeable, ICloneable
     {
-        public ResponseHeader ResponseHeader { get; set; } = new ResponseHeader();
-        public virtual ExpandedNodeId TypeId => new ExpandedNodeId(395u);
-        public virtual ExpandedNodeId BinaryEncodingId => new ExpandedNodeId(397u);
-        public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(396u);
+        public RequestHeader RequestHeader { get; set; } = new RequestHeader();
+        public uint ClientProtocolVersion { get; set; }
+        public int RequestType { get; set; }
+        public MessageSecurityMode SecurityMode { get; set; }
+        public byte[] ClientNonce { get; set; }
+        public uint RequestedLifetime { get; set; }
+        public virtual ExpandedNodeId TypeId => new ExpandedNodeId(444u);
+        public virtual ExpandedNodeId BinaryEncodingId => new ExpandedNodeId(446u);
+        public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(445u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
-            encoder.WriteEncodeable("ResponseHeader", ResponseHeader, typeof(ResponseHeader));
-            encoder.PopNamespace();
+            encoder.WriteEncodeable("RequestHeader", RequestHeader, typeof(RequestHeader));
+            encoder.WriteUInt32("ClientProtocolVersion", ClientProtocolVersion);
+            encoder.WriteInt32("RequestType", RequestType);
+            encoder.WriteEnumerated("SecurityMode", SecurityMode);
+            encoder.WriteByteString("ClientNonce", ClientNonce);
+            encoder.WriteUInt32("RequestedLifetime", RequestedLifetime);
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
-            ResponseHeader = (ResponseHeader)decoder.ReadEncodeable("ResponseHeader", typeof(ResponseHeader));
-            decoder.PopNamespace();
+            RequestHeader = (RequestHeader)decoder.ReadEncodeable("RequestHeader", typeof(RequestHeader));
+            ClientProtocolVersion = decoder.ReadUInt32("ClientProtocolVersion");
+            RequestType = decoder.ReadInt32("RequestType");
+            SecurityMode = (MessageSecurityMode)decoder.ReadEnumerated("SecurityMode", typeof(MessageSecurityMode));
+            ClientNonce = decoder.ReadByteString("ClientNonce");
+            RequestedLifetime = decoder.ReadUInt32("RequestedLifetime");
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
-            var v = encodeable as ServiceFault;
+            var v = encodeable as OpenSecureChannelRequest;
             return ReferenceEquals(this, v) || v != null
-                && ServicesCodec.Eq(ResponseHeader, v.ResponseHeader);
+                && ServicesCodec.Eq(RequestHeader, v.RequestHeader)
+                && ServicesCodec.Eq(ClientProtocolVersion, v.ClientProtocolVersion)
+                && ServicesCodec.Eq(RequestType, v.RequestType)
+                && ServicesCodec.Eq(SecurityMode, v.SecurityMode)
+                && ServicesCodec.Eq(ClientNonce, v.ClientNonce)
+                && ServicesCodec.Eq(RequestedLifetime, v.RequestedLifetime);
         }
         public virtual object Clone()
         {
-            var c = (ServiceFault)MemberwiseClone();
-            c.ResponseHeader = (ResponseHeader)ServicesCodec.Copy(ResponseHeader);
+            var c = (OpenSecureChannelRequest)MemberwiseClone();
+            c.RequestHeader = (RequestHeader)ServicesCodec.Copy(RequestHeader);
+            c.ClientNonce = (byte[])ServicesCodec.Copy(ClientNonce);
             return c;
         }
     }

@@ -11,13 +11,13 @@ namespace Opc.Ua
 
         /// <summary>
         /// Compares two field values: encodeables by IsEqual, lists and byte strings item by item; null
-        /// equals what equals null (a null node id, an empty text).
+        /// equals what equals null (a null node id, an empty text, an extension object without a body).
         /// </summary>
         public static bool Eq(object a, object b)
         {
             if (ReferenceEquals(a, b)) return true;
-            if (a == null) return b.Equals(null);
-            if (b == null) return a.Equals(null);
+            if (a == null) return b.Equals(null) || b is ExtensionObject eb && eb.Body == null;
+            if (b == null) return a.Equals(null) || a is ExtensionObject ea && ea.Body == null;
             if (a is IEncodeable e) return b is IEncodeable f && e.IsEqual(f);
             if (a is IList x && b is IList y && !(a is string))
             {

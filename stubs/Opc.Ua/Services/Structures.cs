@@ -19,7 +19,6 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(390u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("AuthenticationToken", AuthenticationToken);
             encoder.WriteDateTime("Timestamp", Timestamp);
             encoder.WriteUInt32("RequestHandle", RequestHandle);
@@ -27,11 +26,9 @@ namespace Opc.Ua
             encoder.WriteString("AuditEntryId", AuditEntryId);
             encoder.WriteUInt32("TimeoutHint", TimeoutHint);
             encoder.WriteExtensionObject("AdditionalHeader", AdditionalHeader);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             AuthenticationToken = decoder.ReadNodeId("AuthenticationToken");
             Timestamp = decoder.ReadDateTime("Timestamp");
             RequestHandle = decoder.ReadUInt32("RequestHandle");
@@ -39,7 +36,6 @@ namespace Opc.Ua
             AuditEntryId = decoder.ReadString("AuditEntryId");
             TimeoutHint = decoder.ReadUInt32("TimeoutHint");
             AdditionalHeader = decoder.ReadExtensionObject("AdditionalHeader");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -77,25 +73,21 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(393u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteDateTime("Timestamp", Timestamp);
             encoder.WriteUInt32("RequestHandle", RequestHandle);
             encoder.WriteStatusCode("ServiceResult", ServiceResult);
             encoder.WriteDiagnosticInfo("ServiceDiagnostics", ServiceDiagnostics);
             encoder.WriteStringArray("StringTable", StringTable);
             encoder.WriteExtensionObject("AdditionalHeader", AdditionalHeader);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Timestamp = decoder.ReadDateTime("Timestamp");
             RequestHandle = decoder.ReadUInt32("RequestHandle");
             ServiceResult = decoder.ReadStatusCode("ServiceResult");
             ServiceDiagnostics = decoder.ReadDiagnosticInfo("ServiceDiagnostics");
             StringTable = decoder.ReadStringArray("StringTable");
             AdditionalHeader = decoder.ReadExtensionObject("AdditionalHeader");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -135,7 +127,6 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(309u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteString("ApplicationUri", ApplicationUri);
             encoder.WriteString("ProductUri", ProductUri);
             encoder.WriteLocalizedText("ApplicationName", ApplicationName);
@@ -143,11 +134,9 @@ namespace Opc.Ua
             encoder.WriteString("GatewayServerUri", GatewayServerUri);
             encoder.WriteString("DiscoveryProfileUri", DiscoveryProfileUri);
             encoder.WriteStringArray("DiscoveryUrls", DiscoveryUrls);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ApplicationUri = decoder.ReadString("ApplicationUri");
             ProductUri = decoder.ReadString("ProductUri");
             ApplicationName = decoder.ReadLocalizedText("ApplicationName");
@@ -155,7 +144,6 @@ namespace Opc.Ua
             GatewayServerUri = decoder.ReadString("GatewayServerUri");
             DiscoveryProfileUri = decoder.ReadString("DiscoveryProfileUri");
             DiscoveryUrls = decoder.ReadStringArray("DiscoveryUrls");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -187,15 +175,11 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(317u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteString("PolicyId", PolicyId);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             PolicyId = decoder.ReadString("PolicyId");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -252,20 +236,16 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteString("UserName", UserName);
             encoder.WriteByteString("Password", Password);
             encoder.WriteString("EncryptionAlgorithm", EncryptionAlgorithm);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             UserName = decoder.ReadString("UserName");
             Password = decoder.ReadByteString("Password");
             EncryptionAlgorithm = decoder.ReadString("EncryptionAlgorithm");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -296,16 +276,12 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteByteString("CertificateData", CertificateData);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             CertificateData = decoder.ReadByteString("CertificateData");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -335,18 +311,14 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteByteString("TokenData", TokenData);
             encoder.WriteString("EncryptionAlgorithm", EncryptionAlgorithm);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             TokenData = decoder.ReadByteString("TokenData");
             EncryptionAlgorithm = decoder.ReadString("EncryptionAlgorithm");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -376,19 +348,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(512u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("ViewId", ViewId);
             encoder.WriteDateTime("Timestamp", Timestamp);
             encoder.WriteUInt32("ViewVersion", ViewVersion);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ViewId = decoder.ReadNodeId("ViewId");
             Timestamp = decoder.ReadDateTime("Timestamp");
             ViewVersion = decoder.ReadUInt32("ViewVersion");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -420,25 +388,21 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(515u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("NodeId", NodeId);
             encoder.WriteEnumerated("BrowseDirection", BrowseDirection);
             encoder.WriteNodeId("ReferenceTypeId", ReferenceTypeId);
             encoder.WriteBoolean("IncludeSubtypes", IncludeSubtypes);
             encoder.WriteUInt32("NodeClassMask", NodeClassMask);
             encoder.WriteUInt32("ResultMask", ResultMask);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             NodeId = decoder.ReadNodeId("NodeId");
             BrowseDirection = (BrowseDirection)decoder.ReadEnumerated("BrowseDirection", typeof(BrowseDirection));
             ReferenceTypeId = decoder.ReadNodeId("ReferenceTypeId");
             IncludeSubtypes = decoder.ReadBoolean("IncludeSubtypes");
             NodeClassMask = decoder.ReadUInt32("NodeClassMask");
             ResultMask = decoder.ReadUInt32("ResultMask");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -475,7 +439,6 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(519u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("ReferenceTypeId", ReferenceTypeId);
             encoder.WriteBoolean("IsForward", IsForward);
             encoder.WriteExpandedNodeId("NodeId", NodeId);
@@ -483,11 +446,9 @@ namespace Opc.Ua
             encoder.WriteLocalizedText("DisplayName", DisplayName);
             encoder.WriteEnumerated("NodeClass", NodeClass);
             encoder.WriteExpandedNodeId("TypeDefinition", TypeDefinition);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ReferenceTypeId = decoder.ReadNodeId("ReferenceTypeId");
             IsForward = decoder.ReadBoolean("IsForward");
             NodeId = decoder.ReadExpandedNodeId("NodeId");
@@ -495,7 +456,6 @@ namespace Opc.Ua
             DisplayName = decoder.ReadLocalizedText("DisplayName");
             NodeClass = (NodeClass)decoder.ReadEnumerated("NodeClass", typeof(NodeClass));
             TypeDefinition = decoder.ReadExpandedNodeId("TypeDefinition");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -529,19 +489,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(523u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteStatusCode("StatusCode", StatusCode);
             encoder.WriteByteString("ContinuationPoint", ContinuationPoint);
             encoder.WriteEncodeableArray("References", References.ToArray(), typeof(ReferenceDescription));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             StatusCode = decoder.ReadStatusCode("StatusCode");
             ContinuationPoint = decoder.ReadByteString("ContinuationPoint");
             References = ServicesCodec.ToList<ReferenceDescriptionCollection, ReferenceDescription>(decoder.ReadEncodeableArray("References", typeof(ReferenceDescription)));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -573,21 +529,17 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(538u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("ReferenceTypeId", ReferenceTypeId);
             encoder.WriteBoolean("IsInverse", IsInverse);
             encoder.WriteBoolean("IncludeSubtypes", IncludeSubtypes);
             encoder.WriteQualifiedName("TargetName", TargetName);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ReferenceTypeId = decoder.ReadNodeId("ReferenceTypeId");
             IsInverse = decoder.ReadBoolean("IsInverse");
             IncludeSubtypes = decoder.ReadBoolean("IncludeSubtypes");
             TargetName = decoder.ReadQualifiedName("TargetName");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -616,15 +568,11 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(541u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeableArray("Elements", Elements.ToArray(), typeof(RelativePathElement));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Elements = ServicesCodec.ToList<RelativePathElementCollection, RelativePathElement>(decoder.ReadEncodeableArray("Elements", typeof(RelativePathElement)));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -651,17 +599,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(544u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("StartingNode", StartingNode);
             encoder.WriteEncodeable("RelativePath", RelativePath, typeof(RelativePath));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             StartingNode = decoder.ReadNodeId("StartingNode");
             RelativePath = (RelativePath)decoder.ReadEncodeable("RelativePath", typeof(RelativePath));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -689,17 +633,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(547u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteExpandedNodeId("TargetId", TargetId);
             encoder.WriteUInt32("RemainingPathIndex", RemainingPathIndex);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             TargetId = decoder.ReadExpandedNodeId("TargetId");
             RemainingPathIndex = decoder.ReadUInt32("RemainingPathIndex");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -727,17 +667,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(550u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteStatusCode("StatusCode", StatusCode);
             encoder.WriteEncodeableArray("Targets", Targets.ToArray(), typeof(BrowsePathTarget));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             StatusCode = decoder.ReadStatusCode("StatusCode");
             Targets = ServicesCodec.ToList<BrowsePathTargetCollection, BrowsePathTarget>(decoder.ReadEncodeableArray("Targets", typeof(BrowsePathTarget)));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -770,7 +706,6 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(377u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteExpandedNodeId("ParentNodeId", ParentNodeId);
             encoder.WriteNodeId("ReferenceTypeId", ReferenceTypeId);
             encoder.WriteExpandedNodeId("RequestedNewNodeId", RequestedNewNodeId);
@@ -778,11 +713,9 @@ namespace Opc.Ua
             encoder.WriteEnumerated("NodeClass", NodeClass);
             encoder.WriteExtensionObject("NodeAttributes", NodeAttributes);
             encoder.WriteExpandedNodeId("TypeDefinition", TypeDefinition);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ParentNodeId = decoder.ReadExpandedNodeId("ParentNodeId");
             ReferenceTypeId = decoder.ReadNodeId("ReferenceTypeId");
             RequestedNewNodeId = decoder.ReadExpandedNodeId("RequestedNewNodeId");
@@ -790,7 +723,6 @@ namespace Opc.Ua
             NodeClass = (NodeClass)decoder.ReadEnumerated("NodeClass", typeof(NodeClass));
             NodeAttributes = decoder.ReadExtensionObject("NodeAttributes");
             TypeDefinition = decoder.ReadExpandedNodeId("TypeDefinition");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -823,17 +755,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(484u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteStatusCode("StatusCode", StatusCode);
             encoder.WriteNodeId("AddedNodeId", AddedNodeId);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             StatusCode = decoder.ReadStatusCode("StatusCode");
             AddedNodeId = decoder.ReadNodeId("AddedNodeId");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -864,25 +792,21 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(380u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("SourceNodeId", SourceNodeId);
             encoder.WriteNodeId("ReferenceTypeId", ReferenceTypeId);
             encoder.WriteBoolean("IsForward", IsForward);
             encoder.WriteString("TargetServerUri", TargetServerUri);
             encoder.WriteExpandedNodeId("TargetNodeId", TargetNodeId);
             encoder.WriteEnumerated("TargetNodeClass", TargetNodeClass);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             SourceNodeId = decoder.ReadNodeId("SourceNodeId");
             ReferenceTypeId = decoder.ReadNodeId("ReferenceTypeId");
             IsForward = decoder.ReadBoolean("IsForward");
             TargetServerUri = decoder.ReadString("TargetServerUri");
             TargetNodeId = decoder.ReadExpandedNodeId("TargetNodeId");
             TargetNodeClass = (NodeClass)decoder.ReadEnumerated("TargetNodeClass", typeof(NodeClass));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -913,17 +837,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(383u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("NodeId", NodeId);
             encoder.WriteBoolean("DeleteTargetReferences", DeleteTargetReferences);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             NodeId = decoder.ReadNodeId("NodeId");
             DeleteTargetReferences = decoder.ReadBoolean("DeleteTargetReferences");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -953,23 +873,19 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(386u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("SourceNodeId", SourceNodeId);
             encoder.WriteNodeId("ReferenceTypeId", ReferenceTypeId);
             encoder.WriteBoolean("IsForward", IsForward);
             encoder.WriteExpandedNodeId("TargetNodeId", TargetNodeId);
             encoder.WriteBoolean("DeleteBidirectional", DeleteBidirectional);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             SourceNodeId = decoder.ReadNodeId("SourceNodeId");
             ReferenceTypeId = decoder.ReadNodeId("ReferenceTypeId");
             IsForward = decoder.ReadBoolean("IsForward");
             TargetNodeId = decoder.ReadExpandedNodeId("TargetNodeId");
             DeleteBidirectional = decoder.ReadBoolean("DeleteBidirectional");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -1002,23 +918,19 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(350u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteUInt32("SpecifiedAttributes", SpecifiedAttributes);
             encoder.WriteLocalizedText("DisplayName", DisplayName);
             encoder.WriteLocalizedText("Description", Description);
             encoder.WriteUInt32("WriteMask", WriteMask);
             encoder.WriteUInt32("UserWriteMask", UserWriteMask);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             SpecifiedAttributes = decoder.ReadUInt32("SpecifiedAttributes");
             DisplayName = decoder.ReadLocalizedText("DisplayName");
             Description = decoder.ReadLocalizedText("Description");
             WriteMask = decoder.ReadUInt32("WriteMask");
             UserWriteMask = decoder.ReadUInt32("UserWriteMask");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -1056,7 +968,6 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteVariant("Value", Value);
             encoder.WriteNodeId("DataType", DataType);
             encoder.WriteInt32("ValueRank", ValueRank);
@@ -1065,12 +976,10 @@ namespace Opc.Ua
             encoder.WriteByte("UserAccessLevel", UserAccessLevel);
             encoder.WriteDouble("MinimumSamplingInterval", MinimumSamplingInterval);
             encoder.WriteBoolean("Historizing", Historizing);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Value = decoder.ReadVariant("Value");
             DataType = decoder.ReadNodeId("DataType");
             ValueRank = decoder.ReadInt32("ValueRank");
@@ -1079,7 +988,6 @@ namespace Opc.Ua
             UserAccessLevel = decoder.ReadByte("UserAccessLevel");
             MinimumSamplingInterval = decoder.ReadDouble("MinimumSamplingInterval");
             Historizing = decoder.ReadBoolean("Historizing");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -1114,16 +1022,12 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteBoolean("IsAbstract", IsAbstract);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             IsAbstract = decoder.ReadBoolean("IsAbstract");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -1155,24 +1059,20 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteVariant("Value", Value);
             encoder.WriteNodeId("DataType", DataType);
             encoder.WriteInt32("ValueRank", ValueRank);
             encoder.WriteUInt32Array("ArrayDimensions", ArrayDimensions);
             encoder.WriteBoolean("IsAbstract", IsAbstract);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Value = decoder.ReadVariant("Value");
             DataType = decoder.ReadNodeId("DataType");
             ValueRank = decoder.ReadInt32("ValueRank");
             ArrayDimensions = decoder.ReadUInt32Array("ArrayDimensions");
             IsAbstract = decoder.ReadBoolean("IsAbstract");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -1198,7 +1098,7 @@ namespace Opc.Ua
     public partial class ReadValueId : IEncodeable, ICloneable
     {
         public NodeId NodeId { get; set; }
-        public uint AttributeId { get; set; }
+        public uint AttributeId { get; set; } = Attributes.Value;
         public string IndexRange { get; set; }
         public QualifiedName DataEncoding { get; set; }
         public virtual ExpandedNodeId TypeId => new ExpandedNodeId(626u);
@@ -1206,21 +1106,17 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(627u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("NodeId", NodeId);
             encoder.WriteUInt32("AttributeId", AttributeId);
             encoder.WriteString("IndexRange", IndexRange);
             encoder.WriteQualifiedName("DataEncoding", DataEncoding);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             NodeId = decoder.ReadNodeId("NodeId");
             AttributeId = decoder.ReadUInt32("AttributeId");
             IndexRange = decoder.ReadString("IndexRange");
             DataEncoding = decoder.ReadQualifiedName("DataEncoding");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -1243,7 +1139,7 @@ namespace Opc.Ua
     public partial class WriteValue : IEncodeable, ICloneable
     {
         public NodeId NodeId { get; set; }
-        public uint AttributeId { get; set; }
+        public uint AttributeId { get; set; } = Attributes.Value;
         public string IndexRange { get; set; }
         public DataValue Value { get; set; } = new DataValue();
         public virtual ExpandedNodeId TypeId => new ExpandedNodeId(668u);
@@ -1251,21 +1147,17 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(669u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("NodeId", NodeId);
             encoder.WriteUInt32("AttributeId", AttributeId);
             encoder.WriteString("IndexRange", IndexRange);
             encoder.WriteDataValue("Value", Value);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             NodeId = decoder.ReadNodeId("NodeId");
             AttributeId = decoder.ReadUInt32("AttributeId");
             IndexRange = decoder.ReadString("IndexRange");
             Value = decoder.ReadDataValue("Value");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -1297,21 +1189,17 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(636u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("NodeId", NodeId);
             encoder.WriteString("IndexRange", IndexRange);
             encoder.WriteQualifiedName("DataEncoding", DataEncoding);
             encoder.WriteByteString("ContinuationPoint", ContinuationPoint);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             NodeId = decoder.ReadNodeId("NodeId");
             IndexRange = decoder.ReadString("IndexRange");
             DataEncoding = decoder.ReadQualifiedName("DataEncoding");
             ContinuationPoint = decoder.ReadByteString("ContinuationPoint");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -1342,19 +1230,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(639u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteStatusCode("StatusCode", StatusCode);
             encoder.WriteByteString("ContinuationPoint", ContinuationPoint);
             encoder.WriteExtensionObject("HistoryData", HistoryData);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             StatusCode = decoder.ReadStatusCode("StatusCode");
             ContinuationPoint = decoder.ReadByteString("ContinuationPoint");
             HistoryData = decoder.ReadExtensionObject("HistoryData");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -1412,22 +1296,18 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteUInt32("NumValuesPerNode", NumValuesPerNode);
             encoder.WriteDateTime("StartTime", StartTime);
             encoder.WriteDateTime("EndTime", EndTime);
             encoder.WriteEncodeable("Filter", Filter, typeof(EventFilter));
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             NumValuesPerNode = decoder.ReadUInt32("NumValuesPerNode");
             StartTime = decoder.ReadDateTime("StartTime");
             EndTime = decoder.ReadDateTime("EndTime");
             Filter = (EventFilter)decoder.ReadEncodeable("Filter", typeof(EventFilter));
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -1462,24 +1342,20 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteBoolean("IsReadModified", IsReadModified);
             encoder.WriteDateTime("StartTime", StartTime);
             encoder.WriteDateTime("EndTime", EndTime);
             encoder.WriteUInt32("NumValuesPerNode", NumValuesPerNode);
             encoder.WriteBoolean("ReturnBounds", ReturnBounds);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             IsReadModified = decoder.ReadBoolean("IsReadModified");
             StartTime = decoder.ReadDateTime("StartTime");
             EndTime = decoder.ReadDateTime("EndTime");
             NumValuesPerNode = decoder.ReadUInt32("NumValuesPerNode");
             ReturnBounds = decoder.ReadBoolean("ReturnBounds");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -1515,24 +1391,20 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteDateTime("StartTime", StartTime);
             encoder.WriteDateTime("EndTime", EndTime);
             encoder.WriteDouble("ProcessingInterval", ProcessingInterval);
             encoder.WriteNodeIdArray("AggregateType", AggregateType);
             encoder.WriteEncodeable("AggregateConfiguration", AggregateConfiguration, typeof(AggregateConfiguration));
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             StartTime = decoder.ReadDateTime("StartTime");
             EndTime = decoder.ReadDateTime("EndTime");
             ProcessingInterval = decoder.ReadDouble("ProcessingInterval");
             AggregateType = decoder.ReadNodeIdArray("AggregateType");
             AggregateConfiguration = (AggregateConfiguration)decoder.ReadEncodeable("AggregateConfiguration", typeof(AggregateConfiguration));
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -1567,18 +1439,14 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteDateTimeArray("ReqTimes", ReqTimes);
             encoder.WriteBoolean("UseSimpleBounds", UseSimpleBounds);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ReqTimes = decoder.ReadDateTimeArray("ReqTimes");
             UseSimpleBounds = decoder.ReadBoolean("UseSimpleBounds");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -1607,15 +1475,11 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(657u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteDataValueArray("DataValues", DataValues);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             DataValues = decoder.ReadDataValueArray("DataValues");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -1643,19 +1507,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(11218u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteDateTime("ModificationTime", ModificationTime);
             encoder.WriteEnumerated("UpdateType", UpdateType);
             encoder.WriteString("UserName", UserName);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ModificationTime = decoder.ReadDateTime("ModificationTime");
             UpdateType = (HistoryUpdateType)decoder.ReadEnumerated("UpdateType", typeof(HistoryUpdateType));
             UserName = decoder.ReadString("UserName");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -1684,16 +1544,12 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeableArray("ModificationInfos", ModificationInfos.ToArray(), typeof(ModificationInfo));
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ModificationInfos = ServicesCodec.ToList<ModificationInfoCollection, ModificationInfo>(decoder.ReadEncodeableArray("ModificationInfos", typeof(ModificationInfo)));
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -1721,15 +1577,11 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(660u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeableArray("Events", Events.ToArray(), typeof(HistoryEventFieldList));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Events = ServicesCodec.ToList<HistoryEventFieldListCollection, HistoryEventFieldList>(decoder.ReadEncodeableArray("Events", typeof(HistoryEventFieldList)));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -1756,15 +1608,11 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(921u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteVariantArray("EventFields", EventFields);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             EventFields = decoder.ReadVariantArray("EventFields");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -1790,15 +1638,11 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(678u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("NodeId", NodeId);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             NodeId = decoder.ReadNodeId("NodeId");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -1826,18 +1670,14 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEnumerated("PerformInsertReplace", PerformInsertReplace);
             encoder.WriteDataValueArray("UpdateValues", UpdateValues);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             PerformInsertReplace = (PerformUpdateType)decoder.ReadEnumerated("PerformInsertReplace", typeof(PerformUpdateType));
             UpdateValues = decoder.ReadDataValueArray("UpdateValues");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -1868,18 +1708,14 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEnumerated("PerformInsertReplace", PerformInsertReplace);
             encoder.WriteDataValueArray("UpdateValues", UpdateValues);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             PerformInsertReplace = (PerformUpdateType)decoder.ReadEnumerated("PerformInsertReplace", typeof(PerformUpdateType));
             UpdateValues = decoder.ReadDataValueArray("UpdateValues");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -1911,20 +1747,16 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEnumerated("PerformInsertReplace", PerformInsertReplace);
             encoder.WriteEncodeable("Filter", Filter, typeof(EventFilter));
             encoder.WriteEncodeableArray("EventData", EventData.ToArray(), typeof(HistoryEventFieldList));
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             PerformInsertReplace = (PerformUpdateType)decoder.ReadEnumerated("PerformInsertReplace", typeof(PerformUpdateType));
             Filter = (EventFilter)decoder.ReadEncodeable("Filter", typeof(EventFilter));
             EventData = ServicesCodec.ToList<HistoryEventFieldListCollection, HistoryEventFieldList>(decoder.ReadEncodeableArray("EventData", typeof(HistoryEventFieldList)));
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -1957,20 +1789,16 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteBoolean("IsDeleteModified", IsDeleteModified);
             encoder.WriteDateTime("StartTime", StartTime);
             encoder.WriteDateTime("EndTime", EndTime);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             IsDeleteModified = decoder.ReadBoolean("IsDeleteModified");
             StartTime = decoder.ReadDateTime("StartTime");
             EndTime = decoder.ReadDateTime("EndTime");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -2000,16 +1828,12 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteDateTimeArray("ReqTimes", ReqTimes);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ReqTimes = decoder.ReadDateTimeArray("ReqTimes");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -2038,16 +1862,12 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteByteStringArray("EventIds", EventIds);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             EventIds = decoder.ReadByteStringArray("EventIds");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -2078,19 +1898,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(696u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteStatusCode("StatusCode", StatusCode);
             encoder.WriteStatusCodeArray("OperationResults", OperationResults);
             encoder.WriteDiagnosticInfoArray("DiagnosticInfos", DiagnosticInfos);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             StatusCode = decoder.ReadStatusCode("StatusCode");
             OperationResults = decoder.ReadStatusCodeArray("OperationResults");
             DiagnosticInfos = decoder.ReadDiagnosticInfoArray("DiagnosticInfos");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -2122,19 +1938,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(705u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("ObjectId", ObjectId);
             encoder.WriteNodeId("MethodId", MethodId);
             encoder.WriteVariantArray("InputArguments", InputArguments);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ObjectId = decoder.ReadNodeId("ObjectId");
             MethodId = decoder.ReadNodeId("MethodId");
             InputArguments = decoder.ReadVariantArray("InputArguments");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -2169,21 +1981,17 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(708u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteStatusCode("StatusCode", StatusCode);
             encoder.WriteStatusCodeArray("InputArgumentResults", InputArgumentResults);
             encoder.WriteDiagnosticInfoArray("InputArgumentDiagnosticInfos", InputArgumentDiagnosticInfos);
             encoder.WriteVariantArray("OutputArguments", OutputArguments);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             StatusCode = decoder.ReadStatusCode("StatusCode");
             InputArgumentResults = decoder.ReadStatusCodeArray("InputArgumentResults");
             InputArgumentDiagnosticInfos = decoder.ReadDiagnosticInfoArray("InputArgumentDiagnosticInfos");
             OutputArguments = decoder.ReadVariantArray("OutputArguments");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -2242,20 +2050,16 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEnumerated("Trigger", Trigger);
             encoder.WriteUInt32("DeadbandType", DeadbandType);
             encoder.WriteDouble("DeadbandValue", DeadbandValue);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Trigger = (DataChangeTrigger)decoder.ReadEnumerated("Trigger", typeof(DataChangeTrigger));
             DeadbandType = decoder.ReadUInt32("DeadbandType");
             DeadbandValue = decoder.ReadDouble("DeadbandValue");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -2286,18 +2090,14 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeableArray("SelectClauses", SelectClauses.ToArray(), typeof(SimpleAttributeOperand));
             encoder.WriteEncodeable("WhereClause", WhereClause, typeof(ContentFilter));
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             SelectClauses = ServicesCodec.ToList<SimpleAttributeOperandCollection, SimpleAttributeOperand>(decoder.ReadEncodeableArray("SelectClauses", typeof(SimpleAttributeOperand)));
             WhereClause = (ContentFilter)decoder.ReadEncodeable("WhereClause", typeof(ContentFilter));
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -2330,22 +2130,18 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteDateTime("StartTime", StartTime);
             encoder.WriteNodeId("AggregateType", AggregateType);
             encoder.WriteDouble("ProcessingInterval", ProcessingInterval);
             encoder.WriteEncodeable("AggregateConfiguration", AggregateConfiguration, typeof(AggregateConfiguration));
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             StartTime = decoder.ReadDateTime("StartTime");
             AggregateType = decoder.ReadNodeId("AggregateType");
             ProcessingInterval = decoder.ReadDouble("ProcessingInterval");
             AggregateConfiguration = (AggregateConfiguration)decoder.ReadEncodeable("AggregateConfiguration", typeof(AggregateConfiguration));
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -2379,23 +2175,19 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(949u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteBoolean("UseServerCapabilitiesDefaults", UseServerCapabilitiesDefaults);
             encoder.WriteBoolean("TreatUncertainAsBad", TreatUncertainAsBad);
             encoder.WriteByte("PercentDataBad", PercentDataBad);
             encoder.WriteByte("PercentDataGood", PercentDataGood);
             encoder.WriteBoolean("UseSlopedExtrapolation", UseSlopedExtrapolation);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             UseServerCapabilitiesDefaults = decoder.ReadBoolean("UseServerCapabilitiesDefaults");
             TreatUncertainAsBad = decoder.ReadBoolean("TreatUncertainAsBad");
             PercentDataBad = decoder.ReadByte("PercentDataBad");
             PercentDataGood = decoder.ReadByte("PercentDataGood");
             UseSlopedExtrapolation = decoder.ReadBoolean("UseSlopedExtrapolation");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -2426,17 +2218,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(584u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEnumerated("FilterOperator", FilterOperator);
             encoder.WriteExtensionObjectArray("FilterOperands", FilterOperands);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             FilterOperator = (FilterOperator)decoder.ReadEnumerated("FilterOperator", typeof(FilterOperator));
             FilterOperands = decoder.ReadExtensionObjectArray("FilterOperands");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -2464,15 +2252,11 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(587u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeableArray("Elements", Elements.ToArray(), typeof(ContentFilterElement));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Elements = ServicesCodec.ToList<ContentFilterElementCollection, ContentFilterElement>(decoder.ReadEncodeableArray("Elements", typeof(ContentFilterElement)));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -2524,16 +2308,12 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteUInt32("Index", Index);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Index = decoder.ReadUInt32("Index");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -2560,16 +2340,12 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteVariant("Value", Value);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Value = decoder.ReadVariant("Value");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -2600,24 +2376,20 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("NodeId", NodeId);
             encoder.WriteString("Alias", Alias);
             encoder.WriteEncodeable("BrowsePath", BrowsePath, typeof(RelativePath));
             encoder.WriteUInt32("AttributeId", AttributeId);
             encoder.WriteString("IndexRange", IndexRange);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             NodeId = decoder.ReadNodeId("NodeId");
             Alias = decoder.ReadString("Alias");
             BrowsePath = (RelativePath)decoder.ReadEncodeable("BrowsePath", typeof(RelativePath));
             AttributeId = decoder.ReadUInt32("AttributeId");
             IndexRange = decoder.ReadString("IndexRange");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -2653,22 +2425,18 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("TypeDefinitionId", TypeDefinitionId);
             encoder.WriteQualifiedNameArray("BrowsePath", BrowsePath);
             encoder.WriteUInt32("AttributeId", AttributeId);
             encoder.WriteString("IndexRange", IndexRange);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             TypeDefinitionId = decoder.ReadNodeId("TypeDefinitionId");
             BrowsePath = decoder.ReadQualifiedNameArray("BrowsePath");
             AttributeId = decoder.ReadUInt32("AttributeId");
             IndexRange = decoder.ReadString("IndexRange");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -2701,19 +2469,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(804u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteUInt32("SequenceNumber", SequenceNumber);
             encoder.WriteDateTime("PublishTime", PublishTime);
             encoder.WriteExtensionObjectArray("NotificationData", NotificationData);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             SequenceNumber = decoder.ReadUInt32("SequenceNumber");
             PublishTime = decoder.ReadDateTime("PublishTime");
             NotificationData = decoder.ReadExtensionObjectArray("NotificationData");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -2770,18 +2534,14 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeableArray("MonitoredItems", MonitoredItems.ToArray(), typeof(MonitoredItemNotification));
             encoder.WriteDiagnosticInfoArray("DiagnosticInfos", DiagnosticInfos);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             MonitoredItems = ServicesCodec.ToList<MonitoredItemNotificationCollection, MonitoredItemNotification>(decoder.ReadEncodeableArray("MonitoredItems", typeof(MonitoredItemNotification)));
             DiagnosticInfos = decoder.ReadDiagnosticInfoArray("DiagnosticInfos");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -2812,17 +2572,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(807u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteUInt32("ClientHandle", ClientHandle);
             encoder.WriteDataValue("Value", Value);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ClientHandle = decoder.ReadUInt32("ClientHandle");
             Value = decoder.ReadDataValue("Value");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -2851,16 +2607,12 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeableArray("Events", Events.ToArray(), typeof(EventFieldList));
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Events = ServicesCodec.ToList<EventFieldListCollection, EventFieldList>(decoder.ReadEncodeableArray("Events", typeof(EventFieldList)));
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -2890,17 +2642,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(918u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteUInt32("ClientHandle", ClientHandle);
             encoder.WriteVariantArray("EventFields", EventFields);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ClientHandle = decoder.ReadUInt32("ClientHandle");
             EventFields = decoder.ReadVariantArray("EventFields");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -2933,23 +2681,19 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(297u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteString("Name", Name);
             encoder.WriteNodeId("DataType", DataType);
             encoder.WriteInt32("ValueRank", ValueRank);
             encoder.WriteUInt32Array("ArrayDimensions", ArrayDimensions);
             encoder.WriteLocalizedText("Description", Description);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Name = decoder.ReadString("Name");
             DataType = decoder.ReadNodeId("DataType");
             ValueRank = decoder.ReadInt32("ValueRank");
             ArrayDimensions = decoder.ReadUInt32Array("ArrayDimensions");
             Description = decoder.ReadLocalizedText("Description");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -2982,21 +2726,17 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(888u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteString("NamespaceUri", NamespaceUri);
             encoder.WriteInt32("UnitId", UnitId);
             encoder.WriteLocalizedText("DisplayName", DisplayName);
             encoder.WriteLocalizedText("Description", Description);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             NamespaceUri = decoder.ReadString("NamespaceUri");
             UnitId = decoder.ReadInt32("UnitId");
             DisplayName = decoder.ReadLocalizedText("DisplayName");
             Description = decoder.ReadLocalizedText("Description");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -3025,17 +2765,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(885u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteDouble("Low", Low);
             encoder.WriteDouble("High", High);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Low = decoder.ReadDouble("Low");
             High = decoder.ReadDouble("High");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -3063,19 +2799,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(7616u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteInt64("Value", Value);
             encoder.WriteLocalizedText("DisplayName", DisplayName);
             encoder.WriteLocalizedText("Description", Description);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Value = decoder.ReadInt64("Value");
             DisplayName = decoder.ReadLocalizedText("DisplayName");
             Description = decoder.ReadLocalizedText("Description");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -3103,16 +2835,12 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteString("Name", Name);
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Name = decoder.ReadString("Name");
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -3168,16 +2896,12 @@ namespace Opc.Ua
         public override void Encode(IEncoder encoder)
         {
             base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeableArray("Fields", Fields.ToArray(), typeof(EnumField));
-            encoder.PopNamespace();
         }
         public override void Decode(IDecoder decoder)
         {
             base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Fields = ServicesCodec.ToList<EnumFieldCollection, EnumField>(decoder.ReadEncodeableArray("Fields", typeof(EnumField)));
-            decoder.PopNamespace();
         }
         public override bool IsEqual(IEncodeable encodeable)
         {
@@ -3205,17 +2929,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(8913u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteInt16("Offset", Offset);
             encoder.WriteBoolean("DaylightSavingInOffset", DaylightSavingInOffset);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Offset = decoder.ReadInt16("Offset");
             DaylightSavingInOffset = decoder.ReadBoolean("DaylightSavingInOffset");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -3242,17 +2962,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(16126u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("RoleId", RoleId);
             encoder.WriteUInt32("Permissions", Permissions);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             RoleId = decoder.ReadNodeId("RoleId");
             Permissions = decoder.ReadUInt32("Permissions");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -3280,19 +2996,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(878u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("Affected", Affected);
             encoder.WriteNodeId("AffectedType", AffectedType);
             encoder.WriteByte("Verb", Verb);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Affected = decoder.ReadNodeId("Affected");
             AffectedType = decoder.ReadNodeId("AffectedType");
             Verb = decoder.ReadByte("Verb");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -3320,17 +3032,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(872u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteUInt32("TotalCount", TotalCount);
             encoder.WriteUInt32("ErrorCount", ErrorCount);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             TotalCount = decoder.ReadUInt32("TotalCount");
             ErrorCount = decoder.ReadUInt32("ErrorCount");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -3367,7 +3075,6 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(860u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteUInt32("ServerViewCount", ServerViewCount);
             encoder.WriteUInt32("CurrentSessionCount", CurrentSessionCount);
             encoder.WriteUInt32("CumulatedSessionCount", CumulatedSessionCount);
@@ -3380,11 +3087,9 @@ namespace Opc.Ua
             encoder.WriteUInt32("PublishingIntervalCount", PublishingIntervalCount);
             encoder.WriteUInt32("SecurityRejectedRequestsCount", SecurityRejectedRequestsCount);
             encoder.WriteUInt32("RejectedRequestsCount", RejectedRequestsCount);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ServerViewCount = decoder.ReadUInt32("ServerViewCount");
             CurrentSessionCount = decoder.ReadUInt32("CurrentSessionCount");
             CumulatedSessionCount = decoder.ReadUInt32("CumulatedSessionCount");
@@ -3397,7 +3102,6 @@ namespace Opc.Ua
             PublishingIntervalCount = decoder.ReadUInt32("PublishingIntervalCount");
             SecurityRejectedRequestsCount = decoder.ReadUInt32("SecurityRejectedRequestsCount");
             RejectedRequestsCount = decoder.ReadUInt32("RejectedRequestsCount");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -3476,7 +3180,6 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(866u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("SessionId", SessionId);
             encoder.WriteString("SessionName", SessionName);
             encoder.WriteEncodeable("ClientDescription", ClientDescription, typeof(ApplicationDescription));
@@ -3520,11 +3223,9 @@ namespace Opc.Ua
             encoder.WriteEncodeable("QueryNextCount", QueryNextCount, typeof(ServiceCounterDataType));
             encoder.WriteEncodeable("RegisterNodesCount", RegisterNodesCount, typeof(ServiceCounterDataType));
             encoder.WriteEncodeable("UnregisterNodesCount", UnregisterNodesCount, typeof(ServiceCounterDataType));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             SessionId = decoder.ReadNodeId("SessionId");
             SessionName = decoder.ReadString("SessionName");
             ClientDescription = (ApplicationDescription)decoder.ReadEncodeable("ClientDescription", typeof(ApplicationDescription));
@@ -3568,7 +3269,6 @@ namespace Opc.Ua
             QueryNextCount = (ServiceCounterDataType)decoder.ReadEncodeable("QueryNextCount", typeof(ServiceCounterDataType));
             RegisterNodesCount = (ServiceCounterDataType)decoder.ReadEncodeable("RegisterNodesCount", typeof(ServiceCounterDataType));
             UnregisterNodesCount = (ServiceCounterDataType)decoder.ReadEncodeable("UnregisterNodesCount", typeof(ServiceCounterDataType));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -3696,7 +3396,6 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(875u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteNodeId("SessionId", SessionId);
             encoder.WriteUInt32("SubscriptionId", SubscriptionId);
             encoder.WriteByte("Priority", Priority);
@@ -3728,11 +3427,9 @@ namespace Opc.Ua
             encoder.WriteUInt32("MonitoringQueueOverflowCount", MonitoringQueueOverflowCount);
             encoder.WriteUInt32("NextSequenceNumber", NextSequenceNumber);
             encoder.WriteUInt32("EventQueueOverFlowCount", EventQueueOverFlowCount);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             SessionId = decoder.ReadNodeId("SessionId");
             SubscriptionId = decoder.ReadUInt32("SubscriptionId");
             Priority = decoder.ReadByte("Priority");
@@ -3764,7 +3461,6 @@ namespace Opc.Ua
             MonitoringQueueOverflowCount = decoder.ReadUInt32("MonitoringQueueOverflowCount");
             NextSequenceNumber = decoder.ReadUInt32("NextSequenceNumber");
             EventQueueOverFlowCount = decoder.ReadUInt32("EventQueueOverFlowCount");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -3824,25 +3520,21 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(339u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteString("ProductUri", ProductUri);
             encoder.WriteString("ManufacturerName", ManufacturerName);
             encoder.WriteString("ProductName", ProductName);
             encoder.WriteString("SoftwareVersion", SoftwareVersion);
             encoder.WriteString("BuildNumber", BuildNumber);
             encoder.WriteDateTime("BuildDate", BuildDate);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ProductUri = decoder.ReadString("ProductUri");
             ManufacturerName = decoder.ReadString("ManufacturerName");
             ProductName = decoder.ReadString("ProductName");
             SoftwareVersion = decoder.ReadString("SoftwareVersion");
             BuildNumber = decoder.ReadString("BuildNumber");
             BuildDate = decoder.ReadDateTime("BuildDate");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -3874,19 +3566,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(24291u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteString("UserName", UserName);
             encoder.WriteEnumerated("UserConfiguration", UserConfiguration);
             encoder.WriteString("Description", Description);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             UserName = decoder.ReadString("UserName");
             UserConfiguration = (UserConfigurationMask)decoder.ReadEnumerated("UserConfiguration", typeof(UserConfigurationMask));
             Description = decoder.ReadString("Description");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -3914,17 +3602,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(457u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteString("Algorithm", Algorithm);
             encoder.WriteByteString("Signature", Signature);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             Algorithm = decoder.ReadString("Algorithm");
             Signature = decoder.ReadByteString("Signature");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -3952,17 +3636,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(345u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteByteString("CertificateData", CertificateData);
             encoder.WriteByteString("Signature", Signature);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             CertificateData = decoder.ReadByteString("CertificateData");
             Signature = decoder.ReadByteString("Signature");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -3994,23 +3674,19 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(741u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteUInt32("ClientHandle", ClientHandle);
             encoder.WriteDouble("SamplingInterval", SamplingInterval);
             encoder.WriteExtensionObject("Filter", Filter);
             encoder.WriteUInt32("QueueSize", QueueSize);
             encoder.WriteBoolean("DiscardOldest", DiscardOldest);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ClientHandle = decoder.ReadUInt32("ClientHandle");
             SamplingInterval = decoder.ReadDouble("SamplingInterval");
             Filter = decoder.ReadExtensionObject("Filter");
             QueueSize = decoder.ReadUInt32("QueueSize");
             DiscardOldest = decoder.ReadBoolean("DiscardOldest");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -4042,19 +3718,15 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(744u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteEncodeable("ItemToMonitor", ItemToMonitor, typeof(ReadValueId));
             encoder.WriteEnumerated("MonitoringMode", MonitoringMode);
             encoder.WriteEncodeable("RequestedParameters", RequestedParameters, typeof(MonitoringParameters));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             ItemToMonitor = (ReadValueId)decoder.ReadEncodeable("ItemToMonitor", typeof(ReadValueId));
             MonitoringMode = (MonitoringMode)decoder.ReadEnumerated("MonitoringMode", typeof(MonitoringMode));
             RequestedParameters = (MonitoringParameters)decoder.ReadEncodeable("RequestedParameters", typeof(MonitoringParameters));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -4087,23 +3759,19 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(747u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteStatusCode("StatusCode", StatusCode);
             encoder.WriteUInt32("MonitoredItemId", MonitoredItemId);
             encoder.WriteDouble("RevisedSamplingInterval", RevisedSamplingInterval);
             encoder.WriteUInt32("RevisedQueueSize", RevisedQueueSize);
             encoder.WriteExtensionObject("FilterResult", FilterResult);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             StatusCode = decoder.ReadStatusCode("StatusCode");
             MonitoredItemId = decoder.ReadUInt32("MonitoredItemId");
             RevisedSamplingInterval = decoder.ReadDouble("RevisedSamplingInterval");
             RevisedQueueSize = decoder.ReadUInt32("RevisedQueueSize");
             FilterResult = decoder.ReadExtensionObject("FilterResult");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -4134,17 +3802,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(756u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteUInt32("MonitoredItemId", MonitoredItemId);
             encoder.WriteEncodeable("RequestedParameters", RequestedParameters, typeof(MonitoringParameters));
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             MonitoredItemId = decoder.ReadUInt32("MonitoredItemId");
             RequestedParameters = (MonitoringParameters)decoder.ReadEncodeable("RequestedParameters", typeof(MonitoringParameters));
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -4174,21 +3838,17 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(759u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteStatusCode("StatusCode", StatusCode);
             encoder.WriteDouble("RevisedSamplingInterval", RevisedSamplingInterval);
             encoder.WriteUInt32("RevisedQueueSize", RevisedQueueSize);
             encoder.WriteExtensionObject("FilterResult", FilterResult);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             StatusCode = decoder.ReadStatusCode("StatusCode");
             RevisedSamplingInterval = decoder.ReadDouble("RevisedSamplingInterval");
             RevisedQueueSize = decoder.ReadUInt32("RevisedQueueSize");
             FilterResult = decoder.ReadExtensionObject("FilterResult");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -4218,17 +3878,13 @@ namespace Opc.Ua
         public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(822u);
         public virtual void Encode(IEncoder encoder)
         {
-            encoder.PushNamespace(ServicesCodec.Xsd);
             encoder.WriteUInt32("SubscriptionId", SubscriptionId);
             encoder.WriteUInt32("SequenceNumber", SequenceNumber);
-            encoder.PopNamespace();
         }
         public virtual void Decode(IDecoder decoder)
         {
-            decoder.PushNamespace(ServicesCodec.Xsd);
             SubscriptionId = decoder.ReadUInt32("SubscriptionId");
             SequenceNumber = decoder.ReadUInt32("SequenceNumber");
-            decoder.PopNamespace();
         }
         public virtual bool IsEqual(IEncodeable encodeable)
         {
@@ -4265,182 +3921,6 @@ namespace Opc.Ua
         public virtual object Clone()
         {
             var c = (MonitoringFilterResult)MemberwiseClone();
-            return c;
-        }
-    }
-    #endregion
-
-    #region EventFilterResult Class
-    public partial class EventFilterResult : MonitoringFilterResult
-    {
-        private StatusCodeCollection m_selectClauseResults = new StatusCodeCollection();
-        public StatusCodeCollection SelectClauseResults { get => m_selectClauseResults; set => m_selectClauseResults = value ?? new StatusCodeCollection(); }
-        private DiagnosticInfoCollection m_selectClauseDiagnosticInfos = new DiagnosticInfoCollection();
-        public DiagnosticInfoCollection SelectClauseDiagnosticInfos { get => m_selectClauseDiagnosticInfos; set => m_selectClauseDiagnosticInfos = value ?? new DiagnosticInfoCollection(); }
-        public ContentFilterResult WhereClauseResult { get; set; } = new ContentFilterResult();
-        public override ExpandedNodeId TypeId => new ExpandedNodeId(734u);
-        public override ExpandedNodeId BinaryEncodingId => new ExpandedNodeId(736u);
-        public override ExpandedNodeId XmlEncodingId => new ExpandedNodeId(735u);
-        public override void Encode(IEncoder encoder)
-        {
-            base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
-            encoder.WriteStatusCodeArray("SelectClauseResults", SelectClauseResults);
-            encoder.WriteDiagnosticInfoArray("SelectClauseDiagnosticInfos", SelectClauseDiagnosticInfos);
-            encoder.WriteEncodeable("WhereClauseResult", WhereClauseResult, typeof(ContentFilterResult));
-            encoder.PopNamespace();
-        }
-        public override void Decode(IDecoder decoder)
-        {
-            base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
-            SelectClauseResults = decoder.ReadStatusCodeArray("SelectClauseResults");
-            SelectClauseDiagnosticInfos = decoder.ReadDiagnosticInfoArray("SelectClauseDiagnosticInfos");
-            WhereClauseResult = (ContentFilterResult)decoder.ReadEncodeable("WhereClauseResult", typeof(ContentFilterResult));
-            decoder.PopNamespace();
-        }
-        public override bool IsEqual(IEncodeable encodeable)
-        {
-            var v = encodeable as EventFilterResult;
-            return ReferenceEquals(this, v) || v != null
-                && base.IsEqual(v)
-                && ServicesCodec.Eq(SelectClauseResults, v.SelectClauseResults)
-                && ServicesCodec.Eq(SelectClauseDiagnosticInfos, v.SelectClauseDiagnosticInfos)
-                && ServicesCodec.Eq(WhereClauseResult, v.WhereClauseResult);
-        }
-        public override object Clone()
-        {
-            var c = (EventFilterResult)base.Clone();
-            c.SelectClauseResults = (StatusCodeCollection)ServicesCodec.Copy(SelectClauseResults);
-            c.SelectClauseDiagnosticInfos = (DiagnosticInfoCollection)ServicesCodec.Copy(SelectClauseDiagnosticInfos);
-            c.WhereClauseResult = (ContentFilterResult)ServicesCodec.Copy(WhereClauseResult);
-            return c;
-        }
-    }
-    #endregion
-
-    #region ContentFilterElementResult Class
-    public partial class ContentFilterElementResult : IEncodeable, ICloneable
-    {
-        public StatusCode StatusCode { get; set; }
-        private StatusCodeCollection m_operandStatusCodes = new StatusCodeCollection();
-        public StatusCodeCollection OperandStatusCodes { get => m_operandStatusCodes; set => m_operandStatusCodes = value ?? new StatusCodeCollection(); }
-        private DiagnosticInfoCollection m_operandDiagnosticInfos = new DiagnosticInfoCollection();
-        public DiagnosticInfoCollection OperandDiagnosticInfos { get => m_operandDiagnosticInfos; set => m_operandDiagnosticInfos = value ?? new DiagnosticInfoCollection(); }
-        public virtual ExpandedNodeId TypeId => new ExpandedNodeId(604u);
-        public virtual ExpandedNodeId BinaryEncodingId => new ExpandedNodeId(606u);
-        public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(605u);
-        public virtual void Encode(IEncoder encoder)
-        {
-            encoder.PushNamespace(ServicesCodec.Xsd);
-            encoder.WriteStatusCode("StatusCode", StatusCode);
-            encoder.WriteStatusCodeArray("OperandStatusCodes", OperandStatusCodes);
-            encoder.WriteDiagnosticInfoArray("OperandDiagnosticInfos", OperandDiagnosticInfos);
-            encoder.PopNamespace();
-        }
-        public virtual void Decode(IDecoder decoder)
-        {
-            decoder.PushNamespace(ServicesCodec.Xsd);
-            StatusCode = decoder.ReadStatusCode("StatusCode");
-            OperandStatusCodes = decoder.ReadStatusCodeArray("OperandStatusCodes");
-            OperandDiagnosticInfos = decoder.ReadDiagnosticInfoArray("OperandDiagnosticInfos");
-            decoder.PopNamespace();
-        }
-        public virtual bool IsEqual(IEncodeable encodeable)
-        {
-            var v = encodeable as ContentFilterElementResult;
-            return ReferenceEquals(this, v) || v != null
-                && ServicesCodec.Eq(StatusCode, v.StatusCode)
-                && ServicesCodec.Eq(OperandStatusCodes, v.OperandStatusCodes)
-                && ServicesCodec.Eq(OperandDiagnosticInfos, v.OperandDiagnosticInfos);
-        }
-        public virtual object Clone()
-        {
-            var c = (ContentFilterElementResult)MemberwiseClone();
-            c.OperandStatusCodes = (StatusCodeCollection)ServicesCodec.Copy(OperandStatusCodes);
-            c.OperandDiagnosticInfos = (DiagnosticInfoCollection)ServicesCodec.Copy(OperandDiagnosticInfos);
-            return c;
-        }
-    }
-    #endregion
-
-    #region ContentFilterResult Class
-    public partial class ContentFilterResult : IEncodeable, ICloneable
-    {
-        private ContentFilterElementResultCollection m_elementResults = new ContentFilterElementResultCollection();
-        public ContentFilterElementResultCollection ElementResults { get => m_elementResults; set => m_elementResults = value ?? new ContentFilterElementResultCollection(); }
-        private DiagnosticInfoCollection m_elementDiagnosticInfos = new DiagnosticInfoCollection();
-        public DiagnosticInfoCollection ElementDiagnosticInfos { get => m_elementDiagnosticInfos; set => m_elementDiagnosticInfos = value ?? new DiagnosticInfoCollection(); }
-        public virtual ExpandedNodeId TypeId => new ExpandedNodeId(607u);
-        public virtual ExpandedNodeId BinaryEncodingId => new ExpandedNodeId(609u);
-        public virtual ExpandedNodeId XmlEncodingId => new ExpandedNodeId(608u);
-        public virtual void Encode(IEncoder encoder)
-        {
-            encoder.PushNamespace(ServicesCodec.Xsd);
-            encoder.WriteEncodeableArray("ElementResults", ElementResults.ToArray(), typeof(ContentFilterElementResult));
-            encoder.WriteDiagnosticInfoArray("ElementDiagnosticInfos", ElementDiagnosticInfos);
-            encoder.PopNamespace();
-        }
-        public virtual void Decode(IDecoder decoder)
-        {
-            decoder.PushNamespace(ServicesCodec.Xsd);
-            ElementResults = ServicesCodec.ToList<ContentFilterElementResultCollection, ContentFilterElementResult>(decoder.ReadEncodeableArray("ElementResults", typeof(ContentFilterElementResult)));
-            ElementDiagnosticInfos = decoder.ReadDiagnosticInfoArray("ElementDiagnosticInfos");
-            decoder.PopNamespace();
-        }
-        public virtual bool IsEqual(IEncodeable encodeable)
-        {
-            var v = encodeable as ContentFilterResult;
-            return ReferenceEquals(this, v) || v != null
-                && ServicesCodec.Eq(ElementResults, v.ElementResults)
-                && ServicesCodec.Eq(ElementDiagnosticInfos, v.ElementDiagnosticInfos);
-        }
-        public virtual object Clone()
-        {
-            var c = (ContentFilterResult)MemberwiseClone();
-            c.ElementResults = (ContentFilterElementResultCollection)ServicesCodec.Copy(ElementResults);
-            c.ElementDiagnosticInfos = (DiagnosticInfoCollection)ServicesCodec.Copy(ElementDiagnosticInfos);
-            return c;
-        }
-    }
-    #endregion
-
-    #region StatusChangeNotification Class
-    public partial class StatusChangeNotification : NotificationData
-    {
-        public StatusCode Status { get; set; }
-        public DiagnosticInfo DiagnosticInfo { get; set; }
-        public override ExpandedNodeId TypeId => new ExpandedNodeId(818u);
-        public override ExpandedNodeId BinaryEncodingId => new ExpandedNodeId(820u);
-        public override ExpandedNodeId XmlEncodingId => new ExpandedNodeId(819u);
-        public override void Encode(IEncoder encoder)
-        {
-            base.Encode(encoder);
-            encoder.PushNamespace(ServicesCodec.Xsd);
-            encoder.WriteStatusCode("Status", Status);
-            encoder.WriteDiagnosticInfo("DiagnosticInfo", DiagnosticInfo);
-            encoder.PopNamespace();
-        }
-        public override void Decode(IDecoder decoder)
-        {
-            base.Decode(decoder);
-            decoder.PushNamespace(ServicesCodec.Xsd);
-            Status = decoder.ReadStatusCode("Status");
-            DiagnosticInfo = decoder.ReadDiagnosticInfo("DiagnosticInfo");
-            decoder.PopNamespace();
-        }
-        public override bool IsEqual(IEncodeable encodeable)
-        {
-            var v = encodeable as StatusChangeNotification;
-            return ReferenceEquals(this, v) || v != null
-                && base.IsEqual(v)
-                && ServicesCodec.Eq(Status, v.Status)
-                && ServicesCodec.Eq(DiagnosticInfo, v.DiagnosticInfo);
-        }
-        public override object Clone()
-        {
-            var c = (StatusChangeNotification)base.Clone();
-            c.DiagnosticInfo = (DiagnosticInfo)ServicesCodec.Copy(DiagnosticInfo);
             return c;
         }
     }

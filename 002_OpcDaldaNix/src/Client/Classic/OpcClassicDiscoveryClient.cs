@@ -119,7 +119,7 @@ namespace Opc.DaldaNix.Client.Classic
             // specifications yields only one endpoint description.
             var endpointSpecifications = new Dictionary<System.Uri, List<OpcClassicInterface>>();
 
-            foreach (var specification in OpcClassicInterfaces.All())
+            foreach (var specification in OpcClassicInterfaces.All)
             {
                 // Each specification is queried on its own so the caller can record which
                 // specifications every server supports.

@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Linq;
 using Opc.Ua;
 using Opc.Ua.Com.Client;
-using Opc.DaldaNix.Advanced;
 using Opc.DaldaNix.Client;
 using Opc.DaldaNix.Classic;
 using ApplicationConfiguration = Opc.Ua.ApplicationConfiguration;
@@ -258,7 +257,7 @@ namespace Opc.DaldaNix.Server.Classic {
             localServer.Start(configuration);
             // Set only after Start returns. If Start throws, SystemContext keeps returning the
             // fallback context.
-            systemContext = OpcContext.Of(localServer.InternalData.DefaultSystemContext, this);
+            systemContext = OpcContext.GetOrCreate(localServer.InternalData.DefaultSystemContext, this);
         }
 
         protected override void StopCore() {

@@ -134,7 +134,7 @@ namespace Opc.DaldaNix.Server.Classic
                 }
 
                 configuration.HostIdentity = remoteEndpoint.Server
-                    .HostIdentity?.GetContent<UserIdentity>();
+                    .HostIdentity?.GetContent<Opc.Ua.Com.UserIdentity>();
                 break;
             }
         }

@@ -8,7 +8,7 @@ namespace Opc.DaldaNix
     /// built from, or -1 when only a type definition id was given.
     /// </summary>
     [DebuggerDisplay("Add.ObjectNode: {Name} (Id = {NodeId})")]
-    public class OpcAddObjectNode : OpcAddInstanceNode
+    public partial class OpcAddObjectNode : OpcAddInstanceNode
     {
         /// <summary>
         /// The well-known type the node was created with; -1 (cast unchecked) when the constructor

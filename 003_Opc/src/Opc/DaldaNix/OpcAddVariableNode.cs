@@ -8,7 +8,7 @@ namespace Opc.DaldaNix {
     /// This class represents the parameter of an add operation related to OPC UA Variables.
     /// </summary>
     [DebuggerDisplay("Add.VariableNode: {DisplayName} = {Value} (Id = {NodeId})")]
-    public abstract class OpcAddVariableNode : OpcAddInstanceNode {
+    public abstract partial class OpcAddVariableNode : OpcAddInstanceNode {
         /// <summary>
         /// The attributes object is shared with the base class through GetAttributes. The property
         /// setters write into it directly, so it must be the same instance the base class

@@ -13,7 +13,7 @@ namespace Opc.DaldaNix
         #region Private Static Fields
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private static volatile AssemblyDataTypeSystem binaryInstance;
+        private static volatile OpcAppDomainDataTypeSystem binaryInstance;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private static volatile StandardDataTypeSystem defaultInstance;
@@ -22,7 +22,7 @@ namespace Opc.DaldaNix
         private static volatile EmptyDataTypeSystem emptyInstance;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private static volatile AssemblyDataTypeSystem xmlInstance;
+        private static volatile OpcAppDomainDataTypeSystem xmlInstance;
 
         #endregion
 
@@ -111,18 +111,18 @@ namespace Opc.DaldaNix
         /// The null check and the assignment are not atomic, so two threads can both call
         /// GetOrCreate. The field keeps whichever result is written last.
         /// </summary>
-        internal static AssemblyDataTypeSystem GetBinaryInstance()
+        internal static OpcAppDomainDataTypeSystem GetBinaryInstance()
         {
             if (binaryInstance == null)
-                binaryInstance = AssemblyDataTypeSystem.GetOrCreate(AppDomain.CurrentDomain, OpcEncodingType.Binary);
+                binaryInstance = OpcAppDomainDataTypeSystem.Create(AppDomain.CurrentDomain, OpcEncodingType.Binary);
 
             return binaryInstance;
         }
 
-        internal static AssemblyDataTypeSystem GetXmlInstance()
+        internal static OpcAppDomainDataTypeSystem GetXmlInstance()
         {
             if (xmlInstance == null)
-                xmlInstance = AssemblyDataTypeSystem.GetOrCreate(AppDomain.CurrentDomain, OpcEncodingType.Xml);
+                xmlInstance = OpcAppDomainDataTypeSystem.Create(AppDomain.CurrentDomain, OpcEncodingType.Xml);
 
             return xmlInstance;
         }
@@ -540,7 +540,7 @@ namespace Opc.DaldaNix
         /// <summary>
         /// Retrieves the collection of known data type dictionaries.
         /// </summary>
-        protected virtual IEnumerable<OpcDataTypeDictionary> RetrieveDictionariesCore(IList<OpcDataTypeDictionary> knownDictionaries)
+        protected internal virtual IEnumerable<OpcDataTypeDictionary> RetrieveDictionariesCore(IList<OpcDataTypeDictionary> knownDictionaries)
         {
             yield break;
         }

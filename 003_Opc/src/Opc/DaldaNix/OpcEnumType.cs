@@ -20,6 +20,21 @@ namespace Opc.DaldaNix
         /// <summary>
         /// The text only format. Span the model over the strings and let the values strim.
         /// </summary>
-        Strings = 0x0002
+        Strings = 0x0002,
+
+        /// <summary>
+        /// The flags format. The values are bits that combine.
+        /// </summary>
+        Flags = 0x0004,
+
+        /// <summary>
+        /// The numeric format. The values are numbers.
+        /// </summary>
+        Numeric = 0x0008,
+
+        /// <summary>
+        /// No format is specified.
+        /// </summary>
+        None = -1
     }
 }

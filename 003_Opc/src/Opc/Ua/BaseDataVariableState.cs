@@ -12,7 +12,7 @@ namespace Opc.Ua
 	public partial class BaseDataVariableState : BaseVariableState
 	{
 	#region IEnumerable Methods
-        protected override IEnumerable<NodeState> GetChildren()
+        protected internal override IEnumerable<NodeState> GetChildren()
         {
             if (EnumStrings != null)
             {

@@ -13,7 +13,7 @@ namespace Opc.Ua
 	public partial class BrokerReaderTransportState : DataSetReaderTransportState
 	{
 	#region IEnumerable Methods
-        protected override IEnumerable<NodeState> GetChildren()
+        protected internal override IEnumerable<NodeState> GetChildren()
         {
             if (QueueName != null)
             {

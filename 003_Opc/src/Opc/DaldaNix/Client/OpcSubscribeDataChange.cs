@@ -161,8 +161,8 @@ namespace Opc.DaldaNix.Client {
         /// Starts from the item the base class configures and then overrides category and queue
         /// size. The values set here replace whatever the base call assigned.
         /// </summary>
-        internal override OpcMonitoredItem ConfigureMonitoredItem(OpcClient client) {
-            OpcMonitoredItem monitoredItem = base.ConfigureMonitoredItem(client);
+        internal override OpcMonitoredItem CreateMonitoredItem(OpcClient client) {
+            OpcMonitoredItem monitoredItem = base.CreateMonitoredItem(client);
 
             // A data change subscription is always marked as targeting a Variable node, whatever
             // attribute was chosen.

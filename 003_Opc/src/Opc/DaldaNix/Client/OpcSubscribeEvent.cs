@@ -104,8 +104,8 @@ namespace Opc.DaldaNix.Client {
         /// Overrides the base configuration so that event items never carry data-oriented settings
         /// that may have been set on the base item.
         /// </summary>
-        internal override OpcMonitoredItem ConfigureMonitoredItem(OpcClient client) {
-            OpcMonitoredItem monitoredItem = base.ConfigureMonitoredItem(client);
+        internal override OpcMonitoredItem CreateMonitoredItem(OpcClient client) {
+            OpcMonitoredItem monitoredItem = base.CreateMonitoredItem(client);
 
             // Event subscriptions are always marked as targeting an Object node.
             var nodeCategory = OpcNodeCategory.Object;

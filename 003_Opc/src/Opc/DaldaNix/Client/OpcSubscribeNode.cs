@@ -8,7 +8,7 @@ namespace Opc.DaldaNix.Client
     {
         // MEMBERS
 
-        private readonly Opc.DaldaNix.Client.OpcMonitoringFilter filter;
+        private readonly OpcMonitoringFilter filter;
 
         // CONSTRUCTORS
 
@@ -195,7 +195,7 @@ namespace Opc.DaldaNix.Client
         /// <summary>
         /// Report the changes of the value attribute of a node identified by its node ID and a monitoring filter.
         /// </summary>
-        public OpcSubscribeNode(OpcNodeId nodeId, Opc.DaldaNix.Client.OpcMonitoringFilter filter) : base(nodeId) { this.filter = filter; }
+        public OpcSubscribeNode(OpcNodeId nodeId, OpcMonitoringFilter filter) : base(nodeId) { this.filter = filter; }
 
         /// <summary>
         /// Report the changes of a node attribute identified by its node ID and a monitoring filter.

@@ -61,7 +61,7 @@ namespace Opc.DaldaNix.Services
                 // returned.
                 if (commands.Count == results.Count) {
                     for (index = 0; index < results.Count; index++) {
-                        results[index].a(commands[index]);
+                        results[index].Assign(commands[index]);
                     }
                 }
                 return wrapped;

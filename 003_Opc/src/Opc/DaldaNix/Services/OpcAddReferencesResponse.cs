@@ -71,12 +71,11 @@ namespace Opc.DaldaNix.Services
         }
 
         /// <summary>
-        /// The status collection already yields OpcResult items, so it is returned without a
-        /// per-item conversion.
+        /// Each status of the collection is turned into an OpcResult of the service, in order.
         /// </summary>
         public override IEnumerable<OpcResult> GetResults()
         {
-            return Results;
+            return System.Linq.Enumerable.Select(Results, status => new OpcResult(status.Code, ServiceId.AddReferences));
         }
         
         /// <summary>

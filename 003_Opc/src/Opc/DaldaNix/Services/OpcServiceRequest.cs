@@ -7,7 +7,7 @@ namespace Opc.DaldaNix.Services {
 	/// Serves as the base class for service requests used for communicating with a server.
 	/// </summary>
 	/// <seealso cref="IOpcServiceRequest"/>
-	public abstract class OpcServiceRequest : IOpcServiceRequest, IOpcContainer<Opc.Ua.IServiceRequest>, IOpcContainer {
+	public abstract partial class OpcServiceRequest : IOpcServiceRequest, IOpcContainer<Opc.Ua.IServiceRequest>, IOpcContainer {
 
 		/// <summary>
 		/// Returns the <see cref="OpcServiceRequest"/> associated with the header or creates a new instance of it.

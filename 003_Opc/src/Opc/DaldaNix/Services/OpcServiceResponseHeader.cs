@@ -11,7 +11,7 @@ namespace Opc.DaldaNix.Services
     /// </summary>
     [DebuggerDisplay("{Timestamp} - {Result.Code}")]
     public class OpcServiceResponseHeader
-        : IOpcServiceResponseHeader
+        : IOpcServiceResponseHeader, IOpcContainer<ResponseHeader>, IOpcContainer
     {
         /// <summary>
         /// The wrapped stack header is the single store; Result and Timestamp read and write

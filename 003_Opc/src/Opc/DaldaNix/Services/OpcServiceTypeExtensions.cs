@@ -37,7 +37,7 @@ namespace Opc.DaldaNix.Services
             // Without a service type there is no dictionary to consult, so the general status code
             // description is used directly.
             if (serviceType == null) {
-                details = statusCode.GetDetails();
+                details = statusCode.GetDescription();
             }
             else {
                 // Each service type maps to its own dictionary class; a service type not listed
@@ -77,7 +77,7 @@ namespace Opc.DaldaNix.Services
                 // Covers both an unlisted service type and a dictionary that has no text for this
                 // code, so the caller never gets null while the general description gives a value.
                 if (details == null) {
-                    details = statusCode.GetDetails();
+                    details = statusCode.GetDescription();
                 }
             }
 

@@ -96,7 +96,7 @@ namespace Opc.DaldaNix.Services
                 {
                     for (int i = 0; i < results.Count; i++)
                     {
-                        results[i].AssignCommand(commands[i]);
+                        results[i].SetCommand(commands[i]);
                     }
                 }
 

@@ -1,0 +1,56 @@
+using System;
+
+namespace Opc.DaldaNix
+{
+    public partial class OpcNodeId
+    {
+        #region Methods
+
+        /// <summary>
+        /// Compares two node identifiers using the specified comparison: identifiers equal under
+        /// the comparison sort alike, all others in the order of <see cref="CompareTo(OpcNodeId)"/>.
+        /// </summary>
+        /// <param name="first">The first node identifier.</param>
+        /// <param name="second">The second node identifier.</param>
+        /// <param name="comparisonType">One of the <see cref="OpcNodeIdComparison"/> values.</param>
+        /// <returns>
+        /// A signed number indicating the relative values of <paramref name="first"/> and
+        /// <paramref name="second"/>.
+        /// </returns>
+        public static Int32 Compare(OpcNodeId first, OpcNodeId second, OpcNodeIdComparison comparisonType)
+        {
+            if (OpcNodeId.Equals(first, second, comparisonType))
+            {
+                return 0;
+            }
+
+            if (null == (object)first)
+            {
+                return -1;
+            }
+
+            Int32 result = first.CompareTo(second);
+            return result != 0 ? result : String.CompareOrdinal(first.ToString(), second.ToString());
+        }
+
+        /// <summary>
+        /// Orders two byte arrays by their bytes; a shorter prefix sorts first.
+        /// </summary>
+        private static Int32 CompareBytes(Byte[] first, Byte[] second)
+        {
+            Int32 length = Math.Min(first.Length, second.Length);
+
+            for (Int32 index = 0; index < length; index++)
+            {
+                if (first[index] != second[index])
+                {
+                    return first[index].CompareTo(second[index]);
+                }
+            }
+
+            return first.Length.CompareTo(second.Length);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace Opc.DaldaNix.Content.Core.Services.Generic.ReadNodes {
+
+    /// <summary>
+    /// The service-specific status texts of the service; it holds none, so the general status
+    /// code description is used.
+    /// </summary>
+    internal static class OpcReadNodesResourcesDictionary {
+    }
+}
