@@ -1,0 +1,42 @@
+using System;
+using Xunit;
+
+namespace Opc.DaldaNix.Tests
+{
+    public class BitAndNumberTests
+    {
+        [Fact]
+        public void AnEncodingMaskPutsTheFirstFieldIntoTheLowestBit()
+        {
+            // OpcDataStore packs the optional-field mask of a structure this way and reads the
+            // bytes big-endian into a UInt32, so field 0 is bit 0 and field 9 is bit 9.
+            var bits = new Bit[32];
+            bits[0] = true;
+            bits[9] = true;
+
+            byte[] mask = Bit.ToBytesWithOrder(bits, ByteOrder.BigEndian, ByteOrder.LittleEndian);
+
+            Assert.Equal(new byte[] { 0x00, 0x00, 0x02, 0x01 }, mask);
+        }
+
+        [Fact]
+        public void BitsConvertFromNumbersAndText()
+        {
+            Assert.True((bool)(Bit)(-3));
+            Assert.False((bool)(Bit)0);
+            Assert.Equal(1, (int)Bit.Parse("True"));
+            Assert.Throws<FormatException>(() => Bit.Parse("maybe"));
+        }
+
+        [Fact]
+        public void NumberKeepsTheTypeItWasMadeFrom()
+        {
+            Number number = 5;
+
+            Assert.Equal(TypeCode.Int32, number.GetTypeCode());
+            Assert.Equal(5, (int)number);
+            Assert.Throws<InvalidCastException>(() => (long)number);
+            Assert.True(number < (Number)7);
+        }
+    }
+}
