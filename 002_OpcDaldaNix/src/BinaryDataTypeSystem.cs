@@ -6,7 +6,7 @@ using Opc.Ua.Schema.Binary;
 namespace Opc.DaldaNix
 {
     // Loads the OPC Binary Schema.
-    internal sealed class BinaryDataTypeSystem : OpcDataTypeSystem
+    internal sealed partial class BinaryDataTypeSystem : OpcDataTypeSystem
     {
         #region Static Methods
 

@@ -104,7 +104,7 @@ internal sealed partial class NodeHistoryManager : CustomNodeManager2, IOpcNames
 
         // The configuration is cloned so that ApplyAggregateConfiguration changes only this read
         // and leaves the request's object alone.
-        var configuration = (AggregateConfiguration)request.AggregateConfiguration.MemberwiseClone();
+        var configuration = (AggregateConfiguration)request.AggregateConfiguration.Clone();
         this.ApplyAggregateConfiguration(values, configuration);
 
         var calculator = this.Server.AggregateManager.CreateCalculator(

@@ -30,6 +30,12 @@ namespace Opc.DaldaNix
             nodeId as T;
 
         /// <summary>
+        /// Gets the context as the type requested, or null.
+        /// </summary>
+        internal static T To<T>(this OpcContext context) where T : class =>
+            context as T;
+
+        /// <summary>
         /// Converts the qualified name to an <see cref="OpcName"/>.
         /// </summary>
         internal static OpcName ToOpc(this QualifiedName name) =>

@@ -10,7 +10,7 @@ namespace Opc.DaldaNix
 		public OpcAssemblyDataTypeDictionary(Assembly assembly, OpcReflectedDataTypeSystem typeSystem, OpcNodeId nodeId, OpcName name)
 			: base(typeSystem, nodeId, name)
 		{
-			P.NotNull(assembly, nameof(assembly));
+			Guard.NotNull(assembly, nameof(assembly));
 
 			this.Assembly = assembly;
 		}
@@ -18,7 +18,7 @@ namespace Opc.DaldaNix
 		public OpcAssemblyDataTypeDictionary(Assembly assembly, OpcReflectedDataTypeSystem typeSystem, OpcNodeId nodeId, OpcName name, OpcNamespace @namespace)
 			: base(typeSystem, nodeId, name, @namespace)
 		{
-			P.NotNull(assembly, nameof(assembly));
+			Guard.NotNull(assembly, nameof(assembly));
 
 			this.Assembly = assembly;
 		}

@@ -29,14 +29,14 @@ namespace Opc.DaldaNix
             if (TargetNode == null)
             {
                 targetReferenceSource = new OpcReference(
-                    targetId: TargetNodeId,
+                    targetNodeId: TargetNodeId,
                     direction: OpcReferenceDirection.ChildToParent,
                     typeId: TypeId);
             }
             else
             {
                 targetReferenceSource = new OpcReference(
-                    node: TargetNode,
+                    targetNode: TargetNode,
                     direction: OpcReferenceDirection.ChildToParent,
                     typeId: TypeId);
             }
@@ -44,7 +44,7 @@ namespace Opc.DaldaNix
 
             // The counterpart points back at the given node id with the same reference type.
             OpcReference sourceReferenceTarget = new OpcReference(
-                    targetId: targetNode,
+                    targetNodeId: targetNode,
                     direction: OpcReferenceDirection.ParentToChild,
                     typeId: TypeId);
 
@@ -76,14 +76,14 @@ namespace Opc.DaldaNix
             if (TargetNode == null)
             {
                 targetReferenceSource = new OpcReference(
-                    targetId: TargetNodeId,
+                    targetNodeId: TargetNodeId,
                     direction: OpcReferenceDirection.ChildToParent,
                     typeId: TypeId);
             }
             else
             {
                 targetReferenceSource = new OpcReference(
-                    node: TargetNode,
+                    targetNode: TargetNode,
                     direction: OpcReferenceDirection.ChildToParent,
                     typeId: TypeId);
             }
@@ -92,7 +92,7 @@ namespace Opc.DaldaNix
             // Referring to the node object instead of its id is the only difference from the id
             // overload.
             OpcReference sourceReferenceTarget = new OpcReference(
-                    node: targetNode,
+                    targetNode: targetNode,
                     direction: OpcReferenceDirection.ParentToChild,
                     typeId: TypeId);
 

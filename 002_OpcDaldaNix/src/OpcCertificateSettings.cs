@@ -11,7 +11,7 @@ public class OpcCertificateSettings {
     /// <summary>
     ///   Default key size in bit.
     /// </summary>
-    public static readonly Int32 DefaultKeySize = CertificateFactory.DefaultKeySize;
+    public static readonly Int32 DefaultKeySize = Opc.Ua.CertificateFactory.DefaultKeySize;
 
     /// <summary>
     ///   Default lifetime for a certificate is <c>600</c>months.

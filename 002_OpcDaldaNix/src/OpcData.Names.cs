@@ -36,6 +36,33 @@ namespace Opc.DaldaNix
         /// </summary>
         internal static object Unwrap(object value, Type type = null) => OpcData.UnwrapValueAs(value, type);
 
+        /// <summary>
+        /// Gets the nearest base class of the type that is a data type, or the type of an
+        /// <see cref="Opc.Ua.ExtensionObject"/> when the type derives from no data type.
+        /// </summary>
+        internal static Type GetBaseDataType(Type type)
+        {
+            var baseType = type?.BaseType;
+
+            while (baseType != null && !OpcData.IsRegistrableType(baseType))
+            {
+                baseType = baseType.BaseType;
+            }
+
+            return baseType ?? typeof(Opc.Ua.ExtensionObject);
+        }
+
+        /// <summary>
+        /// Gets the mapper that converts values of the type to the type of the stack. The SDK
+        /// registers no mappers, so none is found.
+        /// </summary>
+        internal static bool TryGetTypeMapper(Type type, out IOpcDataTypeMapper mapper, out Type targetType)
+        {
+            mapper = null;
+            targetType = null;
+            return false;
+        }
+
         #endregion
     }
 }

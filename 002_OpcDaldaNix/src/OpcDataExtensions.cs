@@ -492,7 +492,7 @@ namespace Opc.DaldaNix
 			var encodeableFactory = EncodeableFactory.GlobalFactory;
 			// Ids are resolved through the resolver, so namespace-relative ids map to the current
 			// namespace table before being added to the global factory.
-			foreach (var dataTypeInfo in OpcDataTypeSystem.a().eur().Concat(OpcDataTypeSystem.b().eur())) {
+			foreach (var dataTypeInfo in OpcDataTypeSystem.GetBinaryInstance().SnapshotTypes().Concat(OpcDataTypeSystem.GetXmlInstance().SnapshotTypes())) {
 				var dataType = dataTypeInfo.UnderlyingType;
 				if (dataType == null)
 					continue;
@@ -559,19 +559,19 @@ namespace Opc.DaldaNix
 				}
 			}
 			//  2. Instantiate data type description
-			var dataTypeInfo = ReflectedDataType.RegisterType(dataType, typeId, typeName, dataTypeEncodings);
+			var dataTypeInfo = OpcReflectedDataType.Define(dataType, typeId, typeName, dataTypeEncodings);
 
 			// A null result leaves the data type systems and the factory untouched.
 			if (dataTypeInfo == null)
 				return;
 
-			var defaultDataTypeSystem = OpcDataTypeSystem.a();
-			var binaryDataTypeSystem = OpcDataTypeSystem.b();
+			var defaultDataTypeSystem = OpcDataTypeSystem.GetBinaryInstance();
+			var binaryDataTypeSystem = OpcDataTypeSystem.GetXmlInstance();
 
 			//  3. Register type description in data type systems
 			if (dataType.IsEnum) {
-				defaultDataTypeSystem.a(dataTypeInfo);
-				binaryDataTypeSystem.a(dataTypeInfo);
+				defaultDataTypeSystem.AddType(dataTypeInfo);
+				binaryDataTypeSystem.AddType(dataTypeInfo);
 			}
 			else {
 				for (int index = 0; index < dataTypeEncodings.Length; index++) {
@@ -579,15 +579,15 @@ namespace Opc.DaldaNix
 					if (dataTypeEncoding == null)
 						continue;
 
-					// Binary encodings add the type to OpcDataTypeSystem.a() and XML encodings to
-					// OpcDataTypeSystem.b(). Other encoding types add it nowhere.
+					// Binary encodings add the type to the binary system and XML encodings to the XML
+					// system. Other encoding types add it nowhere.
 					switch (dataTypeEncoding.Type) {
 						case OpcEncodingType.Binary: {
-								defaultDataTypeSystem.a(dataTypeInfo);
+								defaultDataTypeSystem.AddType(dataTypeInfo);
 								break;
 							}
 						case OpcEncodingType.Xml: {
-								binaryDataTypeSystem.a(dataTypeInfo);
+								binaryDataTypeSystem.AddType(dataTypeInfo);
 								break;
 							}
 					}
@@ -627,19 +627,19 @@ namespace Opc.DaldaNix
 		private static void UnregisterTypeCore(Type dataType, OpcNodeId typeId, OpcEncoding[] dataTypeEncodings)
 		{
 			// Types that were never registered are ignored.
-			var dataTypeInfo = ReflectedDataType.GetDataTypeChain(dataType);
+			var dataTypeInfo = OpcReflectedDataType.Of(dataType);
 			if (dataTypeInfo == null)
 				return;
 
-			ReflectedDataType.Unregister(dataType);
+			OpcReflectedDataType.Undefine(dataType);
 
-			var defaultDataTypeSystem = OpcDataTypeSystem.a();
-			var binaryDataTypeSystem = OpcDataTypeSystem.b();
+			var defaultDataTypeSystem = OpcDataTypeSystem.GetBinaryInstance();
+			var binaryDataTypeSystem = OpcDataTypeSystem.GetXmlInstance();
 
 			//  1. Remove type description from data type systems
 			if (dataType.IsEnum) {
-				defaultDataTypeSystem.b(dataTypeInfo);
-				binaryDataTypeSystem.b(dataTypeInfo);
+				defaultDataTypeSystem.RemoveType(dataTypeInfo);
+				binaryDataTypeSystem.RemoveType(dataTypeInfo);
 			}
 			else {
 				for (int index = 0; index < dataTypeEncodings.Length; index++) {
@@ -649,11 +649,11 @@ namespace Opc.DaldaNix
 
 					switch (dataTypeEncoding.Type) {
 						case OpcEncodingType.Binary: {
-								defaultDataTypeSystem.b(dataTypeInfo);
+								defaultDataTypeSystem.RemoveType(dataTypeInfo);
 								break;
 							}
 						case OpcEncodingType.Xml: {
-								binaryDataTypeSystem.b(dataTypeInfo);
+								binaryDataTypeSystem.RemoveType(dataTypeInfo);
 								break;
 							}
 					}

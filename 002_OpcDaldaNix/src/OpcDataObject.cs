@@ -37,7 +37,7 @@ namespace Opc.DaldaNix {
             // The base constructor runs first, so a null dataType fails inside DynamicStructure
             // before this check is reached.
             if (!dataType.IsStruct) {
-                throw new ArgumentException(OpcResources["Argument_NotStructureDataType_1"].ArgumentFormat(dataType.Name));
+                throw new ArgumentException(string.Format("Argument_NotStructureDataType_1: {0}", dataType.Name));
             }
         }
         internal OpcDataObject(IOpcDataStore dataStore)
@@ -202,7 +202,7 @@ namespace Opc.DaldaNix {
 
 
         /// <summary>
-        /// Forwards dynamic get, set and member-name requests to the store's DynamicInfo meta
+        /// Forwards dynamic get, set and member-name requests to the store's DataStore meta
         /// object, or to the default behaviour when the store is not a DynamicStructure.
         /// </summary>
         private sealed class DynamicMemberBinder : DynamicMetaObject {
@@ -210,10 +210,10 @@ namespace Opc.DaldaNix {
 
             public DynamicMemberBinder(Expression expression, OpcDataObject dataObject)
                              : base(expression, BindingRestrictions.Empty, dataObject) {
-                // Builds the expression that reads DynamicInfo from the converted object, so
+                // Builds the expression that reads DataStore from the converted object, so
                 // bindings work on the actual runtime instance rather than on the captured one.
                 var convert = Expression.Convert(expression, typeof(OpcDataObject));
-                var property = Expression.Property(convert, nameof(DynamicStructure.DynamicInfo));
+                var property = Expression.Property(convert, nameof(OpcData.DataStore));
                 if (dataObject.DataStore is DynamicStructure data) {
                     dynamicInfoMetaObject = data.GetMetaObject(property);
                 }

@@ -142,8 +142,8 @@ namespace Opc.DaldaNix
 			if (dataType == null) {
 				// Unknown types are registered on demand with no encodings, and only into the
 				// default system.
-				var typeEntry = ReflectedDataType.RegisterOf<T>(typeId, dataTypeRootName, Array.Empty<OpcEncoding>());
-				dataType = OpcDataTypeSystem.a().a(typeEntry);
+				var typeEntry = OpcReflectedDataType.Define<T>(typeId, dataTypeRootName, Array.Empty<OpcEncoding>());
+				dataType = OpcDataTypeSystem.GetBinaryInstance().AddType(typeEntry);
 			}
 			return dataType;
 		}

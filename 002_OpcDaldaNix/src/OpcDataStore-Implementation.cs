@@ -198,7 +198,7 @@ namespace Opc.DaldaNix
 			public void Encode(IEncoder encoder)
 			{
 				this.SetServiceContext(encoder.Context);
-				this.SetEncodingType(EncoderExtensions.EncodingTypeOf(encoder));
+				this.SetEncodingType(global::EncoderExtensions.EncodingTypeOf(encoder));
 				object dataObject = this.Value;
 				IOpcDataStore dataStore = null;
 				var dynamicType = this.ResolveTypeInfo() as ReflectedDataType;
@@ -325,7 +325,7 @@ namespace Opc.DaldaNix
 					}
 					//  3. Create data type information by using this caller
 					if (dataTypeInfo == null || dataTypeInfo.UnderlyingType == callerDataType) {
-						dataTypeInfo = ReflectedDataType.GetByteSize<T0>();
+						dataTypeInfo = ReflectedDataType.GetDataTypeOf<T0>();
 					}
 					//  4. Create data type information by assuming the data type
 					var dataType = Value?.GetType();

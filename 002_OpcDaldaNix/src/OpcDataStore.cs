@@ -391,11 +391,11 @@ namespace Opc.DaldaNix
 			/// </summary>
 			private static void SkipToOffset(IDecoder decoder, StructureField fieldContainer, int fieldOffset)
 			{
-				int blockLength = DecoderExtensions.GetStreamPosition(decoder);
+				int blockLength = global::DecoderExtensions.GetStreamPosition(decoder);
 				// The offset is absolute in the stream. For example, a field at offset 14 with the
 				// position at 12 skips 2 bytes.
 				int length = fieldOffset - blockLength;
-				DecoderExtensions.ReadArray(decoder, fieldContainer.GetName(), typeof(Byte), typeof(Byte), (long)length);
+				global::DecoderExtensions.ReadArray(decoder, fieldContainer.GetName(), typeof(Byte), typeof(Byte), (long)length);
 			}
 			/// <summary>
 			/// Gets the encoding mask of binary encoded OPC data.
@@ -503,10 +503,10 @@ namespace Opc.DaldaNix
 			private void DecodeFields(IDecoder decoder)
 			{
 				// Bit aggregation and offset skipping apply to binary streams only.
-				bool ensureFieldLength = DecoderExtensions.IsBinaryEncoding(decoder);
+				bool ensureFieldLength = global::DecoderExtensions.IsBinaryEncoding(decoder);
 				// The start position of the structure is the base for field offsets; -1 means
 				// unknown and disables offsets.
-				int contentLength = DecoderExtensions.GetStreamPosition(decoder);
+				int contentLength = global::DecoderExtensions.GetStreamPosition(decoder);
 
 				//  Number of aggregated bits
 				long fieldOffset = 0;
@@ -555,7 +555,7 @@ namespace Opc.DaldaNix
 				var fieldTypeActual = fieldContainer.GetClrType();
 				//  -1: Scalar
 				if (fieldLength == -1) {
-					var fieldValue = DecoderExtensions.ReadObject(decoder, fieldContainer.GetName(), fieldTypeActual);
+					var fieldValue = global::DecoderExtensions.ReadObject(decoder, fieldContainer.GetName(), fieldTypeActual);
 					fieldContainer.SetFieldValue(fieldValue);
 				}
 				else {
@@ -566,7 +566,7 @@ namespace Opc.DaldaNix
 					}
 					fieldTypeSerialized = UaTypeConverter.UnwrapElementType(fieldTypeSerialized);
 					fieldTypeActual = UaTypeConverter.UnwrapElementType(fieldTypeActual);
-					fieldContainer.SetFieldValue(DecoderExtensions.ReadArray(decoder, fieldContainer.GetName(), fieldTypeActual, fieldTypeSerialized, fieldLength));
+					fieldContainer.SetFieldValue(global::DecoderExtensions.ReadArray(decoder, fieldContainer.GetName(), fieldTypeActual, fieldTypeSerialized, fieldLength));
 				}
 			}
 			void IEncodeable.Encode(IEncoder encoder)
@@ -824,12 +824,12 @@ namespace Opc.DaldaNix
 				}
 				//  -1: Scalar
 				if (length == -1L) {
-					EncoderExtensions.WriteObject(encoder, fieldContainer.GetName(), value, actualType);
+					global::EncoderExtensions.WriteObject(encoder, fieldContainer.GetName(), value, actualType);
 				}
 				else {
 					encodingType = UaTypeConverter.UnwrapElementType(encodingType);
 					actualType = UaTypeConverter.UnwrapElementType(actualType);
-					EncoderExtensions.WriteArrayElements(encoder, fieldContainer.GetName(), value, actualType, encodingType, length);
+					global::EncoderExtensions.WriteArrayElements(encoder, fieldContainer.GetName(), value, actualType, encodingType, length);
 				}
 			}
 		}

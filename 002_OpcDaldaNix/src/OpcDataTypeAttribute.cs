@@ -9,7 +9,7 @@ namespace Opc.DaldaNix {
     /// <threadsafety static="true" instance="false" />
     /// <ocsadoc order="14" />
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum, AllowMultiple = false, Inherited = false)] 
-    public class OpcDataTypeAttribute : Attribute {
+    public partial class OpcDataTypeAttribute : Attribute {
         /// <summary>
         /// Fixed at construction; the namespace URI may be overridden later through NamespaceUri.
         /// </summary>

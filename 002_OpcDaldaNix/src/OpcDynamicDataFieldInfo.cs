@@ -20,7 +20,7 @@ namespace Opc.DaldaNix
         public OpcDynamicDataFieldInfo(OpcDynamicDataTypeMember member, OpcDataTypeInfo reflectedType, OpcDataTypeInfo declaringType, OpcDataTypeInfo fieldType, string name)
             : base(reflectedType, declaringType, fieldType, name)
         {
-            Assert.NotNull(member, nameof(member));
+            Guard.NotNull(member, nameof(member));
             this.member = member;
         }
 

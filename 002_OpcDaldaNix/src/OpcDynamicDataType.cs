@@ -167,18 +167,18 @@ namespace Opc.DaldaNix
             /// type. Rank 0 marks the form built by MakeArrayType() without a rank.
             /// </summary>
             public ArrayType(OpcDynamicDataType elementType)
-                : base(null, elementType?.TypeId, OpcDataTypeInfo.ArrayTypeInfo.GetName(elementType, 0), elementType?.Encodings, elementType?.EncodingMask)
+                : base(null, elementType?.TypeId, OpcDataTypeInfo.ArrayTypeInfo.CreateArrayName(elementType, 0), elementType?.Encodings, elementType?.EncodingMask)
             {
-                Assert.NotNull(elementType, nameof(elementType));
+                Guard.NotNull(elementType, nameof(elementType));
                 this.elementType = elementType;
                 rank = 0;
             }
 
             public ArrayType(OpcDynamicDataType elementType, int rank)
-                : base(null, elementType?.TypeId, OpcDataTypeInfo.ArrayTypeInfo.GetName(elementType, rank), elementType?.Encodings, elementType?.EncodingMask)
+                : base(null, elementType?.TypeId, OpcDataTypeInfo.ArrayTypeInfo.CreateArrayName(elementType, rank), elementType?.Encodings, elementType?.EncodingMask)
             {
                 // An explicit rank must lie between 1 and 32.
-                Assert.Range(rank, nameof(rank), 1, 32);
+                Guard.InRange(rank, nameof(rank), 1, 32);
 
                 this.elementType = elementType;
                 this.rank = rank;

@@ -63,7 +63,7 @@ namespace Opc.DaldaNix
             // The dictionary is located via the type's binary encoding namespace. Without a binary
             // encoding, a matching dictionary or a registered type, nothing is removed and null is
             // returned.
-            var encoding = OpcEncoding.Of(EncodingType, dynamicType.Encodings);
+            var encoding = ArrayHelpers.FirstElementOrDefault(OpcEncoding.Of(EncodingType, dynamicType.Encodings));
 
             if (encoding != null)
             {

@@ -143,7 +143,7 @@ namespace Opc.DaldaNix
         /// <requirement feature="Supported Features">Methods</requirement>
         /// </requirements>
         public OpcFileGetPositionMethodNode(OpcName name, OpcNodeId id, FileGetPositionCallback callback)
-            : this(null, name, id, callback)
+            : this((IOpcNode)null, name, id, callback)
         {
         }
 
@@ -163,7 +163,7 @@ namespace Opc.DaldaNix
         /// <requirement feature="Supported Features">Methods</requirement>
         /// </requirements>
         public OpcFileGetPositionMethodNode(OpcName name, OpcNodeId id, FileGetPositionExCallback callback)
-            : this(null, name, id, callback)
+            : this((IOpcNode)null, name, id, callback)
         {
         }
 

@@ -51,6 +51,11 @@ namespace Opc.DaldaNix
         NonPublic = Internal | Protected | Private,
 
         /// <summary>
+        /// The members are retrieved from methods.
+        /// </summary>
+        Method = 128,
+
+        /// <summary>
         /// The members are retrieved from the default origins, such as public
         /// fields and properties.
         /// </summary>

@@ -5,7 +5,7 @@ namespace Opc.DaldaNix
     /// <summary>
     ///   Represents a switch expression that decides whether a value passes a condition.
     /// </summary>
-    public class OpcMemberSwitch
+    public partial class OpcMemberSwitch
     {
         private readonly Int32 bit;
         private readonly OpcMemberSwitchConditions conditions;

@@ -946,7 +946,7 @@ namespace Opc.DaldaNix
             }
         }
 
-        private sealed class DataTypeInfoFromDefinition : OpcDataTypeInfo, IOpcContainer<Opc.Ua.DataTypeDefinition>, IOpcContainer
+        private sealed partial class DataTypeInfoFromDefinition : OpcDataTypeInfo, IOpcContainer<Opc.Ua.DataTypeDefinition>, IOpcContainer
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             private readonly NodeSetModelBuilder.DataTypeNode definitionWrapper;

@@ -15,7 +15,7 @@ namespace Opc.DaldaNix
         public OpcReflectedDataFieldInfo(OpcReflectedDataTypeMember member, OpcDataTypeInfo reflectedType, OpcDataTypeInfo declaringType, OpcDataTypeInfo fieldType, String name)
             : base(reflectedType, declaringType, fieldType, name)
         {
-            OpcValidation.CheckParameter(member);
+            Guard.NotNull(member, nameof(member));
 
             this.member = member;
         }

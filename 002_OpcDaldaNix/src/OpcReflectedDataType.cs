@@ -43,7 +43,7 @@ namespace Opc.DaldaNix
                     elementType?.UnderlyingType?.MakeArrayType(),
                     null,
                     elementType?.TypeId,
-                    OpcDataTypeInfo.ArrayTypeInfo.GetName(elementType, 0),
+                    OpcDataTypeInfo.ArrayTypeInfo.CreateArrayName(elementType, 0),
                     elementType?.Encodings,
                     elementType?.EncodingMask
                     )
@@ -59,7 +59,7 @@ namespace Opc.DaldaNix
                     elementType?.UnderlyingType?.MakeArrayType(rank),
                     null,
                     elementType?.TypeId,
-                    OpcDataTypeInfo.ArrayTypeInfo.GetName(elementType, rank),
+                    OpcDataTypeInfo.ArrayTypeInfo.CreateArrayName(elementType, rank),
                     elementType?.Encodings,
                     elementType?.EncodingMask
                     )
@@ -199,19 +199,19 @@ namespace Opc.DaldaNix
                         continue;
                     }
 
-                    if (method.IsDefined<OnSerializingAttribute>())
+                    if (AttributeHelper.IsDefined<OnSerializingAttribute>(method))
                     {
                         serializingMethod = method;
                     }
-                    else if (method.IsDefined<OnSerializedAttribute>())
+                    else if (AttributeHelper.IsDefined<OnSerializedAttribute>(method))
                     {
                         serializedMethod = method;
                     }
-                    else if (method.IsDefined<OnDeserializingAttribute>())
+                    else if (AttributeHelper.IsDefined<OnDeserializingAttribute>(method))
                     {
                         deserializingMethod = method;
                     }
-                    else if (method.IsDefined<OnDeserializedAttribute>())
+                    else if (AttributeHelper.IsDefined<OnDeserializedAttribute>(method))
                     {
                         deserializedMethod = method;
                     }
@@ -389,7 +389,7 @@ namespace Opc.DaldaNix
         /// <summary>
         /// The last declared encoding is the one reported.
         /// </summary>
-        OpcEncoding IOpcDataTypeInfo.Encoding => Encodings.GetLast();
+        OpcEncoding IOpcDataTypeInfo.Encoding => Encodings.LastOrDefault();
 
         public int EncodingBits => metadata?.EncodingBits ?? 0;
 
@@ -468,8 +468,8 @@ namespace Opc.DaldaNix
             {
                 if (!isSystemType.HasValue)
                 {
-                    var builtInTypeNodeId = TypeId
-                        .As<IOpcContainer<NodeId>>()?
+                    var builtInTypeNodeId = (TypeId
+                        as IOpcContainer<NodeId>)?
                         .Content;
 
                     var builtInType = BuiltInType.Null;
@@ -567,7 +567,7 @@ namespace Opc.DaldaNix
         internal static IOpcDataTypeInfo GetTypeInfo(Type type, int arrayRank)
         {
             // Types known to the default data type system take precedence over reflection.
-            var typeInfo = OpcDataTypeSystem.Default.GetType(type) ?? Of(type);
+            var typeInfo = (IOpcDataTypeInfo)OpcDataTypeSystem.Default.GetType(type) ?? Of(type);
 
             if (typeInfo != null && arrayRank > 0)
             {
@@ -644,7 +644,7 @@ namespace Opc.DaldaNix
 
             if (enumType == OpcEnumType.Default)
             {
-                if (type.IsDefined<FlagsAttribute>())
+                if (AttributeHelper.IsDefined<FlagsAttribute>(type))
                 {
                     enumType = OpcEnumType.Values;
                 }
@@ -853,7 +853,7 @@ namespace Opc.DaldaNix
                     .Where(member => member is FieldInfo || member is PropertyInfo)
                     .Select(member => (member, attribute: member.GetCustomAttribute<OpcDataTypeIgnoreMemberAttribute>()))
                     .Where(member => member.attribute == null && IsMemberOfOrigin(member.member, origins))
-                    .Select(member => (member, originType: member.member.OriginType()))
+                    .Select(member => (member, originType: member.member.DeclaringType))
                     .Where(member => member.originType != null)
                     .Select(member => (member, index: inheritance.IndexOf(member.originType)))
                     .OrderBy(member => member.index)
@@ -872,7 +872,7 @@ namespace Opc.DaldaNix
 
             var property = member as PropertyInfo;
 
-            var isDataTypeMember = member.IsDefined<OpcDataTypeMemberAttribute>();
+            var isDataTypeMember = AttributeHelper.IsDefined<OpcDataTypeMemberAttribute>(member);
 
             if (field != null)
             {

@@ -258,9 +258,9 @@ namespace Opc.DaldaNix
                 {
                     var member = this.Member;
 
-                    if (member is FieldInfo field)
+                    if (member is FieldInfo @field)
                     {
-                        return field.FieldType;
+                        return @field.FieldType;
                     }
 
                     if (member is PropertyInfo property)

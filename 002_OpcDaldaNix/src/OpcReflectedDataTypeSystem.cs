@@ -55,7 +55,7 @@ namespace Opc.DaldaNix
             {
                 // Other types use the namespace of the encoding that matches this system's
                 // encoding type. With no matching encoding, the CLR namespace is kept.
-                var encoding = OpcEncoding.Of(this.EncodingType, reflectedType.Encodings);
+                var encoding = ArrayHelpers.FirstElementOrDefault(OpcEncoding.Of(this.EncodingType, reflectedType.Encodings));
                 if (encoding != null)
                 {
                     typeNamespace = encoding.Namespace.Value ?? typeNamespace;
@@ -110,7 +110,7 @@ namespace Opc.DaldaNix
 
             // Only the matching encoding's namespace is searched here, unlike in AddType. Without
             // such an encoding nothing is removed and null is returned.
-            var encoding = OpcEncoding.Of(this.EncodingType, reflectedType.Encodings);
+            var encoding = ArrayHelpers.FirstElementOrDefault(OpcEncoding.Of(this.EncodingType, reflectedType.Encodings));
             if (encoding != null)
             {
                 var dictionary = this.GetDictionary(encoding.Namespace);

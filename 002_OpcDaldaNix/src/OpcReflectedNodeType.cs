@@ -153,7 +153,7 @@ namespace Opc.DaldaNix {
 			else if (member is MethodInfo) {
 				type = typeof(Opc.Ua.MethodState);
 			}
-			var typeInfo = OpcNodeTypeSystem.Default.GetType(type);
+			IOpcNodeTypeInfo typeInfo = OpcNodeTypeSystem.Default.GetType(type);
 			if (typeInfo == null) {
 				typeInfo = Of(type);
 			}

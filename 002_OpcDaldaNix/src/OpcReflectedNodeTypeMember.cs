@@ -90,9 +90,9 @@ namespace Opc.DaldaNix
 
         public Type Type => slim.Type;
 
-        OpcAttributeWriteAccess IOpcNodeInfo.UserWriteAccess => throw new NotSupportedException();
+        private OpcAttributeWriteAccess UserWriteAccess => throw new NotSupportedException();
 
-        OpcAttributeWriteAccess IOpcNodeInfo.WriteAccess => throw new NotSupportedException();
+        private OpcAttributeWriteAccess WriteAccess => throw new NotSupportedException();
 
         object IOpcNodeInfo.AttributeValue(OpcAttribute attribute)
         {
@@ -104,7 +104,7 @@ namespace Opc.DaldaNix
             throw new NotSupportedException();
         }
 
-        IOpcNodeInfo IOpcNodeInfo.Child(string name)
+        private IOpcNodeInfo Child(string name)
         {
             throw new NotSupportedException();
         }
@@ -130,7 +130,7 @@ namespace Opc.DaldaNix
         public object? GetValue(object instance)
         {
             var member = slim.Member;
-            if (member is FieldInfo field)
+            if (member is FieldInfo @field)
             {
                 return field.GetValue(instance);
             }
@@ -155,7 +155,7 @@ namespace Opc.DaldaNix
         public void SetValue(object instance, object? value)
         {
             var member = slim.Member;
-            if (member is FieldInfo field)
+            if (member is FieldInfo @field)
             {
                 if (!field.IsInitOnly)
                 {
@@ -253,9 +253,9 @@ namespace Opc.DaldaNix
                 get
                 {
                     var member = Member;
-                    if (member is FieldInfo field)
+                    if (member is FieldInfo @field)
                     {
-                        return field.FieldType;
+                        return @field.FieldType;
                     }
                     else if (member is PropertyInfo property)
                     {

@@ -555,7 +555,7 @@ internal partial class ReflectedDataType : IOpcDataTypeInfo
 
     private static IEnumerable<MemberMetadata> GetDataTypeMembers(Type type)
     {
-        return new FieldIterator(-2) { Type = type };
+        return ReflectedDataType.GetMembers(type).Select((x, index) => new MemberMetadata(x, index));
     }
 
     /// <summary>

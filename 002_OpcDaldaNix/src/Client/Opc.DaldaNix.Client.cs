@@ -193,21 +193,21 @@ namespace Opc.DaldaNix.Client
         {
             // Only the count is set, so neither end of the time window is bounded.
             var details = new OpcReadNodeHistoryModifiedDetails(numberOfValues);
-            return ReadNodesHistoryModified(details, nodeIds);
+            return HistoryReadModified(details, nodeIds);
         }
 
         public IOpcNodeHistoryNavigator<OpcModifiedHistoryValue> ReadNodesHistoryModified(DateTime? startTime, int numberOfValues, IEnumerable<OpcNodeId> nodeIds)
         {
             // Start time and count are set. The end of the window is left open.
             var details = new OpcReadNodeHistoryModifiedDetails(startTime, numberOfValues);
-            return ReadNodesHistoryModified(details, nodeIds);
+            return HistoryReadModified(details, nodeIds);
         }
 
         public IOpcNodeHistoryNavigator<OpcModifiedHistoryValue> ReadNodesHistoryModified(DateTime? startTime, DateTime? endTime, int numberOfValues, IEnumerable<OpcNodeId> nodeIds)
         {
             // Both window bounds and the count are passed to the server.
             var details = new OpcReadNodeHistoryModifiedDetails(startTime, endTime, numberOfValues);
-            return ReadNodesHistoryModified(details, nodeIds);
+            return HistoryReadModified(details, nodeIds);
         }
 
         /// <summary>
@@ -219,7 +219,7 @@ namespace Opc.DaldaNix.Client
             // Only the window bounds are set here. No count is passed, so the server decides how
             // many values it returns per node.
             var details = new OpcReadNodeHistoryModifiedDetails(startTime, endTime);
-            var history = ReadNodesHistoryModified(details, nodeIds);
+            var history = HistoryReadModified(details, nodeIds);
             // ToValuesDictionary collects the navigator's values per node. A null navigator is
             // replaced by an empty dictionary, so callers never receive null.
             return history?.ToValuesDictionary() ?? new Dictionary<OpcNodeId, IEnumerable<OpcModifiedHistoryValue>>();
@@ -256,21 +256,21 @@ namespace Opc.DaldaNix.Client
         {
             // Count only, with no time bounds, as in the node-id variant.
             var details = new OpcReadNodeHistoryModifiedDetails(numberOfValues);
-            return ReadNodesHistory(details, commands);
+            return HistoryReadModified(details, commands);
         }
 
         public IOpcNodeHistoryNavigator<OpcModifiedHistoryValue> ReadNodesHistoryModified(DateTime? startTime, int numberOfValues, IEnumerable<OpcReadNodeHistory> commands)
         {
             // Start time and count are set, and the end is left open.
             var details = new OpcReadNodeHistoryModifiedDetails(startTime, numberOfValues);
-            return ReadNodesHistory(details, commands);
+            return HistoryReadModified(details, commands);
         }
 
         public IOpcNodeHistoryNavigator<OpcModifiedHistoryValue> ReadNodesHistoryModified(DateTime? startTime, DateTime? endTime, int numberOfValues, IEnumerable<OpcReadNodeHistory> commands)
         {
             // Both bounds and the count are passed along with the commands.
             var details = new OpcReadNodeHistoryModifiedDetails(startTime, endTime, numberOfValues);
-            return ReadNodesHistory(details, commands);
+            return HistoryReadModified(details, commands);
         }
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace Opc.DaldaNix.Client
         {
             // No count is given, so only the time bounds limit the read.
             var details = new OpcReadNodeHistoryModifiedDetails(startTime, endTime);
-            var history = ReadNodesHistory(details, commands);
+            var history = HistoryReadModified(details, commands);
             // Same null handling as the node-id variant: a null navigator becomes an empty
             // dictionary, never null.
             return history?.ToValuesDictionary() ?? new Dictionary<OpcNodeId, IEnumerable<OpcModifiedHistoryValue>>();
@@ -617,7 +617,7 @@ namespace Opc.DaldaNix.Client
             var details = new OpcReadNodeHistoryProcessedDetails(startTime, endTime, Enumerable.Repeat(aggregateType, nodeIds.Count()));
             // The processed details carry the aggregates in node order. The read must keep nodeIds
             // in the same order for each node to get its aggregate.
-            var history = ReadNodesHistoryProcessed(details, nodeIds);
+            var history = ReadNodesHistory(details, nodeIds);
             // A null navigator gives an empty dictionary, so this method never returns null.
             // Single-node callers index this dictionary by node id. An empty Dictionary throws
             // KeyNotFoundException on that lookup instead of returning an empty sequence.

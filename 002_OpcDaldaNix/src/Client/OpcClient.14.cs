@@ -117,7 +117,7 @@ namespace Opc.DaldaNix.Client {
                 // then fails and the node falls through to the generic OpcNodeInfo.
                 var rawNode = this.session.NodeCache.Find((ExpandedNodeId)nodeId);
 
-                var browseContext = new OpcBrowseNodeContext(this, node);
+                var browseContext = new OpcBrowseNodeContext(this, new OpcBrowseNode(node.NodeId));
                 var referenceDescription = OpcReferenceDescription.FromNode(rawNode, nodeId);
 
                 // Select the correct node wrapper, depending on the node class

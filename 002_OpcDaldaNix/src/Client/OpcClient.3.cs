@@ -114,7 +114,7 @@ namespace Opc.DaldaNix.Client {
                     if (surrogateType != null) {
                         // What is cached and returned is the generic resolver closed over the
                         // generated type, not the generated type itself.
-                        surrogateType = typeof(OpcDataSurrogate.SurrogateTypeInfoResolver<>).MakeGenericType(surrogateType);
+                        surrogateType = typeof(OpcDataSurrogate.Encoding<>).MakeGenericType(surrogateType);
                         eventTypeMap.Add((OpcNodeId)typeId, surrogateType);
                     }
                 }

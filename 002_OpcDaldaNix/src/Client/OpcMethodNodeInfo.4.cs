@@ -34,7 +34,7 @@ namespace Opc.DaldaNix.Client {
                         // method.
                         yield return new OpcArgumentInfo(
                                 methodContext,
-                                ContainerCast.Unbox<Argument>((IOpcContainer<Argument>)argumentArray[i]));
+                                ContainerUnwrapper.ContentOrDefault<Argument>((IOpcContainer<Argument>)argumentArray[i]));
                     }
                 }
             }

@@ -408,18 +408,18 @@ namespace Opc.DaldaNix.Client
         // Browse: Methods
         private Int32 CalculateGeneration(OpcNodeInfo node, out OpcNodeInfo rootNode)
         {
-            // Counts InternalSource links up to the topmost node. With C sourced from B and B from
+            // Counts source (parent node) links up to the topmost node. With C sourced from B and B from
             // A, C gives 2 and rootNode A. A node without a source gives 0 and a null root.
             rootNode = null;
 
             var generation = 0;
-            var currentNode = node.InternalSource;
+            var currentNode = node.GetParentNode();
 
             while (currentNode != null)
             {
                 generation += 1;
                 rootNode = currentNode;
-                currentNode = currentNode.InternalSource;
+                currentNode = currentNode.GetParentNode();
             }
 
             return generation;
@@ -429,16 +429,16 @@ namespace Opc.DaldaNix.Client
         {
             if (this.Direction == OpcBrowseDirection.Forward)
             {
-                return GetNodesToBrowse().SelectMany(nodes => nodes.InternalChildren, (nodes, child) => child);
+                return GetNodesToBrowse().SelectMany(nodes => nodes.EnsureChildren(), (nodes, child) => child);
             }
 
-            return GetNodesToBrowse().SelectMany(nodes => nodes.InternalParents, (nodes, parent) => parent);
+            return GetNodesToBrowse().SelectMany(nodes => nodes.EnsureParents(), (nodes, parent) => parent);
         }
 
         private IReadOnlyList<OpcNodeInfo> GetNodesToBrowse()
         {
             var node = this.Node;
-            var parent = node.InternalSource;
+            var parent = node.GetParentNode();
 
             // With no source, or with a degree and direction not handled below, only this node is
             // browsed.
@@ -451,7 +451,7 @@ namespace Opc.DaldaNix.Client
                 {
                     if (degree == OpcBrowseNodeDegree.Sibling)
                     {
-                        return parent.InternalChildren;
+                        return parent.EnsureChildren();
                     }
 
                     if (degree == OpcBrowseNodeDegree.Generation)
@@ -466,7 +466,7 @@ namespace Opc.DaldaNix.Client
                 {
                     if (degree == OpcBrowseNodeDegree.Sibling)
                     {
-                        return parent.InternalChildren;
+                        return parent.EnsureChildren();
                     }
                 }
             }
@@ -481,10 +481,10 @@ namespace Opc.DaldaNix.Client
         {
             if (this.Direction == OpcBrowseDirection.Forward)
             {
-                return node.InternalChildren;
+                return node.EnsureChildren();
             }
 
-            return node.InternalParents;
+            return node.EnsureParents();
         }
 
         private IReadOnlyList<OpcNodeInfo> GetNodesOfGeneration(OpcNodeInfo node, Int32 targetGeneration, Int32 currentGeneration = 0)
@@ -646,7 +646,7 @@ namespace Opc.DaldaNix.Client
         private IEnumerable<IEnumerable<(OpcNodeInfo, OpcBrowseNode[])>> PartitionBrowse()
         {
             var context = Context;
-            var maxNodesPerBrowse = context.MaxNodesPerBrowse;
+            var maxNodesPerBrowse = context.Refresh();
 
             // 0 means unknown. The server's MaxNodesPerBrowse limit is read once and cached in the
             // context. If it reads as 0, 1000 is used so the division below never divides by zero.
@@ -659,7 +659,7 @@ namespace Opc.DaldaNix.Client
                     maxNodesPerBrowse = 1000;
                 }
 
-                context.MaxNodesPerBrowse = maxNodesPerBrowse;
+                context.SetVersion(maxNodesPerBrowse);
             }
 
             var nodesToBrowse = GetNodesToBrowse();

@@ -28,8 +28,8 @@ namespace Opc.DaldaNix.Server
         /// </param>
         public OpcAccessControlRole(OpcNodeId identifier, string name)
         {
-            Require.NotNull(identifier, nameof(identifier));
-            Require.NotNull(name, nameof(name));
+            Guard.NotNull(identifier, nameof(identifier));
+            Guard.NotNull(name, nameof(name));
             // Identifier converts the stored RoleId back, so it reflects the node identifier given
             // here.
             this.content = new Role(identifier.GetUaNodeId(), name);
@@ -46,7 +46,7 @@ namespace Opc.DaldaNix.Server
         {
             // The given Role is stored as is, so this wrapper and its creator share the same
             // object.
-            Require.NotNull(content, nameof(content));
+            Guard.NotNull(content, nameof(content));
             this.content = content;
         }
 
@@ -84,7 +84,7 @@ namespace Opc.DaldaNix.Server
         /// </param>
         public void Assign(OpcPrincipal principal)
         {
-            Require.NotNull(principal, nameof(principal));
+            Guard.NotNull(principal, nameof(principal));
 
             var roleIdentifier = this.Identifier.GetUaNodeId();
             // Only identities that wrap an IUserIdentity are affected. For any other identity, or
@@ -112,7 +112,7 @@ namespace Opc.DaldaNix.Server
         /// </returns>
         public bool Contains(OpcPrincipal principal)
         {
-            Require.NotNull(principal, nameof(principal));
+            Guard.NotNull(principal, nameof(principal));
 
             var roleIdentifier = this.Identifier.GetUaNodeId();
             var identity = (principal.Identity as IOpcContainer<IUserIdentity>)?.Content;
@@ -130,7 +130,7 @@ namespace Opc.DaldaNix.Server
         /// </param>
         public void Revoke(OpcPrincipal principal)
         {
-            Require.NotNull(principal, nameof(principal));
+            Guard.NotNull(principal, nameof(principal));
 
             var roleIdentifier = this.Identifier.GetUaNodeId();
             var identity = (principal.Identity as IOpcContainer<IUserIdentity>)?.Content;

@@ -41,7 +41,7 @@ namespace Opc.DaldaNix.Server
             // Keeps a global count of in-flight attempts, plus a lockout record per user and
             // client address. Each Allow that follows a record check holds one global slot and one
             // per-record slot. RegisterFailure or RegisterSuccess must then release both.
-            Require.NotNull(server, nameof(server));
+            Guard.NotNull(server, nameof(server));
             this.server = server;
             this.lockoutRecords = new ConcurrentDictionary<string, LockoutRecord>();
 
@@ -206,8 +206,8 @@ namespace Opc.DaldaNix.Server
         {
             // Reject and every delay release the slots taken before returning. Only the final
             // Allow keeps both slots for the matching Register call.
-            Require.NotNull(context, nameof(context));
-            Require.NotNull(identityToken, nameof(identityToken));
+            Guard.NotNull(context, nameof(context));
+            Guard.NotNull(identityToken, nameof(identityToken));
 
             // Detect current concurrent attempts.
             if (Interlocked.Increment(ref this.concurrentAttempts) > this.MaxConcurrentAttempts)
@@ -300,8 +300,8 @@ namespace Opc.DaldaNix.Server
         /// <param name="identityToken">The <see cref="OpcIdentityToken"/>.</param>
         public void RegisterFailure(OpcOperationContext context, OpcIdentityToken identityToken)
         {
-            Require.NotNull(context, nameof(context));
-            Require.NotNull(identityToken, nameof(identityToken));
+            Guard.NotNull(context, nameof(context));
+            Guard.NotNull(identityToken, nameof(identityToken));
 
             var content = identityToken.GetContent<UserIdentityToken>();
             var userIdentity = new OpcUserIdentity(content);
@@ -356,8 +356,8 @@ namespace Opc.DaldaNix.Server
         /// <param name="identityToken">The <see cref="OpcIdentityToken"/>.</param>
         public void RegisterSuccess(OpcOperationContext context, OpcIdentityToken identityToken)
         {
-            Require.NotNull(context, nameof(context));
-            Require.NotNull(identityToken, nameof(identityToken));
+            Guard.NotNull(context, nameof(context));
+            Guard.NotNull(identityToken, nameof(identityToken));
 
             var content = identityToken.GetContent<UserIdentityToken>();
             var userIdentity = new OpcUserIdentity(content);

@@ -27,7 +27,7 @@ namespace Opc.DaldaNix.Server
         {
             // A public facade over the internal limiter. Every property reads and writes the
             // limiter directly, so changes apply to the next evaluation.
-            Require.NotNull(owner, nameof(owner));
+            Guard.NotNull(owner, nameof(owner));
 
             this.owner = owner;
             // The limiter starts with 32 concurrent attempts, 3 per identity, 5 failures per 5 s

@@ -26,7 +26,7 @@ namespace Opc.DaldaNix.Server
         {
             // This check runs after the base constructor has already derived the namespace URI
             // from the server address.
-            Require.NotNull(createNodes, nameof(createNodes));
+            Guard.NotNull(createNodes, nameof(createNodes));
             this.createNodes = createNodes;
         }
 

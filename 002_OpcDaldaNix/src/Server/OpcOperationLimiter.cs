@@ -50,7 +50,7 @@ namespace Opc.DaldaNix.Server
 
         public OpcOperationLimiter(OpcServer server)
         {
-            OpcValidate.NotNull(server, nameof(server));
+            Guard.NotNull(server, nameof(server));
 
             this.server = server;
         }

@@ -15,7 +15,7 @@ namespace Opc.DaldaNix.Server
 
         internal OpcOperationLimits(OpcServer owner)
         {
-            OpcValidate.NotNull(owner, nameof(owner));
+            Guard.NotNull(owner, nameof(owner));
 
             this.owner = owner;
             this.limiter = new OpcOperationLimiter(owner);

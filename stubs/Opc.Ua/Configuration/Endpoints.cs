@@ -178,6 +178,13 @@ namespace Opc.Ua
             }
         }
 
+        /// <summary>The URL of the description as text (the address the client was given).</summary>
+        public string EndpointUrlValue
+        {
+            get { return Description?.EndpointUrl; }
+            set { Description.EndpointUrl = value; }
+        }
+
         /// <summary>Replaces the description with the server's endpoint of the same security (or its first one).</summary>
         public void UpdateFromServer()
         {

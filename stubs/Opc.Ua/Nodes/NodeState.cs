@@ -1011,7 +1011,7 @@ namespace Opc.Ua
         }
 
         #region Private Fields
-        private sealed class ReferenceComparer : IEqualityComparer<NodeState>
+        private sealed partial class ReferenceComparer : IEqualityComparer<NodeState>
         {
             public static readonly ReferenceComparer Instance = new ReferenceComparer();
             public bool Equals(NodeState x, NodeState y) => ReferenceEquals(x, y);

@@ -115,7 +115,7 @@ namespace Opc.DaldaNix.Server.Classic {
 
         public override OpcContext SystemContext {
             // Before start, this builds a new empty context on every read.
-            get { return systemContext ?? OpcContext.Empty.With(this); }
+            get { return systemContext ?? OpcContext.Empty.WithOwner(this); }
         }
 
         internal OpcClassicWrapperServerInstance Instance {
@@ -151,9 +151,9 @@ namespace Opc.DaldaNix.Server.Classic {
                 serverPolicies.Add(endpointPolicy);
             }
 
-            setup.CertificateStores?.TransferTo(server.CertificateStores);
-            setup.Security?.TransferTo(server.Security);
-            setup.Transport?.TransferTo(server.Transport);
+            if (setup.CertificateStores != null) server.CertificateStores.CopyStoresFrom(setup.CertificateStores);
+            setup.Security?.CopySettingsTo(server.Security);
+            setup.Transport?.CopyTo(server.Transport);
 
             return server;
         }
@@ -246,7 +246,7 @@ namespace Opc.DaldaNix.Server.Classic {
 
             // Stores the wrapper settings as a configuration extension named after the type,
             // within the SDK configuration namespace.
-            configuration.UpdateExtension(new System.Xml.XmlQualifiedName(typeof(ComWrapperServerConfiguration).Name, "http://opcfoundation.org/UA/SDK/Configuration.xsd"), CreateWrapperConfiguration());
+            configuration.UpdateExtension<ComWrapperServerConfiguration>(new System.Xml.XmlQualifiedName(typeof(ComWrapperServerConfiguration).Name, "http://opcfoundation.org/UA/SDK/Configuration.xsd"), CreateWrapperConfiguration());
 
             return configuration;
         }

@@ -8,7 +8,7 @@ namespace Opc.DaldaNix
     /// <summary>
     /// Represents an <see cref="OpcTypeSystem" /> for data types.
     /// </summary>
-    public abstract class OpcDataTypeSystem : OpcTypeSystem<OpcDataTypeInfo>
+    public abstract partial class OpcDataTypeSystem : OpcTypeSystem<OpcDataTypeInfo>
     {
         #region Private Static Fields
 
@@ -16,7 +16,7 @@ namespace Opc.DaldaNix
         private static volatile OpcAppDomainDataTypeSystem binaryInstance;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private static volatile StandardDataTypeSystem defaultInstance;
+        private static volatile BinaryDataTypeSystem defaultInstance;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private static volatile EmptyDataTypeSystem emptyInstance;
@@ -85,7 +85,7 @@ namespace Opc.DaldaNix
         /// Gets the default <see cref="OpcDataTypeSystem" />.
         /// </summary>
         public static OpcDataTypeSystem Default =>
-            defaultInstance ?? (defaultInstance = new StandardDataTypeSystem());
+            defaultInstance ?? (defaultInstance = new BinaryDataTypeSystem());
 
         /// <summary>
         /// Gets the binary <see cref="OpcDataTypeSystem" />.
@@ -135,7 +135,7 @@ namespace Opc.DaldaNix
         /// Gets the empty <see cref="OpcDataTypeDictionary" /> for the current data type system.
         /// </summary>
         public OpcDataTypeDictionary EmptyDictionary =>
-            this.emptyDictionaryCache ?? (this.emptyDictionaryCache = OpcDataTypeDictionary.Create(this));
+            this.emptyDictionaryCache ?? (this.emptyDictionaryCache = OpcDataTypeDictionary.CreateEmpty(this));
 
         /// <summary>
         /// Gets the <see cref="OpcEncodingType" /> of the current data type system.
@@ -297,7 +297,7 @@ namespace Opc.DaldaNix
             Guard.ThrowIfNullDeep(encoding, nameof(encoding), false);
 
             return GetTypeCore(encoding) ??
-                   ResolveFromFallback<OpcDataTypeSystem>(ts => ts.GetType(encoding));
+                   InvokeOnFallback<OpcDataTypeSystem>(ts => ts.GetType(encoding));
         }
 
         /// <summary>
@@ -308,7 +308,7 @@ namespace Opc.DaldaNix
             Guard.ThrowIfNullDeep(xmlName, nameof(xmlName), false);
 
             return GetTypeCore(xmlName) ??
-                   ResolveFromFallback<OpcDataTypeSystem>(ts => ts.GetType(xmlName));
+                   InvokeOnFallback<OpcDataTypeSystem>(ts => ts.GetType(xmlName));
         }
 
         /// <summary>
@@ -366,12 +366,12 @@ namespace Opc.DaldaNix
         }
 
         /// <summary>
-        /// Flattens every type from every snapshotted dictionary, including those collected by
-        /// CollectAllTypes, into a single array detached from the live lists.
+        /// Flattens every type from every snapshotted dictionary into a single array detached from
+        /// the live lists.
         /// </summary>
         internal OpcDataTypeInfo[] SnapshotTypes() =>
             SnapshotDictionaries()
-               .SelectMany(dict => dict.CollectAllTypes(), (dict, type) => type)
+               .SelectMany(dict => dict.GetTypes(), (dict, type) => type)
                .ToArray();
 
         internal void RemoveDictionary(OpcDataTypeDictionary dictionary)

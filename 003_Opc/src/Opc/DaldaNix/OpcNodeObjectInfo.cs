@@ -43,7 +43,7 @@ namespace Opc.DaldaNix
             internal Inherited(OpcNodeObjectInfo baseMember, OpcNodeTypeInfo reflectedType)
                 : base(reflectedType, baseMember?.DeclaringType, baseMember?.MemberType, baseMember?.Name)
             {
-                Ensure.IsNotNull(baseMember, nameof(baseMember));
+                Guard.IsNotNull(baseMember, nameof(baseMember));
                 this.baseMember = baseMember;
             }
 

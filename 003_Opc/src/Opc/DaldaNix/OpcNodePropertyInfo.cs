@@ -13,7 +13,7 @@ namespace Opc.DaldaNix
         {
             // A property must always carry a value type; the inherited wrapper passes the base
             // member's type here.
-            Ensure.IsNotNull(valueType, nameof(valueType));
+            Guard.IsNotNull(valueType, nameof(valueType));
             ValueType = valueType;
         }
 
@@ -45,7 +45,7 @@ namespace Opc.DaldaNix
             internal Inherited(OpcNodePropertyInfo baseMember, OpcNodeTypeInfo reflectedType)
                 : base(reflectedType, baseMember?.DeclaringType, baseMember?.MemberType, baseMember?.ValueType, baseMember?.Name)
             {
-                Ensure.IsNotNull(baseMember, nameof(baseMember));
+                Guard.IsNotNull(baseMember, nameof(baseMember));
                 this.baseMember = baseMember;
             }
 

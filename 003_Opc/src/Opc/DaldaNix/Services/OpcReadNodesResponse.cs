@@ -55,12 +55,11 @@ namespace Opc.DaldaNix.Services {
 		}
 
 		/// <summary>
-		/// The server timestamp of each value is carried into its OpcResult along with the status
-		/// code.
+		/// Each value yields an OpcResult of its status code, tagged as a read.
 		/// </summary>
 		public override IEnumerable<OpcResult> GetResults() {
 			foreach (var value in this.Results) {
-				yield return new OpcResult(value.StatusCode, value.ServerTimestamp);
+				yield return new OpcResult(value.Status.Code, ServiceKind.Read);
 			}
 		}
 
