@@ -4,7 +4,7 @@ using System.Reflection;
 /// <summary>
 /// Gets the custom attributes of types and members.
 /// </summary>
-internal static class AttributeHelper
+internal static partial class AttributeHelper
 {
     public static T GetAttribute<T>(MemberInfo member) where T : Attribute => member?.GetCustomAttribute<T>();
 

@@ -58,14 +58,14 @@ namespace Opc.DaldaNix
             }
 
             // The stream is handed over here and is not disposed in this method.
-            var typeDictionary = BinaryDataTypeDictionary.LoadTypeDictionary(stream);
+            var typeDictionary = OpcUaDataTypeDictionary.Deserialize(stream);
 
             if (typeDictionary == null)
             {
                 return OpcDataTypeDictionary.CreateNamed(this, nodeId, dictionaryName);
             }
 
-            return new BinaryDataTypeDictionary(typeDictionary, this, nodeId, dictionaryName);
+            return new OpcUaDataTypeDictionary(typeDictionary, this, nodeId, dictionaryName);
         }
 
         #endregion

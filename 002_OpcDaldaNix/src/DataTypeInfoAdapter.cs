@@ -4,18 +4,20 @@ using Opc.DaldaNix;
 
 internal partial class DataTypeInfoAdapter : OpcDataTypeInfo
 {
+    protected override IEnumerable<OpcDataFieldInfo> GetFieldsCore() => this.EnumerateFields();
+
     /// <summary>
-    /// Iterator: neither GetBaseFields nor GetFields runs until enumeration starts.
+    /// Iterator: neither the base fields nor GetFields are read until enumeration starts.
     /// </summary>
     private IEnumerable<OpcDataFieldInfo> EnumerateFields()
     {
         // Inherited fields come before declared ones, so base fields keep earlier positions.
-        foreach (var inheritedField in GetBaseFields())
+        foreach (var inheritedField in base.GetFieldsCore())
         {
             yield return inheritedField;
         }
 
-        var declaredFields = typeDescriptor.GetFields();
+        var declaredFields = this.dataType.GetFields();
         for (var i = 0; i < declaredFields.Length; i++)
         {
             var field = declaredFields[i];

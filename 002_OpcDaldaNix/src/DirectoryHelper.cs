@@ -7,7 +7,7 @@ namespace Opc.DaldaNix
     /// <summary>
     /// Caches per full path whether a probe file could be created there.
     /// </summary>
-    static class DirectoryHelper
+    static partial class DirectoryHelper
     {
         static readonly ConcurrentDictionary<string, bool> writables;
 

@@ -5,7 +5,7 @@ namespace Opc.DaldaNix
     /// <summary>
     /// Represents the value of an attribute of a node.
     /// </summary>
-    public interface IOpcNodeAttribute
+    public interface IOpcNodeAttribute : IOpcNodeDescriptor
     {
         /// <summary>
         /// Gets the attribute.

@@ -5,7 +5,7 @@ namespace Opc.DaldaNix
     /// <summary>
     /// Represents the value of a node.
     /// </summary>
-    public interface IOpcNodeValue : IOpcNodeAttribute, IOpcNodeDescriptor
+    public interface IOpcNodeValue : IOpcNodeAttribute
     {
     }
 }

@@ -853,6 +853,25 @@ namespace Opc.DaldaNix
         private IEnumerable<Dictionary<OpcNodeId, OpcNodeTypeInfo>> _TypeSystems()
         {
             yield return _predefinedTypesById;
+
+            // The types of the derived system are retrieved once, on the first lookup that reaches
+            // the cached types; when two share a TypeId, the first one wins.
+            lock (this._cachedTypesByIdLock)
+            {
+                if (this._hasCachingCompleted != true && this._cachedTypesById.Count == 0)
+                {
+                    // Marked first, so a lookup made while the types are retrieved does not
+                    // retrieve them again.
+                    this._hasCachingCompleted = true;
+
+                    foreach (var type in this.RetrieveTypesCore(this._predefinedTypesById) ?? Array.Empty<OpcNodeTypeInfo>())
+                    {
+                        if (type != null && !this._cachedTypesById.ContainsKey(type.TypeId))
+                            this._cachedTypesById.Add(type.TypeId, type);
+                    }
+                }
+            }
+
             yield return _cachedTypesById;
         }
 

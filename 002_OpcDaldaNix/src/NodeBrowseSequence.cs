@@ -28,7 +28,7 @@ internal sealed class NodeBrowseSequence : IEnumerable<OpcNodeInfo> {
     public IEnumerator<OpcNodeInfo> GetEnumerator() {
         // Each call creates a new enumerator, so the sequence can be enumerated again and each
         // pass browses afresh.
-        return new BrowseNodeEnumerator(this.StartNode(), this.Direction());
+        return new OpcNodeInfoEnumerator(this.StartNode(), this.Direction());
     }
 
     IEnumerator IEnumerable.GetEnumerator() {

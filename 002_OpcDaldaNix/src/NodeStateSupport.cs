@@ -49,6 +49,12 @@ namespace Opc.DaldaNix
 
         #endregion
 
+        /// <summary>
+        /// Gets the system context of the stack the context stands for.
+        /// </summary>
+        internal static ISystemContext Implementation(this OpcContext context) =>
+            ((IOpcContainer<ISystemContext>)context).ContentOrDefault();
+
         #region Change Masks
 
         internal static void ClearChangeMasks(this NodeState node, OpcContext context) =>

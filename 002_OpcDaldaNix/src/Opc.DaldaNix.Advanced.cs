@@ -22,7 +22,7 @@ internal sealed class ExceptionMonitor : IDisposable
 		this.serverUri = serverUri;
 		// The low bit is set so the state is never zero after construction and IsActive reports
 		// true until disposal.
-		this.SetState(FlagSource.eos() | 1);
+		this.SetState(FlagSource.Next() | 1);
 	}
 	public void AddFirstChanceHandler(EventHandler<FirstChanceExceptionEventArgs> handler)
 	{
@@ -144,7 +144,7 @@ internal partial class DataTypeInfoAdapter : OpcDataTypeInfo
 	{
 		get
 		{
-			return this.dataType.GetDataTypeOf();
+			return this.dataType.GetDescription();
 		}
 	}
 	public int GetFieldCount()

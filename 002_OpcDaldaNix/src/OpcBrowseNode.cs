@@ -616,6 +616,13 @@ namespace Opc.DaldaNix
         internal void SetIncludeSubtypes(bool value) => this.isSubtypeIncluded = value;
 
         /// <summary>
+        /// The browse direction and subtype flag in the form the node enumerators set them.
+        /// </summary>
+        internal OpcBrowseDirection Direction { get => GetBrowseDirection(); set => SetBrowseDirection(value); }
+
+        internal bool IncludeSubtypes { get => GetIncludeSubtypes(); set => SetIncludeSubtypes(value); }
+
+        /// <summary>
         /// Maps this node onto a stack description; only the first reference type identifier is
         /// sent, so any further entries are not part of the request.
         /// </summary>

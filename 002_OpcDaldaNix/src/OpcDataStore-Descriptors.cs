@@ -41,7 +41,7 @@ namespace Opc.DaldaNix
 				DataFieldInfoAdapter field = _info as DataFieldInfoAdapter;
 				if (field == null) {
 					if (_info is ResolvedFieldInfo field2) {
-						field = field2.a();
+						field = field2.GetField();
 					}
 				}
 				var infoFieldType = _info.FieldType;

@@ -427,7 +427,7 @@ namespace Opc.DaldaNix
                     // When neither the type nor any supertype resolves, a placeholder named by the
                     // node identifier is created in the empty dictionary, so the field is still
                     // listed.
-                    fieldType = OpcDataTypeInfo.CreateUnknown(typeSystem.EmptyDictionary, (OpcNodeId)field.DataType.ToString());
+                    fieldType = OpcDataTypeInfo.CreateUnknownInfo(typeSystem.EmptyDictionary, (OpcNodeId)field.DataType.ToString());
                 }                
             }
 

@@ -33,6 +33,14 @@ namespace Opc.DaldaNix
         }
 
         /// <summary>
+        /// Gets the type this type is an alias of; a plain info aliases none.
+        /// </summary>
+        internal virtual OpcDataTypeInfo AliasTarget
+        {
+            get { return null; }
+        }
+
+        /// <summary>
         /// Gets a value indicating whether the declarations of the type include a description.
         /// </summary>
         internal bool HasDescription

@@ -30,5 +30,19 @@ namespace Opc.DaldaNix
         internal static OpcDataTypeInfo EnumType => OpcDataTypeSystem.Default.GetType(OpcDataTypes.Enumeration);
 
         #endregion
+
+        #region Internal Methods
+
+        /// <summary>
+        /// Gets the switch field of a union: the UInt32 field "SwitchField" that comes before the
+        /// members and selects the one present (OPC UA Part 6, 5.2.7).
+        /// </summary>
+        internal OpcDataFieldInfo GetSwitchValueField(OpcDataTypeInfo declaringType)
+        {
+            var fieldType = this.GetType(typeof(uint)) ?? OpcDataTypeSystem.Default.GetType(typeof(uint));
+            return new OpcDataFieldInfo(declaringType, declaringType, fieldType, "SwitchField");
+        }
+
+        #endregion
     }
 }

@@ -74,7 +74,7 @@ namespace Opc.DaldaNix {
             // Captures parentFrame in a closure; enumerating the Select again would continue from
             // the last frame of the earlier pass.
             OpcEncodingStackFrame CreateFrame(EncodingFrame f) {
-                OpcEncodingStackFrame encodingStackFrame = OpcEncodingStackFrame.FromFrame(encodingType, f, parentFrame);
+                OpcEncodingStackFrame encodingStackFrame = OpcEncodingStackFrame.Create(encodingType, f, parentFrame);
                 parentFrame = encodingStackFrame;
                 return encodingStackFrame;
             }

@@ -200,7 +200,7 @@ namespace Opc.DaldaNix
             }
 
             // Only CLR enum types are accepted.
-            return OpcDataTypes.CreateEnumValues(enumType).Select(value => new OpcEnumValue(value)).ToArray();
+            return OpcDataTypes.GetEnumValues(enumType).Select(value => new OpcEnumValue(value)).ToArray();
         }
 
         /// <summary>
@@ -223,7 +223,7 @@ namespace Opc.DaldaNix
             context.ThrowIfNull(nameof(context));
             typeId.ThrowIfNull(nameof(typeId));
 
-            return new OpcDynamicDataType(OpcDataTypeSystem.EnumType, typeId, Name, OpcEncoding.Empty(), OpcEncodingMask.DefaultAuto, type =>
+            return new OpcDynamicDataType(OpcDataTypeSystem.EnumType, typeId, Name, Array.Empty<OpcEncoding>(), OpcEncodingMask.DefaultAuto, type =>
             {
                 return CreateMembers(type);
             })

@@ -7,7 +7,7 @@ namespace Opc.DaldaNix
     ///   Represents the name of an OPC UA node.
     /// </summary>
     [OpcDataType(Opc.Ua.DataTypes.QualifiedName)]
-    public class OpcName : IOpcContainer<QualifiedName>, IEquatable<OpcName>, IComparable, IComparable<OpcName>
+    public partial class OpcName : IOpcContainer<QualifiedName>, IEquatable<OpcName>, IComparable, IComparable<OpcName>
     {
         #region Static Members
 

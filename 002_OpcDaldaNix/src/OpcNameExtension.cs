@@ -14,7 +14,7 @@ namespace Opc.DaldaNix
                 return null;
             }
 
-            return new OpcName(name).SetFlagOne();
+            return new OpcName(name).AsFixed();
         }
     }
 }

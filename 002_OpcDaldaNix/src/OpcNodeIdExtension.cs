@@ -27,7 +27,7 @@ namespace Opc.DaldaNix
             }
 
             OpcNodeId opcNodeId = new OpcNodeId(nodeId);
-            return opcNodeId.SetFlagOne();
+            return opcNodeId.AsFixed();
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace Opc.DaldaNix
             }
 
             OpcNodeId opcNodeId = new OpcNodeId(nodeId);
-            return opcNodeId.SetFlagTwo();
+            return opcNodeId.AsPlaceholder();
         }
 
         [DebuggerStepThrough]

@@ -46,12 +46,12 @@ namespace Opc.DaldaNix
         public Opc.Ua.NodeId New(Opc.Ua.ISystemContext context, Opc.Ua.NodeState nodeState)
         {
             IOpcNode         node         = nodeState.GetNode();
-            IOpcNodeInfo     nodeInfo     = OpcNode.GetNodeInfo(nodeState);
+            IOpcNodeInfo     nodeInfo     = OpcNode.WrapNodeState(nodeState);
 
             // When the state carries no OpcNode or it has no namespace, the default namespace is
             // used, so the factory always gets one. A null container from the factory becomes a
             // null NodeId returned to the stack.
-            IOpcContainer<Opc.Ua.NodeId> container = this.target.Create(OpcContext.Of(context), node?.Namespace ?? OpcNamespace.Default, nodeInfo);
+            IOpcContainer<Opc.Ua.NodeId> container = this.target.Create(OpcContext.ForContext(context), node?.Namespace ?? OpcNamespace.Default, nodeInfo);
             return container?.Content;
         }
     }

@@ -6,7 +6,7 @@ namespace Opc.DaldaNix
     /// Marks a field or property of a node class as a member of its node type.
     /// </summary>
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = false)]
-    public sealed partial class OpcNodeTypeMemberAttribute : Attribute
+    public sealed class OpcNodeTypeMemberAttribute : Attribute
     {
         /// <summary>
         /// Gets or sets the description of the member.

@@ -33,7 +33,7 @@ namespace Opc.DaldaNix
             : base(typeDictionary, typeId, name)
         {
             // A null encodings sequence makes ToArray below throw ArgumentNullException.
-            Contract.assert(content, nameof(content));
+            Guard.NotNull(content, nameof(content));
 
             this.content   = content;
             // The encodings are copied once into an array, so later changes to the passed sequence
@@ -164,7 +164,7 @@ namespace Opc.DaldaNix
         ///   <see langword="true" /> if the type is structure; otherwise,
         ///   <see langword="false" />.
         /// </value>
-        public override bool IsStruct => this.content.Fields.All(field => field.Value == 0);
+        public override bool IsStruct => this.content.Fields.All(@field => @field.Value == 0);
 
         /// <summary>
         ///   Gets a value that indicates whether the current type is union.
@@ -236,7 +236,7 @@ namespace Opc.DaldaNix
                     else {
                         // Without a definition, the field gets an unknown placeholder named by the
                         // string form of its data type id.
-                        fieldType = OpcDataTypeInfo.CreateUnknown(typeDictionary, (OpcNodeId)(field.Definition?.Name?.Name ?? dataTypeId.ToString()));
+                        fieldType = OpcDataTypeInfo.CreateUnknownInfo(typeDictionary, (OpcNodeId)(field.Definition?.Name?.Name ?? dataTypeId.ToString()));
                     }
                 }
             }

@@ -92,7 +92,7 @@ namespace Opc.DaldaNix
         {
             // content is checked only after the base constructor ran with GetNamespace(content),
             // which is why GetNamespace has to accept null.
-            Contract.assert(content, nameof(content));
+            Guard.NotNull(content, nameof(content));
 
             this.content = content;
         }
@@ -421,7 +421,7 @@ namespace Opc.DaldaNix
                 // An unresolved namespace is resolved through the context's resolver; if that
                 // yields null the unresolved namespace is kept.
                 if (!sourceNamespace.IsResolved) {
-                    sourceNamespace = context.Require<IOpcNamespaceResolver>().Resolve(sourceNamespace) ?? sourceNamespace;
+                    sourceNamespace = context.To<IOpcNamespaceResolver>().Resolve(sourceNamespace) ?? sourceNamespace;
                 }
 
                 return new WrappedDictionary(sourceNamespace, source);

@@ -18,7 +18,7 @@ namespace Opc.DaldaNix
 
         public OpcUaDataTypeInfo(TypeDescription content, OpcDataTypeDictionary typeDictionary, OpcNodeId typeId, OpcName name)
             : base(typeDictionary, typeId, name) {
-            p3.Q(content, MC.Q(-2142984056), false);
+            Guard.NotNull(content, MC.Q(-2142984056), false);
 
             this.content = content;
 
@@ -242,7 +242,7 @@ namespace Opc.DaldaNix
                     if (typeDictionary == null)
                         typeDictionary = typeSystem.EmptyDictionary;
 
-                    fieldType = OpcDataTypeInfo.CreateUnknown(typeDictionary, fieldTypeName);
+                    fieldType = OpcDataTypeInfo.CreateUnknownInfo(typeDictionary, fieldTypeName);
                 }
             }
 

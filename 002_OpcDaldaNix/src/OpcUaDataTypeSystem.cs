@@ -96,13 +96,13 @@ namespace Opc.DaldaNix
             // A missing resource gives an empty dictionary under the same name instead of an
             // exception, so enumeration goes on.
             if (resourceStream == null)
-                return OpcDataTypeDictionary.CreateEmpty(this, dictionaryId, dictionaryName);
+                return OpcDataTypeDictionary.CreateNamed(this, dictionaryId, dictionaryName);
 
             var typeDictionary = OpcUaDataTypeDictionary.Deserialize(resourceStream);
 
             // A null result from deserialization is handled the same way as a missing resource.
             if (typeDictionary == null)
-                return OpcDataTypeDictionary.CreateEmpty(this, dictionaryId, dictionaryName);
+                return OpcDataTypeDictionary.CreateNamed(this, dictionaryId, dictionaryName);
 
             return new OpcUaDataTypeDictionary(typeDictionary, this, dictionaryId, dictionaryName);
         }

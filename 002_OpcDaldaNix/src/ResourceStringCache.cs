@@ -12,7 +12,7 @@ using System.Globalization;
 /// Looks up the strings the code hides behind ids. They stay hidden: the text is made from the id
 /// alone.
 /// </summary>
-internal static class ResourceStringCache
+internal static partial class ResourceStringCache
 {
     #region Methods
 

@@ -25,8 +25,8 @@ internal static class StringExtensions
     {
         ArgumentGuard.NotNull(value, ResourceStringCache.Lookup(414796606), false);
 
-        // Only value is guarded. A null subValue is passed on to String.Contains unchecked.
-        return value.Contains(subValue, StringComparison.Ordinal);
+        // Only value is guarded. A null subValue is passed on to String.IndexOf unchecked.
+        return value.IndexOf(subValue, StringComparison.Ordinal) >= 0;
     }
 
     /// <summary>
@@ -63,7 +63,7 @@ internal static class StringExtensions
     {
         ArgumentGuard.NotNull(value, ResourceStringCache.Lookup(414796606), false);
 
-        return value.Contains(subValue, StringComparison.OrdinalIgnoreCase);
+        return value.IndexOf(subValue, StringComparison.OrdinalIgnoreCase) >= 0;
     }
 
     /// <summary>

@@ -16,7 +16,7 @@ internal static partial class TypeTraversal {
 
             // Each level nests another lazy iterator, so deep type chains cost one iterator per
             // level.
-            foreach (var innerType in Traverse(fbs(type))) {
+            foreach (var innerType in Traverse(type.GetNestedTypesSafe())) {
                 yield return innerType;
             }
         }
@@ -36,7 +36,7 @@ internal static partial class TypeTraversal {
                 yield return type;
             }
 
-            foreach (var innerType in Traverse(fbs(type), predicate)) {
+            foreach (var innerType in Traverse(type.GetNestedTypesSafe(), predicate)) {
                 yield return innerType;
             }
         }

@@ -4,7 +4,7 @@ using Opc.DaldaNix;
 /// <summary>
 /// Converts values between their form in the SDK and their form in the OPC UA stack.
 /// </summary>
-internal static class VariantConverter
+internal static partial class VariantConverter
 {
     /// <summary>
     /// Gets the form in the OPC UA stack of the value specified.

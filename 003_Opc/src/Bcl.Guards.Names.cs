@@ -100,8 +100,75 @@ internal static partial class Guard
     public static void IsInRangeOrEqual<T>(IComparable<T> value, string name, T minimum, T maximum) => ThrowIfOutOfRange(value, name, minimum, maximum);
     public static void ValidateArgumentRange<T>(IComparable<T> value, string name, T minimum, T maximum) => ThrowIfOutOfRange(value, name, minimum, maximum);
     public static void Check<T>(IComparable<T> value, string name, T minimum, T maximum) => ThrowIfOutOfRange(value, name, minimum, maximum);
+    public static void IsWithinRange<T>(IComparable<T> value, string name, T minimum, T maximum) => ThrowIfOutOfRange(value, name, minimum, maximum);
+    public static void CheckArgumentRange<T>(this IComparable<T> value, string name, T minimum, T maximum) => ThrowIfOutOfRange(value, name, minimum, maximum);
+    public static void IsBetween(IComparable value, string name, object minimum, object maximum) => ThrowIfOutOfRangeUntyped(value, name, minimum, maximum);
 
     #endregion
+
+    #region Condition checks
+
+    /// <summary>
+    /// The callers pass the null check of the argument as the condition.
+    /// </summary>
+    public static void Requires(bool condition, string name)
+    {
+        if (!condition)
+            throw new ArgumentNullException(name);
+    }
+
+    public static void assert(object value, string name) => ThrowIfNullDeep(value, name, false);
+    public static void CheckParameter(object value, string name = null) => ThrowIfNullDeep(value, name, false);
+
+    #endregion
+
+    #region Chained checks
+
+    public static GuardChain Begin() => default;
+    public static GuardChain To(this object value, string name) => new GuardChain(value, name);
+
+    #endregion
+}
+
+/// <summary>
+/// A chain of argument checks: each check throws at once, as the plain checks of <see cref="Guard"/> do.
+/// </summary>
+internal readonly struct GuardChain
+{
+    private readonly object value;
+    private readonly string name;
+
+    internal GuardChain(object value, string name)
+    {
+        this.value = value;
+        this.name = name;
+    }
+
+    public GuardChain Argument(object value, string name) => new GuardChain(value, name);
+
+    public GuardChain IsNotNull()
+    {
+        Guard.ThrowIfNullDeep(this.value, this.name, false);
+        return this;
+    }
+
+    public GuardChain NotNull() => this.IsNotNull();
+
+    /// <summary>
+    /// Ends a group of checks; the checks before it have thrown already on a failure.
+    /// </summary>
+    public GuardChain OkayIfTrue(bool condition) => this;
+}
+
+/// <summary>
+/// The argument checks written as <c>ThrowIf.Argument.IsNull(value, name)</c>.
+/// </summary>
+internal static class ThrowIf
+{
+    internal static class Argument
+    {
+        public static void IsNull(object value, string name) => Guard.ThrowIfNullDeep(value, name, false);
+    }
 }
 
 namespace Opc.DaldaNix

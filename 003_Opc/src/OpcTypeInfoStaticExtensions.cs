@@ -18,7 +18,7 @@ internal static partial class OpcTypeInfoStaticExtensions
         {
             if (filter(type))
                 yield return type;
-            foreach (Type nestedType in Flatten(NestedTypesOf(type), filter))
+            foreach (Type nestedType in Flatten(type.GetNestedTypesSafe(), filter))
                 yield return nestedType;
         }
     }
@@ -32,7 +32,7 @@ internal static partial class OpcTypeInfoStaticExtensions
         foreach (Type type in types)
         {
             yield return type;
-            foreach (Type nestedType in Flatten(NestedTypesOf(type)))
+            foreach (Type nestedType in Flatten(type.GetNestedTypesSafe()))
                 yield return nestedType;
         }
     }

@@ -68,6 +68,12 @@ namespace Opc.DaldaNix.Client
         public OpcViewDescription View => _view;
 
         /// <summary>
+        /// Gets whether subtypes of the reference types are browsed; null leaves it to the
+        /// options.
+        /// </summary>
+        internal bool? IncludeSubtypes { get; set; }
+
+        /// <summary>
         /// Gets the context version.
         /// </summary>
         internal uint Refresh()

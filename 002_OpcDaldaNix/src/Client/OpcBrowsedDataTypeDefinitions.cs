@@ -63,8 +63,8 @@ namespace Opc.DaldaNix.Client
             var definedTypes = typeSystem.GetDefinedTypeData();
             foreach (var typeData in definedTypes)
             {
-                var encodings = this.GetEncodings(typeData.Encodings);
-                yield return this.GetTypeCore(typeData.TypeId, typeData.Name, typeData.Definition, encodings);
+                var encodings = this.GetEncodings(typeData.EncodingIds);
+                yield return this.GetTypeCore(typeData.Id, typeData.Name, typeData.Definition, encodings);
             }
 
             var undefinedTypes = typeSystem.GetUndefinedTypeData();
@@ -72,7 +72,7 @@ namespace Opc.DaldaNix.Client
             {
                 // Undefined types carry no encodings. Their alias gets a qualified name built from
                 // the type name and its namespace URI.
-                yield return OpcDataTypeInfo.CreateAlias(typeData.Definition, this, typeData.TypeId, typeData.Name, encodings: null, new XmlQualifiedName(typeData.Name.Value, typeData.Name.Namespace.Value));
+                yield return OpcDataTypeInfo.CreateAlias(typeData.SupertypeId, this, typeData.Id, typeData.Name, encodings: null, new XmlQualifiedName(typeData.Name.Value, typeData.Name.Namespace.Value));
             }
         }
 

@@ -194,9 +194,9 @@ namespace Opc.DaldaNix.Client
             if (this.TryGetDescriptionId(item.Name, out var descriptionId) &&
                 typeSystem.TryGetDescribedTypeData(descriptionId, out var data))
             {
-                typeIds.Add(data.TypeId);
+                typeIds.Add(data.Id);
 
-                var encodingIds = data.EncodingIds.AsEnumerable();
+                var encodingIds = data.EncodingId.AsEnumerable();
                 // If the description node is linked to encoding nodes, only the type's encodings
                 // that point at this description are kept.
                 if (this.TryGetEncodingIds(descriptionId, out var descriptionEncodingIds))

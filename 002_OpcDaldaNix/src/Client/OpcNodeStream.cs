@@ -96,7 +96,7 @@ namespace Opc.DaldaNix.Client
 
             _readValueId = new ReadValueId
             {
-                NodeId = node.NodeId?.Content,
+                NodeId = node.NodeId?.GetUaNodeId(),
                 AttributeId = Attributes.Value
             };
 
@@ -107,7 +107,7 @@ namespace Opc.DaldaNix.Client
 
             _writeValue = new WriteValue
             {
-                NodeId = node.NodeId?.Content,
+                NodeId = node.NodeId?.GetUaNodeId(),
                 AttributeId = Attributes.Value
             };
 
@@ -589,7 +589,7 @@ namespace Opc.DaldaNix.Client
             OpcValue opcValue = null;
 
             OpcNodeInfo opcNodeInfo = Node;
-            IList<OpcAttributeInfo> attributes = opcNodeInfo.Attributes;
+            IList<OpcAttributeInfo> attributes = opcNodeInfo.Attributes().ToList();
             if (attributes != null)
             {
                 OpcAttributeInfo attributeInfo = attributes.Where(info => info.Identifier == attribute)

@@ -219,7 +219,7 @@ namespace Opc.DaldaNix.Client
             if (serverCertificate != null &&
                 serverCertificate.Length != 0)
             {
-                certificate = OpcCertificateManager.Resolve(serverCertificate);
+                certificate = OpcCertificateManager.GetCertificateFromRawData(serverCertificate);
             }
 
             if (certificate != null &&
@@ -259,7 +259,7 @@ namespace Opc.DaldaNix.Client
 
                     // The application may accept the mismatch by returning true. Otherwise
                     // BadCertificateHostNameInvalid is thrown.
-                    if (!client.RaiseCertificateValidationFailed(certificate, result, (OpcResult)error))
+                    if (!client.NotifyCertificateValidationFailed(certificate, result, (OpcResult)error))
                     {
                         throw new OpcException(client.SystemContext, (OpcResult)error);
                     }
@@ -291,7 +291,7 @@ namespace Opc.DaldaNix.Client
             // The application is asked only when the certificate was not auto-accepted.
             if (!e.Accept)
             {
-                e.Accept = Owner.RaiseCertificateValidationFailed(e.Certificate, validationResult, new OpcResult(e.Error));
+                e.Accept = Owner.NotifyCertificateValidationFailed(e.Certificate, validationResult, new OpcResult(e.Error));
             }
         }
 

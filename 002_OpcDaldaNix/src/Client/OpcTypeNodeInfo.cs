@@ -83,11 +83,11 @@ namespace Opc.DaldaNix.Client
 
                     // Expanded ids go to the overload that takes them; otherwise the plain node id
                     // is used.
-                    ExpandedNodeId expandedNodeId = NodeId.ExpandedNodeIdContent();
+                    ExpandedNodeId expandedNodeId = NodeId.GetUaExpandedNodeId();
 
                     if (expandedNodeId is null)
                     {
-                        NodeId nodeId = NodeId.NodeIdContent();
+                        NodeId nodeId = NodeId.GetUaNodeId();
 
                         baseTypeId = (OpcNodeId)typeTable.FindSuperType(nodeId);
                     }
@@ -122,7 +122,7 @@ namespace Opc.DaldaNix.Client
 
         /// <summary>Determines whether the type is a system type.</summary>
         /// <returns><c>true</c> if the type is a system type; otherwise, <c>false</c>.</returns>
-        public bool IsSystemType => TypeInfo.GetBuiltInType(NodeId.NodeIdContent()) != BuiltInType.Null;
+        public bool IsSystemType => TypeInfo.GetBuiltInType(NodeId.GetUaNodeId()) != BuiltInType.Null;
 
         /// <summary>Gets the type of the underlying as defined by the OPC UA server type system.</summary>
         public OpcDataType UnderlyingType
@@ -133,7 +133,7 @@ namespace Opc.DaldaNix.Client
                 // for the life of this instance.
                 if (underlyingType is null)
                 {
-                    var nodeId = NodeId.NodeIdContent();
+                    var nodeId = NodeId.GetUaNodeId();
                     // Passing the type tree lets derived data types resolve to their built-in
                     // base, for example an enumeration subtype resolving to Enumeration.
                     var type = TypeInfo.GetBuiltInType(nodeId, Context.Client.GetSession().TypeTree);

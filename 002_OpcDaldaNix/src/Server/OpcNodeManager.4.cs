@@ -21,7 +21,7 @@ namespace Opc.DaldaNix.Server
         {
             // The context is fetched once and shared by every namespace that is exported.
             var systemContext = SystemContext.Implementation();
-            var nodeGroups = Nodes.GroupBy(n => n.NamespaceIndex);
+            var nodeGroups = Nodes.GroupBy(n => n.Namespace.Index);
             foreach (var nodeGroup in nodeGroups)
             {
                 // The namespace URI is looked up by the group's NamespaceIndex. Groups whose index
@@ -32,13 +32,13 @@ namespace Opc.DaldaNix.Server
                     continue;
                 }
 
-                var namespaceUri = namespaces
+                var namespaceUri = namespaceList
                     .Where(n => n.Index == nodeGroup.Key)
                     .Select(n => n.Uri)
                     .FirstOrDefault();
                 if (namespaceUri != null)
                 {
-                    yield return OpcNodeSet.Export(systemContext, namespaceUri, nodeGroup);
+                    yield return OpcNodeSet.ExportNodeSet(systemContext, namespaceUri.ToString(), nodeGroup, OpcNodeExportOptions.Default);
                 }
             }
         }

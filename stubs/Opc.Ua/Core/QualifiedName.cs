@@ -125,7 +125,7 @@ namespace Opc.Ua
 
         public string Key => m_key;
 
-        public TranslationInfo TranslationInfo => m_translationInfo;
+        public TranslationInfo TranslationInfo { get => m_translationInfo; set => m_translationInfo = value; }
 
         public static bool IsNullOrEmpty(LocalizedText value) => value is null || string.IsNullOrEmpty(value.m_text);
 

@@ -224,8 +224,8 @@ namespace Opc.DaldaNix.Server.Classic {
             }
         }
 
-        private protected sealed override LicenseValidator[] GetOptionValidators() {
-            return new LicenseValidator[] {
+        private protected sealed override ValueMatchFilter[] GetLicensingAttributes() {
+            return new ValueMatchFilter[] {
                 LicenseValidators.SupportsClassic
             };
         }

@@ -22,7 +22,7 @@ namespace Opc.DaldaNix
         public OpcModelChangeItem(OpcNodeId affected, OpcNodeId affectedType, OpcModelChangeActions actions)
             : this()
         {
-            Opc.ThrowIfNull(affected, nameof(affected));
+            Guard.ThrowIfNull(affected, nameof(affected));
 
             // None would encode a verb of zero that reports no change, so it is rejected up front.
             if (actions == OpcModelChangeActions.None) {
@@ -36,7 +36,7 @@ namespace Opc.DaldaNix
 
         internal OpcModelChangeItem(ModelChangeStructureDataType content)
         {
-            Opc.ThrowIfNull(content, nameof(content));
+            Guard.ThrowIfNull(content, nameof(content));
             this.content = content;
         }
 

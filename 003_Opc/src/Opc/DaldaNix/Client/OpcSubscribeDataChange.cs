@@ -25,10 +25,10 @@ namespace Opc.DaldaNix.Client {
         public OpcSubscribeDataChange(Int32 nodeId, OpcDataChangeReceivedEventHandler received) : this(new OpcNodeId(nodeId), received) { }
         public OpcSubscribeDataChange(UInt32 nodeId, OpcDataChangeReceivedEventHandler received) : this(new OpcNodeId(nodeId), received) { }
         /// <summary>
-        /// A plain string id goes through OpcNodeId.FromStringIdentifier rather than the OpcNodeId
+        /// A plain string id goes through OpcNodeId.FromText rather than the OpcNodeId
         /// constructor that the other id types use.
         /// </summary>
-        public OpcSubscribeDataChange(String nodeId, OpcDataChangeReceivedEventHandler received) : this(OpcNodeId.FromStringIdentifier(nodeId), received) { }
+        public OpcSubscribeDataChange(String nodeId, OpcDataChangeReceivedEventHandler received) : this(OpcNodeId.FromText(nodeId), received) { }
 
         /// <summary>
         /// Same id conversions as above, but the caller picks the monitored attribute instead of
@@ -38,7 +38,7 @@ namespace Opc.DaldaNix.Client {
         public OpcSubscribeDataChange(Guid nodeId, OpcAttribute attribute, OpcDataChangeReceivedEventHandler received) : this(new OpcNodeId(nodeId), attribute, received) { }
         public OpcSubscribeDataChange(Int32 nodeId, OpcAttribute attribute, OpcDataChangeReceivedEventHandler received) : this(new OpcNodeId(nodeId), attribute, received) { }
         public OpcSubscribeDataChange(UInt32 nodeId, OpcAttribute attribute, OpcDataChangeReceivedEventHandler received) : this(new OpcNodeId(nodeId), attribute, received) { }
-        public OpcSubscribeDataChange(String nodeId, OpcAttribute attribute, OpcDataChangeReceivedEventHandler received) : this(OpcNodeId.FromStringIdentifier(nodeId), attribute, received) { }
+        public OpcSubscribeDataChange(String nodeId, OpcAttribute attribute, OpcDataChangeReceivedEventHandler received) : this(OpcNodeId.FromText(nodeId), attribute, received) { }
 
         /// <summary>
         /// With an explicit namespace index, every id type, string included, is passed to the
@@ -69,8 +69,8 @@ namespace Opc.DaldaNix.Client {
         public OpcSubscribeDataChange(Int32 nodeId, OpcDataChangeTrigger trigger, OpcDataChangeReceivedEventHandler received) : this(new OpcNodeId(nodeId), new OpcDataChangeFilter(trigger), received) { }
         public OpcSubscribeDataChange(UInt32 nodeId, OpcDataChangeFilter filter, OpcDataChangeReceivedEventHandler received) : this(new OpcNodeId(nodeId), filter, received) { }
         public OpcSubscribeDataChange(UInt32 nodeId, OpcDataChangeTrigger trigger, OpcDataChangeReceivedEventHandler received) : this(new OpcNodeId(nodeId), new OpcDataChangeFilter(trigger), received) { }
-        public OpcSubscribeDataChange(String nodeId, OpcDataChangeFilter filter, OpcDataChangeReceivedEventHandler received) : this(OpcNodeId.FromStringIdentifier(nodeId), filter, received) { }
-        public OpcSubscribeDataChange(String nodeId, OpcDataChangeTrigger trigger, OpcDataChangeReceivedEventHandler received) : this(OpcNodeId.FromStringIdentifier(nodeId), new OpcDataChangeFilter(trigger), received) { }
+        public OpcSubscribeDataChange(String nodeId, OpcDataChangeFilter filter, OpcDataChangeReceivedEventHandler received) : this(OpcNodeId.FromText(nodeId), filter, received) { }
+        public OpcSubscribeDataChange(String nodeId, OpcDataChangeTrigger trigger, OpcDataChangeReceivedEventHandler received) : this(OpcNodeId.FromText(nodeId), new OpcDataChangeFilter(trigger), received) { }
 
         /// <summary>
         /// Attribute plus filter or trigger. The trigger is again wrapped in a new
@@ -84,8 +84,8 @@ namespace Opc.DaldaNix.Client {
         public OpcSubscribeDataChange(Int32 nodeId, OpcAttribute attribute, OpcDataChangeTrigger trigger, OpcDataChangeReceivedEventHandler received) : this(new OpcNodeId(nodeId), attribute, new OpcDataChangeFilter(trigger), received) { }
         public OpcSubscribeDataChange(UInt32 nodeId, OpcAttribute attribute, OpcDataChangeFilter filter, OpcDataChangeReceivedEventHandler received) : this(new OpcNodeId(nodeId), attribute, filter, received) { }
         public OpcSubscribeDataChange(UInt32 nodeId, OpcAttribute attribute, OpcDataChangeTrigger trigger, OpcDataChangeReceivedEventHandler received) : this(new OpcNodeId(nodeId), attribute, new OpcDataChangeFilter(trigger), received) { }
-        public OpcSubscribeDataChange(String nodeId, OpcAttribute attribute, OpcDataChangeFilter filter, OpcDataChangeReceivedEventHandler received) : this(OpcNodeId.FromStringIdentifier(nodeId), attribute, filter, received) { }
-        public OpcSubscribeDataChange(String nodeId, OpcAttribute attribute, OpcDataChangeTrigger trigger, OpcDataChangeReceivedEventHandler received) : this(OpcNodeId.FromStringIdentifier(nodeId), attribute, new OpcDataChangeFilter(trigger), received) { }
+        public OpcSubscribeDataChange(String nodeId, OpcAttribute attribute, OpcDataChangeFilter filter, OpcDataChangeReceivedEventHandler received) : this(OpcNodeId.FromText(nodeId), attribute, filter, received) { }
+        public OpcSubscribeDataChange(String nodeId, OpcAttribute attribute, OpcDataChangeTrigger trigger, OpcDataChangeReceivedEventHandler received) : this(OpcNodeId.FromText(nodeId), attribute, new OpcDataChangeFilter(trigger), received) { }
 
         /// <summary>
         /// Namespace index plus filter or trigger, with the attribute defaulting to Value through

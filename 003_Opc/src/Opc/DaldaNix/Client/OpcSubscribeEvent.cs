@@ -24,16 +24,16 @@ namespace Opc.DaldaNix.Client {
         public OpcSubscribeEvent(Int32 nodeId, OpcEventReceivedEventHandler received) : this(new OpcNodeId(nodeId), received) { }
         public OpcSubscribeEvent(UInt32 nodeId, OpcEventReceivedEventHandler received) : this(new OpcNodeId(nodeId), received) { }
         /// <summary>
-        /// A plain string id goes through OpcNodeId.FromStringIdentifier, unlike the namespaced
+        /// A plain string id goes through OpcNodeId.FromText, unlike the namespaced
         /// string overloads further down.
         /// </summary>
-        public OpcSubscribeEvent(String nodeId, OpcEventReceivedEventHandler received) : this(OpcNodeId.FromStringIdentifier(nodeId), received) { }
+        public OpcSubscribeEvent(String nodeId, OpcEventReceivedEventHandler received) : this(OpcNodeId.FromText(nodeId), received) { }
 
         public OpcSubscribeEvent(Byte[] nodeId, OpcAttribute attribute, OpcEventReceivedEventHandler received) : this(new OpcNodeId(nodeId), attribute, received) { }
         public OpcSubscribeEvent(Guid nodeId, OpcAttribute attribute, OpcEventReceivedEventHandler received) : this(new OpcNodeId(nodeId), attribute, received) { }
         public OpcSubscribeEvent(Int32 nodeId, OpcAttribute attribute, OpcEventReceivedEventHandler received) : this(new OpcNodeId(nodeId), attribute, received) { }
         public OpcSubscribeEvent(UInt32 nodeId, OpcAttribute attribute, OpcEventReceivedEventHandler received) : this(new OpcNodeId(nodeId), attribute, received) { }
-        public OpcSubscribeEvent(String nodeId, OpcAttribute attribute, OpcEventReceivedEventHandler received) : this(OpcNodeId.FromStringIdentifier(nodeId), attribute, received) { }
+        public OpcSubscribeEvent(String nodeId, OpcAttribute attribute, OpcEventReceivedEventHandler received) : this(OpcNodeId.FromText(nodeId), attribute, received) { }
 
         /// <summary>
         /// With a namespace index, every id type, string included, uses the two-argument OpcNodeId
@@ -60,13 +60,13 @@ namespace Opc.DaldaNix.Client {
         public OpcSubscribeEvent(Guid nodeId, OpcEventFilter filter, OpcEventReceivedEventHandler received) : this(new OpcNodeId(nodeId), filter, received) { }
         public OpcSubscribeEvent(Int32 nodeId, OpcEventFilter filter, OpcEventReceivedEventHandler received) : this(new OpcNodeId(nodeId), filter, received) { }
         public OpcSubscribeEvent(UInt32 nodeId, OpcEventFilter filter, OpcEventReceivedEventHandler received) : this(new OpcNodeId(nodeId), filter, received) { }
-        public OpcSubscribeEvent(String nodeId, OpcEventFilter filter, OpcEventReceivedEventHandler received) : this(OpcNodeId.FromStringIdentifier(nodeId), filter, received) { }
+        public OpcSubscribeEvent(String nodeId, OpcEventFilter filter, OpcEventReceivedEventHandler received) : this(OpcNodeId.FromText(nodeId), filter, received) { }
 
         public OpcSubscribeEvent(Byte[] nodeId, OpcAttribute attribute, OpcEventFilter filter, OpcEventReceivedEventHandler received) : this(new OpcNodeId(nodeId), attribute, filter, received) { }
         public OpcSubscribeEvent(Guid nodeId, OpcAttribute attribute, OpcEventFilter filter, OpcEventReceivedEventHandler received) : this(new OpcNodeId(nodeId), attribute, filter, received) { }
         public OpcSubscribeEvent(Int32 nodeId, OpcAttribute attribute, OpcEventFilter filter, OpcEventReceivedEventHandler received) : this(new OpcNodeId(nodeId), attribute, filter, received) { }
         public OpcSubscribeEvent(UInt32 nodeId, OpcAttribute attribute, OpcEventFilter filter, OpcEventReceivedEventHandler received) : this(new OpcNodeId(nodeId), attribute, filter, received) { }
-        public OpcSubscribeEvent(String nodeId, OpcAttribute attribute, OpcEventFilter filter, OpcEventReceivedEventHandler received) : this(OpcNodeId.FromStringIdentifier(nodeId), attribute, filter, received) { }
+        public OpcSubscribeEvent(String nodeId, OpcAttribute attribute, OpcEventFilter filter, OpcEventReceivedEventHandler received) : this(OpcNodeId.FromText(nodeId), attribute, filter, received) { }
 
 
         public OpcSubscribeEvent(Byte[] nodeId, Int32 namespaceIndex, OpcEventFilter filter, OpcEventReceivedEventHandler received) : this(new OpcNodeId(nodeId, namespaceIndex), filter, received) { }

@@ -4,6 +4,22 @@ namespace Opc.DaldaNix
 {
     public partial class OpcNodeId
     {
+        #region Properties
+
+        /// <summary>
+        /// Gets a value indicating whether the identifier is fixed: it was given for the node and
+        /// is kept as it stands.
+        /// </summary>
+        internal Boolean IsFixed => this.IsFlagOneSet();
+
+        /// <summary>
+        /// Gets a value indicating whether the identifier is a placeholder that the node manager
+        /// replaces by a new identifier.
+        /// </summary>
+        internal Boolean IsPlaceholder => this.IsFlagTwoSet();
+
+        #endregion
+
         #region Methods
 
         /// <summary>
@@ -50,6 +66,16 @@ namespace Opc.DaldaNix
 
             return first.Length.CompareTo(second.Length);
         }
+
+        /// <summary>
+        /// Marks the identifier as fixed (see <see cref="IsFixed"/>).
+        /// </summary>
+        internal OpcNodeId AsFixed() => this.SetFlagOne();
+
+        /// <summary>
+        /// Marks the identifier as a placeholder (see <see cref="IsPlaceholder"/>).
+        /// </summary>
+        internal OpcNodeId AsPlaceholder() => this.SetFlagTwo();
 
         #endregion
     }
