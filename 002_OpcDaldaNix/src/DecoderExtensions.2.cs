@@ -469,7 +469,7 @@ namespace Opc.DaldaNix
             {
                 var values = (Array) decoder.ReadEncodeableArray(fieldName, elementType);
 
-                if (elementType.Implements(typeof(OpcData.IEncodable)))
+                if (elementType.Implements(typeof(OpcData.IValueHolder)))
                 {
                     return OpcData.Unwrap((object) values, targetValueType);
                 }
@@ -680,7 +680,7 @@ namespace Opc.DaldaNix
             {
                 var value = decoder.ReadEncodeable(fieldName, valueType, null);
 
-                if (valueType.Implements(typeof(OpcData.IEncodable)))
+                if (valueType.Implements(typeof(OpcData.IValueHolder)))
                 {
                     return OpcData.Unwrap((object) value);
                 }

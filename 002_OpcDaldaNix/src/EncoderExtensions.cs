@@ -399,7 +399,7 @@ namespace Opc.DaldaNix
                     encoder.WriteExpandedNodeIdArray(fieldName, expandedNodeIds);
 
                 else if (value is OpcNodeId[] opcNodeIds)
-                    encoder.WriteExpandedNodeIdArray(fieldName, opcNodeIds.Select(item => item.GetExpanded()).ToArray());
+                    encoder.WriteExpandedNodeIdArray(fieldName, opcNodeIds.Select(item => item.GetExpandedNodeId()).ToArray());
 
                 else
                     encoder.WriteExpandedNodeIdArray(fieldName, null);
@@ -741,7 +741,7 @@ namespace Opc.DaldaNix
                     encoder.WriteExpandedNodeId(fieldName, expandedNodeId);
 
                 else if (value is OpcNodeId opcNodeId)
-                    encoder.WriteExpandedNodeId(fieldName, opcNodeId.GetExpanded());
+                    encoder.WriteExpandedNodeId(fieldName, opcNodeId.GetExpandedNodeId());
 
                 else
                     encoder.WriteExpandedNodeId(fieldName, null);

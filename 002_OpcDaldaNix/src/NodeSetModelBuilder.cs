@@ -238,7 +238,7 @@ internal sealed class NodeSetModelBuilder
                         // turns into an empty dictionary.
                         try
                         {
-                            result = BinaryDataTypeDictionary.LoadTypeDictionary(memoryStream);
+                            result = OpcUaDataTypeDictionary.Deserialize(memoryStream);
                         }
                         catch
                         {

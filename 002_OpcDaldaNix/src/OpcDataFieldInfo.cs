@@ -7,7 +7,7 @@ namespace Opc.DaldaNix
     /// <summary>
     /// Retrieves information about a structure field.
     /// </summary>
-    public class OpcDataFieldInfo : IOpcDataFieldInfo
+    public partial class OpcDataFieldInfo : IOpcDataFieldInfo
     {
         private readonly OpcDataTypeInfo reflectedType;
         private readonly string documentation;

@@ -68,7 +68,7 @@ namespace Opc.DaldaNix
             }
 
             public override OpcDataTypeInfo BaseType =>
-                NodeId.IsNull(this.baseTypeId) ? null : this.TypeDictionary.TypeSystem.GetType(new OpcNodeId(this.baseTypeId));
+                Opc.Ua.NodeId.IsNull(this.baseTypeId) ? null : this.TypeDictionary.TypeSystem.GetType(new OpcNodeId(this.baseTypeId));
         }
 
         #endregion

@@ -1031,7 +1031,7 @@ namespace Opc.DaldaNix
 
             public override bool IsPrimitive
             {
-                get { return BinaryDataTypeInfo.IsPrimitive(this.Name.Value); }
+                get { return OpcUaDataTypeInfo.IsPrimitiveType(this.Name.Value); }
             }
 
             public override bool IsStruct
@@ -1138,11 +1138,11 @@ namespace Opc.DaldaNix
 
             protected override Type GetUnderlyingType()
             {
-                return BinaryDataTypeInfo.ToPrimitiveType(this.Name.Value, this.IsPrimitive) ?? base.GetUnderlyingType();
+                return OpcUaDataTypeInfo.GetUnderlyingType(this.Name.Value, this.IsPrimitive) ?? base.GetUnderlyingType();
             }
         }
 
-        private sealed class BinaryDataTypeDictionary : global::BinaryDataTypeDictionary
+        private sealed class BinaryDataTypeDictionary : OpcUaDataTypeDictionary
         {
             private readonly NodeSetModelBuilder.TypeDictionaryNode typeDictionary;
 
@@ -1163,7 +1163,7 @@ namespace Opc.DaldaNix
                 return new BinaryDataTypeDictionary(dictionary, typeSystem, typeDictionaryNode);
             }
 
-            protected override OpcDataTypeInfo CreateDataType(Opc.Ua.Schema.Binary.TypeDescription description)
+            protected override OpcDataTypeInfo GetTypeCore(Opc.Ua.Schema.Binary.TypeDescription description)
             {
                 NodeSetModelBuilder.DataTypeNode dataType = null;
 
@@ -1186,11 +1186,11 @@ namespace Opc.DaldaNix
                 if (dataType != null)
                     return new OpaqueDataTypeInfo(description, this, dataType);
 
-                return base.CreateDataType(description);
+                return base.GetTypeCore(description);
             }
         }
 
-        private sealed class OpaqueDataTypeInfo : BinaryDataTypeInfo
+        private sealed partial class OpaqueDataTypeInfo : OpcUaDataTypeInfo
         {
             private readonly OpcEncoding[] encodings;
 

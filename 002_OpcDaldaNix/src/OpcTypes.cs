@@ -19,11 +19,11 @@ namespace Opc.DaldaNix
             {
                 if (failure.Item1 is Opc.Ua.IDecoder decoder)
                 {
-                    OpcTypes.RaiseDecodingFailed(decoder, (OpcEncodingType)failure.Item2, failure.Item3, failure.Item4, failure.Item5, (OpcNodeId)failure.Item6, (OpcNodeId)failure.Item7, failure.Item8, failure.Item9, failure.Item10, failure.Item11);
+                    OpcTypes.RaiseDecodingFailed(decoder, (OpcEncodingType)failure.Item2, failure.Item3, failure.Item4, failure.Item5, (OpcNodeId)failure.Item6, (OpcNodeId)failure.Item7, failure.Item8.type, failure.Item8.instance, failure.Item8.message, failure.Item8.exception);
                 }
                 else if (failure.Item1 is Opc.Ua.IEncoder encoder)
                 {
-                    OpcTypes.RaiseEncodingFailed(encoder, (OpcEncodingType)failure.Item2, failure.Item3, failure.Item4, failure.Item5, (OpcNodeId)failure.Item6, (OpcNodeId)failure.Item7, failure.Item8, failure.Item9, failure.Item10, failure.Item11);
+                    OpcTypes.RaiseEncodingFailed(encoder, (OpcEncodingType)failure.Item2, failure.Item3, failure.Item4, failure.Item5, (OpcNodeId)failure.Item6, (OpcNodeId)failure.Item7, failure.Item8.type, failure.Item8.instance, failure.Item8.message, failure.Item8.exception);
                 }
             };
         }

@@ -73,16 +73,16 @@ namespace Opc.DaldaNix
         {
             get
             {
-                var field = this.content.LengthField;
-                if ( String.IsNullOrEmpty( field ) == true )
+                var @field = this.content.LengthField;
+                if ( String.IsNullOrEmpty( @field ) == true )
                 {
                     return null;
                 }
 
                 // The name is looked up on the declaring type first, then on the reflected type.
                 // The result is null if neither type has the field.
-                return this.DeclaringType.GetField( field )
-                    ?? this.ReflectedType.GetField( field );
+                return this.DeclaringType.GetField( @field )
+                    ?? this.ReflectedType.GetField( @field );
             }
         }
 
@@ -132,26 +132,26 @@ namespace Opc.DaldaNix
         {
             get
             {
-                var field = this.content.SwitchField;
-                if ( String.IsNullOrEmpty( field ) == true )
+                var @field = this.content.SwitchField;
+                if ( String.IsNullOrEmpty( @field ) == true )
                 {
                     return null;
                 }
 
                 // Same lookup order as LengthField: declaring type first, then reflected type.
-                return this.DeclaringType.GetField( field )
-                    ?? this.ReflectedType.GetField( field );
+                return this.DeclaringType.GetField( @field )
+                    ?? this.ReflectedType.GetField( @field );
             }
         }
 
         public override Object GetValue( Object instance )
         {
-            return GetInstanceValue( this, instance );
+            return ReadMemberValue( this, instance );
         }
 
         public override void SetValue( Object instance, Object value )
         {
-            SetInstanceValue( this, instance, value );
+            WriteMemberValue( this, instance, value );
         }
     }
 }

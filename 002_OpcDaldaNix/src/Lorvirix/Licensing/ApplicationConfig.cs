@@ -152,10 +152,11 @@ internal sealed class ApplicationConfig
                 string folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
 
                 // The temporary folder stands in where the local application data folder cannot
-                // be written; where neither can, the evaluation counts from now.
+                // be written; where neither can, no first use is on record and the evaluation counts
+                // as ended.
                 this.firstUse = (string.IsNullOrEmpty(folder) ? null : ReadFirstUse(Path.Combine(folder, "Opc.DaldaNix", name)))
                     ?? ReadFirstUse(Path.Combine(Path.GetTempPath(), "Opc.DaldaNix", name))
-                    ?? DateTime.UtcNow;
+                    ?? DateTime.MinValue;
             }
 
             return this.firstUse.Value;
@@ -192,8 +193,9 @@ internal sealed class ApplicationConfig
             {
                 string text = File.ReadAllText(path).Trim();
 
+                // A first use recorded in the future counts as an evaluation that has ended too.
                 if (DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out DateTime value))
-                    return value.ToUniversalTime();
+                    return value.ToUniversalTime() <= DateTime.UtcNow ? value.ToUniversalTime() : DateTime.MinValue;
 
                 if (attempt >= 3)
                     return DateTime.MinValue;

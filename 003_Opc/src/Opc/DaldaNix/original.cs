@@ -1161,7 +1161,7 @@ namespace Opc.DaldaNix
         {
             // Content is required because Documentation, Length, Switch and GetLength all
             // dereference it without a null check.
-            OpcArgumentNullException.ThrowIfNull(content, nameof(content));
+            Guard.NotNull(content, nameof(content));
 
             this.content = content;
             // The value is kept as given, including -1. The Switch getter resolves -1 lazily,
@@ -1260,17 +1260,17 @@ namespace Opc.DaldaNix
                             var fields = structure.Fields;
                             for (int i = 0; i < fields.Count; i++)
                             {
-                                var field = fields[i];
+                                var @field = fields[i];
                                 // The match is by reference, not by value, so this field's content
                                 // must be the very StructureField object held in the definition's
                                 // field list. If it is not, the loop runs to the end and the index
                                 // becomes the count of all optional fields in the structure.
-                                if (ReferenceEquals(field, this.content))
+                                if (ReferenceEquals(@field, this.content))
                                     break;
 
                                 // IsOptional is compared to true, so a null or false flag counts
                                 // the field as mandatory and leaves the index unchanged.
-                                if (field.IsOptional == true)
+                                if (@field.IsOptional == true)
                                     ++index;
                             }
 
@@ -1329,7 +1329,7 @@ namespace Opc.DaldaNix
         {
             // Reading is delegated to the shared base helper, which resolves the value through
             // this field's metadata.
-            return GetInstanceValue(this, instance);
+            return ReadMemberValue(this, instance);
         }
 
         /// <summary>
@@ -1341,7 +1341,7 @@ namespace Opc.DaldaNix
         {
             // Writing goes through the same shared helper used for reading, so get and set follow
             // the same rules for resolving the field on the instance.
-            SetInstanceValue(this, instance, value);
+            WriteMemberValue(this, instance, value);
         }
 
         #endregion
