@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-"""Remakes the 'does not compile yet' part of 002_OpcDaldaNix/LeftOut.props.
+"""Remakes the 'does not compile yet' part of 002_OpcDaldaNix/LeftOut.props, and the README's list of left-out files.
 
 Builds the library and the LabVIEW part with every file in but the known repeats (the part of the list
 kept by hand), leaves out each file that has an error, with its first error as the reason, and builds
@@ -19,7 +19,7 @@ def reason(code, msg):
     m = re.search(r"name '([^']+)'", msg)
     if code in ('CS0246', 'CS0234') and m:
         return 'needs ' + m.group(1)
-    return code + ' ' + msg.replace('--', '-')[:140]
+    return code + ' ' + msg.split(' [/')[0].replace('--', '-')[:140]
 
 
 def write(left):
@@ -54,6 +54,23 @@ def build(project):
     return errors
 
 
+def readme():
+    """Lists every left-out file with its reason in README.md, between the markers, from LeftOut.props."""
+    items = re.findall(r'Remove="\$\(MSBuildThisFileDirectory\)([^"]+)" Reason="([^"]+)"', open(PROPS).read())
+    lines = ['<!-- BEGIN left-out -->', '', '| file | reason |', '| --- | --- |']
+    for path, why in sorted(items, key=lambda item: (not item[1].startswith('repeat'), item[0])):
+        rel = os.path.normpath(os.path.join('002_OpcDaldaNix', path)).replace(os.sep, '/')
+        lines.append(f'| `{rel}` | {why.replace("|", "/")} |')
+    lines += ['', '<!-- END left-out -->']
+    text = open('README.md').read()
+    block = '\n'.join(lines)
+    if '<!-- BEGIN left-out -->' in text:
+        text = re.sub('<!-- BEGIN left-out -->.*?<!-- END left-out -->', lambda _: block, text, flags=re.S)
+    else:
+        text = text.rstrip('\n') + '\n\n' + block + '\n'
+    open('README.md', 'w').write(text)
+
+
 left = {}
 write(left)
 for project in PROJECTS:
@@ -65,3 +82,4 @@ for project in PROJECTS:
         for path, (code, msg) in errors.items():
             left[path] = reason(code, msg)
         write(left)
+readme()

@@ -44,6 +44,16 @@ namespace Opc.DaldaNix
         string SymbolicName { get; }
 
         /// <summary>
+        /// Gets the attributes of the node that the current user may write.
+        /// </summary>
+        OpcAttributeWriteAccess UserWriteAccess { get; }
+
+        /// <summary>
+        /// Gets the attributes of the node that may be written.
+        /// </summary>
+        OpcAttributeWriteAccess WriteAccess { get; }
+
+        /// <summary>
         /// Gets the value of the attribute specified.
         /// </summary>
         object AttributeValue(OpcAttribute attribute);
@@ -52,6 +62,11 @@ namespace Opc.DaldaNix
         /// Gets the value of the attribute specified as a value of the type <typeparamref name="T"/>.
         /// </summary>
         T AttributeValue<T>(OpcAttribute attribute);
+
+        /// <summary>
+        /// Gets the information about the child node whose browse name or display name is the name specified, or <c>null</c>.
+        /// </summary>
+        IOpcNodeInfo Child(string name);
 
         /// <summary>
         /// Gets the information about the child node of the name specified, or <c>null</c>.
@@ -67,5 +82,10 @@ namespace Opc.DaldaNix
         /// Gets the information about the child nodes.
         /// </summary>
         IEnumerable<IOpcNodeInfo> Children();
+
+        /// <summary>
+        /// Gets the references of the node.
+        /// </summary>
+        IEnumerable<OpcReference> References();
     }
 }

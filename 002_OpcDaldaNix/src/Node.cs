@@ -283,6 +283,23 @@ namespace Opc.DaldaNix
         }
 
         /// <summary>
+        ///   Returns the child type information node whose browse name or display name is the
+        ///   specified name.
+        /// </summary>
+        /// <param name="name">
+        ///   A <see cref="String"/> object containing the name of the
+        ///   child node to return.
+        /// </param>
+        /// <returns>
+        ///   The child node type information node with the specified name or
+        ///   <see langword="null"/> if no node with the specified name exists.
+        /// </returns>
+        public IOpcNodeInfo Child(string name)
+        {
+            return this.Children().FirstOrDefault(node => node.Name?.Value == name || node.DisplayName?.Value == name);
+        }
+
+        /// <summary>
         ///   Returns the child type information node with the specified name.
         /// </summary>
         /// <param name="name">

@@ -101,6 +101,8 @@ namespace Opc.DaldaNix
         public OpcName Name => this.node.BrowseName;
         public IOpcNodeInfo Parent => (this.node as BaseInstanceState)?.Parent is NodeState parent ? OpcNode.WrapNodeState(parent) : null;
         public string SymbolicName => this.node.SymbolicName;
+        public OpcAttributeWriteAccess UserWriteAccess => (OpcAttributeWriteAccess)this.node.UserWriteMask;
+        public OpcAttributeWriteAccess WriteAccess => (OpcAttributeWriteAccess)this.node.WriteMask;
 
         public object AttributeValue(OpcAttribute attribute) => AttributeValue<object>(attribute);
 
@@ -110,6 +112,9 @@ namespace Opc.DaldaNix
             this.node.ReadAttribute(((IOpcContainer<ISystemContext>)OpcContext.Empty).ContentOrDefault(), (uint)attribute, NumericRange.Empty, null, value);
             return new OpcValue(value).As<T>(default);
         }
+
+        public IOpcNodeInfo Child(string name) =>
+            Children().FirstOrDefault(child => child.Name?.Value == name || child.DisplayName?.Value == name);
 
         public IOpcNodeInfo Child(OpcName name) =>
             this.node.FindChild(((IOpcContainer<ISystemContext>)OpcContext.Empty).ContentOrDefault(), ((IOpcContainer<QualifiedName>)name).ContentOrDefault()) is NodeState child ? OpcNode.WrapNodeState(child) : null;
@@ -127,6 +132,13 @@ namespace Opc.DaldaNix
             var children = new List<BaseInstanceState>();
             this.node.GetChildren(((IOpcContainer<ISystemContext>)OpcContext.Empty).ContentOrDefault(), children);
             return children.Select(OpcNode.WrapNodeState).ToArray();
+        }
+
+        public IEnumerable<OpcReference> References()
+        {
+            var references = new List<IReference>();
+            this.node.GetReferences(((IOpcContainer<ISystemContext>)OpcContext.Empty).ContentOrDefault(), references);
+            return references.Select(reference => new OpcReference(reference)).ToArray();
         }
     }
 }

@@ -14,22 +14,22 @@ namespace Opc.DaldaNix
         {
             var dataTypeDict = new Dictionary<XmlQualifiedName, OpcDataTypeInfo>();
 
-            lock (this._dataTypesLock)
+            lock (this.typesLock)
             {
-                foreach (var pair in this._dataTypes)
+                foreach (var pair in this.typesByXmlName)
                 {
                     dataTypeDict.Add(pair.Key, pair.Value);
                 }
                 yield return dataTypeDict;
             }
 
-            lock (this._cachingLock)
+            lock (this.cachedTypesLock)
             {
                 // The core type lookup runs at most once. The cache is marked complete only when
                 // the lookup returns something, so a null result lets a later call try again.
-                if (!this.HasCachingCompleted && this._cachedDataTypes.Count == 0)
+                if (!this.HasCachingCompleted && this.cachedTypes.Count == 0)
                 {
-                    var dataTypes = this.GetTypesCore(dataTypeDict);
+                    var dataTypes = this.RetrieveTypesCore(dataTypeDict);
                     if (dataTypes != null)
                     {
                         foreach (var enumDataType in dataTypes)
@@ -38,16 +38,16 @@ namespace Opc.DaldaNix
                             {
                                 var dataTypeName = enumDataType.XmlName;
                                 // For duplicate XML names, the first one found is kept.
-                                if (!this._cachedDataTypes.ContainsKey(dataTypeName))
+                                if (!this.cachedTypes.ContainsKey(dataTypeName))
                                 {
-                                    this._cachedDataTypes.Add(dataTypeName, enumDataType);
+                                    this.cachedTypes.Add(dataTypeName, enumDataType);
                                 }
                             }
                         }
-                        this._hasCachingCompleted = true;
+                        this.cachingCompleted = true;
                     }
                 }
-                yield return this._cachedDataTypes;
+                yield return this.cachedTypes;
             }
         }
 

@@ -20,7 +20,7 @@ namespace Opc.DaldaNix
         internal IEnumerable<NodeState> EnumeratePredefinedNodes(OpcContext context)
         {
             var instanceChild = GetState<BaseDataVariableState<ByteString>>();
-            var dataTypeInfos = dictionary.GetTypes();
+            var dataTypeInfos = typeDictionary.GetTypes();
 
             for (int i = 0; i < dataTypeInfos.Length; i++)
             {

@@ -8,7 +8,7 @@ namespace Opc.DaldaNix {
     /// </summary>
     public partial class OpcDataTypeDictionaryNode : OpcDataVariableNode<ByteString>, IOpcContainer<Opc.Ua.BaseDataVariableState<ByteString>>, IOpcContainer {
         private OpcDataTypeDictionary typeDictionary;
-        private BinaryDataTypeDictionary namespaceNode;
+        private OpcUaDataTypeDictionary namespaceNode;
 
         /// <summary>
         /// Registers the factory once per AppDomain so the framework can create
@@ -49,7 +49,7 @@ namespace Opc.DaldaNix {
         /// When <see langword="null"/> the node id is assigned by code
         /// when the node is added to the server`s node manager.</param>
         public OpcDataTypeDictionaryNode(OpcName name, OpcNodeId id)
-            : this(name, id, (OpcDataTypeDictionary)BinaryDataTypeDictionary.CreateEmpty()) {
+            : this(name, id, (OpcDataTypeDictionary)OpcUaDataTypeDictionary.Empty) {
         }
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcDataTypeDictionaryNode"/> class.
@@ -69,7 +69,7 @@ namespace Opc.DaldaNix {
         /// <param name="parent">The parent node.</param>
         /// <param name="name">The qualified name of the node.</param>
         public OpcDataTypeDictionaryNode(IOpcNode parent, OpcName name)
-            : this(parent, name, (OpcNodeId)null, (OpcDataTypeDictionary)BinaryDataTypeDictionary.CreateEmpty()) {
+            : this(parent, name, (OpcNodeId)null, (OpcDataTypeDictionary)OpcUaDataTypeDictionary.Empty) {
         }
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcDataTypeDictionaryNode"/> class.
@@ -89,7 +89,7 @@ namespace Opc.DaldaNix {
         /// When <see langword="null"/> the node id is assigned by code
         /// when the node is added to the server`s node manager.</param>
         public OpcDataTypeDictionaryNode(IOpcNode parent, OpcName name, OpcNodeId id)
-            : this(parent, name, id, (OpcDataTypeDictionary)BinaryDataTypeDictionary.CreateEmpty()) {
+            : this(parent, name, id, (OpcDataTypeDictionary)OpcUaDataTypeDictionary.Empty) {
         }
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcDataTypeDictionaryNode"/> class.
@@ -252,16 +252,16 @@ namespace Opc.DaldaNix {
         private void UpdateValue(OpcContext context) {
             if (typeDictionary == null) {
                 namespaceNode = null;
-            } else if (typeDictionary is BinaryDataTypeDictionary ddi) {
+            } else if (typeDictionary is OpcUaDataTypeDictionary ddi) {
                 namespaceNode = ddi;
             } else {
                 // Dictionaries that are not binary are converted before compiling, because only
                 // the binary form produces the ByteString value.
-                namespaceNode = BinaryDataTypeDictionary.Create(context, typeDictionary);
+                namespaceNode = OpcUaDataTypeDictionary.Wrap(context, typeDictionary);
             }
 
             // A null dictionary clears Value to null.
-            Value = (ByteString)namespaceNode?.Compile(context);
+            Value = (ByteString)namespaceNode?.Serialize(context);
         }
 
         internal sealed class TypeDictionaryNodeState : OpcDataVariableNode<ByteString>.ContainerVariableState<ByteString> {

@@ -26,6 +26,9 @@ namespace Opc.DaldaNix
         public OpcDataTypeNode(OpcNodeId id)
             : this(id, (OpcName)null) { }
 
+        public OpcDataTypeNode(OpcNodeId id, OpcName name)
+            : this(new DataTypeState(), id, name) { }
+
         private protected OpcDataTypeNode(DataTypeState state)
             : this(state, state != null ? NodeIdExtensions.ToOpcNodeId(state.NodeId) : null) { }
 
@@ -160,7 +163,7 @@ namespace Opc.DaldaNix
 
             if (this.dataTypeInfo != null)
             {
-                this.dataTypeInfo.UpdateResolvedTypes(true);
+                this.dataTypeInfo.Retained(true);
 
                 // Resolve the first known supertype.
 

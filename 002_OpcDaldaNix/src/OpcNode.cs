@@ -886,8 +886,28 @@ namespace Opc.DaldaNix
         }
 
         /// <inheritdoc />
+        IOpcNodeInfo IOpcNodeInfo.Child(string name)
+        {
+            foreach (var child in ((IOpcNodeInfo)this).Children())
+            {
+                if (child.Name?.Value == name || child.DisplayName?.Value == name)
+                    return child;
+            }
+            return null;
+        }
+
+        /// <inheritdoc />
         IEnumerable<IOpcNodeInfo> IOpcNodeInfo.Children() =>
             System.Linq.Enumerable.Cast<IOpcNodeInfo>(Children(ResolveContext() ?? OpcContext.Empty));
+
+        /// <inheritdoc />
+        IEnumerable<OpcReference> IOpcNodeInfo.References()
+        {
+            var references = new List<IReference>();
+            this.nodeState.GetReferences(((IOpcContainer<ISystemContext>)OpcContext.Empty).ContentOrDefault(), references);
+            foreach (var reference in references)
+                yield return new OpcReference(reference);
+        }
 
         /// <inheritdoc/>
         public bool IsChangePending(OpcNodeChanges change) =>
@@ -1533,11 +1553,20 @@ namespace Opc.DaldaNix
             public string SymbolicName =>
                 this.node.SymbolicName;
 
+            public OpcAttributeWriteAccess UserWriteAccess =>
+                ((IOpcNodeInfo)this.node).UserWriteAccess;
+
+            public OpcAttributeWriteAccess WriteAccess =>
+                ((IOpcNodeInfo)this.node).WriteAccess;
+
             public object AttributeValue(OpcAttribute attribute) =>
                 ((IOpcNodeInfo)this.node).AttributeValue(attribute);
 
             public T AttributeValue<T>(OpcAttribute attribute) =>
                 ((IOpcNodeInfo)this.node).AttributeValue<T>(attribute);
+
+            public IOpcNodeInfo Child(string name) =>
+                ((IOpcNodeInfo)this.node).Child(name);
 
             public IOpcNodeInfo Child(OpcName name) =>
                 ((IOpcNodeInfo)this.node).Child(name);
@@ -1561,6 +1590,9 @@ namespace Opc.DaldaNix
 
             public IEnumerable<IOpcNodeInfo> Children() =>
                 ((IOpcNodeInfo)this.node).Children();
+
+            public IEnumerable<OpcReference> References() =>
+                ((IOpcNodeInfo)this.node).References();
         }
 
         /// <summary>

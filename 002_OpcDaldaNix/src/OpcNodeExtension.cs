@@ -40,7 +40,7 @@ namespace Opc.DaldaNix
 
                 // Proxy is cleared before AwaitingProxy is set, so the two flags never end up set
                 // together here.
-                states &= ~OpcContaineeStates.Proxy;
+                states &= ~OpcContaineeStates.Proxied;
                 states |= OpcContaineeStates.AwaitingProxy;
 
                 node.ContaineeStates = states;

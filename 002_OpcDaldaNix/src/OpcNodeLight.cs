@@ -163,12 +163,12 @@ namespace Opc.DaldaNix
                 {
                     Opc.Ua.NodeState parent = baseInstance.Parent;
                     if (parent != null) {
-                        // The first lookup goes through GetNodeInfo. Later, only a cached light
+                        // The first lookup goes through WrapNodeState. Later, only a cached light
                         // view is rebuilt when the state's parent changed; any other cached info
                         // is kept.
                         if (this.parent == null)
                         {
-                            this.parent = OpcNode.GetNodeInfo(parent);
+                            this.parent = OpcNode.WrapNodeState(parent);
                         }
                         else
                         {
@@ -270,7 +270,7 @@ namespace Opc.DaldaNix
                     DisplayName = state.State.DisplayName.Text,
                 })
                 .Where(state => state.State.Name != null && state.State.Name == name || state.DisplayName != null && state.DisplayName == name)
-                .Select(state => state.State.State.GetNode())
+                .Select(state => state.State.State.GetNode() as IOpcNodeInfo)
                 .FirstOrDefault();
         }
 
@@ -330,7 +330,9 @@ namespace Opc.DaldaNix
         public IEnumerable<OpcReference> References()
         {
             // A new OpcReference is built for each reference on every enumeration.
-            foreach (Opc.Ua.IReference reference in this.content.GetReferences())
+            var references = new List<Opc.Ua.IReference>();
+            this.content.GetReferences(OpcContext.Empty.GetContent(), references);
+            foreach (Opc.Ua.IReference reference in references)
             {
                 yield return new OpcReference(reference);
             }

@@ -23,5 +23,10 @@ namespace Opc.DaldaNix
         /// The OPC UA address space node is a reference.
         /// </summary>
         Reference = 2,
+
+        /// <summary>
+        /// The parent is exported as the stack's defaults choose.
+        /// </summary>
+        Automatic = 4,
     }
 }

@@ -1394,6 +1394,16 @@ namespace Opc.DaldaNix
                 }
             }
 
+            public OpcAttributeWriteAccess UserWriteAccess
+            {
+                get { return (OpcAttributeWriteAccess)nodeState.UserWriteMask; }
+            }
+
+            public OpcAttributeWriteAccess WriteAccess
+            {
+                get { return (OpcAttributeWriteAccess)nodeState.WriteMask; }
+            }
+
             public virtual object AttributeValue(OpcAttribute attribute)
             {
                 if (attribute == OpcAttribute.NodeCategory)
@@ -1420,6 +1430,17 @@ namespace Opc.DaldaNix
                     return value;
 
                 return default;
+            }
+
+            public IOpcNodeInfo Child(string name)
+            {
+                foreach (var child in this.Children())
+                {
+                    if (child.Name?.Value == name || child.DisplayName?.Value == name)
+                        return child;
+                }
+
+                return null;
             }
 
             public IOpcNodeInfo Child(OpcName qualifiedName)
@@ -1458,6 +1479,14 @@ namespace Opc.DaldaNix
                     this.children = this.owner.CreateChildNodes(this);
 
                 return this.children;
+            }
+
+            public IEnumerable<OpcReference> References()
+            {
+                var references = this.nodeState.References ?? Array.Empty<Opc.Ua.Export.Reference>();
+                return references
+                    .Select(w => new OpcReference(OpcNodeId.Parse(w.Value), w.IsForward ? OpcReferenceDirection.ParentToChild : OpcReferenceDirection.ChildToParent, OpcNodeId.Parse(w.ReferenceType)))
+                    .ToArray();
             }
         }
 

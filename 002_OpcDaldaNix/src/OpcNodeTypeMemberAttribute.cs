@@ -14,6 +14,11 @@ namespace Opc.DaldaNix
         public string Description { get; set; }
 
         /// <summary>
+        /// Gets or sets the name of the member, used instead of the name of the field or property.
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
         /// Gets or sets the type of the member, used instead of the declared type of the field or property.
         /// </summary>
         public Type Type { get; set; }

@@ -90,9 +90,9 @@ namespace Opc.DaldaNix
 
         public Type Type => slim.Type;
 
-        private OpcAttributeWriteAccess UserWriteAccess => throw new NotSupportedException();
+        OpcAttributeWriteAccess IOpcNodeInfo.UserWriteAccess => throw new NotSupportedException();
 
-        private OpcAttributeWriteAccess WriteAccess => throw new NotSupportedException();
+        OpcAttributeWriteAccess IOpcNodeInfo.WriteAccess => throw new NotSupportedException();
 
         object IOpcNodeInfo.AttributeValue(OpcAttribute attribute)
         {
@@ -104,7 +104,7 @@ namespace Opc.DaldaNix
             throw new NotSupportedException();
         }
 
-        private IOpcNodeInfo Child(string name)
+        IOpcNodeInfo IOpcNodeInfo.Child(string name)
         {
             throw new NotSupportedException();
         }

@@ -22,7 +22,7 @@ namespace Opc.DaldaNix
             // delegating member below.
             content.ExpectNotNull(nameof(content));
             this.content = content;
-            this.node = OpcNode.GetNodeInfo(content);
+            this.node = OpcNode.WrapNodeState(content);
         }
 
         public override OpcNodeCategory Category => this.node.Category;
@@ -53,7 +53,7 @@ namespace Opc.DaldaNix
                     var parent = this.content.Parent;
 
                     if (parent != null)
-                        this.parentNode = OpcNode.GetNodeInfo(parent);
+                        this.parentNode = OpcNode.WrapNodeState(parent);
                 }
 
                 return this.parentNode;

@@ -7,7 +7,8 @@ using Opc.DaldaNix;
 /// SDK type that <see cref="TypeExtensions.AsDaldaNixType(Type)"/> names for its type (NodeId and
 /// ExpandedNodeId an OpcNodeId, QualifiedName an OpcName, LocalizedText an OpcText, StatusCode an
 /// OpcStatus, DataValue an OpcValue, Uuid a Guid, arrays element by element), and an SDK value
-/// becomes the stack value its container holds.
+/// becomes the stack value its container holds (a value of a registered data type its
+/// encodeable wrapper).
 /// </summary>
 internal static partial class ValueConversions
 {
@@ -138,7 +139,8 @@ internal static partial class ValueConversions
                 return ValueConversions.ConvertArray(array, elementType, null, false);
         }
 
-        return item;
+        // A value of a registered data type (other than an enum) is carried by its encodeable wrapper.
+        return !item.GetType().IsEnum && OpcData.IsDataType(item.GetType()) ? OpcData.Wrap(item, item.GetType()) : item;
     }
 
     /// <summary>

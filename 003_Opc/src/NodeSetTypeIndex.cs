@@ -478,7 +478,7 @@ internal sealed class NodeSetTypeIndex
                         using (MemoryStream dictionaryMemory = new MemoryStream(dictionaryBytes))
                         {
                             // Any load failure is swallowed and treated as no dictionary.
-                            try { dataTypeDictionary = BinaryTypeDictionary.LoadTypeDictionary(dictionaryMemory); }
+                            try { dataTypeDictionary = OpcUaDataTypeDictionary.Deserialize(dictionaryMemory); }
                             catch { }
                         }
                     }

@@ -92,6 +92,12 @@ namespace Opc.DaldaNix.Client
 
         string IOpcNodeInfo.SymbolicName => null;
 
+        OpcAttributeWriteAccess IOpcNodeInfo.UserWriteAccess =>
+            this.Attribute(OpcAttribute.UserWriteAccess)?.Value?.As<OpcAttributeWriteAccess>() ?? default;
+
+        OpcAttributeWriteAccess IOpcNodeInfo.WriteAccess =>
+            this.Attribute(OpcAttribute.WriteAccess)?.Value?.As<OpcAttributeWriteAccess>() ?? default;
+
         internal List<OpcAttributeInfo> EnsureAttributes()
         {
             if (this.childrenAttributes == null)
@@ -242,8 +248,14 @@ namespace Opc.DaldaNix.Client
         IOpcNodeInfo IOpcNodeInfo.Child(OpcNamePath namePath) => 
             this.Child(namePath);
 
+        IOpcNodeInfo IOpcNodeInfo.Child(string name) => 
+            this.Child(name);
+
         IEnumerable<IOpcNodeInfo> IOpcNodeInfo.Children() => 
             this.Children();
+
+        IEnumerable<OpcReference> IOpcNodeInfo.References() => 
+            this.Children().Select(child => new OpcReference(child.NodeId, child.Reference.Direction, child.Reference.ReferenceTypeId));
 
         public OpcNodeInfo Child(string name)
         {
