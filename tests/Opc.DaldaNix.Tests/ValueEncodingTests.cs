@@ -1,0 +1,53 @@
+using System;
+using Opc.Ua;
+using Xunit;
+
+namespace Opc.DaldaNix.Tests
+{
+    [OpcDataType("s=Test.Point", 2)]
+    [OpcDataTypeEncoding("s=Test.Point-Binary", 2)]
+    public class TestPoint
+    {
+        public int X { get; set; }
+
+        public double Y { get; set; }
+
+        public string Label { get; set; }
+    }
+
+    public class ValueEncodingTests
+    {
+        [Fact]
+        public void AValueAndItsStatusAreTakenFromADataValue()
+        {
+            var sourceTime = new DateTime(2026, 12, 1, 8, 30, 0, DateTimeKind.Utc);
+            var dataValue = new DataValue(new Variant(42), StatusCodes.UncertainLastUsableValue, sourceTime, sourceTime.AddSeconds(1));
+
+            var value = new OpcValue(dataValue);
+
+            Assert.Equal(42, value.Value);
+            Assert.True(value.Status.IsUncertain);
+            Assert.Equal(OpcStatusCode.UncertainLastUsableValue, value.Status.Code);
+            Assert.Equal(sourceTime, value.SourceTimestamp);
+        }
+
+        [Fact]
+        public void AStructuredValueIsEncodedAndDecodedBackEqual()
+        {
+            var point = new TestPoint { X = 3, Y = -1.5, Label = "corner" };
+            var encodeable = (IEncodeable)OpcData.Wrap(point);
+            var context = new ServiceMessageContext();
+
+            var encoder = new BinaryEncoder(context);
+            encoder.WriteEncodeable(null, encodeable, encodeable.GetType());
+            byte[] buffer = encoder.CloseAndReturnBuffer();
+
+            var decoder = new BinaryDecoder(buffer, context);
+            var decoded = (TestPoint)OpcData.Unwrap(decoder.ReadEncodeable(null, encodeable.GetType()), typeof(TestPoint));
+
+            Assert.Equal(3, decoded.X);
+            Assert.Equal(-1.5, decoded.Y);
+            Assert.Equal("corner", decoded.Label);
+        }
+    }
+}
