@@ -20,12 +20,12 @@ namespace Opc.DaldaNix
         /// <exception cref="InvalidCastException">The content of <paramref name="extensionObject"/> cannot be converted to <typeparamref name="T"/>.</exception>
         public static T To<T>(this ExtensionObject extensionObject)
         {
-            // A body wrapped in Encodable<T> is unwrapped. Otherwise the direct cast throws
+            // A body wrapped in EncodeableWrapper<T> is unwrapped. Otherwise the direct cast throws
             // InvalidCastException on a type mismatch, and throws NullReferenceException when Body
             // is null and T is a value type.
-            if (extensionObject.Body is OpcData.Encodable<T> encodable)
+            if (extensionObject.Body is OpcData.EncodeableWrapper<T> encodable)
             {
-                return encodable.Instance;
+                return (T)encodable.Value;
             }
 
             return (T)extensionObject.Body;

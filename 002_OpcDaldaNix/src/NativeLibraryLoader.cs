@@ -41,7 +41,7 @@ internal static class NativeLibraryLoader
             // The error text is read right after the failed load so it describes that failure; a
             // null pointer or null string falls back to the fixed message.
             nint errorPointer = LibraryErrorFunction.GetLastSystemError();
-            string text = ((errorPointer != IntPtr.Zero) ? Marshal.PtrToStringUTF8(errorPointer) : null) ?? "File permission could not be set.";
+            string text = ((errorPointer != IntPtr.Zero) ? Marshal.PtrToStringAnsi(errorPointer) : null) ?? "File permission could not be set.";
             throw new ArgumentException(text);
         }
     }

@@ -32,14 +32,14 @@ namespace Opc.DaldaNix
 
             if (Definition != null)
             {
-                yield return (nameof(Definition), OpcAttribute.Value, Definition, Build);
+                yield return (nameof(Definition), OpcAttribute.Value, Definition, CreateDefinitionNode);
             }
 
             // ValuePrecision is nullable; the pattern match skips it when unset and unwraps the
             // Double when present.
             if (ValuePrecision is Double valuePrecision)
             {
-                yield return (nameof(ValuePrecision), OpcAttribute.ValuePrecision, valuePrecision, BuildValuePrecision);
+                yield return (nameof(ValuePrecision), OpcAttribute.Value, valuePrecision, CreateValuePrecisionNode);
             }
 
             yield break;

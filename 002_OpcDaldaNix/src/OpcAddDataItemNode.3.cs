@@ -30,13 +30,13 @@ namespace Opc.DaldaNix
             {
                 // Unlike the analog properties, these carry a factory to create the property node
                 // from an id.
-                yield return ("DataTypeDefinition", OpcAttribute.Value, this.Definition, this.CreateDataTypeDefinition);
+                yield return ("DataTypeDefinition", OpcAttribute.Value, this.Definition, this.CreateDefinitionNode);
             }
 
             if (this.ValuePrecision != null)
             {
                 // ValuePrecision is nullable, so its unwrapped value is passed.
-                yield return ("ValuePrecision", OpcAttribute.Value, this.ValuePrecision.Value, this.CreateValuePrecision);
+                yield return ("ValuePrecision", OpcAttribute.Value, this.ValuePrecision.Value, this.CreateValuePrecisionNode);
             }
         }
     }

@@ -24,11 +24,11 @@ namespace Opc.DaldaNix
             // Definition and ValuePrecision pass Q and V as converters; ValuePrecision is
             // unwrapped with .Value because it is nullable and was checked for null.
             if (Definition != null) {
-                yield return ("Definition", OpcAttribute.Value, Definition, Q);
+                yield return ("Definition", OpcAttribute.Value, Definition, CreateDefinitionNode);
             }
 
             if (ValuePrecision != null) {
-                yield return ("ValuePrecision", OpcAttribute.Value, ValuePrecision.Value, V);
+                yield return ("ValuePrecision", OpcAttribute.Value, ValuePrecision.Value, CreateValuePrecisionNode);
             }
         }
 

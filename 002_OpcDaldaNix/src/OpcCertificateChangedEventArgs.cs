@@ -10,7 +10,7 @@ namespace Opc.DaldaNix
 		/// </summary>
 		public OpcCertificateChangedEventArgs(X509Certificate2 certificate)
 		{
-			P.NotNull(certificate, nameof(certificate));
+			Guard.NotNull(certificate, nameof(certificate));
 
 			this.Certificate = certificate;
 		}

@@ -230,7 +230,7 @@ namespace Opc.DaldaNix
         /// The <see cref="Ua.PropertyState{T}"/> object containing the data for this property node.
         /// </param>
         internal OpcEnumValuesPropertyNode(Ua.PropertyState<Ua.EnumValueType[]> content, OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id)
-            : base(content, model, parent, name, id)
+            : base(content, parent, name, id)
         {
         }
 
@@ -348,7 +348,7 @@ namespace Opc.DaldaNix
         /// added to their parent automatically. A node that wraps an existing property state is
         /// not.
         /// </summary>
-        internal override bool AutoAddToParent =>
+        internal override bool IsChildAttachable() =>
             ((IOpcContainer)this).GetContent() is OpcUaEnumValuesPropertyNode;
 
         #endregion

@@ -57,7 +57,7 @@ namespace Opc.DaldaNix
         /// what the event type ID is.
         /// </summary>
         public OpcNodeId EventTypeId => Filter
-            .GetEventTypeId(GetData().ToArray());
+            .ExtractEventTypeId(GetData().ToArray());
 
         /// <summary>
         /// Gets the <see cref="OpcEventFilter"/> that defines the data of this instance.
@@ -300,7 +300,7 @@ namespace Opc.DaldaNix
         /// </returns>
         OpcNamespace IOpcNamespaceResolver.Resolve(OpcNamespace source)
         {
-            return context.AsNotNull<IOpcNamespaceResolver>().Resolve(source);
+            return ContainerLookup.AsNotNull<IOpcNamespaceResolver>(context).Resolve(source);
         }
 
         /// <summary>
@@ -316,8 +316,8 @@ namespace Opc.DaldaNix
         /// </returns>
         string IOpcNamespaceResolver.ResolveValue(int namespaceIndex)
         {
-            return context
-                .AsNotNull<IOpcNamespaceResolver>().ResolveValue(namespaceIndex);
+            return ContainerLookup.AsNotNull<IOpcNamespaceResolver>(context)
+                .ResolveValue(namespaceIndex);
         }
 
         /// <summary>
@@ -333,8 +333,8 @@ namespace Opc.DaldaNix
         /// </returns>
         int IOpcNamespaceResolver.ResolveIndex(string namespaceValue)
         {
-            return context
-                .AsNotNull<IOpcNamespaceResolver>().ResolveIndex(namespaceValue);
+            return ContainerLookup.AsNotNull<IOpcNamespaceResolver>(context)
+                .ResolveIndex(namespaceValue);
         }
 
         #endregion

@@ -143,7 +143,7 @@ namespace Opc.DaldaNix
         /// unchanged.
         /// </summary>
         internal OpcFiniteStateMachineNode(FiniteStateMachineState content, OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id)
-            : base(content, model, parent, name, id)
+            : base(content, parent, name, id)
         {
         }
 

@@ -32,7 +32,7 @@ namespace Opc.DaldaNix
         /// <param name="nodeId">The node id to which the attribute belongs.</param>
         /// <param name="attribute">The attribute containing the value.</param>
         public OpcNodeAttribute(OpcNodeId nodeId, OpcAttribute attribute) :
-            this(nodeId, attribute, default)
+            this(nodeId, attribute, default(T))
         {
         }
 

@@ -77,7 +77,7 @@ namespace Opc.DaldaNix
         /// The node id of the variable.
         /// </param>
         public OpcNodeIdArrayVariableNode(OpcName name, OpcNodeId id)
-            : this(name, id, null)
+            : this(name, id, (OpcNodeId[])null)
         {
             /* NOOP */
         }
@@ -294,7 +294,7 @@ namespace Opc.DaldaNix
         /// The node id of the node.
         /// </param>
         internal OpcNodeIdArrayVariableNode(BaseDataVariableState<NodeId[]> content, OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id)
-            : base(content, model, parent, name, id)
+            : base(content, parent, name, id)
         {
             /* NOOP */
         }
@@ -431,7 +431,7 @@ namespace Opc.DaldaNix
         /// The node is added to its parent automatically only when its content is the inner state
         /// created by this class, not a wrapped existing state.
         /// </summary>
-        internal override bool AutoAddToParent => this.GetContent() is OpcUaNodeIdArrayVariableNode;
+        internal override bool IsChildAttachable() => this.GetContent() is OpcUaNodeIdArrayVariableNode;
 
         /// <summary>
         /// Returns the value from the data source in its original .NET representation.

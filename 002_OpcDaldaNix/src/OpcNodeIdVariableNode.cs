@@ -170,7 +170,7 @@ namespace Opc.DaldaNix
         /// <param name="name">The name of this variable.</param>
         /// <param name="id">The id of this variable.</param>
         internal OpcNodeIdVariableNode(Opc.Ua.BaseDataVariableState<Opc.Ua.NodeId> content, OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id)
-            : base(content, model, parent, name, id)
+            : base(content, parent, name, id)
         {
         }
 
@@ -290,7 +290,7 @@ namespace Opc.DaldaNix
 
                     // Only types that implement the interface named by this key are unwrapped; all
                     // other values pass through unchanged.
-                    Type interfaceType = elementType.GetInterface(OpcKey.LocalizedText_IOpcContainer);
+                    Type interfaceType = elementType.GetInterface(typeof(IOpcContainer<>).Name);
                     if (interfaceType != null)
                     {
                         // The interface's generic argument is the wrapped type. For elements

@@ -45,6 +45,18 @@ namespace Opc.DaldaNix
         /// <summary>
         /// The value identifies the HTTPS security policy based on TLS.
         /// </summary>
-        Https = 6
+        Https = 6,
+
+        /// <summary>
+        /// The value identifies the Aes128_Sha256_RsaOaep profile used to
+        /// define secure messages.
+        /// </summary>
+        Aes128_Sha256_RsaOaep = 7,
+
+        /// <summary>
+        /// The value identifies the Aes256_Sha256_RsaPss profile used to
+        /// define secure messages.
+        /// </summary>
+        Aes256_Sha256_RsaPss = 8
     }
 }

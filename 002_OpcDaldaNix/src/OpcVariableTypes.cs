@@ -15,6 +15,16 @@ namespace Opc.DaldaNix
         public static readonly OpcNodeId AnalogItemId = (OpcNodeId)VariableTypeIds.AnalogItemType;
 
         /// <summary>
+        ///     Gets the identifier of the AnalogUnit variable type.
+        /// </summary>
+        public static readonly OpcNodeId AnalogUnitId = (OpcNodeId)VariableTypeIds.AnalogUnitType;
+
+        /// <summary>
+        ///     Gets the identifier of the AnalogUnitRange variable type.
+        /// </summary>
+        public static readonly OpcNodeId AnalogUnitRangeId = (OpcNodeId)VariableTypeIds.AnalogUnitRangeType;
+
+        /// <summary>
         ///     Gets the identifier of the <see cref="OpcVariableType.ArrayItem" /> object.
         /// </summary>
         public static readonly OpcNodeId ArrayItemId = (OpcNodeId)VariableTypeIds.ArrayItemType;

@@ -36,7 +36,7 @@ internal static class AssemblyTypeExtensions
         Guard.ThrowIfNullDeep(assembly, nameof(assembly), false);
 
         // Null assembly is rejected here before any type loading.
-        return TypeHierarchy.Resolve(assembly.GetLoadableTypes());
+        return TypeHierarchy.GetParents(assembly.GetLoadableTypes());
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -45,6 +45,6 @@ internal static class AssemblyTypeExtensions
         Guard.ThrowIfNullDeep(assembly, nameof(assembly), false);
         Guard.ThrowIfNullDeep(predicate, nameof(predicate), false);
         
-        return TypeHierarchy.Resolve(assembly.GetLoadableTypes(), predicate);
+        return TypeHierarchy.GetParents(assembly.GetLoadableTypes(), predicate);
     }
 }

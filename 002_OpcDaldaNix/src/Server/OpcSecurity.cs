@@ -321,7 +321,7 @@ namespace Opc.DaldaNix.Server
 		{
 			foreach (var accessControl in m_accessControls)
 			{
-				accessControl.Initialize();
+				accessControl.Configure();
 			}
 		}
 	}

@@ -80,6 +80,9 @@ namespace Opc.Ua
             if (!subjectName.Contains("="))
                 subjectName = "CN=" + subjectName + (domainNames != null && domainNames.Count > 0 ? ", DC=" + domainNames[0] : string.Empty);
 
+            // A value that starts with '#' would be read as hex-encoded BER (Mono does not parse it): escape it.
+            subjectName = System.Text.RegularExpressions.Regex.Replace(subjectName, @"(=\s*)#", "$1\\#");
+
             if (keySize == 0)
                 keySize = DefaultKeySize;
 

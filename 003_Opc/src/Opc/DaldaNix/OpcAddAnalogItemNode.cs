@@ -95,11 +95,11 @@ namespace Opc.DaldaNix
             set { instrumentRangeValue = value; }
         }
 
-        internal override IEnumerable<(string nameString, OpcAttribute attribute, object value, System.Func<OpcNodeId, OpcAddNode> factoryMethod)> GetAttributes()
+        internal override IEnumerable<(string, OpcAttribute, object, System.Func<OpcNodeId, OpcAddNode>)> ChildDefinitions()
         {
             // Base attributes come first so the data item's Definition and ValuePrecision keep
             // their place ahead of the analog properties.
-            foreach ((string nameString, OpcAttribute attribute, object value, System.Func<OpcNodeId, OpcAddNode> factoryMethod) in base.GetAttributes())
+            foreach ((string nameString, OpcAttribute attribute, object value, System.Func<OpcNodeId, OpcAddNode> factoryMethod) in base.ChildDefinitions())
             {
                 yield return (nameString, attribute, value, factoryMethod);
             }
@@ -110,7 +110,7 @@ namespace Opc.DaldaNix
                 // can point at the created variable's id; a null node id is passed for the
                 // property itself.
                 yield return ("EngineeringUnits", OpcAttribute.Value, this.EngineeringUnit, (parentNodeId) => new OpcAddPropertyNode<OpcEngineeringUnitInfo>(
-                    name: OpcAnalogItemType.TypeProperties.EngineeringUnitsProperty.Name,
+                    name: OpcBrowsePath.Reserved.EngineeringUnits,
                     nodeId: OpcNodeId.Null,
                     parentNodeId: parentNodeId,
                     value: this.EngineeringUnit));
@@ -119,7 +119,7 @@ namespace Opc.DaldaNix
             if (this.EngineeringUnitRange != null)
             {
                 yield return ("EURange", OpcAttribute.Value, this.EngineeringUnitRange, (parentNodeId) => new OpcAddPropertyNode<OpcValueRange>(
-                    name: OpcAnalogItemType.TypeProperties.EURangeProperty.Name,
+                    name: OpcBrowsePath.Reserved.EngineeringUnitsRange,
                     nodeId: OpcNodeId.Null,
                     parentNodeId: parentNodeId,
                     value: this.EngineeringUnitRange));
@@ -128,7 +128,7 @@ namespace Opc.DaldaNix
             if (this.InstrumentRange != null)
             {
                 yield return ("InstrumentRange", OpcAttribute.Value, this.InstrumentRange, (parentNodeId) => new OpcAddPropertyNode<OpcValueRange>(
-                    name: OpcAnalogItemType.TypeProperties.InstrumentRangeProperty.Name,
+                    name: OpcBrowsePath.Reserved.InstrumentRange,
                     nodeId: OpcNodeId.Null, 
                     parentNodeId: parentNodeId,
                     value: this.InstrumentRange));

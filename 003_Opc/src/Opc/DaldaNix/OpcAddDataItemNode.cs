@@ -142,9 +142,9 @@ namespace Opc.DaldaNix
         /// Each tuple names the attribute, holds its value and a factory that builds the property
         /// node under a given parent id.
         /// </summary>
-        internal override IEnumerable<(string nameString, OpcAttribute attribute, object value, System.Func<OpcNodeId, OpcAddNode> factoryMethod)> GetAttributes()
+        internal override IEnumerable<(string, OpcAttribute, object, System.Func<OpcNodeId, OpcAddNode>)> ChildDefinitions()
         {
-            foreach ((string nameString, OpcAttribute attribute, object value, System.Func<OpcNodeId, OpcAddNode> factoryMethod) in base.GetAttributes())
+            foreach ((string nameString, OpcAttribute attribute, object value, System.Func<OpcNodeId, OpcAddNode> factoryMethod) in base.ChildDefinitions())
             {
                 yield return (nameString, attribute, value, factoryMethod);
             }

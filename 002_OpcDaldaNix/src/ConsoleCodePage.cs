@@ -1,0 +1,6 @@
+/// <summary>
+/// A console code page number, as the OEM code page functions return it.
+/// </summary>
+internal enum ConsoleCodePage : uint
+{
+}
