@@ -21,7 +21,7 @@ namespace Opc.DaldaNix
                 yield return property;
             }
 
-            // Definition and ValuePrecision pass Q and V as converters; ValuePrecision is
+            // Definition and ValuePrecision pass their property node factories as converters; ValuePrecision is
             // unwrapped with .Value because it is nullable and was checked for null.
             if (Definition != null) {
                 yield return ("Definition", OpcAttribute.Value, Definition, CreateDefinitionNode);

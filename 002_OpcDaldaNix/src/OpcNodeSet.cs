@@ -1265,6 +1265,17 @@ namespace Opc.DaldaNix
             {
                 foreach (var dictionary in base.RetrieveDictionariesCore(predefinedDictionaries))
                     yield return dictionary;
+
+                // The node set's dictionaries of this type system, then one per namespace group.
+                var typeSystemNodeId = this.NodeId.ToString(OpcNodeIdFormat.Foundation);
+                foreach (var typeDictionaryNode in this.typeSystemFactory.GetDictionaries())
+                {
+                    if (typeDictionaryNode.GetTypeSystemNodeId() == typeSystemNodeId)
+                        yield return BinaryDataTypeDictionary.Create(this, typeDictionaryNode);
+                }
+
+                foreach (var namespaceGroup in this.typeSystemFactory.GetNamespaces())
+                    yield return NodeDataTypeDictionary.Create(this, namespaceGroup);
             }
         }
 

@@ -132,10 +132,10 @@ internal sealed class StructureFieldInfo
 
     public override object GetValue(object instance)
     {
-        return OpcDataFieldInfo.ReadInstanceValue(this, instance);
+        return OpcDataFieldInfo.ReadMemberValue(this, instance);
     }
     public override void SetValue(object instance, object value)
     {
-        OpcDataFieldInfo.WriteInstanceValue(this, instance, value);
+        OpcDataFieldInfo.WriteMemberValue(this, instance, value);
     }
 }

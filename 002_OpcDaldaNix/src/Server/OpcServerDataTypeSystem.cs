@@ -15,7 +15,7 @@ namespace Opc.DaldaNix.Server
     /// the server's custom node managers. The type cache stays empty until the first lookup by name
     /// or by description fills it.
     /// </summary>
-    internal class OpcServerDataTypeSystem : OpcDataTypeSystem
+    internal partial class OpcServerDataTypeSystem : OpcDataTypeSystem
     {
         #region Private Fields
 

@@ -73,6 +73,8 @@ namespace Opc.Ua.Server
             MaxResponseMessageSize = maxResponseMessageSize;
             EndpointDescription = context?.ChannelContext?.EndpointDescription;
             PreferredLocales = new string[0];
+            // Anonymous until the client activates the session with its identity.
+            Identity = new UserIdentity();
             Id = new NodeId(Guid.NewGuid(), 1);
             lastContact = DateTime.UtcNow;
 

@@ -298,12 +298,9 @@ namespace Opc.Ua.Server
 
         public override ResponseHeader ActivateSession(RequestHeader requestHeader, SignatureData clientSignature, SignedSoftwareCertificateCollection clientSoftwareCertificates, StringCollection localeIds, ExtensionObject userIdentityToken, SignatureData userTokenSignature, out byte[] serverNonce, out StatusCodeCollection results, out DiagnosticInfoCollection diagnosticInfos)
         {
-            ValidateRequest(requestHeader);
-            var session = sessionManager.GetSession(requestHeader.AuthenticationToken);
-            if (session == null) {
-                throw new ServiceResultException(StatusCodes.BadSessionIdInvalid);
-            }
-            var context = sessionManager.CreateContext(requestHeader, RequestType.ActivateSession, session, null);
+            // The context of the activation is the one the request was validated with (the session
+            // manager finds the session, BadSessionIdInvalid when there is none).
+            var context = ValidateRequest(requestHeader, RequestType.ActivateSession);
             try {
                 sessionManager.ActivateSession(context, requestHeader.AuthenticationToken, clientSignature, clientSoftwareCertificates, userIdentityToken, userTokenSignature, localeIds, out serverNonce);
                 results = new StatusCodeCollection();
