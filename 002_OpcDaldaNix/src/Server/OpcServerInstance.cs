@@ -527,7 +527,7 @@ namespace Opc.DaldaNix.Server
 
             try
             {
-                var authentication = owner.Security.Authenticate(identityToken);
+                var authentication = owner.Security.Authenticate(e.NewIdentity);
                 if (authentication is OpcPrincipal principal)
                 {
                     // A principal whose endpoint is disabled is refused even though its
