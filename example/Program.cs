@@ -30,7 +30,7 @@ namespace Opc.DaldaNix.Example
 
                     string speed = "ns=2;s=Machine/Speed";
                     Console.WriteLine("Speed = " + client.ReadNode(speed).Value);
-                    Console.WriteLine("Write 1500: " + client.WriteNode(speed, 1500));
+                    Console.WriteLine("Write 1500 good: " + client.WriteNode(speed, 1500).IsGood);
                     Console.WriteLine("Speed = " + client.ReadNode(speed).Value);
                     Console.WriteLine("Add(2, 3) = " + client.CallMethod("ns=2;s=Machine", "ns=2;s=Machine/Add", new object[] { 2, 3 })[0]);
 

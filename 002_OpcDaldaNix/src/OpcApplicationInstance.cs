@@ -215,6 +215,12 @@ namespace Opc.DaldaNix
 
             string scheme = address.Scheme;
 
+            // The stack's own scheme (the lookups below give no scheme names in this build).
+            if (string.Equals(scheme, Opc.Ua.Utils.UriSchemeOpcTcp, StringComparison.Ordinal))
+            {
+                return true;
+            }
+
             // Schemes are compared ordinally, so the match is case-sensitive. Uri normalizes
             // schemes to lower case, so this matters only for the strings being compared against.
             if (string.Equals(scheme, ResourceStringCache.Lookup(415104162), StringComparison.Ordinal))

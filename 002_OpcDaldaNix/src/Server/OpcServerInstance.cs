@@ -205,6 +205,8 @@ namespace Opc.DaldaNix.Server
         protected override MasterNodeManager CreateMasterNodeManager(IServerInternal server, ApplicationConfiguration configuration)
         {
             this.internalConfiguration = configuration;
+            // The owner's namespaces follow the server's table, so the node managers resolve their indexes in it.
+            this.owner.UpdateNamespaceTable(server.NamespaceUris);
             // initialize node managers
             foreach (var nodeManager in this.owner.NodeManagers)
             {
@@ -750,8 +752,9 @@ namespace Opc.DaldaNix.Server
                 }
             }
 
-            // notify changed request is first level validated for session
-            if (systemContext != null)
+            // notify changed request is first level validated for session (a request refused before
+            // it got an operation context, e.g. without a session, has none to notify with)
+            if (systemContext?.OperationContext != null)
             {
                 // The result returned by the hook replaces the computed one. Handlers can
                 // therefore turn a rejection into success, or success into a rejection. Only the

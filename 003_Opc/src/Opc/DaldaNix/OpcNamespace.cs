@@ -1029,6 +1029,15 @@ namespace Opc.DaldaNix
                 {
                     result = indexNamespace;
                 }
+                else if (indexNamespace.Value == null)
+                {
+                    // An index-only entry (made from an id such as "ns=2;s=A" before the namespace
+                    // was known) takes the value, so the namespace resolves instead of falling back
+                    // to the default one.
+                    result = indexNamespace;
+                    result.SetValue(value);
+                    valueToNamespaces[value] = result;
+                }
             }
 
             return result;

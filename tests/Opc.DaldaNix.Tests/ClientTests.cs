@@ -1,0 +1,91 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Opc.DaldaNix.Client;
+using Xunit;
+
+namespace Opc.DaldaNix.Tests
+{
+    [Collection(ServerCollection.Name)]
+    public class ClientTests
+    {
+        private const string Machine = "ns=2;s=Machine";
+        private const string Speed = "ns=2;s=Machine/Speed";
+
+        [Fact]
+        public void ClientReadsWritesBrowsesAndCalls()
+        {
+            using (var server = ExampleSettings.StartServer())
+            using (var client = new OpcClient(ExampleSettings.Address))
+            {
+                client.Connect();
+                Assert.Equal(OpcClientState.Connected, client.State);
+
+                Assert.Equal(1200, client.ReadNode(Speed).Value);
+                Assert.True(client.WriteNode(Speed, 1500).IsGood);
+                Assert.Equal(1500, client.ReadNode(Speed).Value);
+
+                var names = client.BrowseNode(Machine).Children().Select(n => n.Name.ToString()).ToList();
+                Assert.Contains("Speed", names);
+                Assert.Contains("Add", names);
+
+                Assert.Equal(5, client.CallMethod(Machine, "ns=2;s=Machine/Add", 2, 3)[0]);
+
+                client.Disconnect();
+                Assert.Equal(OpcClientState.Disconnected, client.State);
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void ClientGetsADataChangeAfterAWrite()
+        {
+            using (var server = ExampleSettings.StartServer())
+            using (var client = new OpcClient(ExampleSettings.Address))
+            using (var changed = new ManualResetEventSlim())
+            {
+                client.Connect();
+                object received = null;
+                client.SubscribeDataChange(Speed, (sender, e) =>
+                {
+                    if (Equals(e.Item.Value.Value, 1700))
+                    {
+                        received = e.Item.Value.Value;
+                        changed.Set();
+                    }
+                });
+
+                Assert.True(client.WriteNode(Speed, 1700).IsGood);
+                Assert.True(changed.Wait(TimeSpan.FromSeconds(10)), "no data change notification within 10 s");
+                Assert.Equal(1700, received);
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void ClientConnectingWhereNoServerRunsFails()
+        {
+            using (var client = new OpcClient(ExampleSettings.Address))
+            {
+                var error = Assert.Throws<OpcException>(() => client.Connect());
+                Assert.Equal(OpcStatusCode.BadNotConnected, error.Code);
+                Assert.NotEqual(OpcClientState.Connected, client.State);
+            }
+        }
+
+        [Fact]
+        public void ClientReadOfAnUnknownNodeGivesBadNodeIdUnknown()
+        {
+            using (var server = ExampleSettings.StartServer())
+            using (var client = new OpcClient(ExampleSettings.Address))
+            {
+                client.Connect();
+                Assert.Equal(OpcStatusCode.BadNodeIdUnknown, client.ReadNode("ns=2;s=Machine/Nothing").Status.Code);
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+    }
+}

@@ -1,0 +1,127 @@
+using System.Configuration;
+using Opc.DaldaNix.Example;
+using Opc.DaldaNix.Server;
+using Opc.Ua;
+using Opc.Ua.Server;
+using Xunit;
+
+namespace Opc.DaldaNix.Tests
+{
+    /// <summary>The tests that start a server on the example's address share its port: one at a time.</summary>
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public class ServerCollection
+    {
+        public const string Name = "Example server";
+    }
+
+    /// <summary>The address from the example's settings (example/App.config), as the example program uses it.</summary>
+    internal static class ExampleSettings
+    {
+        public static string Address
+        {
+            get
+            {
+                var config = ConfigurationManager.OpenExeConfiguration(typeof(ExampleNodeManager).Assembly.Location);
+                return config.AppSettings.Settings["ServerAddress"].Value;
+            }
+        }
+
+        public static OpcServer StartServer()
+        {
+            var server = new OpcServer(Address, new ExampleNodeManager());
+            server.Start();
+            return server;
+        }
+    }
+
+    [Collection(ServerCollection.Name)]
+    public class ServerTests
+    {
+        private static readonly string Ns = ExampleNodeManager.Namespace;
+
+        private static NodeId Id(StandardServer server, string path)
+        {
+            return new NodeId(path, (ushort)server.CurrentInstance.NamespaceUris.GetIndex(Ns));
+        }
+
+        /// <summary>Creates and activates a session as a client does, on a secure channel of the server's endpoint.</summary>
+        private static RequestHeader OpenSession(StandardServer server)
+        {
+            SecureChannelContext.Current = new SecureChannelContext("tests", server.GetEndpoints()[0], RequestEncoding.Binary);
+            server.CreateSession(new RequestHeader(), new ApplicationDescription { ApplicationUri = "urn:tests", ApplicationType = ApplicationType.Client },
+                null, ExampleSettings.Address, "tests", null, null, 60000, 0,
+                out NodeId sessionId, out NodeId token, out double timeout, out byte[] nonce, out byte[] certificate,
+                out EndpointDescriptionCollection endpoints, out SignedSoftwareCertificateCollection software, out SignatureData signature, out uint maxRequest);
+
+            var header = new RequestHeader { AuthenticationToken = token };
+            server.ActivateSession(header, new SignatureData(), new SignedSoftwareCertificateCollection(), new StringCollection(),
+                new ExtensionObject(new AnonymousIdentityToken()), new SignatureData(), out nonce, out StatusCodeCollection results, out DiagnosticInfoCollection infos);
+            return header;
+        }
+
+        [Fact]
+        public void ServerReadsWritesAndCallsThroughItsServices()
+        {
+            using (var server = ExampleSettings.StartServer())
+            {
+                StandardServer services = server.Instance;
+                var header = OpenSession(services);
+                var speed = Id(services, "Machine/Speed");
+
+                services.Read(header, 0, TimestampsToReturn.Both, new ReadValueIdCollection { new ReadValueId { NodeId = speed, AttributeId = Attributes.Value } },
+                    out DataValueCollection values, out DiagnosticInfoCollection infos);
+                Assert.True(StatusCode.IsGood(values[0].StatusCode));
+                Assert.Equal(1200, values[0].Value);
+
+                services.Write(header, new WriteValueCollection { new WriteValue { NodeId = speed, AttributeId = Attributes.Value, Value = new DataValue(new Variant(1500)) } },
+                    out StatusCodeCollection written, out infos);
+                Assert.True(StatusCode.IsGood(written[0]));
+
+                services.Read(header, 0, TimestampsToReturn.Both, new ReadValueIdCollection { new ReadValueId { NodeId = speed, AttributeId = Attributes.Value } },
+                    out values, out infos);
+                Assert.Equal(1500, values[0].Value);
+
+                var call = new CallMethodRequest { ObjectId = Id(services, "Machine"), MethodId = Id(services, "Machine/Add") };
+                call.InputArguments.Add(new Variant(2));
+                call.InputArguments.Add(new Variant(3));
+                services.Call(header, new CallMethodRequestCollection { call }, out CallMethodResultCollection called, out infos);
+                Assert.True(StatusCode.IsGood(called[0].StatusCode));
+                Assert.Equal(5, called[0].OutputArguments[0].Value);
+
+                server.Stop();
+                Assert.Null(InProcessServers.Find(ExampleSettings.Address));
+            }
+        }
+
+        [Fact]
+        public void ServerAnswersAnUnknownNodeWithBadNodeIdUnknown()
+        {
+            using (var server = ExampleSettings.StartServer())
+            {
+                StandardServer services = server.Instance;
+                var header = OpenSession(services);
+
+                services.Read(header, 0, TimestampsToReturn.Both, new ReadValueIdCollection { new ReadValueId { NodeId = Id(services, "Machine/Nothing"), AttributeId = Attributes.Value } },
+                    out DataValueCollection values, out DiagnosticInfoCollection infos);
+                Assert.Equal(StatusCodes.BadNodeIdUnknown, values[0].StatusCode.Code);
+
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void ServerRefusesARequestWithoutSession()
+        {
+            using (var server = ExampleSettings.StartServer())
+            {
+                StandardServer services = server.Instance;
+                var error = Assert.Throws<ServiceResultException>(() => services.Read(new RequestHeader(), 0, TimestampsToReturn.Both,
+                    new ReadValueIdCollection { new ReadValueId { NodeId = Id(services, "Machine/Speed"), AttributeId = Attributes.Value } },
+                    out DataValueCollection values, out DiagnosticInfoCollection infos));
+                Assert.True(StatusCode.IsBad(error.StatusCode));
+
+                server.Stop();
+            }
+        }
+    }
+}
