@@ -567,7 +567,7 @@ namespace Opc.DaldaNix.Client {
         /// <param name="name">The name of the node.</param>
         /// <returns>The <see cref="OpcAddNodeResult"/> of the specified node add <paramref name="name" />, if the command succeeded; otherwise <c>null</c>.</returns>
         public OpcAddNodeResult AddVariableNode(OpcVariableType type, OpcName name) {
-            return AddNode(new OpcAddVariableNode.VariableNodeRequest(type, name));
+            return AddNode(new OpcAddVariableNode.CustomVariableNode(type, name));
         }
 
         /// <summary>
@@ -578,7 +578,7 @@ namespace Opc.DaldaNix.Client {
         /// <param name="value">The value of the node.</param>
         /// <returns>The <see cref="OpcAddNodeResult"/> of the specified node add <paramref name="name" />, if the command succeeded; otherwise <c>null</c>.</returns>
         public OpcAddNodeResult AddVariableNode(OpcVariableType type, OpcName name, object value) {
-            return AddNode(new OpcAddVariableNode.VariableNodeRequest(type, name, value));
+            return AddNode(new OpcAddVariableNode.CustomVariableNode(type, name, value));
         }
 
         /// <summary>
@@ -589,7 +589,7 @@ namespace Opc.DaldaNix.Client {
         /// <param name="nodeId">The identifier of the node to add.</param>
         /// <returns>The <see cref="OpcAddNodeResult"/> of the specified node add <paramref name="name" />, if the command succeeded; otherwise <c>null</c>.</returns>
         public OpcAddNodeResult AddVariableNode(OpcVariableType type, OpcName name, OpcNodeId nodeId) {
-            return AddNode(new OpcAddVariableNode.VariableNodeRequest(type, name, nodeId));
+            return AddNode(new OpcAddVariableNode.CustomVariableNode(type, name, nodeId));
         }
 
         /// <summary>
@@ -601,7 +601,7 @@ namespace Opc.DaldaNix.Client {
         /// <param name="value">The value of the node.</param>
         /// <returns>The <see cref="OpcAddNodeResult"/> of the specified node add <paramref name="name" />, if the command succeeded; otherwise <c>null</c>.</returns>
         public OpcAddNodeResult AddVariableNode(OpcVariableType type, OpcName name, OpcNodeId nodeId, object value) {
-            return AddNode(new OpcAddVariableNode.VariableNodeRequest(type, name, nodeId, value));
+            return AddNode(new OpcAddVariableNode.CustomVariableNode(type, name, nodeId, value));
         }
 
         /// <summary>
@@ -613,7 +613,7 @@ namespace Opc.DaldaNix.Client {
         /// <param name="parentNodeId">The identifier of the node's parent.</param>
         /// <returns>The <see cref="OpcAddNodeResult"/> of the specified node add <paramref name="name" />, if the command succeeded; otherwise <c>null</c>.</returns>
         public OpcAddNodeResult AddVariableNode(OpcVariableType type, OpcName name, OpcNodeId nodeId, OpcNodeId parentNodeId) {
-            return AddNode(new OpcAddVariableNode.VariableNodeRequest(type, name, nodeId, parentNodeId));
+            return AddNode(new OpcAddVariableNode.CustomVariableNode(type, name, nodeId, parentNodeId));
         }
 
         /// <summary>
@@ -626,7 +626,7 @@ namespace Opc.DaldaNix.Client {
         /// <param name="value">The value of the node.</param>
         /// <returns>The <see cref="OpcAddNodeResult"/> of the specified node add <paramref name="name" />, if the command succeeded; otherwise <c>null</c>.</returns>
         public OpcAddNodeResult AddVariableNode(OpcVariableType type, OpcName name, OpcNodeId nodeId, OpcNodeId parentNodeId, object value) {
-            return AddNode(new OpcAddVariableNode.VariableNodeRequest(type, name, nodeId, parentNodeId, value));
+            return AddNode(new OpcAddVariableNode.CustomVariableNode(type, name, nodeId, parentNodeId, value));
         }
 
         /// <summary>
@@ -639,7 +639,7 @@ namespace Opc.DaldaNix.Client {
         /// <param name="referenceType">The type of the reference of the hierarchical reference between parent node and the added node.</param>
         /// <returns>The <see cref="OpcAddNodeResult"/> of the specified node add <paramref name="name" />, if the command succeeded; otherwise <c>null</c>.</returns>
         public OpcAddNodeResult AddVariableNode(OpcVariableType type, OpcName name, OpcNodeId nodeId, OpcNodeId parentNodeId, OpcReferenceType referenceType) {
-            return AddNode(new OpcAddVariableNode.VariableNodeRequest(type, name, nodeId, parentNodeId, referenceType));
+            return AddNode(new OpcAddVariableNode.CustomVariableNode(type, name, nodeId, parentNodeId, referenceType));
         }
 
         /// <summary>
@@ -653,7 +653,7 @@ namespace Opc.DaldaNix.Client {
         /// <param name="value">The value of the node.</param>
         /// <returns>The <see cref="OpcAddNodeResult"/> of the specified node add <paramref name="name" />, if the command succeeded; otherwise <c>null</c>.</returns>
         public OpcAddNodeResult AddVariableNode(OpcVariableType type, OpcName name, OpcNodeId nodeId, OpcNodeId parentNodeId, OpcReferenceType referenceType, object value) {
-            return AddNode(new OpcAddVariableNode.VariableNodeRequest(type, name, nodeId, parentNodeId, referenceType, value));
+            return AddNode(new OpcAddVariableNode.CustomVariableNode(type, name, nodeId, parentNodeId, referenceType, value));
         }
 
         /// <summary>
@@ -666,7 +666,7 @@ namespace Opc.DaldaNix.Client {
         /// <param name="referenceTypeId">The identifier of the reference type of the hierarchical reference between parent node and the added node.</param>
         /// <returns>The <see cref="OpcAddNodeResult"/> of the specified node add <paramref name="name" />, if the command succeeded; otherwise <c>null</c>.</returns>
         public OpcAddNodeResult AddVariableNode(OpcVariableType type, OpcName name, OpcNodeId nodeId, OpcNodeId parentNodeId, OpcNodeId referenceTypeId) {
-            return AddNode(new OpcAddVariableNode.VariableNodeRequest(type, name, nodeId, parentNodeId, referenceTypeId));
+            return AddNode(new OpcAddVariableNode.CustomVariableNode(type, name, nodeId, parentNodeId, referenceTypeId));
         }
 
         /// <summary>
@@ -680,7 +680,7 @@ namespace Opc.DaldaNix.Client {
         /// <param name="value">The value of the node.</param>
         /// <returns>The <see cref="OpcAddNodeResult"/> of the specified node add <paramref name="name" />, if the command succeeded; otherwise <c>null</c>.</returns>
         public OpcAddNodeResult AddVariableNode(OpcVariableType type, OpcName name, OpcNodeId nodeId, OpcNodeId parentNodeId, OpcNodeId referenceTypeId, object value) {
-            return AddNode(new OpcAddVariableNode.VariableNodeRequest(type, name, nodeId, parentNodeId, referenceTypeId, value));
+            return AddNode(new OpcAddVariableNode.CustomVariableNode(type, name, nodeId, parentNodeId, referenceTypeId, value));
         }
 
         #endregion OpcAddNodes Extensions
