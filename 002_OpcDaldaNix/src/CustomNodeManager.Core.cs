@@ -176,6 +176,13 @@ internal sealed partial class NodeHistoryManager : CustomNodeManager2, IOpcNames
         this.pendingReferences = externalReferences;
         try
         {
+            foreach (var nodeSet in this.owner.ImportNodes() ?? Enumerable.Empty<OpcNodeSet>())
+            {
+                foreach (var state in nodeSet.ImportNodeStates(this.SystemContext))
+                    this.AddPredefinedNode(this.SystemContext, state);
+            }
+            this.AddReverseReferences(externalReferences);
+
             var references = new OpcNodeReferenceCollection();
             var nodes = (this.owner.CreateNodes(references) ?? Enumerable.Empty<IOpcNode>()).ToArray();
 

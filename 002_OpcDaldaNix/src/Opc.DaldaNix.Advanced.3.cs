@@ -4,7 +4,7 @@ using Opc.Ua;
 using Opc.DaldaNix;
 using Opc.DaldaNix.Client;
 
-internal sealed partial class ClientNodeTypeSystem : OpcNodeTypeSystem {
+internal sealed class ClientNodeTypeSystem : OpcNodeTypeSystem {
 	#region Public Methods
 
 	/// <summary>

@@ -98,7 +98,7 @@ internal sealed partial class EncodingDataTypeSystem : OpcDataTypeSystem
             foreach (var encodingTypeInfo in encodingGroup)
             {
                 // Each type is wrapped with a reference to the dictionary that will own it.
-                var encodingInfo = new OpcReflectedDataTypeInfo(OpcReflectedDataType.Of(encodingTypeInfo), typeDictionary);
+                var encodingInfo = new CustomDataTypeInfo(MemberDataTypeInfo.Create(encodingTypeInfo), typeDictionary);
 
                 typeDictionary.AddTypeInfo(encodingInfo);
             }

@@ -76,7 +76,7 @@ namespace Opc.DaldaNix
         /// then taken from that node by the constructor chain below.
         /// </summary>
         internal OpcFiniteStateMachineNode()
-            : this(new StateMachineStateAdapter(null))
+            : this(new OpcUaFiniteStateMachineNode(null))
         {
         }
 
@@ -84,7 +84,7 @@ namespace Opc.DaldaNix
         /// Same as the parameterless form, but the wrapper is attached to the given node model.
         /// </summary>
         internal OpcFiniteStateMachineNode(OpcNodeModel model)
-            : this(new StateMachineStateAdapter(null), model)
+            : this(new OpcUaFiniteStateMachineNode(null), model)
         {
         }
 
@@ -143,7 +143,7 @@ namespace Opc.DaldaNix
         /// unchanged.
         /// </summary>
         internal OpcFiniteStateMachineNode(FiniteStateMachineState content, OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id)
-            : base(content, parent, name, id)
+            : base(content, model, parent, name, id)
         {
         }
 
@@ -211,7 +211,7 @@ namespace Opc.DaldaNix
         ///   The node ID of the state machine to create; can be <see cref="Opc.DaldaNix.OpcNodeId.Null"/> to request the server to create an unique ID.
         /// </param>
         protected OpcFiniteStateMachineNode(OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id)
-            : this(new StateMachineStateAdapter(parent), model, parent, name, id)
+            : this(new OpcUaFiniteStateMachineNode(parent), model, parent, name, id)
         {
         }
 

@@ -179,7 +179,7 @@ internal partial class BinaryTypeDictionary : Opc.DaldaNix.OpcDataTypeDictionary
         return new BinaryTypeInfo(description, this, OpcNodeId.Null, (OpcName)description.Name);
     }
 
-    protected internal override IEnumerable<OpcDataTypeInfo> RetrieveTypesCore(IDictionary<XmlQualifiedName, OpcDataTypeInfo> typeInfos)
+    protected override IEnumerable<OpcDataTypeInfo> RetrieveTypesCore(IDictionary<XmlQualifiedName, OpcDataTypeInfo> typeInfos)
     {
         return new BinaryTypeInfoSequence(-2) { d = this, f = typeInfos };
     }

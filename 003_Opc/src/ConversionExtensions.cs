@@ -149,7 +149,7 @@ internal static partial class ConversionExtensions
     /// A null value falls back to the static type. For example, a null string gives typeof(string),
     /// and an object variable holding "x" also gives typeof(string).
     /// </summary>
-    public static Type GetRuntimeType<T>(T value)
+    public static Type GetRuntimeType<T>(this T value)
     {
         return value?.GetType() ?? typeof(T);
     }

@@ -3,7 +3,7 @@ namespace Opc.DaldaNix
     /// <summary>
     /// The client library always uses the client validator as its default.
     /// </summary>
-    internal partial class LicenseValidators
+    internal class LicenseValidators
     {
         /// <summary>
         /// Gets the default validator.
