@@ -176,12 +176,14 @@ internal sealed partial class NodeHistoryManager : CustomNodeManager2, IOpcNames
         this.pendingReferences = externalReferences;
         try
         {
-            foreach (var nodeSet in this.owner.ImportNodes() ?? Enumerable.Empty<OpcNodeSet>())
+            var nodeSets = (this.owner.ImportNodes() ?? Enumerable.Empty<OpcNodeSet>()).ToArray();
+            foreach (var nodeSet in nodeSets)
             {
                 foreach (var state in nodeSet.ImportNodeStates(this.SystemContext))
                     this.AddPredefinedNode(this.SystemContext, state);
             }
-            this.AddReverseReferences(externalReferences);
+            if (nodeSets.Length > 0)
+                this.AddReverseReferences(externalReferences);
 
             var references = new OpcNodeReferenceCollection();
             var nodes = (this.owner.CreateNodes(references) ?? Enumerable.Empty<IOpcNode>()).ToArray();

@@ -94,6 +94,8 @@ namespace Opc.DaldaNix
 
         internal NodeStateInfo(NodeState node) => this.node = node;
 
+        internal NodeState GetContent() => this.node;
+
         public OpcNodeCategory Category => (OpcNodeCategory)(int)this.node.NodeClass;
         public OpcText Description => this.node.Description;
         public OpcText DisplayName => this.node.DisplayName;

@@ -28,28 +28,27 @@ namespace Opc.DaldaNix.Tests
         [Fact]
         public void ExportedNodeSetImportsIntoAnotherServer()
         {
-            var streams = new List<MemoryStream>();
+            var stream = new MemoryStream();
             var manager = new ExampleNodeManager();
             using (var server = new OpcServer(ExampleSettings.Address, manager))
             {
                 server.Start();
-                foreach (var exported in manager.ExportNodes())
-                {
-                    var stream = new MemoryStream();
-                    exported.Save(stream);
-                    streams.Add(new MemoryStream(stream.ToArray()));
-                }
+                manager.ExportNodes().Single().Save(stream);
                 server.Stop();
             }
 
-            var nodeSets = streams.Select(OpcNodeSet.Load).ToArray();
-            using (var server = new OpcServer(ExampleSettings.Address, new ImportingNodeManager(nodeSets)))
+            stream.Position = 0;
+            var nodeSet = OpcNodeSet.Load(stream);
+
+            using (var server = new OpcServer(ExampleSettings.Address, new ImportingNodeManager(nodeSet)))
             using (var client = new OpcClient(ExampleSettings.Address))
             {
                 server.Start();
                 client.Connect();
+                Assert.Contains("ns=2;s=Machine", client.BrowseNode("i=85").Children().Select(n => n.NodeId.ToString()));
                 Assert.Equal(1200, client.ReadNode("ns=2;s=Machine/Speed").Value);
                 Assert.Equal("Press 1", client.ReadNode("ns=2;s=Machine/Name").Value);
+                Assert.Contains("ns=2;s=Machine/Add/InputArguments", client.BrowseNode("ns=2;s=Machine/Add").Children().Select(n => n.NodeId.ToString()));
                 client.Disconnect();
                 server.Stop();
             }

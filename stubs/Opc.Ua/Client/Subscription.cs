@@ -844,10 +844,19 @@ namespace Opc.Ua.Client
             return new MonitoringParameters {
                 ClientHandle = ClientHandle,
                 SamplingInterval = SamplingInterval,
-                Filter = Filter != null ? new ExtensionObject(Filter) : null,
+                Filter = Filter != null ? new ExtensionObject(Filter) : AttributeId == Attributes.EventNotifier ? new ExtensionObject(DefaultEventFilter()) : null,
                 QueueSize = QueueSize,
                 DiscardOldest = DiscardOldest
             };
+        }
+
+        /// <summary>The filter an event item without one uses: the base event type's common fields.</summary>
+        private static EventFilter DefaultEventFilter()
+        {
+            var filter = new EventFilter();
+            foreach (var name in new[] { BrowseNames.EventId, BrowseNames.EventType, BrowseNames.SourceNode, BrowseNames.SourceName, BrowseNames.Time, BrowseNames.ReceiveTime, BrowseNames.Message, BrowseNames.Severity })
+                filter.SelectClauses.Add(new SimpleAttributeOperand { TypeDefinitionId = ObjectTypeIds.BaseEventType, BrowsePath = new QualifiedNameCollection { new QualifiedName(name) }, AttributeId = Attributes.Value });
+            return filter;
         }
 
         internal void SetCreateResult(MonitoredItemCreateRequest request, MonitoredItemCreateResult result)

@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using Opc.DaldaNix;
+using Opc.DaldaNix.Client;
+using Opc.DaldaNix.Server;
+using Xunit;
+
+namespace Opc.DaldaNix.Tests
+{
+    /// <summary>A node manager whose machine folder is an event notifier with one event node on it.</summary>
+    internal class EventNodeManager : OpcNodeManager
+    {
+        private OpcFolderNode machine;
+        private OpcEventNode overheat;
+
+        /// <summary>Uses the example's namespace: the process-wide namespace cache maps one index to one URI.</summary>
+        public EventNodeManager()
+            : base(Opc.DaldaNix.Example.ExampleNodeManager.Namespace)
+        {
+        }
+
+        protected internal override IEnumerable<IOpcNode> CreateNodes(OpcNodeReferenceCollection references)
+        {
+            machine = new OpcFolderNode(new OpcName("Machine", this.DefaultNamespaceIndex));
+            references.Add(machine, OpcObjectTypes.ObjectsFolder);
+
+            overheat = new OpcEventNode(machine, "Overheat");
+            machine.AddNotifier(this.SystemContext, overheat);
+            this.AddNotifierNode(machine);
+
+            return new IOpcNode[] { machine };
+        }
+
+        public void ReportOverheat(string message, OpcEventSeverity severity)
+        {
+            overheat.Message = message;
+            overheat.Severity = severity;
+            overheat.ReportEventFrom(this.SystemContext, machine);
+        }
+    }
+
+    [Collection(ServerCollection.Name)]
+    public class EventTests
+    {
+        [Fact]
+        public void ClientReceivesAnEventTheServerReports()
+        {
+            var manager = new EventNodeManager();
+            using (var server = new OpcServer(ExampleSettings.Address, manager))
+            using (var client = new OpcClient(ExampleSettings.Address))
+            using (var received = new ManualResetEventSlim())
+            {
+                server.Start();
+                client.Connect();
+
+                OpcEvent reported = null;
+                client.SubscribeEvent("ns=2;s=Machine", (sender, e) =>
+                {
+                    reported = e.Event;
+                    received.Set();
+                });
+
+                manager.ReportOverheat("Too hot", (OpcEventSeverity)750);
+                Assert.True(received.Wait(TimeSpan.FromSeconds(10)), "no event within 10 s");
+                // The event's own Message/Severity look their field names up by hidden string ids,
+                // so the fields are read here by their standard browse names.
+                Assert.Equal("Too hot", reported.DataStore.Get<OpcText>("Message")?.ToString());
+                Assert.Equal((ushort)750, reported.DataStore.Get<ushort>("Severity"));
+                Assert.Equal("Machine", reported.DataStore.Get<string>("SourceName"));
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+    }
+}

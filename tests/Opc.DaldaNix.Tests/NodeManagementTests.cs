@@ -1,0 +1,49 @@
+using System.Linq;
+using Opc.DaldaNix.Client;
+using Xunit;
+
+namespace Opc.DaldaNix.Tests
+{
+    [Collection(ServerCollection.Name)]
+    public class NodeManagementTests
+    {
+        private const string Machine = "ns=2;s=Machine";
+        private const string Added = "ns=2;s=Machine/Pressure";
+
+        [Fact]
+        public void ClientAddsReadsAndDeletesANode()
+        {
+            using (var server = ExampleSettings.StartServer())
+            using (var client = new OpcClient(ExampleSettings.Address))
+            {
+                client.Connect();
+
+                var added = client.AddNode(new OpcAddDataVariableNode(new OpcName("Pressure", 2), OpcNodeId.Parse(Added), OpcNodeId.Parse(Machine), 4.5));
+                Assert.True(added.IsGood, added.Description?.ToString());
+                Assert.Equal(OpcNodeId.Parse(Added), added.NodeId);
+                Assert.Equal(4.5, client.ReadNode(Added).Value);
+                Assert.Contains(Added, client.BrowseNode(Machine).Children().Select(n => n.NodeId.ToString()));
+
+                Assert.True(client.DeleteNode(OpcNodeId.Parse(Added)).IsGood);
+                Assert.True(client.ReadNode(Added).Status.IsBad);
+                Assert.DoesNotContain(Added, client.BrowseNode(Machine).Children().Select(n => n.NodeId.ToString()));
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void ClientCannotDeleteANodeThatIsNotThere()
+        {
+            using (var server = ExampleSettings.StartServer())
+            using (var client = new OpcClient(ExampleSettings.Address))
+            {
+                client.Connect();
+                Assert.True(client.DeleteNode(OpcNodeId.Parse("ns=2;s=Machine/Missing")).IsBad);
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+    }
+}
