@@ -227,6 +227,26 @@ namespace Opc.Ua.Server
             return resourceManager.Translate(context.PreferredLocales, result);
         }
 
+        /// <summary>
+        /// Validates the request, runs the node manager's part of the service and completes the response
+        /// header; a refusal is counted and translated.
+        /// </summary>
+        private ResponseHeader Serve(RequestHeader requestHeader, RequestType requestType, Action<OperationContext> service)
+        {
+            var context = ValidateRequest(requestHeader, requestType);
+            try {
+                service(context);
+                return Complete(requestHeader, context);
+            }
+            catch (ServiceResultException e) {
+                Rejected(e);
+                throw TranslateException(context, e);
+            }
+            finally {
+                OnRequestComplete(context);
+            }
+        }
+
         private ResponseHeader Complete(RequestHeader requestHeader, OperationContext context)
         {
             return CreateResponse(requestHeader, context.StringTable);
@@ -413,50 +433,32 @@ namespace Opc.Ua.Server
         #region View services
         public override ResponseHeader Browse(RequestHeader requestHeader, ViewDescription view, uint requestedMaxReferencesPerNode, BrowseDescriptionCollection nodesToBrowse, out BrowseResultCollection results, out DiagnosticInfoCollection diagnosticInfos)
         {
-            var context = ValidateRequest(requestHeader, RequestType.Browse);
-            try {
-                ServerInternal.NodeManager.Browse(context, view, requestedMaxReferencesPerNode, nodesToBrowse, out results, out diagnosticInfos);
-                return Complete(requestHeader, context);
-            }
-            catch (ServiceResultException e) {
-                Rejected(e);
-                throw TranslateException(context, e);
-            }
-            finally {
-                OnRequestComplete(context);
-            }
+            BrowseResultCollection found = null;
+            DiagnosticInfoCollection diagnostics = null;
+            var header = Serve(requestHeader, RequestType.Browse, context => ServerInternal.NodeManager.Browse(context, view, requestedMaxReferencesPerNode, nodesToBrowse, out found, out diagnostics));
+            results = found;
+            diagnosticInfos = diagnostics;
+            return header;
         }
 
         public override ResponseHeader BrowseNext(RequestHeader requestHeader, bool releaseContinuationPoints, ByteStringCollection continuationPoints, out BrowseResultCollection results, out DiagnosticInfoCollection diagnosticInfos)
         {
-            var context = ValidateRequest(requestHeader, RequestType.BrowseNext);
-            try {
-                ServerInternal.NodeManager.BrowseNext(context, releaseContinuationPoints, continuationPoints, out results, out diagnosticInfos);
-                return Complete(requestHeader, context);
-            }
-            catch (ServiceResultException e) {
-                Rejected(e);
-                throw TranslateException(context, e);
-            }
-            finally {
-                OnRequestComplete(context);
-            }
+            BrowseResultCollection found = null;
+            DiagnosticInfoCollection diagnostics = null;
+            var header = Serve(requestHeader, RequestType.BrowseNext, context => ServerInternal.NodeManager.BrowseNext(context, releaseContinuationPoints, continuationPoints, out found, out diagnostics));
+            results = found;
+            diagnosticInfos = diagnostics;
+            return header;
         }
 
         public override ResponseHeader TranslateBrowsePathsToNodeIds(RequestHeader requestHeader, BrowsePathCollection browsePaths, out BrowsePathResultCollection results, out DiagnosticInfoCollection diagnosticInfos)
         {
-            var context = ValidateRequest(requestHeader, RequestType.TranslateBrowsePathsToNodeIds);
-            try {
-                ServerInternal.NodeManager.TranslateBrowsePathsToNodeIds(context, browsePaths, out results, out diagnosticInfos);
-                return Complete(requestHeader, context);
-            }
-            catch (ServiceResultException e) {
-                Rejected(e);
-                throw TranslateException(context, e);
-            }
-            finally {
-                OnRequestComplete(context);
-            }
+            BrowsePathResultCollection found = null;
+            DiagnosticInfoCollection diagnostics = null;
+            var header = Serve(requestHeader, RequestType.TranslateBrowsePathsToNodeIds, context => ServerInternal.NodeManager.TranslateBrowsePathsToNodeIds(context, browsePaths, out found, out diagnostics));
+            results = found;
+            diagnosticInfos = diagnostics;
+            return header;
         }
 
         public override ResponseHeader RegisterNodes(RequestHeader requestHeader, NodeIdCollection nodesToRegister, out NodeIdCollection registeredNodeIds)
@@ -493,82 +495,52 @@ namespace Opc.Ua.Server
         #region Attribute and method services
         public override ResponseHeader Read(RequestHeader requestHeader, double maxAge, TimestampsToReturn timestampsToReturn, ReadValueIdCollection nodesToRead, out DataValueCollection results, out DiagnosticInfoCollection diagnosticInfos)
         {
-            var context = ValidateRequest(requestHeader, RequestType.Read);
-            try {
-                ServerInternal.NodeManager.Read(context, maxAge, timestampsToReturn, nodesToRead, out results, out diagnosticInfos);
-                return Complete(requestHeader, context);
-            }
-            catch (ServiceResultException e) {
-                Rejected(e);
-                throw TranslateException(context, e);
-            }
-            finally {
-                OnRequestComplete(context);
-            }
+            DataValueCollection found = null;
+            DiagnosticInfoCollection diagnostics = null;
+            var header = Serve(requestHeader, RequestType.Read, context => ServerInternal.NodeManager.Read(context, maxAge, timestampsToReturn, nodesToRead, out found, out diagnostics));
+            results = found;
+            diagnosticInfos = diagnostics;
+            return header;
         }
 
         public override ResponseHeader HistoryRead(RequestHeader requestHeader, ExtensionObject historyReadDetails, TimestampsToReturn timestampsToReturn, bool releaseContinuationPoints, HistoryReadValueIdCollection nodesToRead, out HistoryReadResultCollection results, out DiagnosticInfoCollection diagnosticInfos)
         {
-            var context = ValidateRequest(requestHeader, RequestType.HistoryRead);
-            try {
-                ServerInternal.NodeManager.HistoryRead(context, historyReadDetails, timestampsToReturn, releaseContinuationPoints, nodesToRead, out results, out diagnosticInfos);
-                return Complete(requestHeader, context);
-            }
-            catch (ServiceResultException e) {
-                Rejected(e);
-                throw TranslateException(context, e);
-            }
-            finally {
-                OnRequestComplete(context);
-            }
+            HistoryReadResultCollection found = null;
+            DiagnosticInfoCollection diagnostics = null;
+            var header = Serve(requestHeader, RequestType.HistoryRead, context => ServerInternal.NodeManager.HistoryRead(context, historyReadDetails, timestampsToReturn, releaseContinuationPoints, nodesToRead, out found, out diagnostics));
+            results = found;
+            diagnosticInfos = diagnostics;
+            return header;
         }
 
         public override ResponseHeader Write(RequestHeader requestHeader, WriteValueCollection nodesToWrite, out StatusCodeCollection results, out DiagnosticInfoCollection diagnosticInfos)
         {
-            var context = ValidateRequest(requestHeader, RequestType.Write);
-            try {
-                ServerInternal.NodeManager.Write(context, nodesToWrite, out results, out diagnosticInfos);
-                return Complete(requestHeader, context);
-            }
-            catch (ServiceResultException e) {
-                Rejected(e);
-                throw TranslateException(context, e);
-            }
-            finally {
-                OnRequestComplete(context);
-            }
+            StatusCodeCollection found = null;
+            DiagnosticInfoCollection diagnostics = null;
+            var header = Serve(requestHeader, RequestType.Write, context => ServerInternal.NodeManager.Write(context, nodesToWrite, out found, out diagnostics));
+            results = found;
+            diagnosticInfos = diagnostics;
+            return header;
         }
 
         public override ResponseHeader HistoryUpdate(RequestHeader requestHeader, ExtensionObjectCollection historyUpdateDetails, out HistoryUpdateResultCollection results, out DiagnosticInfoCollection diagnosticInfos)
         {
-            var context = ValidateRequest(requestHeader, RequestType.HistoryUpdate);
-            try {
-                ServerInternal.NodeManager.HistoryUpdate(context, historyUpdateDetails, out results, out diagnosticInfos);
-                return Complete(requestHeader, context);
-            }
-            catch (ServiceResultException e) {
-                Rejected(e);
-                throw TranslateException(context, e);
-            }
-            finally {
-                OnRequestComplete(context);
-            }
+            HistoryUpdateResultCollection found = null;
+            DiagnosticInfoCollection diagnostics = null;
+            var header = Serve(requestHeader, RequestType.HistoryUpdate, context => ServerInternal.NodeManager.HistoryUpdate(context, historyUpdateDetails, out found, out diagnostics));
+            results = found;
+            diagnosticInfos = diagnostics;
+            return header;
         }
 
         public override ResponseHeader Call(RequestHeader requestHeader, CallMethodRequestCollection methodsToCall, out CallMethodResultCollection results, out DiagnosticInfoCollection diagnosticInfos)
         {
-            var context = ValidateRequest(requestHeader, RequestType.Call);
-            try {
-                ServerInternal.NodeManager.Call(context, methodsToCall, out results, out diagnosticInfos);
-                return Complete(requestHeader, context);
-            }
-            catch (ServiceResultException e) {
-                Rejected(e);
-                throw TranslateException(context, e);
-            }
-            finally {
-                OnRequestComplete(context);
-            }
+            CallMethodResultCollection found = null;
+            DiagnosticInfoCollection diagnostics = null;
+            var header = Serve(requestHeader, RequestType.Call, context => ServerInternal.NodeManager.Call(context, methodsToCall, out found, out diagnostics));
+            results = found;
+            diagnosticInfos = diagnostics;
+            return header;
         }
         #endregion
 
