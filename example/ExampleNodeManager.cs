@@ -27,6 +27,7 @@ namespace Opc.DaldaNix.Example
             new OpcDataVariableNode<string>(machine, "Name", "Press 1");
             new OpcDataVariableNode<int[]>(machine, "Counters", new[] { 1, 2, 3 });
             new OpcDataVariableNode<double[]>(machine, "Setpoints", new[] { 0.5, 1.5 });
+            new OpcDataVariableNode<byte[]>(machine, "Data", new byte[] { 1, 2, 3 });
             new OpcMethodNode(machine, "Add", new System.Func<int, int, int>((a, b) => a + b));
 
             return new IOpcNode[] { machine };

@@ -53,6 +53,10 @@ namespace Opc.DaldaNix.Tests
                 Assert.Equal(new[] { 2.5 }, client.ReadDoubleArray(Machine + "Setpoints", out status));
                 Assert.True(status.IsGood);
 
+                Assert.Equal(new byte[] { 1, 2, 3 }, client.ReadByteArray(Machine + "Data", out status));
+                client.WriteByteArray(Machine + "Data", new byte[] { 9 }, out status);
+                Assert.Equal(new byte[] { 9 }, client.ReadByteArray(Machine + "Data", out status));
+
                 client.Disconnect();
                 server.Stop();
             }
@@ -83,7 +87,7 @@ namespace Opc.DaldaNix.Tests
             {
                 var children = client.BrowseChildNodes("ns=2;s=Machine");
                 Assert.Contains(children, n => n.NodeId == "ns=2;s=Machine/Speed" && n.Name.EndsWith("Speed"));
-                Assert.Equal(7, children.Count(n => n.NodeId.StartsWith("ns=2;s=Machine/")));
+                Assert.Equal(8, children.Count(n => n.NodeId.StartsWith("ns=2;s=Machine/")));
 
                 Assert.Equal("ns=2;s=Machine/Speed", client.TranslatePath("ns=2;s=Machine", new[] { "Speed" }));
 

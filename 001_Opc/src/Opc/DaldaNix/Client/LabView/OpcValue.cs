@@ -54,7 +54,7 @@ namespace Opc.DaldaNix.Client.LabView
         /// </summary>
         public object? Value
         {
-            get => _inner.Value;
+            get => _inner.Value is ByteString bytes ? (byte[])bytes : _inner.Value;
             set => _inner.Value = value;
         }
 
