@@ -71,7 +71,7 @@ namespace Opc.DaldaNix.Classic
 
             var classId = Guid.Empty;
 
-            if (segments.Length > 1 && !Guid.TryParse(segments[1], out classId))
+            if (segments.Length > 1 && !Guid.TryParse(Uri.UnescapeDataString(segments[1]), out classId))
                 return false;
 
             description = new OpcClassicApplicationDescription(
