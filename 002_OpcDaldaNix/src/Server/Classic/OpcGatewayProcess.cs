@@ -22,8 +22,8 @@ namespace Opc.DaldaNix.Server.Classic
         /// </summary>
         private readonly string _gatewayFilePath;
         /// <summary>
-        /// Non-null once Open has run; Open, PerformRequest and Dispose all use it to tell whether
-        /// the process has been started.
+        /// Non-null from Open until Dispose; Open, PerformRequest, IsAlive and Dispose all use it to
+        /// tell whether the process has been started.
         /// </summary>
         private Process _process;
         private JsonPipe _reader;
@@ -285,6 +285,7 @@ namespace Opc.DaldaNix.Server.Classic
                 _writer.Dispose();
                 _reader.Dispose();
                 _process.Dispose();
+                _process = null;
             }
         }
         #endregion
