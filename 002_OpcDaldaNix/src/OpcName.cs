@@ -79,6 +79,21 @@ namespace Opc.DaldaNix
         {
         }
 
+        /// <summary>
+        ///   Creates a new <see cref="OpcName" /> object of a name the OPC UA specification defines,
+        ///   in the first namespace (the OPC UA namespace) of the namespace table specified.
+        /// </summary>
+        /// <param name="value">
+        ///   The name value.
+        /// </param>
+        /// <param name="namespaceTable">
+        ///   The namespace table of the server, or null for the namespace of index 0.
+        /// </param>
+        internal OpcName(String value, NamespaceTable namespaceTable)
+            : this(value, namespaceTable?.GetString(0) is String uri ? OpcNamespace.Create(uri, 0) : null)
+        {
+        }
+
         internal OpcName(QualifiedName name)
         {
             ArgumentGuard.a(name, ResourceStringCache.Lookup(414809105), false);

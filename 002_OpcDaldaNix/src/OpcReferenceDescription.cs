@@ -9,6 +9,8 @@ namespace Opc.DaldaNix {
     public class OpcReferenceDescription : IOpcContainer<ReferenceDescription> {
         private ReferenceDescription reference;
 
+        private string browsePath;
+
         private OpcText displayName;
         private OpcName name;
         private OpcNodeId nodeId;
@@ -47,6 +49,14 @@ namespace Opc.DaldaNix {
             referenceTypeBuiltIn = OpcReferenceTypes.GetReferenceType(referenceTypeId);
 
             typeDefinitionId = this.reference.TypeDefinition;
+        }
+
+        /// <summary>
+        /// Creates an empty description whose parts are set one by one, for a node that is
+        /// described without being browsed.
+        /// </summary>
+        internal OpcReferenceDescription()
+            : this(new ReferenceDescription()) {
         }
 
         /// <summary>
@@ -106,6 +116,7 @@ namespace Opc.DaldaNix {
                 }
                 return displayName;
             }
+            internal set { reference.DisplayName = value; }
         }
 
         /// <summary>
@@ -139,6 +150,10 @@ namespace Opc.DaldaNix {
         /// </returns>
         public OpcNodeId NodeId {
             get { return nodeId; }
+            internal set {
+                nodeId = value;
+                reference.NodeId = (ExpandedNodeId)value;
+            }
         }
 
         /// <summary>
@@ -162,6 +177,11 @@ namespace Opc.DaldaNix {
         /// </returns>
         public OpcNodeId ReferenceTypeId {
             get { return referenceTypeId; }
+            internal set {
+                referenceTypeId = value;
+                reference.ReferenceTypeId = (Opc.Ua.NodeId)value;
+                referenceTypeBuiltIn = OpcReferenceTypes.GetReferenceType(referenceTypeId);
+            }
         }
 
         /// <summary>
@@ -173,6 +193,52 @@ namespace Opc.DaldaNix {
         /// </returns>
         public OpcNodeId TypeDefinitionId {
             get { return typeDefinitionId; }
+        }
+
+        /// <summary>
+        /// Gets or sets the browse name of the node.
+        /// </summary>
+        internal OpcName BrowseName {
+            get { return name; }
+            set {
+                name = value;
+                reference.BrowseName = (QualifiedName)value;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the path of names by which the node was reached.
+        /// </summary>
+        internal string BrowsePath {
+            get { return browsePath; }
+            set { browsePath = value; }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the reference leads from the parent to the node.
+        /// </summary>
+        internal bool IsForward {
+            get { return reference.IsForward; }
+            set { reference.IsForward = value; }
+        }
+
+        /// <summary>
+        /// Gets or sets the category of the node.
+        /// </summary>
+        internal OpcNodeCategory NodeClass {
+            get { return Category; }
+            set { reference.NodeClass = (Opc.Ua.NodeClass)value; }
+        }
+
+        /// <summary>
+        /// Gets or sets the ID of the node that represents the type of the node.
+        /// </summary>
+        internal OpcNodeId TypeDefinition {
+            get { return typeDefinitionId; }
+            set {
+                typeDefinitionId = value;
+                reference.TypeDefinition = (ExpandedNodeId)value;
+            }
         }
 
         /// <summary>

@@ -229,6 +229,15 @@ namespace Opc.DaldaNix
             return new OpcText(value);
         }
 
+        /// <summary>
+        /// Gives the text of the name (without its namespace).
+        /// </summary>
+        [DebuggerStepThrough]
+        public static implicit operator OpcText(OpcName value)
+        {
+            return new OpcText(value?.Value);
+        }
+
         [DebuggerStepThrough]
         public static implicit operator OpcText(LocalizedText value)
         {

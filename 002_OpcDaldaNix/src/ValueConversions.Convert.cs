@@ -95,6 +95,10 @@ internal static partial class ValueConversions
                 return new OpcValue(dataValue, serviceKind);
             case Uuid uuid:
                 return (Guid)uuid;
+            case Argument argument:
+                return new OpcArgument(argument);
+            case ExtensionObject[] extensions when extensions.Length > 0 && Array.TrueForAll(extensions, extension => extension?.Body is Argument):
+                return ValueConversions.ConvertArray(extensions, typeof(OpcArgument), serviceKind, true);
             case Matrix matrix:
                 return ValueConversions.ConvertArray(matrix.ToArray(), typeof(object), serviceKind, true);
             case ExtensionObject extension:

@@ -37,6 +37,25 @@ namespace Opc.DaldaNix.Client
         }
 
         /// <summary>
+        /// Initializes a new instance of <see cref="OpcArgumentInfo"/> for the argument that the
+        /// reference names, of the data type node and value rank specified.
+        /// </summary>
+        /// <param name="context">The node browsing context with client connection information.</param>
+        /// <param name="reference">The description of the argument, named by its browse name.</param>
+        /// <param name="dataType">The node of the argument's data type.</param>
+        /// <param name="valueRanks">The value rank of the argument, as its one element.</param>
+        internal OpcArgumentInfo(OpcBrowseNodeContext context, OpcReferenceDescription reference, OpcNodeInfo dataType, Int32[] valueRanks)
+            : this(context, new Argument
+            {
+                Name = reference.Name.Value,
+                DataType = (NodeId)dataType.NodeId,
+                ValueRank = valueRanks[0],
+            })
+        {
+            _dataType = dataType as OpcTypeNodeInfo;
+        }
+
+        /// <summary>
         /// Gets <see cref="Array"/> of limits for each array dimension if the
         /// node is an array node.
         /// </summary>

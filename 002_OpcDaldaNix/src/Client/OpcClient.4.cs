@@ -515,7 +515,7 @@ namespace Opc.DaldaNix.Client
                 }
 
                 // Convert the result back...
-                outputs[i] = methodResult.OutputArguments.Select(x => x.Value).ToArray();
+                outputs[i] = methodResult.OutputArguments.Select(x => x.Value.AsDaldaNixObject(x.TypeInfo, OpcServiceType.CallMethods)).ToArray();
             }
 
             return outputs;

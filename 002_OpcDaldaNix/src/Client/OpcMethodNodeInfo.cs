@@ -55,27 +55,88 @@ namespace Opc.DaldaNix.Client
             return this.outputArguments.ToArray();
         }
 
-        /// <summary>
-        /// Reads the value of each property child whose name matches and yields one info per
-        /// argument; children whose value is not an argument array yield nothing.
-        /// </summary>
         private IEnumerable<OpcArgumentInfo> EnumerateArguments(String browseName)
         {
-            var context = this.Context;
+            OpcNodeInfo responseMethodNodeInfo = this;
 
-            foreach (var child in this.Children(OpcReferenceType.HasProperty))
+            // Argument paths extend this node's path, e.g. "Obj.Start" plus ".InputArguments[0]".
+            var prefixPathName = !String.IsNullOrWhiteSpace(BrowsePath)
+                ? BrowsePath + "." + BrowseName
+                : BrowseName;
+
+            // When this info is not a method node, the node is browsed again for the argument
+            // property.
+            if (!Category.HasFlag(OpcNodeCategory.Method))
             {
-                if (child.Name.Value != browseName)
-                    continue;
+                responseMethodNodeInfo = Context.Client.BrowseNode(NodeId, browseName);
+            }
 
-                // One server read per matching property, performed lazily during enumeration.
-                var value = context.Client.ReadNode(child.NodeId, OpcAttribute.Value).Value;
+            var childNode = responseMethodNodeInfo.Child(browseName);
 
-                if (value is OpcArgument[] arguments)
+            if (childNode == null)
+            {
+                childNode = responseMethodNodeInfo.FindPropertyNode(browseName);
+            }
+
+            var dataTypeId = childNode?.GetPropertyValue<OpcNodeId>(OpcAttribute.DataType);
+
+            // Only a property whose data type is Argument is read; any other or missing property
+            // yields no arguments.
+            if (dataTypeId == null || (dataTypeId != DataTypeIds.Argument))
+            {
+                yield break;
+            }
+
+            // A child with the same browse name as this node is this node itself, not an argument
+            // property.
+            if (String.Equals(BrowseName, childNode.BrowseName, StringComparison.OrdinalIgnoreCase))
+            {
+                yield break;
+            }
+
+            var argumentValues = childNode.GetPropertyValue<Argument[]>(OpcAttribute.Value);
+
+            if (argumentValues == null || argumentValues.Length == 0)
+            {
+                yield break;
+            }
+
+            for (var i = 0; i < argumentValues.Length; i++)
+            {
+                var argumentPathName = prefixPathName + "." + browseName + "[" + i + "]";
+
+                var argumentReference = new OpcReferenceDescription
                 {
-                    for (var i = 0; i < arguments.Length; i++)
-                        yield return new OpcArgumentInfo(context, ContainerUnwrapper.ContentOrDefault<Argument>(arguments[i]));
+                    BrowseName = new OpcName(argumentValues[i].Name, childNode.Context.Client.NamespaceTable),
+                    BrowsePath = argumentPathName,
+                    DisplayName = new OpcName(browseName, childNode.Context.Client.NamespaceTable),
+                    NodeId = OpcNodeId.Null,
+                    ReferenceTypeId = ReferenceTypeIds.HasProperty,
+                    TypeDefinition = childNode.TypeDefinitionId,
+                    NodeClass = OpcNodeCategory.Variable,
+                    IsForward = true,
+                };
+
+                var argumentNode = new OpcVariableNodeInfo(childNode, argumentReference);
+
+                var dataType = argumentValues[i].DataType;
+
+                // An argument without a data type is treated as BaseDataType so a data type node
+                // can still be looked up.
+                if (dataType == Opc.Ua.NodeId.Null)
+                {
+                    dataType = DataTypeIds.BaseDataType;
                 }
+
+                var dataTypeNode = childNode.Context.Client.BrowseNode(dataType);
+
+                // Each argument carries its single value rank as a one-element array.
+                var valueRanks = new Int32[]
+                {
+                    argumentValues[i].ValueRank,
+                };
+
+                yield return new OpcArgumentInfo(argumentNode.Context, argumentNode.Reference, dataTypeNode, valueRanks);
             }
         }
     }

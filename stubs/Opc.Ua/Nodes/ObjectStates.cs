@@ -41,12 +41,77 @@ namespace Opc.Ua
         }
     }
 
-    public partial class OpenMethodState : MethodState { public OpenMethodState(NodeState parent) : base(parent) { } }
-    public partial class CloseMethodState : MethodState { public CloseMethodState(NodeState parent) : base(parent) { } }
-    public partial class ReadMethodState : MethodState { public ReadMethodState(NodeState parent) : base(parent) { } }
-    public partial class WriteMethodState : MethodState { public WriteMethodState(NodeState parent) : base(parent) { } }
-    public partial class GetPositionMethodState : MethodState { public GetPositionMethodState(NodeState parent) : base(parent) { } }
-    public partial class SetPositionMethodState : MethodState { public SetPositionMethodState(NodeState parent) : base(parent) { } }
+    /// <summary>Open(Mode Byte) -> FileHandle UInt32.</summary>
+    public partial class OpenMethodState : MethodState
+    {
+        public OpenMethodState(NodeState parent) : base(parent)
+        {
+            InputArguments = FileMethodArguments.Create(this, ("Mode", DataTypeIds.Byte));
+            OutputArguments = FileMethodArguments.Create(this, ("FileHandle", DataTypeIds.UInt32));
+        }
+    }
+
+    /// <summary>Close(FileHandle UInt32).</summary>
+    public partial class CloseMethodState : MethodState
+    {
+        public CloseMethodState(NodeState parent) : base(parent)
+        {
+            InputArguments = FileMethodArguments.Create(this, ("FileHandle", DataTypeIds.UInt32));
+        }
+    }
+
+    /// <summary>Read(FileHandle UInt32, Length Int32) -> Data ByteString.</summary>
+    public partial class ReadMethodState : MethodState
+    {
+        public ReadMethodState(NodeState parent) : base(parent)
+        {
+            InputArguments = FileMethodArguments.Create(this, ("FileHandle", DataTypeIds.UInt32), ("Length", DataTypeIds.Int32));
+            OutputArguments = FileMethodArguments.Create(this, ("Data", DataTypeIds.ByteString));
+        }
+    }
+
+    /// <summary>Write(FileHandle UInt32, Data ByteString).</summary>
+    public partial class WriteMethodState : MethodState
+    {
+        public WriteMethodState(NodeState parent) : base(parent)
+        {
+            InputArguments = FileMethodArguments.Create(this, ("FileHandle", DataTypeIds.UInt32), ("Data", DataTypeIds.ByteString));
+        }
+    }
+
+    /// <summary>GetPosition(FileHandle UInt32) -> Position UInt64.</summary>
+    public partial class GetPositionMethodState : MethodState
+    {
+        public GetPositionMethodState(NodeState parent) : base(parent)
+        {
+            InputArguments = FileMethodArguments.Create(this, ("FileHandle", DataTypeIds.UInt32));
+            OutputArguments = FileMethodArguments.Create(this, ("Position", DataTypeIds.UInt64));
+        }
+    }
+
+    /// <summary>SetPosition(FileHandle UInt32, Position UInt64).</summary>
+    public partial class SetPositionMethodState : MethodState
+    {
+        public SetPositionMethodState(NodeState parent) : base(parent)
+        {
+            InputArguments = FileMethodArguments.Create(this, ("FileHandle", DataTypeIds.UInt32), ("Position", DataTypeIds.UInt64));
+        }
+    }
+
+    /// <summary>The argument properties of the FileType methods, with the standard's scalar arguments.</summary>
+    internal static class FileMethodArguments
+    {
+        public static PropertyState<Argument[]> Create(MethodState method, params (string Name, NodeId DataType)[] arguments)
+        {
+            return new PropertyState<Argument[]>(method)
+            {
+                DataType = DataTypeIds.Argument,
+                Value = arguments.Select(argument => new Argument { Name = argument.Name, DataType = argument.DataType, ValueRank = ValueRanks.Scalar }).ToArray(),
+                ValueRank = ValueRanks.OneDimension,
+                ArrayDimensions = new ReadOnlyList<uint>(new List<uint> { (uint)arguments.Length }),
+            };
+        }
+    }
     #endregion
 
     #region History configuration

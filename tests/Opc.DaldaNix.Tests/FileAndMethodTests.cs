@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Opc.DaldaNix.Client;
+using Opc.DaldaNix.Server;
+using Xunit;
+
+namespace Opc.DaldaNix.Tests
+{
+    /// <summary>A node manager with a file node over a file on disk and a method node with two arguments.</summary>
+    internal class FileNodeManager : OpcNodeManager
+    {
+        private readonly string path;
+
+        public FileNodeManager(string path)
+            : base(Opc.DaldaNix.Example.ExampleNodeManager.Namespace)
+        {
+            this.path = path;
+        }
+
+        protected internal override IEnumerable<IOpcNode> CreateNodes(OpcNodeReferenceCollection references)
+        {
+            var folder = new OpcFolderNode(new OpcName("Files", this.DefaultNamespaceIndex));
+            references.Add(folder, OpcObjectTypes.ObjectsFolder);
+
+            new OpcFileNode(folder, "Log", new FileInfo(this.path));
+            new OpcMethodNode(folder, "Scale", new Func<double, int, double>((value, factor) => value * factor));
+
+            return new IOpcNode[] { folder };
+        }
+    }
+
+    public class FileAndMethodTests
+    {
+        private const string Address = "opc.tcp://localhost:48150/";
+
+        [Fact]
+        public void ClientAppendsToAndReadsBackAServerFile()
+        {
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, "first\n");
+
+            try
+            {
+                using (var server = new OpcServer(Address, new FileNodeManager(path)))
+                using (var client = new OpcClient(Address))
+                {
+                    server.Start();
+                    client.Connect();
+
+                    OpcFile.AppendAllText(client, "ns=2;s=Files/Log", "second\n");
+
+                    Assert.Equal("first\nsecond\n", OpcFile.ReadAllText(client, "ns=2;s=Files/Log"));
+                    Assert.Equal("first\nsecond\n", File.ReadAllText(path));
+
+                    client.Disconnect();
+                    server.Stop();
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void ClientReadsTheInputArgumentsOfAMethod()
+        {
+            var path = Path.GetTempFileName();
+
+            try
+            {
+                using (var server = new OpcServer(Address, new FileNodeManager(path)))
+                using (var client = new OpcClient(Address))
+                {
+                    server.Start();
+                    client.Connect();
+
+                    var method = (OpcMethodNodeInfo)client.BrowseNode("ns=2;s=Files").Child("Scale");
+                    var arguments = method.GetInputArguments();
+
+                    Assert.Equal(new[] { "value", "factor" }, arguments.Select(a => a.Name).ToArray());
+                    Assert.Equal(new[] { OpcDataType.Double, OpcDataType.Int32 }, arguments.Select(a => a.DataType.UnderlyingType).ToArray());
+
+                    client.Disconnect();
+                    server.Stop();
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
