@@ -53,6 +53,7 @@ namespace Opc.DaldaNix.Tests
 
                     Assert.Equal("first\nsecond\n", OpcFile.ReadAllText(client, "ns=2;s=Files/Log"));
                     Assert.Equal("first\nsecond\n", File.ReadAllText(path));
+                    Assert.Throws<NotSupportedException>(() => OpcFile.ReadAllText(client, "ns=2;s=Files"));
 
                     client.Disconnect();
                     server.Stop();
