@@ -267,7 +267,8 @@ public static class OpcCertificateManager {
             fileContentType = X509ContentType.Pfx;
         }
 
-        var certificateData = certificate.Export(fileContentType);
+        // An empty password: Mono reads no PKCS#12 back that was exported without one.
+        var certificateData = certificate.Export(fileContentType, string.Empty);
         // Overwrites an existing file at that path.
         File.WriteAllBytes(filePath, certificateData);
     }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Opc.DaldaNix.Client;
 using Xunit;
@@ -22,6 +23,25 @@ namespace Opc.DaldaNix.Tests
                 Assert.Contains(servers, s => s.DiscoveryUrls.Any(u => u == new Uri(ExampleSettings.Address)));
 
                 server.Stop();
+            }
+        }
+
+        [Fact]
+        public void CertificateSavedAsPfxLoadsBackWithItsPrivateKey()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pfx");
+            try
+            {
+                var certificate = OpcCertificateManager.CreateCertificate(new OpcCertificateSettings("DiscoveryTests"));
+                OpcCertificateManager.SaveCertificate(path, certificate);
+
+                var loaded = OpcCertificateManager.LoadCertificate(path);
+                Assert.Equal(certificate.Thumbprint, loaded.Thumbprint);
+                Assert.True(loaded.HasPrivateKey);
+            }
+            finally
+            {
+                File.Delete(path);
             }
         }
     }
