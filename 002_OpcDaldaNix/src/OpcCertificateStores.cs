@@ -325,16 +325,12 @@ namespace Opc.DaldaNix
             return null;
         }
 
-        /// <summary>
-        /// This returns the same "\issuer" folder as GetDefaultTrustedIssuerStorePath, so by
-        /// default the peer and issuer lists share one directory.
-        /// </summary>
         public static string GetDefaultTrustedPeerStorePath()
         {
             var basePath = GetDefaultCertificateStoresPath();
             if (!String.IsNullOrEmpty(basePath))
             {
-                return basePath + @"\issuer";
+                return basePath + @"\trusted";
             }
             return null;
         }
