@@ -47,8 +47,8 @@ namespace Opc.DaldaNix.Server
 
         public void Stop()
         {
-            this.stopSignal.Set();
             this.host.Stop();
+            this.stopSignal.Set();
         }
 
         /// <summary>
