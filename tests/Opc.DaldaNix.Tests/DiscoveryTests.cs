@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Opc.DaldaNix.Client;
+using Opc.DaldaNix.Server;
 using Xunit;
 
 namespace Opc.DaldaNix.Tests
@@ -23,6 +24,31 @@ namespace Opc.DaldaNix.Tests
                 Assert.Contains(servers, s => s.DiscoveryUrls.Any(u => u == new Uri(ExampleSettings.Address)));
 
                 server.Stop();
+            }
+        }
+
+        [Fact]
+        public void ServerRegistersWithTheDiscoveryServerWhereADiscoveryClientFindsIt()
+        {
+            const string DiscoveryAddress = "opc.tcp://localhost:48418/";
+            const string ServerAddress = "opc.tcp://localhost:48419/";
+
+            using (var discoveryServer = new OpcDiscoveryServer(DiscoveryAddress))
+            using (var server = new OpcServer(ServerAddress))
+            {
+                discoveryServer.Start();
+                server.Configuration.ServerConfiguration.RegistrationEndpoint = new Opc.Ua.EndpointDescription(DiscoveryAddress);
+                server.Start();
+
+                using (var discovery = new OpcDiscoveryClient(DiscoveryAddress))
+                {
+                    Assert.Contains(discovery.DiscoverServers(), s => s.DiscoveryUrls.Contains(new Uri(ServerAddress)));
+
+                    server.Stop();
+                    Assert.DoesNotContain(discovery.DiscoverServers(), s => s.DiscoveryUrls.Contains(new Uri(ServerAddress)));
+                }
+
+                discoveryServer.Stop();
             }
         }
 

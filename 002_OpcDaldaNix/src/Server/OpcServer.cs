@@ -337,6 +337,13 @@ namespace Opc.DaldaNix.Server
 
         private void SetDiagnostics(OpcServerDiagnostics value) => diagnostics = value;
 
+        private OpcServerDiscovery discovery;
+
+        /// <summary>
+        /// Gets the information related to the registration of the server with a discovery server.
+        /// </summary>
+        public OpcServerDiscovery Discovery => discovery ?? (discovery = new OpcServerDiscovery(this));
+
         /// <summary>
         /// Gets the information related to globalization and localization of the server.
         /// </summary>

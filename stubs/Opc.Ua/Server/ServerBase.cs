@@ -75,7 +75,10 @@ namespace Opc.Ua
 
             endpointUrls.Clear();
             endpoints.Clear();
-            var baseAddresses = configuration.ServerConfiguration?.BaseAddresses ?? configuration.DiscoveryServerConfiguration?.BaseAddresses;
+            // A discovery server listens on the addresses of its discovery section.
+            var baseAddresses = configuration.ApplicationType == ApplicationType.DiscoveryServer
+                ? configuration.DiscoveryServerConfiguration?.BaseAddresses
+                : configuration.ServerConfiguration?.BaseAddresses ?? configuration.DiscoveryServerConfiguration?.BaseAddresses;
             if (baseAddresses != null) {
                 foreach (var address in baseAddresses) {
                     endpointUrls.Add(address);
@@ -250,6 +253,11 @@ namespace Opc.Ua
         }
 
         public virtual ResponseHeader GetEndpoints(RequestHeader requestHeader, string endpointUrl, StringCollection localeIds, StringCollection profileUris, out EndpointDescriptionCollection endpoints)
+        {
+            throw Unsupported();
+        }
+
+        public virtual ResponseHeader RegisterServer(RequestHeader requestHeader, RegisteredServer server)
         {
             throw Unsupported();
         }

@@ -90,10 +90,12 @@ namespace Opc.Ua.Server
         {
             base.OnServerStarted();
             OnServerStarted(ServerInternal);
+            StartRegistration();
         }
 
         public override void Stop()
         {
+            StopRegistration();
             base.Stop();
             lock (startLock) {
                 var data = serverInternal;
