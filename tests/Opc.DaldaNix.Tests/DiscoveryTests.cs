@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Linq;
 using Opc.DaldaNix.Client;
+using Opc.DaldaNix.Server;
 using Xunit;
 
 namespace Opc.DaldaNix.Tests
@@ -22,6 +24,50 @@ namespace Opc.DaldaNix.Tests
                 Assert.Contains(servers, s => s.DiscoveryUrls.Any(u => u == new Uri(ExampleSettings.Address)));
 
                 server.Stop();
+            }
+        }
+
+        [Fact]
+        public void ServerRegistersWithTheDiscoveryServerWhereADiscoveryClientFindsIt()
+        {
+            const string DiscoveryAddress = "opc.tcp://localhost:48418/";
+            const string ServerAddress = "opc.tcp://localhost:48419/";
+
+            using (var discoveryServer = new OpcDiscoveryServer(DiscoveryAddress))
+            using (var server = new OpcServer(ServerAddress))
+            {
+                discoveryServer.Start();
+                server.Configuration.ServerConfiguration.RegistrationEndpoint = new Opc.Ua.EndpointDescription(DiscoveryAddress);
+                server.Start();
+
+                using (var discovery = new OpcDiscoveryClient(DiscoveryAddress))
+                {
+                    Assert.Contains(discovery.DiscoverServers(), s => s.DiscoveryUrls.Contains(new Uri(ServerAddress)));
+
+                    server.Stop();
+                    Assert.DoesNotContain(discovery.DiscoverServers(), s => s.DiscoveryUrls.Contains(new Uri(ServerAddress)));
+                }
+
+                discoveryServer.Stop();
+            }
+        }
+
+        [Fact]
+        public void CertificateSavedAsPfxLoadsBackWithItsPrivateKey()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pfx");
+            try
+            {
+                var certificate = OpcCertificateManager.CreateCertificate(new OpcCertificateSettings("DiscoveryTests"));
+                OpcCertificateManager.SaveCertificate(path, certificate);
+
+                var loaded = OpcCertificateManager.LoadCertificate(path);
+                Assert.Equal(certificate.Thumbprint, loaded.Thumbprint);
+                Assert.True(loaded.HasPrivateKey);
+            }
+            finally
+            {
+                File.Delete(path);
             }
         }
     }
