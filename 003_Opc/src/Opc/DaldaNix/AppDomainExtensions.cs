@@ -6,8 +6,8 @@ using System.Reflection;
 namespace Opc.DaldaNix
 {
     /// <summary>
-    /// Returns loaded assemblies except runtime and framework assemblies (the build references no
-    /// BouncyCastle or Newtonsoft.Json assemblies to leave out by type).
+    /// Returns loaded assemblies except runtime, BouncyCastle, Newtonsoft.Json and framework
+    /// assemblies.
     /// </summary>
     internal static class AppDomainExtensions
     {
@@ -17,7 +17,9 @@ namespace Opc.DaldaNix
 
             var excludedAssemblies = new List<Assembly>
             {
-                typeof(String).Assembly
+                typeof(String).Assembly,
+                typeof(Org.BouncyCastle.Crypto.IVerifier).Assembly,
+                typeof(Newtonsoft.Json.Required).Assembly
             };
 
             // This library's own assembly is excluded unless the caller asks for it.
