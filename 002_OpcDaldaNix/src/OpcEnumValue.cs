@@ -106,7 +106,7 @@ namespace Opc.DaldaNix
             // Name is fixed here and does not follow later changes to the content. It is the
             // display name text, or the formatted numeric value when there is no display name, so
             // a wrapper built from content takes its display name as its name.
-            Name = this.content.DisplayName?.Text ?? this.content.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            Name = this.content.DisplayName?.Text ?? CommonExtensions.Format<long>(this.content.Value);
         }
 
         #endregion
