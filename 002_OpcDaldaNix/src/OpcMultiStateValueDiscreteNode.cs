@@ -424,10 +424,10 @@ namespace Opc.DaldaNix
         {
             // The two standard child names resolve to the property nodes so that they share the
             // instances cached here. Any other name goes to the base lookup.
-            if (name == "EnumValues")
+            if (name == new OpcName(OpcQualifiedNames.EnumValues))
                 return EnumValuesNode;
 
-            if (name == "ValueAsText")
+            if (name == new OpcName(OpcQualifiedNames.ValueAsText))
                 return ValueAsTextNode;
 
             return base.FindChildNode(context, name);
