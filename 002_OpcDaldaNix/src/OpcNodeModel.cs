@@ -577,10 +577,10 @@ namespace Opc.DaldaNix
 
             model.SetAttribute(OpcAttribute.DisplayName, node.DisplayName);
             model.SetAttribute(OpcAttribute.Description, node.Description);
-            model.SetAttribute(OpcAttribute.WriteAccess, node.AttributeValue<OpcAttributeWriteAccess>(OpcAttribute.WriteAccess));
+            model.SetAttribute(OpcAttribute.WriteAccess, node.WriteAccess);
             // The user write access is seeded from the node's WriteAccess because the node
             // supplies no separate user value.
-            model.SetAttribute(OpcAttribute.UserWriteAccess, node.AttributeValue<OpcAttributeWriteAccess>(OpcAttribute.WriteAccess));
+            model.SetAttribute(OpcAttribute.UserWriteAccess, node.WriteAccess);
 
             IOpcVariableNodeInfo variable = node as IOpcVariableNodeInfo;
 
