@@ -330,9 +330,7 @@ namespace Opc.DaldaNix
         public IEnumerable<OpcReference> References()
         {
             // A new OpcReference is built for each reference on every enumeration.
-            var references = new List<Opc.Ua.IReference>();
-            this.content.GetReferences(OpcContext.Empty.GetContent(), references);
-            foreach (Opc.Ua.IReference reference in references)
+            foreach (Opc.Ua.IReference reference in this.content.GetReferences())
             {
                 yield return new OpcReference(reference);
             }

@@ -621,6 +621,14 @@ namespace Opc.Ua
             }
         }
 
+        /// <summary>Returns every reference of the node: held ones, notifiers, children and implied ones.</summary>
+        public IList<IReference> GetReferences()
+        {
+            var references = new List<IReference>();
+            GetReferences(null, references);
+            return references;
+        }
+
         /// <summary>Adds the references of the given type and direction to the list.</summary>
         public void GetReferences(ISystemContext context, IList<IReference> references, NodeId referenceTypeId, bool isInverse)
         {
