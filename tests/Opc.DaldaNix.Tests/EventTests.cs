@@ -40,6 +40,40 @@ namespace Opc.DaldaNix.Tests
         }
     }
 
+    /// <summary>A node manager whose machine folder reports the conditions of an alarm.</summary>
+    internal class AlarmNodeManager : OpcNodeManager
+    {
+        private OpcFolderNode machine;
+
+        public AlarmNodeManager()
+            : base(Opc.DaldaNix.Example.ExampleNodeManager.Namespace)
+        {
+        }
+
+        public OpcAlarmConditionNode Alarm { get; private set; }
+
+        protected internal override IEnumerable<IOpcNode> CreateNodes(OpcNodeReferenceCollection references)
+        {
+            machine = new OpcFolderNode(new OpcName("Machine", this.DefaultNamespaceIndex));
+            references.Add(machine, OpcObjectTypes.ObjectsFolder);
+
+            Alarm = new OpcAlarmConditionNode(machine, "Overheat");
+            machine.AddNotifier(this.SystemContext, Alarm);
+            this.AddNotifierNode(machine);
+
+            return new IOpcNode[] { machine };
+        }
+
+        public void RaiseAlarm(string message)
+        {
+            Alarm.AutoReportChanges = true;
+            Alarm.Message = message;
+            Alarm.ChangeIsActive(this.SystemContext, true);
+            Alarm.ChangeIsAcked(this.SystemContext, false);
+            Alarm.ReportEventFrom(this.SystemContext, machine);
+        }
+    }
+
     [Collection(ServerCollection.Name)]
     public class EventTests
     {
@@ -68,6 +102,37 @@ namespace Opc.DaldaNix.Tests
                 Assert.Equal("Too hot", reported.DataStore.Get<OpcText>("Message")?.ToString());
                 Assert.Equal((ushort)750, reported.DataStore.Get<ushort>("Severity"));
                 Assert.Equal("Machine", reported.DataStore.Get<string>("SourceName"));
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void ClientAcknowledgesAnAlarmTheServerRaised()
+        {
+            var manager = new AlarmNodeManager();
+            using (var server = new OpcServer(ExampleSettings.Address, manager))
+            using (var client = new OpcClient(ExampleSettings.Address))
+            {
+                server.Start();
+                client.Connect();
+
+                var conditions = new System.Collections.Concurrent.BlockingCollection<OpcAlarmCondition>();
+                client.SubscribeEvent("ns=2;s=Machine", (sender, e) => conditions.Add(e.Event as OpcAlarmCondition));
+
+                manager.RaiseAlarm("Too hot");
+                OpcAlarmCondition raised;
+                Assert.True(conditions.TryTake(out raised, TimeSpan.FromSeconds(10)), "no alarm within 10 s");
+                Assert.True(raised.IsActive);
+                Assert.False(raised.IsAcked);
+
+                raised.Acknowledge(client, raised.DataStore.Get<byte[]>("EventId"), "seen");
+                OpcAlarmCondition acknowledged;
+                Assert.True(conditions.TryTake(out acknowledged, TimeSpan.FromSeconds(10)), "no acknowledged state within 10 s");
+                Assert.True(acknowledged.IsAcked);
+                Assert.True(acknowledged.IsActive);
+                Assert.True(manager.Alarm.IsAcked);
 
                 client.Disconnect();
                 server.Stop();

@@ -850,12 +850,33 @@ namespace Opc.Ua.Client
             };
         }
 
-        /// <summary>The filter an event item without one uses: the base event type's common fields.</summary>
+        // "typeId:path,path,..." per condition type: the state fields a condition event carries.
+        private const string ConditionFields =
+            "2782:ConditionName,BranchId,Retain,EnabledState/Id,Quality,LastSeverity,Comment,ClientUserId,ConditionClassId,ConditionClassName;" +
+            "2881:AckedState/Id,ConfirmedState/Id;" +
+            "2915:ActiveState/Id,SuppressedState/Id,SuppressedOrShelved,InputNode,MaxTimeShelved,ShelvingState/CurrentState/Id;" +
+            "2830:DialogState/Id,Prompt,ResponseOptionSet,DefaultResponse,OkResponse,CancelResponse,LastResponse;" +
+            "9341:LimitState/CurrentState/Id";
+
+        /// <summary>
+        /// The filter an event item without one uses: the base event type's common fields, the node id of a
+        /// condition (the object its methods are called on) and the state fields of the condition types.
+        /// </summary>
         private static EventFilter DefaultEventFilter()
         {
             var filter = new EventFilter();
             foreach (var name in new[] { BrowseNames.EventId, BrowseNames.EventType, BrowseNames.SourceNode, BrowseNames.SourceName, BrowseNames.Time, BrowseNames.ReceiveTime, BrowseNames.Message, BrowseNames.Severity })
                 filter.SelectClauses.Add(new SimpleAttributeOperand { TypeDefinitionId = ObjectTypeIds.BaseEventType, BrowsePath = new QualifiedNameCollection { new QualifiedName(name) }, AttributeId = Attributes.Value });
+            filter.SelectClauses.Add(new SimpleAttributeOperand { TypeDefinitionId = ObjectTypeIds.ConditionType, BrowsePath = new QualifiedNameCollection(), AttributeId = Attributes.NodeId });
+            foreach (var entry in ConditionFields.Split(';')) {
+                var typeId = new NodeId(UInt32.Parse(entry.Substring(0, entry.IndexOf(':'))));
+                foreach (var path in entry.Substring(entry.IndexOf(':') + 1).Split(',')) {
+                    var browsePath = new QualifiedNameCollection();
+                    foreach (var name in path.Split('/'))
+                        browsePath.Add(new QualifiedName(name));
+                    filter.SelectClauses.Add(new SimpleAttributeOperand { TypeDefinitionId = typeId, BrowsePath = browsePath, AttributeId = Attributes.Value });
+                }
+            }
             return filter;
         }
 

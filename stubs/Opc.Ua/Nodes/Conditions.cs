@@ -231,6 +231,12 @@ namespace Opc.Ua
 
         public new static NodeState Construct(NodeState parent) => new AddCommentMethodState(parent);
 
+        protected override void Initialize(ISystemContext context)
+        {
+            if (InputArguments == null) InputArguments = ConditionMethods.Arguments(this, "EventId", DataTypeIds.ByteString, "Comment", DataTypeIds.LocalizedText);
+            base.Initialize(context);
+        }
+
         /// <summary>Called with the event id and comment.</summary>
         public Func<ISystemContext, MethodState, NodeId, byte[], LocalizedText, ServiceResult> OnCall;
 
@@ -254,6 +260,12 @@ namespace Opc.Ua
 
         public Func<ISystemContext, MethodState, NodeId, int, ServiceResult> OnCall;
 
+        protected override void Initialize(ISystemContext context)
+        {
+            if (InputArguments == null) InputArguments = ConditionMethods.Arguments(this, "SelectedResponse", DataTypeIds.Int32);
+            base.Initialize(context);
+        }
+
         protected override ServiceResult Call(ISystemContext context, NodeId objectId, IList<object> inputArguments, IList<object> outputArguments)
         {
             if (OnCall == null || Handle is INodeInvocationProvider)
@@ -274,6 +286,12 @@ namespace Opc.Ua
 
         public Func<ISystemContext, MethodState, NodeId, double, ServiceResult> OnCall;
 
+        protected override void Initialize(ISystemContext context)
+        {
+            if (InputArguments == null) InputArguments = ConditionMethods.Arguments(this, "ShelvingTime", DataTypeIds.Duration);
+            base.Initialize(context);
+        }
+
         protected override ServiceResult Call(ISystemContext context, NodeId objectId, IList<object> inputArguments, IList<object> outputArguments)
         {
             if (OnCall == null || Handle is INodeInvocationProvider)
@@ -282,6 +300,22 @@ namespace Opc.Ua
             }
 
             return OnCall(context, this, objectId, inputArguments.Count > 0 ? Convert.ToDouble(inputArguments[0]) : 0);
+        }
+    }
+
+    /// <summary>The declared input arguments of the condition methods.</summary>
+    internal static class ConditionMethods
+    {
+        /// <summary>An InputArguments property of the method: pairs of name and data type.</summary>
+        public static PropertyState<Argument[]> Arguments(MethodState method, params object[] nameAndType)
+        {
+            var arguments = new Argument[nameAndType.Length / 2];
+            for (int i = 0; i < arguments.Length; i++)
+            {
+                arguments[i] = new Argument { Name = (string)nameAndType[2 * i], DataType = (NodeId)nameAndType[2 * i + 1], ValueRank = ValueRanks.Scalar };
+            }
+
+            return new PropertyState<Argument[]>(method) { Value = arguments };
         }
     }
     #endregion
@@ -355,6 +389,10 @@ namespace Opc.Ua
             if (Enable != null) Enable.OnCallMethod2 = (c, m, o, i, r) => OnEnableCalled(c, m, i, r);
             if (Disable != null) Disable.OnCallMethod2 = (c, m, o, i, r) => OnDisableCalled(c, m, i, r);
             if (AddComment != null) AddComment.OnCall = OnAddCommentCalled;
+            // a client calls the methods by the ids of the type's methods.
+            if (Enable != null) Enable.MethodDeclarationId = MethodIds.ConditionType_Enable;
+            if (Disable != null) Disable.MethodDeclarationId = MethodIds.ConditionType_Disable;
+            if (AddComment != null) AddComment.MethodDeclarationId = MethodIds.ConditionType_AddComment;
         }
 
         /// <summary>Whether the condition is enabled.</summary>
@@ -540,6 +578,8 @@ namespace Opc.Ua
             base.OnAfterCreate(context, node);
             if (Acknowledge != null) Acknowledge.OnCall = OnAcknowledgeCalled;
             if (Confirm != null) Confirm.OnCall = OnConfirmCalled;
+            if (Acknowledge != null) Acknowledge.MethodDeclarationId = MethodIds.AcknowledgeableConditionType_Acknowledge;
+            if (Confirm != null) Confirm.MethodDeclarationId = MethodIds.AcknowledgeableConditionType_Confirm;
         }
 
         public virtual void SetAcknowledgedState(ISystemContext context, bool acknowledged)
@@ -949,6 +989,7 @@ namespace Opc.Ua
         {
             base.OnAfterCreate(context, node);
             if (Respond != null) Respond.OnCall = OnRespondCalled;
+            if (Respond != null) Respond.MethodDeclarationId = MethodIds.DialogConditionType_Respond;
         }
 
         public bool IsActive => DialogState?.Id?.Value == true;

@@ -194,11 +194,10 @@ namespace Opc.Ua
         /// <summary>Sets up the node as a copy of the source (its attributes and children).</summary>
         public void Create(ISystemContext context, NodeState source)
         {
-            if (source == null)
-            {
-                Initialize(context);
-            }
-            else
+            // the node gets its own mandatory children and defaults first; the source's values go over them.
+            Initialize(context);
+
+            if (source != null)
             {
                 Initialize(context, source);
                 CopyChildren(context, source);
@@ -264,7 +263,7 @@ namespace Opc.Ua
         {
             foreach (var sourceChild in source.GetChildren().OfType<BaseInstanceState>())
             {
-                var child = FindChild(context, sourceChild.BrowseName);
+                var child = FindChild(context, sourceChild.BrowseName) ?? ChildInSlotOf(source, sourceChild);
 
                 if (child == null)
                 {
@@ -289,6 +288,21 @@ namespace Opc.Ua
 
                 child.Create(context, sourceChild);
             }
+        }
+
+        /// <summary>The child of this node that stands in the property the source's child stands in.</summary>
+        private BaseInstanceState ChildInSlotOf(NodeState source, BaseInstanceState sourceChild)
+        {
+            foreach (var slot in source.m_slots)
+            {
+                if (ReferenceEquals(slot.Value, sourceChild))
+                {
+                    m_slots.TryGetValue(slot.Key, out var child);
+                    return child as BaseInstanceState;
+                }
+            }
+
+            return null;
         }
 
         internal static BaseInstanceState CreateInstanceOf(Type type, NodeState parent)

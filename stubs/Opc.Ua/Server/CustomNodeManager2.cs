@@ -625,6 +625,10 @@ namespace Opc.Ua.Server
                 MethodState method;
                 lock (lockObject) {
                     method = GetManagerHandle(systemContext, request.MethodId, null)?.Node as MethodState;
+                    // a method of the object's type (a condition's Acknowledge, ...) is the object's method declared by it.
+                    if (method == null) {
+                        method = GetManagerHandle(systemContext, request.ObjectId, null)?.Node?.GetChildren().OfType<MethodState>().FirstOrDefault(m => m.MethodDeclarationId == request.MethodId);
+                    }
                 }
                 if (method == null) {
                     errors[i] = StatusCodes.BadMethodInvalid;

@@ -390,7 +390,7 @@ namespace Opc.Ua.Server
             var count = methodsToCall.Count;
             var errors = Empty<ServiceResult>(count);
             var callResults = Empty<CallMethodResult>(count);
-            foreach (var route in Route(count, i => methodsToCall[i].MethodId, errors)) {
+            foreach (var route in Route(count, i => methodsToCall[i].ObjectId, errors)) {
                 var items = Pick(methodsToCall, route.Value);
                 var subResults = Empty<CallMethodResult>(items.Count);
                 var subErrors = Empty<ServiceResult>(items.Count);
