@@ -227,10 +227,57 @@ namespace Opc.Ua.Server
             if (trigger == DataChangeTrigger.Status) {
                 return false;
             }
-            if (!Utils.IsEqual(last.Value, value.Value)) {
+            if (trigger == DataChangeTrigger.StatusValueTimestamp && last.SourceTimestamp != value.SourceTimestamp) {
                 return true;
             }
-            return trigger == DataChangeTrigger.StatusValueTimestamp && last.SourceTimestamp != value.SourceTimestamp;
+            return !Utils.IsEqual(last.Value, value.Value) && !WithinDeadband(last.Value, value.Value);
+        }
+
+        // the deadband types of a data change filter.
+        private const uint DeadbandNone = 0, DeadbandPercent = 2;
+
+        /// <summary>Whether a numeric value (or each element of an array) moved no more than the filter's deadband.</summary>
+        private bool WithinDeadband(object last, object value)
+        {
+            var filter = DataChangeFilter;
+            if (filter == null || filter.DeadbandType == DeadbandNone) {
+                return false;
+            }
+            var deadband = filter.DeadbandValue;
+            if (filter.DeadbandType == DeadbandPercent) {
+                var range = Range ?? ((ManagerHandle as NodeHandle)?.Node as BaseAnalogState)?.EURange?.Value;
+                if (range == null) {
+                    return false;
+                }
+                deadband = deadband / 100.0 * Math.Abs(range.High - range.Low);
+            }
+            var lastArray = last as Array;
+            var array = value as Array;
+            if (lastArray != null || array != null) {
+                if (lastArray == null || array == null || lastArray.Length != array.Length) {
+                    return false;
+                }
+                for (var i = 0; i < array.Length; i++) {
+                    if (!WithinDeadband(lastArray.GetValue(i), array.GetValue(i), deadband)) {
+                        return false;
+                    }
+                }
+                return true;
+            }
+            return WithinDeadband(last, value, deadband);
+        }
+
+        private static bool WithinDeadband(object last, object value, double deadband)
+        {
+            if (!(last is IConvertible) || !(value is IConvertible) || last is string || value is string || last is bool || value is bool || last is DateTime || value is DateTime) {
+                return false;
+            }
+            try {
+                return Math.Abs(Convert.ToDouble(value) - Convert.ToDouble(last)) <= deadband;
+            }
+            catch (Exception) {
+                return false;
+            }
         }
 
         /// <summary>Moves the queued values into the notification list.</summary>
