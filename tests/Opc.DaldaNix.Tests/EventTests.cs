@@ -109,6 +109,40 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void FilteredEventSubscriptionDeliversTheSelectedFieldsOfTheEventsItsWhereClauseLetsThrough()
+        {
+            var manager = new EventNodeManager();
+            using (var server = new OpcServer(ExampleSettings.Address, manager))
+            using (var client = new OpcClient(ExampleSettings.Address))
+            {
+                server.Start();
+                client.Connect();
+
+                var severity = new OpcSimpleAttributeOperand(OpcEventTypes.Event, "Severity");
+                var filter = OpcFilter.Using(client)
+                    .FromEvents(OpcEventTypes.Event)
+                    .Where(severity >= 500)
+                    .Select(new OpcSimpleAttributeOperand(OpcEventTypes.Event, "SourceNode"));
+
+                var events = new System.Collections.Concurrent.BlockingCollection<OpcEvent>();
+                client.SubscribeEvent("ns=2;s=Machine", filter, (sender, e) => events.Add(e.Event));
+
+                manager.ReportOverheat("Warm", (OpcEventSeverity)200);
+                manager.ReportOverheat("Too hot", (OpcEventSeverity)750);
+
+                OpcEvent reported;
+                Assert.True(events.TryTake(out reported, TimeSpan.FromSeconds(10)), "no event within 10 s");
+                Assert.Equal("Too hot", reported.DataStore.Get<OpcText>("Message")?.ToString());
+                Assert.Equal((ushort)750, reported.DataStore.Get<ushort>("Severity"));
+                Assert.Equal(OpcNodeId.Parse("ns=2;s=Machine"), reported.DataStore.Get<OpcNodeId>("SourceNode"));
+                Assert.False(events.TryTake(out reported, TimeSpan.FromSeconds(1)), "the where clause let a low severity event through");
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void ClientAcknowledgesAnAlarmTheServerRaised()
         {
             var manager = new AlarmNodeManager();

@@ -310,7 +310,7 @@ namespace Opc.Ua.Server
         #endregion
 
         #region Events
-        /// <summary>Queues the fields the event filter selects (the node manager hands on the events of the monitored node).</summary>
+        /// <summary>Queues the fields the event filter selects of an event its where clause lets through (the node manager hands on the events of the monitored node).</summary>
         public void QueueEvent(IFilterTarget instance)
         {
             if (!IsEventItem || instance == null || MonitoringMode == MonitoringMode.Disabled) {
@@ -319,9 +319,13 @@ namespace Opc.Ua.Server
 
             var filterContext = new FilterContext(Server.NamespaceUris, Server.TypeTree, Session?.PreferredLocales);
 
+            var filter = EventFilter;
+            if (filter != null && filter.WhereClause != null && !filter.WhereClause.Evaluate(filterContext, instance)) {
+                return;
+            }
+
             var fields = new EventFieldList();
             fields.ClientHandle = ClientHandle;
-            var filter = EventFilter;
             if (filter != null && filter.SelectClauses != null) {
                 foreach (var clause in filter.SelectClauses) {
                     object value = null;

@@ -46,6 +46,24 @@ namespace Opc.Ua.Server
             "296 Argument 22;884 Range 22;887 EUInformation 22;338 BuildInfo 22;862 ServerStatusDataType 22;" +
             "7594 EnumValueType 22;8912 TimeZoneDataType 22;852 ServerState 29";
 
+        // "parentId id name kind" per field of the event types (kind: p a property, v<typeId> a variable, o<typeId> an
+        // object, m a method); a parent comes before its children.
+        private const string EventFields =
+            "2041 2042 EventId p;2041 2043 EventType p;2041 2044 SourceNode p;2041 2045 SourceName p;2041 2046 Time p;" +
+            "2041 2047 ReceiveTime p;2041 3190 LocalTime p;2041 2050 Message p;2041 2051 Severity p;" +
+            "2782 11112 ConditionClassId p;2782 11113 ConditionClassName p;2782 9009 ConditionName p;2782 9010 BranchId p;" +
+            "2782 3874 Retain p;2782 9011 EnabledState v8995;9011 9012 Id p;2782 9020 Quality v9002;9020 9021 SourceTimestamp p;" +
+            "2782 9022 LastSeverity v9002;9022 9023 SourceTimestamp p;2782 9024 Comment v9002;9024 9025 SourceTimestamp p;" +
+            "2782 9026 ClientUserId p;2782 9028 Disable m;2782 9027 Enable m;2782 9029 AddComment m;2782 3875 ConditionRefresh m;" +
+            "2830 9035 DialogState v8995;9035 9036 Id p;2830 2831 Prompt p;2830 9064 ResponseOptionSet p;2830 9065 DefaultResponse p;" +
+            "2830 9066 OkResponse p;2830 9067 CancelResponse p;2830 9068 LastResponse p;2830 9069 Respond m;" +
+            "2881 9093 AckedState v8995;9093 9094 Id p;2881 9102 ConfirmedState v8995;9102 9103 Id p;2881 9111 Acknowledge m;" +
+            "2881 9113 Confirm m;2915 9118 ActiveState v8995;9118 9119 Id p;2915 9160 InputNode p;2915 9169 SuppressedState v8995;" +
+            "9169 9170 Id p;2915 9178 ShelvingState o2929;9178 9179 CurrentState v2760;9179 9180 Id p;9178 9189 UnshelveTime p;" +
+            "9178 9211 Unshelve m;9178 9212 OneShotShelve m;9178 9213 TimedShelve m;2915 9215 SuppressedOrShelved p;" +
+            "2915 9216 MaxTimeShelved p;2955 11124 HighHighLimit p;2955 11125 HighLimit p;2955 11126 LowLimit p;" +
+            "2955 11127 LowLowLimit p;9341 9455 LimitState o9318;9455 9456 CurrentState v2760;9456 9457 Id p";
+
         private DateTime startTime;
 
         public StandardNodeManager(IServerInternal server, ApplicationConfiguration configuration)
@@ -78,6 +96,7 @@ namespace Opc.Ua.Server
 
             AddTypes(context, ReferenceTypes, referenceTypes, () => new ReferenceTypeState());
             AddTypes(context, ObjectTypes, objectTypes, () => new BaseObjectTypeState());
+            AddEventFields(context);
             AddTypes(context, VariableTypes, variableTypes, () => new BaseVariableTypeState());
             AddTypes(context, DataTypes, dataTypes, () => new DataTypeState());
             eventTypes.AddReference(ReferenceTypeIds.Organizes, false, ObjectTypeIds.BaseEventType);
@@ -135,6 +154,42 @@ namespace Opc.Ua.Server
                     type.AddReference(ReferenceTypeIds.Organizes, true, folder.NodeId);
                 }
                 type.IsAbstract = parts.Length > 3;
+                AddPredefinedNode(context, type);
+            }
+        }
+
+        /// <summary>Adds the fields of the event types (the children a select clause names), then adds the types again with them.</summary>
+        private void AddEventFields(ISystemContext context)
+        {
+            var nodes = new Dictionary<uint, NodeState>();
+            var types = new List<NodeState>();
+            foreach (var entry in EventFields.Split(';')) {
+                var parts = entry.Split(' ');
+                var parentId = UInt32.Parse(parts[0]);
+                NodeState parent;
+                if (!nodes.TryGetValue(parentId, out parent)) {
+                    parent = Find(new NodeId(parentId));
+                    types.Add(parent);
+                }
+                var kind = parts[3];
+                BaseInstanceState field;
+                if (kind == "m") {
+                    field = new MethodState(parent) { ReferenceTypeId = ReferenceTypeIds.HasComponent };
+                }
+                else if (kind[0] == 'o') {
+                    field = new BaseObjectState(parent) { ReferenceTypeId = ReferenceTypeIds.HasComponent, TypeDefinitionId = new NodeId(UInt32.Parse(kind.Substring(1))) };
+                }
+                else if (kind[0] == 'v') {
+                    field = new BaseDataVariableState(parent) { ReferenceTypeId = ReferenceTypeIds.HasComponent, TypeDefinitionId = new NodeId(UInt32.Parse(kind.Substring(1))) };
+                }
+                else {
+                    field = new PropertyState(parent) { ReferenceTypeId = ReferenceTypeIds.HasProperty, TypeDefinitionId = VariableTypeIds.PropertyType };
+                }
+                Child(parent, UInt32.Parse(parts[1]), parts[2], field);
+                parent.AddChild(field);
+                nodes[UInt32.Parse(parts[1])] = field;
+            }
+            foreach (var type in types) {
                 AddPredefinedNode(context, type);
             }
         }
