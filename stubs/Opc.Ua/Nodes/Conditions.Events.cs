@@ -14,7 +14,7 @@ namespace Opc.Ua
         }
 
         /// <summary>Adds this condition to a refresh when it is retained.</summary>
-        public virtual void ConditionRefresh(ISystemContext context, List<IFilterTarget> events, bool includeChildren)
+        public override void ConditionRefresh(ISystemContext context, List<IFilterTarget> events, bool includeChildren)
         {
             if (Retain?.Value == true)
             {

@@ -912,6 +912,26 @@ namespace Opc.Ua.Server
             }
         }
 
+        /// <summary>Queues the retained conditions of the monitored nodes to their event items (a client's ConditionRefresh).</summary>
+        public virtual ServiceResult ConditionRefresh(OperationContext context, IList<IEventMonitoredItem> monitoredItems)
+        {
+            var systemContext = SystemContext.Copy(context);
+            foreach (var item in monitoredItems) {
+                var node = ((item as MonitoredItem)?.ManagerHandle as NodeHandle)?.Node;
+                if (node == null) {
+                    continue;
+                }
+                var events = new List<IFilterTarget>();
+                lock (lockObject) {
+                    node.ConditionRefresh(systemContext, events, true);
+                }
+                foreach (var e in events) {
+                    item.QueueEvent(e);
+                }
+            }
+            return ServiceResult.Good;
+        }
+
         /// <summary>Queues the current value of the node as the item's first value.</summary>
         protected virtual void ReadInitialValue(ServerSystemContext context, NodeHandle handle, MonitoredItem monitoredItem)
         {

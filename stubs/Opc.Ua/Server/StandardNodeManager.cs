@@ -5,6 +5,7 @@
 // specification.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Opc.Ua.Server
 {
@@ -23,7 +24,7 @@ namespace Opc.Ua.Server
             "58 BaseObjectType 0;61 FolderType 58;75 DataTypeSystemType 58;76 DataTypeEncodingType 58;77 ModellingRuleType 58;" +
             "2004 ServerType 58;2013 ServerCapabilitiesType 58;11564 OperationLimitsType 61;2299 StateMachineType 58;" +
             "2771 FiniteStateMachineType 2299 a;11575 FileType 58;2041 BaseEventType 58 a;2052 AuditEventType 2041 a;" +
-            "2130 SystemEventType 2041 a;2132 BaseModelChangeEventType 2041 a;2782 ConditionType 2041 a;" +
+            "2130 SystemEventType 2041 a;2787 RefreshStartEventType 2130;2788 RefreshEndEventType 2130;2132 BaseModelChangeEventType 2041 a;2782 ConditionType 2041 a;" +
             "2830 DialogConditionType 2782;2881 AcknowledgeableConditionType 2782;2915 AlarmConditionType 2881;" +
             "2955 LimitAlarmType 2915;9341 ExclusiveLimitAlarmType 2955;9906 NonExclusiveLimitAlarmType 2955;" +
             "10523 DiscreteAlarmType 2915;10637 OffNormalAlarmType 10523;2929 ShelvedStateMachineType 2771;" +
@@ -189,9 +190,24 @@ namespace Opc.Ua.Server
                 parent.AddChild(field);
                 nodes[UInt32.Parse(parts[1])] = field;
             }
+            // ConditionRefresh (on ConditionType) sends the retained conditions to a subscription again.
+            var conditionRefresh = (MethodState)nodes[3875];
+            conditionRefresh.InputArguments = new PropertyState<Argument[]>(conditionRefresh) { Value = new[] { new Argument { Name = "SubscriptionId", DataType = DataTypeIds.UInt32, ValueRank = ValueRanks.Scalar } } };
+            conditionRefresh.OnCallMethod2 = OnConditionRefresh;
             foreach (var type in types) {
                 AddPredefinedNode(context, type);
             }
+        }
+
+        /// <summary>Refreshes the conditions of the caller's subscription with the id given.</summary>
+        private ServiceResult OnConditionRefresh(ISystemContext context, MethodState method, NodeId objectId, IList<object> inputArguments, IList<object> outputArguments)
+        {
+            var subscriptionId = inputArguments.Count > 0 && inputArguments[0] is uint ? (uint)inputArguments[0] : 0;
+            var subscription = Server.SubscriptionManager?.GetSubscriptions().FirstOrDefault(s => s.Id == subscriptionId && (s.Session == null || context.SessionId == null || s.Session.Id == context.SessionId));
+            if (subscription == null) {
+                return new ServiceResult(StatusCodes.BadSubscriptionIdInvalid);
+            }
+            return subscription.ConditionRefresh((context as SystemContext)?.OperationContext as OperationContext);
         }
 
         private T Child<T>(NodeState parent, uint id, string name, T child) where T : BaseInstanceState

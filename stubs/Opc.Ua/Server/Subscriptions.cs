@@ -3,6 +3,7 @@
 // or a keep-alive is due; sampling happens when a subscription's publishing interval elapses.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 
 namespace Opc.Ua.Server
@@ -163,6 +164,40 @@ namespace Opc.Ua.Server
             }
             if (!diagnosticsExist) {
                 diagnosticInfos.Clear();
+            }
+        }
+
+        /// <summary>
+        /// Sends the retained conditions to the event items again, between a RefreshStart and a RefreshEnd event
+        /// (ConditionType.ConditionRefresh).
+        /// </summary>
+        public ServiceResult ConditionRefresh(OperationContext context)
+        {
+            List<MonitoredItem> items;
+            lock (syncRoot) {
+                items = monitoredItems.Values.Where(item => item.IsEventItem && item.MonitoringMode != MonitoringMode.Disabled).ToList();
+            }
+            var systemContext = Server.DefaultSystemContext.Copy(context);
+            QueueRefreshEvent(systemContext, items, ObjectTypeIds.RefreshStartEventType);
+            foreach (var group in items.GroupBy(item => item.NodeManager)) {
+                var result = (group.Key as CustomNodeManager2)?.ConditionRefresh(context, group.Cast<IEventMonitoredItem>().ToList());
+                if (ServiceResult.IsBad(result)) {
+                    return result;
+                }
+            }
+            QueueRefreshEvent(systemContext, items, ObjectTypeIds.RefreshEndEventType);
+            return ServiceResult.Good;
+        }
+
+        private void QueueRefreshEvent(ISystemContext context, List<MonitoredItem> items, NodeId eventTypeId)
+        {
+            var e = new BaseEventState(null);
+            e.TypeDefinitionId = eventTypeId;
+            e.Initialize(context, (Server as ServerInternalData)?.ServerObject, EventSeverity.Low, new LocalizedText(eventTypeId == ObjectTypeIds.RefreshStartEventType ? "RefreshStart" : "RefreshEnd"));
+            var snapshot = new InstanceStateSnapshot();
+            snapshot.Initialize(context, e);
+            foreach (var item in items) {
+                item.QueueEvent(snapshot);
             }
         }
 
