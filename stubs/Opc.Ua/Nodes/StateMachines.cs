@@ -163,6 +163,8 @@ namespace Opc.Ua
         {
             if (CurrentState == null) CurrentState = new FiniteStateVariableState(this);
             base.Initialize(context);
+            // the current state gets its Id (and the rest of its children) before the machine is put in a state.
+            if (!CurrentState.Initialized) CurrentState.Create(context, null, CurrentState.BrowseName, null, false);
         }
 
         /// <summary>A state or transition: its id, browse name and number.</summary>
@@ -212,6 +214,9 @@ namespace Opc.Ua
                 if (last.Name != null) last.Name.Value = transitionName;
                 if (last.TransitionTime != null) last.TransitionTime.Value = DateTime.UtcNow;
             }
+
+            // the machine's variables tell their observers (and those who monitor them) of the new state.
+            ClearChangeMasks(context, true);
         }
     }
 
