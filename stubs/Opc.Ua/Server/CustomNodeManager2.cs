@@ -625,6 +625,10 @@ namespace Opc.Ua.Server
                 MethodState method;
                 lock (lockObject) {
                     method = GetManagerHandle(systemContext, request.MethodId, null)?.Node as MethodState;
+                    // a method of the object's type (a condition's Acknowledge, ...) is the object's method declared by it.
+                    if (method == null) {
+                        method = GetManagerHandle(systemContext, request.ObjectId, null)?.Node?.GetChildren().OfType<MethodState>().FirstOrDefault(m => m.MethodDeclarationId == request.MethodId);
+                    }
                 }
                 if (method == null) {
                     errors[i] = StatusCodes.BadMethodInvalid;
@@ -906,6 +910,26 @@ namespace Opc.Ua.Server
                     item.QueueEvent(e);
                 }
             }
+        }
+
+        /// <summary>Queues the retained conditions of the monitored nodes to their event items (a client's ConditionRefresh).</summary>
+        public virtual ServiceResult ConditionRefresh(OperationContext context, IList<IEventMonitoredItem> monitoredItems)
+        {
+            var systemContext = SystemContext.Copy(context);
+            foreach (var item in monitoredItems) {
+                var node = ((item as MonitoredItem)?.ManagerHandle as NodeHandle)?.Node;
+                if (node == null) {
+                    continue;
+                }
+                var events = new List<IFilterTarget>();
+                lock (lockObject) {
+                    node.ConditionRefresh(systemContext, events, true);
+                }
+                foreach (var e in events) {
+                    item.QueueEvent(e);
+                }
+            }
+            return ServiceResult.Good;
         }
 
         /// <summary>Queues the current value of the node as the item's first value.</summary>

@@ -5,6 +5,7 @@
 // specification.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Opc.Ua.Server
 {
@@ -23,7 +24,7 @@ namespace Opc.Ua.Server
             "58 BaseObjectType 0;61 FolderType 58;75 DataTypeSystemType 58;76 DataTypeEncodingType 58;77 ModellingRuleType 58;" +
             "2004 ServerType 58;2013 ServerCapabilitiesType 58;11564 OperationLimitsType 61;2299 StateMachineType 58;" +
             "2771 FiniteStateMachineType 2299 a;11575 FileType 58;2041 BaseEventType 58 a;2052 AuditEventType 2041 a;" +
-            "2130 SystemEventType 2041 a;2132 BaseModelChangeEventType 2041 a;2782 ConditionType 2041 a;" +
+            "2130 SystemEventType 2041 a;2787 RefreshStartEventType 2130;2788 RefreshEndEventType 2130;2132 BaseModelChangeEventType 2041 a;2782 ConditionType 2041 a;" +
             "2830 DialogConditionType 2782;2881 AcknowledgeableConditionType 2782;2915 AlarmConditionType 2881;" +
             "2955 LimitAlarmType 2915;9341 ExclusiveLimitAlarmType 2955;9906 NonExclusiveLimitAlarmType 2955;" +
             "10523 DiscreteAlarmType 2915;10637 OffNormalAlarmType 10523;2929 ShelvedStateMachineType 2771;" +
@@ -45,6 +46,24 @@ namespace Opc.Ua.Server
             "21 LocalizedText 24;22 Structure 24 a;23 DataValue 24;25 DiagnosticInfo 24;29 Enumeration 24 a;" +
             "296 Argument 22;884 Range 22;887 EUInformation 22;338 BuildInfo 22;862 ServerStatusDataType 22;" +
             "7594 EnumValueType 22;8912 TimeZoneDataType 22;852 ServerState 29";
+
+        // "parentId id name kind" per field of the event types (kind: p a property, v<typeId> a variable, o<typeId> an
+        // object, m a method); a parent comes before its children.
+        private const string EventFields =
+            "2041 2042 EventId p;2041 2043 EventType p;2041 2044 SourceNode p;2041 2045 SourceName p;2041 2046 Time p;" +
+            "2041 2047 ReceiveTime p;2041 3190 LocalTime p;2041 2050 Message p;2041 2051 Severity p;" +
+            "2782 11112 ConditionClassId p;2782 11113 ConditionClassName p;2782 9009 ConditionName p;2782 9010 BranchId p;" +
+            "2782 3874 Retain p;2782 9011 EnabledState v8995;9011 9012 Id p;2782 9020 Quality v9002;9020 9021 SourceTimestamp p;" +
+            "2782 9022 LastSeverity v9002;9022 9023 SourceTimestamp p;2782 9024 Comment v9002;9024 9025 SourceTimestamp p;" +
+            "2782 9026 ClientUserId p;2782 9028 Disable m;2782 9027 Enable m;2782 9029 AddComment m;2782 3875 ConditionRefresh m;" +
+            "2830 9035 DialogState v8995;9035 9036 Id p;2830 2831 Prompt p;2830 9064 ResponseOptionSet p;2830 9065 DefaultResponse p;" +
+            "2830 9066 OkResponse p;2830 9067 CancelResponse p;2830 9068 LastResponse p;2830 9069 Respond m;" +
+            "2881 9093 AckedState v8995;9093 9094 Id p;2881 9102 ConfirmedState v8995;9102 9103 Id p;2881 9111 Acknowledge m;" +
+            "2881 9113 Confirm m;2915 9118 ActiveState v8995;9118 9119 Id p;2915 9160 InputNode p;2915 9169 SuppressedState v8995;" +
+            "9169 9170 Id p;2915 9178 ShelvingState o2929;9178 9179 CurrentState v2760;9179 9180 Id p;9178 9189 UnshelveTime p;" +
+            "9178 9211 Unshelve m;9178 9212 OneShotShelve m;9178 9213 TimedShelve m;2915 9215 SuppressedOrShelved p;" +
+            "2915 9216 MaxTimeShelved p;2955 11124 HighHighLimit p;2955 11125 HighLimit p;2955 11126 LowLimit p;" +
+            "2955 11127 LowLowLimit p;9341 9455 LimitState o9318;9455 9456 CurrentState v2760;9456 9457 Id p";
 
         private DateTime startTime;
 
@@ -78,6 +97,7 @@ namespace Opc.Ua.Server
 
             AddTypes(context, ReferenceTypes, referenceTypes, () => new ReferenceTypeState());
             AddTypes(context, ObjectTypes, objectTypes, () => new BaseObjectTypeState());
+            AddEventFields(context);
             AddTypes(context, VariableTypes, variableTypes, () => new BaseVariableTypeState());
             AddTypes(context, DataTypes, dataTypes, () => new DataTypeState());
             eventTypes.AddReference(ReferenceTypeIds.Organizes, false, ObjectTypeIds.BaseEventType);
@@ -137,6 +157,57 @@ namespace Opc.Ua.Server
                 type.IsAbstract = parts.Length > 3;
                 AddPredefinedNode(context, type);
             }
+        }
+
+        /// <summary>Adds the fields of the event types (the children a select clause names), then adds the types again with them.</summary>
+        private void AddEventFields(ISystemContext context)
+        {
+            var nodes = new Dictionary<uint, NodeState>();
+            var types = new List<NodeState>();
+            foreach (var entry in EventFields.Split(';')) {
+                var parts = entry.Split(' ');
+                var parentId = UInt32.Parse(parts[0]);
+                NodeState parent;
+                if (!nodes.TryGetValue(parentId, out parent)) {
+                    parent = Find(new NodeId(parentId));
+                    types.Add(parent);
+                }
+                var kind = parts[3];
+                BaseInstanceState field;
+                if (kind == "m") {
+                    field = new MethodState(parent) { ReferenceTypeId = ReferenceTypeIds.HasComponent };
+                }
+                else if (kind[0] == 'o') {
+                    field = new BaseObjectState(parent) { ReferenceTypeId = ReferenceTypeIds.HasComponent, TypeDefinitionId = new NodeId(UInt32.Parse(kind.Substring(1))) };
+                }
+                else if (kind[0] == 'v') {
+                    field = new BaseDataVariableState(parent) { ReferenceTypeId = ReferenceTypeIds.HasComponent, TypeDefinitionId = new NodeId(UInt32.Parse(kind.Substring(1))) };
+                }
+                else {
+                    field = new PropertyState(parent) { ReferenceTypeId = ReferenceTypeIds.HasProperty, TypeDefinitionId = VariableTypeIds.PropertyType };
+                }
+                Child(parent, UInt32.Parse(parts[1]), parts[2], field);
+                parent.AddChild(field);
+                nodes[UInt32.Parse(parts[1])] = field;
+            }
+            // ConditionRefresh (on ConditionType) sends the retained conditions to a subscription again.
+            var conditionRefresh = (MethodState)nodes[3875];
+            conditionRefresh.InputArguments = new PropertyState<Argument[]>(conditionRefresh) { Value = new[] { new Argument { Name = "SubscriptionId", DataType = DataTypeIds.UInt32, ValueRank = ValueRanks.Scalar } } };
+            conditionRefresh.OnCallMethod2 = OnConditionRefresh;
+            foreach (var type in types) {
+                AddPredefinedNode(context, type);
+            }
+        }
+
+        /// <summary>Refreshes the conditions of the caller's subscription with the id given.</summary>
+        private ServiceResult OnConditionRefresh(ISystemContext context, MethodState method, NodeId objectId, IList<object> inputArguments, IList<object> outputArguments)
+        {
+            var subscriptionId = inputArguments.Count > 0 && inputArguments[0] is uint ? (uint)inputArguments[0] : 0;
+            var subscription = Server.SubscriptionManager?.GetSubscriptions().FirstOrDefault(s => s.Id == subscriptionId && (s.Session == null || context.SessionId == null || s.Session.Id == context.SessionId));
+            if (subscription == null) {
+                return new ServiceResult(StatusCodes.BadSubscriptionIdInvalid);
+            }
+            return subscription.ConditionRefresh((context as SystemContext)?.OperationContext as OperationContext);
         }
 
         private T Child<T>(NodeState parent, uint id, string name, T child) where T : BaseInstanceState
