@@ -27,7 +27,7 @@ namespace Opc.DaldaNix
             : this(id, (OpcName)null) { }
 
         public OpcDataTypeNode(OpcNodeId id, OpcName name)
-            : this(new DataTypeState(), id, name) { }
+            : this(new DataTypeState(), id ?? GetTypeNodeId(), name ?? GetTypeName((id ?? GetTypeNodeId())?.Namespace)) { }
 
         private protected OpcDataTypeNode(DataTypeState state)
             : this(state, state != null ? NodeIdExtensions.ToOpcNodeId(state.NodeId) : null) { }

@@ -119,7 +119,7 @@ namespace Opc.Ua
         public NodeId NodeId
         {
             get => m_nodeId;
-            set { if (!Equals(m_nodeId, value)) { m_nodeId = value; ChangeMasks |= NodeStateChangeMasks.NonValue; } }
+            set { if (!Equals(m_nodeId, value)) ChangeMasks |= NodeStateChangeMasks.NonValue; m_nodeId = value; }
         }
 
         public QualifiedName BrowseName
