@@ -17,10 +17,16 @@ namespace Opc.DaldaNix
 
         /// <summary>
         /// Gets the nearest base class of the type that is a data type, or the type of an
-        /// <see cref="Opc.Ua.ExtensionObject"/> when the type derives from no data type.
+        /// <see cref="Opc.Ua.ExtensionObject"/> when the type derives from no data type; the
+        /// <see cref="Opc.Ua.ExtensionObject"/> itself has none (null).
         /// </summary>
         internal static Type GetBaseDataType(Type type)
         {
+            if (type == typeof(Opc.Ua.ExtensionObject))
+            {
+                return null;
+            }
+
             var baseType = type?.BaseType;
 
             while (baseType != null && !OpcData.IsRegistrableType(baseType))
