@@ -307,7 +307,7 @@ namespace Opc.DaldaNix.Client
 
                 // The node info is typed by the node class of the cached node; its children are
                 // browsed when first asked for.
-                var nodeInfo = TranslateNodeInfos(new[] { browseCommand }).FirstOrDefault();
+                var nodeInfo = BrowseNodeInfo(new[] { browseCommand }).FirstOrDefault();
 
                 yield return nodeInfo;
             }
