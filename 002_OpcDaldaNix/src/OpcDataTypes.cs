@@ -175,7 +175,7 @@ namespace Opc.DaldaNix
         /// string; negative values are dropped because EnumStrings is indexed from zero.
         /// </summary>
         internal static LocalizedText[] GetEnumStrings(Type o) =>
-            OpcDataTypes.GroupEnumEntries(OpcDataTypes.CreateEnumEntries(o)).
+            OpcDataTypes.GroupEnumEntries(OpcDataTypes.GetFields(o, o.GetAttribute<OpcEnumAttribute>()?.Members ?? OpcEnumMemberOrigins.Sequential)).
                 Where(x => x.GetNumericValue() >= 0).
                 Select(x => new LocalizedText(x.GetName())).
                 ToArray();
@@ -187,7 +187,7 @@ namespace Opc.DaldaNix
         /// negatives appear as separate values.
         /// </summary>
         internal static EnumValueType[] GetEnumValues(Type o) =>
-            OpcDataTypes.ResolveFlagNames(OpcDataTypes.CreateEnumEntries(o)).
+            OpcDataTypes.ResolveFlagNames(OpcDataTypes.GetFields(o, o.GetAttribute<OpcEnumAttribute>()?.Members ?? OpcEnumMemberOrigins.Sequential)).
                 Select(x =>
                     new EnumValueType()
                     {
@@ -261,7 +261,7 @@ namespace Opc.DaldaNix
             let value = g.Key
             select new EnumEntry(name, description, value);
 
-        private sealed class EnumEntry
+        public sealed class EnumEntry
         {
             private String description;
             private readonly String name;
