@@ -43,7 +43,8 @@ namespace Opc.DaldaNix
                 throw new ArgumentNullException(nameof(reflectedType));
 
             OpcDataTypeInfo typeInfo = null;
-            string typeNamespace = reflectedType.UnderlyingType.Namespace;
+            // A type of the global namespace has none (null); it counts as the empty namespace.
+            string typeNamespace = reflectedType.UnderlyingType.Namespace ?? string.Empty;
 
             if (reflectedType.IsEnum)
             {
@@ -63,13 +64,14 @@ namespace Opc.DaldaNix
             }
 
             // Dictionaries are keyed by the resolved namespace, not by the CLR namespace. Two CLR
-            // namespaces mapped to one namespace therefore share a dictionary.
-            var dictionary = this.GetDictionary(typeNamespace);
+            // namespaces mapped to one namespace therefore share a dictionary. The empty namespace
+            // is no key to look up by.
+            var dictionary = typeNamespace.Length != 0 ? this.GetDictionary(typeNamespace) : null;
             // A missing dictionary is created empty and registered, so later types in the same
             // namespace reuse it.
             if (dictionary == null)
             {
-                string underlyingTypeNamespace = reflectedType.UnderlyingType.Namespace;
+                string underlyingTypeNamespace = reflectedType.UnderlyingType.Namespace ?? string.Empty;
 
                 var @namespace = reflectedType.TypeId.Namespace;
                 // Id and name come from the CLR namespace, while the dictionary is still filed
