@@ -4,8 +4,8 @@ using Xunit;
 
 namespace Opc.DaldaNix.Tests
 {
-    [OpcDataType("s=Test.Point", 2)]
-    [OpcDataTypeEncoding("s=Test.Point-Binary", 2)]
+    [OpcDataType("Test.Point", 2)]
+    [OpcDataTypeEncoding("Test.Point-Binary", 2)]
     public class TestPoint
     {
         public int X { get; set; }
