@@ -71,9 +71,11 @@ namespace Opc.Ua.Server
             var dataTypes = Folder(types, 90, "DataTypes", ReferenceTypeIds.Organizes);
             var referenceTypes = Folder(types, 91, "ReferenceTypes", ReferenceTypeIds.Organizes);
             var eventTypes = Folder(types, 3048, "EventTypes", ReferenceTypeIds.Organizes);
-            // the type systems the data type dictionaries of the managers are organized under.
-            TypeSystem(dataTypes, 93, "OPC Binary");
+            // the type systems the data type dictionaries of the managers are organized under; the
+            // binary one holds the dictionary of the standard types (Opc.Ua).
+            var binarySchema = TypeSystem(dataTypes, 93, "OPC Binary");
             TypeSystem(dataTypes, 92, "XML Schema");
+            Dictionary(binarySchema, 7617, "Opc.Ua", "Opc.Ua.Types.bsd.xml");
             AddPredefinedNode(context, root);
 
             AddTypes(context, ReferenceTypes, referenceTypes, () => new ReferenceTypeState());
@@ -107,7 +109,7 @@ namespace Opc.Ua.Server
             return folder;
         }
 
-        private static void TypeSystem(FolderState dataTypes, uint id, string name)
+        private static BaseObjectState TypeSystem(FolderState dataTypes, uint id, string name)
         {
             var typeSystem = new BaseObjectState(dataTypes);
             typeSystem.NodeId = new NodeId(id);
@@ -116,6 +118,24 @@ namespace Opc.Ua.Server
             typeSystem.TypeDefinitionId = new NodeId(75u);
             typeSystem.ReferenceTypeId = ReferenceTypeIds.Organizes;
             dataTypes.AddChild(typeSystem);
+            return typeSystem;
+        }
+
+        /// <summary>A data type dictionary of the type system: its value is the schema of the embedded resource.</summary>
+        private static void Dictionary(BaseObjectState typeSystem, uint id, string name, string resourceName)
+        {
+            var dictionary = new BaseDataVariableState<byte[]>(typeSystem);
+            dictionary.NodeId = new NodeId(id);
+            dictionary.BrowseName = new QualifiedName(name);
+            dictionary.DisplayName = new LocalizedText(name);
+            dictionary.TypeDefinitionId = VariableTypeIds.DataTypeDictionaryType;
+            dictionary.ReferenceTypeId = ReferenceTypeIds.HasComponent;
+            using (var stream = typeof(StandardNodeManager).Assembly.GetManifestResourceStream(resourceName))
+            using (var buffer = new System.IO.MemoryStream()) {
+                stream.CopyTo(buffer);
+                dictionary.Value = buffer.ToArray();
+            }
+            typeSystem.AddChild(dictionary);
         }
 
         /// <summary>Adds the types of the table; the top type is organized by the folder.</summary>
