@@ -68,5 +68,15 @@ namespace Opc.DaldaNix
             get => _useDynamicTypeRegistration;
             set => _useDynamicTypeRegistration = value;
         }
+
+        /// <summary>
+        /// Creates the specific node classes rather than the generic ones for the nodes of imported
+        /// node sets. The default is <see langword="false"/>.
+        /// </summary>
+        internal static bool UseNonGenericNodeInstances
+        {
+            get;
+            set;
+        }
     }
 }

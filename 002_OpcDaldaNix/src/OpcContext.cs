@@ -52,11 +52,11 @@ namespace Opc.DaldaNix
                 // it as owner for the context instance too.
                 // .....................................................
 
-                if (owner == null && nodeIdFactory is NodeHistoryManager manager)
+                if (owner == null && nodeIdFactory is OpcNodeManagerProxy manager)
                 {
                     // The owner found here also decides the namespace source below, because the
                     // switch further down tests the constructor's owner parameter, not m_owner.
-                    SetOwner(manager.ProvideResolver());
+                    SetOwner(manager.Owner);
                 }
 
                 switch (nodeIdFactory)

@@ -14,5 +14,10 @@ namespace Opc.DaldaNix
         /// Marks the name as fixed (see <see cref="IsFixed"/>).
         /// </summary>
         internal OpcName AsFixed() => this.SetFlagOne();
+
+        /// <summary>
+        /// Gets a value indicating whether the name is a placeholder that the node manager names.
+        /// </summary>
+        internal Boolean IsPlaceholder => this.IsFlagTwoSet();
     }
 }

@@ -23,7 +23,7 @@ namespace Opc.DaldaNix.Server
 
         private readonly List<OpcNamespace> namespaceList;
         private OpcNodeIdFactory customNodeIdFactory;
-        private NodeHistoryManager internalManager;
+        private OpcNodeManagerProxy internalManager;
 
         private OpcContext currentContext;
 
@@ -736,7 +736,7 @@ namespace Opc.DaldaNix.Server
 
         #region GetInternalManager()
 
-        internal NodeHistoryManager GetInternalManager()
+        internal OpcNodeManagerProxy GetInternalManager()
         {
             return internalManager;
         }
@@ -747,7 +747,7 @@ namespace Opc.DaldaNix.Server
         /// The system context always follows the internal manager: it is cleared with it, and
         /// otherwise it is rebuilt from the manager's context and application.
         /// </summary>
-        private void SetInternalManager(NodeHistoryManager value)
+        private void SetInternalManager(OpcNodeManagerProxy value)
         {
             internalManager = value;
             if (internalManager == null)
@@ -756,7 +756,7 @@ namespace Opc.DaldaNix.Server
             }
             else
             {
-                SetSystemContext(OpcContext.GetOrCreate((ISystemContext)internalManager.SystemContext, internalManager.GetApplication()));
+                SetSystemContext(OpcContext.GetOrCreate((ISystemContext)internalManager.SystemContext, internalManager.Owner));
             }
         }
 
@@ -925,7 +925,7 @@ namespace Opc.DaldaNix.Server
 
         internal void RegisterNode(IOpcNode node)
         {
-            internalManager?.RegisterNode(node);
+            internalManager?.AssignNamespace(node);
         }
 
         internal void Initialize(IServerInternal server, ApplicationConfiguration configuration, IOpcNamespaceResolver namespaceResolver)
@@ -1250,7 +1250,7 @@ namespace Opc.DaldaNix.Server
             // The continuation point is passed by reference. The internal manager sets it to null
             // when browsing is complete, and otherwise to the point from which a later call
             // continues.
-            internalManager.Browse(operationContext, ref continuationPoint, referenceDescriptions);
+            internalManager.BrowseCore(operationContext, ref continuationPoint, referenceDescriptions);
             if (continuationPoint == null)
             {
                 browsePoint = null;
@@ -1814,7 +1814,7 @@ namespace Opc.DaldaNix.Server
                             value = extensionValue.Body;
                         }
 
-                        internalManager.ReportPropertyChange(systemContext, propertyState, writeValue, value);
+                        internalManager.CheckIfSemanticsHaveChanged(systemContext, propertyState, writeValue, value);
                     }
 
                     // Change masks are cleared after every token, whatever the write result, so
@@ -1834,9 +1834,9 @@ namespace Opc.DaldaNix.Server
 
         #region CreateInternalManager(IServerInternal, ApplicationConfiguration, IOpcNamespaceResolver)
 
-        private protected virtual NodeHistoryManager CreateInternalManager(IServerInternal server, ApplicationConfiguration configuration, IOpcNamespaceResolver namespaceResolver)
+        private protected virtual OpcNodeManagerProxy CreateInternalManager(IServerInternal server, ApplicationConfiguration configuration, IOpcNamespaceResolver namespaceResolver)
         {
-            return new NodeHistoryManager(this, server, configuration, namespaceResolver);
+            return new OpcNodeManagerProxy(this, server, configuration, namespaceResolver);
         }
 
         #endregion
@@ -2111,7 +2111,7 @@ namespace Opc.DaldaNix.Server
                 return;
             }
 
-            var serverInternal = this.internalManager.GetServerInternal();
+            var serverInternal = this.internalManager.InternalData;
             try
             {
                 serverInternal.ReportEvent((IFilterTarget)((IOpcContainer<InstanceStateSnapshot>)monitoredItemCreateRequest.DataStore).Content);

@@ -64,10 +64,10 @@ namespace Opc.DaldaNix.Server {
         internal void AddNode(
             OpcContext context,
             IOpcNode node,
-            OpcNodeReference.Resolver resolver) {
+            OpcNodeReference.ReferenceMapProvider resolver) {
             NodeState state = node.GetNodeState();
             if (state == null || !this.HasPredefinedNode(state)) {
-                (node as OpcNode)?.Initialize(context, this.Target.DefaultNamespace);
+                (node as OpcNode)?.Attach(context, this.Target.DefaultNamespace);
                 OpcNodeReferenceCollection references = new OpcNodeReferenceCollection();
 
                 OpcDataTypeNode dataTypeNode = node as OpcDataTypeNode;
@@ -210,7 +210,7 @@ namespace Opc.DaldaNix.Server {
             OpcNodeReferenceCollection references) {
             OpcDataTypeDictionary typeDictionary = node.TypeDictionary;
             if (!this.typeDictionaryNodes.ContainsKey(typeDictionary)) {
-                node?.Initialize(context, this.Target.DefaultNamespace);
+                node?.Attach(context, this.Target.DefaultNamespace);
 
                 NodeId dictionaryNodeId = Opc.Ua.ObjectIds.OPCBinarySchema_TypeSystem;
                 if (node.TypeDictionary.EncodingType == OpcEncodingType.Xml) {
@@ -288,7 +288,7 @@ namespace Opc.DaldaNix.Server {
             OpcContext context,
             IOpcNode node,
             OpcNodeReferenceCollection references,
-            OpcNodeReference.Resolver resolver) {
+            OpcNodeReference.ReferenceMapProvider resolver) {
             NodeState state = node.GetNodeState();
             if (state != null) {
                 OpcNodeAddedEventArgs e = new OpcNodeAddedEventArgs(references);
@@ -300,14 +300,14 @@ namespace Opc.DaldaNix.Server {
                 if (dataTypeNode != null) {
                     OpcDataTypeInfo typeInfo = dataTypeNode.TypeInfo;
                     if (typeInfo != null && typeInfo.Encoding != null) {
-                        NodeId typeId = dataTypeNode.Id?.GetContent();
-                        NodeId encodingId = typeInfo.Encoding.Id.Resolve(context)?.GetContent();
+                        NodeId typeId = dataTypeNode.Id?.ToNodeId();
+                        NodeId encodingId = typeInfo.Encoding.Id.Resolve(context)?.ToNodeId();
                         this.Server.TypeTree.AddEncoding(typeId, encodingId);
                     }
                 }
 
                 if (references != null) {
-                    IDictionary<NodeId, IList<IReference>> externalReferences = references.ToDictionary(resolver());
+                    IDictionary<NodeId, IList<IReference>> externalReferences = references.ExportReferences(resolver());
                     // Add external references.
                     if (externalReferences.Count != 0) {
                         foreach (INodeManager nodeManager in this.Server.NodeManager.NodeManagers) {
@@ -345,7 +345,7 @@ namespace Opc.DaldaNix.Server {
         }
 
         private void PublishTypeDictionaryNode(OpcContext context, OpcDataTypeDictionaryNode node, Boolean isRepublish = false) {
-            IEnumerable<NodeState> publishedNodes = node.PublishTypeDictionary(context);
+            IEnumerable<NodeState> publishedNodes = node.ResolveDataTypeIdFromType(context);
             if (isRepublish) {
                 foreach (NodeState childNode in publishedNodes) {
                     this.AddPredefinedNode(childNode);
@@ -378,7 +378,7 @@ namespace Opc.DaldaNix.Server {
             OpcLocalReferenceCollection references) {
             NodeState state = node.GetNodeState();
             base.RemovePredefinedNode(context.GetContent(), state, references.GetContent());
-            references.Synchronize();
+            references.SyncContent();
         }
         #region IOpcNamespaceResolver
 
@@ -451,12 +451,12 @@ namespace Opc.DaldaNix.Server {
 
                 NodeIdDictionary<NodeState> predefinedNodes = this.PredefinedNodes;
                 if (predefinedNodes != null) {
-                    this.Target.Nodes = new OpcReadOnlyNodeCollection(predefinedNodes);
+                    this.Target.SetNodeCollection(new OpcReadOnlyNodeCollection(predefinedNodes));
                 }
 
                 List<NodeState> rootNotifiers = this.RootNotifiers;
                 if (rootNotifiers != null) {
-                    this.Target.NotifierNodes = new OpcReadOnlyNodeCollection(rootNotifiers);
+                    this.Target.SetNotifierNodeCollection(new OpcReadOnlyNodeCollection(rootNotifiers));
                 }
 
                 this.addressSpaceIsCreated = true;
@@ -494,7 +494,7 @@ namespace Opc.DaldaNix.Server {
                 base.AddPredefinedNode(context, predefinedNode);
             }
             else {
-                this.Target.AddNode(OpcContext.Of(context, this.Owner), node);
+                this.Target.AddNode(OpcContext.GetOrCreate(context, this.Owner), node);
             }
         }
 
@@ -505,7 +505,7 @@ namespace Opc.DaldaNix.Server {
             }
             else {
                 OpcLocalReferenceCollection references = new OpcLocalReferenceCollection(referencesToRemove);
-                this.Target.RemoveNode(OpcContext.Of(context, this.Owner), wrapped, references);
+                this.Target.RemoveNode(OpcContext.GetOrCreate(context, this.Owner), wrapped, references);
             }
         }
 
@@ -530,7 +530,7 @@ namespace Opc.DaldaNix.Server {
                 this.AddNode(systemContext, nodes[i]);
             }
 
-            references.ToDictionary(externalReferences);
+            references.ExportReferences(externalReferences);
         }
 
         private void ImportNodes(IDictionary<NodeId, IList<IReference>> externalReferences) {
@@ -540,7 +540,7 @@ namespace Opc.DaldaNix.Server {
                 Boolean useNonGenericNodeInstances = this.UseNonGenericNodeInstances;
                 foreach (OpcNodeSet nodeSet in nodeSets) {
                     if (nodeSet != null) {
-                        NodeState[] states = nodeSet.Import(context, useNonGenericNodeInstances).ToArray();
+                        NodeState[] states = nodeSet.ImportNodeStates(context).ToArray();
                         EnsureHierarchicalTypeOrder(states);
                         foreach (NodeState state in states) {
                             state.ContaineeStates |= OpcContaineeStates.AwaitingWrapper;
@@ -590,7 +590,7 @@ namespace Opc.DaldaNix.Server {
                                         null
                                     ) as OpcNode;
                                 if (node != null) {
-                                    node.Initialize(this.Target.SystemContext);
+                                    node.AttachToOwnNamespace(this.Target.SystemContext);
                                     return node;
                                 }
                             }
@@ -741,7 +741,7 @@ namespace Opc.DaldaNix.Server {
             }
 
             if (handle != null) {
-                var nodeInfo = OpcNode.GetNodeInfo(handle.Node);
+                var nodeInfo = OpcNode.WrapNodeState(handle.Node);
                 var operationContext = context.ToOperationContext(this.Owner);
                 if (!this.Target.IsNodeAccessible(operationContext, OpcNodeId.Null, nodeInfo)) {
                     handle = null;
@@ -768,10 +768,10 @@ namespace Opc.DaldaNix.Server {
             if (!id.Path.IsEmpty) {
                 OpcNamePath namePath = id.Path;
                 id = id.ExcludePath();
-                NodeId containerId = id.GetContent();
+                NodeId containerId = id.ToNodeId();
                 handle = this.GetManagerDefaultHandle(containerId);
                 if (handle != null) {
-                    QualifiedNameCollection relativePath = namePath.ToBrowsePath();
+                    QualifiedNameCollection relativePath = namePath.ToQualifiedNameCollection();
                     BaseInstanceState instance = handle.Node.FindChild(this.SystemContext, relativePath, 0);
                     if (instance == null) {
                         handle = null;
@@ -802,7 +802,7 @@ namespace Opc.DaldaNix.Server {
 
         public override NodeId New(ISystemContext systemContext, NodeState nodeState) {
             IOpcNode node = nodeState.GetNode();
-            IOpcNodeInfo nodeInfo = (node ?? OpcNodeLight.Create(nodeState));
+            IOpcNodeInfo nodeInfo = ((IOpcNodeInfo)node ?? OpcNodeLight.Create(nodeState));
             OpcNodeManager manager = this.Target;
             OpcNodeIdFactory nodeIdFactory = manager.NodeIdFactory ?? OpcNodeId.Factory;
 
@@ -812,7 +812,7 @@ namespace Opc.DaldaNix.Server {
                                            (nodeInfo?.Parent as IOpcNode)?.Namespace ??
                                            manager.DefaultNamespace;
 
-            return nodeIdFactory.Create(context, nodeIdNamespace, nodeInfo).GetContent();
+            return nodeIdFactory.Create(context, nodeIdNamespace, nodeInfo).ToNodeId();
         }
 
         public override NodeMetadata GetNodeMetadata(
@@ -822,7 +822,7 @@ namespace Opc.DaldaNix.Server {
             var nodeHandle = targetHandle as NodeHandle;
             if (nodeHandle != null) {
                 ServerSystemContext systemContext = this.SystemContext.Copy(context, this);
-                var nodeInfo = OpcNode.GetNodeInfo(nodeHandle.Node);
+                var nodeInfo = OpcNode.WrapNodeState(nodeHandle.Node);
                 OpcOperationContext operationContext = systemContext.ToOperationContext(this.Owner);
                 if (!this.Target.IsNodeAccessible(operationContext, OpcNodeId.Null, nodeInfo)) {
                     targetHandle = null;
@@ -956,7 +956,7 @@ namespace Opc.DaldaNix.Server {
             NodeHandle handle = nodeHandle as NodeHandle;
             if (handle != null) {
                 ServerSystemContext systemContext = this.SystemContext.Copy(context, this);
-                var nodeInfo = OpcNode.GetNodeInfo(handle.Node);
+                var nodeInfo = OpcNode.WrapNodeState(handle.Node);
                 OpcOperationContext operationContext = systemContext.ToOperationContext(this.Owner);
                 isInView = this.Target.IsNodeAccessible(operationContext, viewId, nodeInfo);
             }
@@ -967,7 +967,7 @@ namespace Opc.DaldaNix.Server {
         protected override Boolean IsNodeInView(ServerSystemContext context, ContinuationPoint continuationPoint, NodeState node) {
             Boolean isInView = false;
             if (continuationPoint == null || ViewDescription.IsDefault(continuationPoint.View)) {
-                var opcNodeInfo = OpcNode.GetNodeInfo(node);
+                var opcNodeInfo = OpcNode.WrapNodeState(node);
                 OpcOperationContext operationContext = context.ToOperationContext(this.Owner);
                 isInView = this.Target.IsNodeAccessible(operationContext, OpcNodeId.Null, opcNodeInfo);
             }
@@ -981,7 +981,7 @@ namespace Opc.DaldaNix.Server {
             Boolean isInView = false;
 
             if (base.IsNodeInView(context, viewId, node)) {
-                var opcNodeInfo = OpcNode.GetNodeInfo(node);
+                var opcNodeInfo = OpcNode.WrapNodeState(node);
                 OpcOperationContext operationContext = context.ToOperationContext(this.Owner);
                 isInView = this.Target.IsNodeAccessible(operationContext, viewId, opcNodeInfo);
             }
@@ -1052,7 +1052,7 @@ namespace Opc.DaldaNix.Server {
 
             for (Int32 i = 0; i < accessTokens.Count; i++) {
                 OpcNodeAccessToken accessToken = accessTokens[i];
-                errors[accessToken.Index] = accessToken.Result.GetContent();
+                errors[accessToken.GetClientHandle()] = accessToken.Result.GetContent();
             }
         }
 
@@ -1367,12 +1367,12 @@ namespace Opc.DaldaNix.Server {
 
             OpcHistoryValue[] historyValues = values.ToArray();
 
-            for (Int32 i = 0; i < requestDetails.ReqTimes.Count; i++) {
-                DateTime time = requestDetails.ReqTimes[i];
+            for (Int32 i = 0; i < details.ReqTimes.Count; i++) {
+                DateTime time = details.ReqTimes[i];
 
                 Boolean beforeSkipped = false;
                 Boolean atSkipped;
-                Int32 index = this.IndexOfHistoryValueAtOrBefore(historyValues, time, !requestDetails.UseSimpleBounds, out atSkipped);
+                Int32 index = this.IndexOfHistoryValueAtOrBefore(historyValues, time, !details.UseSimpleBounds, out atSkipped);
 
                 // return bad data if no raw values in range.
                 if (index == -1) {
@@ -1390,7 +1390,7 @@ namespace Opc.DaldaNix.Server {
 
                 // construct a synthetic value by interpolation.
                 DataValue upper = (DataValue)historyValues[index];
-                Int32 indexAfter = this.IndexOfHistoryValueAfter(historyValues, index, !requestDetails.UseSimpleBounds, out beforeSkipped);
+                Int32 indexAfter = this.IndexOfHistoryValueAfter(historyValues, index, !details.UseSimpleBounds, out beforeSkipped);
 
                 // check for extrapolation.
                 if (indexAfter == -1) {
@@ -1619,7 +1619,7 @@ namespace Opc.DaldaNix.Server {
                         timestamp = value.Timestamp;
                     }
                     else {
-                        timestamp = value.ValueTimestamp;
+                        timestamp = ((OpcModifiedHistoryValue)value).ValueTimestamp;
                     }
 
                     // check if we have the initial bounding value.
@@ -1746,7 +1746,7 @@ namespace Opc.DaldaNix.Server {
                         OpcHistoryValue entry = entries.Current;
                         data.DataValues.Add((DataValue)entry);
                         if (entry is OpcModifiedHistoryValue info) {
-                            ModificationInfo modificationInfo = info.GetContent();
+                            ModificationInfo modificationInfo = info.GetContent<ModificationInfo>();
                             modifiedData.ModificationInfos.Add(modificationInfo);
                         }
                         hasValues = entries.MoveNext();
@@ -1867,7 +1867,7 @@ namespace Opc.DaldaNix.Server {
 
                 if (ServiceResult.IsBad(result)) {
                     value.Value = null;
-                    value.Status.UpdateLegacy(result.StatusCode);
+                    value.Status.Update((OpcStatusCode)result.StatusCode.Code);
                 }
                 else {
                     value.Value = rawValue;
@@ -1921,7 +1921,7 @@ namespace Opc.DaldaNix.Server {
             MonitoredItem item) {
             base.OnMonitoredItemCreated(systemContext, handle, item);
             OpcOperationContext operationContext = systemContext.ToOperationContext(this.Owner);
-            OpcMonitoredItem monitoredItem = OpcMonitoredItem.Wrap(item);
+            OpcMonitoredItem monitoredItem = (OpcMonitoredItem)item;
             this.Target.RaiseMonitoredItemCreated(operationContext, monitoredItem, handle?.Node?.GetNode());
         }
 
@@ -1931,7 +1931,7 @@ namespace Opc.DaldaNix.Server {
             MonitoredItem item) {
             base.OnMonitoredItemDeleted(systemContext, handle, item);
             OpcOperationContext operationContext = systemContext.ToOperationContext(this.Owner);
-            OpcMonitoredItem monitoredItem = OpcMonitoredItem.Wrap(item);
+            OpcMonitoredItem monitoredItem = (OpcMonitoredItem)item;
             this.Target.RaiseMonitoredItemDeleted(operationContext, monitoredItem, handle?.Node?.GetNode());
         }
 
@@ -1941,7 +1941,7 @@ namespace Opc.DaldaNix.Server {
             MonitoredItem item) {
             base.OnMonitoredItemModified(systemContext, handle, item);
             OpcOperationContext operationContext = systemContext.ToOperationContext(this.Owner);
-            OpcMonitoredItem monitoredItem = OpcMonitoredItem.Wrap(item);
+            OpcMonitoredItem monitoredItem = (OpcMonitoredItem)item;
             this.Target.RaiseMonitoredItemModified(operationContext, monitoredItem, handle?.Node?.GetNode());
         }
 
@@ -1953,7 +1953,7 @@ namespace Opc.DaldaNix.Server {
 
             OpcMonitoredItem[] monitoredItemArray = monitoredItems
                 .OfType<MonitoredItem>()
-                .Select(monitoredItem => OpcMonitoredItem.Wrap(monitoredItem))
+                .Select(monitoredItem => (OpcMonitoredItem)monitoredItem)
                 .ToArray();
             IOpcNode[] nodeArray = handles
                 .Select(handle => new { Handle = handle, Node = handle?.Node?.GetNode() })
@@ -1973,7 +1973,7 @@ namespace Opc.DaldaNix.Server {
 
             OpcMonitoredItem[] monitoredItemArray = monitoredItems
                 .OfType<MonitoredItem>()
-                .Select(monitoredItem => OpcMonitoredItem.Wrap(monitoredItem))
+                .Select(monitoredItem => (OpcMonitoredItem)monitoredItem)
                 .ToArray();
             IOpcNode[] nodeArray = handles
                 .Select(handle => new { Handle = handle, Node = handle?.Node?.GetNode() })
@@ -1993,7 +1993,7 @@ namespace Opc.DaldaNix.Server {
 
             OpcMonitoredItem[] monitoredItemArray = monitoredItems
                 .OfType<MonitoredItem>()
-                .Select(monitoredItem => OpcMonitoredItem.Wrap(monitoredItem))
+                .Select(monitoredItem => (OpcMonitoredItem)monitoredItem)
                 .ToArray();
             IOpcNode[] nodeArray = handles
                 .Select(handle => new { Handle = handle, Node = handle?.Node?.GetNode() })
@@ -2196,7 +2196,7 @@ namespace Opc.DaldaNix.Server {
             this.Target.Write(operationContext, accessTokens);
             for (Int32 i = 0; i < accessTokens.Count; i++) {
                 OpcNodeAccessToken accessToken = accessTokens[i];
-                errors[accessToken.Index] = accessToken.Result.GetContent();
+                errors[accessToken.GetClientHandle()] = accessToken.Result.GetContent();
             }
         }
 

@@ -922,7 +922,7 @@ namespace Opc.DaldaNix.Server
             // determine the node manager which manages the node
             var mananger = child.Item1 ?? parent.Item1;
             // is it a UA node manager proxy
-            if (mananger is NodeHistoryManager proxy)
+            if (mananger is OpcNodeManagerProxy proxy)
             {
                 // define and registrate node
                 proxy.Target.AddNode(context, node);

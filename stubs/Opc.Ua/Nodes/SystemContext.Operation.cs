@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Opc.Ua
 {
-    public partial class SystemContext
+    public partial class SystemContext : IOperationContext
     {
         public SystemContext(IOperationContext context)
         {
@@ -34,6 +34,12 @@ namespace Opc.Ua
 
         /// <summary>The strings of the operation's diagnostics.</summary>
         public StringTable StringTable => m_operationContext?.StringTable;
+
+        /// <summary>The deadline of the operation.</summary>
+        public System.DateTime OperationDeadline => m_operationContext?.OperationDeadline ?? System.DateTime.MaxValue;
+
+        /// <summary>The status of the operation.</summary>
+        public StatusCode OperationStatus => m_operationContext?.OperationStatus ?? (StatusCode)StatusCodes.Good;
 
         /// <summary>A shallow copy.</summary>
         public SystemContext Copy(IOperationContext context)

@@ -18,6 +18,8 @@ namespace Opc.Ua.Server
         private string[] namespaceUris = new string[0];
         private ushort[] namespaceIndexes = new ushort[0];
         private long lastUsedId;
+        private bool autoCompleteEncoding;
+        private bool autoCompleteFields;
 
         #region Constructors
         protected CustomNodeManager2(IServerInternal server, params string[] namespaceUris)
@@ -86,13 +88,15 @@ namespace Opc.Ua.Server
         /// <summary>Whether data type definitions get their encodings filled in.</summary>
         internal virtual bool AutoCompleteDataTypeDefinitionEncoding
         {
-            get { return false; }
+            get { return autoCompleteEncoding; }
+            set { autoCompleteEncoding = value; }
         }
 
         /// <summary>Whether data type definitions get their fields filled in.</summary>
         internal virtual bool AutoCompleteDataTypeDefinitionFields
         {
-            get { return false; }
+            get { return autoCompleteFields; }
+            set { autoCompleteFields = value; }
         }
 
         /// <summary>Whether imported nodes become the specific state classes rather than the generic ones.</summary>

@@ -534,7 +534,7 @@ namespace Opc.Ua.Server
                 else {
                     var continuationPoint = new ContinuationPoint();
                     continuationPoint.Manager = manager;
-                    continuationPoint.View = view;
+                    continuationPoint.View = view ?? new ViewDescription();
                     continuationPoint.NodeToBrowse = handle;
                     continuationPoint.MaxResultsToReturn = maxReferencesPerNode;
                     continuationPoint.BrowseDirection = nodeToBrowse.BrowseDirection;
