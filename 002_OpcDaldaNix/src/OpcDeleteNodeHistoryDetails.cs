@@ -17,7 +17,7 @@ namespace Opc.DaldaNix
         /// </summary>
         /// <param name="nodeId">The node id.</param>
         protected OpcDeleteNodeHistoryDetails(OpcNodeId nodeId)
-            : this(new Opc.Ua.DeleteRawModifiedDetails())
+            : this(new Opc.Ua.DeleteRawModifiedDetails { StartTime = DateTime.MinValue, EndTime = DateTime.MaxValue })
         {
             // The node id is assigned after the base constructor delegation, so it must be
             // validated here.
@@ -61,11 +61,7 @@ namespace Opc.DaldaNix
         protected internal OpcDeleteNodeHistoryDetails(Opc.Ua.DeleteRawModifiedDetails content)
             : base(content)
         {
-            // A wrapped stack structure always starts unbounded, so any times it already held are
-            // overwritten here.
             this.content = content;
-            this.content.StartTime = DateTime.MinValue;
-            this.content.EndTime = DateTime.MaxValue;
         }
 
         Opc.Ua.DeleteRawModifiedDetails IOpcContainer<Opc.Ua.DeleteRawModifiedDetails>.Content

@@ -12,7 +12,7 @@ namespace Opc.DaldaNix
         /// directly.
         /// </summary>
         public OpcUpdateNodeHistoryDataDetails(OpcNodeId nodeId, IEnumerable<OpcValue> values)
-            : this(new Opc.Ua.UpdateDataDetails())
+            : this(new Opc.Ua.UpdateDataDetails { PerformInsertReplace = Opc.Ua.PerformUpdateType.Update })
         {
             ArgumentValidator.AssertArgument(nodeId, nameof(nodeId));
             // Nulls are allowed by this check, yet the loop below still walks values.
@@ -36,9 +36,6 @@ namespace Opc.DaldaNix
             : base(container)
         {
             this.container = container;
-            // Starts every new request as an update of existing values; callers change this
-            // through UpdateType.
-            this.container.PerformInsertReplace = Opc.Ua.PerformUpdateType.Update;
         }
 
         Opc.Ua.UpdateDataDetails IOpcContainer<Opc.Ua.UpdateDataDetails>.Content => this.container;

@@ -541,9 +541,15 @@ namespace Opc.DaldaNix.Client
         /// </param>
         public IEnumerable<OpcHistoryValue> ReadNodeHistory(DateTime? startTime, DateTime? endTime, OpcNodeId nodeId)
         {
-            // The result is looked up by the same node id that was requested. If the server
-            // returns nothing for it, an empty array is returned instead of null or an exception.
-            return ReadNodesHistory(startTime, endTime, nodeId).TryGetValue(nodeId, out var historyValues) ? historyValues : Array.Empty<OpcHistoryValue>();
+            // The result is looked up by the same node id that was requested. A node the server
+            // answered with a bad status (one without history, an unknown node) throws with that
+            // status; one that has no values gives an empty array.
+            var history = ReadNodesHistory(startTime, endTime, nodeId);
+            if (history is OpcNodeHistoryDictionary<IEnumerable<OpcHistoryValue>> nodeHistory && nodeHistory.TryGetBadStatus(nodeId, out var badStatus))
+            {
+                throw new OpcException(SystemContext, badStatus, ServiceType.ReadNodesHistory);
+            }
+            return history.TryGetValue(nodeId, out var historyValues) ? historyValues : Array.Empty<OpcHistoryValue>();
         }
 
         /// <summary>
@@ -919,9 +925,15 @@ namespace Opc.DaldaNix.Client
         /// </param>
         public IEnumerable<OpcHistoryValue> ReadNodeHistory(DateTime? startTime, DateTime? endTime, OpcReadNodeHistory command)
         {
-            // command must not be null, because its NodeId is read after the call. A missing entry
-            // gives an empty array.
-            return ReadNodesHistory(startTime, endTime, command).TryGetValue(command.NodeId, out var historyValues) ? historyValues : Array.Empty<OpcHistoryValue>();
+            // command must not be null, because its NodeId is read after the call. A node the server
+            // answered with a bad status throws with that status; a missing entry gives an empty
+            // array.
+            var history = ReadNodesHistory(startTime, endTime, command);
+            if (history is OpcNodeHistoryDictionary<IEnumerable<OpcHistoryValue>> nodeHistory && nodeHistory.TryGetBadStatus(command.NodeId, out var badStatus))
+            {
+                throw new OpcException(SystemContext, badStatus, ServiceType.ReadNodesHistory);
+            }
+            return history.TryGetValue(command.NodeId, out var historyValues) ? historyValues : Array.Empty<OpcHistoryValue>();
         }
 
         #endregion

@@ -243,7 +243,7 @@ namespace Opc.DaldaNix.Client {
             // Each command is wrapped as an extension object, the encoded form the history update
             // request carries.
             var callRequests = new Opc.Ua.ExtensionObjectCollection(
-                call.Request.Commands.Select(command => new Opc.Ua.ExtensionObject(command))
+                call.Request.Commands.Select(command => new Opc.Ua.ExtensionObject(command.GetContent()))
             );
 
             call.Items = callRequests;
@@ -342,7 +342,7 @@ namespace Opc.DaldaNix.Client {
             // Looks up by the command's node id in the grouped map. If results were null, the
             // indexing itself throws; if the map lacks the key, the dictionary throws rather than
             // returning an empty collection.
-            return UpdateNodesHistory(commands)[command.NodeId];
+            return UpdateNodesHistory(commands)[command.NodeId.Resolve(this)];
         }
 
         /// <summary>

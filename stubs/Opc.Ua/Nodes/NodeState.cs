@@ -16,8 +16,8 @@ namespace Opc.Ua
         None = 0x00,
         Children = 0x01,
         References = 0x02,
-        NonValue = 0x04,
-        Value = 0x08,
+        Value = 0x04,
+        NonValue = 0x08,
         Deleted = 0x10
     }
 

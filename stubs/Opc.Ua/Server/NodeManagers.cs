@@ -309,6 +309,26 @@ namespace Opc.Ua.Server
         #endregion
 
         #region Read/Write
+        /// <summary>Parses the index range of the item and marks it unprocessed; a bad range marks it processed with BadIndexRangeInvalid.</summary>
+        private static ServiceResult Validate(ReadValueId nodeToRead)
+        {
+            NumericRange range;
+            var result = NumericRange.Validate(nodeToRead.IndexRange, out range);
+            nodeToRead.ParsedIndexRange = range;
+            nodeToRead.Processed = ServiceResult.IsBad(result);
+            return ServiceResult.IsBad(result) ? new ServiceResult(StatusCodes.BadIndexRangeInvalid) : null;
+        }
+
+        /// <summary>Parses the index range of the item and marks it unprocessed; a bad range marks it processed with BadIndexRangeInvalid.</summary>
+        private static ServiceResult Validate(WriteValue nodeToWrite)
+        {
+            NumericRange range;
+            var result = NumericRange.Validate(nodeToWrite.IndexRange, out range);
+            nodeToWrite.ParsedIndexRange = range;
+            nodeToWrite.Processed = ServiceResult.IsBad(result);
+            return ServiceResult.IsBad(result) ? new ServiceResult(StatusCodes.BadIndexRangeInvalid) : null;
+        }
+
         public virtual void Read(OperationContext context, double maxAge, TimestampsToReturn timestampsToReturn, IList<ReadValueId> nodesToRead, out DataValueCollection values, out DiagnosticInfoCollection diagnosticInfos)
         {
             if (nodesToRead == null || nodesToRead.Count == 0) {
@@ -321,6 +341,10 @@ namespace Opc.Ua.Server
             var count = nodesToRead.Count;
             var errors = Empty<ServiceResult>(count);
             var results = Empty<DataValue>(count);
+            var rangeErrors = Empty<ServiceResult>(count);
+            for (var i = 0; i < count; i++) {
+                rangeErrors[i] = Validate(nodesToRead[i]);
+            }
 
             foreach (var route in Route(count, i => nodesToRead[i].NodeId, errors)) {
                 var items = Pick(nodesToRead, route.Value);
@@ -330,6 +354,11 @@ namespace Opc.Ua.Server
                 for (var j = 0; j < items.Count; j++) {
                     results[route.Value[j]] = subValues[j];
                     errors[route.Value[j]] = subErrors[j];
+                }
+            }
+            for (var i = 0; i < count; i++) {
+                if (rangeErrors[i] != null) {
+                    errors[i] = rangeErrors[i];
                 }
             }
 
@@ -365,12 +394,21 @@ namespace Opc.Ua.Server
             }
             var count = nodesToWrite.Count;
             var errors = Empty<ServiceResult>(count);
+            var rangeErrors = Empty<ServiceResult>(count);
+            for (var i = 0; i < count; i++) {
+                rangeErrors[i] = Validate(nodesToWrite[i]);
+            }
             foreach (var route in Route(count, i => nodesToWrite[i].NodeId, errors)) {
                 var items = Pick(nodesToWrite, route.Value);
                 var subErrors = Empty<ServiceResult>(items.Count);
                 route.Key.Write(context, items, subErrors);
                 for (var j = 0; j < items.Count; j++) {
                     errors[route.Value[j]] = subErrors[j];
+                }
+            }
+            for (var i = 0; i < count; i++) {
+                if (rangeErrors[i] != null) {
+                    errors[i] = rangeErrors[i];
                 }
             }
             results = new StatusCodeCollection();
