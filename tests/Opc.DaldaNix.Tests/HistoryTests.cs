@@ -31,6 +31,8 @@ namespace Opc.DaldaNix.Tests
             return new IOpcNode[] { tank };
         }
 
+        public OpcNodeHistorian Historian => this.historian;
+
         protected override IOpcNodeHistoryProvider RetrieveNodeHistoryProvider(IOpcNode node)
         {
             return node == this.historian.Node ? this.historian : null;
@@ -53,6 +55,86 @@ namespace Opc.DaldaNix.Tests
 
                 Assert.Equal(new object[] { 10, 20, 30 }, values.Select(v => v.Value).ToArray());
                 Assert.Equal(TankNodeManager.Start.AddMinutes(1), values[1].SourceTimestamp);
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void ClientCreatesReplacesAndDeletesHistoryOfTheNodeManager()
+        {
+            const string address = "opc.tcp://localhost:48122/";
+            const string level = "ns=2;s=Tank/Level";
+            var start = TankNodeManager.Start;
+            var manager = new TankNodeManager();
+            using (var server = new OpcServer(address, manager))
+            using (var client = new OpcClient(address))
+            {
+                server.Start();
+                client.Connect();
+                Func<object[]> values = () => client.ReadNodeHistory(start, start.AddHours(1), level).Select(v => v.Value).ToArray();
+
+                Assert.Equal(OpcStatusCode.GoodEntryInserted, client.CreateNodeHistory(new OpcCreateNodeHistory(level, new OpcValue(40, start.AddMinutes(3))))[0].Code);
+                Assert.Equal(new object[] { 10, 20, 30, 40 }, values());
+
+                Assert.Equal(OpcStatusCode.GoodEntryReplaced, client.ReplaceNodeHistory(level, new OpcValue(25, start.AddMinutes(1))).Code);
+                Assert.Equal(new object[] { 10, 25, 30, 40 }, values());
+
+                client.DeleteNodeHistory(new OpcDeleteNodeHistory(level, start.AddMinutes(1), start.AddSeconds(90)));
+                Assert.Equal(new object[] { 10, 30, 40 }, values());
+
+                // the modifications, recorded now for values of the morning
+                var modified = client.ReadNodeHistoryModified(start, DateTime.UtcNow.AddHours(1), level);
+                Assert.Equal(new[] { OpcHistoryModificationType.Create, OpcHistoryModificationType.Replace, OpcHistoryModificationType.Delete }, modified.Select(v => v.ModificationInfo.Type).ToArray());
+
+                // a value the client writes is archived
+                manager.Historian.AutoUpdateHistory = true;
+                client.WriteNode(level, 50);
+                Assert.Equal(50, client.ReadNodeHistory(start, DateTime.UtcNow.AddMinutes(1), level).Last().Value);
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void ClientPagesThroughHistoryTwoValuesAtATime()
+        {
+            const string address = "opc.tcp://localhost:48123/";
+            using (var server = new OpcServer(address, new TankNodeManager()))
+            using (var client = new OpcClient(address))
+            {
+                server.Start();
+                client.Connect();
+
+                var pages = new List<object[]>();
+                using (var navigator = client.ReadNodeHistory(TankNodeManager.Start, TankNodeManager.Start.AddHours(1), 2, "ns=2;s=Tank/Level"))
+                {
+                    do
+                        pages.Add(navigator.CurrentPage.Select(v => v.Value).ToArray());
+                    while (navigator.MoveNextPage());
+                }
+
+                Assert.Equal(new[] { new object[] { 10, 20 }, new object[] { 30 } }, pages);
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void HistoryReadOfANodeWithoutHistoryGivesItsBadStatus()
+        {
+            const string address = "opc.tcp://localhost:48124/";
+            using (var server = new OpcServer(address, new TankNodeManager()))
+            using (var client = new OpcClient(address))
+            {
+                server.Start();
+                client.Connect();
+
+                var error = Assert.Throws<OpcException>(() => client.ReadNodeHistory(TankNodeManager.Start, TankNodeManager.Start.AddHours(1), "ns=2;s=Tank"));
+                Assert.Equal(OpcStatusCode.BadNotSupported, error.Code);
 
                 client.Disconnect();
                 server.Stop();

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Configuration;
+using Opc.DaldaNix.Client;
 using Opc.DaldaNix.Example;
 using Opc.DaldaNix.Server;
 using Opc.Ua;
@@ -90,6 +93,31 @@ namespace Opc.DaldaNix.Tests
 
                 server.Stop();
                 Assert.Null(InProcessServers.Find(ExampleSettings.Address));
+            }
+        }
+
+        [Fact]
+        public void NodeManagerSeesTheClientsWriteAndRead()
+        {
+            const string address = "opc.tcp://localhost:48121/";
+            var manager = new ExampleNodeManager();
+            var seen = new List<string>();
+            manager.AfterWrite += (sender, e) => seen.AddRange(e.Tokens.Select(token => "write " + token.Node.Id + " " + token.Value.Value));
+            manager.BeforeRead += (sender, e) => seen.AddRange(e.Tokens.Select(token => "read " + token.Node.Id));
+
+            using (var server = new OpcServer(address, manager))
+            using (var client = new Opc.DaldaNix.Client.OpcClient(address))
+            {
+                server.Start();
+                client.Connect();
+
+                client.WriteNode("ns=2;s=Machine/Speed", 1500);
+                client.ReadNode("ns=2;s=Machine/Speed");
+
+                Assert.Equal(new[] { "write ns=2;s=Machine/Speed 1500", "read ns=2;s=Machine/Speed" }, seen);
+
+                client.Disconnect();
+                server.Stop();
             }
         }
 
