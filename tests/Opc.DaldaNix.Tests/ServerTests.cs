@@ -1,4 +1,5 @@
 using System.Configuration;
+using Opc.DaldaNix;
 using Opc.DaldaNix.Example;
 using Opc.DaldaNix.Server;
 using Opc.Ua;
@@ -105,6 +106,23 @@ namespace Opc.DaldaNix.Tests
                     out DataValueCollection values, out DiagnosticInfoCollection infos);
                 Assert.Equal(StatusCodes.BadNodeIdUnknown, values[0].StatusCode.Code);
 
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void ServerRefusesAWriteOfTheWrongType()
+        {
+            using (var server = ExampleSettings.StartServer())
+            using (var client = new Client.OpcClient(ExampleSettings.Address))
+            {
+                client.Connect();
+
+                Assert.Equal(OpcStatusCode.BadTypeMismatch, client.WriteNode("ns=2;s=Machine/Speed", "abc").Code);
+                Assert.Equal(OpcStatusCode.BadTypeMismatch, client.WriteNode("ns=2;s=Machine/Counters", new[] { 1.5, 2.5 }).Code);
+                Assert.Equal(1200, client.ReadNode("ns=2;s=Machine/Speed").Value);
+
+                client.Disconnect();
                 server.Stop();
             }
         }

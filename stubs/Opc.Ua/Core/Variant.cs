@@ -207,6 +207,78 @@ namespace Opc.Ua
             => valueRank != ValueRanks.Scalar ? null : GetDefaultValue(GetBuiltInType(dataType, typeTree));
         #endregion
 
+        #region Data type check
+        /// <summary>
+        /// The type info of a value when it can stand for a value of the data type and value rank expected; null when it can't.
+        /// A data type whose built-in type is not known takes any value of the rank.
+        /// </summary>
+        public static TypeInfo IsInstanceOfDataType(object value, NodeId expectedDataTypeId, int expectedValueRank, NamespaceTable namespaceUris, ITypeTable typeTree)
+        {
+            TypeInfo typeInfo = Construct(value);
+            BuiltInType expected = GetBuiltInType(expectedDataTypeId, typeTree);
+
+            // A ByteString is also the one-dimensional array of a Byte variable.
+            if (typeInfo.BuiltInType == BuiltInType.ByteString && expected == BuiltInType.Byte && IsValueRankMatch(ValueRanks.OneDimension, expectedValueRank))
+            {
+                return new TypeInfo(BuiltInType.Byte, ValueRanks.OneDimension);
+            }
+
+            if (typeInfo == Unknown || !IsValueRankMatch(typeInfo.ValueRank, expectedValueRank))
+            {
+                return null;
+            }
+
+            if (expected == BuiltInType.Null || expected == BuiltInType.Variant)
+            {
+                return typeInfo;
+            }
+
+            if (typeInfo.BuiltInType == BuiltInType.Variant && value is Array elements)
+            {
+                foreach (object element in elements)
+                {
+                    if (element != null && !IsBuiltInTypeMatch(Construct(element is Variant variant ? variant.Value : element).BuiltInType, expected))
+                    {
+                        return null;
+                    }
+                }
+
+                return typeInfo;
+            }
+
+            return IsBuiltInTypeMatch(typeInfo.BuiltInType, expected) ? typeInfo : null;
+        }
+
+        private static bool IsValueRankMatch(int actual, int expected)
+        {
+            switch (expected)
+            {
+                case ValueRanks.Any: return true;
+                case ValueRanks.ScalarOrOneDimension: return actual == ValueRanks.Scalar || actual == ValueRanks.OneDimension;
+                case ValueRanks.OneOrMoreDimensions: return actual >= ValueRanks.OneDimension;
+                default: return actual == expected;
+            }
+        }
+
+        private static bool IsBuiltInTypeMatch(BuiltInType actual, BuiltInType expected)
+        {
+            if (actual == expected)
+            {
+                return true;
+            }
+
+            switch (expected)
+            {
+                case BuiltInType.Enumeration: return actual == BuiltInType.Int32;
+                case BuiltInType.Int32: return actual == BuiltInType.Enumeration;
+                case BuiltInType.Integer: return actual == BuiltInType.SByte || actual == BuiltInType.Int16 || actual == BuiltInType.Int32 || actual == BuiltInType.Int64;
+                case BuiltInType.UInteger: return actual == BuiltInType.Byte || actual == BuiltInType.UInt16 || actual == BuiltInType.UInt32 || actual == BuiltInType.UInt64;
+                case BuiltInType.Number: return actual >= BuiltInType.SByte && actual <= BuiltInType.Double;
+                default: return false;
+            }
+        }
+        #endregion
+
         public override bool Equals(object obj) => obj is TypeInfo other && other.m_builtInType == m_builtInType && other.m_valueRank == m_valueRank;
 
         public override int GetHashCode() => ((int)m_builtInType << 8) ^ m_valueRank;

@@ -303,6 +303,22 @@ namespace Opc.Ua
             return !ServiceResult.IsBad(result) && value is byte level ? level : user ? m_userAccessLevel : m_accessLevel;
         }
 
+        /// <summary>The data type as read: the Handle may answer for the node.</summary>
+        private NodeId GetDataType(ISystemContext context)
+        {
+            object value = null;
+            var result = ReadNonValueAttribute(context, Attributes.DataType, ref value);
+            return !ServiceResult.IsBad(result) && value is NodeId dataType ? dataType : m_dataType;
+        }
+
+        /// <summary>The value rank as read: the Handle may answer for the node.</summary>
+        private int GetValueRank(ISystemContext context)
+        {
+            object value = null;
+            var result = ReadNonValueAttribute(context, Attributes.ValueRank, ref value);
+            return !ServiceResult.IsBad(result) && value is int valueRank ? valueRank : m_valueRank;
+        }
+
         /// <summary>A copy of a value that callers could change in place (arrays).</summary>
         internal static object CopyValue(object value)
         {
@@ -391,6 +407,11 @@ namespace Opc.Ua
                 }
 
                 value = target;
+            }
+
+            if (value != null && TypeInfo.IsInstanceOfDataType(value, GetDataType(context), GetValueRank(context), context.NamespaceUris, context.TypeTable) == null)
+            {
+                return new ServiceResult(StatusCodes.BadTypeMismatch);
             }
 
             ServiceResult result = null;
