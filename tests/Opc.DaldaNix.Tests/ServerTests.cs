@@ -1,4 +1,5 @@
 using System.Configuration;
+using System.Linq;
 using Opc.DaldaNix;
 using Opc.DaldaNix.Example;
 using Opc.DaldaNix.Server;
@@ -121,6 +122,33 @@ namespace Opc.DaldaNix.Tests
                 Assert.Equal(OpcStatusCode.BadTypeMismatch, client.WriteNode("ns=2;s=Machine/Speed", "abc").Code);
                 Assert.Equal(OpcStatusCode.BadTypeMismatch, client.WriteNode("ns=2;s=Machine/Counters", new[] { 1.5, 2.5 }).Code);
                 Assert.Equal(1200, client.ReadNode("ns=2;s=Machine/Speed").Value);
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        /// <summary>The example's node manager, with a way to remove one of its nodes.</summary>
+        private sealed class RemovingNodeManager : ExampleNodeManager
+        {
+            public void Remove(string nodeId) => RemoveNode(GetNode(OpcNodeId.Parse(nodeId)));
+        }
+
+        [Fact]
+        public void ServerNoLongerBrowsesARemovedNode()
+        {
+            var manager = new RemovingNodeManager();
+            using (var server = new OpcServer(ExampleSettings.Address, manager))
+            using (var client = new Client.OpcClient(ExampleSettings.Address))
+            {
+                server.Start();
+                client.Connect();
+
+                manager.Remove("ns=2;s=Machine/Speed");
+                Assert.Equal(OpcStatusCode.BadNodeIdUnknown, client.ReadNode("ns=2;s=Machine/Speed").Status.Code);
+                var names = client.BrowseNode("ns=2;s=Machine").Children().Select(n => n.Name.ToString()).ToList();
+                Assert.DoesNotContain("Speed", names);
+                Assert.Contains("Temperature", names);
 
                 client.Disconnect();
                 server.Stop();

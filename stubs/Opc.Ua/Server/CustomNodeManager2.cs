@@ -297,11 +297,12 @@ namespace Opc.Ua.Server
             return ServiceResult.Good;
         }
 
-        /// <summary>Removes the node and its children; the references to other nodes go into the list.</summary>
+        /// <summary>Removes the node and its children, and the node from its parent; the references to other nodes go into the list.</summary>
         protected virtual void RemovePredefinedNode(ISystemContext context, NodeState node, List<LocalReference> referencesToRemove)
         {
             lock (lockObject) {
                 predefinedNodes.Remove(node.NodeId);
+                (node as BaseInstanceState)?.Parent?.RemoveChild((BaseInstanceState)node);
                 var references = new List<IReference>();
                 node.GetReferences(context, references);
                 foreach (var reference in references) {
