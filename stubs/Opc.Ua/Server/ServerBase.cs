@@ -96,6 +96,14 @@ namespace Opc.Ua
                 }
             }
 
+            // Like a bound port, a URL that a running server holds can't be taken.
+            foreach (var url in endpointUrls) {
+                var running = InProcessServers.Find(url);
+                if (running != null && !ReferenceEquals(running, this)) {
+                    throw ServiceResultException.Create(StatusCodes.BadNoCommunication, "The endpoint URL {0} is in use by a running server.", url);
+                }
+            }
+
             StartApplication(configuration);
 
             var sessionServer = this as SessionServerBase;
