@@ -19,11 +19,21 @@ internal static class NamespaceLookup
         if (source.Value != null)
         {
             int index = ResolveIndex(namespaces, source.Value);
-            return index < 0 ? source : OpcNamespace.Get(index, source.Value);
+            return index < 0 ? source : Get(namespaces, index, source.Value);
         }
 
         string value = ResolveValue(namespaces, source.Index);
-        return value == null ? source : OpcNamespace.Get(source.Index, value);
+        return value == null ? source : Get(namespaces, source.Index, value);
+    }
+
+    /// <summary>
+    /// Gets the shared namespace of the index and value; when the process-wide caches hold another
+    /// namespace under the index or the value (one of another server), the list's own entry.
+    /// </summary>
+    private static OpcNamespace Get(IList<OpcNamespace> namespaces, int index, string value)
+    {
+        OpcNamespace shared = OpcNamespace.Get(index, value);
+        return shared.Index == index && string.Equals(shared.Value, value, StringComparison.Ordinal) ? shared : namespaces[index];
     }
 
     /// <summary>
