@@ -102,17 +102,17 @@ namespace Opc.DaldaNix.Client
                             attribute = nodeChild.Attribute(OpcAttribute.Value);
                             // A value of another type, or a failed read, becomes null through the
                             // as cast rather than throwing.
-                            _engineeringUnit = attribute?.Value?.Value as OpcEngineeringUnitInfo;
+                            _engineeringUnit = attribute?.Value?.Value is Opc.Ua.EUInformation unit ? unit : attribute?.Value?.Value as OpcEngineeringUnitInfo;
                             break;
 
                         case "EURange":
                             attribute = nodeChild.Attribute(OpcAttribute.Value);
-                            _engineeringUnitRange = attribute?.Value?.Value as OpcValueRange;
+                            _engineeringUnitRange = attribute?.Value?.Value is Opc.Ua.Range range ? range : attribute?.Value?.Value as OpcValueRange;
                             break;
 
                         case "InstrumentRange":
                             attribute = nodeChild.Attribute(OpcAttribute.Value);
-                            _instrumentRange = attribute?.Value?.Value as OpcValueRange;
+                            _instrumentRange = attribute?.Value?.Value is Opc.Ua.Range instrument ? instrument : attribute?.Value?.Value as OpcValueRange;
                             break;
                     }
                 }

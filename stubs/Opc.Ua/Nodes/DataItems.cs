@@ -39,7 +39,9 @@ namespace Opc.Ua
 
         protected override void Initialize(ISystemContext context)
         {
+            if (InstrumentRange == null) InstrumentRange = new PropertyState<Range>(this);
             if (EURange == null) EURange = new PropertyState<Range>(this);
+            if (EngineeringUnits == null) EngineeringUnits = new PropertyState<EUInformation>(this);
             base.Initialize(context);
         }
     }
