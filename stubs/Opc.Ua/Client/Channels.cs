@@ -187,6 +187,41 @@ namespace Opc.Ua
             return response;
         }
 
+        /// <summary>
+        /// Calls the server over the channel with the request structure of the service. As at an endpoint of the
+        /// stack, a server that processes requests hears of the request before the service runs and of the response
+        /// (or the error) after it; the service gets the request's header as the processor left it.
+        /// </summary>
+        protected ResponseHeader Invoke(IServiceRequest request, Func<SessionServerBase, RequestHeader, ResponseHeader> call, Func<ResponseHeader, IServiceResponse> response)
+        {
+            return Invoke(request.RequestHeader, (server, header) =>
+            {
+                if (!(server is SessionEndpoint.IRequestProcessor processor))
+                    return call(server, header);
+
+                request.RequestHeader = header;
+                processor.Process(request);
+
+                ResponseHeader responseHeader = null;
+                Exception error = null;
+
+                try
+                {
+                    return responseHeader = call(server, request.RequestHeader);
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                    throw;
+                }
+                finally
+                {
+                    var fault = new ResponseHeader { RequestHandle = header.RequestHandle, Timestamp = DateTime.UtcNow, ServiceResult = (error as ServiceResultException)?.StatusCode ?? StatusCodes.BadUnexpectedError };
+                    processor.ProcessCompleted(request, response(responseHeader ?? fault), error);
+                }
+            });
+        }
+
         /// <summary>Throws BadUnexpectedError when the response does not hold one result per request.</summary>
         public static void ValidateResponse(IList response, IList request)
         {

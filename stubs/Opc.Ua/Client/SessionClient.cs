@@ -78,7 +78,7 @@ namespace Opc.Ua
         {
             AddNodesResultCollection resultsValue = default(AddNodesResultCollection);
             DiagnosticInfoCollection diagnosticInfosValue = default(DiagnosticInfoCollection);
-            var response = Invoke(requestHeader, (server, header) => server.AddNodes(header, nodesToAdd, out resultsValue, out diagnosticInfosValue));
+            var response = Invoke(new AddNodesRequest { RequestHeader = requestHeader, NodesToAdd = nodesToAdd }, (server, header) => server.AddNodes(header, nodesToAdd, out resultsValue, out diagnosticInfosValue), responseHeader => new AddNodesResponse { ResponseHeader = responseHeader, Results = resultsValue, DiagnosticInfos = diagnosticInfosValue });
             results = resultsValue;
             diagnosticInfos = diagnosticInfosValue;
             return response;
@@ -88,7 +88,7 @@ namespace Opc.Ua
         {
             StatusCodeCollection resultsValue = default(StatusCodeCollection);
             DiagnosticInfoCollection diagnosticInfosValue = default(DiagnosticInfoCollection);
-            var response = Invoke(requestHeader, (server, header) => server.AddReferences(header, referencesToAdd, out resultsValue, out diagnosticInfosValue));
+            var response = Invoke(new AddReferencesRequest { RequestHeader = requestHeader, ReferencesToAdd = referencesToAdd }, (server, header) => server.AddReferences(header, referencesToAdd, out resultsValue, out diagnosticInfosValue), responseHeader => new AddReferencesResponse { ResponseHeader = responseHeader, Results = resultsValue, DiagnosticInfos = diagnosticInfosValue });
             results = resultsValue;
             diagnosticInfos = diagnosticInfosValue;
             return response;
@@ -98,7 +98,7 @@ namespace Opc.Ua
         {
             StatusCodeCollection resultsValue = default(StatusCodeCollection);
             DiagnosticInfoCollection diagnosticInfosValue = default(DiagnosticInfoCollection);
-            var response = Invoke(requestHeader, (server, header) => server.DeleteNodes(header, nodesToDelete, out resultsValue, out diagnosticInfosValue));
+            var response = Invoke(new DeleteNodesRequest { RequestHeader = requestHeader, NodesToDelete = nodesToDelete }, (server, header) => server.DeleteNodes(header, nodesToDelete, out resultsValue, out diagnosticInfosValue), responseHeader => new DeleteNodesResponse { ResponseHeader = responseHeader, Results = resultsValue, DiagnosticInfos = diagnosticInfosValue });
             results = resultsValue;
             diagnosticInfos = diagnosticInfosValue;
             return response;
@@ -108,7 +108,7 @@ namespace Opc.Ua
         {
             StatusCodeCollection resultsValue = default(StatusCodeCollection);
             DiagnosticInfoCollection diagnosticInfosValue = default(DiagnosticInfoCollection);
-            var response = Invoke(requestHeader, (server, header) => server.DeleteReferences(header, referencesToDelete, out resultsValue, out diagnosticInfosValue));
+            var response = Invoke(new DeleteReferencesRequest { RequestHeader = requestHeader, ReferencesToDelete = referencesToDelete }, (server, header) => server.DeleteReferences(header, referencesToDelete, out resultsValue, out diagnosticInfosValue), responseHeader => new DeleteReferencesResponse { ResponseHeader = responseHeader, Results = resultsValue, DiagnosticInfos = diagnosticInfosValue });
             results = resultsValue;
             diagnosticInfos = diagnosticInfosValue;
             return response;
@@ -118,7 +118,7 @@ namespace Opc.Ua
         {
             BrowseResultCollection resultsValue = default(BrowseResultCollection);
             DiagnosticInfoCollection diagnosticInfosValue = default(DiagnosticInfoCollection);
-            var response = Invoke(requestHeader, (server, header) => server.Browse(header, view, requestedMaxReferencesPerNode, nodesToBrowse, out resultsValue, out diagnosticInfosValue));
+            var response = Invoke(new BrowseRequest { RequestHeader = requestHeader, View = view, RequestedMaxReferencesPerNode = requestedMaxReferencesPerNode, NodesToBrowse = nodesToBrowse }, (server, header) => server.Browse(header, view, requestedMaxReferencesPerNode, nodesToBrowse, out resultsValue, out diagnosticInfosValue), responseHeader => new BrowseResponse { ResponseHeader = responseHeader, Results = resultsValue, DiagnosticInfos = diagnosticInfosValue });
             results = resultsValue;
             diagnosticInfos = diagnosticInfosValue;
             return response;
@@ -128,7 +128,7 @@ namespace Opc.Ua
         {
             BrowseResultCollection resultsValue = default(BrowseResultCollection);
             DiagnosticInfoCollection diagnosticInfosValue = default(DiagnosticInfoCollection);
-            var response = Invoke(requestHeader, (server, header) => server.BrowseNext(header, releaseContinuationPoints, continuationPoints, out resultsValue, out diagnosticInfosValue));
+            var response = Invoke(new BrowseNextRequest { RequestHeader = requestHeader, ReleaseContinuationPoints = releaseContinuationPoints, ContinuationPoints = continuationPoints }, (server, header) => server.BrowseNext(header, releaseContinuationPoints, continuationPoints, out resultsValue, out diagnosticInfosValue), responseHeader => new BrowseNextResponse { ResponseHeader = responseHeader, Results = resultsValue, DiagnosticInfos = diagnosticInfosValue });
             results = resultsValue;
             diagnosticInfos = diagnosticInfosValue;
             return response;
@@ -138,7 +138,7 @@ namespace Opc.Ua
         {
             BrowsePathResultCollection resultsValue = default(BrowsePathResultCollection);
             DiagnosticInfoCollection diagnosticInfosValue = default(DiagnosticInfoCollection);
-            var response = Invoke(requestHeader, (server, header) => server.TranslateBrowsePathsToNodeIds(header, browsePaths, out resultsValue, out diagnosticInfosValue));
+            var response = Invoke(new TranslateBrowsePathsToNodeIdsRequest { RequestHeader = requestHeader, BrowsePaths = browsePaths }, (server, header) => server.TranslateBrowsePathsToNodeIds(header, browsePaths, out resultsValue, out diagnosticInfosValue), responseHeader => new TranslateBrowsePathsToNodeIdsResponse { ResponseHeader = responseHeader, Results = resultsValue, DiagnosticInfos = diagnosticInfosValue });
             results = resultsValue;
             diagnosticInfos = diagnosticInfosValue;
             return response;
@@ -147,14 +147,14 @@ namespace Opc.Ua
         public virtual ResponseHeader RegisterNodes(RequestHeader requestHeader, NodeIdCollection nodesToRegister, out NodeIdCollection registeredNodeIds)
         {
             NodeIdCollection registeredNodeIdsValue = default(NodeIdCollection);
-            var response = Invoke(requestHeader, (server, header) => server.RegisterNodes(header, nodesToRegister, out registeredNodeIdsValue));
+            var response = Invoke(new RegisterNodesRequest { RequestHeader = requestHeader, NodesToRegister = nodesToRegister }, (server, header) => server.RegisterNodes(header, nodesToRegister, out registeredNodeIdsValue), responseHeader => new RegisterNodesResponse { ResponseHeader = responseHeader, RegisteredNodeIds = registeredNodeIdsValue });
             registeredNodeIds = registeredNodeIdsValue;
             return response;
         }
 
         public virtual ResponseHeader UnregisterNodes(RequestHeader requestHeader, NodeIdCollection nodesToUnregister)
         {
-            var response = Invoke(requestHeader, (server, header) => server.UnregisterNodes(header, nodesToUnregister));
+            var response = Invoke(new UnregisterNodesRequest { RequestHeader = requestHeader, NodesToUnregister = nodesToUnregister }, (server, header) => server.UnregisterNodes(header, nodesToUnregister), responseHeader => new UnregisterNodesResponse { ResponseHeader = responseHeader });
             return response;
         }
 
@@ -162,7 +162,7 @@ namespace Opc.Ua
         {
             DataValueCollection resultsValue = default(DataValueCollection);
             DiagnosticInfoCollection diagnosticInfosValue = default(DiagnosticInfoCollection);
-            var response = Invoke(requestHeader, (server, header) => server.Read(header, maxAge, timestampsToReturn, nodesToRead, out resultsValue, out diagnosticInfosValue));
+            var response = Invoke(new ReadRequest { RequestHeader = requestHeader, MaxAge = maxAge, TimestampsToReturn = timestampsToReturn, NodesToRead = nodesToRead }, (server, header) => server.Read(header, maxAge, timestampsToReturn, nodesToRead, out resultsValue, out diagnosticInfosValue), responseHeader => new ReadResponse { ResponseHeader = responseHeader, Results = resultsValue, DiagnosticInfos = diagnosticInfosValue });
             results = resultsValue;
             diagnosticInfos = diagnosticInfosValue;
             return response;
@@ -172,7 +172,7 @@ namespace Opc.Ua
         {
             HistoryReadResultCollection resultsValue = default(HistoryReadResultCollection);
             DiagnosticInfoCollection diagnosticInfosValue = default(DiagnosticInfoCollection);
-            var response = Invoke(requestHeader, (server, header) => server.HistoryRead(header, historyReadDetails, timestampsToReturn, releaseContinuationPoints, nodesToRead, out resultsValue, out diagnosticInfosValue));
+            var response = Invoke(new HistoryReadRequest { RequestHeader = requestHeader, HistoryReadDetails = historyReadDetails, TimestampsToReturn = timestampsToReturn, ReleaseContinuationPoints = releaseContinuationPoints, NodesToRead = nodesToRead }, (server, header) => server.HistoryRead(header, historyReadDetails, timestampsToReturn, releaseContinuationPoints, nodesToRead, out resultsValue, out diagnosticInfosValue), responseHeader => new HistoryReadResponse { ResponseHeader = responseHeader, Results = resultsValue, DiagnosticInfos = diagnosticInfosValue });
             results = resultsValue;
             diagnosticInfos = diagnosticInfosValue;
             return response;
@@ -182,7 +182,7 @@ namespace Opc.Ua
         {
             StatusCodeCollection resultsValue = default(StatusCodeCollection);
             DiagnosticInfoCollection diagnosticInfosValue = default(DiagnosticInfoCollection);
-            var response = Invoke(requestHeader, (server, header) => server.Write(header, nodesToWrite, out resultsValue, out diagnosticInfosValue));
+            var response = Invoke(new WriteRequest { RequestHeader = requestHeader, NodesToWrite = nodesToWrite }, (server, header) => server.Write(header, nodesToWrite, out resultsValue, out diagnosticInfosValue), responseHeader => new WriteResponse { ResponseHeader = responseHeader, Results = resultsValue, DiagnosticInfos = diagnosticInfosValue });
             results = resultsValue;
             diagnosticInfos = diagnosticInfosValue;
             return response;
@@ -192,7 +192,7 @@ namespace Opc.Ua
         {
             HistoryUpdateResultCollection resultsValue = default(HistoryUpdateResultCollection);
             DiagnosticInfoCollection diagnosticInfosValue = default(DiagnosticInfoCollection);
-            var response = Invoke(requestHeader, (server, header) => server.HistoryUpdate(header, historyUpdateDetails, out resultsValue, out diagnosticInfosValue));
+            var response = Invoke(new HistoryUpdateRequest { RequestHeader = requestHeader, HistoryUpdateDetails = historyUpdateDetails }, (server, header) => server.HistoryUpdate(header, historyUpdateDetails, out resultsValue, out diagnosticInfosValue), responseHeader => new HistoryUpdateResponse { ResponseHeader = responseHeader, Results = resultsValue, DiagnosticInfos = diagnosticInfosValue });
             results = resultsValue;
             diagnosticInfos = diagnosticInfosValue;
             return response;
@@ -202,7 +202,7 @@ namespace Opc.Ua
         {
             CallMethodResultCollection resultsValue = default(CallMethodResultCollection);
             DiagnosticInfoCollection diagnosticInfosValue = default(DiagnosticInfoCollection);
-            var response = Invoke(requestHeader, (server, header) => server.Call(header, methodsToCall, out resultsValue, out diagnosticInfosValue));
+            var response = Invoke(new CallRequest { RequestHeader = requestHeader, MethodsToCall = methodsToCall }, (server, header) => server.Call(header, methodsToCall, out resultsValue, out diagnosticInfosValue), responseHeader => new CallResponse { ResponseHeader = responseHeader, Results = resultsValue, DiagnosticInfos = diagnosticInfosValue });
             results = resultsValue;
             diagnosticInfos = diagnosticInfosValue;
             return response;

@@ -172,9 +172,12 @@ namespace Opc.Ua
     /// <summary>The endpoint of a session service.</summary>
     public partial class SessionEndpoint
     {
-        /// <summary>Processes the requests of the endpoint.</summary>
+        /// <summary>Processes the requests of the endpoint: hears of each request before the service runs and of its response after.</summary>
         public partial interface IRequestProcessor
         {
+            void Process(IServiceRequest request, params object[] data);
+
+            void ProcessCompleted(IServiceRequest request, IServiceResponse response, Exception exception, params object[] data);
         }
     }
 }
