@@ -217,10 +217,10 @@ namespace Opc.Ua
             TypeInfo typeInfo = Construct(value);
             BuiltInType expected = GetBuiltInType(expectedDataTypeId, typeTree);
 
-            // A ByteString is also the one-dimensional array of a Byte variable.
-            if (typeInfo.BuiltInType == BuiltInType.ByteString && expected == BuiltInType.Byte && IsValueRankMatch(ValueRanks.OneDimension, expectedValueRank))
+            // A ByteString is also the one-dimensional array of bytes of a Byte (or ByteString) variable.
+            if (typeInfo.BuiltInType == BuiltInType.ByteString && (expected == BuiltInType.Byte || expected == BuiltInType.ByteString) && IsValueRankMatch(ValueRanks.OneDimension, expectedValueRank))
             {
-                return new TypeInfo(BuiltInType.Byte, ValueRanks.OneDimension);
+                return typeInfo;
             }
 
             if (typeInfo == Unknown || !IsValueRankMatch(typeInfo.ValueRank, expectedValueRank))
