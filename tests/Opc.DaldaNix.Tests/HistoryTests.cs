@@ -81,12 +81,15 @@ namespace Opc.DaldaNix.Tests
                 Assert.Equal(OpcStatusCode.GoodEntryReplaced, client.ReplaceNodeHistory(level, new OpcValue(25, start.AddMinutes(1))).Code);
                 Assert.Equal(new object[] { 10, 25, 30, 40 }, values());
 
-                client.DeleteNodeHistory(new OpcDeleteNodeHistory(level, start.AddMinutes(1), start.AddSeconds(90)));
-                Assert.Equal(new object[] { 10, 30, 40 }, values());
+                // a range of two values; the batch result is indexed by the id the caller passed
+                var deleted = client.DeleteNodesHistory(new OpcDeleteNodeHistory(level, start.AddMinutes(1), start.AddSeconds(150)))[level];
+                Assert.Equal(new[] { OpcStatusCode.Good, OpcStatusCode.Good }, deleted.Select(s => s.Code).ToArray());
+                Assert.Equal(new object[] { 10, 40 }, values());
 
-                // the modifications, recorded now for values of the morning
+                // the modifications, recorded now for values of the morning, in the order of the values' timestamps
                 var modified = client.ReadNodeHistoryModified(start, DateTime.UtcNow.AddHours(1), level);
-                Assert.Equal(new[] { OpcHistoryModificationType.Create, OpcHistoryModificationType.Replace, OpcHistoryModificationType.Delete }, modified.Select(v => v.ModificationInfo.Type).ToArray());
+                Assert.Equal(new object[] { 25, 20, 30, 40 }, modified.Select(v => v.Value).ToArray());
+                Assert.Equal(new[] { OpcHistoryModificationType.Delete, OpcHistoryModificationType.Replace, OpcHistoryModificationType.Delete, OpcHistoryModificationType.Create }, modified.Select(v => v.ModificationInfo.Type).ToArray());
 
                 // a value the client writes is archived
                 manager.Historian.AutoUpdateHistory = true;

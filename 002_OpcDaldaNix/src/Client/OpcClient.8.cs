@@ -289,7 +289,7 @@ namespace Opc.DaldaNix.Client {
                 return null;
             }
 
-            var statusMap = new Dictionary<OpcNodeId, OpcStatusCollection>();
+            var statusMap = new SortedDictionary<OpcNodeId, OpcStatusCollection>(new OpcNodeIdComparer(OpcNodeIdComparison.IgnoreNamespaceUri));
 
             // Pairs each command with the result at the same index, so this assumes the server
             // returned exactly one result per command, in order; a shorter result list would throw
@@ -342,7 +342,7 @@ namespace Opc.DaldaNix.Client {
             // Looks up by the command's node id in the grouped map. If results were null, the
             // indexing itself throws; if the map lacks the key, the dictionary throws rather than
             // returning an empty collection.
-            return UpdateNodesHistory(commands)[command.NodeId.Resolve(this)];
+            return UpdateNodesHistory(commands)[command.NodeId];
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace Opc.DaldaNix.Client
         {
             // The batch result is keyed by node id, and this returns the entry for the command's
             // own NodeId. The single-command forms below follow the same pattern.
-            return CreateNodesHistory(new[] { command })[command.NodeId.Resolve(this)];
+            return CreateNodesHistory(new[] { command })[command.NodeId];
         }
 
         // All checks run before any request is built. A null command anywhere stops the whole
@@ -95,7 +95,7 @@ namespace Opc.DaldaNix.Client
 
         public OpcStatusCollection DeleteNodeHistory(OpcDeleteNodeHistory command)
         {
-            return DeleteNodesHistory(new[] { command })[command.NodeId.Resolve(this)];
+            return DeleteNodesHistory(new[] { command })[command.NodeId];
         }
 
         // Works the same way as CreateNodesHistory, but with delete details built from each
@@ -127,7 +127,7 @@ namespace Opc.DaldaNix.Client
 
         public OpcStatusCollection DeleteNodeHistoryAtTime(OpcDeleteNodeHistoryAtTime command)
         {
-            return DeleteNodesHistoryAtTime(new[] { command })[command.NodeId.Resolve(this)];
+            return DeleteNodesHistoryAtTime(new[] { command })[command.NodeId];
         }
 
         // Deletes history entries at specific times, using the same batching and checks as the
@@ -159,7 +159,7 @@ namespace Opc.DaldaNix.Client
 
         public OpcStatusCollection DeleteNodeHistoryModified(OpcDeleteNodeHistoryModified command)
         {
-            return DeleteNodesHistoryModified(new[] { command })[command.NodeId.Resolve(this)];
+            return DeleteNodesHistoryModified(new[] { command })[command.NodeId];
         }
 
         // Deletes modified history entries, using the same batching and checks as the other
@@ -191,7 +191,7 @@ namespace Opc.DaldaNix.Client
 
         public OpcStatusCollection ReplaceNodeHistory(OpcReplaceNodeHistory command)
         {
-            return ReplaceNodesHistory(new[] { command })[command.NodeId.Resolve(this)];
+            return ReplaceNodesHistory(new[] { command })[command.NodeId];
         }
 
         // Replaces existing history values, using the same batching and checks as the other
@@ -223,7 +223,7 @@ namespace Opc.DaldaNix.Client
 
         public OpcStatusCollection UpdateNodeHistory(OpcUpdateNodeHistory command)
         {
-            return UpdateNodesHistory(new[] { command })[command.NodeId.Resolve(this)];
+            return UpdateNodesHistory(new[] { command })[command.NodeId];
         }
 
         // Updates history values, using the same batching and checks as the other history calls.

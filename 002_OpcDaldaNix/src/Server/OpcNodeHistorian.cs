@@ -11,7 +11,7 @@ namespace Opc.DaldaNix.Server {
     /// </summary>
     public class OpcNodeHistorian : IOpcNodeHistoryProvider {
         private readonly OpcNodeHistory<OpcHistoryValue> history;
-        private readonly OpcNodeHistory<OpcModifiedHistoryValue> modifiedHistory;
+        private readonly OpcModifiedNodeHistory modifiedHistory;
         private readonly OpcVariableNode node;
         private readonly OpcNodeManager owner;
 
@@ -68,7 +68,7 @@ namespace Opc.DaldaNix.Server {
             history.Removed += this.OnNodeHistoryEvent;
             history.Replaced += this.OnNodeHistoryEvent;
 
-            this.modifiedHistory = new OpcNodeHistory<OpcModifiedHistoryValue>(modifiedCapacity);
+            this.modifiedHistory = new OpcModifiedNodeHistory(modifiedCapacity);
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace Opc.DaldaNix.Server {
         /// <see cref="OpcNodeHistorian.UpdateHistory(OpcContext, OpcHistoryModificationInfo, OpcValueCollection)"/>
         /// methods.
         /// </value>
-        public OpcNodeHistory<OpcModifiedHistoryValue> ModifiedHistory => this.modifiedHistory;
+        public OpcModifiedNodeHistory ModifiedHistory => this.modifiedHistory;
 
         /// <summary>
         /// Gets the node the historian is archiving value history for.
