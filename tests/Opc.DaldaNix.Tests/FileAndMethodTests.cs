@@ -53,6 +53,7 @@ namespace Opc.DaldaNix.Tests
 
                     Assert.Equal("first\nsecond\n", OpcFile.ReadAllText(client, "ns=2;s=Files/Log"));
                     Assert.Equal("first\nsecond\n", File.ReadAllText(path));
+                    Assert.Equal(13, new Opc.DaldaNix.Client.OpcFileInfo(client, "ns=2;s=Files/Log").Length);
                     Assert.Throws<NotSupportedException>(() => OpcFile.ReadAllText(client, "ns=2;s=Files"));
 
                     client.Disconnect();

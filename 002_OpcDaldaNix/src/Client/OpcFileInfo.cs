@@ -237,7 +237,7 @@ namespace Opc.DaldaNix.Client
                     if (sizeNode != null)
                     {
                         // A missing or unconvertible size gives 0.
-                        m_length = sizeNode.Attribute(OpcAttribute.Value)?.Value?.As<long>(0L) ?? default;
+                        m_length = m_context.Client.ReadNode(sizeNode.NodeId)?.As<long>(0L) ?? default;
                     }
 
                     var writableNode = result.Child(StringResources.FileProperty_Writable);
@@ -245,20 +245,20 @@ namespace Opc.DaldaNix.Client
                     {
                         // A missing or unconvertible value gives false, so the file is treated as
                         // not writable.
-                        m_writable = writableNode.Attribute(OpcAttribute.Value)?.Value?.As<bool>(false) ?? default;
+                        m_writable = m_context.Client.ReadNode(writableNode.NodeId)?.As<bool>(false) ?? default;
                     }
 
                     var userWritableNode = result.Child(StringResources.FileProperty_UserWritable);
                     if (userWritableNode != null)
                     {
-                        m_userWritable = userWritableNode.Attribute(OpcAttribute.Value)?.Value?.As<bool>(false) ?? default;
+                        m_userWritable = m_context.Client.ReadNode(userWritableNode.NodeId)?.As<bool>(false) ?? default;
                     }
 
                     var mimeTypeNode = result.Child(StringResources.FileProperty_MimeType);
                     if (mimeTypeNode != null)
                     {
                         // Can stay null even when the file exists.
-                        m_mimeType = mimeTypeNode.Attribute(OpcAttribute.Value)?.Value?.As<string>(null);
+                        m_mimeType = m_context.Client.ReadNode(mimeTypeNode.NodeId)?.As<string>(null);
                     }
                 }
             }
