@@ -12,6 +12,18 @@ namespace Opc.DaldaNix
     {
         #region Methods
         /// <summary>
+        /// Compiles the dictionary into the node's value and creates the description nodes of its
+        /// structured data types, which the node manager then publishes.
+        /// </summary>
+        /// <param name="context">The context used to resolve the node identifiers.</param>
+        /// <returns>An enumeration of the created description nodes.</returns>
+        internal IEnumerable<NodeState> PublishTypeDictionary(OpcContext context)
+        {
+            UpdateValue(context);
+            return EnumeratePredefinedNodes(context);
+        }
+
+        /// <summary>
         /// Creates the description nodes of the structured data types included
         /// in the dictionary.
         /// </summary>

@@ -25,11 +25,12 @@ namespace Opc.DaldaNix
         }
 
         /// <summary>
-        /// Gets a value indicating whether the type is published in a dictionary.
+        /// Gets a value indicating whether the type is published in a dictionary; a plain info is
+        /// when it is a structured type, as the dictionary node describes those.
         /// </summary>
         internal virtual bool IsPublished
         {
-            get { return false; }
+            get { return this.IsStruct; }
         }
 
         /// <summary>

@@ -345,7 +345,7 @@ namespace Opc.DaldaNix.Server {
         }
 
         private void PublishTypeDictionaryNode(OpcContext context, OpcDataTypeDictionaryNode node, Boolean isRepublish = false) {
-            IEnumerable<NodeState> publishedNodes = node.ResolveDataTypeIdFromType(context);
+            IEnumerable<NodeState> publishedNodes = node.PublishTypeDictionary(context);
             if (isRepublish) {
                 foreach (NodeState childNode in publishedNodes) {
                     this.AddPredefinedNode(childNode);
