@@ -53,6 +53,7 @@ namespace Opc.DaldaNix.Tests
                 var type = client.GetDataType(typeId);
                 Assert.NotNull(type);
                 Assert.Equal(new[] { "Kind", "Size" }, type.GetFields().Select(field => field.Name).ToArray());
+                Assert.Equal(new[] { "TestShape", "Int32" }, new[] { client.GetDataTypes().First(t => t.TypeId == typeId).Name.Value, client.GetDataType(OpcDataTypes.Int32)?.Name.Value });
 
                 client.Disconnect();
                 server.Stop();
