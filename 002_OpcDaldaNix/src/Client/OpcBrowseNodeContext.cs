@@ -35,6 +35,17 @@ namespace Opc.DaldaNix.Client
         }
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="OpcBrowseNodeContext"/> class for a
+        /// browsed reference: browsing goes on from its target node with the default settings.
+        /// </summary>
+        /// <param name="client">The client connection information for connecting.</param>
+        /// <param name="reference">The reference whose target node is browsed.</param>
+        internal OpcBrowseNodeContext(OpcClient client, OpcReferenceDescription reference)
+            : this(client, new OpcBrowseNode(reference.NodeId))
+        {
+        }
+
+        /// <summary>
         /// Occurs when the address space has being changed during
         /// the life cycle of the context and is no longer valid
         /// for node browsing.

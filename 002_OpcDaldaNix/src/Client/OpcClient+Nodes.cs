@@ -95,7 +95,7 @@ namespace Opc.DaldaNix.Client
 
             // Runs after the two deny checks, which reject a disposed or disconnected client
             // first.
-            CheckLicense();
+            EnsureConnected();
 
             foreach (OpcBrowseNode node in nodes)
             {
@@ -175,6 +175,15 @@ namespace Opc.DaldaNix.Client
 
                 yield return new OpcNodeInfo(referenceContext, referenceDescription);
             }
+        }
+
+        /// <summary>
+        /// Makes sure the connected client may use its session for the lookups that follow: the
+        /// licence is checked here, the connection state by DenyIfNotConnected before.
+        /// </summary>
+        void EnsureConnected()
+        {
+            CheckLicense();
         }
 
     }

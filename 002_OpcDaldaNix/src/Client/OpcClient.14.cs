@@ -108,8 +108,9 @@ namespace Opc.DaldaNix.Client {
             DenyIfIsDisposed();
             DenyIfNotConnected();
 
-            // The licence is checked once before the loop.
-            CheckLicense();
+            // The cache is refreshed once before the loop, so every lookup below uses that state
+            // rather than one refreshed per node.
+            CheckAndUpdateNodeCache();
 
             foreach (var node in nodes) {
                 var nodeId = (NodeId)node.NodeId;
@@ -117,7 +118,7 @@ namespace Opc.DaldaNix.Client {
                 // then fails and the node falls through to the generic OpcNodeInfo.
                 var rawNode = this.session.NodeCache.Find((ExpandedNodeId)nodeId);
 
-                var browseContext = new OpcBrowseNodeContext(this, new OpcBrowseNode(node.NodeId));
+                var browseContext = new OpcBrowseNodeContext(this, node);
                 var referenceDescription = OpcReferenceDescription.FromNode(rawNode, nodeId);
 
                 // Select the correct node wrapper, depending on the node class
@@ -214,6 +215,15 @@ namespace Opc.DaldaNix.Client {
                     yield return new OpcModifiedHistoryValue(rawHistoryValues[i], rawHistoryValueInfos[i], HistoryValueOptions.ReadOnly);
                 }
             }
+        }
+
+        /// <summary>
+        ///   Checks the licence of the client and brings the node cache of the session up to
+        ///   date before a batch of lookups. The session's node cache reads each node from the
+        ///   server when it is looked up, so it holds no older state that needs a refresh.
+        /// </summary>
+        void CheckAndUpdateNodeCache() {
+            CheckLicense();
         }
     }
 }

@@ -35,6 +35,14 @@ namespace Opc.DaldaNix.Server
             ArgumentValidator.IsInRange(capacity, @"capacity", -1, Int32.MaxValue);
             this.capacity = capacity;
         }
+        /// <summary>
+        /// Denies a capacity other than -1 (no limit) or a non-negative count.
+        /// </summary>
+        /// <exception cref="ArgumentOutOfRangeException"/>
+        internal static void DenyInvalidCapacity(Int32 capacity, String name)
+        {
+            ArgumentValidator.IsInRange(capacity, name, -1, Int32.MaxValue);
+        }
         public OpcNodeHistory(IEnumerable<T> values) : this(-1, values)
         {
         }

@@ -50,7 +50,7 @@ namespace Opc.DaldaNix.Server
         /// <exception cref="ArgumentOutOfRangeException"/>
         public OpcModifiedNodeHistory(Int32 capacity)
         {
-            ArgumentValidator.IsInRange(capacity, nameof(capacity), -1, Int32.MaxValue);
+            OpcNodeHistory<OpcModifiedHistoryValue>.DenyInvalidCapacity(capacity, nameof(capacity));
 
             this.capacity = capacity;
 
