@@ -14,7 +14,7 @@ namespace Opc.DaldaNix.Tests
             bits[0] = true;
             bits[9] = true;
 
-            byte[] mask = Bit.ToBytesWithOrder(bits, ByteOrder.BigEndian, ByteOrder.LittleEndian);
+            byte[] mask = Bit.ToBytesWithOrder(bits, BitOrder.BigEndian, BitOrder.LittleEndian);
 
             Assert.Equal(new byte[] { 0x00, 0x00, 0x02, 0x01 }, mask);
         }
