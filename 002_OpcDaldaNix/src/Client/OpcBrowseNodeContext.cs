@@ -85,6 +85,12 @@ namespace Opc.DaldaNix.Client
         internal bool? IncludeSubtypes { get; set; }
 
         /// <summary>
+        /// Gets or sets the number of nodes browsed with one request, as the server limits it; 0
+        /// while it is not known yet.
+        /// </summary>
+        internal uint MaxNodesPerBrowse { get; set; }
+
+        /// <summary>
         /// Gets the context version.
         /// </summary>
         internal uint Refresh()

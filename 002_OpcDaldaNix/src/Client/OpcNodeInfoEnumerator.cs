@@ -646,7 +646,7 @@ namespace Opc.DaldaNix.Client
         private IEnumerable<IEnumerable<(OpcNodeInfo, OpcBrowseNode[])>> PartitionBrowse()
         {
             var context = Context;
-            var maxNodesPerBrowse = context.Refresh();
+            var maxNodesPerBrowse = context.MaxNodesPerBrowse;
 
             // 0 means unknown. The server's MaxNodesPerBrowse limit is read once and cached in the
             // context. If it reads as 0, 1000 is used so the division below never divides by zero.
@@ -659,7 +659,7 @@ namespace Opc.DaldaNix.Client
                     maxNodesPerBrowse = 1000;
                 }
 
-                context.SetVersion(maxNodesPerBrowse);
+                context.MaxNodesPerBrowse = maxNodesPerBrowse;
             }
 
             var nodesToBrowse = GetNodesToBrowse();
