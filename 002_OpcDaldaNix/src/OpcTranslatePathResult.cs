@@ -162,5 +162,50 @@ namespace Opc.DaldaNix
         ///     nodes found for the translated path.
         /// </summary>
         public OpcReadOnlyNodeIdCollection NodeIds => nodeIds;
+
+        /// <summary>
+        ///     Gets the path results the server sent for the translated path: one, with all its
+        ///     targets (also those that match only a part of the path).
+        /// </summary>
+        internal PathResult[] Paths => new[] { new PathResult(this.content) };
+
+        /// <summary>
+        ///     Represents one path result of a translated path.
+        /// </summary>
+        internal sealed class PathResult
+        {
+            private readonly Opc.Ua.BrowsePathResult content;
+
+            internal PathResult(Opc.Ua.BrowsePathResult content)
+            {
+                this.content = content;
+            }
+
+            /// <summary>
+            ///     Gets whether the server resolved the path (its status is good).
+            /// </summary>
+            internal bool IsSuccess => Opc.Ua.StatusCode.IsGood(this.content.StatusCode);
+
+            /// <summary>
+            ///     Gets the targets of the path, in the order the server sent them.
+            /// </summary>
+            internal PathTarget[] Targets => this.content.Targets.Select(target => new PathTarget((OpcNodeId)target.TargetId)).ToArray();
+        }
+
+        /// <summary>
+        ///     Represents one target of a path result.
+        /// </summary>
+        internal sealed class PathTarget
+        {
+            internal PathTarget(OpcNodeId targetId)
+            {
+                this.TargetId = targetId;
+            }
+
+            /// <summary>
+            ///     Gets the identifier of the target node.
+            /// </summary>
+            internal OpcNodeId TargetId { get; }
+        }
     }
 }

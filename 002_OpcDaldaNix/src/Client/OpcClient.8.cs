@@ -34,18 +34,20 @@ namespace Opc.DaldaNix.Client {
             // first enumerated inside the service call.
             IEnumerable<OpcTranslatePath> commands = paths.Select(path => new OpcTranslatePath(nodeId, path));
 
-            // Paths that failed are dropped silently, so the output can be shorter than the input
-            // and no longer lines up with it by index. A single path can resolve to several
+            // Paths that failed, or that returned no path result, are dropped silently, so the
+            // output can be shorter than the input and no longer lines up with it by index. Only
+            // the first path result of each command is read. A single path can resolve to several
             // targets, and all of them are kept.
             return TranslatePaths(commands)
                    .Where(result => {
-                               return result.IsGood;
+                               return result.Paths.Length > 0
+                                   && result.Paths[0].IsSuccess;
                            })
                    .SelectMany(result => {
-                                   return result.NodeIds;
+                                   return result.Paths[0].Targets;
                                },
-                               (result, nodeId) => {
-                                   return nodeId;
+                               (result, nodeRef) => {
+                                   return nodeRef.TargetId;
                                })
                    .ToArray();
         }
