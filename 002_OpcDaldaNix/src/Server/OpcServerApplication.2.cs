@@ -117,7 +117,7 @@ namespace Opc.DaldaNix.Server
                 throw new InvalidOperationException(Resources.ServerOperationNotStopped);
             }
 
-            if (serverState == OpcServerState.None ||
+            if (serverState == OpcServerState.Created ||
                 serverState == OpcServerState.Stopped)
             {
                 if (Environment.UserInteractive)

@@ -610,7 +610,7 @@ namespace Opc.DaldaNix.Server
                 throw new InvalidOperationException(Resources.ServerStartWithoutAddresses);
             }
 
-            if (_state == OpcServerState.None ||
+            if (_state == OpcServerState.Created ||
                 _state == OpcServerState.Stopped)
             {
                 var oldState = _state;

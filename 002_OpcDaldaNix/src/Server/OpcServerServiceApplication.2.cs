@@ -123,7 +123,7 @@ namespace Opc.DaldaNix.Server
             }
 
             // States other than Unknown and Stopped skip the start and only return the exit code.
-            if (state == OpcServerState.None || state == OpcServerState.Stopped)
+            if (state == OpcServerState.Created || state == OpcServerState.Stopped)
             {
                 this.OnStarting(EventArgs.Empty);
 

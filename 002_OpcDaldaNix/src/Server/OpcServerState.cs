@@ -6,9 +6,9 @@ namespace Opc.DaldaNix.Server
     public enum OpcServerState
     {
         /// <summary>
-        /// No explicit values, so None is 0 and is also default(OpcServerState).
+        /// No explicit values, so Created is 0 and is also default(OpcServerState).
         /// </summary>
-        None,
+        Created,
 
         Starting,
 
