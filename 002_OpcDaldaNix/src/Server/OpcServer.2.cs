@@ -19,7 +19,7 @@ namespace Opc.DaldaNix.Server
         /// <exception cref="ObjectDisposedException">
         /// The current <see cref="OpcServer"/> is disposed and the requested operation is not valid.
         /// </exception>
-        public IEnumerable<OpcSession> Sessions
+        public override IEnumerable<OpcSession> Sessions
         {
             // The checks below are part of an iterator, so they run on the first MoveNext rather
             // than when the property is read.
@@ -63,7 +63,7 @@ namespace Opc.DaldaNix.Server
         /// <exception cref="ObjectDisposedException">
         /// The current <see cref="OpcServer"/> is disposed and the requested operation is not valid.
         /// </exception>
-        public IEnumerable<OpcSubscription> Subscriptions
+        public override IEnumerable<OpcSubscription> Subscriptions
         {
             get
             {

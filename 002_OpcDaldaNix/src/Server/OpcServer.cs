@@ -423,7 +423,7 @@ namespace Opc.DaldaNix.Server
         /// <returns>The sessions of the server.</returns>
         public IEnumerable<OpcSession> GetSessions()
         {
-            return this.Sessions;
+            return GetSessionsCore();
         }
 
         /// <summary>
@@ -432,7 +432,7 @@ namespace Opc.DaldaNix.Server
         /// <returns>The subscriptions of the server.</returns>
         public IEnumerable<OpcSubscription> GetSubscription()
         {
-            return this.Subscriptions;
+            return GetSubscriptionCore();
         }
 
         /// <summary>
