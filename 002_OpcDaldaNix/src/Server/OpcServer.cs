@@ -470,7 +470,7 @@ namespace Opc.DaldaNix.Server
         {
             // The operation context is reused for the system context if one exists, so validating
             // and validated handlers see the same context.
-            var context = OpcOperationContext.GetOrCreate(systemContext.OperationContext, this);
+            var context = OpcOperationContext.GetOrCreate(systemContext, this);
 
             var e = new OpcRequestValidatedEventArgs(context, request, context.RequestType);
 
@@ -479,7 +479,7 @@ namespace Opc.DaldaNix.Server
 
         internal ServiceResult ValidateRequest(SystemContext systemContext, IOpcServiceRequest request, ServiceResult result)
         {
-            var context = OpcOperationContext.GetOrCreate(systemContext.OperationContext, this);
+            var context = OpcOperationContext.GetOrCreate(systemContext, this);
 
             var e = new OpcRequestValidatingEventArgs(context, request, context.RequestType, new OpcResult(result));
 

@@ -411,7 +411,7 @@ namespace Opc.DaldaNix.Server
 
         private OpcOperationContext GetContext(OperationContext operationContext)
         {
-            return OpcOperationContext.GetOrCreate(operationContext, this.owner);
+            return OpcOperationContext.GetOrCreate(InternalData.DefaultSystemContext.Copy(operationContext), this.owner);
         }
 
         /// <summary>
@@ -529,7 +529,7 @@ namespace Opc.DaldaNix.Server
 
             try
             {
-                var authentication = owner.Security.Authenticate(e.NewIdentity);
+                var authentication = owner.Security.Authenticate(context, identityToken);
                 if (authentication is OpcPrincipal principal)
                 {
                     // A principal whose endpoint is disabled is refused even though its
@@ -712,7 +712,7 @@ namespace Opc.DaldaNix.Server
                     if (serviceHeader != null)
                     {
                         // generate context for deriving classes
-                        serviceHeader.SetContext(OpcOperationContext.GetOrCreate(context.OperationContext, this.owner));
+                        serviceHeader.SetContext(OpcOperationContext.GetOrCreate(context, this.owner));
                     }
                 }
             }
@@ -752,9 +752,8 @@ namespace Opc.DaldaNix.Server
                 }
             }
 
-            // notify changed request is first level validated for session (a request refused before
-            // it got an operation context, e.g. without a session, has none to notify with)
-            if (systemContext?.OperationContext != null)
+            // notify changed request is first level validated for session
+            if (systemContext != null)
             {
                 // The result returned by the hook replaces the computed one. Handlers can
                 // therefore turn a rejection into success, or success into a rejection. Only the
@@ -1100,14 +1099,14 @@ namespace Opc.DaldaNix.Server
         private void AssignNodeIdentifiers(OpcContext context, AddNodesItem command, NodeState nodeState)
         {
             NodeId nodeId = NodeId.Null;
-            var node = nodeState.GetNode();
+            var node = OpcNode.WrapNodeState(nodeState);
             var nodeNamespace = OpcNamespace.Default;
 
             // create the UA node by address space
             if (NodeId.IsNull(command.RequestedNewNodeId))
             {
                 nodeNamespace = OpcNamespace.Get(command.ParentNodeId.NamespaceIndex);
-                nodeId = context.NodeIdFactory.Create(context, nodeNamespace, OpcNode.WrapNodeState(nodeState))?.ToNodeId();
+                nodeId = context.NodeIdFactory.Create(context, nodeNamespace, node)?.ToNodeId();
             }
             else // create the node by requested identifier
             {

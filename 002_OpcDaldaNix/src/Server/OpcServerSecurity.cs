@@ -107,6 +107,13 @@ namespace Opc.DaldaNix.Server
             return principal;
         }
 
+        /// <summary>Authenticates the user token with which a session is activated in the specified operation context.</summary>
+        internal OpcPrincipal Authenticate(OpcOperationContext context, OpcIdentityToken identityToken)
+        {
+            // The enabled lists judge the stack's token that the identity token wraps.
+            return this.Authenticate(identityToken.GetContent<UserIdentityToken>());
+        }
+
         /// <summary>Determines whether the specified principal has access to this endpoint.</summary>
         public Boolean IsEndpointEnabled(OpcPrincipal principal)
         {

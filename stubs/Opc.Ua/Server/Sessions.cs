@@ -31,7 +31,7 @@ namespace Opc.Ua.Server
         public UserIdentityToken NewIdentity { get; private set; }
         public UserTokenPolicy UserTokenPolicy { get; private set; }
         public IUserIdentity OldIdentity { get; set; }
-        public OperationContext Context { get; set; }
+        public IOperationContext Context { get; set; }
         public ServiceResult IdentityValidationError { get; set; }
         public IUserIdentity Identity { get; set; }
         public IUserIdentity EffectiveIdentity { get; set; }
@@ -279,7 +279,9 @@ namespace Opc.Ua.Server
 
             var args = new ImpersonateEventArgs(token, null);
             args.OldIdentity = session.Identity;
-            args.Context = context;
+            // The handlers get the server's system context bound to the operation, from which they
+            // resolve the server's namespaces without knowing the server.
+            args.Context = Server.DefaultSystemContext.Copy(context);
 
             var handler = ImpersonateUser;
             if (handler != null) {
