@@ -557,7 +557,7 @@ namespace Opc.DaldaNix.Server
         internal void Setup()
         {
             // Security is initialized before the limits are published.
-            Security.Initialize();
+            Security.ResetAll();
 
             // The capabilities read from the running instance, so this needs a started host.
             ServerCapabilitiesState desc = serverHost.GetCurrentInstance().ServerObject.ServerCapabilities;

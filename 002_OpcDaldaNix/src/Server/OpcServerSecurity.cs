@@ -229,7 +229,7 @@ namespace Opc.DaldaNix.Server
         }
 
         /// <summary>Resets all <see cref="OpcAccessControlList"/> objects.</summary>
-        internal void Initialize()
+        internal void ResetAll()
         {
             // Resets every list, including disabled ones.
             foreach (OpcAccessControlList container in m_accessControlLists)
