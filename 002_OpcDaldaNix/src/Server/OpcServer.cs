@@ -423,7 +423,7 @@ namespace Opc.DaldaNix.Server
         /// <returns>The sessions of the server.</returns>
         public IEnumerable<OpcSession> GetSessions()
         {
-            return this.Sessions;
+            return GetSessionsCore();
         }
 
         /// <summary>
@@ -432,7 +432,7 @@ namespace Opc.DaldaNix.Server
         /// <returns>The subscriptions of the server.</returns>
         public IEnumerable<OpcSubscription> GetSubscription()
         {
-            return this.Subscriptions;
+            return GetSubscriptionCore();
         }
 
         /// <summary>
@@ -470,7 +470,7 @@ namespace Opc.DaldaNix.Server
         {
             // The operation context is reused for the system context if one exists, so validating
             // and validated handlers see the same context.
-            var context = OpcOperationContext.GetOrCreate(systemContext.OperationContext, this);
+            var context = OpcOperationContext.GetOrCreate(systemContext, this);
 
             var e = new OpcRequestValidatedEventArgs(context, request, context.RequestType);
 
@@ -479,7 +479,7 @@ namespace Opc.DaldaNix.Server
 
         internal ServiceResult ValidateRequest(SystemContext systemContext, IOpcServiceRequest request, ServiceResult result)
         {
-            var context = OpcOperationContext.GetOrCreate(systemContext.OperationContext, this);
+            var context = OpcOperationContext.GetOrCreate(systemContext, this);
 
             var e = new OpcRequestValidatingEventArgs(context, request, context.RequestType, new OpcResult(result));
 
@@ -557,7 +557,7 @@ namespace Opc.DaldaNix.Server
         internal void Setup()
         {
             // Security is initialized before the limits are published.
-            Security.Initialize();
+            Security.ResetAll();
 
             // The capabilities read from the running instance, so this needs a started host.
             ServerCapabilitiesState desc = serverHost.GetCurrentInstance().ServerObject.ServerCapabilities;
