@@ -65,8 +65,9 @@ namespace Opc.DaldaNix
 
             // Dictionaries are keyed by the resolved namespace, not by the CLR namespace. Two CLR
             // namespaces mapped to one namespace therefore share a dictionary. The empty namespace
-            // is no key to look up by.
-            var dictionary = typeNamespace.Length != 0 ? this.GetDictionary(typeNamespace) : null;
+            // is no key to look up by; its dictionary is found among the added ones by its id.
+            var dictionary = typeNamespace.Length != 0 ? this.GetDictionary(typeNamespace)
+                : Array.Find(this.SnapshotDictionaries(), d => d.NodeId == reflectedType.TypeId.Namespace.GetId(typeNamespace));
             // A missing dictionary is created empty and registered, so later types in the same
             // namespace reuse it.
             if (dictionary == null)
@@ -75,11 +76,11 @@ namespace Opc.DaldaNix
 
                 var @namespace = reflectedType.TypeId.Namespace;
                 // Id and name come from the CLR namespace, while the dictionary is still filed
-                // under the resolved namespace.
+                // under the resolved namespace; with none (global namespace), under the type id's.
                 var namespaceId = @namespace.GetId(underlyingTypeNamespace);
                 var namespaceName = @namespace.GetName(underlyingTypeNamespace);
 
-                dictionary = new OpcReflectedDataTypeDictionary(this, namespaceId, namespaceName, (OpcNamespace)typeNamespace, Array.Empty<Type>());
+                dictionary = new OpcReflectedDataTypeDictionary(this, namespaceId, namespaceName, typeNamespace.Length != 0 ? (OpcNamespace)typeNamespace : @namespace, Array.Empty<Type>());
                 this.AddDictionary(dictionary);
             }
 
