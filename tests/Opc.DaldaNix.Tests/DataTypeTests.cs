@@ -54,6 +54,7 @@ namespace Opc.DaldaNix.Tests
                 Assert.NotNull(type);
                 Assert.Equal(new[] { "Kind", "Size" }, type.GetFields().Select(field => field.Name).ToArray());
                 Assert.Equal(new[] { "TestShape", "Int32" }, new[] { client.GetDataTypes().First(t => t.TypeId == typeId).Name.Value, client.GetDataType(OpcDataTypes.Int32)?.Name.Value });
+                Assert.Single(client.GetDataTypes(), t => t.TypeId == typeId);
 
                 client.Disconnect();
                 server.Stop();

@@ -565,7 +565,7 @@ namespace Opc.DaldaNix
                 // The override's result is materialized under the lock so that later filtering
                 // works on a fixed list and not on a lazy sequence that would run after the lock
                 // is released.
-                yield return RetrieveDictionariesCore(this.cachedDictionaries).ToList();
+                yield return RetrieveDictionariesCore(this.dictionaries).ToList();
             }
         }
 
