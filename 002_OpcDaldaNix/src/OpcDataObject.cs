@@ -23,6 +23,11 @@ namespace Opc.DaldaNix {
         private OpcDataTypeInfo cachedTypeInfo;
 
         /// <summary>
+        /// The texts of the messages, looked up by their ids.
+        /// </summary>
+        private static readonly ResourceLookup OpcResources = new ResourceLookup();
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="OpcDataObject"/> class.
         /// </summary>
         /// <param name="dataType">Type of the data.</param>
@@ -37,7 +42,7 @@ namespace Opc.DaldaNix {
             // The base constructor runs first, so a null dataType fails inside DynamicStructure
             // before this check is reached.
             if (!dataType.IsStruct) {
-                throw new ArgumentException(string.Format("Argument_NotStructureDataType_1: {0}", dataType.Name));
+                throw new ArgumentException(OpcResources["Argument_NotStructureDataType_1"].ArgumentFormat(dataType.Name));
             }
         }
         internal OpcDataObject(IOpcDataStore dataStore)
@@ -200,6 +205,12 @@ namespace Opc.DaldaNix {
             return new OpcDataField(this, field);
         }
 
+        /// <summary>
+        /// Looks the texts of the messages up by their ids; a text is made from its id alone.
+        /// </summary>
+        private sealed class ResourceLookup {
+            public string this[string id] => ResourceStringCache.Q(id);
+        }
 
         /// <summary>
         /// Forwards dynamic get, set and member-name requests to the store's DataStore meta

@@ -555,7 +555,7 @@ internal partial class ReflectedDataType : IOpcDataTypeInfo
 
     private static IEnumerable<MemberMetadata> GetDataTypeMembers(Type type)
     {
-        return ReflectedDataType.GetMembers(type).Select((x, index) => new MemberMetadata(x, index));
+        return new FieldIterator(-2) { Type = type };
     }
 
     /// <summary>
@@ -920,6 +920,91 @@ internal partial class ReflectedDataType : IOpcDataTypeInfo
         {
             ReflectedDataType.Cache.Remove(type);
         }
+    }
+
+    /// <summary>
+    /// Enumerates the data type members of <see cref="Type"/> (see GetMembers), each with its
+    /// position. The state -2 marks an enumerable that was not enumerated yet; the first
+    /// GetEnumerator on the creating thread uses this instance, any other a new one.
+    /// </summary>
+    private sealed class FieldIterator : IEnumerable<MemberMetadata>, IEnumerator<MemberMetadata>
+    {
+        #region Private Fields
+
+        private Int32 state;
+        private readonly Int32 initialThreadId;
+        private MemberMetadata current;
+        private MemberInfo[] members;
+        private Int32 index;
+
+        #endregion
+
+        #region Constructors
+
+        public FieldIterator(Int32 state)
+        {
+            this.state = state;
+            this.initialThreadId = Environment.CurrentManagedThreadId;
+        }
+
+        #endregion
+
+        #region Public Properties
+
+        public Type Type { get; set; }
+
+        public MemberMetadata Current => this.current;
+
+        Object System.Collections.IEnumerator.Current => this.current;
+
+        #endregion
+
+        #region Public Methods
+
+        public IEnumerator<MemberMetadata> GetEnumerator()
+        {
+            if (this.state == -2 && this.initialThreadId == Environment.CurrentManagedThreadId)
+            {
+                this.state = 0;
+                return this;
+            }
+
+            return new FieldIterator(0) { Type = this.Type };
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => this.GetEnumerator();
+
+        public Boolean MoveNext()
+        {
+            switch (this.state)
+            {
+                case 0:
+                    this.members = ReflectedDataType.GetMembers(this.Type);
+                    this.index = 0;
+                    this.state = 1;
+                    break;
+                case 1:
+                    this.index++;
+                    break;
+                default:
+                    return false;
+            }
+
+            if (this.index < this.members.Length)
+            {
+                this.current = new MemberMetadata(this.members[this.index], this.index);
+                return true;
+            }
+
+            this.state = -1;
+            return false;
+        }
+
+        public void Reset() => throw new NotSupportedException();
+
+        public void Dispose() => this.state = -1;
+
+        #endregion
     }
 
     /// <summary>

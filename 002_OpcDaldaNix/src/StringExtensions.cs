@@ -123,6 +123,18 @@ internal static class StringExtensions
         return String.Format(CultureInfo.InvariantCulture, format, args);
     }
 
+    /// <summary>
+    /// Formats the message of an argument exception with the current culture.
+    /// </summary>
+    /// <param name="format">The format of the message.</param>
+    /// <param name="args">The values to format into the message.</param>
+    /// <returns>The formatted message.</returns>
+    [DebuggerStepThrough]
+    public static String ArgumentFormat(this String format, params Object[] args)
+    {
+        return String.Format(CultureInfo.CurrentCulture, format, args);
+    }
+
     #endregion
 
     #region IsEmpty Methods
