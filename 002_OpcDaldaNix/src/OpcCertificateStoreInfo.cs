@@ -396,6 +396,14 @@ namespace Opc.DaldaNix {
         }
 
         /// <summary>
+        /// Loads the settings of the given store into this one (see CopyPathTo): only from a store
+        /// of the same Type; a null source is ignored.
+        /// </summary>
+        internal void LoadCertificates(OpcCertificateStoreInfo source) {
+            source?.CopyPathTo(this);
+        }
+
+        /// <summary>
         /// Opens the store of whichever identifier Type selects. Callers dispose the store after
         /// each operation, so no store stays open between calls.
         /// </summary>

@@ -421,13 +421,22 @@ namespace Opc.DaldaNix
                 // This copies the flag onto the source, not onto this instance. The stores below
                 // are loaded from the source into this one.
                 certificateStores.AutoCreateCertificate = this.AutoCreateCertificate;
-                certificateStores.ApplicationStore.CopyPathTo(this.ApplicationStore);
+                this.ApplicationStore.LoadCertificates(certificateStores.ApplicationStore);
                 // This reads the source's cached field rather than its property, so the cache may
-                // still be null if RejectedStore was never read on the source; then nothing is copied.
-                certificateStores.rejectedStore?.CopyPathTo(this.RejectedStore);
-                certificateStores.TrustedIssuerStore.CopyPathTo(this.TrustedIssuerStore);
-                certificateStores.TrustedPeerStore.CopyPathTo(this.TrustedPeerStore);
+                // still be null if RejectedStore was never read on the source.
+                this.RejectedStore.LoadCertificates(certificateStores.rejectedStore);
+                this.TrustedIssuerStore.LoadCertificates(certificateStores.TrustedIssuerStore);
+                this.TrustedPeerStore.LoadCertificates(certificateStores.TrustedPeerStore);
             }
+        }
+
+        /// <summary>
+        /// Copies the stores of this instance into the given one (see CopyStoresFrom). A null
+        /// target is ignored.
+        /// </summary>
+        internal void TransferTo(OpcCertificateStores target)
+        {
+            target?.CopyStoresFrom(this);
         }
 
         /// <summary>

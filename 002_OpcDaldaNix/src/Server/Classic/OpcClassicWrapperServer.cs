@@ -151,7 +151,7 @@ namespace Opc.DaldaNix.Server.Classic {
                 serverPolicies.Add(endpointPolicy);
             }
 
-            if (setup.CertificateStores != null) server.CertificateStores.CopyStoresFrom(setup.CertificateStores);
+            setup.CertificateStores?.TransferTo(server.CertificateStores);
             setup.Security?.CopySettingsTo(server.Security);
             setup.Transport?.CopyTo(server.Transport);
 
