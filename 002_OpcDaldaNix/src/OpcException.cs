@@ -236,6 +236,14 @@ namespace Opc.DaldaNix
         internal OpcException(OpcContext context, StatusCode code, ServiceKind? forwardState)
             : this(context, new ServiceResultException((ServiceResult)code), forwardState) { }
         /// <summary>
+        /// Creates an instance of an <see cref="OpcException"/> with the specified exception.
+        /// </summary>
+        /// <param name="exception">
+        /// The <see cref="Exception"/> value that indicates the reason the exception is thrown.
+        /// </param>
+        internal OpcException(ServiceResultException exception)
+            : this(OpcContext.Empty, exception) { }
+        /// <summary>
         /// Creates an instance of an <see cref="OpcException"/> with the specified context and exception.
         /// </summary>
         /// <param name="context">

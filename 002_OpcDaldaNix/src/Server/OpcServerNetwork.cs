@@ -14,7 +14,7 @@ namespace Opc.DaldaNix.Server
             // this is an iterator method.
             this.DenyIfIsDisposed();
             this.DenyIfNotStarted();
-            this.CheckLicense();
+            this.CheckIsInitialized();
 
             // Any missing link in the host, server or manager chain gives an empty sequence
             // instead of an exception.
@@ -37,7 +37,7 @@ namespace Opc.DaldaNix.Server
         {
             this.DenyIfIsDisposed();
             this.DenyIfNotStarted();
-            this.CheckLicense();
+            this.CheckIsInitialized();
 
             IList<Opc.Ua.Server.Subscription> subscriptions = null;
             try
@@ -48,13 +48,22 @@ namespace Opc.DaldaNix.Server
             }
             catch (ServiceResultException ex)
             {
-                throw new OpcException(this.SystemContext, ex);
+                throw new OpcException(ex);
             }
 
             foreach (Opc.Ua.Server.Subscription subscription in subscriptions)
             {
                 yield return (OpcSubscription)subscription;
             }
+        }
+
+        /// <summary>
+        /// Checks that the server may hand out its sessions and subscriptions: runs the licence
+        /// check of the server (<see cref="OpcServerBase"/>), which throws when it fails.
+        /// </summary>
+        private void CheckIsInitialized()
+        {
+            base.CheckLicense();
         }
     }
 }
