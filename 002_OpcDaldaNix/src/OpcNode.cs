@@ -1411,11 +1411,10 @@ namespace Opc.DaldaNix
             var nodeId = content.NodeId.GetOpcNodeIdHandle();
             if (OpcNodeId.IsNullOrEmpty(nodeId) || nodeId.IsFlagTwoSet())
             {
-                // The cached id is updated only for this node's own state, not for a child state.
-                var id = context.NodeIdFactory.Create(context, this.Namespace, OpcNode.WrapNodeState(content));
-                if (content == this.nodeState)
-                    this.nodeId = id;
-                content.NodeId = ContainerLookup.a((IOpcContainer<NodeId>)id)?.Content;
+                // The cached id is updated even when content is a child state, not this node's own
+                // state.
+                this.nodeId = context.NodeIdFactory.Create(context, this.Namespace, OpcNode.WrapNodeState(content));
+                content.NodeId = ContainerLookup.a((IOpcContainer<NodeId>)this.nodeId)?.Content;
             }
         }
 
