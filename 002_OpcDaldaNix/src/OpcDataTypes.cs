@@ -175,7 +175,7 @@ namespace Opc.DaldaNix
         /// string; negative values are dropped because EnumStrings is indexed from zero.
         /// </summary>
         internal static LocalizedText[] GetEnumStrings(Type o) =>
-            OpcDataTypes.GroupEnumEntries(OpcDataTypes.GetFields(o, o.GetAttribute<OpcEnumAttribute>()?.Members ?? OpcEnumMemberOrigins.Sequential)).
+            OpcDataTypes.GroupEnumEntries(OpcDataTypes.CreateEnumEntries(o)).
                 Where(x => x.GetNumericValue() >= 0).
                 Select(x => new LocalizedText(x.GetName())).
                 ToArray();
@@ -187,7 +187,7 @@ namespace Opc.DaldaNix
         /// negatives appear as separate values.
         /// </summary>
         internal static EnumValueType[] GetEnumValues(Type o) =>
-            OpcDataTypes.ResolveFlagNames(OpcDataTypes.GetFields(o, o.GetAttribute<OpcEnumAttribute>()?.Members ?? OpcEnumMemberOrigins.Sequential)).
+            OpcDataTypes.ResolveFlagNames(OpcDataTypes.CreateEnumEntries(o)).
                 Select(x =>
                     new EnumValueType()
                     {
@@ -247,6 +247,13 @@ namespace Opc.DaldaNix
 
             return array;
         }
+
+        /// <summary>
+        /// Creates the entries of the enumeration's members, chosen by the member origins that its
+        /// <see cref="OpcEnumAttribute"/> names (sequential when it names none).
+        /// </summary>
+        private static IEnumerable<EnumEntry> CreateEnumEntries(Type enumType) =>
+            OpcDataTypes.GetFields(enumType, enumType.GetAttribute<OpcEnumAttribute>()?.Members ?? OpcEnumMemberOrigins.Sequential);
 
         /// <summary>
         /// Sorting before grouping keeps groups in ascending numeric order; aliases of one value

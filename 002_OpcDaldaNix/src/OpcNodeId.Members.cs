@@ -50,24 +50,6 @@ namespace Opc.DaldaNix
         }
 
         /// <summary>
-        /// Orders two byte arrays by their bytes; a shorter prefix sorts first.
-        /// </summary>
-        private static Int32 CompareBytes(Byte[] first, Byte[] second)
-        {
-            Int32 length = Math.Min(first.Length, second.Length);
-
-            for (Int32 index = 0; index < length; index++)
-            {
-                if (first[index] != second[index])
-                {
-                    return first[index].CompareTo(second[index]);
-                }
-            }
-
-            return first.Length.CompareTo(second.Length);
-        }
-
-        /// <summary>
         /// Marks the identifier as fixed (see <see cref="IsFixed"/>).
         /// </summary>
         internal OpcNodeId AsFixed() => this.SetFlagOne();

@@ -879,7 +879,7 @@ namespace Opc.DaldaNix
                         }
                         if (content.NamespaceIndex == 0)
                         {
-                            content = new Opc.Ua.NodeId(content.Identifier, (UInt16)this.ownerNamespace.Index);
+                            content.NamespaceIndex = (UInt16)this.ownerNamespace.Index;
                         }
                     }
                 }
@@ -912,7 +912,7 @@ namespace Opc.DaldaNix
                         }
                         if (content.NamespaceIndex == 0)
                         {
-                            content = new Opc.Ua.NodeId(content.Identifier, (UInt16)this.ownerNamespace.Index);
+                            content.NamespaceIndex = (UInt16)this.ownerNamespace.Index;
                         }
                     }
                 }
@@ -1632,7 +1632,7 @@ namespace Opc.DaldaNix
 			var buffo = other.content.Identifier as Byte[];
 			if (buffn != null && buffo != null)
 			{
-				var seq = CompareBytes(buffn, buffo);
+				var seq = new ReadOnlySpan<byte>(buffn).SequenceCompareTo(new ReadOnlySpan<byte>(buffo));
 				if (seq != 0)
 					return seq;
 			}
@@ -1755,7 +1755,7 @@ namespace Opc.DaldaNix
 			var buffo = other.content.Identifier as Byte[];
 			if (buffn != null && buffo != null)
 			{
-				var seq = CompareBytes(buffn, buffo);
+				var seq = new ReadOnlySpan<byte>(buffn).SequenceCompareTo(new ReadOnlySpan<byte>(buffo));
 				if (seq != 0)
 					return false;
 			}
