@@ -25,8 +25,8 @@ internal static class StringExtensions
     {
         ArgumentGuard.NotNull(value, ResourceStringCache.Lookup(414796606), false);
 
-        // Only value is guarded. A null subValue is passed on to String.IndexOf unchecked.
-        return value.IndexOf(subValue, StringComparison.Ordinal) >= 0;
+        // Only value is guarded. A null subValue is passed on to String.Contains unchecked.
+        return value.Contains(subValue, StringComparison.Ordinal);
     }
 
     /// <summary>
@@ -63,7 +63,7 @@ internal static class StringExtensions
     {
         ArgumentGuard.NotNull(value, ResourceStringCache.Lookup(414796606), false);
 
-        return value.IndexOf(subValue, StringComparison.OrdinalIgnoreCase) >= 0;
+        return value.Contains(subValue, StringComparison.OrdinalIgnoreCase);
     }
 
     /// <summary>
@@ -114,6 +114,19 @@ internal static class StringExtensions
     public static Boolean EqualsIgnoreCase(this String value, String otherValue)
     {
         return String.Equals(value, otherValue, StringComparison.OrdinalIgnoreCase);
+    }
+
+    /// <summary>
+    /// Returns whether the specified <see cref="String"/> contains the specified sub value using the specified comparison.
+    /// </summary>
+    /// <param name="value">The source <see cref="String"/>.</param>
+    /// <param name="subValue">The string to seek in the current instance.</param>
+    /// <param name="comparisonType">The comparison to use.</param>
+    /// <returns>Returns <c>true</c> if the <paramref name="value"/> contains <paramref name="subValue"/>; otherwise, <c>false</c>.</returns>
+    [DebuggerStepThrough]
+    public static Boolean Contains(this String value, String subValue, StringComparison comparisonType)
+    {
+        return value.IndexOf(subValue, comparisonType) >= 0;
     }
 
     [DebuggerStepThrough]
