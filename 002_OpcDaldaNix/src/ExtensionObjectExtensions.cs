@@ -25,7 +25,7 @@ namespace Opc.DaldaNix
             // is null and T is a value type.
             if (extensionObject.Body is OpcData.EncodeableWrapper<T> encodable)
             {
-                return (T)encodable.Value;
+                return encodable.Instance;
             }
 
             return (T)extensionObject.Body;

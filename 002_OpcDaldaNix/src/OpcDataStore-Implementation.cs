@@ -59,6 +59,12 @@ namespace Opc.DaldaNix
 				set { this._value = value; }
 			}
 			/// <summary>
+			/// Gets the data object of this instance as its type.
+			/// </summary>
+			public T0 Instance {
+				get { return (T0)this._value; }
+			}
+			/// <summary>
 			/// Gets data type information of this object.
 			/// </summary>
 			protected virtual IOpcDataTypeInfo ResolveTypeInfo()

@@ -264,7 +264,7 @@ namespace Opc.DaldaNix
             foreach (var reference in this.GetReferences())
             {
                 // Compares references, not node identity by ID.
-                if (reference.Node == node)
+                if (reference.Target == node)
                 {
                     yield return reference;
                 }
@@ -281,7 +281,7 @@ namespace Opc.DaldaNix
         {
             foreach (var reference in this.GetReferences())
             {
-                if (reference.NodeId == nodeId)
+                if (reference.TargetId == nodeId)
                 {
                     yield return reference;
                 }
