@@ -399,8 +399,7 @@ namespace Opc.DaldaNix {
         /// The list of <see cref="OpcDataTypeInfo"/> available in the dictionary.
         /// </returns>
         public OpcDataTypeInfo[] GetTypes() {
-            // Enumerates both caches without holding their locks, so concurrent AddType or
-            // RemoveType calls can break the enumeration.
+            // Enumerates both caches; the first call loads the dictionary's types (GetDictionaries).
             return EnumerateTypeCaches().SelectMany(knownTypes => knownTypes.Select(type => type.Value)).ToArray();
         }
 
@@ -665,8 +664,7 @@ namespace Opc.DaldaNix {
         /// Order matters: typesByXmlName is always searched before cachedTypes by every lookup.
         /// </summary>
         private IEnumerable<Dictionary<XmlQualifiedName, OpcDataTypeInfo>> EnumerateTypeCaches() {
-            yield return typesByXmlName;
-            yield return cachedTypes;
+            return this.GetDictionaries();
         }
         #endregion
 
