@@ -118,13 +118,19 @@ namespace Opc.Ua
             var notAfter = startTime.AddMonths(lifetimeInMonths);
             X509Certificate2 certificate;
 
-            using (var rsa = new RSACryptoServiceProvider(keySize))
+            // Mono's PKCS#12 reader drops the private key of about one key in a hundred (the same
+            // key every time), so a certificate that comes back without its key gets a new key.
+            do
             {
-                byte[] raw = Encode(new X500DistinguishedName(subjectName), rsa, extensions, startTime, notAfter, hash);
-                var withKey = new X509Certificate2(raw).CopyWithPrivateKey(rsa);
-                certificate = new X509Certificate2(withKey.Export(X509ContentType.Pfx, password ?? string.Empty), password ?? string.Empty,
-                    X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
+                using (var rsa = new RSACryptoServiceProvider(keySize))
+                {
+                    byte[] raw = Encode(new X500DistinguishedName(subjectName), rsa, extensions, startTime, notAfter, hash);
+                    var withKey = new X509Certificate2(raw).CopyWithPrivateKey(rsa);
+                    certificate = new X509Certificate2(withKey.Export(X509ContentType.Pfx, password ?? string.Empty), password ?? string.Empty,
+                        X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
+                }
             }
+            while (!certificate.HasPrivateKey);
 
             if (!string.IsNullOrEmpty(storePath))
             {
