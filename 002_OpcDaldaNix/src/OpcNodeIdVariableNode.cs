@@ -290,7 +290,7 @@ namespace Opc.DaldaNix
 
                     // Only types that implement the interface named by this key are unwrapped; all
                     // other values pass through unchanged.
-                    Type interfaceType = elementType.GetInterface(typeof(IOpcContainer<>).Name);
+                    Type interfaceType = elementType.GetInterface(OpcKey.LocalizedText_IOpcContainer);
                     if (interfaceType != null)
                     {
                         // The interface's generic argument is the wrapped type. For elements
