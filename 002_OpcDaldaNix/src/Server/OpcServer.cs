@@ -345,6 +345,11 @@ namespace Opc.DaldaNix.Server
         public OpcServerDiscovery Discovery => discovery ?? (discovery = new OpcServerDiscovery(this));
 
         /// <summary>
+        /// Gets the server part of the server's configuration.
+        /// </summary>
+        internal ServerConfiguration ServerConfiguration => this.Configuration.ServerConfiguration;
+
+        /// <summary>
         /// Gets the information related to globalization and localization of the server.
         /// </summary>
         public OpcServerGlobalization Globalization => globalization;

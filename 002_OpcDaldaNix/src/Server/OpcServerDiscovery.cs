@@ -12,13 +12,13 @@ namespace Opc.DaldaNix.Server
 
 		public int RegistrationInterval
 		{
-			get { return owner.Configuration.ServerConfiguration.MaxRegistrationInterval; }
+			get { return owner.ServerConfiguration.MaxRegistrationInterval; }
 			set
 			{
 				// Negative intervals are rejected before storing; zero and any positive int pass
 				// this check.
 				Guard.InRange(value, "OpcServerMdns.RegistrationInterval", 0, int.MaxValue);
-				owner.Configuration.ServerConfiguration.MaxRegistrationInterval = value;
+				owner.ServerConfiguration.MaxRegistrationInterval = value;
 			}
 		}
 	}
