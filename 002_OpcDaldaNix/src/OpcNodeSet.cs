@@ -299,6 +299,15 @@ namespace Opc.DaldaNix
             return nodeSet != null;
         }
 
+        /// <summary>
+        /// Exports the nodes into a node set of the model with the specified URI, with the default
+        /// export options.
+        /// </summary>
+        internal static OpcNodeSet Export(ISystemContext context, Uri modelUri, IEnumerable<IOpcNode> nodes)
+        {
+            return ExportNodeSet(context, modelUri.ToString(), nodes, OpcNodeExportOptions.Default);
+        }
+
         internal static OpcNodeSet ExportNodeSet(ISystemContext context, string modelUri, IEnumerable<IOpcNode> nodes, OpcNodeExportOptions options)
         {
             var nodeSet = new UANodeSet();

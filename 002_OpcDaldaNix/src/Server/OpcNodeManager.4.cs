@@ -38,7 +38,7 @@ namespace Opc.DaldaNix.Server
                     .FirstOrDefault();
                 if (namespaceUri != null)
                 {
-                    yield return OpcNodeSet.ExportNodeSet(systemContext, namespaceUri.ToString(), nodeGroup, OpcNodeExportOptions.Default);
+                    yield return OpcNodeSet.Export(systemContext, namespaceUri, nodeGroup);
                 }
             }
         }
