@@ -88,6 +88,11 @@ namespace Opc.DaldaNix.Server
             _content.Handle = this;
         }
 
+        /// <summary>
+        /// Returns the wrapper of the stack item (see the conversion from <see cref="MonitoredItem"/>).
+        /// </summary>
+        internal static OpcMonitoredItem Wrap(MonitoredItem item) => item;
+
         [SuppressMessage("Microsoft.Usage", "CA2225:OperatorOverloadsHaveNamedAlternates")]
         [SuppressMessage("Microsoft.Design", "CA1062:ValidateArgumentsOfPublicMethods")]
         [DebuggerStepThrough]

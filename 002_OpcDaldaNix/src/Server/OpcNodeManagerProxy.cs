@@ -1921,7 +1921,7 @@ namespace Opc.DaldaNix.Server {
             MonitoredItem item) {
             base.OnMonitoredItemCreated(systemContext, handle, item);
             OpcOperationContext operationContext = systemContext.ToOperationContext(this.Owner);
-            OpcMonitoredItem monitoredItem = (OpcMonitoredItem)item;
+            OpcMonitoredItem monitoredItem = OpcMonitoredItem.Wrap(item);
             this.Target.RaiseMonitoredItemCreated(operationContext, monitoredItem, handle?.Node?.GetNode());
         }
 
@@ -1931,7 +1931,7 @@ namespace Opc.DaldaNix.Server {
             MonitoredItem item) {
             base.OnMonitoredItemDeleted(systemContext, handle, item);
             OpcOperationContext operationContext = systemContext.ToOperationContext(this.Owner);
-            OpcMonitoredItem monitoredItem = (OpcMonitoredItem)item;
+            OpcMonitoredItem monitoredItem = OpcMonitoredItem.Wrap(item);
             this.Target.RaiseMonitoredItemDeleted(operationContext, monitoredItem, handle?.Node?.GetNode());
         }
 
@@ -1941,7 +1941,7 @@ namespace Opc.DaldaNix.Server {
             MonitoredItem item) {
             base.OnMonitoredItemModified(systemContext, handle, item);
             OpcOperationContext operationContext = systemContext.ToOperationContext(this.Owner);
-            OpcMonitoredItem monitoredItem = (OpcMonitoredItem)item;
+            OpcMonitoredItem monitoredItem = OpcMonitoredItem.Wrap(item);
             this.Target.RaiseMonitoredItemModified(operationContext, monitoredItem, handle?.Node?.GetNode());
         }
 
@@ -1953,7 +1953,7 @@ namespace Opc.DaldaNix.Server {
 
             OpcMonitoredItem[] monitoredItemArray = monitoredItems
                 .OfType<MonitoredItem>()
-                .Select(monitoredItem => (OpcMonitoredItem)monitoredItem)
+                .Select(monitoredItem => OpcMonitoredItem.Wrap(monitoredItem))
                 .ToArray();
             IOpcNode[] nodeArray = handles
                 .Select(handle => new { Handle = handle, Node = handle?.Node?.GetNode() })
@@ -1973,7 +1973,7 @@ namespace Opc.DaldaNix.Server {
 
             OpcMonitoredItem[] monitoredItemArray = monitoredItems
                 .OfType<MonitoredItem>()
-                .Select(monitoredItem => (OpcMonitoredItem)monitoredItem)
+                .Select(monitoredItem => OpcMonitoredItem.Wrap(monitoredItem))
                 .ToArray();
             IOpcNode[] nodeArray = handles
                 .Select(handle => new { Handle = handle, Node = handle?.Node?.GetNode() })
@@ -1993,7 +1993,7 @@ namespace Opc.DaldaNix.Server {
 
             OpcMonitoredItem[] monitoredItemArray = monitoredItems
                 .OfType<MonitoredItem>()
-                .Select(monitoredItem => (OpcMonitoredItem)monitoredItem)
+                .Select(monitoredItem => OpcMonitoredItem.Wrap(monitoredItem))
                 .ToArray();
             IOpcNode[] nodeArray = handles
                 .Select(handle => new { Handle = handle, Node = handle?.Node?.GetNode() })
