@@ -234,6 +234,15 @@ namespace Opc.DaldaNix
         {
         }
 
+        /// <summary>
+        /// Initializes a new instance of the <see cref="OpcEnumValuesPropertyNode"/> class with no model,
+        /// as a child of the specified parent.
+        /// </summary>
+        internal OpcEnumValuesPropertyNode(Ua.PropertyState<Ua.EnumValueType[]> content, IOpcNode parent, OpcName name, OpcNodeId id)
+            : this(content, null, parent, name, id)
+        {
+        }
+
         #endregion
         #region Private Fields
 

@@ -449,7 +449,7 @@ namespace Opc.DaldaNix
             if (enumValuesContent != null)
             {
                 // Create node for instance declaration 'MultiStateValueDiscrete 0:EnumValues'.
-                enumValuesNode = new OpcEnumValuesPropertyNode(enumValuesContent, model: null, ChildModel(enumValuesContent.BrowseName), enumValuesContent.BrowseName, GetChildNodeId(enumValuesContent));
+                enumValuesNode = new OpcEnumValuesPropertyNode(enumValuesContent, ChildModel(enumValuesContent.BrowseName), enumValuesContent.BrowseName, GetChildNodeId(enumValuesContent));
 
                 // A value assigned before creation takes precedence and is written into the new
                 // node. Otherwise the node's current value seeds the cache.
