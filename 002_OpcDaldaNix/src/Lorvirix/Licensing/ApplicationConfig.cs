@@ -9,7 +9,7 @@ using System.Reflection;
 /// A licensed product. No key is accepted: with no key the product runs in the evaluation its
 /// context configures, counted from the first use recorded on the machine; a key set is refused.
 /// </summary>
-internal sealed class ApplicationConfig
+internal class ApplicationConfig
 {
     #region Fields
 

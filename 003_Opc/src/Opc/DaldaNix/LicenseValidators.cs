@@ -8,6 +8,6 @@ namespace Opc.DaldaNix
         /// <summary>
         /// Gets the default validator.
         /// </summary>
-        public static LicenseValidator Default { get; } = Client.Licenser.license;
+        public static LicenseValidator Default { get; } = new ClientLicenseValidator();
     }
 }
