@@ -136,14 +136,14 @@ namespace Opc.DaldaNix
         }
 
         /// <summary>
-        /// Operand order is lower, this, upper, so the value under test sits in the middle slot.
+        /// Operand order is this, lower, upper: the value under test comes first, as Between reads it.
         /// </summary>
         [SuppressMessage("Design", "CA1062:Validate arguments of public methods", Justification = "Is validated manually")]
         public OpcContentFilterElement Between(OpcFilterOperand lower, OpcFilterOperand upper)
         {
             ArgumentValidator.NotNull(lower, "lower", false);
             ArgumentValidator.NotNull(upper, "upper", false);
-            return new OpcContentFilterElement(OpcFilterOperator.Between, lower, this, upper);
+            return new OpcContentFilterElement(OpcFilterOperator.Between, this, lower, upper);
         }
 
         public OpcContentFilterElement Cast(object right)

@@ -143,6 +143,36 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void WhereClauseBetweenLetsThroughOnlyTheEventsInsideTheRange()
+        {
+            var manager = new EventNodeManager();
+            using (var server = new OpcServer(ExampleSettings.Address, manager))
+            using (var client = new OpcClient(ExampleSettings.Address))
+            {
+                server.Start();
+                client.Connect();
+
+                var severity = new OpcSimpleAttributeOperand(OpcEventTypes.Event, "Severity");
+                var filter = OpcFilter.Using(client).FromEvents(OpcEventTypes.Event).Where(severity.Between(500, 800)).Select();
+
+                var events = new System.Collections.Concurrent.BlockingCollection<OpcEvent>();
+                client.SubscribeEvent("ns=2;s=Machine", filter, (sender, e) => events.Add(e.Event));
+
+                manager.ReportOverheat("Low", (OpcEventSeverity)200);
+                manager.ReportOverheat("Inside", (OpcEventSeverity)750);
+                manager.ReportOverheat("High", (OpcEventSeverity)900);
+
+                OpcEvent reported;
+                Assert.True(events.TryTake(out reported, TimeSpan.FromSeconds(10)), "no event within 10 s");
+                Assert.Equal("Inside", reported.DataStore.Get<OpcText>("Message")?.ToString());
+                Assert.False(events.TryTake(out reported, TimeSpan.FromSeconds(1)), "an event outside the range came through");
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void ClientAcknowledgesAnAlarmTheServerRaised()
         {
             var manager = new AlarmNodeManager();
