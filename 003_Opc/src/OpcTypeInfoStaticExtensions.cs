@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using static TypeNameHelper;
 
 /// <summary>
 /// Provides static helper methods and extensions for <see cref="Type"/> instances.
@@ -18,7 +19,7 @@ internal static partial class OpcTypeInfoStaticExtensions
         {
             if (filter(type))
                 yield return type;
-            foreach (Type nestedType in Flatten(type.GetNestedTypesSafe(), filter))
+            foreach (Type nestedType in Flatten(GetNestedTypesSafe(type), filter))
                 yield return nestedType;
         }
     }
@@ -32,7 +33,7 @@ internal static partial class OpcTypeInfoStaticExtensions
         foreach (Type type in types)
         {
             yield return type;
-            foreach (Type nestedType in Flatten(type.GetNestedTypesSafe()))
+            foreach (Type nestedType in Flatten(GetNestedTypesSafe(type)))
                 yield return nestedType;
         }
     }

@@ -110,7 +110,7 @@ namespace Opc.DaldaNix
                 // can point at the created variable's id; a null node id is passed for the
                 // property itself.
                 yield return ("EngineeringUnits", OpcAttribute.Value, this.EngineeringUnit, (parentNodeId) => new OpcAddPropertyNode<OpcEngineeringUnitInfo>(
-                    name: OpcBrowsePath.Reserved.EngineeringUnits,
+                    name: OpcAnalogItemType.TypeProperties.EngineeringUnitsProperty.Name,
                     nodeId: OpcNodeId.Null,
                     parentNodeId: parentNodeId,
                     value: this.EngineeringUnit));
@@ -119,7 +119,7 @@ namespace Opc.DaldaNix
             if (this.EngineeringUnitRange != null)
             {
                 yield return ("EURange", OpcAttribute.Value, this.EngineeringUnitRange, (parentNodeId) => new OpcAddPropertyNode<OpcValueRange>(
-                    name: OpcBrowsePath.Reserved.EngineeringUnitsRange,
+                    name: OpcAnalogItemType.TypeProperties.EURangeProperty.Name,
                     nodeId: OpcNodeId.Null,
                     parentNodeId: parentNodeId,
                     value: this.EngineeringUnitRange));
@@ -128,7 +128,7 @@ namespace Opc.DaldaNix
             if (this.InstrumentRange != null)
             {
                 yield return ("InstrumentRange", OpcAttribute.Value, this.InstrumentRange, (parentNodeId) => new OpcAddPropertyNode<OpcValueRange>(
-                    name: OpcBrowsePath.Reserved.InstrumentRange,
+                    name: OpcAnalogItemType.TypeProperties.InstrumentRangeProperty.Name,
                     nodeId: OpcNodeId.Null, 
                     parentNodeId: parentNodeId,
                     value: this.InstrumentRange));

@@ -1161,7 +1161,7 @@ namespace Opc.DaldaNix
         {
             // Content is required because Documentation, Length, Switch and GetLength all
             // dereference it without a null check.
-            Guard.NotNull(content, nameof(content));
+            Guard.ThrowIfNull(content, nameof(content));
 
             this.content = content;
             // The value is kept as given, including -1. The Switch getter resolves -1 lazily,
