@@ -4,6 +4,19 @@ namespace Opc.DaldaNix
 {
     public partial class OpcContext
     {
+        #region Properties
+
+        /// <summary>
+        /// Gets the type system of the client that owns this context (null when a client does not
+        /// own it).
+        /// </summary>
+        internal Client.OpcClientNodeTypeSystem TypeSystem
+        {
+            get { return (this.Owner as Client.OpcClient)?.GetNodeTypeSystem() as Client.OpcClientNodeTypeSystem; }
+        }
+
+        #endregion
+
         #region Methods
 
         /// <summary>

@@ -305,9 +305,22 @@ namespace Opc.DaldaNix.Client
                 var browseCommand = browseCommands[i];
                 var browseResult = browseResults[i];
 
-                // The node info is typed by the node class of the cached node; its children are
-                // browsed when first asked for.
-                var nodeInfo = BrowseNodeInfo(new[] { browseCommand }).FirstOrDefault();
+                var nodeInfo = OpcBrowseResolver.Default.Resolve(SystemContext, browseCommand, browseResult);
+                // The resolver may return null for a command. Null is yielded as is, which is how
+                // BrowseNode comes to return NULL.
+                if (nodeInfo != null)
+                {
+                    for (int j = 0; j < nodeInfo.Children.Count; j++)
+                    {
+                        var childNodeInfo = nodeInfo.Children[j];
+                        // For structured child data types, the type is rebuilt from its identifier
+                        // through the client's type system and replaces the one the resolver set.
+                        if (childNodeInfo.DataType.IsStructureType)
+                        {
+                            childNodeInfo.DataType = SystemContext.TypeSystem.Create(childNodeInfo.DataTypeId);
+                        }
+                    }
+                }
 
                 yield return nodeInfo;
             }

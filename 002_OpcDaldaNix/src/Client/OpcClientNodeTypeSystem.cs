@@ -62,6 +62,17 @@ namespace Opc.DaldaNix.Client
         /// Base types come first, then the subtrees under BaseEventType, BaseObjectType and
         /// BaseVariableType. Each browse runs only when enumeration reaches it.
         /// </summary>
+        /// <summary>
+        /// Creates the information of the type node with the specified identifier, browsed from the
+        /// server of the client.
+        /// </summary>
+        /// <param name="typeId">The identifier of the type node.</param>
+        /// <returns>The information of the type node, or <c>null</c> if the node is not a type node.</returns>
+        internal OpcTypeNodeInfo Create(OpcNodeId typeId)
+        {
+            return this.client.BrowseNode(typeId) as OpcTypeNodeInfo;
+        }
+
         protected override IEnumerable<OpcNodeTypeInfo> RetrieveTypesCore(IDictionary<OpcNodeId, OpcNodeTypeInfo> knownTypes)
         {
             foreach (var type in base.RetrieveTypesCore(knownTypes))

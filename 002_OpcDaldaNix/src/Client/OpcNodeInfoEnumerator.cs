@@ -194,7 +194,7 @@ namespace Opc.DaldaNix.Client
         /// its type definition. Forward browsing builds from the source node; inverse browsing
         /// passes only its context.
         /// </summary>
-        private OpcNodeInfo CreateNode(OpcNodeInfo source, OpcReferenceDescription reference)
+        internal OpcNodeInfo CreateNode(OpcNodeInfo source, OpcReferenceDescription reference)
         {
             OpcNodeInfo node = null;
 

@@ -120,6 +120,10 @@ namespace Opc.DaldaNix.Client
         /// <returns><c>true</c> if the type is an enumerator type; otherwise, <c>false</c>.</returns>
         public bool IsEnum => UnderlyingType == OpcDataType.Enumeration;
 
+        /// <summary>Determines whether the type is a structure type.</summary>
+        /// <returns><c>true</c> if the type is a structure type; otherwise, <c>false</c>.</returns>
+        internal bool IsStructureType => UnderlyingType == OpcDataType.ExtensionObject;
+
         /// <summary>Determines whether the type is a system type.</summary>
         /// <returns><c>true</c> if the type is a system type; otherwise, <c>false</c>.</returns>
         public bool IsSystemType => TypeInfo.GetBuiltInType(NodeId.GetUaNodeId()) != BuiltInType.Null;

@@ -41,6 +41,10 @@ namespace Opc.DaldaNix.Client
 
                 return dataType;
             }
+            internal set
+            {
+                dataType = value;
+            }
         }
 
         /// <summary>Gets the node id of the node representing declared data type.</summary>
