@@ -212,7 +212,7 @@ namespace Opc.Ua.Server
             }
             // ConditionRefresh (on ConditionType) sends the retained conditions to a subscription again.
             var conditionRefresh = (MethodState)nodes[3875];
-            conditionRefresh.InputArguments = new PropertyState<Argument[]>(conditionRefresh) { Value = new[] { new Argument { Name = "SubscriptionId", DataType = DataTypeIds.UInt32, ValueRank = ValueRanks.Scalar } } };
+            conditionRefresh.InputArguments = new PropertyState<Argument[]>(conditionRefresh) { NodeId = new NodeId(3876), Value = new[] { new Argument { Name = "SubscriptionId", DataType = DataTypeIds.UInt32, ValueRank = ValueRanks.Scalar } } };
             conditionRefresh.OnCallMethod2 = OnConditionRefresh;
             foreach (var type in types) {
                 AddPredefinedNode(context, type);
