@@ -1,11 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
-using System.Globalization;
-using System.Linq;
-using System.Management;
 using System.Runtime.InteropServices;
-using System.Security.Cryptography;
 
 internal static partial class MachineIdProvider
 {
@@ -59,41 +54,5 @@ internal static partial class MachineIdProvider
 
         [DllImport("libc")]
         private static extern Int32 close(Int32 descriptor);
-    }
-
-    private static partial class WindowsMachineId
-    {
-        /// <summary>
-        /// Hashes the named properties of each instance of a management class that the filter
-        /// accepts; where the class cannot be queried, there are no hashes.
-        /// </summary>
-        private static IEnumerable<Byte[]> QueryPropertyHashes(
-            HashAlgorithm hashAlgorithm,
-            String className,
-            String scope,
-            Func<ManagementBaseObject, Boolean> filter,
-            String[] properties)
-        {
-            var hashes = new List<Byte[]>();
-            try
-            {
-                using (var searcher = new ManagementObjectSearcher(new ManagementScope(scope ?? ManagementPath.DefaultPath.Path), new SelectQuery(className)))
-                {
-                    foreach (ManagementBaseObject item in searcher.Get())
-                    {
-                        using (item)
-                        {
-                            if (filter(item))
-                                hashes.Add(ComputeHash(hashAlgorithm, String.Concat(properties.Select(name => Convert.ToString(item[name], CultureInfo.InvariantCulture)))));
-                        }
-                    }
-                }
-            }
-            catch (Exception ex) when (ex is ManagementException || ex is COMException || ex is PlatformNotSupportedException || ex is NotImplementedException || ex is TypeInitializationException)
-            {
-            }
-
-            return hashes;
-        }
     }
 }

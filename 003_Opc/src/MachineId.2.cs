@@ -6,9 +6,9 @@ using System.Management;
 using System.Security.Cryptography;
 using System.Text;
 
-internal static partial class MachineId
+internal static partial class MachineIdProvider
 {
-    private static partial class WindowsSources
+    private static partial class WindowsMachineId
     {
         /// <summary>
         /// Returns the hashed identifiers built from the properties of the WMI class instances.
@@ -19,7 +19,7 @@ internal static partial class MachineId
         /// <param name="filter">The filter which selects the instances to use.</param>
         /// <param name="properties">The properties which make up an identifier.</param>
         /// <returns>The hashed identifiers.</returns>
-        private static IEnumerable<byte[]> QueryWmi(
+        private static IEnumerable<byte[]> QueryPropertyHashes(
                 HashAlgorithm algorithm,
                 string className,
                 string orderProperty,
@@ -73,7 +73,7 @@ internal static partial class MachineId
 
                 // Instances where every property was null or empty yield no hash at all.
                 if (identifier.Length > 0)
-                    yield return HashString(algorithm, identifier.ToString());
+                    yield return ComputeHash(algorithm, identifier.ToString());
             }
         }
     }
