@@ -1867,7 +1867,7 @@ namespace Opc.DaldaNix.Server {
 
                 if (ServiceResult.IsBad(result)) {
                     value.Value = null;
-                    value.Status.Update((OpcStatusCode)result.StatusCode.Code);
+                    value.Status.Update(result.StatusCode);
                 }
                 else {
                     value.Value = rawValue;

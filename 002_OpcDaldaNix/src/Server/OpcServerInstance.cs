@@ -819,7 +819,7 @@ namespace Opc.DaldaNix.Server
                     var diagnosticsData = nodeManager.ServerDiagnostics;
                     diagnosticsData.RejectedRequestsCount++;
                     // Security-related codes also raise the separate security rejection count.
-                    if (IsSecurityError((StatusCode)(uint)ex.Code))
+                    if (IsSecurityError((StatusCode)ex.Code))
                     {
                         diagnosticsData.SecurityRejectedRequestsCount++;
                     }
@@ -1566,7 +1566,7 @@ namespace Opc.DaldaNix.Server
                 {
                     var diagnosticsData = nodeManager.ServerDiagnostics;
                     diagnosticsData.RejectedRequestsCount++;
-                    if (IsSecurityError((StatusCode)(uint)ex.Code))
+                    if (IsSecurityError((StatusCode)ex.Code))
                     {
                         diagnosticsData.SecurityRejectedRequestsCount++;
                     }
@@ -1873,7 +1873,7 @@ namespace Opc.DaldaNix.Server
                 {
                     var diagnosticsData = nodeManager.ServerDiagnostics;
                     diagnosticsData.RejectedRequestsCount++;
-                    if (IsSecurityError((StatusCode)(uint)ex.Code))
+                    if (IsSecurityError((StatusCode)ex.Code))
                     {
                         diagnosticsData.SecurityRejectedRequestsCount++;
                     }
@@ -2012,7 +2012,7 @@ namespace Opc.DaldaNix.Server
                 {
                     var diagnosticsData = nodeManager.ServerDiagnostics;
                     diagnosticsData.RejectedRequestsCount++;
-                    if (IsSecurityError((StatusCode)(uint)ex.Code))
+                    if (IsSecurityError((StatusCode)ex.Code))
                     {
                         diagnosticsData.SecurityRejectedRequestsCount++;
                     }

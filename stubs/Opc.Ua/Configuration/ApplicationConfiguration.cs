@@ -280,7 +280,7 @@ namespace Opc.Ua
         }
 
         /// <summary>Replaces (or adds) the extension of that element name with the encoded value.</summary>
-        public void UpdateExtension<T>(XmlQualifiedName elementName, object value)
+        public void UpdateExtension<T>(XmlQualifiedName elementName, T value)
         {
             if (elementName == null)
                 elementName = new XmlQualifiedName(typeof(T).Name, Namespaces.OpcUaConfig);

@@ -246,7 +246,7 @@ namespace Opc.DaldaNix.Server.Classic {
 
             // Stores the wrapper settings as a configuration extension named after the type,
             // within the SDK configuration namespace.
-            configuration.UpdateExtension<ComWrapperServerConfiguration>(new System.Xml.XmlQualifiedName(typeof(ComWrapperServerConfiguration).Name, "http://opcfoundation.org/UA/SDK/Configuration.xsd"), CreateWrapperConfiguration());
+            configuration.UpdateExtension(new System.Xml.XmlQualifiedName(typeof(ComWrapperServerConfiguration).Name, "http://opcfoundation.org/UA/SDK/Configuration.xsd"), CreateWrapperConfiguration());
 
             return configuration;
         }
