@@ -8,7 +8,7 @@ namespace Opc.DaldaNix
     /// <summary>
     /// Represents a historical data value.
     /// </summary>
-    public class OpcHistoryValue : OpcValue
+    public partial class OpcHistoryValue : OpcValue
     {
         #region Constructors
 

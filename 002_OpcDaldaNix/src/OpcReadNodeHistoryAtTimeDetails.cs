@@ -12,7 +12,7 @@ namespace Opc.DaldaNix
     /// <summary>
     /// Represents details describing the reading of an OPC UA node's history as the value at the specified time.
     /// </summary>
-    public class OpcReadNodeHistoryAtTimeDetails : OpcReadHistoryDetails, IOpcContainer<ReadAtTimeDetails>
+    public partial class OpcReadNodeHistoryAtTimeDetails : OpcReadHistoryDetails, IOpcContainer<ReadAtTimeDetails>
     {
         #region Private Fields
 

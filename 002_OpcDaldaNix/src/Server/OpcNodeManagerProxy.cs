@@ -1367,12 +1367,12 @@ namespace Opc.DaldaNix.Server {
 
             OpcHistoryValue[] historyValues = values.ToArray();
 
-            for (Int32 i = 0; i < details.ReqTimes.Count; i++) {
-                DateTime time = details.ReqTimes[i];
+            for (Int32 i = 0; i < requestDetails.ReqTimes.Count; i++) {
+                DateTime time = requestDetails.ReqTimes[i];
 
                 Boolean beforeSkipped = false;
                 Boolean atSkipped;
-                Int32 index = this.IndexOfHistoryValueAtOrBefore(historyValues, time, !details.UseSimpleBounds, out atSkipped);
+                Int32 index = this.IndexOfHistoryValueAtOrBefore(historyValues, time, !requestDetails.UseSimpleBounds, out atSkipped);
 
                 // return bad data if no raw values in range.
                 if (index == -1) {
@@ -1390,7 +1390,7 @@ namespace Opc.DaldaNix.Server {
 
                 // construct a synthetic value by interpolation.
                 DataValue upper = (DataValue)historyValues[index];
-                Int32 indexAfter = this.IndexOfHistoryValueAfter(historyValues, index, !details.UseSimpleBounds, out beforeSkipped);
+                Int32 indexAfter = this.IndexOfHistoryValueAfter(historyValues, index, !requestDetails.UseSimpleBounds, out beforeSkipped);
 
                 // check for extrapolation.
                 if (indexAfter == -1) {
@@ -1619,7 +1619,7 @@ namespace Opc.DaldaNix.Server {
                         timestamp = value.Timestamp;
                     }
                     else {
-                        timestamp = ((OpcModifiedHistoryValue)value).ValueTimestamp;
+                        timestamp = value.ValueTimestamp;
                     }
 
                     // check if we have the initial bounding value.
@@ -1746,7 +1746,7 @@ namespace Opc.DaldaNix.Server {
                         OpcHistoryValue entry = entries.Current;
                         data.DataValues.Add((DataValue)entry);
                         if (entry is OpcModifiedHistoryValue info) {
-                            ModificationInfo modificationInfo = info.GetContent<ModificationInfo>();
+                            ModificationInfo modificationInfo = info.GetContent();
                             modifiedData.ModificationInfos.Add(modificationInfo);
                         }
                         hasValues = entries.MoveNext();
