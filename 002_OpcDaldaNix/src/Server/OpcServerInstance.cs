@@ -1099,7 +1099,7 @@ namespace Opc.DaldaNix.Server
         private void AssignNodeIdentifiers(OpcContext context, AddNodesItem command, NodeState nodeState)
         {
             NodeId nodeId = NodeId.Null;
-            var node = OpcNode.WrapNodeState(nodeState);
+            var node = nodeState.GetNode();
             var nodeNamespace = OpcNamespace.Default;
 
             // create the UA node by address space
