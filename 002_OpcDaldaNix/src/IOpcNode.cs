@@ -38,6 +38,11 @@ namespace Opc.DaldaNix
         OpcNamespace Namespace { get; }
 
         /// <summary>
+        /// Gets the namespace index of the node's identifier.
+        /// </summary>
+        int NamespaceIndex { get; }
+
+        /// <summary>
         /// Gets the parent node of the node, or <c>null</c>.
         /// </summary>
         IOpcNode Parent { get; }

@@ -21,7 +21,7 @@ namespace Opc.DaldaNix.Server
         {
             // The context is fetched once and shared by every namespace that is exported.
             var systemContext = SystemContext.Implementation();
-            var nodeGroups = Nodes.GroupBy(n => n.Namespace.Index);
+            var nodeGroups = Nodes.GroupBy(n => n.NamespaceIndex);
             foreach (var nodeGroup in nodeGroups)
             {
                 // The namespace URI is looked up by the group's NamespaceIndex. Groups whose index
