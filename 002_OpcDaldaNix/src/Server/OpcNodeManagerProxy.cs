@@ -540,7 +540,7 @@ namespace Opc.DaldaNix.Server {
                 Boolean useNonGenericNodeInstances = this.UseNonGenericNodeInstances;
                 foreach (OpcNodeSet nodeSet in nodeSets) {
                     if (nodeSet != null) {
-                        NodeState[] states = nodeSet.ImportNodeStates(context).ToArray();
+                        NodeState[] states = nodeSet.Import(context, useNonGenericNodeInstances).ToArray();
                         EnsureHierarchicalTypeOrder(states);
                         foreach (NodeState state in states) {
                             state.ContaineeStates |= OpcContaineeStates.AwaitingWrapper;

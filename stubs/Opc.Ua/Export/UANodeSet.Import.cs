@@ -123,11 +123,21 @@ namespace Opc.Ua.Export
         /// </summary>
         public void ImportRecursive(ISystemContext context, NodeStateCollection nodes)
         {
+            ImportRecursive(context, nodes, false);
+        }
+
+        /// <summary>
+        /// Imports every node as <see cref="ImportRecursive(ISystemContext, NodeStateCollection)"/> does; with
+        /// <paramref name="nonGeneric"/> the objects and variables are made by the context's node state factory
+        /// from their type definition, so a type with a registered class gets that class.
+        /// </summary>
+        public void ImportRecursive(ISystemContext context, NodeStateCollection nodes, bool nonGeneric)
+        {
             var imported = new List<KeyValuePair<UANode, NodeState>>();
             var byId = new Dictionary<NodeId, NodeState>();
             foreach (var node in Items ?? new UANode[0])
             {
-                var state = Import(context, node);
+                var state = Import(context, node, nonGeneric);
                 if (state == null) continue;
                 imported.Add(new KeyValuePair<UANode, NodeState>(node, state));
                 byId[state.NodeId] = state;
@@ -164,18 +174,29 @@ namespace Opc.Ua.Export
             return true;
         }
 
-        private NodeState Import(ISystemContext context, UANode node)
+        /// <summary>Makes an instance's state by the context's node state factory from its type definition.</summary>
+        private NodeState CreateInstance(ISystemContext context, UAInstance node, NodeClass nodeClass, NodeId referenceTypeId)
+        {
+            var ns = context.NamespaceUris;
+            var typeDefinition = node.References?.FirstOrDefault(r => r.IsForward && ImportNodeId(r.ReferenceType, ns) == ReferenceTypeIds.HasTypeDefinition);
+            return context.NodeStateFactory?.CreateInstance(context, null, nodeClass, ImportQualifiedName(node.BrowseName, ns), referenceTypeId, typeDefinition == null ? null : ImportNodeId(typeDefinition.Value, ns));
+        }
+
+        private NodeState Import(ISystemContext context, UANode node, bool nonGeneric)
         {
             var ns = context.NamespaceUris;
             NodeState state;
             switch (node)
             {
                 case UAObject o:
-                    state = new BaseObjectState(null) { EventNotifier = o.EventNotifier };
+                    var objectState = (nonGeneric ? CreateInstance(context, o, NodeClass.Object, null) as BaseObjectState : null) ?? new BaseObjectState(null);
+                    objectState.EventNotifier = o.EventNotifier;
+                    state = objectState;
                     break;
                 case UAVariable v:
                     bool isProperty = v.References?.Any(r => !r.IsForward && ImportNodeId(r.ReferenceType, ns) == ReferenceTypeIds.HasProperty) == true;
-                    BaseVariableState variable = isProperty ? new PropertyState(null) : (BaseVariableState)new BaseDataVariableState(null);
+                    BaseVariableState variable = (nonGeneric ? CreateInstance(context, v, NodeClass.Variable, isProperty ? ReferenceTypeIds.HasProperty : null) as BaseVariableState : null)
+                        ?? (isProperty ? new PropertyState(null) : (BaseVariableState)new BaseDataVariableState(null));
                     variable.DataType = ImportNodeId(v.DataType, ns);
                     variable.ValueRank = v.ValueRank;
                     var dimensions = ImportArrayDimensions(v.ArrayDimensions);
