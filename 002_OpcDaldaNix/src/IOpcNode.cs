@@ -5,7 +5,7 @@ namespace Opc.DaldaNix
     /// <summary>
     /// Represents a node of the address space of a server.
     /// </summary>
-    public interface IOpcNode
+    public interface IOpcNode : IOpcNodeInfo
     {
         /// <summary>
         /// Gets the category of the node.
@@ -36,6 +36,11 @@ namespace Opc.DaldaNix
         /// Gets the namespace of the node.
         /// </summary>
         OpcNamespace Namespace { get; }
+
+        /// <summary>
+        /// Gets the namespace index of the node's identifier.
+        /// </summary>
+        int NamespaceIndex { get; }
 
         /// <summary>
         /// Gets the parent node of the node, or <c>null</c>.
