@@ -107,7 +107,7 @@ namespace Opc.DaldaNix.Client.LabView
 
             // To serialize as JSON objects we build JSON strings by hand
 
-            if (value is LocalizedText ltv)
+            if ((value is OpcText otv ? (LocalizedText)otv : value) is LocalizedText ltv)
                 return $"{{\r\n    \"{nameof(LocalizedText.Locale)}\": {ToStringAsJson(ltv.Locale)},\r\n    \"{nameof(LocalizedText.Text)}\": {ToStringAsJson(ltv.Text)}\r\n}}";
 
             // Low and High are serialized recursively, so they come out as plain JSON numbers.

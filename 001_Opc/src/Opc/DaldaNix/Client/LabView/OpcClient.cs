@@ -109,7 +109,7 @@ namespace Opc.DaldaNix.Client.LabView
         /// Each path element is converted to an OpcName in order, and the translated node id is
         /// returned as text.
         /// </summary>
-        public string TranslatePath(string nodeId, string[] pathElements) => _inner.TranslatePath(nodeId, pathElements.Select(s => (OpcName)s)).ToString();
+        public string TranslatePath(string nodeId, string[] pathElements) => _inner.TranslatePath(nodeId, pathElements.Select(s => (OpcName)s))?.ToString();
 
         /// <summary>
         /// Returns only the id and name as strings, so callers never hold library node objects.
