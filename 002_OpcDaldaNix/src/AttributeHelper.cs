@@ -10,7 +10,7 @@ internal static partial class AttributeHelper
 
     public static bool HasAttribute<T>(MemberInfo member) where T : Attribute => member != null && member.IsDefined(typeof(T));
 
-    public static bool IsDefined<T>(MemberInfo member) where T : Attribute => HasAttribute<T>(member);
+    public static bool IsDefined<T>(this MemberInfo member) where T : Attribute => HasAttribute<T>(member);
 
     public static T a<T>(MemberInfo member) where T : Attribute => GetAttribute<T>(member);
 

@@ -105,6 +105,15 @@ namespace Opc.DaldaNix
         {
         }
 
+        /// <summary>
+        /// Creates an instance of this object based on the specified state and model. The model is
+        /// not kept: the node is the one the constructor without a model makes.
+        /// </summary>
+        internal OpcDataVariableNode(BaseDataVariableState state, OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id)
+          : this(state, parent, name, id)
+        {
+        }
+
         #region Node Properties
         BaseDataVariableState IOpcContainer<BaseDataVariableState>.Content
         {

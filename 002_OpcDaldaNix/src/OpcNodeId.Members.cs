@@ -20,6 +20,33 @@ namespace Opc.DaldaNix
 
         #endregion
 
+        #region Constructors
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="OpcNodeId"/> class that wraps the
+        /// identifier, marked as fixed (see <see cref="IsFixed"/>) when <paramref name="isFixed"/>
+        /// is set.
+        /// </summary>
+        /// <param name="wrapped">
+        /// An <see cref="Opc.Ua.NodeId"/> object that specifies the node.
+        /// </param>
+        /// <param name="path">
+        /// An <see cref="OpcNamePath"/> object that specifies the path hierarchy.
+        /// </param>
+        /// <param name="isFixed">
+        /// A value indicating whether the identifier is fixed.
+        /// </param>
+        internal OpcNodeId(Opc.Ua.NodeId wrapped, OpcNamePath path, Boolean isFixed)
+            : this(wrapped, path)
+        {
+            if (isFixed)
+            {
+                this.SetFlagOne();
+            }
+        }
+
+        #endregion
+
         #region Methods
 
         /// <summary>

@@ -856,7 +856,8 @@ namespace Opc.DaldaNix
                         // For string identifiers the value is rebuilt without the path part, so a
                         // parsed path suffix after the path separator is not stored twice in the
                         // identifier.
-                        content = new Opc.Ua.NodeId(parsedId.CreateValueAsString(), parsedId.content.NamespaceIndex);
+                        content = new Opc.Ua.NodeId(parsedId.CreateValueAsString());
+                        content.NamespaceIndex = parsedId.content.NamespaceIndex;
                     }
                     else
                     {
@@ -890,6 +891,7 @@ namespace Opc.DaldaNix
                     if (parsedId.Type == OpcNodeIdType.String)
                     {
                         content = new Opc.Ua.NodeId(parsedId.CreateValueAsString(), content.NamespaceIndex);
+                        content.NamespaceIndex = content.NamespaceIndex;
                     }
                     else
                     {

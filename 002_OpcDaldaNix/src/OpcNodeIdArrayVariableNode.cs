@@ -294,7 +294,7 @@ namespace Opc.DaldaNix
         /// The node id of the node.
         /// </param>
         internal OpcNodeIdArrayVariableNode(BaseDataVariableState<NodeId[]> content, OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id)
-            : base(content, parent, name, id)
+            : base(content, model, parent, name, id)
         {
             /* NOOP */
         }

@@ -45,9 +45,9 @@ namespace Opc.DaldaNix
                 return null;
             }
 
-            // The null name path goes to the constructor unchanged; unlike the fixed and
-            // placeholder forms, no further conversion follows.
-            return new OpcNodeId(nodeId, (OpcNamePath)null);
+            // The null name path and false flag go to the constructor unchanged; unlike the fixed
+            // and placeholder forms, no further conversion follows.
+            return new OpcNodeId(nodeId, (OpcNamePath)null, false);
         }
 
         /// <summary>
@@ -88,6 +88,19 @@ namespace Opc.DaldaNix
         public static Opc.Ua.ExpandedNodeId GetUaExpandedNodeId(this OpcNodeId nodeId)
         {
             return ((IOpcContainer<Opc.Ua.ExpandedNodeId>)nodeId).GetContent();
+        }
+
+        /// <summary>
+        /// Returns this node identifier as the specified type, or null if it is none.
+        /// </summary>
+        /// <typeparam name="T">The type (for example a container) to view the identifier as.</typeparam>
+        /// <param name="nodeId">The node id to be viewed as <typeparamref name="T"/>.</param>
+        /// <returns>
+        /// The <paramref name="nodeId"/> as <typeparamref name="T"/>, or null.
+        /// </returns>
+        public static T As<T>(this OpcNodeId nodeId) where T : class
+        {
+            return nodeId as T;
         }
     }
 }

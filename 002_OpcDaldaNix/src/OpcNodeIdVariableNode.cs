@@ -170,7 +170,7 @@ namespace Opc.DaldaNix
         /// <param name="name">The name of this variable.</param>
         /// <param name="id">The id of this variable.</param>
         internal OpcNodeIdVariableNode(Opc.Ua.BaseDataVariableState<Opc.Ua.NodeId> content, OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id)
-            : base(content, parent, name, id)
+            : base(content, model, parent, name, id)
         {
         }
 

@@ -15,7 +15,7 @@ namespace Opc.DaldaNix
         public OpcReflectedDataFieldInfo(OpcReflectedDataTypeMember member, OpcDataTypeInfo reflectedType, OpcDataTypeInfo declaringType, OpcDataTypeInfo fieldType, String name)
             : base(reflectedType, declaringType, fieldType, name)
         {
-            Guard.NotNull(member, nameof(member));
+            Guard.NotNull(member);
 
             this.member = member;
         }

@@ -199,19 +199,19 @@ namespace Opc.DaldaNix
                         continue;
                     }
 
-                    if (AttributeHelper.IsDefined<OnSerializingAttribute>(method))
+                    if (method.IsDefined<OnSerializingAttribute>())
                     {
                         serializingMethod = method;
                     }
-                    else if (AttributeHelper.IsDefined<OnSerializedAttribute>(method))
+                    else if (method.IsDefined<OnSerializedAttribute>())
                     {
                         serializedMethod = method;
                     }
-                    else if (AttributeHelper.IsDefined<OnDeserializingAttribute>(method))
+                    else if (method.IsDefined<OnDeserializingAttribute>())
                     {
                         deserializingMethod = method;
                     }
-                    else if (AttributeHelper.IsDefined<OnDeserializedAttribute>(method))
+                    else if (method.IsDefined<OnDeserializedAttribute>())
                     {
                         deserializedMethod = method;
                     }
@@ -468,8 +468,8 @@ namespace Opc.DaldaNix
             {
                 if (!isSystemType.HasValue)
                 {
-                    var builtInTypeNodeId = (TypeId
-                        as IOpcContainer<NodeId>)?
+                    var builtInTypeNodeId = TypeId
+                        .As<IOpcContainer<NodeId>>()?
                         .Content;
 
                     var builtInType = BuiltInType.Null;
@@ -644,7 +644,7 @@ namespace Opc.DaldaNix
 
             if (enumType == OpcEnumType.Default)
             {
-                if (AttributeHelper.IsDefined<FlagsAttribute>(type))
+                if (type.IsDefined<FlagsAttribute>())
                 {
                     enumType = OpcEnumType.Values;
                 }
@@ -853,7 +853,7 @@ namespace Opc.DaldaNix
                     .Where(member => member is FieldInfo || member is PropertyInfo)
                     .Select(member => (member, attribute: member.GetCustomAttribute<OpcDataTypeIgnoreMemberAttribute>()))
                     .Where(member => member.attribute == null && IsMemberOfOrigin(member.member, origins))
-                    .Select(member => (member, originType: member.member.DeclaringType))
+                    .Select(member => (member, originType: member.member.OriginType()))
                     .Where(member => member.originType != null)
                     .Select(member => (member, index: inheritance.IndexOf(member.originType)))
                     .OrderBy(member => member.index)
@@ -872,7 +872,7 @@ namespace Opc.DaldaNix
 
             var property = member as PropertyInfo;
 
-            var isDataTypeMember = AttributeHelper.IsDefined<OpcDataTypeMemberAttribute>(member);
+            var isDataTypeMember = member.IsDefined<OpcDataTypeMemberAttribute>();
 
             if (field != null)
             {

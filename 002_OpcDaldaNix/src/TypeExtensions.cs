@@ -371,6 +371,13 @@ namespace Opc.DaldaNix
 			return type;
 		}
 
+		/// <summary>
+		/// The type that declares the member.
+		/// </summary>
+		static public Type OriginType(
+			this MemberInfo member)
+			=> member.DeclaringType;
+
 		static public OpcNodeId GetEventTypeId(
 			this Type type)
 			=> type.GetCustomAttribute<OpcEventTypeAttribute>(inherit: true)?.Id;
