@@ -12,7 +12,7 @@ namespace Opc.DaldaNix
         {
             // Copies the new code onto the owner's node state before the base change handling
             // runs.
-            this.owner.GetContent<Opc.Ua.BaseVariableState>().StatusCode = this.GetContent().Code;
+            this.owner.GetContent().StatusCode = this.GetContent().Code;
             base.OnChanged( e );
         }
     }
