@@ -5,7 +5,7 @@ namespace Opc.DaldaNix
     /// <summary>
     /// Represents a node of the address space of a server.
     /// </summary>
-    public interface IOpcNode
+    public interface IOpcNode : IOpcNodeInfo
     {
         /// <summary>
         /// Gets the category of the node.

@@ -270,7 +270,7 @@ namespace Opc.DaldaNix
                     DisplayName = state.State.DisplayName.Text,
                 })
                 .Where(state => state.State.Name != null && state.State.Name == name || state.DisplayName != null && state.DisplayName == name)
-                .Select(state => state.State.State.GetNode() as IOpcNodeInfo)
+                .Select(state => state.State.State.GetNode())
                 .FirstOrDefault();
         }
 
