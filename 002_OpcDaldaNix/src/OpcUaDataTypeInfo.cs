@@ -93,9 +93,10 @@ namespace Opc.DaldaNix
                 var attributes =
                     content is StructuredType structuredType ? structuredType.AnyAttr : null;
 
-                // A null AnyAttr falls back to the base attributes. The schema holds each
-                // attribute already as one string of its name and value.
-                return attributes?.ToArray()
+                // A null AnyAttr falls back to the base attributes. Each attribute otherwise
+                // becomes one string built from its name and value.
+                return attributes?.Select(
+                    attribute => MC.Q(-2142805737) + attribute.Name + MC.Q(-2142814826) + attribute.Value).ToArray()
 
                     ?? base.CustomAttributes;
             }

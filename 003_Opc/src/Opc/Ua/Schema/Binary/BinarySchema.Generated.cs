@@ -53,7 +53,7 @@ namespace Opc.Ua.Schema.Binary {
         
         private FieldType[] fieldField;
         
-        private string[] anyAttrField;
+        private System.Xml.XmlAttribute[] anyAttrField;
         
         private System.Xml.XmlQualifiedName baseTypeField;
         
@@ -72,7 +72,8 @@ namespace Opc.Ua.Schema.Binary {
         }
         
         /// <remarks/>
-        public string[] AnyAttr {
+        [System.Xml.Serialization.XmlAnyAttributeAttribute()]
+        public System.Xml.XmlAttribute[] AnyAttr {
             get {
                 return this.anyAttrField;
             }
