@@ -856,8 +856,7 @@ namespace Opc.DaldaNix
                         // For string identifiers the value is rebuilt without the path part, so a
                         // parsed path suffix after the path separator is not stored twice in the
                         // identifier.
-                        content = new Opc.Ua.NodeId(parsedId.CreateValueAsString());
-                        content.NamespaceIndex = parsedId.content.NamespaceIndex;
+                        content = new Opc.Ua.NodeId(parsedId.CreateValueAsString(), parsedId.content.NamespaceIndex);
                     }
                     else
                     {
