@@ -130,7 +130,7 @@ namespace Opc.DaldaNix
         public object? GetValue(object instance)
         {
             var member = slim.Member;
-            if (member is FieldInfo @field)
+            if (member is FieldInfo field)
             {
                 return field.GetValue(instance);
             }
@@ -155,7 +155,7 @@ namespace Opc.DaldaNix
         public void SetValue(object instance, object? value)
         {
             var member = slim.Member;
-            if (member is FieldInfo @field)
+            if (member is FieldInfo field)
             {
                 if (!field.IsInitOnly)
                 {
