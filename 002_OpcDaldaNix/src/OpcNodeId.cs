@@ -890,6 +890,7 @@ namespace Opc.DaldaNix
                     if (parsedId.Type == OpcNodeIdType.String)
                     {
                         content = new Opc.Ua.NodeId(parsedId.CreateValueAsString(), content.NamespaceIndex);
+                        content.NamespaceIndex = content.NamespaceIndex;
                     }
                     else
                     {
