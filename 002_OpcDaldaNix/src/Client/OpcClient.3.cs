@@ -389,14 +389,14 @@ namespace Opc.DaldaNix.Client {
             return AddNodes((IEnumerable<OpcAddNode>)commands);
         }
 
-        // Wraps a write call that yields statuses, turned into write results, so DistributeResults can
-        // treat it like any other batched call; the results are materialised into an array once.
+        // Wraps a write call that yields statuses so DistributeResults can treat it like any other
+        // batched call; the results are materialised into an array once.
         static void WriteNodeStatuses<TResult, TCommand>(List<(TResult addNodeResult, TCommand[] commands)> writes, Func<TCommand[], IEnumerable<OpcStatus>> nodeCommand)
             where TResult : OpcAddNodeResult
             where TCommand : OpcNodeServiceCommand {
 
             DistributeResults<TResult, TCommand, OpcResult>(writes, (commands) => {
-                return nodeCommand(commands).Select(status => new OpcResult(status.Code, ServiceKind.Write)).ToArray();
+                return nodeCommand(commands).ToArray();
             });
         }
 
@@ -431,6 +431,18 @@ namespace Opc.DaldaNix.Client {
                 // right after them.
                 first = first + currentCommands.Length;
             }
+        }
+
+        // Distributes the statuses of a batched write call: each status is handed on as the result
+        // of a write.
+        static void DistributeResults<TResult, TCommand, TCommandResult>(List<(TResult addNodeResult, TCommand[] commands)> writes, Func<TCommand[], OpcStatus[]> nodeCommand)
+            where TResult : OpcAddNodeResult
+            where TCommand : OpcNodeServiceCommand
+            where TCommandResult : OpcResult {
+
+            DistributeResults<TResult, TCommand, OpcResult>(writes, (commands) => {
+                return nodeCommand(commands).Select(status => new OpcResult(status.Code, ServiceKind.Write));
+            });
         }
 
         #endregion OpcAddNodes
