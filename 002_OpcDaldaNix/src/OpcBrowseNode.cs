@@ -623,6 +623,16 @@ namespace Opc.DaldaNix
         internal bool IncludeSubtypes { get => GetIncludeSubtypes(); set => SetIncludeSubtypes(value); }
 
         /// <summary>
+        /// Creates the context in which the client browses from this node.
+        /// </summary>
+        /// <param name="client">The client that browses.</param>
+        /// <returns>A new <see cref="Client.OpcBrowseNodeContext"/> of this node.</returns>
+        internal Client.OpcBrowseNodeContext CreateContext(Client.OpcClient client)
+        {
+            return new Client.OpcBrowseNodeContext(client, this);
+        }
+
+        /// <summary>
         /// Maps this node onto a stack description; only the first reference type identifier is
         /// sent, so any further entries are not part of the request.
         /// </summary>

@@ -56,7 +56,7 @@ namespace Opc.DaldaNix.Client
             catch (ServiceResultException exc)
             {
                 // Only service faults are wrapped; other exceptions propagate unchanged.
-                throw new OpcException(SystemContext, exc);
+                throw new OpcException(exc);
             }
 
             // Results with a non-good status are skipped silently, so the output may hold fewer
@@ -104,7 +104,7 @@ namespace Opc.DaldaNix.Client
                 // A node missing from the cache gives null, which falls through every class check
                 // to the plain OpcNodeInfo.
                 INode referenceNode = session.NodeCache.Find(nodeId);
-                OpcBrowseNodeContext referenceContext = new OpcBrowseNodeContext(this, node);
+                OpcBrowseNodeContext referenceContext = node.CreateContext(this);
                 OpcReferenceDescription referenceDescription = OpcReferenceDescription.FromNode(referenceNode, nodeId);
 
                 if (referenceNode != null && referenceNode.NodeClass == NodeClass.Method)

@@ -204,7 +204,7 @@ namespace Opc.DaldaNix.Client
 
                         // Target ids are expanded ids, so the namespace table converts them to
                         // local identifiers.
-                        yield return (OpcNodeId)ExpandedNodeId.ToNodeId(target.TargetId, this.session.NamespaceUris);
+                        yield return ExpandedNodeId.ToNodeId(target.TargetId, this.session.NamespaceUris);
                     }
                 }
             }
