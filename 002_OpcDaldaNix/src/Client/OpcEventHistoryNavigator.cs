@@ -137,11 +137,11 @@ namespace Opc.DaldaNix.Client
         {
             // Checked here because the private constructor checks nothing and sends requests
             // immediately.
-            client.ThrowIfArgumentNull(nameof(client));
-            details.ThrowIfArgumentNull(nameof(details));
-            nodes.ThrowIfArgumentNull(nameof(nodes));
-            convertResultCallback.ThrowIfArgumentNull(nameof(convertResultCallback));
-            countResultCallback.ThrowIfArgumentNull(nameof(countResultCallback));
+            client.To(nameof(client)).NotNull();
+            details.To(nameof(details)).NotNull();
+            nodes.To(nameof(nodes)).NotNull();
+            convertResultCallback.To(nameof(convertResultCallback)).NotNull();
+            countResultCallback.To(nameof(countResultCallback)).NotNull();
 
             return new OpcEventHistoryNavigator<T>(client, details, nodes, convertResultCallback, countResultCallback);
         }

@@ -23,7 +23,7 @@ namespace Opc.DaldaNix.Client
         /// <param name="events">The collection of historical events used to initialize the page information.</param>
         public OpcEventHistoryPage(int index, IDictionary<OpcNodeId, IEnumerable<T>> events)
         {
-            events.ThrowIfArgumentNull(nameof(events));
+            events.To(nameof(events)).NotNull();
 
             this.index = index;
             this.events = events;
