@@ -92,6 +92,11 @@ namespace Opc.DaldaNix
         public OpcTranslatePath Command => command;
 
         /// <summary>
+        /// Gets the status with which the server answered the path.
+        /// </summary>
+        internal OpcStatus ResultCode => this.content.StatusCode;
+
+        /// <summary>
         ///     Sets the <see cref="OpcTranslatePath" /> describing the command for which
         ///     this object identifies the result.
         /// </summary>

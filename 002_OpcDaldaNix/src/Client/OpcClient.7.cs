@@ -381,7 +381,7 @@ namespace Opc.DaldaNix.Client
             // and the third matches two nodes give three ids. None of them comes from the second
             // path.
             var results = TranslatePaths(commands)
-                .Where(result => result.IsGood)
+                .Where(result => result.ResultCode.IsGood)
                 .SelectMany(result => result.NodeIds, (a, b) => b)
                 .ToArray();
 
@@ -409,7 +409,7 @@ namespace Opc.DaldaNix.Client
             // multi-match results are flattened, so callers cannot index the output by input
             // position.
             var results = TranslatePaths(commands)
-                .Where(result => result.IsGood)
+                .Where(result => result.ResultCode.IsGood)
                 .SelectMany(result => result.NodeIds, (a, b) => b)
                 .ToArray();
 
@@ -429,7 +429,7 @@ namespace Opc.DaldaNix.Client
             // Failed paths are dropped and matches are flattened here too. A bad path shows up
             // only as a shorter array, not as an exception.
             var results = TranslatePaths(commands)
-                .Where(result => result.IsGood)
+                .Where(result => result.ResultCode.IsGood)
                 .SelectMany(result => result.NodeIds, (a, b) => b)
                 .ToArray();
 
@@ -448,7 +448,7 @@ namespace Opc.DaldaNix.Client
             // batch to run now, so server errors surface inside this call and not later during
             // enumeration.
             var results = TranslatePaths(commands)
-                .Where(result => result.IsGood)
+                .Where(result => result.ResultCode.IsGood)
                 .SelectMany(result => result.NodeIds, (a, b) => b)
                 .ToArray();
 
