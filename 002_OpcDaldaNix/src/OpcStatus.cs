@@ -441,6 +441,15 @@ namespace Opc.DaldaNix
             ApplyCode(other.Code, other._serviceKind);
         }
 
+        /// <summary>
+        /// Sets the status code given as its raw number, as <see cref="Update(OpcStatusCode)"/> does.
+        /// </summary>
+        /// <param name="code">The raw status code to set.</param>
+        internal void PrivateSetCode(uint code)
+        {
+            Update((OpcStatusCode)code);
+        }
+
         internal void ApplyCode(OpcStatusCode code, ServiceKind? serviceKind)
         {
             // The service kind is replaced even when the code is equal, and that raises no

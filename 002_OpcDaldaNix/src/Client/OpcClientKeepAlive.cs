@@ -268,7 +268,7 @@ namespace Opc.DaldaNix.Client
             }
             else
             {
-                this.Status.Update((OpcStatusCode)serviceResultInfo.Code);
+                this.Status.PrivateSetCode(serviceResultInfo.Code);
             }
 
             // Raised last, after server state, time, exception and status are all set, so handlers
