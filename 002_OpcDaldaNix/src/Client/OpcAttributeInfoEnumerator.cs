@@ -11,7 +11,7 @@ namespace Opc.DaldaNix.Client
     internal class OpcAttributeInfoEnumerator : IEnumerator<OpcAttributeInfo>
     {
         /// <summary>
-        /// Taken from node.EnsureAttributes(). Read appends to this list and Reset clears it.
+        /// Taken from node.InternalAttributes. Read appends to this list and Reset clears it.
         /// </summary>
         private List<OpcAttributeInfo> attributes;
         private Int32 index;
@@ -32,7 +32,7 @@ namespace Opc.DaldaNix.Client
             // read on that state.
             index = -1;
 
-            attributes = node.EnsureAttributes();
+            attributes = node.InternalAttributes;
         }
 
         /// <summary>

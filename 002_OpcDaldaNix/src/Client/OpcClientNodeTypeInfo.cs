@@ -60,13 +60,13 @@ namespace Opc.DaldaNix.Client
                                                   let referenceType = reference.ReferenceType
                                                   where referenceType != OpcReferenceType.HasSubtype &&
                                                         referenceType != ((OpcReferenceType)32679)
-                                                  select child;
+                                                  select child.Child();
 
             foreach (OpcNodeInfo node in references)
             {
                 // The parent is set lazily, as each child is yielded, and again on every
                 // enumeration. A child that is never reached keeps its previous parent.
-                node.SetCachedParent(parent);
+                node.InternalParent = parent;
                 yield return node;
             }
         }

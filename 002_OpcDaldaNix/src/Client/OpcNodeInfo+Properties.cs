@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace Opc.DaldaNix.Client
@@ -27,9 +28,65 @@ namespace Opc.DaldaNix.Client
         /// </summary>
         internal OpcNodeId TypeDefinitionId => this.Reference.TypeDefinitionId;
 
+        /// <summary>
+        /// Gets the cached attributes of the node, made empty on first use.
+        /// </summary>
+        internal List<OpcAttributeInfo> InternalAttributes => this.EnsureAttributes();
+
+        /// <summary>
+        /// Gets the cached children of the node, made empty on first use.
+        /// </summary>
+        internal List<OpcNodeInfo> InternalChildren => this.EnsureChildren();
+
+        /// <summary>
+        /// Gets the cached parents of the node, made empty on first use.
+        /// </summary>
+        internal List<OpcNodeInfo> InternalParents => this.EnsureParents();
+
+        /// <summary>
+        /// Gets the node from which this node was browsed, or null.
+        /// </summary>
+        internal OpcNodeInfo InternalSource => this.GetParentNode();
+
+        /// <summary>
+        /// Gets or sets whether the children of the node have been fully browsed.
+        /// </summary>
+        internal bool InternalChildrenBrowsed
+        {
+            get => this.AreChildrenLoaded();
+            set => this.SetChildrenLoaded(value);
+        }
+
+        /// <summary>
+        /// Gets or sets whether the parents of the node have been fully browsed.
+        /// </summary>
+        internal bool InternalParentsBrowsed
+        {
+            get => this.AreParentsLoaded();
+            set => this.SetParentsLoaded(value);
+        }
+
+        /// <summary>
+        /// Gets or sets the cached parent of the node.
+        /// </summary>
+        internal IOpcNodeInfo InternalParent
+        {
+            get => this.GetCachedParent();
+            set => this.SetCachedParent(value);
+        }
+
         #endregion
 
         #region Internal Methods
+
+        /// <summary>
+        /// Gets the node itself as the child that a reference leads to.
+        /// </summary>
+        /// <returns>This node.</returns>
+        internal OpcNodeInfo Child()
+        {
+            return this;
+        }
 
         /// <summary>
         /// Finds the property node (a child of a HasProperty reference) with the browse name

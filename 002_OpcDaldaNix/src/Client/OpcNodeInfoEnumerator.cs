@@ -171,11 +171,11 @@ namespace Opc.DaldaNix.Client
                     // browsed in this direction.
                     if (isForward)
                     {
-                        nodeToBrowse.SetChildrenLoaded(true);
+                        nodeToBrowse.InternalChildrenBrowsed = true;
                     }
                     else
                     {
-                        nodeToBrowse.SetParentsLoaded(true);
+                        nodeToBrowse.InternalParentsBrowsed = true;
                     }
                 }
 
@@ -408,18 +408,18 @@ namespace Opc.DaldaNix.Client
         // Browse: Methods
         private Int32 CalculateGeneration(OpcNodeInfo node, out OpcNodeInfo rootNode)
         {
-            // Counts source (parent node) links up to the topmost node. With C sourced from B and B from
+            // Counts InternalSource links up to the topmost node. With C sourced from B and B from
             // A, C gives 2 and rootNode A. A node without a source gives 0 and a null root.
             rootNode = null;
 
             var generation = 0;
-            var currentNode = node.GetParentNode();
+            var currentNode = node.InternalSource;
 
             while (currentNode != null)
             {
                 generation += 1;
                 rootNode = currentNode;
-                currentNode = currentNode.GetParentNode();
+                currentNode = currentNode.InternalSource;
             }
 
             return generation;
@@ -429,16 +429,16 @@ namespace Opc.DaldaNix.Client
         {
             if (this.Direction == OpcBrowseDirection.Forward)
             {
-                return GetNodesToBrowse().SelectMany(nodes => nodes.EnsureChildren(), (nodes, child) => child);
+                return GetNodesToBrowse().SelectMany(nodes => nodes.InternalChildren, (nodes, child) => child);
             }
 
-            return GetNodesToBrowse().SelectMany(nodes => nodes.EnsureParents(), (nodes, parent) => parent);
+            return GetNodesToBrowse().SelectMany(nodes => nodes.InternalParents, (nodes, parent) => parent);
         }
 
         private IReadOnlyList<OpcNodeInfo> GetNodesToBrowse()
         {
             var node = this.Node;
-            var parent = node.GetParentNode();
+            var parent = node.InternalSource;
 
             // With no source, or with a degree and direction not handled below, only this node is
             // browsed.
@@ -451,7 +451,7 @@ namespace Opc.DaldaNix.Client
                 {
                     if (degree == OpcBrowseNodeDegree.Sibling)
                     {
-                        return parent.EnsureChildren();
+                        return parent.InternalChildren;
                     }
 
                     if (degree == OpcBrowseNodeDegree.Generation)
@@ -466,7 +466,7 @@ namespace Opc.DaldaNix.Client
                 {
                     if (degree == OpcBrowseNodeDegree.Sibling)
                     {
-                        return parent.EnsureChildren();
+                        return parent.InternalChildren;
                     }
                 }
             }
@@ -481,10 +481,10 @@ namespace Opc.DaldaNix.Client
         {
             if (this.Direction == OpcBrowseDirection.Forward)
             {
-                return node.EnsureChildren();
+                return node.InternalChildren;
             }
 
-            return node.EnsureParents();
+            return node.InternalParents;
         }
 
         private IReadOnlyList<OpcNodeInfo> GetNodesOfGeneration(OpcNodeInfo node, Int32 targetGeneration, Int32 currentGeneration = 0)
@@ -554,7 +554,7 @@ namespace Opc.DaldaNix.Client
 
             for (var i = 0; i < browseNodes.Length; i++)
             {
-                var attributesInfo = browseNodes[i].EnsureAttributes();
+                var attributesInfo = browseNodes[i].InternalAttributes;
 
                 for (var j = 0; j < attributes.Length; j++)
                 {
