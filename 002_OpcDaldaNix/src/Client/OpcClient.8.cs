@@ -245,7 +245,7 @@ namespace Opc.DaldaNix.Client {
             // Each command is wrapped as an extension object, the encoded form the history update
             // request carries.
             var callRequests = new Opc.Ua.ExtensionObjectCollection(
-                call.Request.Commands.Select(command => new Opc.Ua.ExtensionObject(command.GetContent()))
+                call.Request.Commands.Select(command => new Opc.Ua.ExtensionObject(command))
             );
 
             call.Items = callRequests;

@@ -81,7 +81,12 @@ namespace Opc.DaldaNix.Client
 
             public ResponseHeader ExecuteUpdateHistory(Session session)
             {
-                return session.HistoryUpdate(null, this.Items, out this.Results, out this.Diagnostics);
+                // The items hold the client's update commands; the session is sent the stack
+                // details that each command holds.
+                var details = new ExtensionObjectCollection(this.Items.Select(item =>
+                        item.Body is IOpcContainer<HistoryUpdateDetails> command ? new ExtensionObject(command.GetContent()) : item));
+
+                return session.HistoryUpdate(null, details, out this.Results, out this.Diagnostics);
             }
         }
 
