@@ -646,6 +646,11 @@ namespace Opc.DaldaNix
 			}
 		}
 
+		/// <summary>
+		/// Gets the stack's node id that this instance wraps.
+		/// </summary>
+		internal Opc.Ua.NodeId Content => content;
+
 		Opc.Ua.NodeId IOpcContainer<Opc.Ua.NodeId>.Content
 		{
 			get

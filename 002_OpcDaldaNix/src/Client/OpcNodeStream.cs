@@ -96,7 +96,7 @@ namespace Opc.DaldaNix.Client
 
             _readValueId = new ReadValueId
             {
-                NodeId = node.NodeId?.GetUaNodeId(),
+                NodeId = node.NodeId?.Content,
                 AttributeId = Attributes.Value
             };
 
@@ -107,7 +107,7 @@ namespace Opc.DaldaNix.Client
 
             _writeValue = new WriteValue
             {
-                NodeId = node.NodeId?.GetUaNodeId(),
+                NodeId = node.NodeId?.Content,
                 AttributeId = Attributes.Value
             };
 
