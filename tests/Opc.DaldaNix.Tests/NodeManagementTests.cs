@@ -34,6 +34,26 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void AnAddedAnalogItemGetsTheRangeItsCommandCarries()
+        {
+            using (var server = ExampleSettings.StartServer())
+            using (var client = new OpcClient(ExampleSettings.Address))
+            {
+                client.Connect();
+
+                var command = new OpcAddAnalogItemNode(new OpcName("Flow", 2), OpcNodeId.Parse(Machine + "/Flow"), OpcNodeId.Parse(Machine), 3.5);
+                command.EngineeringUnitRange = new OpcValueRange(100, 10);
+                Assert.True(client.AddNode(command).IsGood);
+
+                var range = Assert.IsType<Opc.Ua.Range>(client.ReadNode(Machine + "/Flow/EURange").Value);
+                Assert.Equal((10.0, 100.0), (range.Low, range.High));
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void ClientCannotDeleteANodeThatIsNotThere()
         {
             using (var server = ExampleSettings.StartServer())

@@ -95,11 +95,11 @@ namespace Opc.DaldaNix
             set { instrumentRangeValue = value; }
         }
 
-        internal override IEnumerable<(string, OpcAttribute, object, System.Func<OpcNodeId, OpcAddNode>)> ChildDefinitions()
+        internal override IEnumerable<(string, OpcAttribute, object, System.Func<OpcNodeId, OpcAddNode>)> GetNodeAttributes()
         {
             // Base attributes come first so the data item's Definition and ValuePrecision keep
             // their place ahead of the analog properties.
-            foreach ((string nameString, OpcAttribute attribute, object value, System.Func<OpcNodeId, OpcAddNode> factoryMethod) in base.ChildDefinitions())
+            foreach ((string nameString, OpcAttribute attribute, object value, System.Func<OpcNodeId, OpcAddNode> factoryMethod) in base.GetNodeAttributes())
             {
                 yield return (nameString, attribute, value, factoryMethod);
             }

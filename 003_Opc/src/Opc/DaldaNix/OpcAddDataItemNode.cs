@@ -142,9 +142,9 @@ namespace Opc.DaldaNix
         /// Each tuple names the attribute, holds its value and a factory that builds the property
         /// node under a given parent id.
         /// </summary>
-        internal override IEnumerable<(string, OpcAttribute, object, System.Func<OpcNodeId, OpcAddNode>)> ChildDefinitions()
+        internal override IEnumerable<(string, OpcAttribute, object, System.Func<OpcNodeId, OpcAddNode>)> GetNodeAttributes()
         {
-            foreach ((string nameString, OpcAttribute attribute, object value, System.Func<OpcNodeId, OpcAddNode> factoryMethod) in base.ChildDefinitions())
+            foreach ((string nameString, OpcAttribute attribute, object value, System.Func<OpcNodeId, OpcAddNode> factoryMethod) in base.GetNodeAttributes())
             {
                 yield return (nameString, attribute, value, factoryMethod);
             }
