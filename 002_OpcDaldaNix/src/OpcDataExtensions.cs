@@ -402,7 +402,7 @@ namespace Opc.DaldaNix
 			ArgumentGuard.a(dataTypes, "dataTypes", false);
 			// Types are ordered by namespace length so that shorter namespaces register first.
 			// OrderBy is stable, so types with equal lengths keep their input order.
-			foreach (var dataType in dataTypes.Where(IsRegistrableType).OrderBy(type => type.Namespace.Length)) {
+			foreach (var dataType in UaTypeConverter.FilterTypes(dataTypes, IsRegistrableType).OrderBy(type => type.Namespace.Length)) {
 				RegisterType(dataType);
 			}
 		}

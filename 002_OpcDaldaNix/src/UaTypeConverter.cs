@@ -455,6 +455,14 @@ internal static class UaTypeConverter
         return result ?? Array.Empty<Type>();
     }
 
+    /// <summary>
+    /// Returns the types of the specified sequence that match the specified predicate, in their order.
+    /// </summary>
+    public static IEnumerable<Type> FilterTypes(IEnumerable<Type> types, Func<Type, bool> predicate)
+    {
+        return types.Where(predicate);
+    }
+
     public static string GetTypeDisplayName(this Type type)
     {
         ArgumentGuard.NotNull(type, ResourceStringCache.Lookup(414792679), false);
