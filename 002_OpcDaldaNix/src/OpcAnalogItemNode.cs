@@ -310,6 +310,16 @@ namespace Opc.DaldaNix
         }
 
 
+        /// <summary>
+        /// The model is the one the node was made from; the node takes its children from the
+        /// content, so the model is not read here.
+        /// </summary>
+        internal OpcAnalogItemNode(AnalogItemState content, OpcNodeModel model, IOpcNode parent, OpcName effectiveName, OpcNodeId effectiveId)
+            : this(content, parent, effectiveName, effectiveId)
+        {
+        }
+
+
         // <inheritdoc/>
         AnalogItemState IOpcContainer<AnalogItemState>.Content
         {

@@ -398,7 +398,7 @@ namespace Opc.DaldaNix
         /// ranges, so the ranges come only from the content or from Create.
         /// </summary>
         internal OpcAnalogUnitNode(AnalogUnitState content, OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id)
-            : base(content, parent, name, id)
+            : base(content, model, parent, name, id)
         { }
 
         /// <summary>

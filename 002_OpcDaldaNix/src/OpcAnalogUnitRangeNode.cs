@@ -186,7 +186,7 @@ namespace Opc.DaldaNix
         /// <param name="parent">The specific parent node of this node which should be resolved.</param>
         /// <param name="name">The specific name of the node which should be resolved.</param>
         /// <param name="id">The specific identifier of the node which should be resolved.</param>
-        internal OpcAnalogUnitRangeNode(Opc.Ua.AnalogUnitRangeState content, OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id) : base(content, parent, name, id)
+        internal OpcAnalogUnitRangeNode(Opc.Ua.AnalogUnitRangeState content, OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id) : base(content, model, parent, name, id)
         {
         }
 

@@ -131,6 +131,14 @@ namespace Opc.DaldaNix
         { }
 
         /// <summary>
+        /// The model is the one the node was made from; the node takes its children from the
+        /// content, so the model is not read here.
+        /// </summary>
+        internal OpcDataItemNode(DataItemState content, OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id)
+            : this(content, parent, name, id)
+        { }
+
+        /// <summary>
         /// Gets or sets a descriptive string that is appropriate for annunciation.
         /// This string is not localized for the user.
         /// </summary>

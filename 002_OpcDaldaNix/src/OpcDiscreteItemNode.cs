@@ -385,7 +385,7 @@ namespace Opc.DaldaNix
         /// <seealso cref="P:Opc.DaldaNix.OpcDataItemNode.DataType"/>
         /// <seealso cref="P:Opc.DaldaNix.OpcDiscreteItemNode.Value"/>
         protected OpcDiscreteItemNode(OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id, object value)
-            : base(new OpcUaDiscreteItemNode(parent), parent, name, id)
+            : base(new OpcUaDiscreteItemNode(parent), model, parent, name, id)
         {
             // This runs only after the base constructor has attached the new OpcUaDiscreteItemNode
             // as content, so the initial value is applied to that state. The parent was already
@@ -566,7 +566,7 @@ namespace Opc.DaldaNix
         /// <seealso cref="T:Opc.DaldaNix.OpcDiscreteItemNode{T}"/>
         /// <seealso cref="P:Opc.DaldaNix.IOpcNodeContainer.Content"/>
         protected internal OpcDiscreteItemNode(DiscreteItemState content, OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id)
-            : base(content, parent, name, id)
+            : base(content, model, parent, name, id)
         {
             // this constructor exists because this class can be nested into
             // other classes

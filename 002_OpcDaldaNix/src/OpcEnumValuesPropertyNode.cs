@@ -230,7 +230,7 @@ namespace Opc.DaldaNix
         /// The <see cref="Ua.PropertyState{T}"/> object containing the data for this property node.
         /// </param>
         internal OpcEnumValuesPropertyNode(Ua.PropertyState<Ua.EnumValueType[]> content, OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id)
-            : base(content, parent, name, id)
+            : base(content, model, parent, name, id)
         {
         }
 

@@ -210,6 +210,14 @@ namespace Opc.DaldaNix
             : base(content, parent, name, id)
         { }
 
+        /// <summary>
+        /// The model is the one the node was made from; the node takes its children from the
+        /// content, so the model is not read here.
+        /// </summary>
+        internal OpcPropertyNode(PropertyState content, OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id)
+            : this(content, parent, name, id)
+        { }
+
         PropertyState IOpcContainer<PropertyState>.Content
             => GetState<PropertyState>();
 
