@@ -342,7 +342,7 @@ namespace Opc.DaldaNix
 
                     // A status that is not Good, including an Uncertain one, becomes an exception,
                     // so callers never get a silent partial failure.
-                    if (OpcStatusCodeExtensions.IsNotGood((OpcStatusCode)result.StatusCode.Code))
+                    if (OpcStatusCodeExtensions.IsNotGoodStatus(result.StatusCode))
                     {
                         throw new OpcException(context, (OpcResult)result);
                     }
@@ -429,7 +429,7 @@ namespace Opc.DaldaNix
                         (LocalizedText)comment);
 
                     // Uncertain results throw as well, because only Good passes this check.
-                    if (OpcStatusCodeExtensions.IsNotGood((OpcStatusCode)result.StatusCode.Code))
+                    if (OpcStatusCodeExtensions.IsNotGoodStatus(result.StatusCode))
                     {
                         throw new OpcException(context, (OpcResult)result);
                     }

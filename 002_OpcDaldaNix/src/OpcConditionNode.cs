@@ -760,7 +760,7 @@ namespace Opc.DaldaNix
                     (LocalizedText)comment);
                 // A bad status from the stack is turned into an exception, so callers see failure
                 // the same way on both paths.
-                if (OpcStatusCodeExtensions.IsBad((OpcStatusCode)result.StatusCode.Code))
+                if (OpcStatusCodeExtensions.IsBadStatus(result.StatusCode))
                 {
                     throw new OpcException(context, (OpcResult)result);
                 }
@@ -835,7 +835,7 @@ namespace Opc.DaldaNix
                     ContainerUnwrapper.ContentOrDefault<MethodState>(m_disableNode),
                     null,
                     null);
-                if (OpcStatusCodeExtensions.IsBad((OpcStatusCode)result.StatusCode.Code))
+                if (OpcStatusCodeExtensions.IsBadStatus(result.StatusCode))
                 {
                     throw new OpcException(context, (OpcResult)result);
                 }
@@ -876,7 +876,7 @@ namespace Opc.DaldaNix
                     ContainerUnwrapper.ContentOrDefault<MethodState>(m_enableNode),
                     null,
                     null);
-                if (OpcStatusCodeExtensions.IsBad((OpcStatusCode)result.StatusCode.Code))
+                if (OpcStatusCodeExtensions.IsBadStatus(result.StatusCode))
                 {
                     throw new OpcException(context, (OpcResult)result);
                 }

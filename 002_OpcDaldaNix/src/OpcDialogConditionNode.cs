@@ -742,7 +742,7 @@ namespace Opc.DaldaNix
 
                     // A bad status from the state is raised as an exception, so callers never
                     // receive a silent failure.
-                    if (OpcStatusCodeExtensions.IsBad((OpcStatusCode)result.StatusCode.Code))
+                    if (OpcStatusCodeExtensions.IsBadStatus(result.StatusCode))
                     {
                         throw new OpcException(context, (OpcResult)result);
                     }
