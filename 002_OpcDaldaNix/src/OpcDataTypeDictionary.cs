@@ -400,7 +400,7 @@ namespace Opc.DaldaNix {
         /// </returns>
         public OpcDataTypeInfo[] GetTypes() {
             // Enumerates both caches; the first call loads the dictionary's types (GetDictionaries).
-            return EnumerateTypeCaches().SelectMany(knownTypes => knownTypes.Select(type => type.Value)).ToArray();
+            return GetDictionaries().SelectMany(knownTypes => knownTypes.Select(type => type.Value)).ToArray();
         }
 
         IOpcType[] IOpcTypeProvider.GetTypes() {
@@ -485,7 +485,7 @@ namespace Opc.DaldaNix {
         /// or <see langword="null"/> if no matching type exists in the dictionary.
         /// </returns>
         protected virtual OpcDataTypeInfo GetTypeCore(OpcEncoding encoding) {
-            var allKnownTypes = EnumerateTypeCaches();
+            var allKnownTypes = GetDictionaries();
             var encodingType = encoding.Type;
             var encodingId = encoding.Id;
             foreach (var knownTypes in allKnownTypes) {
@@ -510,7 +510,7 @@ namespace Opc.DaldaNix {
         /// or <see langword="null"/> if no matching type is available for the given name.
         /// </returns>
         protected virtual OpcDataTypeInfo GetTypeCore(string name) {
-            var allKnownTypes = EnumerateTypeCaches();
+            var allKnownTypes = GetDictionaries();
             foreach (var knownTypes in allKnownTypes) {
                 foreach (var typeInfo in knownTypes.Values) {
                     if (String.Equals(typeInfo.Name.Value, name, StringComparison.Ordinal)) {
@@ -531,7 +531,7 @@ namespace Opc.DaldaNix {
         /// or <see langword="null"/> if no matching type is available for the given name.
         /// </returns>
         protected virtual OpcDataTypeInfo GetTypeCore(OpcName name) {
-            var allKnownTypes = EnumerateTypeCaches();
+            var allKnownTypes = GetDictionaries();
             foreach (var knownTypes in allKnownTypes) {
                 foreach (var typeInfo in knownTypes.Values) {
                     if (typeInfo.Name == name) {
@@ -552,7 +552,7 @@ namespace Opc.DaldaNix {
         /// or <see langword="null"/> if no matching type is available for the given node id.
         /// </returns>
         protected virtual OpcDataTypeInfo GetTypeCore(OpcNodeId typeId) {
-            var allKnownTypes = EnumerateTypeCaches();
+            var allKnownTypes = GetDictionaries();
             foreach (var knownTypes in allKnownTypes) {
                 foreach (var typeInfo in knownTypes.Values) {
                     // Type ids are searched first across both caches, and encoding ids only
@@ -584,7 +584,7 @@ namespace Opc.DaldaNix {
         /// or <c>null</c> if no matching type is available for the given underlying type.
         /// </returns>
         protected virtual OpcDataTypeInfo GetTypeCore(Type underlyingType) {
-            var allKnownTypes = EnumerateTypeCaches();
+            var allKnownTypes = GetDictionaries();
             foreach (var knownTypes in allKnownTypes) {
                 foreach (var typeInfo in knownTypes.Values) {
                     // Matches the exact type only; base types and interfaces are not considered.
@@ -609,7 +609,7 @@ namespace Opc.DaldaNix {
         protected virtual OpcDataTypeInfo GetTypeCore(XmlQualifiedName xmlName) {
             OpcDataTypeInfo typeInfo = null;
             var xmlNamespace = XmlNamespace;
-            var knownTypes = EnumerateTypeCaches();
+            var knownTypes = GetDictionaries();
             foreach (var knownType in knownTypes) {
                 // On a miss the name is retried with this dictionary's namespace when the
                 // requested namespace is a prefix of it; an empty namespace is a prefix of
@@ -664,7 +664,8 @@ namespace Opc.DaldaNix {
         /// Order matters: typesByXmlName is always searched before cachedTypes by every lookup.
         /// </summary>
         private IEnumerable<Dictionary<XmlQualifiedName, OpcDataTypeInfo>> EnumerateTypeCaches() {
-            return this.GetDictionaries();
+            yield return typesByXmlName;
+            yield return cachedTypes;
         }
         #endregion
 
