@@ -7,17 +7,17 @@ internal partial class DataTypeInfoAdapter : OpcDataTypeInfo
     protected override IEnumerable<OpcDataFieldInfo> GetFieldsCore() => this.EnumerateFields();
 
     /// <summary>
-    /// Iterator: neither the base fields nor GetFields are read until enumeration starts.
+    /// Iterator: neither GetBaseFields nor GetFields runs until enumeration starts.
     /// </summary>
     private IEnumerable<OpcDataFieldInfo> EnumerateFields()
     {
         // Inherited fields come before declared ones, so base fields keep earlier positions.
-        foreach (var inheritedField in base.GetFieldsCore())
+        foreach (var inheritedField in GetBaseFields())
         {
             yield return inheritedField;
         }
 
-        var declaredFields = this.dataType.GetFields();
+        var declaredFields = dataType.GetFields();
         for (var i = 0; i < declaredFields.Length; i++)
         {
             var field = declaredFields[i];
@@ -28,4 +28,9 @@ internal partial class DataTypeInfoAdapter : OpcDataTypeInfo
             yield return CreateFieldInfo(field);
         }
     }
+
+    /// <summary>
+    /// The fields that the base type info provides.
+    /// </summary>
+    private IEnumerable<OpcDataFieldInfo> GetBaseFields() => base.GetFieldsCore();
 }
