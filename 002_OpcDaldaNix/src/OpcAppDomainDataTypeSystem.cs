@@ -239,7 +239,7 @@ namespace Opc.DaldaNix
               reflectedDictionary = new OpcAssemblyDataTypeDictionary(thisAssembly, this, id, thisName, thisNamespace);
               // A dictionary built here already holds all its types, so it is marked as fully
               // cached.
-              reflectedDictionary.SetCachingCompleted(true);
+              reflectedDictionary.HasCachingCompleted = true;
             }
 
             foreach (Type type in types)

@@ -231,6 +231,8 @@ namespace Opc.DaldaNix {
         protected internal virtual bool HasCachingCompleted {
             // Falls back to whether any types exist when completion was never set explicitly.
             get { return cachingCompleted ?? HasCachedTypes; }
+            // Setting it records the completion as SetCachingCompleted does.
+            internal set { SetCachingCompleted(value); }
         }
 
         internal virtual void SetCachingCompleted(bool complete) {
