@@ -277,8 +277,7 @@ namespace Opc.DaldaNix
 
         foreach (Type type in assembly.TraverseTypes(OpcData.IsDataType).ToArray())
         {
-          // A type of the global namespace has none (null); it counts as the empty namespace.
-          string typeNamespace = type.Namespace ?? string.Empty;
+          string typeNamespace = type.Namespace;
 
           // Enums are grouped by their data type id namespace for every encoding type, while other
           // types count only under encodings whose type matches this system's.
