@@ -24,7 +24,7 @@ namespace Opc.DaldaNix
         private readonly OpcViewDescription view;
 
         private OpcBrowseDirection browseDirection;
-        private bool isSubtypeIncluded = true;
+        private bool isSubtypeIncluded;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcBrowseNode"/> class.
