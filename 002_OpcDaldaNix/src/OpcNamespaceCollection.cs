@@ -212,7 +212,7 @@ namespace Opc.DaldaNix
                         var nodeNamespace = OpcNamespace.Create(namespaceNamesList[nsi], nsi);
                         // Application scope keeps these namespaces out of the process-wide caches
                         // when they are resolved.
-                        nodeNamespace.SetScope(OpcNamespaceScope.Application);
+                        nodeNamespace.Scope = OpcNamespaceScope.Application;
                         Add(nodeNamespace);
                     }
                 }
@@ -227,7 +227,7 @@ namespace Opc.DaldaNix
                 // adds only the last entry.
                 var namespaceIndex = nodeNamespaceTable.Count - 1;
                 var nodeNamespace = OpcNamespace.Create(nodeNamespaceTable.GetString((uint)namespaceIndex), namespaceIndex);
-                nodeNamespace.SetScope(OpcNamespaceScope.Application);
+                nodeNamespace.Scope = OpcNamespaceScope.Application;
                 Add(nodeNamespace);
             }
         }

@@ -194,6 +194,8 @@ namespace Opc.DaldaNix
         public OpcNamespaceScope Scope
         {
             get { return this.scope; }
+            // Setting it records the scope as SetScope does.
+            internal set { this.SetScope(value); }
         }
 
         internal void SetScope(OpcNamespaceScope scope)
