@@ -203,6 +203,16 @@ namespace Opc.DaldaNix
 		}
 
 		/// <summary>
+		/// Returns an array with no encodings.
+		/// </summary>
+		/// <returns>
+		/// An empty array of <see cref="OpcEncoding" /> instances.
+		/// </returns>
+		internal static OpcEncoding[] Empty() {
+			return Array.Empty<OpcEncoding>();
+		}
+
+		/// <summary>
 		/// Gets the type of the encoding from the encoding name.
 		/// </summary>
 		/// <param name="encodingName">Name of the encoding.</param>

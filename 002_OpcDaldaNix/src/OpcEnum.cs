@@ -223,7 +223,7 @@ namespace Opc.DaldaNix
             context.ThrowIfNull(nameof(context));
             typeId.ThrowIfNull(nameof(typeId));
 
-            return new OpcDynamicDataType(OpcDataTypeSystem.EnumType, typeId, Name, Array.Empty<OpcEncoding>(), OpcEncodingMask.DefaultAuto, type =>
+            return new OpcDynamicDataType(OpcDataTypeSystem.EnumType, typeId, Name, OpcEncoding.Empty(), OpcEncodingMask.DefaultAuto, type =>
             {
                 return CreateMembers(type);
             })
