@@ -26,6 +26,15 @@ namespace Opc.DaldaNix
             return container?.Content is T content ? content : default(T);
         }
 
+        /// <summary>
+        /// Passes the container on as the type named (a cast).
+        /// </summary>
+        [DebuggerStepThrough]
+        public static T AsNotNull<T>(this IOpcContainer container)
+        {
+            return (T)container;
+        }
+
         [DebuggerStepThrough]
         public static T NodeContent<T>(this IOpcNodeContainer<T> contents) where T : NodeState
         {

@@ -300,7 +300,7 @@ namespace Opc.DaldaNix
         /// </returns>
         OpcNamespace IOpcNamespaceResolver.Resolve(OpcNamespace source)
         {
-            return ContainerLookup.AsNotNull<IOpcNamespaceResolver>(context).Resolve(source);
+            return context.AsNotNull<IOpcNamespaceResolver>().Resolve(source);
         }
 
         /// <summary>
@@ -316,8 +316,8 @@ namespace Opc.DaldaNix
         /// </returns>
         string IOpcNamespaceResolver.ResolveValue(int namespaceIndex)
         {
-            return ContainerLookup.AsNotNull<IOpcNamespaceResolver>(context)
-                .ResolveValue(namespaceIndex);
+            return context
+                .AsNotNull<IOpcNamespaceResolver>().ResolveValue(namespaceIndex);
         }
 
         /// <summary>
@@ -333,8 +333,8 @@ namespace Opc.DaldaNix
         /// </returns>
         int IOpcNamespaceResolver.ResolveIndex(string namespaceValue)
         {
-            return ContainerLookup.AsNotNull<IOpcNamespaceResolver>(context)
-                .ResolveIndex(namespaceValue);
+            return context
+                .AsNotNull<IOpcNamespaceResolver>().ResolveIndex(namespaceValue);
         }
 
         #endregion
