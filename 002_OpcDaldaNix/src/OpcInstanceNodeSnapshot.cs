@@ -96,7 +96,7 @@ namespace Opc.DaldaNix
 
             // A missing value or one of another type returns default(T); for a double this is 0,
             // which cannot be told apart from a stored 0.
-            object unwrappedValue = ValueConversions.AsObject<object>(value);
+            object unwrappedValue = value.AsObject<object>();
             if (unwrappedValue is T typedValue)
             {
                 return typedValue;
