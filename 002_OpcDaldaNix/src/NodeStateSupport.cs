@@ -86,61 +86,14 @@ namespace Opc.DaldaNix
     }
 
     /// <summary>
-    /// Adapts a <see cref="NodeState"/> that has no <see cref="OpcNode"/> wrapper to <see cref="IOpcNodeInfo"/>.
+    /// Adapts a <see cref="NodeState"/> that has no <see cref="OpcNode"/> wrapper to <see cref="IOpcNodeInfo"/>:
+    /// the light node info of the state.
     /// </summary>
-    internal sealed class NodeStateInfo : IOpcNodeInfo
+    internal sealed class NodeStateInfo : OpcNodeLight
     {
-        private readonly NodeState node;
-
-        internal NodeStateInfo(NodeState node) => this.node = node;
-
-        internal NodeState GetContent() => this.node;
-
-        public OpcNodeCategory Category => (OpcNodeCategory)(int)this.node.NodeClass;
-        public OpcText Description => this.node.Description;
-        public OpcText DisplayName => this.node.DisplayName;
-        public OpcNodeId Id => this.node.NodeId.ToOpcNodeId();
-        public OpcName Name => this.node.BrowseName;
-        public IOpcNodeInfo Parent => (this.node as BaseInstanceState)?.Parent is NodeState parent ? OpcNode.WrapNodeState(parent) : null;
-        public string SymbolicName => this.node.SymbolicName;
-        public OpcAttributeWriteAccess UserWriteAccess => (OpcAttributeWriteAccess)this.node.UserWriteMask;
-        public OpcAttributeWriteAccess WriteAccess => (OpcAttributeWriteAccess)this.node.WriteMask;
-
-        public object AttributeValue(OpcAttribute attribute) => AttributeValue<object>(attribute);
-
-        public T AttributeValue<T>(OpcAttribute attribute)
+        internal NodeStateInfo(NodeState node)
+            : base(node)
         {
-            var value = new DataValue();
-            this.node.ReadAttribute(((IOpcContainer<ISystemContext>)OpcContext.Empty).ContentOrDefault(), (uint)attribute, NumericRange.Empty, null, value);
-            return new OpcValue(value).As<T>(default);
-        }
-
-        public IOpcNodeInfo Child(string name) =>
-            Children().FirstOrDefault(child => child.Name?.Value == name || child.DisplayName?.Value == name);
-
-        public IOpcNodeInfo Child(OpcName name) =>
-            this.node.FindChild(((IOpcContainer<ISystemContext>)OpcContext.Empty).ContentOrDefault(), ((IOpcContainer<QualifiedName>)name).ContentOrDefault()) is NodeState child ? OpcNode.WrapNodeState(child) : null;
-
-        public IOpcNodeInfo Child(OpcNamePath path)
-        {
-            IOpcNodeInfo self = this;
-            for (int i = 0; self != null && i < path.Length; i++)
-                self = self.Child(path[i]);
-            return path.Length == 0 ? null : self;
-        }
-
-        public IEnumerable<IOpcNodeInfo> Children()
-        {
-            var children = new List<BaseInstanceState>();
-            this.node.GetChildren(((IOpcContainer<ISystemContext>)OpcContext.Empty).ContentOrDefault(), children);
-            return children.Select(OpcNode.WrapNodeState).ToArray();
-        }
-
-        public IEnumerable<OpcReference> References()
-        {
-            var references = new List<IReference>();
-            this.node.GetReferences(((IOpcContainer<ISystemContext>)OpcContext.Empty).ContentOrDefault(), references);
-            return references.Select(reference => new OpcReference(reference)).ToArray();
         }
     }
 }

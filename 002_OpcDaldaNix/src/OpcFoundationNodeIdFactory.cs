@@ -32,9 +32,9 @@ namespace Opc.DaldaNix
 
         public override OpcNodeId Create(OpcContext context, OpcNamespace nodeNamespace, IOpcNodeInfo node)
         {
-            // Only OpcNode, OpcNodeLight and NodeStateInfo carry a foundation node. Any other
-            // IOpcNodeInfo, or null, yields OpcNodeId.Null.
-            var nodeContent = (node as OpcNode)?.GetContent() ?? (node as OpcNodeLight)?.GetContent() ?? (node as NodeStateInfo)?.GetContent();
+            // Only OpcNode and OpcNodeLight carry a foundation node. Any other IOpcNodeInfo, or
+            // null, yields OpcNodeId.Null.
+            var nodeContent = (node as OpcNode)?.GetContent() ?? (node as OpcNodeLight)?.GetContent();
             if (nodeContent == null) {
                 return OpcNodeId.Null;
             }
