@@ -857,7 +857,7 @@ namespace Opc.DaldaNix
 
         /// <inheritdoc />
         IOpcNodeInfo IOpcNodeInfo.Child(OpcName name) =>
-            (IOpcNodeInfo)Child(ResolveContext() ?? OpcContext.Empty, name);
+            Child(ResolveContext() ?? OpcContext.Empty, name);
 
         /// <inheritdoc />
         IOpcNodeInfo IOpcNodeInfo.Child(OpcNamePath path)
@@ -898,7 +898,7 @@ namespace Opc.DaldaNix
 
         /// <inheritdoc />
         IEnumerable<IOpcNodeInfo> IOpcNodeInfo.Children() =>
-            System.Linq.Enumerable.Cast<IOpcNodeInfo>(Children(ResolveContext() ?? OpcContext.Empty));
+            Children(ResolveContext() ?? OpcContext.Empty);
 
         /// <inheritdoc />
         IEnumerable<OpcReference> IOpcNodeInfo.References()
