@@ -24,7 +24,7 @@ namespace Opc.DaldaNix
         private readonly OpcViewDescription view;
 
         private OpcBrowseDirection browseDirection;
-        private bool isSubtypeIncluded;
+        private bool isSubtypeIncluded = true;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcBrowseNode"/> class.
