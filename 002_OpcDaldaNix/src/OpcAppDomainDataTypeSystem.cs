@@ -277,7 +277,8 @@ namespace Opc.DaldaNix
 
         foreach (Type type in assembly.TraverseTypes(OpcData.IsDataType).ToArray())
         {
-          string typeNamespace = type.Namespace;
+          // A type of the global namespace has none (null); it counts as the empty namespace.
+          string typeNamespace = type.Namespace ?? string.Empty;
 
           // Enums are grouped by their data type id namespace for every encoding type, while other
           // types count only under encodings whose type matches this system's.
