@@ -59,10 +59,6 @@ namespace Opc.DaldaNix.Client
         }
 
         /// <summary>
-        /// Base types come first, then the subtrees under BaseEventType, BaseObjectType and
-        /// BaseVariableType. Each browse runs only when enumeration reaches it.
-        /// </summary>
-        /// <summary>
         /// Creates the information of the type node with the specified identifier, browsed from the
         /// server of the client.
         /// </summary>
@@ -73,6 +69,10 @@ namespace Opc.DaldaNix.Client
             return this.client.BrowseNode(typeId) as OpcTypeNodeInfo;
         }
 
+        /// <summary>
+        /// Base types come first, then the subtrees under BaseEventType, BaseObjectType and
+        /// BaseVariableType. Each browse runs only when enumeration reaches it.
+        /// </summary>
         protected override IEnumerable<OpcNodeTypeInfo> RetrieveTypesCore(IDictionary<OpcNodeId, OpcNodeTypeInfo> knownTypes)
         {
             foreach (var type in base.RetrieveTypesCore(knownTypes))
