@@ -14,13 +14,10 @@ namespace Opc.DaldaNix
         /// </summary>
         internal IEnumerable<NodeState> Import(ISystemContext context, bool useNonGenericNodeInstances)
         {
-            if (!useNonGenericNodeInstances)
-                return this.ImportNodeStates(context);
-
             context.ThrowIfNullOrEmpty(nameof(context));
 
             var nodes = new NodeStateCollection();
-            this.exportedNodeSet.ImportRecursive(context, nodes, true);
+            this.exportedNodeSet.ImportRecursive(context, nodes, useNonGenericNodeInstances);
             return nodes;
         }
 
