@@ -108,8 +108,11 @@ namespace Opc.DaldaNix.Tests
             }
         }
 
-        [Fact]
-        public void FilteredEventSubscriptionDeliversTheSelectedFieldsOfTheEventsItsWhereClauseLetsThrough()
+        /// <summary>
+        /// Subscribes the machine's events with the filter made from the client and the Severity operand,
+        /// then hands the node manager and the events received on to the check.
+        /// </summary>
+        private static void SubscribeFiltered(Func<OpcClient, OpcSimpleAttributeOperand, OpcEventFilter> createFilter, Action<EventNodeManager, System.Collections.Concurrent.BlockingCollection<OpcEvent>> check)
         {
             var manager = new EventNodeManager();
             using (var server = new OpcServer(ExampleSettings.Address, manager))
@@ -119,23 +122,10 @@ namespace Opc.DaldaNix.Tests
                 client.Connect();
 
                 var severity = new OpcSimpleAttributeOperand(OpcEventTypes.Event, "Severity");
-                var filter = OpcFilter.Using(client)
-                    .FromEvents(OpcEventTypes.Event)
-                    .Where(severity >= 500)
-                    .Select(new OpcSimpleAttributeOperand(OpcEventTypes.Event, "SourceNode"));
-
                 var events = new System.Collections.Concurrent.BlockingCollection<OpcEvent>();
-                client.SubscribeEvent("ns=2;s=Machine", filter, (sender, e) => events.Add(e.Event));
+                client.SubscribeEvent("ns=2;s=Machine", createFilter(client, severity), (sender, e) => events.Add(e.Event));
 
-                manager.ReportOverheat("Warm", (OpcEventSeverity)200);
-                manager.ReportOverheat("Too hot", (OpcEventSeverity)750);
-
-                OpcEvent reported;
-                Assert.True(events.TryTake(out reported, TimeSpan.FromSeconds(10)), "no event within 10 s");
-                Assert.Equal("Too hot", reported.DataStore.Get<OpcText>("Message")?.ToString());
-                Assert.Equal((ushort)750, reported.DataStore.Get<ushort>("Severity"));
-                Assert.Equal(OpcNodeId.Parse("ns=2;s=Machine"), reported.DataStore.Get<OpcNodeId>("SourceNode"));
-                Assert.False(events.TryTake(out reported, TimeSpan.FromSeconds(1)), "the where clause let a low severity event through");
+                check(manager, events);
 
                 client.Disconnect();
                 server.Stop();
@@ -143,33 +133,43 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void FilteredEventSubscriptionDeliversTheSelectedFieldsOfTheEventsItsWhereClauseLetsThrough()
+        {
+            SubscribeFiltered(
+                (client, severity) => OpcFilter.Using(client)
+                    .FromEvents(OpcEventTypes.Event)
+                    .Where(severity >= 500)
+                    .Select(new OpcSimpleAttributeOperand(OpcEventTypes.Event, "SourceNode")),
+                (manager, events) =>
+                {
+                    manager.ReportOverheat("Warm", (OpcEventSeverity)200);
+                    manager.ReportOverheat("Too hot", (OpcEventSeverity)750);
+
+                    OpcEvent reported;
+                    Assert.True(events.TryTake(out reported, TimeSpan.FromSeconds(10)), "no event within 10 s");
+                    Assert.Equal("Too hot", reported.DataStore.Get<OpcText>("Message")?.ToString());
+                    Assert.Equal((ushort)750, reported.DataStore.Get<ushort>("Severity"));
+                    Assert.Equal(OpcNodeId.Parse("ns=2;s=Machine"), reported.DataStore.Get<OpcNodeId>("SourceNode"));
+                    Assert.False(events.TryTake(out reported, TimeSpan.FromSeconds(1)), "the where clause let a low severity event through");
+                });
+        }
+
+        [Fact]
         public void WhereClauseBetweenLetsThroughOnlyTheEventsInsideTheRange()
         {
-            var manager = new EventNodeManager();
-            using (var server = new OpcServer(ExampleSettings.Address, manager))
-            using (var client = new OpcClient(ExampleSettings.Address))
-            {
-                server.Start();
-                client.Connect();
+            SubscribeFiltered(
+                (client, severity) => OpcFilter.Using(client).FromEvents(OpcEventTypes.Event).Where(severity.Between(500, 800)).Select(),
+                (manager, events) =>
+                {
+                    manager.ReportOverheat("Low", (OpcEventSeverity)200);
+                    manager.ReportOverheat("Inside", (OpcEventSeverity)750);
+                    manager.ReportOverheat("High", (OpcEventSeverity)900);
 
-                var severity = new OpcSimpleAttributeOperand(OpcEventTypes.Event, "Severity");
-                var filter = OpcFilter.Using(client).FromEvents(OpcEventTypes.Event).Where(severity.Between(500, 800)).Select();
-
-                var events = new System.Collections.Concurrent.BlockingCollection<OpcEvent>();
-                client.SubscribeEvent("ns=2;s=Machine", filter, (sender, e) => events.Add(e.Event));
-
-                manager.ReportOverheat("Low", (OpcEventSeverity)200);
-                manager.ReportOverheat("Inside", (OpcEventSeverity)750);
-                manager.ReportOverheat("High", (OpcEventSeverity)900);
-
-                OpcEvent reported;
-                Assert.True(events.TryTake(out reported, TimeSpan.FromSeconds(10)), "no event within 10 s");
-                Assert.Equal("Inside", reported.DataStore.Get<OpcText>("Message")?.ToString());
-                Assert.False(events.TryTake(out reported, TimeSpan.FromSeconds(1)), "an event outside the range came through");
-
-                client.Disconnect();
-                server.Stop();
-            }
+                    OpcEvent reported;
+                    Assert.True(events.TryTake(out reported, TimeSpan.FromSeconds(10)), "no event within 10 s");
+                    Assert.Equal("Inside", reported.DataStore.Get<OpcText>("Message")?.ToString());
+                    Assert.False(events.TryTake(out reported, TimeSpan.FromSeconds(1)), "an event outside the range came through");
+                });
         }
 
         [Fact]
