@@ -88,8 +88,8 @@ namespace Opc.DaldaNix
                 {
                     values = decoder
                         .ReadVariantArray(fieldName)
-                        .Select(variant => variant.Value)
-                        .ToArray();
+                        ?.Select(variant => variant.Value)
+                        ?.ToArray();
                 }
                 else
                 {
@@ -417,10 +417,14 @@ namespace Opc.DaldaNix
                     var values = decoder.ReadArray(fieldName, valueType, targetValueType) as Array;
                     if (values != null)
                     {
-                        return values
+                        var items = values
                             .OfType<object>()
                             .Select(item => Enum.ToObject(elementType, item))
                             .ToArray();
+
+                        var enumValues = Array.CreateInstance(elementType, items.Length);
+                        Array.Copy(items, enumValues, items.Length);
+                        return enumValues;
                     }
 
                     return null;
