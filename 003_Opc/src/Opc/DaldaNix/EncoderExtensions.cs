@@ -502,17 +502,15 @@ namespace Opc.DaldaNix
                     // If underlying type was not Int32; Convert the Enum array to an Array
                     // of the value type (i.e. Int64); encode as that type...
                     //
-                    Enum[] enumValues = value as Enum[];
+                    Array enumValues = value as Array;
                     if (enumValues != null)
                     {
-                        // A typed enum array is never an Enum[], so this branch only converts
-                        // arrays already typed as Enum[]; any other value is written as a null
-                        // array of the underlying type.
-                        object[] convertedValue = Array.ConvertAll(enumValues,
-                            item => Convert.ChangeType(item, enumValueType));
-                        // The converted array is object[] while valueType names the underlying
-                        // array, so the exact-type branches cast it with as, get null, and write a
-                        // null array.
+                        // Each element is converted to the underlying type and stored in an array
+                        // of that type, so it matches the exact-type branch named by valueType; a
+                        // null value is written as a null array of the underlying type.
+                        Array convertedValue = Array.CreateInstance(enumValueType, enumValues.Length);
+                        for (int i = 0; i < enumValues.Length; i++)
+                            convertedValue.SetValue(Convert.ChangeType(enumValues.GetValue(i), enumValueType), i);
                         WriteArray(encoder, fieldName, convertedValue, valueType);
                     }
                     else
