@@ -139,7 +139,7 @@ namespace Opc.DaldaNix
 
             // When the value is itself a Type, its own elementary type is used instead of the
             // elementary type of System.Type. A null Type cast here yields null.
-            if (valueType == typeof(Type))
+            if (typeof(Type).IsAssignableFrom(valueType))
             {
                 return ((Type)(object)value)?.GetElementaryType();
             }
