@@ -329,9 +329,9 @@ namespace Opc.DaldaNix
         internal override Opc.Ua.AddNodesItem ToServiceItem(IOpcNamespaceResolver resolver)
         {
             var value = base.ToServiceItem(resolver);
-            // The reference type id is sent as given, without namespace resolution, while the type
-            // definition below is resolved first.
-            value.ReferenceTypeId = ((IOpcContainer<Opc.Ua.NodeId>)this.ReferenceTypeId)?.Content;
+            // The reference type id is resolved against the namespace resolver, like the type
+            // definition below.
+            value.ReferenceTypeId = ((IOpcContainer<Opc.Ua.NodeId>)this.ReferenceTypeId.Resolve(resolver))?.Content;
             // The type definition is resolved against the namespace resolver before it is
             // converted to an expanded node id.
             value.TypeDefinition = (Opc.Ua.ExpandedNodeId)((IOpcContainer<Opc.Ua.NodeId>)this.TypeDefinitionId.Resolve(resolver))?.Content;
