@@ -15,7 +15,7 @@ namespace Opc.DaldaNix
         /// </summary>
         private Opc.Ua.ObjectTypeAttributes attr;     // The attributes of the node to be added to the server.
         /// <summary>
-        /// Stays null for nodes built from an AddNodesItem, since that constructor never sets it.
+        /// Set by every constructor; holds the child instance nodes of the object type node.
         /// </summary>
         private readonly OpcAddNodeCollection childrenCollection;
         private readonly OpcObjectType basicType;     // The well-known super type of the object type node.
@@ -94,6 +94,8 @@ namespace Opc.DaldaNix
 
         internal OpcAddObjectTypeNode(Opc.Ua.AddNodesItem item) : base(item)
         {
+            this.childrenCollection = new OpcAddNodeCollection(
+                OpcNodeCategory.Object | OpcNodeCategory.Variable | OpcNodeCategory.Method);
         }
 
         public OpcAddNodeCollection Children =>
