@@ -214,7 +214,7 @@ namespace Opc.DaldaNix {
         /// <summary>
         /// Converts this request into the stack's AddReferencesItem. Source and target IDs are
         /// resolved against the namespace resolver so that namespace URIs become server indices.
-        /// The reference type ID is copied without resolving.
+        /// The reference type ID is resolved the same way.
         /// </summary>
         internal AddReferencesItem ToReferencesItem(IOpcNamespaceResolver namespaceResolver) {
             // IsForward is true only for ParentToChild. Every other direction is sent as an
@@ -224,7 +224,7 @@ namespace Opc.DaldaNix {
                 IsForward = Direction == OpcReferenceDirection.ParentToChild,
                 SourceNodeId = NodeId is null ? null : ObjectExtensions.Identity<IOpcContainer<NodeId>>((IOpcContainer<NodeId>)NodeId.Resolve(namespaceResolver))?.Content,
                 TargetNodeId = TargetNodeId is null ? null : ObjectExtensions.Identity<IOpcContainer<NodeId>>((IOpcContainer<NodeId>)TargetNodeId.Resolve(namespaceResolver))?.Content,
-                ReferenceTypeId = ObjectExtensions.Identity<IOpcContainer<NodeId>>((IOpcContainer<NodeId>)ReferenceTypeId)?.Content,
+                ReferenceTypeId = ReferenceTypeId is null ? null : ObjectExtensions.Identity<IOpcContainer<NodeId>>((IOpcContainer<NodeId>)ReferenceTypeId.Resolve(namespaceResolver))?.Content,
                 TargetNodeClass = (NodeClass)TargetNodeCategory,
                 TargetServerUri = TargetServerUri?.ToString(),
             };
