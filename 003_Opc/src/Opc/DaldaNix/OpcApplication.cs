@@ -34,11 +34,14 @@ namespace Opc.DaldaNix
 
             // Only a live instance blocks a new one; an entry whose target has been collected is
             // overwritten.
-            if (s_applications.TryGetValue(tmpManagedThreadId, out var applicationReference) && applicationReference.Target != null)
-                throw new InvalidOperationException("Only one application instance per thread is supported.");
+            lock (s_applications)
+            {
+                if (s_applications.TryGetValue(tmpManagedThreadId, out var applicationReference) && applicationReference.Target != null)
+                    throw new InvalidOperationException("Only one application instance per thread is supported.");
 
-            // Held weakly so this registry alone does not keep an application alive.
-            s_applications[tmpManagedThreadId] = new WeakReference(this);
+                // Held weakly so this registry alone does not keep an application alive.
+                s_applications[tmpManagedThreadId] = new WeakReference(this);
+            }
 
             // obtain the application information from the entry assembly
             Assembly entryAssembly = Assembly.GetEntryAssembly();
@@ -83,8 +86,11 @@ namespace Opc.DaldaNix
 
                 // Returns null when the weak target has been collected, even though the entry
                 // still exists.
-                if (s_applications.TryGetValue(tmpManagedThreadId, out var applicationReference))
-                    return ((OpcApplication)applicationReference.Target);
+                lock (s_applications)
+                {
+                    if (s_applications.TryGetValue(tmpManagedThreadId, out var applicationReference))
+                        return ((OpcApplication)applicationReference.Target);
+                }
 
                 return null;
             }
@@ -232,12 +238,15 @@ namespace Opc.DaldaNix
 
             int tmpManagedThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
 
-            if (s_applications.TryGetValue(tmpManagedThreadId, out var applicationReference))
+            lock (s_applications)
             {
-                // Removes the entry only if it still refers to this instance, so calling Exit from
-                // another thread leaves that thread's application registered.
-                if (applicationReference.Target == this)
-                    s_applications.Remove(tmpManagedThreadId);
+                if (s_applications.TryGetValue(tmpManagedThreadId, out var applicationReference))
+                {
+                    // Removes the entry only if it still refers to this instance, so calling Exit from
+                    // another thread leaves that thread's application registered.
+                    if (applicationReference.Target == this)
+                        s_applications.Remove(tmpManagedThreadId);
+                }
             }
 
             // After this point Run always throws; Exit itself can be called again without error.
