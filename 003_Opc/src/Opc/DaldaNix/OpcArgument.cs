@@ -292,7 +292,7 @@ namespace Opc.DaldaNix
 				}
 				else
 				{
-					this.content.ValueRank = ValueRanks.OneOrMoreDimensions;
+					this.content.ValueRank = arrayDimensions.Length;
 				}
 			}
 		}
@@ -385,10 +385,11 @@ namespace Opc.DaldaNix
 				var dimensions = this.ArrayDimensions;
 				if (dimensions != null)
 				{
+					arrayLength = dimensions.Length > 0 ? 1 : 0;
 					for (Int32 i = 0; i < dimensions.Length; i++)
 					{
-						// Dimensions are summed, not multiplied. For example, {3,4} gives 7.
-						arrayLength += (Int64)dimensions[i];
+						// Dimensions are multiplied. For example, {3,4} gives 12.
+						arrayLength *= (Int64)dimensions[i];
 					}
 				}
 
@@ -458,8 +459,8 @@ namespace Opc.DaldaNix
 		{
 			get
 			{
-				// Only the one, two and one-or-more ranks count as arrays. Scalar and any other
-				// rank do not.
+				// The one-or-more rank and any rank of one or more dimensions count as arrays.
+				// Scalar and the other special ranks do not.
 				switch (this.content.ValueRank)
 				{
 					case ValueRanks.OneDimension:
@@ -468,7 +469,7 @@ namespace Opc.DaldaNix
 						return true;
 				}
 
-				return false;
+				return this.content.ValueRank > ValueRanks.TwoDimensions;
 			}
 		}
 
