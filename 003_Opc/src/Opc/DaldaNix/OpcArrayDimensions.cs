@@ -62,20 +62,20 @@ public class OpcArrayDimensions : IReadOnlyList<UInt32>, IOpcContainer<ReadOnlyL
     /// Gets the length of the array.
     /// </summary>
     /// <value>
-    /// The sum of all dimension lengths.
+    /// The product of all dimension lengths.
     /// </value>
     public Int64 Length
     {
-        // Adds the lengths instead of multiplying them, so dimensions [2][3] give 5, not 6.
+        // Multiplies the lengths, so dimensions [2][3] give 6; with no dimensions the result is 0.
         get
         {
-            // The accumulator is Int64 so adding many UInt32 lengths cannot overflow the way a
-            // UInt32 sum could.
-            Int64 n = 0;
+            // The accumulator is Int64 so multiplying UInt32 lengths is not limited to the range of
+            // a UInt32 product.
+            Int64 n = m_content.Count == 0 ? 0 : 1;
 
             for (Int32 i = 0; i < m_content.Count; i++)
             {
-                n += m_content[i];
+                n *= m_content[i];
             }
 
             return n;
@@ -178,7 +178,7 @@ public class OpcArrayDimensions : IReadOnlyList<UInt32>, IOpcContainer<ReadOnlyL
         Guard.ThrowIfOutOfRange(dimension, nameof(dimension), 0, Rank);
         // The UInt32 length is widened to Int64 before one is subtracted, so a length of 0 yields
         // -1 instead of wrapping around.
-        return m_content[dimension] - 1;
+        return (Int64)m_content[dimension] - 1;
     }
 
     /// <summary>
