@@ -930,7 +930,8 @@ namespace Opc.DaldaNix
                 return OpcCertificateValidationResult.Missing;
             }
 
-            if (ValidateCertificate(certificate) == OpcCertificateValidationResult.Valid)
+            var certificateResult = ValidateCertificate(certificate);
+            if (certificateResult == OpcCertificateValidationResult.Valid)
             {
                 // Pure clients skip the host name check, since only servers are reached through
                 // the configured domains.
@@ -949,7 +950,7 @@ namespace Opc.DaldaNix
                 }
             }
 
-            return OpcCertificateValidationResult.Valid;
+            return certificateResult;
         }
 
         /// <summary>
