@@ -156,14 +156,14 @@ namespace Opc.DaldaNix
 
             // root is only set by Push; on a filter built from an element list it stays null until
             // the first And or Or.
-            Push(FilterOperator.And, this.root, ContainerExtensions.GetContent<ContentFilterElement>(right));
+            Push(FilterOperator.And, this.root ?? this.content.Elements.FirstOrDefault(), ContainerExtensions.GetContent<ContentFilterElement>(right));
         }
 
         internal void AddOr(OpcContentFilterElement right)
         {
             Guard.ThrowIfNullDeep(right, nameof(right), false);
 
-            Push(FilterOperator.Or, this.root, ContainerExtensions.GetContent<ContentFilterElement>(right));
+            Push(FilterOperator.Or, this.root ?? this.content.Elements.FirstOrDefault(), ContainerExtensions.GetContent<ContentFilterElement>(right));
         }
 
         /// <summary>
