@@ -1756,9 +1756,9 @@ namespace Opc.DaldaNix
                 var chunkSize = 0;
                 var collectionMask = default(Bit[]);
                 var collectionIndex = 0;
-                // The bit count is rounded up to whole bytes. For example, 13 sequenced bits need
-                // Ceiling(13 / 8.0) = 2 bytes.
-                var byteCount = (Int32)Math.Ceiling(bitCount / 8d);
+                // The bit count is rounded up to whole bytes, but never below the 4 bytes that
+                // WriteSequencedMask writes. For example, 13 sequenced bits need 4 bytes.
+                var byteCount = Math.Max(sizeof(UInt32), (Int32)Math.Ceiling(bitCount / 8d));
                 var remaining = byteCount;
                 for (var i = 0; i < byteCount; i++) {
                     var chunk = 0UL;
@@ -1968,8 +1968,8 @@ namespace Opc.DaldaNix
                             }
                         }
                         // The first field has no earlier field to take a length or switch from, so
-                        // the update is skipped for index 0.
-                        if (i > 0) {
+                        // for index 0 the update is only done to apply a mask switch bit.
+                        if (i > 0 || field.GetSwitchIndex() != -1) {
                             field.UpdateFromFieldsUpTo(_fields, mask, i);
                         }
                         if (field.IsEnabled()) {
@@ -2192,7 +2192,7 @@ namespace Opc.DaldaNix
                                 continue;
                             }
                         }
-                        if (i > 0) {
+                        if (i > 0 || field.GetSwitchIndex() != -1) {
                             field.UpdateFromFieldsUpTo(_fields, mask, i);
                         }
                         if (field.IsEnabled()) {
