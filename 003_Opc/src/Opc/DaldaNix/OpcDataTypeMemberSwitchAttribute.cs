@@ -16,6 +16,7 @@ namespace Opc.DaldaNix
 		/// </summary>
 		public OpcDataTypeMemberSwitchAttribute()
 		{
+			this.bit = -1;
 		}
 
 		/// <summary>
@@ -167,8 +168,8 @@ namespace Opc.DaldaNix
 
 			if (name == null)
 			{
-				// The parameterless constructor leaves the bit at 0, not -1, so only -1 makes the
-				// caller's bit be used.
+				// The parameterless constructor sets the bit to -1, so -1 makes the caller's bit
+				// be used.
 				if (Bit == -1)
 				{
 					return new OpcMemberSwitch( bit );
