@@ -123,8 +123,8 @@ namespace Opc.DaldaNix
                 return Array.Empty<OpcDynamicDataTypeMember>();
             }
 
-            // Throws when the type was built with a null member factory.
-            return this.members.ToArray();
+            // Reports no members when the type was built without members, as array types are.
+            return this.members?.ToArray() ?? Array.Empty<OpcDynamicDataTypeMember>();
         }
 
         public OpcDynamicDataType MakeArrayType() => new ArrayType(this);
