@@ -83,7 +83,7 @@ namespace Opc.DaldaNix
         /// <value>
         ///   <c>true</c> if the stack trace is empty; otherwise, <c>false</c>.
         /// </value>
-        public bool IsEmpty => !frames.Any();
+        public bool IsEmpty => FrameCount == 0;
 
         /// <summary>
         /// The processor is read when this is called, but the frames themselves are only built once
@@ -112,17 +112,18 @@ namespace Opc.DaldaNix
         }
 
         /// <summary>
-        /// Enumeration goes over the lazy sequence rather than the cached array, so each foreach
-        /// runs the frame projection again.
+        /// Enumeration goes over the cached array, so the frame projection runs only once.
         /// </summary>
         IEnumerator<OpcEncodingStackFrame> IEnumerable<OpcEncodingStackFrame>.GetEnumerator()
         {
-            return frames.GetEnumerator();
+            AssureFramesArrayExists();
+            return ((IEnumerable<OpcEncodingStackFrame>) framesAsArray).GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return frames.GetEnumerator();
+            AssureFramesArrayExists();
+            return framesAsArray.GetEnumerator();
         }
 
         /// <summary>
@@ -250,8 +251,10 @@ namespace Opc.DaldaNix
         private void AssureFramesArrayExists()
         {
             if (framesAsArray == null) {
-                if (frames.Any()) {
-                    framesAsArray = frames.ToArray();
+                var array = frames.ToArray();
+
+                if (array.Length > 0) {
+                    framesAsArray = array;
                 }
                 else {
                     framesAsArray = Array.Empty<OpcEncodingStackFrame>();
