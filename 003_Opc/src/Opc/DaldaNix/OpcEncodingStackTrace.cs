@@ -74,9 +74,8 @@ namespace Opc.DaldaNix
         /// </returns>
         public bool IsEmpty
         {
-            // Enumerates m_frames directly, so on a deferred Capture query this runs the selector
-            // again instead of using the cached array.
-            get { return !m_frames.Any(); }
+            // Reads the cached frame array, so a deferred Capture query is not run again.
+            get { InitializeFrames(); return m_frames_array.Length == 0; }
         }
 
         internal static OpcEncodingStackTrace Capture(IEncodingProcessor processor)
@@ -278,8 +277,9 @@ namespace Opc.DaldaNix
             {
                 // Built on first use and reused afterwards, so FrameCount, GetFrame and GetFrames
                 // see the same frame objects.
-                m_frames_array = m_frames.Any()
-                    ? m_frames.ToArray()
+                var frames = m_frames.ToArray();
+                m_frames_array = frames.Any()
+                    ? frames
                     : Array.Empty<OpcEncodingStackFrame>();
             }
         }
