@@ -106,9 +106,9 @@ namespace Opc.DaldaNix {
         public OpcContentFilterElement Between(OpcFilterOperand lower, OpcFilterOperand upper) {
             Guard.ThrowIfNullDeep(lower, "lower", false);
             Guard.ThrowIfNullDeep(upper, "upper", false);
-            // The operand order is lower, this value, upper, which differs from the order of the
+            // The operand order is this value, lower, upper, which places this operand before the
             // method's parameters.
-            return new OpcContentFilterElement(OpcFilterOperator.Between, lower, this, upper);
+            return new OpcContentFilterElement(OpcFilterOperator.Between, this, lower, upper);
         }
 
         /// <summary>
