@@ -436,12 +436,12 @@ namespace Opc.DaldaNix
         {
             Guard.ThrowIfNullOrEmpty(namespaceValue, nameof(namespaceValue));
 
-            // An absolute URI goes through the index-aware overload; any other text ignores
-            // namespaceIndex and is looked up by value alone.
+            // An absolute URI goes through the index-aware overload; any other text keeps
+            // namespaceIndex and is resolved against the caches.
             if (Uri.TryCreate(namespaceValue, UriKind.Absolute, out var namespaceUri))
                 return Get(namespaceIndex, namespaceUri);
 
-            return Get(namespaceValue);
+            return Resolve(Create(namespaceValue, namespaceIndex));
         }
 
         /// <summary>
@@ -757,9 +757,8 @@ namespace Opc.DaldaNix
 
             if (value != null)
             {
-                // string.GetHashCode is case-sensitive, but Equals ignores case, so values that
-                // differ only in letter case can be equal yet hash differently.
-                hashCode ^= value.GetHashCode();
+                // Hashed ignoring case with the current culture, the same way Equals compares.
+                hashCode ^= StringComparer.CurrentCultureIgnoreCase.GetHashCode(value);
             }
 
             return hashCode;
@@ -856,6 +855,10 @@ namespace Opc.DaldaNix
                         if (index > 0)
                         {
                             this.SetIndex(index);
+                        }
+                        else
+                        {
+                            index = 0;
                         }
                     }
 
@@ -959,8 +962,9 @@ namespace Opc.DaldaNix
         }
 
         /// <summary>
-        /// Merges a new instance with the cache: either cached entry wins, and a missing key is
-        /// filled in and registered. Entries become Shared, so later Resolve(resolver) calls do not
+        /// Merges a new instance with the cache: a single or matching cached entry wins, and a
+        /// missing key is filled in and registered; when the two cached entries differ, the new
+        /// instance is returned uncached. Entries become Shared, so later Resolve(resolver) calls do not
         /// cache them again.
         /// </summary>
         private static OpcNamespace Resolve(OpcNamespace nodeNamespace)
@@ -1039,6 +1043,10 @@ namespace Opc.DaldaNix
                     result = indexNamespace;
                     result.SetValue(value);
                     valueToNamespaces[value] = result;
+                }
+                else
+                {
+                    result = nodeNamespace;
                 }
             }
 
