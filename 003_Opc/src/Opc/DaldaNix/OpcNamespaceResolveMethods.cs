@@ -54,8 +54,8 @@ namespace Opc.DaldaNix
         {
             Opc.ThrowIfNull(namespaces, nameof(namespaces));
 
-            // Only the upper bound is checked here, so callers must pass a non-negative index.
-            if (namespaceIndex < namespaces.Count)
+            // Both bounds are checked here, so an index out of range returns null.
+            if (namespaceIndex >= 0 && namespaceIndex < namespaces.Count)
                 return namespaces[namespaceIndex].Value;
 
             return null;
