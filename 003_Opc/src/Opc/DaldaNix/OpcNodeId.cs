@@ -453,7 +453,8 @@ namespace Opc.DaldaNix
             // hash. Because + binds tighter than ^, it reads as index ^ (hash + 10000) ^ pathHash.
             // Equality through CompareTo ignores the path and uses the namespace value, while this
             // hash includes the path. Constructors that take an OpcNamespace additionally XOR in
-            // the hash of the namespace value.
+            // the hashes of the looked-up and the given namespace values, which cancel when both
+            // values are the same.
             _hashCode = source.NamespaceIndex.GetHashCode() ^ source.GetHashCode() + 10000 ^ _path.GetHashCode();
         }
 
@@ -461,6 +462,7 @@ namespace Opc.DaldaNix
         internal OpcNodeId(NodeId source, OpcNamespace nodeNamespace)
             : this(source)
         {
+            _hashCode ^= _namespace.Value?.GetHashCode() ?? 0;
             _namespace = nodeNamespace ?? _namespace;
             // The namespace argument replaces the one looked up from the index only when it is not
             // null. Its value is then folded into the hash, so the same index paired with
@@ -472,6 +474,7 @@ namespace Opc.DaldaNix
         internal OpcNodeId(NodeId source, OpcNamespace nodeNamespace, OpcNamePath path)
             : this(source, path)
         {
+            _hashCode ^= _namespace.Value?.GetHashCode() ?? 0;
             _namespace = nodeNamespace ?? _namespace;
             _hashCode ^= _namespace.Value?.GetHashCode() ?? 0;
         }
@@ -1517,7 +1520,7 @@ namespace Opc.DaldaNix
                 // The node content comes from the URI query plus the fragment, unescaped.
                 // InitAdvanced writes the content into the fragment when there is no path and into
                 // the query when there is a path, so both places have to be read back.
-                TryParseNodeIdentifierContent(Uri.UnescapeDataString(uri.Query.TrimStart('?') + uri.Fragment), nsUri, out var nodeId2, out var newFormat);
+                TryParseNodeIdentifierContent(Uri.UnescapeDataString(uri.Query.Length > 0 ? uri.Query.TrimStart('?') + uri.Fragment : uri.Fragment.TrimStart('#')), nsUri, out var nodeId2, out var newFormat);
                 if (!(nodeId2 is null))
                 {
                     nodeId1 = nodeId2;
@@ -1665,10 +1668,15 @@ namespace Opc.DaldaNix
             else if (value.StartsWith("b="))
             {
                 value = value.Substring(2);
-                // Convert.FromBase64String throws FormatException on invalid base64, so TryParse
-                // can throw for "b=" content instead of returning false.
-                var byteId = Convert.FromBase64String(value);
-                nodeId = new OpcNodeId(byteId, nodeNamespace);
+                // Invalid base64 leaves nodeId null, so the parse reports failure.
+                try
+                {
+                    var byteId = Convert.FromBase64String(value);
+                    nodeId = new OpcNodeId(byteId, nodeNamespace);
+                }
+                catch (FormatException)
+                {
+                }
             }
             else
             {
