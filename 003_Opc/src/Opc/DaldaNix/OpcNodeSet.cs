@@ -427,7 +427,7 @@ namespace Opc.DaldaNix
         /// <returns>An object that represents the data type if any; otherwise, <see langword="null" />.</returns>
         public OpcDataTypeInfo GetDataType(String name)
         {
-            return GetDataTypeSystem().GetType(name);
+            return GetDataTypeSystem()?.GetType(name);
         }
 
         /// <summary>
@@ -651,7 +651,7 @@ namespace Opc.DaldaNix
             // This is a linear scan of the alias table, and the first entry whose value matches
             // without regard to case wins. A node id without an alias is returned unchanged, so
             // the result can always be used in place of the input.
-            foreach (var alias in nodeSet.Aliases)
+            foreach (var alias in nodeSet.Aliases ?? Array.Empty<NodeIdAlias>())
             {
                 if (alias.Value.Equals(nodeId, StringComparison.OrdinalIgnoreCase))
                 {
@@ -693,7 +693,7 @@ namespace Opc.DaldaNix
         {
             // This is the reverse of GetAliasForValue. An unknown alias is returned as given, so
             // plain node id text passes through unchanged and can be parsed by the caller.
-            foreach (var ns in nodeSet.Aliases)
+            foreach (var ns in nodeSet.Aliases ?? Array.Empty<NodeIdAlias>())
             {
                 if (ns.Alias.Equals(alias, StringComparison.OrdinalIgnoreCase))
                 {
@@ -1763,12 +1763,11 @@ namespace Opc.DaldaNix
                     }
 
                     // Target and reference type are parsed as node ids. A reference type written
-                    // as an alias, such as "HasSubtype", has to be parseable by OpcNodeId.Parse,
-                    // and otherwise the first call throws.
+                    // as an alias, such as "HasSubtype", is resolved through the alias table first.
                     referencesCache = references
                         .Select(item => (reference: item, targetId: OpcNodeId.Parse(item.Value)))
                         .Select(item => (item.reference, item.targetId, direction: item.reference.IsForward ? OpcReferenceDirection.Forward : OpcReferenceDirection.Inverse))
-                        .Select(item => (item.reference, item.targetId, item.direction, referenceTypeId: OpcNodeId.Parse(item.reference.ReferenceType)))
+                        .Select(item => (item.reference, item.targetId, item.direction, referenceTypeId: ((NodeSetTypeSystem)TypeSystem).ParseDataTypeId(item.reference.ReferenceType)))
                         .Select(item => new OpcReference(item.targetId, item.direction, item.referenceTypeId))
                         .ToArray();
                 }
@@ -2019,9 +2018,13 @@ namespace Opc.DaldaNix
                 {
                     // The Value element from the file is decoded with an empty context, so
                     // namespace indexes inside the value are not translated. A node without a
-                    // Value element is passed to the decoder as it stands.
+                    // Value element yields null.
                     var node = ContainerExtensions.GetContentAs<UAVariable>(this);
                     var valueElement = node.Value;
+                    if (valueElement == null)
+                    {
+                        return null;
+                    }
                     var context = ContainerExtensions.GetContent<ISystemContext>((IOpcContainer<ISystemContext>)OpcContext.Empty);
                     var encodingContext = new ServiceMessageContext
                     {
@@ -2182,6 +2185,10 @@ namespace Opc.DaldaNix
                     // This decodes the default value of the type with the same empty context as
                     // variable nodes.
                     var valueElement = uaVariableType.Value;
+                    if (valueElement == null)
+                    {
+                        return null;
+                    }
                     var context = ContainerExtensions.GetContent<ISystemContext>((IOpcContainer<ISystemContext>)OpcContext.Empty);
                     var encodingContext = new ServiceMessageContext
                     {
