@@ -5,7 +5,7 @@ namespace Opc.DaldaNix
     /// <summary>
     /// Represents an OPC UA type.
     /// </summary>
-    public abstract class OpcNodeTypeInfo : IOpcType, IOpcNodeInfo
+    public abstract partial class OpcNodeTypeInfo : IOpcType, IOpcNodeInfo
     {
         /// <summary>
         /// Types expose no references through this interface; every matcher gets an empty sequence.
