@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Opc.DaldaNix
 {
-    public abstract class OpcNodeTypeSystem : OpcTypeSystem<OpcNodeTypeInfo>
+    public abstract partial class OpcNodeTypeSystem : OpcTypeSystem<OpcNodeTypeInfo>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private static volatile EmptyTypeSystem emptyInstance;
