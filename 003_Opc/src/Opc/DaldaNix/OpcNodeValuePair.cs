@@ -23,8 +23,8 @@ namespace Opc.DaldaNix
 
         public override string ToString()
         {
-            // Reads Node directly, so a default-constructed pair with no node fails here.
-            return string.Format("Node = '{0}', Value = '{1}'", Node.NodeId, Value);
+            // A default-constructed pair with no node shows an empty node id.
+            return string.Format("Node = '{0}', Value = '{1}'", Node?.NodeId, Value);
         }
     }
 }
