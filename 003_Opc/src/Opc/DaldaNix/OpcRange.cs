@@ -168,14 +168,13 @@ namespace Opc.DaldaNix
                     return 0;
                 }
 
-                NumericRange[] subRanges = this.content.SubRanges;
-                if (subRanges == null || subRanges.Length < 1)
+                if (this.next == null)
                 {
                     return 1;
                 }
 
-                // Counts this level plus every stored sub-range, e.g. "1:3,5,7" gives 3.
-                return subRanges.Length + 1;
+                // Counts this level plus every linked next level, e.g. "1:3,5,7" gives 3.
+                return this.Next.Dimensions + 1;
             }
         }
 
@@ -402,11 +401,11 @@ namespace Opc.DaldaNix
             int end = this.End;
             int otherStart = other.Start;
             int otherEnd = other.End;
-            if (start < otherStart || end < otherEnd) {
-                return -1;
+            if (start != otherStart) {
+                return start < otherStart ? -1 : 1;
             }
-            if (start > otherStart || end > otherEnd) {
-                return 1;
+            if (end != otherEnd) {
+                return end < otherEnd ? -1 : 1;
             }
             if (this.next != null && other.next == null) {
                 return -1;
