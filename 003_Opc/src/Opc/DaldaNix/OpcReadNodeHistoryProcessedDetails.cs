@@ -86,10 +86,11 @@ namespace Opc.DaldaNix
         internal OpcReadNodeHistoryProcessedDetails(ReadProcessedDetails content)
             : base(content)
         {
-            // This path does not create the configuration or the types wrapper, so
-            // AggregateConfiguration and AggregateTypes return null for instances built from
+            // This path also creates the configuration and the types wrapper from the
             // native content.
             this.content = content;
+            this.aggregateConfiguration = new OpcAggregateConfiguration(this.content.AggregateConfiguration);
+            this.aggregateTypes = new OpcNodeIdCollection(this.content.AggregateType);
         }
 
         #endregion
