@@ -279,9 +279,9 @@ namespace Opc.DaldaNix
             }
 
             /// <summary>
-            /// Returns false even though this class stands in for unresolved types.
+            /// Returns true because this class stands in for unresolved types.
             /// </summary>
-            public override bool IsUnknown => false;
+            public override bool IsUnknown => true;
         }
     }
 }
