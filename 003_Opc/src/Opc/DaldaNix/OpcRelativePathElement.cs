@@ -195,7 +195,7 @@ namespace Opc.DaldaNix
             StringBuilder stringBuilder = new StringBuilder();
             OpcReferenceType? referenceType = ReferenceType;
             OpcName opcName = ReferenceTypeName;
-            if (referenceType.HasValue)
+            if (referenceType.HasValue && !this.content.IsInverse && this.content.IncludeSubtypes)
             {
                 OpcReferenceType? opcReferenceType = referenceType;
                 OpcReferenceType opcReferenceType2 = OpcReferenceType.HierarchicalReferences;
@@ -261,10 +261,9 @@ namespace Opc.DaldaNix
             RelativePathFormatter.Element element = new RelativePathFormatter.Element();
             element.TargetName = this.content.TargetName;
             element.IncludeSubtypes = this.content.IncludeSubtypes;
-            // The name is always looked up again from the id, not taken from the stored
-            // referenceTypeName. For a custom type that name was only kept from parsing, so it can
-            // be lost here.
-            element.ReferenceTypeName = ContainerExtensions.GetContent<QualifiedName>(OpcReferenceTypes.GetReferenceTypeName(this.ReferenceTypeId));
+            // The stored referenceTypeName is used, so a custom type name kept from parsing is
+            // written back out.
+            element.ReferenceTypeName = ContainerExtensions.GetContent<QualifiedName>(this.referenceTypeName);
             if (this.content.IsInverse)
             {
                 element.ElementType = RelativePathFormatter.ElementType.InverseReference;
