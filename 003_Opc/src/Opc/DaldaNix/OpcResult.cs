@@ -679,9 +679,8 @@ namespace Opc.DaldaNix
         /// <returns>A hash code for the current instance.</returns>
         public override int GetHashCode()
         {
-            // Uses the stack result's hash code while Equals compares only codes, so equal results
-            // need not give equal hash codes.
-            return this.content.GetHashCode();
+            // Uses only the code, as Equals does, so equal results give equal hash codes.
+            return this.content.StatusCode.Code.GetHashCode();
         }
 
         /// <summary>Returns a text that represents the current result.</summary>
