@@ -73,7 +73,7 @@ namespace Opc.DaldaNix
         // otherwise every value is left unspecified. An empty field list gives an empty array.
         var fieldEnumType = fields.FirstOrDefault()?.FieldType?.UnderlyingType;
         var hasValue = fieldEnumType == typeof(Int32);
-        if (!hasValue && fieldEnumType != null)
+        if (!hasValue && fieldEnumType != null && fieldEnumType.IsEnum)
         {
           hasValue = Enum.GetUnderlyingType(fieldEnumType) == typeof(Int32);
         }
