@@ -33,7 +33,7 @@ namespace Opc.DaldaNix
       {
         if (string.IsNullOrEmpty(xmlName.Name))
         {
-          xmlName = new XmlQualifiedName(xmlName.Namespace, content.Name);
+          xmlName = new XmlQualifiedName(content.Name, xmlName.Namespace);
         }
 
         this.XmlName = xmlName;
