@@ -66,7 +66,7 @@ namespace Opc.DaldaNix
         /// </summary>
         internal virtual T CreateItem(DataValue content, ConversionOptions? options)
         {
-            return (T)System.Activator.CreateInstance(typeof(T), true, content, options);
+            return (T)System.Activator.CreateInstance(typeof(T), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, new object[] { content, options }, null);
         }
 
         protected override void ClearItems()
