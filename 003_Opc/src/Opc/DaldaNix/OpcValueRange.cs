@@ -154,7 +154,15 @@ namespace Opc.DaldaNix
                     // Limits are stored as double. For int, this gives Low -2147483648 and High
                     // 2147483647. For long and ulong, the limits are rounded to the nearest
                     // double.
-                    range = new OpcValueRange(maximum.ToDouble(CultureInfo.InvariantCulture), minimum.ToDouble(CultureInfo.InvariantCulture));
+                    try
+                    {
+                        range = new OpcValueRange(maximum.ToDouble(CultureInfo.InvariantCulture), minimum.ToDouble(CultureInfo.InvariantCulture));
+                    }
+                    catch (InvalidCastException)
+                    {
+                        // Limits such as char or DateTime cannot be turned into double.
+                        range = null;
+                    }
                 }
             }
 
