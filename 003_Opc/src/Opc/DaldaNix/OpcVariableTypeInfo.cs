@@ -13,13 +13,13 @@ namespace Opc.DaldaNix
         /// <value>The length of the array.</value>
         public long ArrayLength {
             get {
-              // This is a sum of the dimensions, not a product. For example, dimensions {3, 4}
-              // give 7, and null or empty dimensions give 0.
+              // This is the product of the dimensions. For example, dimensions {3, 4}
+              // give 12, and null or empty dimensions give 0.
               long length = 0L;
               uint[] dimensions = this.ArrayDimensions;
               if (dimensions != null)
               for (int index = 0; index < dimensions.Length; index++) {
-                length += dimensions[index];}
+                length = (index == 0) ? dimensions[index] : length * dimensions[index];}
               return length;
             }
         }
