@@ -91,6 +91,9 @@ namespace Opc.DaldaNix.Services
             var commands = request.NodesToBrowse;
             if (commands != null)
                 Commands = new OpcBrowseNodeCollection(commands);
+
+            if (request.View != null)
+                _view = new OpcViewDescription(request.View);
         }
 
         /// <summary>
