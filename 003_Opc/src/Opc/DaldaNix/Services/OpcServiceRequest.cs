@@ -139,7 +139,7 @@ namespace Opc.DaldaNix.Services {
 			get {
 				if (this.cachedServiceName == null) {
 					var serviceName = GetType().Name;
-					if (this is UnknownServiceRequest) {
+					if (this is UnknownServiceRequest && content != null) {
 						serviceName = content.GetType().Name;
 					}
 					if (serviceName.StartsWith("Opc", StringComparison.Ordinal)) {
