@@ -92,7 +92,7 @@ namespace Opc.DaldaNix.Services
 
                 // If counts differ, no result gets its command, because pairing by index would
                 // attach wrong paths.
-                if (commands.Count == results.Count)
+                if (results != null && commands.Count == results.Count)
                 {
                     for (int i = 0; i < results.Count; i++)
                     {
