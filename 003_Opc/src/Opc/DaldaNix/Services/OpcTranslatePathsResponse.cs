@@ -82,7 +82,7 @@ namespace Opc.DaldaNix.Services
         public override IEnumerable<OpcResult> GetResults()
         {
             // OfType drops any null entries from the sequence.
-            return this.Results.OfType<OpcResult>();
+            return this.Results?.OfType<OpcResult>() ?? Enumerable.Empty<OpcResult>();
         }
 
         /// <summary>
