@@ -117,6 +117,10 @@ namespace Opc.DaldaNix
 			{
 				type = typeof(object[,]);
 			}
+			else
+			{
+				type = elementaryType;
+			}
 			// Nullable is reapplied before the array wrap so that, for example, Uuid?[] is rebuilt
 			// as Guid?[] rather than a nullable array.
 			if (isNullable)
