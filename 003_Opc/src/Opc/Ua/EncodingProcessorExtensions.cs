@@ -206,11 +206,11 @@ namespace Opc.Ua
                 {
                     long traceId = traceIdGenerator.GetId(processor, out bool firstTime);
 
-                    if (!firstTime)
+                    if (!firstTime && traces.TryGetValue(traceId, out var failStack) && failStack.Count > 0)
                     {
                         // The failure details are attached to the innermost open frame, the field
                         // being processed when it failed.
-                        traces[traceId].Peek().Composition = new EncodingFrame.Snap(typeId, typeIdAbsolute, type, data, instance, exception, message);
+                        failStack.Peek().Composition = new EncodingFrame.Snap(typeId, typeIdAbsolute, type, data, instance, exception, message);
                     }
                 }
             }
@@ -310,6 +310,10 @@ namespace Opc.Ua
                         if (stack.Count == 0)
                         {
                             traces.Remove(traceId);
+                            if (traces.Count == 0)
+                            {
+                                traceIdGenerator = new ObjectIDGenerator();
+                            }
                         }
                     }
                 }
