@@ -134,21 +134,20 @@ namespace Opc.DaldaNix
 
         /// <summary>
         /// Combines the current top element with the new one; top is null until Create has run
-        /// once, so AddAnd and AddOr depend on the filter having been built by CreateAnd or
-        /// CreateOr.
+        /// once, so a filter built from an element list starts from its first element.
         /// </summary>
         internal void AddAnd(OpcContentFilterElement element)
         {
             ArgumentGuard.NotNull(element, nameof(element), false);
 
-            Create(FilterOperator.And, top, OpcContainerExtensions.ContentOrDefault<ContentFilterElement>((IOpcContainer<ContentFilterElement>)element));
+            Create(FilterOperator.And, top ?? content.Elements.FirstOrDefault(), OpcContainerExtensions.ContentOrDefault<ContentFilterElement>((IOpcContainer<ContentFilterElement>)element));
         }
 
         internal void AddOr(OpcContentFilterElement element)
         {
             ArgumentGuard.NotNull(element, nameof(element), false);
 
-            Create(FilterOperator.Or, top, OpcContainerExtensions.ContentOrDefault<ContentFilterElement>((IOpcContainer<ContentFilterElement>)element));
+            Create(FilterOperator.Or, top ?? content.Elements.FirstOrDefault(), OpcContainerExtensions.ContentOrDefault<ContentFilterElement>((IOpcContainer<ContentFilterElement>)element));
         }
 
         /// <summary>
