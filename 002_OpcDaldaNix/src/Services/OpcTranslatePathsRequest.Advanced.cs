@@ -65,7 +65,7 @@ namespace Opc.DaldaNix.Services
 				// Results are paired with commands by position, so paths are attached only when
 				// both counts agree; on a mismatch the results are returned without paths rather
 				// than risk a wrong pairing.
-				if (opcTranslatePathCollection.Count == opcTranslatePathResultCollection.Count)
+				if (opcTranslatePathResultCollection != null && opcTranslatePathCollection.Count == opcTranslatePathResultCollection.Count)
 				{
 					for (int i = 0; i < opcTranslatePathResultCollection.Count; i++)
 					{
