@@ -57,7 +57,7 @@ namespace Opc.DaldaNix.Services
 		/// </summary>
 		public override IEnumerable<OpcResult> GetResults()
 		{
-			return Results.OfType<OpcResult>();
+			return Results?.OfType<OpcResult>() ?? Enumerable.Empty<OpcResult>();
 		}
 
 		/// <summary>
