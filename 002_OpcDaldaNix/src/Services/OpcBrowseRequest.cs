@@ -52,8 +52,7 @@ namespace Opc.DaldaNix.Services
         }
 
         /// <summary>
-        /// Only the commands are rebuilt from the stack message; the view field stays null here
-        /// even when the stack request carries one.
+        /// The commands and the view are rebuilt from the stack message.
         /// </summary>
         internal OpcBrowseRequest(BrowseRequest request)
             : base(request)
@@ -62,6 +61,11 @@ namespace Opc.DaldaNix.Services
             if (nodesToBrowse != null)
             {
                 Commands = new OpcBrowseNodeCollection(nodesToBrowse);
+            }
+
+            if (request.View != null)
+            {
+                this.view = new OpcViewDescription(request.View);
             }
         }
         internal OpcBrowseRequest(RequestHeader header, ViewDescription view, BrowseDescriptionCollection nodesToBrowse)
