@@ -65,6 +65,26 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void ClientConnectsToAServerWhoseRequestValidationReadsTheServiceName()
+        {
+            using (var server = ExampleSettings.StartServer())
+            using (var client = new OpcClient(ExampleSettings.Address))
+            {
+                // Session requests reach the handler as requests known only by their header.
+                var names = new System.Collections.Concurrent.ConcurrentQueue<string>();
+                server.RequestValidating += (sender, e) => names.Enqueue((e.Request as Opc.DaldaNix.Services.OpcServiceRequest)?.ServiceName);
+
+                client.Connect();
+                Assert.Equal(OpcClientState.Connected, client.State);
+                Assert.Equal(1200, client.ReadNode(Speed).Value);
+                Assert.Contains("ReadNodes", names);
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void ClientConnectingWhereNoServerRunsFails()
         {
             using (var client = new OpcClient(ExampleSettings.Address))
