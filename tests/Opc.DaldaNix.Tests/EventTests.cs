@@ -173,6 +173,23 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void WhereClauseBuiltFromAnElementListCanBeCombinedWithAnd()
+        {
+            SubscribeFiltered(
+                (client, severity) => OpcFilter.Using(client).FromEvents(OpcEventTypes.Event).Where(new OpcContentFilter(severity >= 500) & (severity <= 800)).Select(),
+                (manager, events) =>
+                {
+                    manager.ReportOverheat("Low", (OpcEventSeverity)200);
+                    manager.ReportOverheat("Inside", (OpcEventSeverity)750);
+
+                    OpcEvent reported;
+                    Assert.True(events.TryTake(out reported, TimeSpan.FromSeconds(10)), "no event within 10 s");
+                    Assert.Equal("Inside", reported.DataStore.Get<OpcText>("Message")?.ToString());
+                    Assert.False(events.TryTake(out reported, TimeSpan.FromSeconds(1)), "the where clause let a low severity event through");
+                });
+        }
+
+        [Fact]
         public void ClientAcknowledgesAnAlarmTheServerRaised()
         {
             var manager = new AlarmNodeManager();
