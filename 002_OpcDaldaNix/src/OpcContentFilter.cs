@@ -153,7 +153,7 @@ namespace Opc.DaldaNix
         /// <summary>
         /// Operands already in the filter are reused, others are pushed as copies, so the operator
         /// element references entries inside this filter. Example: CreateAnd(a, b) leaves the list
-        /// as b, a, And(a, b).
+        /// as And(a, b), a, b.
         /// </summary>
         private void Create(FilterOperator elementOperator, ContentFilterElement element1, ContentFilterElement element2)
         {
@@ -170,7 +170,7 @@ namespace Opc.DaldaNix
 
             top = content.Push(elementOperator, element1, element2);
             // The new operator is inserted at index 0 of the wrapper list, so the latest top comes
-            // first there while the stack filter has it appended last.
+            // first there as it does in the stack filter.
             elements.Insert(0, new OpcContentFilterElement(top));
         }
 

@@ -23,8 +23,9 @@ namespace Opc.Ua
     public partial class ContentFilter
     {
         /// <summary>
-        /// Appends an element with the operator and operands: filter operands are taken as they are,
-        /// elements of this filter become element operands, anything else a literal.
+        /// Inserts an element with the operator and operands as the filter's root (element 0): filter
+        /// operands are taken as they are, elements of this filter become element operands, anything
+        /// else a literal; the element operands already in the filter move up by one.
         /// </summary>
         public ContentFilterElement Push(FilterOperator op, params object[] operands)
         {
@@ -38,7 +39,9 @@ namespace Opc.Ua
                 else
                     element.FilterOperands.Add(new ExtensionObject(new LiteralOperand { Value = new Variant(operand) }));
             }
-            Elements.Add(element);
+            Elements.Insert(0, element);
+            foreach (var moved in Elements.SelectMany(item => item.FilterOperands).Select(operand => operand?.Body).OfType<ElementOperand>().Distinct())
+                moved.Index++;
             return element;
         }
     }
