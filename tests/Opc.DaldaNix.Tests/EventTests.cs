@@ -181,11 +181,12 @@ namespace Opc.DaldaNix.Tests
                 {
                     manager.ReportOverheat("Low", (OpcEventSeverity)200);
                     manager.ReportOverheat("Inside", (OpcEventSeverity)750);
+                    manager.ReportOverheat("High", (OpcEventSeverity)900);
 
                     OpcEvent reported;
                     Assert.True(events.TryTake(out reported, TimeSpan.FromSeconds(10)), "no event within 10 s");
                     Assert.Equal("Inside", reported.DataStore.Get<OpcText>("Message")?.ToString());
-                    Assert.False(events.TryTake(out reported, TimeSpan.FromSeconds(1)), "the where clause let a low severity event through");
+                    Assert.False(events.TryTake(out reported, TimeSpan.FromSeconds(1)), "an event outside both bounds came through");
                 });
         }
 
