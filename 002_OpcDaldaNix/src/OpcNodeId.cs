@@ -548,6 +548,7 @@ namespace Opc.DaldaNix
 		[DebuggerStepThrough]
 		internal OpcNodeId(Opc.Ua.NodeId wrapped, OpcNamespace nodeNamespace) : this(wrapped)
 		{
+			hashCode ^= ownerNamespace.Value?.GetHashCode() ?? 0;
 			ownerNamespace = nodeNamespace ?? ownerNamespace;
 			// The namespace value is mixed into the hash computed by the chained constructor, so
 			// the same identifier in two named namespaces hashes differently. A null namespace
@@ -571,6 +572,7 @@ namespace Opc.DaldaNix
 		internal OpcNodeId(Opc.Ua.NodeId wrapped, OpcNamespace nodeNamespace, OpcNamePath path) :
 			this(wrapped, path)
 		{
+			hashCode ^= ownerNamespace.Value?.GetHashCode() ?? 0;
 			ownerNamespace = nodeNamespace ?? ownerNamespace;
 			hashCode ^= ownerNamespace.Value?.GetHashCode() ?? 0;
 		}
@@ -1940,8 +1942,8 @@ namespace Opc.DaldaNix
 			if (nodeNamespace is OpcNamespace)
 			{
 				// Query and fragment are joined so both printed forms can be read back: a path
-				// puts the value in the query, no path puts it in the fragment.
-				if (ParseFormatAdvancedOrAdvancedExplicit(Uri.UnescapeDataString(value.Query.TrimStart('?') + value.Fragment), nodeNamespace, out nodeId, out bool explicited))
+				// puts the value in the query, no path puts it in the fragment (without its '#').
+				if (ParseFormatAdvancedOrAdvancedExplicit(Uri.UnescapeDataString(value.Query.Length > 0 ? value.Query.TrimStart('?') + value.Fragment : value.Fragment.TrimStart('#')), nodeNamespace, out nodeId, out bool explicited))
 				{
 					if (nodeId is OpcNodeId)
 					{
@@ -2124,10 +2126,16 @@ namespace Opc.DaldaNix
 			{
 				value = value.Substring(2);
 
-				// Invalid base64 text throws a FormatException here rather than returning false.
-				Byte[] buffer = Convert.FromBase64String(value);
+				// Invalid base64 text leaves nodeId null, so the method reports failure.
+				try
+				{
+					Byte[] buffer = Convert.FromBase64String(value);
 
-				nodeId = new OpcNodeId(buffer, nodeNamespace);
+					nodeId = new OpcNodeId(buffer, nodeNamespace);
+				}
+				catch (FormatException)
+				{
+				}
 			}
 			else
 			{
