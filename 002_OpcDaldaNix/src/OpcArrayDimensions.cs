@@ -58,20 +58,20 @@ namespace Opc.DaldaNix
         /// A <see cref="Int64"/> with the array length. 
         /// </value>
         /// <remarks>
-        /// The length is the result of adding the length of each dimension 
+        /// The length is the result of multiplying the length of each dimension 
         /// declared in the <see cref="OpcArrayDimensions"/>.
         /// </remarks>
         public long Length
         {
-            // This adds the lengths rather than multiplying them, so for dimensions 2 and 3 it
-            // returns 5, not 6 elements. A rank of 0 gives 0.
+            // This multiplies the lengths, so for dimensions 2 and 3 it returns 6 elements. A
+            // rank of 0 gives 0.
             get
             {
-                long length = 0;
+                long length = _content.Count == 0 ? 0 : 1;
 
                 for (int i = 0; i < _content.Count; i++)
                 {
-                    length += _content[i];
+                    length *= _content[i];
                 }
 
                 return length;
@@ -180,11 +180,11 @@ namespace Opc.DaldaNix
         /// </returns>
         public long GetUpperBound(int dimension)
         {
-            // The arithmetic is uint: a dimension of length 0 wraps around to 4294967295 instead
-            // of -1. dimension == Rank passes the range check and then fails at the indexer.
+            // The length is widened to long first, so a dimension of length 0 gives -1.
+            // dimension == Rank passes the range check and then fails at the indexer.
             ArgumentValidator.InRange(dimension, nameof(dimension), 0, this.Rank);
 
-            return _content[dimension] - 1;
+            return (long)_content[dimension] - 1;
         }
 
         /// <summary>
