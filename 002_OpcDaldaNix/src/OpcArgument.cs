@@ -477,7 +477,7 @@ namespace Opc.DaldaNix
                 }
                 else
                 {
-                    _argument.ValueRank = ValueRanks.OneOrMoreDimensions;
+                    _argument.ValueRank = arrayDimensions.Length;
                 }
             }
         }
@@ -577,8 +577,8 @@ namespace Opc.DaldaNix
         public uint[] ArrayDimensions => _argument.ArrayDimensions.ToArray();
 
         /// <summary>
-        /// Adds up the dimension entries, for example {3, 4} gives 7. When no dimensions are stored
-        /// the result is 0.
+        /// Multiplies the dimension entries, for example {3, 4} gives 12. When no dimensions are
+        /// stored the result is 0.
         /// </summary>
         public long ArrayLength
         {
@@ -588,9 +588,10 @@ namespace Opc.DaldaNix
                 uint[] dimensions = ArrayDimensions;
                 if (dimensions != null)
                 {
+                    length = dimensions.Length > 0 ? 1L : 0L;
                     for (int i = 0; i < dimensions.Length; i++)
                     {
-                        length += dimensions[i];
+                        length *= dimensions[i];
                     }
                 }
                 return length;
@@ -652,12 +653,13 @@ namespace Opc.DaldaNix
             {
                 int rank = _argument.ValueRank;
 
-                // Only fixed array ranks count. Scalar and the other special ranks are not treated
-                // as arrays.
+                // Only fixed array ranks count, including ranks above two. Scalar and the other
+                // special ranks are not treated as arrays.
                 return
                     rank == ValueRanks.OneDimension ||
                     rank == ValueRanks.TwoDimensions ||
-                    rank == ValueRanks.OneOrMoreDimensions;
+                    rank == ValueRanks.OneOrMoreDimensions ||
+                    rank > ValueRanks.TwoDimensions;
             }
         }
 
