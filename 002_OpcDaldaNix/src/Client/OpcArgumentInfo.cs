@@ -67,7 +67,7 @@ namespace Opc.DaldaNix.Client
         }
 
         /// <summary>
-        /// Gets the total length of the array as the sum of all dimensions if
+        /// Gets the total length of the array as the product of all dimensions if
         /// the node is an array node.
         /// </summary>
         public Int64 ArrayLength
@@ -77,13 +77,12 @@ namespace Opc.DaldaNix.Client
                 // This is a type pattern, so a null dimensions array falls to the return 0 below.
                 if (ArrayDimensions is UInt32[] dimensions)
                 {
-                    // Dimension lengths are added, not multiplied, so dimensions {3, 4} give a
-                    // length of 7.
-                    Int64 length = 0;
+                    // Dimension lengths are multiplied, so dimensions {3, 4} give a length of 12.
+                    Int64 length = dimensions.Length > 0 ? 1 : 0;
 
                     for (int i = 0; i < dimensions.Length; i++)
                     {
-                        length += dimensions[i];
+                        length *= dimensions[i];
                     }
 
                     return length;
@@ -176,11 +175,12 @@ namespace Opc.DaldaNix.Client
             {
                 Int32 arrayValueRank = _argument.ValueRank;
 
-                // The array check is based on ValueRank alone: ranks above two and the Any or
-                // Scalar-or-one rank are not counted as arrays.
+                // The array check is based on ValueRank alone: ranks above two count as arrays,
+                // the Any or Scalar-or-one rank does not.
                 return arrayValueRank == ValueRanks.OneDimension ||
                     arrayValueRank == ValueRanks.TwoDimensions ||
-                    arrayValueRank == ValueRanks.OneOrMoreDimensions;
+                    arrayValueRank == ValueRanks.OneOrMoreDimensions ||
+                    arrayValueRank > ValueRanks.TwoDimensions;
             }
         }
 
