@@ -95,17 +95,18 @@ namespace Opc.DaldaNix.Client
         {
             get
             {
-                // Zero when no dimensions are given. Each dimension adds its length, so dimensions
-                // of 2 and 3 give 5.
+                // Zero when no dimensions are given. Each dimension multiplies the length, so
+                // dimensions of 2 and 3 give 6.
                 long arrayLength = 0L;
 
                 uint[] arrayDimensions = ArrayDimensions;
 
                 if (arrayDimensions != null)
                 {
+                    arrayLength = arrayDimensions.Length > 0 ? 1L : 0L;
                     for (int i = 0; i < arrayDimensions.Length; i++)
                     {
-                        arrayLength += arrayDimensions[i];
+                        arrayLength *= arrayDimensions[i];
                     }
                 }
 
