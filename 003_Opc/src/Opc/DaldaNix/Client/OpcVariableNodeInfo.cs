@@ -67,16 +67,16 @@ namespace Opc.DaldaNix.Client
         {
             get
             {
-                // The length adds the dimensions together instead of multiplying them: dimensions
-                // {3, 4} give 7, not 12 elements. A dimension of 0 adds nothing.
+                // The length multiplies the dimensions: dimensions {3, 4} give 12 elements.
                 long arrayLength = 0;
                 uint[] arrayDimensions = this.ArrayDimensions;
 
                 if (arrayDimensions != null)
                 {
+                    arrayLength = arrayDimensions.Length > 0 ? 1 : 0;
                     for (int index = 0; index < arrayDimensions.Length; index++)
                     {
-                        arrayLength += arrayDimensions[index];
+                        arrayLength *= arrayDimensions[index];
                     }
                 }
 
