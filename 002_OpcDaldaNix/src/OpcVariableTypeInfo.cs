@@ -76,9 +76,10 @@ namespace Opc.DaldaNix
                 // Null dimensions mean a non-array, so the loop is skipped and 0 is returned.
                 if (dimensions != null)
                 {
+                    length = dimensions.Length > 0 ? 1L : 0L;
                     for (var i = 0; i < dimensions.Length; i++)
                     {
-                        length += dimensions[i];
+                        length *= dimensions[i];
                     }
                 }
 
