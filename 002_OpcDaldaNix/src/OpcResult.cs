@@ -435,9 +435,8 @@ namespace Opc.DaldaNix
         /// A hash code for the current <see cref="T:System.Object"/>.
         /// </returns>
         public override Int32 GetHashCode() {
-            // Hashing uses the native result, while Equals compares only codes, so equal results
-            // can give different hash codes.
-            return this.content.GetHashCode();
+            // Hashing uses only the code, as Equals does, so equal results give equal hash codes.
+            return this.content.StatusCode.Code.GetHashCode();
         }
 
         /// <summary>
