@@ -34,5 +34,18 @@ namespace Opc.DaldaNix.Tests
             Assert.Equal(13, (int)OpcAttribute.Value);
             Assert.Empty(OpcAttributes.None.GetAttributeValues());
         }
+
+        [Fact]
+        public void AnArgumentOfThreeDimensionsHasThatRankAndTheirProductAsLength()
+        {
+            var cube = new OpcArgument("Cube", OpcDataTypes.Int32, new uint[] { 2, 3, 4 }, null, "A cube of values");
+
+            Assert.True(cube.IsArray);
+            Assert.Equal(3, cube.ArrayRank);
+            Assert.Equal(24, cube.ArrayLength);
+            Assert.Equal(4, cube.GetArrayLength(2));
+            Assert.Equal(6, new OpcArrayDimensions(2, 3).Length);
+            Assert.Equal(-1, new OpcArrayDimensions(0).GetUpperBound(0));
+        }
     }
 }

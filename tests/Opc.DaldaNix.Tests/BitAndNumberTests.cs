@@ -38,5 +38,18 @@ namespace Opc.DaldaNix.Tests
             Assert.Throws<InvalidCastException>(() => (long)number);
             Assert.True(number < (Number)7);
         }
+
+        [Fact]
+        public void ARangeBuiltOfDimensionsCountsThemAllAndOrdersByStartFirst()
+        {
+            var range = new OpcRange(1, 3, new OpcRange(5, new OpcRange(7)));
+
+            Assert.Equal(3, range.Dimensions);
+            Assert.Equal("7", range.Of(2).ToString());
+            Assert.Equal("1:3,5,7", range.ToString());
+
+            Assert.True(new OpcRange(1, 9) < new OpcRange(2, 3));
+            Assert.False(new OpcRange(2, 3) < new OpcRange(1, 9));
+        }
     }
 }

@@ -33,5 +33,22 @@ namespace Opc.DaldaNix.Tests
             Assert.False(OpcNodeId.TryParse("ns=x;i=1", out _));
             Assert.Throws<FormatException>(() => OpcNodeId.Parse("ns=x;i=1"));
         }
+
+        [Fact]
+        public void EqualIdsAndNamespacesFindEachOtherAndTextKeepsItsKind()
+        {
+            OpcNamespace windmills = OpcNamespace.Get(4711, "http://test.example/Windmills/");
+            var ids = new System.Collections.Generic.HashSet<OpcNodeId> { new OpcNodeId(5, 4711) };
+            Assert.Contains(new OpcNodeId(5, windmills), ids);
+
+            var namespaces = new System.Collections.Generic.HashSet<OpcNamespace> { OpcNamespace.Create("urn:Test:Pumps", 3) };
+            Assert.Contains(OpcNamespace.Create("URN:TEST:PUMPS", 3), namespaces);
+            Assert.Equal(4712, OpcNamespace.Get(4712, "Pumps").Index);
+
+            OpcNodeId numeric = OpcNodeId.Parse("http://test.example/Windmills/#i=5");
+            Assert.Equal(OpcNodeIdType.Numeric, numeric.Type);
+            Assert.Equal(5u, numeric.Value);
+            Assert.False(OpcNodeId.TryParse("2:b=not base64!", out _));
+        }
     }
 }
