@@ -328,12 +328,15 @@ internal static class EncoderExtensions
                 // written with WriteByteArray.
                 valueType = underlyingType.MakeArrayType();
 
-                // Only a real Enum[] is converted here. A typed array such as MyEnum[] fails this
-                // check and is written as a null array.
-                if (value is Enum[] itemArray)
+                // Each element is converted into an array of the underlying type, so it matches
+                // the branch named by valueType. A null value is written as a null array.
+                if (value is Array itemArray)
                 {
-                    object[] items = ArrayConversionExtensions.ConvertArray<Enum, object>(
-                        itemArray, item => System.Convert.ChangeType(item, underlyingType));
+                    Array items = Array.CreateInstance(underlyingType, itemArray.Length);
+                    for (int i = 0; i < itemArray.Length; i++)
+                    {
+                        items.SetValue(System.Convert.ChangeType(itemArray.GetValue(i), underlyingType), i);
+                    }
                     WriteArray(encoder, fieldName, items, valueType);
                 }
                 else
