@@ -516,10 +516,14 @@ namespace Opc.DaldaNix
                 // otherwise modify type and go for a general array writing
                 valueType = enumValueType.MakeArrayType();
 
-                if (value is Enum[] enums)
+                if (value is Array enums)
                 {
                     // convert to a base enum type array; ushort and such
-                    var convertedValue = enums.ConvertAll((item) => Convert.ChangeType(item, enumValueType));
+                    var convertedValue = Array.CreateInstance(enumValueType, enums.Length);
+                    for (int index = 0; index < enums.Length; index++)
+                    {
+                        convertedValue.SetValue(Convert.ChangeType(enums.GetValue(index), enumValueType), index);
+                    }
                     encoder.WriteArray(fieldName, convertedValue, valueType);
                 }
                 else
