@@ -244,7 +244,7 @@ internal static class DecoderExtensions
 
         if (valueType == typeof(object[]))
         {
-            return decoder.ReadVariantArray(name).Select((value) => value.Value).ToArray();
+            return decoder.ReadVariantArray(name)?.Select((value) => value.Value).ToArray();
         }
 
         if (valueType == typeof(Opc.Ua.Variant[]))
@@ -282,7 +282,11 @@ internal static class DecoderExtensions
             {
                 // Cast plus OfType drops null entries before each one is turned into the enum
                 // type.
-                return valueArray.Cast<Object>().OfType<Object>().Select((value) => Enum.ToObject(valueElementType, value)).ToArray();
+                Object[] items = valueArray.Cast<Object>().OfType<Object>().Select((value) => Enum.ToObject(valueElementType, value)).ToArray();
+
+                Array enumValues = Array.CreateInstance(valueElementType, items.Length);
+                Array.Copy(items, enumValues, items.Length);
+                return enumValues;
             }
 
             return null;
