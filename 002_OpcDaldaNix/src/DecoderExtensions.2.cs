@@ -85,7 +85,7 @@ namespace Opc.DaldaNix
                 {
                     values = decoder
                         .ReadVariantArray(fieldName)
-                        .Select(variant => variant.Value)
+                        ?.Select(variant => variant.Value)
                         .ToArray();
                 }
                 else
@@ -452,10 +452,14 @@ namespace Opc.DaldaNix
                 // read through the byte[] branch.
                 if (decoder.ReadArray(fieldName, valueType, targetValueType) is Array values)
                 {
-                    return values
+                    var items = values
                         .OfType<object>()
                         .Select(item => Enum.ToObject(elementType, item))
                         .ToArray();
+
+                    var enumValues = Array.CreateInstance(elementType, items.Length);
+                    Array.Copy(items, enumValues, items.Length);
+                    return enumValues;
                 }
 
                 return null;
