@@ -177,11 +177,11 @@ namespace Opc.Ua
                 {
                     var id = traceIdGenerator.GetId(processor, out bool firstTime);
 
-                    if (!firstTime)
+                    if (!firstTime && traces.TryGetValue(id, out var failStack) && failStack.Count > 0)
                     {
                         // Failure details go on the innermost open frame. This only happens after
                         // Enter has already seen this processor.
-                        traces[id].Peek().Composition = new EncodingFrame.Snap(
+                        failStack.Peek().Composition = new EncodingFrame.Snap(
                             typeId,
                             typeIdAbsolute,
                             type,
@@ -301,6 +301,10 @@ namespace Opc.Ua
                             // Empty stacks are removed so finished processors leave no entries in
                             // the dictionary.
                             traces.Remove(id);
+                            if (traces.Count == 0)
+                            {
+                                traceIdGenerator = new ObjectIDGenerator();
+                            }
                         }
                     }
                 }
@@ -321,7 +325,7 @@ namespace Opc.Ua
         }
         #endregion
         #region Private Fields
-        private static readonly ObjectIDGenerator traceIdGenerator;
+        private static ObjectIDGenerator traceIdGenerator;
         /// <summary>
         /// Stacks are keyed by the ID that traceIdGenerator gives each processor instance. This map
         /// and the generator are only touched under tracesSyncRoot.
