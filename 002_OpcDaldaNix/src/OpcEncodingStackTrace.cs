@@ -51,9 +51,8 @@ namespace Opc.DaldaNix {
         ///   Returns a value indicating whether the encoding stack trace contains frames.
         /// </summary>
         public bool IsEmpty {
-            // This checks the lazy sequence directly and may evaluate it again, apart from the
-            // materialized array.
-            get { return !this.m_frames.Any(); }
+            // Reads the materialized array, so a lazy Capture sequence is not run again.
+            get { return this.FrameCount == 0; }
         }
 
         /// <summary>
@@ -81,15 +80,16 @@ namespace Opc.DaldaNix {
         }
 
         /// <summary>
-        /// Enumeration uses the unmaterialized sequence, so with a Capture result it builds new
-        /// frame objects each time.
+        /// Enumeration goes over the materialized array, so the frame projection runs only once.
         /// </summary>
         IEnumerator<OpcEncodingStackFrame> IEnumerable<OpcEncodingStackFrame>.GetEnumerator() {
-            return this.m_frames.GetEnumerator();
+            this.EnsureFramesMaterialized();
+            return ((IEnumerable<OpcEncodingStackFrame>) this.m_materializedFrames).GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator() {
-            return this.m_frames.GetEnumerator();
+            this.EnsureFramesMaterialized();
+            return this.m_materializedFrames.GetEnumerator();
         }
 
         /// <summary>
@@ -202,11 +202,13 @@ namespace Opc.DaldaNix {
         private void EnsureFramesMaterialized() {
             if (this.m_materializedFrames == null) {
                 // An empty sequence is shared as Array.Empty instead of allocating a new array.
-                if (!this.m_frames.Any()) {
+                OpcEncodingStackFrame[] frames = this.m_frames.ToArray();
+
+                if (frames.Length == 0) {
                     this.m_materializedFrames = Array.Empty<OpcEncodingStackFrame>();
                 }
                 else {
-                    this.m_materializedFrames = this.m_frames.ToArray();
+                    this.m_materializedFrames = frames;
                 }
             }
         }
