@@ -371,7 +371,7 @@ namespace Opc.DaldaNix
         {
             var type = value.GetObjectType();
 
-            return (type == typeof(Type))
+            return typeof(Type).IsAssignableFrom(type)
                 ? ((Type)(object)value)?.GetElementaryType()
                 : type.GetElementaryType();
         }
