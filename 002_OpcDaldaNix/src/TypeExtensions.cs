@@ -136,6 +136,10 @@ namespace Opc.DaldaNix
 				// rebuilt around Object[,].
 				type = typeof(Object[,]);
 			}
+			else
+			{
+				type = elementaryType;
+			}
 
 
 			// Nullable is applied before the array. For example, Uuid?[] becomes Guid? and then
