@@ -15,6 +15,22 @@ namespace Opc.DaldaNix.Tests
         public string Label { get; set; }
     }
 
+    [OpcDataType("Test.Level", 2)]
+    public enum TestLevel : byte
+    {
+        Low = 1,
+        High = 200
+    }
+
+    [OpcDataType("Test.LevelLog", 2)]
+    [OpcDataTypeEncoding("Test.LevelLog-Binary", 2)]
+    public class TestLevelLog
+    {
+        public TestLevel[] Levels { get; set; }
+
+        public string Label { get; set; }
+    }
+
     public class ValueEncodingTests
     {
         [Fact]
@@ -48,6 +64,50 @@ namespace Opc.DaldaNix.Tests
             Assert.Equal(3, decoded.X);
             Assert.Equal(-1.5, decoded.Y);
             Assert.Equal("corner", decoded.Label);
+        }
+
+        [Fact]
+        public void AnArrayOfAByteBackedEnumIsEncodedAndDecodedBackEqual()
+        {
+            var reading = new TestLevelLog { Levels = new[] { TestLevel.High, TestLevel.Low, TestLevel.High }, Label = "line 1" };
+            var encodeable = (IEncodeable)OpcData.Wrap(reading);
+            var context = new ServiceMessageContext();
+
+            var encoder = new BinaryEncoder(context);
+            encoder.WriteEncodeable(null, encodeable, encodeable.GetType());
+            byte[] buffer = encoder.CloseAndReturnBuffer();
+
+            var decoder = new BinaryDecoder(buffer, context);
+            var decoded = (TestLevelLog)OpcData.Unwrap(decoder.ReadEncodeable(null, encodeable.GetType()), typeof(TestLevelLog));
+
+            Assert.Equal(new[] { TestLevel.High, TestLevel.Low, TestLevel.High }, decoded.Levels);
+            Assert.Equal("line 1", decoded.Label);
+        }
+
+        [Fact]
+        public void ATruncatedValueReportsTheDecodingErrorWithStackTracesEnabled()
+        {
+            var point = new TestPoint { X = 3, Y = -1.5, Label = "corner" };
+            var encodeable = (IEncodeable)OpcData.Wrap(point);
+            var context = new ServiceMessageContext();
+
+            var encoder = new BinaryEncoder(context);
+            encoder.WriteEncodeable(null, encodeable, encodeable.GetType());
+            byte[] buffer = encoder.CloseAndReturnBuffer();
+            Array.Resize(ref buffer, 6);
+
+            bool wasEnabled = OpcEncodingStackTrace.IsEnabled;
+            OpcEncodingStackTrace.IsEnabled = true;
+            try
+            {
+                var decoder = new BinaryDecoder(buffer, context);
+
+                Assert.Throws<ServiceResultException>(() => decoder.ReadEncodeable(null, encodeable.GetType()));
+            }
+            finally
+            {
+                OpcEncodingStackTrace.IsEnabled = wasEnabled;
+            }
         }
     }
 }
