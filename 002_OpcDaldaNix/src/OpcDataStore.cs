@@ -298,8 +298,9 @@ namespace Opc.DaldaNix
 				int stringFieldShiftArrayIndex = 0;
 
 				// Here fieldEncodingMask is the number of aggregated bits, rounded up to whole
-				// bytes; for example 11 bits give 2 bytes.
-				int aggregatedFieldsByteCount = (int)Math.Ceiling((double)fieldEncodingMask / 8);
+				// bytes but never below the 4 bytes that FlushMaskBits writes; for example 11 bits
+				// give 4 bytes.
+				int aggregatedFieldsByteCount = Math.Max(sizeof(uint), (int)Math.Ceiling((double)fieldEncodingMask / 8));
 				int currentAggregatedFieldsByteCount = aggregatedFieldsByteCount;
 				for (int fieldByteIndex = 0; fieldByteIndex < aggregatedFieldsByteCount; fieldByteIndex++) {
 					decodeFieldBitByte = 0;
@@ -522,8 +523,9 @@ namespace Opc.DaldaNix
 							if (fieldOffset > 0)
 								continue;
 						}
-						// Field 0 has no predecessor that could supply a length or a switch.
-						if (fieldIndex > 0) {
+						// Field 0 has no predecessor that could supply a length or a switch, so it
+						// is resolved only to apply its own mask switch bit.
+						if (fieldIndex > 0 || fieldContainer.GetSwitchBit() != -1) {
 							fieldContainer.ResolveFieldsFrom(this._fieldContainers, encodingMask, fieldIndex);
 						}
 						if (fieldContainer.IsActive()) {
@@ -783,7 +785,7 @@ namespace Opc.DaldaNix
 							if (aggregatedMaskFieldValues.Count > 0)
 								continue;
 						}
-						if (fieldIndex > 0) {
+						if (fieldIndex > 0 || fieldContainer.GetSwitchBit() != -1) {
 							fieldContainer.ResolveFieldsFrom(this._fieldContainers, encodingMask, fieldIndex);
 						}
 						if (fieldContainer.IsActive()) {
