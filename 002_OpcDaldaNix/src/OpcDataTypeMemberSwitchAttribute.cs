@@ -30,7 +30,7 @@ namespace Opc.DaldaNix
     public class OpcDataTypeMemberSwitchAttribute : Attribute
     {
         /// <summary>
-        /// 0 unless a constructor sets it; the name constructors set -1 to mark "no bit".
+        /// The parameterless and the name constructors set -1 to mark "no bit".
         /// </summary>
         private readonly int bit;
         private readonly string name;
@@ -45,6 +45,7 @@ namespace Opc.DaldaNix
         /// </summary>
         public OpcDataTypeMemberSwitchAttribute()
         {
+            this.bit = -1;
         }
 
         /// <summary>
@@ -184,13 +185,10 @@ namespace Opc.DaldaNix
 
             if (name == null)
             {
-                // Only the name constructors set -1, and they also set a name, so with a null name
-                // this branch is reached only if a derived type changes Bit.
+                // The parameterless constructor sets -1 and no name, so the caller's bit is used.
                 if (this.Bit == -1)
                     return new OpcMemberSwitch(bit);
 
-                // The parameterless constructor leaves Bit at 0, so it gets here and returns bit
-                // 0, not the caller's bit.
                 return new OpcMemberSwitch(this.Bit);
             }
 
