@@ -239,7 +239,7 @@ namespace Opc.DaldaNix
             {
             }
 
-            public override bool IsUnknown => false;
+            public override bool IsUnknown => true;
         }
     }
 }
