@@ -26,7 +26,7 @@ namespace Opc.DaldaNix
 
             if (qName != null) {
                 if (string.IsNullOrEmpty(qName.Name))
-                    qName = new XmlQualifiedName(qName.Namespace, content.Name);
+                    qName = new XmlQualifiedName(content.Name, qName.Namespace);
 
                 XmlName = qName;
             }
