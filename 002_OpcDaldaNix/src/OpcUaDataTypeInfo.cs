@@ -390,7 +390,7 @@ namespace Opc.DaldaNix
                 if (!hasValue) {
                     var fieldType = fields.FirstOrDefault()?.FieldType?.UnderlyingType;
 
-                    if (fieldType != null)
+                    if (fieldType != null && fieldType.IsEnum)
                         hasValue = Enum.GetUnderlyingType(fieldType) == typeof(int);
                 }
 
