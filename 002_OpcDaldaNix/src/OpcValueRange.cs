@@ -185,10 +185,16 @@ namespace Opc.DaldaNix {
                 if ((lowValue != null) && (highValue != null)) {
                     // The bounds are converted with the invariant culture; an unsigned 64-bit
                     // maximum becomes the nearest double and loses precision.
-                    result = new OpcValueRange(
-                        high: highValue.ToDouble(CultureInfo.InvariantCulture),
-                        low: lowValue.ToDouble(CultureInfo.InvariantCulture)
-                    );
+                    try {
+                        result = new OpcValueRange(
+                            high: highValue.ToDouble(CultureInfo.InvariantCulture),
+                            low: lowValue.ToDouble(CultureInfo.InvariantCulture)
+                        );
+                    }
+                    catch (InvalidCastException) {
+                        // Bounds such as char or DateTime cannot be turned into double.
+                        result = null;
+                    }
                 }
             }
             return result;
