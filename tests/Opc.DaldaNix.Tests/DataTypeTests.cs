@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Opc.DaldaNix.Client;
 using Opc.DaldaNix.Server;
+using Opc.Ua;
 using Xunit;
 
 namespace Opc.DaldaNix.Tests
@@ -13,6 +14,35 @@ namespace Opc.DaldaNix.Tests
         public string Kind { get; set; }
 
         public double Size { get; set; }
+    }
+
+    [OpcDataType("Test.Flags", 2)]
+    [OpcDataTypeEncoding("Test.Flags-Binary", 2)]
+    public class TestFlags
+    {
+        public Bit Ready { get; set; }
+
+        public Bit Busy { get; set; }
+
+        public int Count { get; set; }
+
+        public string Label { get; set; }
+    }
+
+    [OpcDataType("Test.Reading", 2)]
+    [OpcDataTypeEncoding("Test.Reading-Binary", 2)]
+    [OpcDataTypeEncodingMask(OpcEncodingMaskKind.Auto)]
+    public class TestReading
+    {
+        public int? Size { get; set; }
+
+        public string Unit { get; set; }
+
+        [OpcDataTypeMemberSwitch]
+        public string Note { get; set; }
+
+        [OpcDataTypeMemberSwitch]
+        public string Source { get; set; }
     }
 
     /// <summary>A node manager that publishes the shape data type and a variable of it.</summary>
@@ -59,6 +89,33 @@ namespace Opc.DaldaNix.Tests
                 client.Disconnect();
                 server.Stop();
             }
+        }
+
+        [Fact]
+        public void StructuresWithBitsAndOptionalMembersSurviveABinaryRoundTrip()
+        {
+            var flags = RoundTrip(new TestFlags { Ready = true, Busy = false, Count = 7, Label = "pump" }, out _);
+            Assert.Equal(new object[] { true, false, 7, "pump" }, new object[] { (bool)flags.Ready, (bool)flags.Busy, flags.Count, flags.Label });
+
+            var absent = RoundTrip(new TestReading { Size = null, Unit = "mm", Source = "probe" }, out byte[] body);
+            Assert.Equal(new object[] { null, "mm", null, "probe" }, new object[] { absent.Size, absent.Unit, absent.Note, absent.Source });
+            // Mask byte, "mm" and "probe": the absent Size and Note take no bytes.
+            Assert.Equal(1 + 6 + 9, body.Length);
+
+            var present = RoundTrip(new TestReading { Size = 12, Unit = "cm", Note = "ok" }, out _);
+            Assert.Equal(new object[] { 12, "cm", "ok", null }, new object[] { present.Size, present.Unit, present.Note, present.Source });
+        }
+
+        private static T RoundTrip<T>(T value, out byte[] body)
+        {
+            var encodeable = (IEncodeable)OpcData.Wrap(value);
+            var context = new ServiceMessageContext();
+            var encoder = new BinaryEncoder(context);
+            encoder.WriteEncodeable(null, encodeable, encodeable.GetType());
+            body = encoder.CloseAndReturnBuffer();
+
+            var decoder = new BinaryDecoder(body, context);
+            return (T)OpcData.Unwrap(decoder.ReadEncodeable(null, encodeable.GetType()), typeof(T));
         }
     }
 }
