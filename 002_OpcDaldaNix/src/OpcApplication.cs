@@ -13,8 +13,8 @@ namespace Opc.DaldaNix
         /// <summary>
         /// Registry of one application per managed thread id. WeakReference lets an abandoned
         /// instance be collected, and a dead entry no longer blocks a new instance on that thread.
-        /// The dictionary has no lock, so it assumes registration and lookup happen on the owning
-        /// thread.
+        /// Every access to the dictionary locks it, since applications on other threads register,
+        /// look up and remove their entries in it at the same time.
         /// </summary>
         private static Dictionary<int, WeakReference> Application = new Dictionary<int, WeakReference>();
 
@@ -41,14 +41,17 @@ namespace Opc.DaldaNix
 
             // Only one live application is allowed per thread. A collected or exited predecessor
             // does not count, and its entry is overwritten.
-            if (Application.TryGetValue(threadId, out var weak) && weak.Target != null)
+            lock (Application)
             {
-                throw new InvalidOperationException(ResourceStringCache.Lookup(414791992));
-            }
+                if (Application.TryGetValue(threadId, out var weak) && weak.Target != null)
+                {
+                    throw new InvalidOperationException(ResourceStringCache.Lookup(414791992));
+                }
             
-            // Registration happens in the base constructor, so it takes place before any derived
-            // constructor body runs.
-            Application[threadId] = new WeakReference(this);
+                // Registration happens in the base constructor, so it takes place before any derived
+                // constructor body runs.
+                Application[threadId] = new WeakReference(this);
+            }
 
             var assemblyEntry = Assembly.GetEntryAssembly();
             if (assemblyEntry != null)
@@ -256,9 +259,12 @@ namespace Opc.DaldaNix
 
                 // Returns null both when nothing is registered for this thread and when the
                 // registered instance has been collected.
-                if (Application.TryGetValue(threadId, out var weak))
+                lock (Application)
                 {
-                    return (OpcApplication)weak.Target;
+                    if (Application.TryGetValue(threadId, out var weak))
+                    {
+                        return (OpcApplication)weak.Target;
+                    }
                 }
 
                 return null;
@@ -308,9 +314,12 @@ namespace Opc.DaldaNix
             var threadCur = Thread.CurrentThread;
             var threadId = threadCur.ManagedThreadId;
 
-            if (Application.TryGetValue(threadId, out var weak) && weak.Target == this)
+            lock (Application)
             {
-                Application.Remove(threadId);
+                if (Application.TryGetValue(threadId, out var weak) && weak.Target == this)
+                {
+                    Application.Remove(threadId);
+                }
             }
 
             // Once set, Run throws, so an instance cannot be run again after Exit or Dispose.
