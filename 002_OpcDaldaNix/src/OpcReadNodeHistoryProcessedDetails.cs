@@ -17,8 +17,8 @@ namespace Opc.DaldaNix
         #region Private Fields
 
         /// <summary>
-        /// Both wrappers are only created by the public constructor; content that wraps stack
-        /// details leaves them null.
+        /// Both wrappers are created by every constructor, also for content that wraps stack
+        /// details.
         /// </summary>
         private readonly OpcAggregateConfiguration m_aggregateConfig;
         private readonly OpcNodeIdCollection m_aggregateTypes;
@@ -78,6 +78,8 @@ namespace Opc.DaldaNix
             : base(content)
         {
             m_content = content;
+            m_aggregateConfig = new OpcAggregateConfiguration(m_content.AggregateConfiguration);
+            m_aggregateTypes = new OpcNodeIdCollection(m_content.AggregateType);
         }
 
         #endregion
