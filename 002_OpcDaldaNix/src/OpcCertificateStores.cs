@@ -826,7 +826,7 @@ namespace Opc.DaldaNix
                 }
             }
 
-            return OpcCertificateValidationResult.Valid;
+            return certificateValidationResult;
         }
 
         private OpcCertificateValidationResult ValidateCertificateSubset(X509Certificate2 certificate)
