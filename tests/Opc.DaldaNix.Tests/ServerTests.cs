@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Configuration;
 using Opc.DaldaNix;
@@ -194,6 +196,40 @@ namespace Opc.DaldaNix.Tests
                 Assert.True(StatusCode.IsBad(error.StatusCode));
 
                 server.Stop();
+            }
+        }
+
+        [Fact]
+        public void ServerAsksForANewCertificateWhenItsOwnHasExpired()
+        {
+            var stores = Path.Combine(Path.GetTempPath(), "expired-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                using (var server = new OpcServer(ExampleSettings.Address, new ExampleNodeManager()))
+                {
+                    server.CertificateStores.ApplicationStore.Path = Path.Combine(stores, "own");
+                    server.CertificateStores.TrustedPeerStore.Path = Path.Combine(stores, "trusted");
+                    server.CertificateStores.TrustedIssuerStore.Path = Path.Combine(stores, "issuers");
+                    server.CertificateStores.RejectedStore.Path = Path.Combine(stores, "rejected");
+
+                    // the application's certificate from two years ago, valid for one year
+                    var expired = CertificateFactory.CreateCertificate("Directory", server.CertificateStores.ApplicationStore.Path, null, "urn:tests",
+                        server.ApplicationName, null, new List<string> { "localhost" }, 2048, DateTime.UtcNow.AddYears(-2), 12, 256, false, null, null);
+
+                    var reasons = new List<OpcCertificateValidationResult>();
+                    server.CertificateRequested += (sender, e) => { reasons.Add(e.Reason); e.AlternativeCertificate = null; };
+                    server.Start();
+
+                    Assert.Equal(OpcCertificateValidationResult.TimeInvalid, Assert.Single(reasons));
+                    Assert.NotEqual(expired.Thumbprint, server.Certificate.Thumbprint);
+                    Assert.True(server.Certificate.NotAfter > DateTime.Now);
+
+                    server.Stop();
+                }
+            }
+            finally
+            {
+                Directory.Delete(stores, true);
             }
         }
     }
