@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Opc.DaldaNix.Client;
 using Opc.DaldaNix.Server;
+using Opc.DaldaNix.Services;
 using Xunit;
 
 namespace Opc.DaldaNix.Tests
@@ -138,6 +139,32 @@ namespace Opc.DaldaNix.Tests
 
                 var error = Assert.Throws<OpcException>(() => client.ReadNodeHistory(TankNodeManager.Start, TankNodeManager.Start.AddHours(1), "ns=2;s=Tank"));
                 Assert.Equal(OpcStatusCode.BadNotSupported, error.Code);
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void ServerShowsTheAggregatesOfAProcessedReadToItsHandlers()
+        {
+            const string address = "opc.tcp://localhost:48127/";
+            using (var server = new OpcServer(address, new TankNodeManager()))
+            using (var client = new OpcClient(address))
+            {
+                var aggregates = new List<string>();
+                server.RequestValidating += (sender, e) =>
+                {
+                    if ((e.Request as OpcReadNodesHistoryRequest)?.Details is OpcReadNodeHistoryProcessedDetails details)
+                        aggregates.AddRange(details.AggregateTypes.Select(id => id.ToString()));
+                };
+                server.Start();
+                client.Connect();
+
+                var values = client.ReadNodeHistoryProcessed(TankNodeManager.Start, TankNodeManager.Start.AddMinutes(3), OpcAggregateType.Average, 60000, "ns=2;s=Tank/Level");
+
+                Assert.Equal(3, values.Count());
+                Assert.Equal(new[] { "i=2342" }, aggregates); // the Average aggregate function
 
                 client.Disconnect();
                 server.Stop();
