@@ -465,7 +465,7 @@ namespace Opc.DaldaNix
         /// </remarks>
         public OpcDataTypeInfo GetDataType(string name)
         {
-            return GetDataTypeSystem().GetType(name);
+            return GetDataTypeSystem()?.GetType(name);
         }
 
         /// <summary>
@@ -487,7 +487,7 @@ namespace Opc.DaldaNix
         /// </remarks>
         public OpcDataTypeInfo GetDataType(OpcName name)
         {
-            return GetDataTypeSystem().GetType(name);
+            return GetDataTypeSystem()?.GetType(name);
         }
 
         /// <summary>
@@ -783,7 +783,7 @@ namespace Opc.DaldaNix
         {
             // Alias values are compared case-insensitively. If nothing matches, the NodeId string
             // is returned as is.
-            foreach (var alias in this.exportedNodeSet.Aliases)
+            foreach (var alias in this.exportedNodeSet.Aliases ?? Array.Empty<NodeIdAlias>())
             {
                 if (alias.Value.Equals(nodeId, StringComparison.OrdinalIgnoreCase))
                     return alias.Alias;
@@ -807,7 +807,7 @@ namespace Opc.DaldaNix
 
         internal string GetNodeIdForAlias(string alias)
         {
-            foreach (var item in this.exportedNodeSet.Aliases)
+            foreach (var item in this.exportedNodeSet.Aliases ?? Array.Empty<NodeIdAlias>())
             {
                 if (item.Alias.Equals(alias, StringComparison.OrdinalIgnoreCase))
                     return item.Value;
@@ -1505,7 +1505,7 @@ namespace Opc.DaldaNix
             {
                 var references = this.nodeState.References ?? Array.Empty<Opc.Ua.Export.Reference>();
                 return references
-                    .Select(w => new OpcReference(OpcNodeId.Parse(w.Value), w.IsForward ? OpcReferenceDirection.ParentToChild : OpcReferenceDirection.ChildToParent, OpcNodeId.Parse(w.ReferenceType)))
+                    .Select(w => new OpcReference(OpcNodeId.Parse(w.Value), w.IsForward ? OpcReferenceDirection.ParentToChild : OpcReferenceDirection.ChildToParent, (OpcNodeId)NodeId.Parse(this.owner.GetNodeIdForAlias(w.ReferenceType))))
                     .ToArray();
             }
         }
@@ -1669,11 +1669,11 @@ namespace Opc.DaldaNix
                 {
                     var references = this.nodeType.References ?? Array.Empty<Opc.Ua.Export.Reference>();
                     // Each reference's target and type are parsed as NodeIds. An alias string in
-                    // ReferenceType would fail to parse here.
+                    // ReferenceType is resolved through the alias table first.
                     this.referenceCache = references
                         .Select(w => new { Reference = w, TargetNodeId = OpcNodeId.Parse(w.Value)})
                         .Select(w => new { Owner = w, IsForward = w.Reference.IsForward ? OpcReferenceDirection.ParentToChild : OpcReferenceDirection.ChildToParent})
-                        .Select(w => new { Owner = w, ReferenceType = OpcNodeId.Parse(w.Owner.Reference.ReferenceType)})
+                        .Select(w => new { Owner = w, ReferenceType = ((NodeTypeSystem)this.TypeSystem).ParseDataTypeId(w.Owner.Reference.ReferenceType)})
                         .Select(w => new OpcReference(w.Owner.Owner.TargetNodeId, w.Owner.IsForward, w.ReferenceType))
                         .ToArray();
                 }
