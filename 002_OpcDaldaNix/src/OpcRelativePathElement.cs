@@ -130,16 +130,17 @@ namespace Opc.DaldaNix {
         /// </summary>
         /// <returns>A <see cref="System.String"></see> that represents this instance.</returns>
         public override String ToString() {
-            // Known short forms print as a '/' or '.' prefix with no type name. Any other type
-            // prints as <#!ns:Name>, where '#' means subtypes are excluded, '!' means inverse, and
-            // the namespace prefix appears only when it is not zero.
+            // Known short forms print as a '/' or '.' prefix with no type name, only for forward
+            // references that include subtypes. Any other element prints as <#!ns:Name>, where '#'
+            // means subtypes are excluded, '!' means inverse, and the namespace prefix appears only
+            // when it is not zero.
             var pathBuilder = new StringBuilder();
             OpcName targetName;
 
             var referenceType = this.ReferenceType;
             var referenceTypeNameText = this.ReferenceTypeName;
 
-            if (referenceType != null) {
+            if (referenceType != null && !this.content.IsInverse && this.content.IncludeSubtypes) {
                 switch (referenceType) {
                     case OpcReferenceType.HierarchicalReferences: {
                             pathBuilder.Append('/');
