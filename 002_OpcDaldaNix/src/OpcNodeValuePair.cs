@@ -70,9 +70,9 @@ namespace Opc.DaldaNix
         /// </returns>
         public override string ToString()
         {
-            // Formats as "[nodeId]=value", for example "[ns=2;s=Speed]=42". Reading Node on a
-            // default-constructed pair gives null, so this throws a NullReferenceException.
-            return String.Format("[{0}]={1}", this.Node.NodeId, this.Value);
+            // Formats as "[nodeId]=value", for example "[ns=2;s=Speed]=42". A default-constructed
+            // pair has no node and shows an empty node id.
+            return String.Format("[{0}]={1}", this.Node?.NodeId, this.Value);
         }
     }
 }
