@@ -152,9 +152,9 @@ namespace Opc.DaldaNix
                 ? null
                 : ContainerUnwrapper.Unwrap((IOpcContainer<Opc.Ua.NodeId>)targetId.Resolve(resolver))?.Content;
 
-            // The reference type id is unwrapped without namespace resolution, unlike the source
-            // and target. It is expected to be a foundation type.
-            result.ReferenceTypeId = ContainerUnwrapper.Unwrap((IOpcContainer<Opc.Ua.NodeId>)ReferenceTypeId)?.Content;
+            // The reference type id is resolved like the source and target, so a custom type given
+            // by namespace URI gets the server's index.
+            result.ReferenceTypeId = ContainerUnwrapper.Unwrap((IOpcContainer<Opc.Ua.NodeId>)ReferenceTypeId.Resolve(resolver))?.Content;
             return result;
         }
     }
