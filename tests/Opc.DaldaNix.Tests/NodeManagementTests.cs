@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
 using Opc.DaldaNix.Client;
+using Opc.DaldaNix.Example;
+using Opc.DaldaNix.Server;
 using Xunit;
 
 namespace Opc.DaldaNix.Tests
@@ -9,6 +12,15 @@ namespace Opc.DaldaNix.Tests
     {
         private const string Machine = "ns=2;s=Machine";
         private const string Added = "ns=2;s=Machine/Pressure";
+
+        /// <summary>The example's nodes and a reference type "Feeds" (i=5000) of the example's namespace, imported from a node set.</summary>
+        private sealed class FeedsNodeManager : ExampleNodeManager
+        {
+            protected internal override IEnumerable<OpcNodeSet> ImportNodes() => new[] { OpcNodeSet.Parse(
+                "<UANodeSet xmlns='http://opcfoundation.org/UA/2011/03/UANodeSet.xsd'><NamespaceUris><Uri>" + Namespace + "</Uri></NamespaceUris>"
+                + "<UAReferenceType NodeId='ns=1;i=5000' BrowseName='1:Feeds'><DisplayName>Feeds</DisplayName>"
+                + "<References><Reference ReferenceType='i=45' IsForward='false'>i=33</Reference></References></UAReferenceType></UANodeSet>") };
+        }
 
         [Fact]
         public void ClientAddsReadsAndDeletesANode()
@@ -47,6 +59,27 @@ namespace Opc.DaldaNix.Tests
 
                 var range = Assert.IsType<Opc.Ua.Range>(client.ReadNode(Machine + "/Flow/EURange").Value);
                 Assert.Equal((10.0, 100.0), (range.Low, range.High));
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void ACustomReferenceTypeGivenByNamespaceUriIsResolved()
+        {
+            using (var server = new OpcServer(ExampleSettings.Address, new FeedsNodeManager()))
+            using (var client = new OpcClient(ExampleSettings.Address))
+            {
+                server.Start();
+                client.Connect();
+                var feeds = OpcNodeId.Parse("nsu=" + ExampleNodeManager.Namespace + ";i=5000");
+                var speed = OpcNodeId.Parse(Machine + "/Speed");
+                var temperature = OpcNodeId.Parse(Machine + "/Temperature");
+
+                Assert.True(client.AddNode(new OpcAddDataVariableNode(new OpcName("Pump", 2), OpcNodeId.Parse(Machine + "/Pump"), OpcNodeId.Parse(Machine), feeds, 1.5)).IsGood);
+                Assert.True(client.AddReference(speed, temperature, OpcNodeCategory.Variable, OpcReferenceDirection.ParentToChild, feeds).IsGood);
+                Assert.True(client.DeleteReference(new OpcDeleteReference(speed, temperature, OpcReferenceDirection.ParentToChild, feeds)).IsGood);
 
                 client.Disconnect();
                 server.Stop();
