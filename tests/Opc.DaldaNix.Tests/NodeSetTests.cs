@@ -55,6 +55,21 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void NodeTypesListTheirReferencesWithAndWithoutAliases()
+        {
+            const string nodeSet = "<UANodeSet xmlns='http://opcfoundation.org/UA/2011/03/UANodeSet.xsd'><NamespaceUris><Uri>urn:pumps</Uri></NamespaceUris>{0}"
+                + "<UAObjectType NodeId='ns=1;i=1000' BrowseName='1:PumpType'><DisplayName>PumpType</DisplayName>"
+                + "<References><Reference ReferenceType='{1}' IsForward='false'>i=58</Reference></References></UAObjectType></UANodeSet>";
+
+            foreach (var text in new[] { string.Format(nodeSet, "<Aliases><Alias Alias='HasSubtype'>i=45</Alias></Aliases>", "HasSubtype"), string.Format(nodeSet, "", "i=45") })
+            {
+                var reference = Assert.Single(Assert.Single(OpcNodeSet.Parse(text).GetNodeTypes()).References());
+                Assert.Equal(OpcNodeId.Parse("i=45"), reference.TypeId);
+                Assert.Equal(OpcNodeId.Parse("i=58"), reference.TargetNodeId);
+            }
+        }
+
+        [Fact]
         public void LoadRejectsAStreamThatIsNoNodeSet()
         {
             var stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes("<NotANodeSet />"));
