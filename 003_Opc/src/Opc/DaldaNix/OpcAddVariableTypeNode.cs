@@ -343,8 +343,7 @@ namespace Opc.DaldaNix
                     tmpChildren.Add(child);
             }
 
-            // Assigned once here; the internal AddNodesItem constructor never sets it, so Children
-            // is null on that path.
+            // Assigned once here; the internal AddNodesItem constructor sets an empty collection.
             _children = tmpChildren;
         }
 
@@ -357,6 +356,7 @@ namespace Opc.DaldaNix
         internal OpcAddVariableTypeNode(OPC.AddNodesItem attributes) 
             : base(attributes) 
         { 
+            _children = new OpcAddNodeCollection(OpcNodeCategory.Variable);
         }
         #endregion 
 
