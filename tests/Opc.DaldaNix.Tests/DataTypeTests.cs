@@ -106,7 +106,7 @@ namespace Opc.DaldaNix.Tests
             Assert.Equal(new object[] { 12, "cm", "ok", null }, new object[] { present.Size, present.Unit, present.Note, present.Source });
         }
 
-        private static T RoundTrip<T>(T value, out byte[] body)
+        internal static T RoundTrip<T>(T value, out byte[] body)
         {
             var encodeable = (IEncodeable)OpcData.Wrap(value);
             var context = new ServiceMessageContext();

@@ -70,15 +70,7 @@ namespace Opc.DaldaNix.Tests
         public void AnArrayOfAByteBackedEnumIsEncodedAndDecodedBackEqual()
         {
             var reading = new TestLevelLog { Levels = new[] { TestLevel.High, TestLevel.Low, TestLevel.High }, Label = "line 1" };
-            var encodeable = (IEncodeable)OpcData.Wrap(reading);
-            var context = new ServiceMessageContext();
-
-            var encoder = new BinaryEncoder(context);
-            encoder.WriteEncodeable(null, encodeable, encodeable.GetType());
-            byte[] buffer = encoder.CloseAndReturnBuffer();
-
-            var decoder = new BinaryDecoder(buffer, context);
-            var decoded = (TestLevelLog)OpcData.Unwrap(decoder.ReadEncodeable(null, encodeable.GetType()), typeof(TestLevelLog));
+            var decoded = DataTypeTests.RoundTrip(reading, out _);
 
             Assert.Equal(new[] { TestLevel.High, TestLevel.Low, TestLevel.High }, decoded.Levels);
             Assert.Equal("line 1", decoded.Label);
@@ -88,21 +80,16 @@ namespace Opc.DaldaNix.Tests
         public void ATruncatedValueReportsTheDecodingErrorWithStackTracesEnabled()
         {
             var point = new TestPoint { X = 3, Y = -1.5, Label = "corner" };
-            var encodeable = (IEncodeable)OpcData.Wrap(point);
-            var context = new ServiceMessageContext();
-
-            var encoder = new BinaryEncoder(context);
-            encoder.WriteEncodeable(null, encodeable, encodeable.GetType());
-            byte[] buffer = encoder.CloseAndReturnBuffer();
+            DataTypeTests.RoundTrip(point, out byte[] buffer);
             Array.Resize(ref buffer, 6);
 
             bool wasEnabled = OpcEncodingStackTrace.IsEnabled;
             OpcEncodingStackTrace.IsEnabled = true;
             try
             {
-                var decoder = new BinaryDecoder(buffer, context);
+                var decoder = new BinaryDecoder(buffer, new ServiceMessageContext());
 
-                Assert.Throws<ServiceResultException>(() => decoder.ReadEncodeable(null, encodeable.GetType()));
+                Assert.Throws<ServiceResultException>(() => decoder.ReadEncodeable(null, OpcData.Wrap(point).GetType()));
             }
             finally
             {
