@@ -159,17 +159,7 @@ namespace Opc.DaldaNix.Tests
         {
             SubscribeFiltered(
                 (client, severity) => OpcFilter.Using(client).FromEvents(OpcEventTypes.Event).Where(severity.Between(500, 800)).Select(),
-                (manager, events) =>
-                {
-                    manager.ReportOverheat("Low", (OpcEventSeverity)200);
-                    manager.ReportOverheat("Inside", (OpcEventSeverity)750);
-                    manager.ReportOverheat("High", (OpcEventSeverity)900);
-
-                    OpcEvent reported;
-                    Assert.True(events.TryTake(out reported, TimeSpan.FromSeconds(10)), "no event within 10 s");
-                    Assert.Equal("Inside", reported.DataStore.Get<OpcText>("Message")?.ToString());
-                    Assert.False(events.TryTake(out reported, TimeSpan.FromSeconds(1)), "an event outside the range came through");
-                });
+                OnlyTheEventInsideTheRangeComesThrough);
         }
 
         [Fact]
@@ -177,17 +167,19 @@ namespace Opc.DaldaNix.Tests
         {
             SubscribeFiltered(
                 (client, severity) => OpcFilter.Using(client).FromEvents(OpcEventTypes.Event).Where(new OpcContentFilter(severity >= 500) & (severity <= 800)).Select(),
-                (manager, events) =>
-                {
-                    manager.ReportOverheat("Low", (OpcEventSeverity)200);
-                    manager.ReportOverheat("Inside", (OpcEventSeverity)750);
-                    manager.ReportOverheat("High", (OpcEventSeverity)900);
+                OnlyTheEventInsideTheRangeComesThrough);
+        }
 
-                    OpcEvent reported;
-                    Assert.True(events.TryTake(out reported, TimeSpan.FromSeconds(10)), "no event within 10 s");
-                    Assert.Equal("Inside", reported.DataStore.Get<OpcText>("Message")?.ToString());
-                    Assert.False(events.TryTake(out reported, TimeSpan.FromSeconds(1)), "an event outside both bounds came through");
-                });
+        private static void OnlyTheEventInsideTheRangeComesThrough(EventNodeManager manager, System.Collections.Concurrent.BlockingCollection<OpcEvent> events)
+        {
+            manager.ReportOverheat("Low", (OpcEventSeverity)200);
+            manager.ReportOverheat("Inside", (OpcEventSeverity)750);
+            manager.ReportOverheat("High", (OpcEventSeverity)900);
+
+            OpcEvent reported;
+            Assert.True(events.TryTake(out reported, TimeSpan.FromSeconds(10)), "no event within 10 s");
+            Assert.Equal("Inside", reported.DataStore.Get<OpcText>("Message")?.ToString());
+            Assert.False(events.TryTake(out reported, TimeSpan.FromSeconds(1)), "an event outside the range came through");
         }
 
         [Fact]
