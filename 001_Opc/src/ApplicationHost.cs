@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Text;
 using System.Threading;
 
 internal abstract partial class ApplicationHost {
@@ -115,8 +116,31 @@ internal abstract partial class ApplicationHost {
 
     public static Process StartProcess(String[] arguments) {
         // Starts the path from GetProcessDirectory, which returns the executable path itself and
-        // not a directory; arguments are joined with spaces and not quoted.
-        return Process.Start(GetProcessDirectory() ?? Process.GetCurrentProcess().MainModule.FileName, String.Join(" ", arguments));
+        // not a directory; arguments are quoted where needed and joined with spaces.
+        return Process.Start(GetProcessDirectory() ?? Process.GetCurrentProcess().MainModule.FileName, String.Join(" ", Array.ConvertAll(arguments, QuoteArgument)));
+    }
+
+    private static String QuoteArgument(String argument) {
+        if (String.IsNullOrEmpty(argument)) {
+            return "\"\"";
+        }
+        if (argument.IndexOfAny(new[] { ' ', '\t', '\n', '\v', '"' }) < 0) {
+            return argument;
+        }
+        StringBuilder builder = new StringBuilder("\"");
+        Int32 backslashes = 0;
+        foreach (Char c in argument) {
+            if (c == '\\') {
+                backslashes++;
+                continue;
+            }
+            builder.Append('\\', c == '"' ? backslashes * 2 + 1 : backslashes);
+            backslashes = 0;
+            builder.Append(c);
+        }
+        builder.Append('\\', backslashes * 2);
+        builder.Append('"');
+        return builder.ToString();
     }
 
     public T GetValue<T>(String key) {
