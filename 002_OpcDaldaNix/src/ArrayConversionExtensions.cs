@@ -41,7 +41,8 @@ internal static class ArrayConversionExtensions
             result[index] = value;
         }
 
-        if (commonType != null && commonType != typeof(TOutput))
+        if (commonType != null && commonType != typeof(TOutput)
+            && !(commonType.IsValueType && Array.IndexOf((Array)result, null) >= 0))
         {
             var typedResult = Array.CreateInstance(commonType, result.Length);
             Array.Copy(result, typedResult, result.Length);
@@ -65,6 +66,7 @@ internal static class ArrayConversionExtensions
 
         var indices = new long[rank];
         var elementType = default(Type);
+        var hasNull = false;
         var result = Array.CreateInstance(typeof(object), lengths);
 
         // The indices are walked like an odometer, with the last dimension running fastest. For
@@ -76,6 +78,14 @@ internal static class ArrayConversionExtensions
             if (value != null && elementType == null)
             {
                 elementType = value.GetType();
+            }
+            else if (value != null && !elementType.IsInstanceOfType(value))
+            {
+                elementType = typeof(object);
+            }
+            else if (value == null)
+            {
+                hasNull = true;
             }
 
             result.SetValue(value, indices);
@@ -99,8 +109,8 @@ internal static class ArrayConversionExtensions
         }
 
         // The result is retyped to the type of the first non-null value. If a later value has a
-        // different type, Array.Copy throws.
-        if (elementType != null)
+        // different type, or a null stands beside a value type, the result stays an object array.
+        if (elementType != null && !(hasNull && elementType.IsValueType))
         {
             var typedResult = Array.CreateInstance(elementType, lengths);
             Array.Copy(result, typedResult, result.Length);
