@@ -40,11 +40,11 @@ namespace Opc.DaldaNix.Client
                             if (historyData.DataValues.Count == 1)
                             {
                                 var sourceTimestamp = historyData.DataValues[0].SourceTimestamp;
-                                // Keeps the later of the two timestamps, so the loop ends holding
-                                // the latest source timestamp in the batch. For example, values at
-                                // 10:00 and 10:05 leave 10:05. An equal timestamp does not replace
+                                // Keeps the earlier of the two timestamps, so the loop ends holding
+                                // the earliest source timestamp in the batch. For example, values at
+                                // 10:00 and 10:05 leave 10:00. An equal timestamp does not replace
                                 // the one already stored.
-                                if (!startTime.HasValue || startTime.Value < sourceTimestamp)
+                                if (!startTime.HasValue || startTime.Value > sourceTimestamp)
                                 {
                                     startTime = sourceTimestamp;
                                 }

@@ -1832,14 +1832,14 @@ namespace Opc.DaldaNix.Client
             // from the start. That returns the oldest entry after the stack time base. The extra
             // second keeps the time base itself out of the range.
             var earliestTimeDetails = new OpcReadNodeHistoryRawDetails(Utils.TimeBase.AddSeconds(1), DateTime.MinValue, 1);
-            return ReadNodesHistoryLatestValue(earliestTimeDetails, nodesToRead);
+            return ReadNodesHistoryLatestValue(earliestTimeDetails, nodesToRead, earliest: true);
         }
         private DateTime GetEarliestModifiedTime(List<HistoryReadValueId> nodesToRead)
         {
             // This is the modified-history form of the earliest-time lookup. It reads forward from
             // one second after the time base and returns at most one entry per node.
             var earliestTimeDetails = new OpcReadNodeHistoryModifiedDetails(Utils.TimeBase.AddSeconds(1), DateTime.MinValue, 1);
-            return ReadNodesHistoryLatestValue(earliestTimeDetails, nodesToRead);
+            return ReadNodesHistoryLatestValue(earliestTimeDetails, nodesToRead, earliest: true);
         }
 
         #endregion

@@ -14,9 +14,10 @@ namespace Opc.DaldaNix.Client
         /// <summary>
         /// Reads the history of the nodes specified with the details specified (one value per node) and
         /// returns the newest timestamp of the values read (the source timestamp, else the server
-        /// timestamp), or <see cref="DateTime.MinValue"/> when no value is read.
+        /// timestamp), or the oldest one with <paramref name="earliest"/>, or <see cref="DateTime.MinValue"/>
+        /// when no value is read.
         /// </summary>
-        private DateTime ReadNodesHistoryLatestValue(OpcReadHistoryDetails details, List<HistoryReadValueId> nodesToRead)
+        private DateTime ReadNodesHistoryLatestValue(OpcReadHistoryDetails details, List<HistoryReadValueId> nodesToRead, bool earliest = false)
         {
             var latest = DateTime.MinValue;
             var results = ((IOpcReadNodesHistoryService)this).ReadNodesHistory(details, nodesToRead);
@@ -37,7 +38,7 @@ namespace Opc.DaldaNix.Client
                 foreach (var value in data.DataValues)
                 {
                     var timestamp = value.SourceTimestamp != DateTime.MinValue ? value.SourceTimestamp : value.ServerTimestamp;
-                    if (timestamp > latest)
+                    if (earliest ? latest == DateTime.MinValue || timestamp < latest : timestamp > latest)
                         latest = timestamp;
                 }
             }
