@@ -140,7 +140,7 @@ namespace Opc.DaldaNix.Client
             var attributes = new OpcReadNodeCollection();
             // One read node per identifier, in order, so values[i] answers attributes[i]. This
             // relies on ReadNodes returning results in request order.
-            foreach (var identifier in Attributes.GetIdentifiers())
+            foreach (var identifier in Identifiers)
                 attributes.Add(new OpcReadNode(node, (OpcAttribute)identifier));
 
             var values = Node.Context.Client.ReadNodes(attributes).ToArray();
