@@ -79,7 +79,9 @@ namespace Opc.DaldaNix.Client
 
         private static string NormalizeDescriptionName(string descriptionName)
         {
-            if (descriptionName.StartsWith("http://opcfoundation.org/UA/description/", StringComparison.OrdinalIgnoreCase))
+            // An XML description is an XPath such as "//xs:element[@name='Point']"; its 20-character
+            // prefix and the trailing "']" are stripped to give "Point".
+            if (descriptionName.StartsWith("//xs:element[@name='", StringComparison.OrdinalIgnoreCase))
             {
                 descriptionName = descriptionName.Substring(20, descriptionName.Length - 22);
             }
