@@ -651,9 +651,9 @@ namespace Opc.DaldaNix.Client
         {
             ArgumentGuard.NotNull(node, nameof(node), false);
 
-            // The command is built from the node descriptor alone. The value argument is not
-            // passed to it and is only used to update the local OpcValue afterwards.
-            var command = OpcWriteNode.CreateFromDescriptor(node);
+            // The command is built from the node descriptor and the value to write. The value is
+            // also used to update the local OpcValue afterwards.
+            var command = OpcWriteNode.CreateFromDescriptorAndValue(node, value);
             var status = WriteNode(command);
             var valueNode = node as OpcValue;
 

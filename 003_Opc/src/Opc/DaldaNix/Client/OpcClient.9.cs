@@ -706,9 +706,9 @@ namespace Opc.DaldaNix.Client {
             // A null node throws before any command is built.
             ArgumentGuard.a(node, nameof(node), false);
 
-            // The command comes from the node descriptor, and value is not given to it. value is
-            // only passed to Assign below.
-            var command = OpcWriteNode.FromDescriptor(node);
+            // The command comes from the node descriptor and the value to write. value is also
+            // passed to Assign below.
+            var command = OpcWriteNode.FromDescriptor(node, value);
             var status = this.WriteNode(command);
 
             // Only OpcValue instances take back the status and value. Other IOpcNodeValue
