@@ -770,10 +770,10 @@ typeof(OpcTripAlarmNode) }});
         /// and the loop stops.
         /// </summary>
         private static OpcEndpointDescription SelectEndpoint(OpcEndpointDescription[] endpoints, bool secureOnly, bool highestLevel) {
-            // The fallback is the first endpoint even when secureOnly is set. If no endpoint has a
-            // mode other than None, an unsecured endpoint is returned rather than null. An empty
-            // array yields the default value.
-            var selected = ArrayHelpers.FirstElementOrDefault(endpoints);
+            // Without secureOnly, the fallback is the first endpoint. With secureOnly, null is
+            // returned if no endpoint has a mode other than None. An empty array yields the
+            // default value.
+            var selected = secureOnly ? null : ArrayHelpers.FirstElementOrDefault(endpoints);
 
             for (var index = 0; index < endpoints.Length; index++)
             {
@@ -787,10 +787,10 @@ typeof(OpcTripAlarmNode) }});
                 {
                     if (highestLevel)
                     {
-                        // selected starts as endpoints[0], so the comparison never runs against a
-                        // null selection for a non-empty array. Because the test is strict (<),
-                        // equal levels do not replace the current choice.
-                        if (selected.Policy.Level < policy.Level)
+                        // selected may start as null with secureOnly, so the first qualifying
+                        // endpoint is taken then. Because the test is strict (<), equal levels do
+                        // not replace the current choice.
+                        if (selected == null || selected.Policy.Level < policy.Level)
                         {
                             selected = endpoint;
                         }
