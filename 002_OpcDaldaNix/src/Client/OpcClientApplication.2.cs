@@ -74,6 +74,10 @@ namespace Opc.DaldaNix.Client
 
                 this.OnExited(EventArgs.Empty);
             }
+            else if (!Environment.UserInteractive)
+            {
+                this.exitEvent.Set();
+            }
         }
 
         /// <summary>
@@ -148,6 +152,10 @@ namespace Opc.DaldaNix.Client
                     {
                         this.OnStarted(EventArgs.Empty);
                         this.exitEvent.WaitOne();
+                    }
+                    else
+                    {
+                        return -1;
                     }
                 }
             }
