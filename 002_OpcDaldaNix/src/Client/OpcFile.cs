@@ -309,9 +309,12 @@ namespace Opc.DaldaNix.Client
 
             var bytes = ReadAllBytes(client, fileNodeId);
 
-            // The whole file is decoded in one call, so a byte order mark is not stripped and
-            // stays as a leading character.
-            return encoding.GetString(bytes);
+            // The whole file is decoded at once; a byte order mark of the given encoding is
+            // stripped, as in ReadAllLines.
+            using (var reader = new StreamReader(new MemoryStream(bytes), encoding, false))
+            {
+                return reader.ReadToEnd();
+            }
         }
     }
 }
