@@ -237,6 +237,11 @@ namespace Opc.DaldaNix.Client
 
             var value = Array.Empty<Byte>();
 
+            if (count == 0)
+            {
+                return 0;
+            }
+
             // A single call never requests more than the current chunk size, so Read may return
             // fewer bytes than asked, as Stream allows.
             count = Math.Min(count, this.maxChunkSize);
@@ -269,9 +274,11 @@ namespace Opc.DaldaNix.Client
                     // smaller chunk.
                     Seek(-count, SeekOrigin.Current);
 
-                    // Clearing the transient value makes new streams fall back to the transport or
-                    // quota limit.
-                    this.maxChunkSize = 0;
+                    // Clearing the transient value makes this stream and new ones fall back to the
+                    // transport or quota limit.
+                    this.maxChunkSize =
+                        this.fileInfo.Context.Client.Transport.MaxByteStringLength ??
+                        this.fileInfo.Context.Client.Configuration.TransportQuotas.MaxByteStringLength;
                     this.useMaxChunkSize = false;
 
                     this.fileInfo.Context.Client.Transport.SetTransientValue(null);
