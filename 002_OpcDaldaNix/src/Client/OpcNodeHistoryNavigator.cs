@@ -62,6 +62,10 @@ namespace Opc.DaldaNix.Client
                 {
                     throw new ObjectDisposedException(typeof(OpcNodeHistoryNavigator<T>).Name);
                 }
+                if (currentPage == null)
+                {
+                    return Enumerable.Empty<T>();
+                }
                 return currentPage[nodeId];
             }
         }

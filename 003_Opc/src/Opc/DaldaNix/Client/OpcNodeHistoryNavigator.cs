@@ -63,6 +63,12 @@ namespace Opc.DaldaNix.Client
             get
             {
                 this.ThrowIfDisposed();
+
+                if (this.currentPage == null)
+                {
+                    return new T[0];
+                }
+
                 return this.currentPage[nodeId];
             }
         }
