@@ -369,10 +369,6 @@ namespace Opc.DaldaNix.Client
             {
                 byte[] data = Array.Empty<byte>();
 
-                // The request size is capped by the learned limit; when that limit is 0, count
-                // becomes 0.
-                count = Math.Min(count, _maxByteStringLength);
-
                 // A read of the whole value without a range is tried only at position 0; once the
                 // stream has moved forward, only ranged reads are used.
                 if (_outgoingPosition == 0)
@@ -384,21 +380,22 @@ namespace Opc.DaldaNix.Client
                 // send in one message, so the code falls back to chunked reads.
                 if (data.Length == 0)
                 {
+                    // The request size is capped by the learned limit; when that limit is 0, count
+                    // becomes 0.
+                    count = Math.Min(count, _maxByteStringLength);
                     data = ReadUnlimitedNodeStream(count);
                 }
                 else
                 {
-                    // The full value is put in a buffer and moved to its end because all of it is
-                    // returned by this call; the next Read then gets 0, which marks the end of the
-                    // stream.
+                    // The full value is put in a buffer; this call returns at most count bytes of
+                    // it and later reads continue from the buffer.
                     _outgoingStream = new MemoryStream(data);
-                    _outgoingStream.Seek(data.Length, SeekOrigin.Begin);
+                    return _outgoingStream.Read(buffer, offset, count);
                 }
 
                 _outgoingPosition += data.Length;
 
-                // All bytes returned are copied even if there are more than count; a full unranged
-                // value can be larger than the caller's buffer room.
+                // The ranged read returns at most count bytes, all of which are copied.
                 Array.Copy(data, 0, buffer, offset, data.Length);
 
                 return data.Length;
@@ -436,11 +433,14 @@ namespace Opc.DaldaNix.Client
             {
                 case SeekOrigin.Begin:
                 {
-                    // Offsets of 0 or less are ignored here, so Seek(0, Begin) leaves the current
-                    // position as it is.
-                    if (offset > 0)
+                    // Negative offsets lie before the start of the stream and are rejected.
+                    if (offset >= 0)
                     {
                         Position = offset;
+                    }
+                    else
+                    {
+                        throw new ArgumentOutOfRangeException(nameof(offset));
                     }
 
                     break;
@@ -569,12 +569,12 @@ namespace Opc.DaldaNix.Client
         }
 
         /// <summary>
-        /// Passing (0, 0) tells ReadNodeRange to send no IndexRange, so the whole value is
+        /// Passing (-1, -1) tells ReadNodeRange to send no IndexRange, so the whole value is
         /// requested in one read; any failure shows up only as an empty array.
         /// </summary>
         private byte[] GetNodeByteStringOptimized()
         {
-            var result = ReadNodeRange(0, 0);
+            var result = ReadNodeRange(-1, -1);
 
             return result.Item2;
         }
@@ -628,8 +628,9 @@ namespace Opc.DaldaNix.Client
 
             do
             {
-                // NumericRange bounds are inclusive, so this range covers count + 1 bytes.
-                var result = ReadNodeRange(_outgoingPosition, _outgoingPosition + count);
+                // NumericRange bounds are inclusive, so the end is count - 1 past the start to
+                // cover count bytes.
+                var result = ReadNodeRange(_outgoingPosition, _outgoingPosition + count - 1);
 
                 statusCode = result.Item1;
                 data = result.Item2;
@@ -683,10 +684,15 @@ namespace Opc.DaldaNix.Client
             DataValueCollection outgoingValues = null;
             DiagnosticInfoCollection outgoingDiagnosticInfo = null;
 
-            // (0, 0) is a marker for no range at all, not a request for byte 0 alone.
-            if ((startIndex == 0) && (endIndex == 0))
+            // A negative start is a marker for no range at all; (0, 0) is a request for byte 0 alone.
+            if (startIndex < 0)
             {
                 _readValueId.IndexRange = null;
+            }
+            else if (endIndex == startIndex)
+            {
+                // A range of one byte is written as its index alone, since "5:5" is not a valid range.
+                _readValueId.IndexRange = new NumericRange(startIndex).ToString();
             }
             else
             {
