@@ -664,12 +664,15 @@ namespace Opc.DaldaNix.Client
 
             lock (this.syncRoot)
             {
-                // All items owned by other subscriptions are removed in one batch. Because
-                // RemoveMonitoredItem is called on this subscription, only the wrapper bookkeeping
-                // finds them, so their ownership is cleared. Null entries are skipped throughout.
-                RemoveMonitoredItem(items.Where(p => p != null).Select(p => new { Item = p, Parent = p.Subscription })
+                // All items owned by other subscriptions are removed in one batch per owner, and
+                // RemoveMonitoredItem is called on each owning subscription. Null entries are
+                // skipped throughout.
+                foreach (var group in items.Where(p => p != null).Select(p => new { Item = p, Parent = p.Subscription })
                                          .Where(p => p.Parent != null && p.Parent != this)
-                                         .Select(p => p.Item));
+                                         .GroupBy(p => p.Parent, p => p.Item).ToArray())
+                {
+                    group.Key.RemoveMonitoredItem((IEnumerable<OpcMonitoredItem>)group);
+                }
 
                 var namespaceResolver = ServiceLocator.Resolve<IOpcNamespaceResolver>(this.Client);
 
