@@ -223,8 +223,8 @@ internal sealed partial class NodeHistoryManager : CustomNodeManager2, IOpcNames
 
             // The first value at or past the end time ends the loop and becomes the end bound, so
             // values past the end are never emitted as ordinary values.
-            if (request.EndTime != DateTime.MinValue && timestamp >= request.EndTime) {
-                if (!isReversed || timestamp <= request.EndTime) {
+            if (request.EndTime != DateTime.MinValue && (isReversed ? timestamp <= request.EndTime : timestamp >= request.EndTime)) {
+                if (!isReversed || request.StartTime != DateTime.MinValue) {
                     endIndex = cursor;
                     break;
                 }
