@@ -296,13 +296,13 @@ internal sealed partial class HistoryNodeManager : CustomNodeManager2, IOpcNames
                 }
 
                 // Apply the number of values rules.
-                if (simpleBounds && details.NumValuesPerNode > 0 && details.NumValuesPerNode < counter)
+                if (simpleBounds && details.NumValuesPerNode > 0 && details.NumValuesPerNode <= counter)
                 {
                     break;
                 }
 
                 // Apply the end time rules.
-                if (details.EndTime != DateTime.MinValue && timestamp >= details.EndTime)
+                if (details.EndTime != DateTime.MinValue && details.StartTime != DateTime.MinValue)
                 {
                     if (isReadReverse)
                     {
@@ -347,7 +347,7 @@ internal sealed partial class HistoryNodeManager : CustomNodeManager2, IOpcNames
                     }
 
                     // Apply the number of values rules.
-                    if (simpleBounds && details.NumValuesPerNode > 0 && details.NumValuesPerNode < counter)
+                    if (simpleBounds && details.NumValuesPerNode > 0 && details.NumValuesPerNode <= counter)
                     {
                         break;
                     }
@@ -398,7 +398,7 @@ internal sealed partial class HistoryNodeManager : CustomNodeManager2, IOpcNames
             }
 
             // Apply the number of values rules.
-            if (simpleBounds && details.NumValuesPerNode > 0 && details.NumValuesPerNode < counter)
+            if (simpleBounds && details.NumValuesPerNode > 0 && details.NumValuesPerNode <= counter)
             {
                 yield break;
             }
