@@ -162,12 +162,12 @@ internal sealed partial class HistoryNodeManager : CustomNodeManager2, IOpcNames
                 }
 
                 // check if the requested max values have been exceeded
-                if (isOpenInterval && details.NumValuesPerNode > 0 && details.NumValuesPerNode < count) {
+                if (isOpenInterval && details.NumValuesPerNode > 0 && details.NumValuesPerNode <= count) {
                     break;
                 }
 
                 // check if the end time is properly bounding
-                if (details.EndTime != DateTime.MinValue && timestamp >= details.EndTime) {
+                if (details.EndTime != DateTime.MinValue && details.StartTime != DateTime.MinValue) {
                     if (isReverseOrder) {
                         if (timestamp <= details.EndTime) {
                             firstGoodIndex = index;
@@ -197,7 +197,7 @@ internal sealed partial class HistoryNodeManager : CustomNodeManager2, IOpcNames
                     count++;
 
                     // Check if the max values per node have been exceeded
-                    if (isOpenInterval && details.NumValuesPerNode > 0 && details.NumValuesPerNode < count) {
+                    if (isOpenInterval && details.NumValuesPerNode > 0 && details.NumValuesPerNode <= count) {
                         break;
                     }
                 }
@@ -232,7 +232,7 @@ internal sealed partial class HistoryNodeManager : CustomNodeManager2, IOpcNames
             }
 
             // Check if the max values per node have been exceeded
-            if (isOpenInterval && details.NumValuesPerNode > 0 && details.NumValuesPerNode < count) {
+            if (isOpenInterval && details.NumValuesPerNode > 0 && details.NumValuesPerNode <= count) {
                 yield break;
             }
 
