@@ -83,15 +83,14 @@ internal sealed partial class HistoryNodeManager : Opc.Ua.Server.CustomNodeManag
 
             }
 
-            // The check is strictly greater, so with NumValuesPerNode = 2 the loop stops only once
-            // count is 3.
-            if (limitCount && details.NumValuesPerNode > 0 && details.NumValuesPerNode < count) {
+            // The walk stops once count reaches NumValuesPerNode.
+            if (limitCount && details.NumValuesPerNode > 0 && details.NumValuesPerNode <= count) {
                 break;
             }
 
             // Reaching the end time stops the walk, and that value is kept as the end bound
             // instead of being emitted.
-            if (details.EndTime != DateTime.MinValue && timestamp >= details.EndTime) {
+            if (details.EndTime != DateTime.MinValue && (timestamp >= details.EndTime || (backward && details.StartTime != DateTime.MinValue))) {
 
                 if (backward) {
 
@@ -126,7 +125,7 @@ internal sealed partial class HistoryNodeManager : Opc.Ua.Server.CustomNodeManag
 
                 count++;
 
-                if (limitCount && details.NumValuesPerNode > 0 && details.NumValuesPerNode < count) {
+                if (limitCount && details.NumValuesPerNode > 0 && details.NumValuesPerNode <= count) {
                     break;
                 }
 
@@ -160,7 +159,7 @@ internal sealed partial class HistoryNodeManager : Opc.Ua.Server.CustomNodeManag
 
             }
 
-            if (limitCount && details.NumValuesPerNode > 0 && details.NumValuesPerNode < count) {
+            if (limitCount && details.NumValuesPerNode > 0 && details.NumValuesPerNode <= count) {
                 yield break;
             }
 
