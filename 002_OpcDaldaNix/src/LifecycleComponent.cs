@@ -250,9 +250,9 @@ internal abstract class LifecycleComponent
                 // takes the catch path and rolls back.
                 SetState(ConnectionState.Starting);
                 result = RunStart();
-                // Started is set whatever RunStart returns. A false result still leaves the
-                // component Started and raises Started, while Start itself returns false.
-                SetState(ConnectionState.Started);
+                // Only a true result moves the component to Started. A false result puts it back
+                // in its previous state, so Start can be called again, and Start returns false.
+                SetState(result ? ConnectionState.Started : current);
             }
             catch
             {
@@ -287,7 +287,7 @@ internal abstract class LifecycleComponent
             try
             {
                 SetState(ConnectionState.Stopping);
-                // As in Start, a false result from RunStop still moves the component to Stopped,
+                // Unlike Start, a false result from RunStop still moves the component to Stopped,
                 // and only the return value reports the failure.
                 result = RunStop();
                 SetState(ConnectionState.Stopped);
