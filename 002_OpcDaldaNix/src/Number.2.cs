@@ -124,10 +124,10 @@ namespace Opc.DaldaNix
         }
 
         /// <summary>
-        /// Equality inherits the same rule, so == between Numbers of different underlying types can
-        /// throw instead of returning false.
+        /// Numbers of different underlying types are never equal, so == between them returns false
+        /// without reaching CompareTo.
         /// </summary>
-        public Boolean Equals(Number other) => CompareTo(other) == 0;
+        public Boolean Equals(Number other) => mTypeCode == other.mTypeCode && CompareTo(other) == 0;
 
         /// <summary>
         /// Hash comes from the boxed value, consistent with Equals only because equal Numbers must

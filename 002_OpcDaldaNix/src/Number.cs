@@ -50,7 +50,7 @@ namespace Opc.DaldaNix
         [DebuggerStepThrough]
         public static bool operator !=(Number left, Number right)
         {
-            // Defined as the negation of ==, so it throws in every case where Equals throws.
+            // Defined as the negation of ==.
             return !(left == right);
         }
 
@@ -306,7 +306,7 @@ namespace Opc.DaldaNix
         public override int GetHashCode()
         {
             // The hash comes from the wrapped value alone. Equal Numbers always wrap the same
-            // type, because CompareTo throws otherwise, so their hashes agree.
+            // type, because Equals compares the type codes first, so their hashes agree.
             return this.value.GetHashCode();
         }
 
@@ -317,8 +317,8 @@ namespace Opc.DaldaNix
         public bool Equals(Number other)
         {
             // Equality is defined by ordering, so double.NaN equals double.NaN here. Values of
-            // different kinds throw instead of returning false.
-            return this.CompareTo(other) == 0;
+            // different kinds are not equal and never reach CompareTo.
+            return this.typeCode == other.typeCode && this.CompareTo(other) == 0;
         }
 
         #endregion
