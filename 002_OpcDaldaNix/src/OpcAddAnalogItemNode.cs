@@ -294,7 +294,7 @@ namespace Opc.DaldaNix
                 // Only when no data type was given is it derived from T through its built-in type.
                 // For example, T = Double gives the Double built-in type, and a set data type
                 // always takes precedence.
-                if (dataType == OpcDataType.Null)
+                if (dataType == null || dataType == OpcDataType.Null)
                 {
                     var typeInfo = TypeInfo.Construct(typeof(T));
                     dataType = (OpcDataType)typeInfo.BuiltInType;
