@@ -440,7 +440,7 @@ namespace Opc.DaldaNix
             /// </summary>
             protected override Opc.Ua.ServiceResult WriteValueAttribute(Opc.Ua.ISystemContext context, Opc.Ua.NumericRange indexRange, object value, Opc.Ua.StatusCode statusCode, DateTime sourceTimestamp)
             {
-                if ((object)this.DataType == Opc.Ua.DataTypeIds.DataValue)
+                if (Opc.Ua.DataTypeIds.DataValue.Equals(this.DataType))
                 {
                     // The array keeps its length, and null DataValues stay null at their index.
                     if (value is Opc.Ua.DataValue[] uaValues)

@@ -620,9 +620,9 @@ namespace Opc.DaldaNix
 			/// </param>
 			protected override ServiceResult WriteValueAttribute(ISystemContext context, NumericRange range, object value, StatusCode statusCode, System.DateTime timestamp)
 			{
-				// Reference comparison with the DataValue data type id: only then are incoming
-				// values wrapped into OpcValue before they are stored.
-				if ((object)this.DataType == DataTypeIds.DataValue)
+				// Only when the data type is DataValue are incoming values wrapped into OpcValue
+				// before they are stored.
+				if (this.DataType == DataTypeIds.DataValue)
 				{
 					if (value is DataValue[] dataValues)
 					{
