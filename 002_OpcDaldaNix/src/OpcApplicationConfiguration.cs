@@ -345,13 +345,9 @@ namespace Opc.DaldaNix
                 string productNameLocal = StringExtensions.TrimToNull(
                     assemblyNames.Product());
 
-                string copyrightNameLocal = StringExtensions.TrimToNull(
-                    assemblyNames.Copyright());
-
-                if (copyrightNameLocal != null ||
-                    productNameLocal != null)
+                if (productNameLocal != null)
                 {
-                    productName = copyrightNameLocal ?? productNameLocal;
+                    productName = productNameLocal;
                 }
 
                 // A product URI is built only when both company and product are set. Both are
