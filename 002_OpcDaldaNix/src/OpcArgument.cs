@@ -683,6 +683,12 @@ namespace Opc.DaldaNix
             {
                 int rank = ArrayRank;
 
+                // OneOrMoreDimensions carries no count, so the stored dimensions give the rank.
+                if (rank == ValueRanks.OneOrMoreDimensions)
+                {
+                    rank = _argument.ArrayDimensions?.Count > 0 ? _argument.ArrayDimensions.Count : 1;
+                }
+
                 // Rank 1 uses MakeArrayType() to get a vector type such as int[]. MakeArrayType(1)
                 // would create a multi-dimensional type of rank 1 instead, which is a different
                 // type.

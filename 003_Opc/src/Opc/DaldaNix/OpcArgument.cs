@@ -488,6 +488,12 @@ namespace Opc.DaldaNix
 			if (this.IsArray)
 			{
 				Int32 arrayRank = this.ArrayRank;
+				// OneOrMoreDimensions carries no count, so the stored dimensions give the rank.
+				if (arrayRank == ValueRanks.OneOrMoreDimensions)
+				{
+					arrayRank = this.content.ArrayDimensions?.Count > 0 ? this.content.ArrayDimensions.Count : 1;
+				}
+
 				// MakeArrayType() gives a vector such as int[]. MakeArrayType(1) would give a
 				// multidimensional rank-1 type instead.
 				if (arrayRank == 1)
@@ -496,7 +502,6 @@ namespace Opc.DaldaNix
 				}
 				else
 				{
-					// A rank below 1 here, such as OneOrMoreDimensions, makes MakeArrayType throw.
 					type = type.MakeArrayType(arrayRank);
 				}
 			}
