@@ -251,7 +251,7 @@ namespace Opc.DaldaNix
             string localizedValue = null;
             string neutralCultureValue = null;
 
-            for (int i = 0; i < preferredLocales.Count; i++)
+            for (int i = 0; i < (preferredLocales?.Count ?? 0); i++)
             {
                 var propertyCultureInfo = CultureInfo.GetCultureInfo(preferredLocales[i]);
 
