@@ -55,7 +55,7 @@ namespace Opc.DaldaNix
                 if (owner == null && nodeIdFactory is OpcNodeManagerProxy manager)
                 {
                     // The owner found here also decides the namespace source below, because the
-                    // switch further down tests the constructor's owner parameter, not m_owner.
+                    // switch further down tests m_owner, not the constructor's owner parameter.
                     SetOwner(manager.Owner);
                 }
 
@@ -125,7 +125,7 @@ namespace Opc.DaldaNix
             // Resolves the namespaces which are defined by
             // the current context configuration.
 
-            switch (owner)
+            switch (m_owner)
             {
                 case OpcClient client:
                 {
