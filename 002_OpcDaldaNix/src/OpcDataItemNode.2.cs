@@ -233,7 +233,7 @@ namespace Opc.DaldaNix
                         itemType = valueType.GetElementType();
                     }
 
-                    var containerType = itemType.GetInterface(typeof(IOpcContainer).FullName);
+                    var containerType = itemType.GetInterface(typeof(IOpcContainer<>).FullName);
                     if (containerType != null)
                     {
                         // Element type of the new array: the stack type that the container wraps.
