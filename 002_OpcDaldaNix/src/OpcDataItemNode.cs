@@ -150,10 +150,10 @@ namespace Opc.DaldaNix
                 {
                     // Once the node is applied, the state's Definition property is the source. Its
                     // value is copied into the local field so it stays available later.
-                    var value = this.GetState<DataItemState>()?.Definition?.Value;
-                    if (this.definition != value)
+                    var node = this.GetState<DataItemState>()?.Definition;
+                    if (node != null && this.definition != node.Value)
                     {
-                        this.definition = value;
+                        this.definition = node.Value;
                     }
                 }
 
@@ -335,7 +335,7 @@ namespace Opc.DaldaNix
                         itemType = valueType.GetElementType();
                     }
 
-                    var containerType = itemType.GetInterface(typeof(IOpcContainer).FullName);
+                    var containerType = itemType.GetInterface(typeof(IOpcContainer<>).FullName);
                     if (containerType != null)
                     {
                         // The generic argument of the container interface is the stack type it
