@@ -52,7 +52,7 @@ namespace Opc.DaldaNix
 					actualType = serializedType;
 					// Optional value fields serialize as Nullable: int becomes int?, int[] becomes
 					// int?[], and int[,] becomes int?[,].
-					if (_info.IsOptional && serializedType.IsValueType) {
+					if (_info.IsOptional && (infoFieldType.IsArray ? infoFieldType.GetElementType().UnderlyingType.IsValueType : serializedType.IsValueType)) {
 						//  Fix array types
 						if (infoFieldType.IsArray) {
 							serializedType = infoFieldType.GetElementType().UnderlyingType;
