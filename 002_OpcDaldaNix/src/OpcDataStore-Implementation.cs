@@ -177,7 +177,7 @@ namespace Opc.DaldaNix
 						}
 					}
 					//  Update data object
-					if (dataObject != null && !(dataObject is OpcData)) {
+					if (dataObject != null && decodableDataObject == null && !(dataObject is OpcData)) {
 						var dataStoreSupportsTypeConversion = dataStore as DynamicStructure;
 						if (dataStoreSupportsTypeConversion != null) {
 							dataStoreSupportsTypeConversion.SaveTo(dataObject);

@@ -1302,7 +1302,7 @@ namespace Opc.DaldaNix
                     }
                     // "Values which are not managed by their own data store receive
                     //  the decoded field values from the dynamic data store."
-                    if (dataValue != null && !(dataValue is OpcData)) {
+                    if (dataValue != null && !(dataValue is Opc.Ua.IEncodeable) && !(dataValue is OpcData)) {
                         if (dataStore is OpcData.DynamicDataStore dynamicStore) {
                             dynamicStore.WriteToInstance(dataValue);
                         }
