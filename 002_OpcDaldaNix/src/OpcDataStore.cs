@@ -457,10 +457,10 @@ namespace Opc.DaldaNix
 						encodingMaskRawValue = decoder.ReadByte(ResourceStringCache.Lookup(414777664));
 					}
 					else if (encodingMaskByteSize == 2) {
-						encodingMaskRawValue = decoder.ReadInt16(ResourceStringCache.Lookup(414777664));
+						encodingMaskRawValue = encodingMaskField?.GetClrType() == typeof(short) ? decoder.ReadInt16(ResourceStringCache.Lookup(414777664)) : decoder.ReadUInt16(ResourceStringCache.Lookup(414777664));
 					}
 					else if (encodingMaskByteSize <= 4) {
-						encodingMaskRawValue = decoder.ReadInt32(ResourceStringCache.Lookup(414777664));
+						encodingMaskRawValue = encodingMaskField?.GetClrType() == typeof(int) ? decoder.ReadInt32(ResourceStringCache.Lookup(414777664)) : decoder.ReadUInt32(ResourceStringCache.Lookup(414777664));
 					}
 					else if (encodingMaskByteSize <= 8) {
 						encodingMaskRawValue = decoder.ReadInt64(ResourceStringCache.Lookup(414777664));
@@ -529,10 +529,11 @@ namespace Opc.DaldaNix
 							fieldContainer.ResolveFieldsFrom(this._fieldContainers, encodingMask, fieldIndex);
 						}
 						if (fieldContainer.IsActive()) {
-							// A field with an offset only advances the stream to that offset in
-							// this branch; its value is not read.
+							// A field with an offset first advances the stream to that offset in
+							// this branch; its value is then read.
 							if (ensureFieldLength && contentLength != -1 && fieldContainer.GetMaskBitIndex() != -1) {
 								OpcData.DynamicStructure.SkipToOffset(decoder, fieldContainer, contentLength + fieldContainer.GetMaskBitIndex());
+								this.DecodeField(decoder, fieldContainer);
 							}
 							else {
 								this.DecodeField(decoder, fieldContainer);
@@ -544,6 +545,9 @@ namespace Opc.DaldaNix
 						decoder.Fail(fieldContainer.GetName(), fieldContainer.GetClrType(), null, null, null, null, null, null, exception);
 						throw;
 					}
+				}
+				if (ensureFieldLength && fieldOffset > 0) {
+					OpcData.DynamicStructure.DecodeAggregatedBits(decoder, fieldOffset, aggregatedFields);
 				}
 			}
 			/// <summary>
@@ -592,20 +596,25 @@ namespace Opc.DaldaNix
 			{
 				//  Flush loose bit values, too
 				if (aggregatedMaskFieldValues.Count < 32) {
-					// The list is padded with Low up to 32 bits. Longer lists are converted in
-					// full, but only the first 4 bytes are written.
+					// The list is padded with Low up to the 4 bytes that DecodeAggregatedBits
+					// reads at least; longer lists are padded up to whole bytes.
 					aggregatedMaskFieldValues.AddRange(Enumerable.Repeat((Bit)Bit.Low, 32 - aggregatedMaskFieldValues.Count));
 				}
-
-				// The bytes are packed big-endian into the uint: [b0,b1,b2,b3] becomes b0<<24 |
-				// b1<<16 | b2<<8 | b3.
-				var maskBuffer = Bit.ToBytesWithOrder(aggregatedMaskFieldValues.ToArray(), ByteOrder.BigEndian, ByteOrder.LittleEndian);
-				uint maskValue = 0;
-				for (int index = 0; index < 4; index++) {
-					maskValue = maskValue << 8;
-					maskValue |= maskBuffer[index];
+				else if ((aggregatedMaskFieldValues.Count % 8) != 0) {
+					aggregatedMaskFieldValues.AddRange(Enumerable.Repeat((Bit)Bit.Low, 8 - (aggregatedMaskFieldValues.Count % 8)));
 				}
-				encoder.WriteUInt32(ResourceStringCache.Lookup(414777664), maskValue);
+
+				// Each byte holds eight bits starting at its least significant bit, in the
+				// order in which they are decoded.
+				for (int byteIndex = 0; byteIndex < aggregatedMaskFieldValues.Count / 8; byteIndex++) {
+					byte maskValue = 0;
+					for (int bitIndex = 0; bitIndex < 8; bitIndex++) {
+						if ((bool)aggregatedMaskFieldValues[byteIndex * 8 + bitIndex]) {
+							maskValue |= (byte)(1 << bitIndex);
+						}
+					}
+					encoder.WriteByte(ResourceStringCache.Lookup(414777664), maskValue);
+				}
 
 				//  Clear aggregated values
 				aggregatedMaskFieldValues.Clear();
@@ -683,16 +692,18 @@ namespace Opc.DaldaNix
 									break;
 								if (field.IsSingleBit()) {
 									if ((bool)field.GetBit()) {
-										encodingMask |= 1L << shift++;
+										encodingMask |= 1L << shift;
 									}
+									shift++;
 									encodingMaskRequired = true;
 								}
 								else if (field.IsBitArray()) {
 									var fieldValues = field.GetBits();
 									foreach (var fieldValue in fieldValues) {
 										if ((bool)fieldValue) {
-											encodingMask |= 1L << shift++;
+											encodingMask |= 1L << shift;
 										}
+										shift++;
 										encodingMaskRequired = true;
 									}
 								}
@@ -791,6 +802,7 @@ namespace Opc.DaldaNix
 						if (fieldContainer.IsActive()) {
 							if (ensureFieldLength && contentLength != -1 && fieldContainer.GetMaskBitIndex() != -1) {
 								OpcData.DynamicStructure.WritePadding(encoder, fieldContainer, contentLength + fieldContainer.GetMaskBitIndex());
+								this.EncodeField(encoder, fieldContainer);
 							}
 							else {
 								this.EncodeField(encoder, fieldContainer);
@@ -801,6 +813,9 @@ namespace Opc.DaldaNix
 						encoder.Fail(fieldContainer.GetName(), fieldContainer.GetClrType(), null, null, null, null, null, null, exception);
 						throw;
 					}
+				}
+				if (ensureFieldLength && aggregatedMaskFieldValues.Count > 0) {
+					OpcData.DynamicStructure.FlushMaskBits(encoder, aggregatedMaskFieldValues);
 				}
 			}
 			/// <summary>

@@ -1907,10 +1907,10 @@ namespace Opc.DaldaNix
                         maskData = decoder.ReadByte("EncodingMask");
                     }
                     else if (maskSize == sizeof(Int16)) {
-                        maskData = decoder.ReadInt16("EncodingMask");
+                        maskData = maskField?.GetEncodedType() == typeof(Int16) ? decoder.ReadInt16("EncodingMask") : decoder.ReadUInt16("EncodingMask");
                     }
                     else if (maskSize <= sizeof(Int32)) {
-                        maskData = decoder.ReadInt32("EncodingMask");
+                        maskData = maskField?.GetEncodedType() == typeof(Int32) ? decoder.ReadInt32("EncodingMask") : decoder.ReadUInt32("EncodingMask");
                     }
                     else if (maskSize <= sizeof(Int64)) {
                         maskData = decoder.ReadInt64("EncodingMask");
@@ -1975,13 +1975,11 @@ namespace Opc.DaldaNix
                         if (field.IsEnabled()) {
                             // A field with a bit index is placed at a fixed byte offset from the
                             // start of the structure. The bytes up to that offset are consumed
-                            // instead of decoding a value.
+                            // before its value is decoded.
                             if (isBinary && position != -1 && field.GetBitIndex() != -1) {
                                 OpcData.DynamicDataStore.SkipToOffset(decoder, field, position + field.GetBitIndex());
                             }
-                            else {
-                                this.DecodeField(decoder, field);
-                            }
+                            this.DecodeField(decoder, field);
                         }
                     } catch (Exception exception) {
                         // The failing field's name and encoded type are reported through the
@@ -1989,6 +1987,9 @@ namespace Opc.DaldaNix
                         Opc.Ua.EncodingProcessorExtensions.Fail(decoder, field.GetFieldName(), field.GetEncodedType(), null, null, null, null, null, null, exception);
                         throw;
                     }
+                }
+                if (isBinary && sequencedBits > 0L) {
+                    OpcData.DynamicDataStore.ReadSequencedMask(decoder, sequencedBits, sequencedFields);
                 }
             }
 
@@ -2020,20 +2021,24 @@ namespace Opc.DaldaNix
             }
 
             private static void WriteSequencedMask(Opc.Ua.IEncoder encoder, List<Bit> sequencedBits) {
-                // "Sequence masking has a fixed size of 32 bits."
+                // The mask takes at least the 32 bits ReadSequencedMask reads, and longer runs
+                // whole bytes.
                 if (sequencedBits.Count < 32) {
                     sequencedBits.AddRange(Enumerable.Repeat(Bit.Low, 32 - sequencedBits.Count));
                 }
-                // The bits are packed into bytes and then folded into a UInt32 from the first four
-                // bytes. The first byte ends up in the most significant position of the value
-                // before it is written.
-                var maskBytes = Bit.ToByteArray(sequencedBits.ToArray(), Endianness.LittleEndian, Endianness.BigEndian);
-                var maskValue = 0U;
-                for (var j = 0; j < 4; j++) {
-                    maskValue <<= 8;
-                    maskValue |= maskBytes[j];
+                else if (sequencedBits.Count % 8 != 0) {
+                    sequencedBits.AddRange(Enumerable.Repeat(Bit.Low, 8 - sequencedBits.Count % 8));
                 }
-                encoder.WriteUInt32("EncodingMask", maskValue);
+                // Each byte holds eight bits from its least significant bit up, in field order.
+                for (var j = 0; j < sequencedBits.Count / 8; j++) {
+                    var maskValue = (Byte)0;
+                    for (var k = 0; k < 8; k++) {
+                        if ((Boolean)sequencedBits[j * 8 + k]) {
+                            maskValue |= (Byte)(1 << k);
+                        }
+                    }
+                    encoder.WriteByte("EncodingMask", maskValue);
+                }
                 // The list is cleared after writing. The caller then sees a count of zero and goes
                 // on to encode the non-bit field that ended the run.
                 sequencedBits.Clear();
@@ -2197,19 +2202,19 @@ namespace Opc.DaldaNix
                         }
                         if (field.IsEnabled()) {
                             if (isBinary && position != -1 && field.GetBitIndex() != -1) {
-                                // A field with a bit index is represented only by zero bytes that
-                                // pad the output up to its offset. This mirrors SkipToOffset on
-                                // decode.
+                                // Zero bytes pad the output up to the field's offset before its
+                                // value. This mirrors SkipToOffset on decode.
                                 OpcData.DynamicDataStore.WritePadding(encoder, field, position + field.GetBitIndex());
                             }
-                            else {
-                                this.EncodeField(encoder, field);
-                            }
+                            this.EncodeField(encoder, field);
                         }
                     } catch (Exception exception) {
                         Opc.Ua.EncodingProcessorExtensions.Fail(encoder, field.GetFieldName(), field.GetEncodedType(), null, null, null, null, null, null, exception);
                         throw;
                     }
+                }
+                if (isBinary && sequencedBits.Count > 0) {
+                    OpcData.DynamicDataStore.WriteSequencedMask(encoder, sequencedBits);
                 }
             }
 
