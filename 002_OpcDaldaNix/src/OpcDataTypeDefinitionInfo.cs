@@ -319,8 +319,9 @@ namespace Opc.DaldaNix
             {
                 foreach (var field in structure.Fields)
                 {
-                    // Only scalar (-1) or fixed ranks of 1 and up pass. Rank 0, -2 and -3 leave
-                    // the dimension count open, so the type is reported as not decodable.
+                    // Only scalar (-1) or one-dimensional (1) ranks pass. Ranks of 2 and up are
+                    // multidimensional, and rank 0, -2 and -3 leave the dimension count open, so
+                    // the type is reported as not decodable.
                     if (!IsFixedRank(field.ValueRank))
                     {
                         return false;
@@ -396,7 +397,7 @@ namespace Opc.DaldaNix
             //            the Argument valuerank field has this value, then the Variable or Argument 
             //            parameter value is an array with three dimension.
 
-            return rank >= 1 || rank == -1;
+            return rank == 1 || rank == -1;
         }
         protected virtual OpcDataFieldInfo GetFieldCore(UaStructureField field, Int32 switchValue)
         {

@@ -190,9 +190,9 @@ namespace Opc.DaldaNix
 
         private static bool IsFixedRank(int rank)
         {
-            // 1) fixed rank
+            // 1) one dimension
             // 2) scalar
-            return rank >= 1 || rank == ValueRanks.Scalar;
+            return rank == 1 || rank == ValueRanks.Scalar;
         }
 
         protected virtual OpcDataFieldInfo GetFieldCore(Opc.Ua.v104.StructureField field, int switchValue)
