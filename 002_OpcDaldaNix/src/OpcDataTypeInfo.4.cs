@@ -3,7 +3,7 @@ namespace Opc.DaldaNix
     using System.Collections.Generic;
     using Opc.Ua;
 
-    public abstract class OpcDataTypeInfo : IOpcType, IOpcDataTypeInfo
+    public abstract partial class OpcDataTypeInfo : IOpcType, IOpcDataTypeInfo
     {
         /// <summary>
         /// This iterator yields no fields.
