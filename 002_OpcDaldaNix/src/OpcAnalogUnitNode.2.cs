@@ -960,9 +960,9 @@ namespace Opc.DaldaNix
                     {
                         value = new OpcValue(outputValue);
                     }
-                    else
+                    else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                     {
-                        // Every other value is wrapped too, so the base only receives OpcValue
+                        // Every other value is wrapped too, so the base only receives null, OpcValue
                         // instances, or arrays of them, for this data type.
                         value = new OpcValue(value);
                     }

@@ -1242,10 +1242,10 @@ namespace Opc.DaldaNix
                     {
                         value = new OpcValue(outputValue);
                     }
-                    else
+                    else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                     {
                         // Any other object is wrapped as well, so a DataValue-typed variable only
-                        // ever passes OpcValue instances, or arrays of them, to the base.
+                        // ever passes null, OpcValue instances, or arrays of them, to the base.
                         value = new OpcValue(value);
                     }
                 }

@@ -285,7 +285,8 @@ namespace Opc.DaldaNix
                     {
                         if (!(value is DataValue dataValue))
                         {
-                            value = new OpcValue(value);
+                            if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
+                                value = new OpcValue(value);
                         }
                         else
                         {

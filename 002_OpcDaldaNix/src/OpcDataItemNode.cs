@@ -390,8 +390,10 @@ namespace Opc.DaldaNix
                     {
                         if (!(value is DataValue dataValue))
                         {
-                            // A value that is not a DataValue is wrapped as a plain value.
-                            value = new OpcValue(value);
+                            // A plain value that is not a DataValue is wrapped; null and values
+                            // already wrapped are stored as they are.
+                            if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
+                                value = new OpcValue(value);
                         }
                         else
                         {

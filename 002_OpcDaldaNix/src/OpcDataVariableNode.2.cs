@@ -456,9 +456,12 @@ namespace Opc.DaldaNix
 
                         if (valueCopy == null)
                         {
-                            // A value that is not a DataValue is still wrapped, so the stored
-                            // value always has the OpcValue container type.
-                            value = new OpcValue(value);
+                            // A value that is not a DataValue is still wrapped unless it is null
+                            // or already has the OpcValue container type.
+                            if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
+                            {
+                                value = new OpcValue(value);
+                            }
                         }
                         else
                         {

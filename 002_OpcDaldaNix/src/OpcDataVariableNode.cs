@@ -249,7 +249,7 @@ namespace Opc.DaldaNix
                         {
                             value = new OpcValue(v);
                         }
-                        else
+                        else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                         {
                             // Plain payloads are wrapped too, so a scalar write never stores an
                             // unwrapped value on this variable.

@@ -645,10 +645,10 @@ namespace Opc.DaldaNix
 					{
 						value = new OpcValue(dataValue);
 					}
-					else
+					else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
 					{
 						// Any other value is wrapped too, so a DataValue-typed property stores
-						// only OpcValue objects.
+						// only null or OpcValue objects.
 						value = new OpcValue(value);
 					}
 				}
