@@ -713,10 +713,10 @@ namespace Opc.DaldaNix
                         // A single DataValue is wrapped on its own.
                         value = new OpcValue(fromValue);
                     }
-                    else
+                    else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                     {
-                        // Anything else, null and OpcValue included, is wrapped in a new OpcValue.
-                        // As a result, on a DataValue node the base write only ever receives an
+                        // Anything else, except null, OpcValue and OpcValue[], is wrapped in a new OpcValue.
+                        // As a result, on a DataValue node the base write only ever receives null, an
                         // OpcValue or an OpcValue[].
                         value = new OpcValue(value);
                     }
