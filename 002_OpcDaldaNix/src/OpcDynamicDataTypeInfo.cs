@@ -282,7 +282,7 @@ namespace Opc.DaldaNix
             {
             }
 
-            public override bool IsUnknown => type.IsUnknown;
+            public override bool IsUnknown => true;
         }
 
         #endregion

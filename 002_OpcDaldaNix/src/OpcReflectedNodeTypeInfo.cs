@@ -181,8 +181,7 @@ namespace Opc.DaldaNix
         }
 
         /// <summary>
-        /// Stands in for a reflected type the type system has no entry for. IsUnknown comes from
-        /// the reflected type.
+        /// Stands in for a reflected type the type system has no entry for, so it is unknown.
         /// </summary>
         private class UnknownTypeInfo : OpcReflectedNodeTypeInfo
         {
@@ -191,7 +190,7 @@ namespace Opc.DaldaNix
             {
             }
 
-            public override bool IsUnknown => type.IsUnknown;
+            public override bool IsUnknown => true;
         }
     }
 }

@@ -240,9 +240,9 @@ namespace Opc.DaldaNix
             }
 
             /// <summary>
-            /// Unlike the base class, a placeholder reports the unknown flag of its dynamic type.
+            /// A placeholder stands for a type the type system could not resolve, so it is unknown.
             /// </summary>
-            public override bool IsUnknown => this.type.IsUnknown;
+            public override bool IsUnknown => true;
         }
     }
 }
