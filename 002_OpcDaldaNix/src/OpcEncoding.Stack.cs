@@ -118,7 +118,12 @@ namespace Opc.DaldaNix
 
             // Select is deferred, so no OpcEncodingStackFrame exists until the trace is first
             // enumerated or cached.
-            var opcFrames = frames.Select(BindOpcFrame);
+            var opcFrames = Enumerable.Repeat(0, 1).SelectMany(_ =>
+            {
+                // Each enumeration starts a new chain, so the first frame has no previous frame.
+                prev = null;
+                return frames.Select(BindOpcFrame);
+            });
             return new OpcEncodingStackTrace(encodingType, opcFrames);
         }
 
