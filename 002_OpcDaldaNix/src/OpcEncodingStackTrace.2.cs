@@ -103,8 +103,13 @@ namespace Opc.DaldaNix
 
             OpcEncodingStackFrame parentFrame = null;
 
-            return new OpcEncodingStackTrace(encoding, framesData.Select(frameData =>
+            return new OpcEncodingStackTrace(encoding, framesData.Select((frameData, index) =>
             {
+                if (index == 0)
+                {
+                    parentFrame = null;
+                }
+
                 var frame = OpcEncodingStackFrame.Of(encoding, frameData, parentFrame);
                 parentFrame = frame;
                 return frame;
