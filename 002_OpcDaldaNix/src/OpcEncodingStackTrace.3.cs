@@ -45,14 +45,15 @@ namespace Opc.DaldaNix
 
         IEnumerator<OpcEncodingStackFrame> IEnumerable<OpcEncodingStackFrame>.GetEnumerator()
         {
-            // Both enumerators go straight to the lazy sequence, so each enumeration rebuilds the
-            // frames instead of using frameList.
-            return frames.GetEnumerator();
+            // Both enumerators use the cached frameList, so the frames are built only once.
+            EnsureFrameList();
+            return ((IEnumerable<OpcEncodingStackFrame>)frameList).GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return frames.GetEnumerator();
+            EnsureFrameList();
+            return frameList.GetEnumerator();
         }
 
         public int FrameCount
@@ -69,8 +70,8 @@ namespace Opc.DaldaNix
 
         public bool IsEmpty
         {
-            // Runs the lazy sequence again instead of looking at the cached array.
-            get { return !frames.Any(); }
+            // Looks at the cached array instead of running the lazy sequence again.
+            get { EnsureFrameList(); return frameList.Length == 0; }
         }
 
         public OpcEncodingStackFrame GetFrame(int index)
@@ -178,16 +179,8 @@ namespace Opc.DaldaNix
         {
             if (frameList == null)
             {
-                // Any() and ToArray() each enumerate the lazy sequence, so a non-empty trace is
-                // built twice here.
-                if (frames.Any())
-                {
-                    frameList = frames.ToArray();
-                }
-                else
-                {
-                    frameList = Array.Empty<OpcEncodingStackFrame>();
-                }
+                // ToArray() enumerates the lazy sequence once, so the trace is built once here.
+                frameList = frames.ToArray();
             }
         }
     }
