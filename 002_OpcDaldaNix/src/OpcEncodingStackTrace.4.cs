@@ -97,7 +97,7 @@ namespace Opc.DaldaNix
         /// Is true if the stack trace has no frames; otherwise false
         /// </value>
         public bool IsEmpty
-            => !_frames.Any();
+            => FrameCount == 0;
 
         /// <summary>
         /// Creates a stack trace from the frames recorded by the specified
@@ -142,10 +142,10 @@ namespace Opc.DaldaNix
         /// <see cref="OpcEncodingStackTrace"/> object.
         /// </returns>
         IEnumerator<OpcEncodingStackFrame> IEnumerable<OpcEncodingStackFrame>.GetEnumerator()
-            => _frames.GetEnumerator();
+            => ((IEnumerable<OpcEncodingStackFrame>)GetFrames()).GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator()
-            => _frames.GetEnumerator();
+            => GetFrames().GetEnumerator();
 
         /// <summary>
         /// Returns the stack frame in the stack trace with the specified index.
@@ -286,9 +286,10 @@ namespace Opc.DaldaNix
             {
                 // Either branch leaves a non-null array, so later reads of _frameArr never see
                 // null.
-                if (_frames.Any())
+                OpcEncodingStackFrame[] frameArr = _frames.ToArray();
+                if (frameArr.Length > 0)
                 {
-                    _frameArr = _frames.ToArray();
+                    _frameArr = frameArr;
                 }
                 else
                 {
