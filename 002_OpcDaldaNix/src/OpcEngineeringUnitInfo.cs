@@ -140,7 +140,7 @@ namespace Opc.DaldaNix
 					unitId = unitId >> 8;
 
 					if ( unitId == 0 ) {
-						break;
+						return new String( chars, index, chars.Length - index );
 					}
 				}
 
