@@ -311,7 +311,7 @@ namespace Opc.DaldaNix
         /// </returns>
         public override int GetHashCode()
         {
-            return content.GetHashCode();
+            return content.Value.GetHashCode();
         }
 
         /// <summary>
