@@ -513,7 +513,7 @@ namespace Opc.DaldaNix
             if (!OpcName.TryParse(memberName, out propertyName)
                 || propertyName.Namespace.IsDefault)
             {
-                if (!eventTypeId.Namespace.IsDefault)
+                if (eventTypeId != null && !eventTypeId.Namespace.IsDefault)
                 {
                     // Uses the type that declares the property, so an inherited property resolves
                     // in its base event type's namespace rather than the runtime type's.

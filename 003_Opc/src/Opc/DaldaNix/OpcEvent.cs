@@ -249,7 +249,7 @@ namespace Opc.DaldaNix
             // the event type namespace is default.
             if (!OpcName.TryParse(memberName, out OpcName name) || name.Namespace.IsDefault)
             {
-                if (!typeId.Namespace.IsDefault)
+                if (typeId != null && !typeId.Namespace.IsDefault)
                 {
                     var namespaceAwareType = this.GetType().GetProperty(memberName)?.DeclaringType;
                     var namespace2 = (namespaceAwareType != null ? TypeInspector.GetTypeId(namespaceAwareType) : null) ?? typeId;
