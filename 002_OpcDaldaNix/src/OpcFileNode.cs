@@ -943,8 +943,7 @@ namespace Opc.DaldaNix
                     else
                     {
                         // The first open in a session creates its collection. If FileOpen then
-                        // fails, the empty collection stays registered until a later handle in
-                        // that session closes.
+                        // fails, the empty collection is removed again.
                         sessionStream = new FileHandleCollection();
                         _sessionStreams.Add(sessionId, sessionStream);
                     }
@@ -975,6 +974,10 @@ namespace Opc.DaldaNix
                             // Ties the handle to the session, so the session can release it when
                             // it ends even if the client never calls Close.
                             SessionResources.Register(sessionId, session);
+                        }
+                        else if (sessionStream.Count == 0)
+                        {
+                            _sessionStreams.Remove(sessionId);
                         }
                     }
                 }
