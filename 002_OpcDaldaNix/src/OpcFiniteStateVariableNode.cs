@@ -108,6 +108,7 @@ namespace Opc.DaldaNix
             : this(
                  new OpcFiniteStateVariableNode.StateVariableAdapter(parent), parent, name, id)
         {
+            this.Value = value;
         }
 
         /// <summary>
