@@ -108,6 +108,7 @@ namespace Opc.DaldaNix
             : this(
                  new OpcFiniteTransitionVariableNode.TransitionVariableAdapter(parent), parent, name, id)
         {
+            this.Value = value;
         }
 
         /// <summary>
