@@ -355,11 +355,11 @@ namespace Opc.DaldaNix
                 content.TypeDefinitionId = this.DefaultTypeDefinitionId.ToNodeId();
             }
 
-            // A node that has not been initialized yet always gets the default reference type,
-            // even if the state already holds one.
+            // A node that has not been initialized yet gets the default reference type unless the
+            // state already holds one.
             if (content.ReferenceTypeId == null || this.WasInitialized() == false)
             {
-                content.ReferenceTypeId = this.DefaultReferenceTypeId.ToNodeId();
+                content.ReferenceTypeId = content.ReferenceTypeId ?? this.DefaultReferenceTypeId.ToNodeId();
 
                 // The parent's default overrides the child's own default, matching what AddChild
                 // and AttachChild do for children added later.
