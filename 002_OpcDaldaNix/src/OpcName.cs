@@ -449,6 +449,9 @@ namespace Opc.DaldaNix
         {
             // A value that parses to the null name yields OpcName.Null, so only a failed stack
             // parse throws here.
+            if (value == null)
+                return null;
+
             if (!TryParse(value, out var name))
                 throw new FormatException(ResourceStringCache.Lookup(414781921));
 
@@ -475,7 +478,23 @@ namespace Opc.DaldaNix
         /// </returns>
         public static Boolean TryParse(String value, out OpcName name)
         {
-            QualifiedName qualifiedName = QualifiedName.Parse(value);
+            if (value == null)
+            {
+                name = null;
+                return false;
+            }
+
+            QualifiedName qualifiedName;
+            try
+            {
+                qualifiedName = QualifiedName.Parse(value);
+            }
+            catch (Exception)
+            {
+                name = null;
+                return false;
+            }
+
             if (QualifiedName.IsNull(qualifiedName))
             {
                 // Any input the stack parses as a null name maps to the shared Null instance
