@@ -544,16 +544,16 @@ namespace Opc.DaldaNix
         /// </returns>
         public override Int32 GetHashCode()
         {
-            // Empty paths fall back to reference hashing, while Equals compares by string; two
-            // separate empty instances are equal but may hash differently.
+            // Empty paths all hash to zero, so separate empty instances that compare equal by
+            // string also hash alike.
             if (_pathArray.Length == 0)
-                return base.GetHashCode();
+                return 0;
 
             Int32 hash = 0;
             // XOR of the element hashes ignores order, so "A/B" and "B/A" hash alike, and a name
             // appearing twice cancels out.
             for (Int32 i = 0; i < _pathArray.Length; i++)
-                hash ^= _pathArray[i].GetHashCode();
+                hash ^= _pathArray[i]?.GetHashCode() ?? 0;
 
             return hash;
         }

@@ -241,10 +241,10 @@ namespace Opc.DaldaNix
         /// <inheritdoc/>
         public override int GetHashCode()
         {
-            // An empty path falls back to the reference hash, so two distinct empty instances
-            // usually hash differently even though Equals treats them as equal.
+            // Empty paths all hash to zero, so distinct empty instances that Equals treats as
+            // equal also hash alike.
             if (this.pathElements.Length == 0)
-                return base.GetHashCode();
+                return 0;
 
             // XOR of the element hashes ignores order; "a/b" and "b/a" get the same hash. A
             // repeated element cancels out, so "a/a" hashes to 0.
