@@ -1171,12 +1171,13 @@ namespace Opc.DaldaNix
                 {
                     storedNamespace = cachedNamespace1;
 
-                    if (namespaceValue != null)
+                    if (namespaceValue != null && storedNamespace.Value is null)
                     {
                         storedNamespace.Scope = OpcNamespaceScope.Shared;
                         // Fills in the value of an index-only entry, so every holder of that
                         // cached instance sees the value from now on.
                         storedNamespace.Value = namespaceValue;
+                        storedNamespace.Uri = nodeNamespace.Uri;
                         _value2namespaceCaches.Add(namespaceValue, storedNamespace);
                     }
                 }

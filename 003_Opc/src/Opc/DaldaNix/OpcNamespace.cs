@@ -1007,16 +1007,18 @@ namespace Opc.DaldaNix
                         valueToNamespaces.Add(value, result);
                     }
                 }
-                else if (indexNamespace != null && valueNamespace == null)
+                else if (indexNamespace != null && valueNamespace == null && (value == null || indexNamespace.Value == null))
                 {
                     result = indexNamespace;
 
                     if (value != null)
                     {
                         result.scope = OpcNamespaceScope.Shared;
-                        // The cached entry takes the value too, so both keys now point to the same
-                        // instance.
+                        // The index-only entry takes the value and its URI too, so both keys now
+                        // point to the same instance. An entry with another value is left as it
+                        // is and the argument is returned below.
                         result.SetValue(value);
+                        result.SetUri(nodeNamespace.Uri);
                         valueToNamespaces.Add(value, result);
                     }
                 }
@@ -1042,6 +1044,7 @@ namespace Opc.DaldaNix
                     // to the default one.
                     result = indexNamespace;
                     result.SetValue(value);
+                    result.SetUri(nodeNamespace.Uri);
                     valueToNamespaces[value] = result;
                 }
                 else
