@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Opc.Ua;
 
 namespace Opc.DaldaNix
@@ -25,28 +26,43 @@ namespace Opc.DaldaNix
                 return new OpcFolderNode((FolderState)content);
             }
 
-            if (content is BaseDataVariableState)
+            if (content is BaseDataVariableState && GetGenericDataVariableType(content.GetType()) == null)
             {
                 return new OpcDataVariableNode((BaseDataVariableState)content);
             }
 
             Type nodeGenericType = null;
 
-            if (content.GetType().IsSubclassOf(typeof(BaseDataVariableState<>)))
+            var genericDataVariableType = GetGenericDataVariableType(content.GetType());
+
+            if (genericDataVariableType != null)
             {
-                var contentGenericArguments = content.GetType().GetGenericArguments();
+                var contentGenericArguments = genericDataVariableType.GetGenericArguments();
                 nodeGenericType = typeof(OpcDataVariableNode<>).MakeGenericType(contentGenericArguments);
             }
 
             if (nodeGenericType != null)
             {
-                // Activator picks the constructor that takes the content state as its single
-                // argument.
-                return (IOpcNode)Activator.CreateInstance(nodeGenericType, content);
+                // Activator picks the internal constructor that takes the content state as its
+                // single argument.
+                return (IOpcNode)Activator.CreateInstance(nodeGenericType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { content }, null);
             }
 
             // Any state not matched above is wrapped in a plain OpcNode.
             return new OpcNode(content);
+        }
+
+        private static Type GetGenericDataVariableType(Type type)
+        {
+            for (; type != null; type = type.BaseType)
+            {
+                if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(BaseDataVariableState<>))
+                {
+                    return type;
+                }
+            }
+
+            return null;
         }
     }
 }
