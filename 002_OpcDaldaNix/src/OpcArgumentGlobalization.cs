@@ -253,7 +253,16 @@ namespace Opc.DaldaNix
 
             for (int i = 0; i < (preferredLocales?.Count ?? 0); i++)
             {
-                var propertyCultureInfo = CultureInfo.GetCultureInfo(preferredLocales[i]);
+                CultureInfo propertyCultureInfo;
+
+                try
+                {
+                    propertyCultureInfo = CultureInfo.GetCultureInfo(preferredLocales[i]);
+                }
+                catch (CultureNotFoundException)
+                {
+                    continue;
+                }
 
                 if (cultureMap.TryGetValue(propertyCultureInfo.Name, out localizedValue))
                 {
@@ -261,10 +270,10 @@ namespace Opc.DaldaNix
                     break;
                 }
 
-                // A later language match overwrites an earlier one, so the last matching
-                // preference decides the fallback. cultureInfo also stays set even when a later
-                // exact match is absent.
-                if (GetCultureNameOrParentCultureName(propertyCultureInfo, out propertyCultureInfo))
+                // The first language match is kept as the fallback. cultureInfo also stays set even
+                // when a later exact match is absent.
+                if (neutralCultureValue == null &&
+                    GetCultureNameOrParentCultureName(propertyCultureInfo, out propertyCultureInfo))
                 {
                     if (cultureMap.TryGetValue(propertyCultureInfo.Name, out neutralCultureValue))
                     {

@@ -241,8 +241,8 @@ namespace Opc.DaldaNix
         #region Private Methods
 
         /// <summary>
-        /// An exact locale match stops the scan. A neutral match is only a fallback, and a later
-        /// neutral match overwrites an earlier one. For example, with preferred locales ["de-AT",
+        /// An exact locale match stops the scan. A neutral match is only a fallback, and an earlier
+        /// neutral match is kept over a later one. For example, with preferred locales ["de-AT",
         /// "fr-FR"] and a single entry "de-DE", "de-AT" reduces to "de", which matches "de-DE", and
         /// that entry is returned.
         /// </summary>
@@ -253,9 +253,18 @@ namespace Opc.DaldaNix
             string text = null;
             string textNeutral = null;
 
-            for (int i = 0; i < preferredLocales.Count; i++)
+            for (int i = 0; i < preferredLocales?.Count; i++)
             {
-                var preferredCulture = CultureInfo.GetCultureInfo(preferredLocales[i]);
+                CultureInfo preferredCulture;
+
+                try
+                {
+                    preferredCulture = CultureInfo.GetCultureInfo(preferredLocales[i]);
+                }
+                catch (CultureNotFoundException)
+                {
+                    continue;
+                }
                 
                 // Look for a matching translation which results from a preferred locale of the 
                 // client request which was equal to a culture of the server instance.
@@ -267,7 +276,8 @@ namespace Opc.DaldaNix
 
                 // Look for a matching translation which results from a preferred locale of the 
                 // client request which was a parent or child of a culture of the server instance.
-                if (this.TryFindNeutralCulture(preferredCulture, out preferredCulture) &&
+                if (textNeutral == null &&
+                    this.TryFindNeutralCulture(preferredCulture, out preferredCulture) &&
                     _entries.TryGetValue(preferredCulture.Name, out textNeutral))
                 {
                     culture = preferredCulture;
