@@ -183,7 +183,7 @@ namespace Opc.DaldaNix
                 this.value = value;
             }
 
-            this.DataTypeId = OpcDataTypes.LocalizedText;
+            this.DataTypeId = OpcDataTypes.NodeId;
             // Assigning through the property pushes the array into the content state as NodeIds.
             this.Value = this.value;
         }
@@ -355,7 +355,7 @@ namespace Opc.DaldaNix
                     {
                         // Entries whose underlying NodeId is unchanged keep their existing wrapper
                         // objects.
-                        if (value[i].GetContent() != arrayForName[i])
+                        if (value[i] == null || value[i].GetContent() != arrayForName[i])
                         {
                             value[i] = new OpcNodeId(arrayForName[i]);
                         }
