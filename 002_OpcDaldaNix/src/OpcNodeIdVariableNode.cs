@@ -101,7 +101,7 @@ namespace Opc.DaldaNix
             // Null is replaced by OpcNodeId.Null because the getter casts this field to
             // IOpcContainer and reads its content without a null check.
             this.value     = (value == null) ? OpcNodeId.Null : value;
-            this.DataTypeId = OpcDataTypes.LocalizedText;
+            this.DataTypeId = OpcDataTypes.NodeId;
             // Assigning through the property writes the wrapped UA node id into the state, so
             // state and cache start out matching.
             this.Value      = this.value;
