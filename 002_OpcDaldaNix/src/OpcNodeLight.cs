@@ -255,8 +255,8 @@ namespace Opc.DaldaNix
             Debug.Expect(name != null, nameof(name) + " != null");
 
             // A child matches on browse name or display name text, and the first in child order
-            // wins. Unlike the other overloads, this returns the child's attached node rather than
-            // a light view.
+            // wins. Unlike the other overloads, this returns the child's attached node when there
+            // is one, and a light view otherwise.
             return this.content
                 .GetChildren()
                 .Select(child => new
@@ -270,7 +270,7 @@ namespace Opc.DaldaNix
                     DisplayName = state.State.DisplayName.Text,
                 })
                 .Where(state => state.State.Name != null && state.State.Name == name || state.DisplayName != null && state.DisplayName == name)
-                .Select(state => state.State.State.GetNode())
+                .Select(state => (state.State.State.GetNode() as IOpcNodeInfo) ?? OpcNodeLight.Create(state.State.State))
                 .FirstOrDefault();
         }
 

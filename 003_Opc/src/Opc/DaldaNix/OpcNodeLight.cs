@@ -231,7 +231,7 @@ namespace Opc.DaldaNix
                     if (ar.DisplayName != null && ar.DisplayName == name) return true;
                     return false;
                 })
-                .Select(ar => ar.Child.Node.GetNode())
+                .Select(ar => (ar.Child.Node.GetNode() as IOpcNodeInfo) ?? OpcNodeLight.Create(ar.Child.Node))
                 .FirstOrDefault();
         }
 
