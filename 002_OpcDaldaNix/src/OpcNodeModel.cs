@@ -616,9 +616,9 @@ namespace Opc.DaldaNix
 
                 if (recursive)
                 {
-                    foreach (OpcNodeModel sub in model.children.Values)
+                    foreach (OpcNodeModel sub in child.Children())
                     {
-                        OpcNodeModel.SetDirective(sub, sub.Name, directive, recursive);
+                        OpcNodeModel.SetDirective(child, sub.Name, directive, recursive);
                     }
                 }
             }
