@@ -411,10 +411,10 @@ namespace Opc.DaldaNix
                     {
                         value = new OpcValue(dataValue);
                     }
-                    else
+                    else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                     {
-                        // Any other value, plain or null, is wrapped too, so a DataValue-typed
-                        // variable only ever stores OpcValue instances.
+                        // Any other plain value is wrapped too; null and values already wrapped
+                        // are stored as they are.
                         value = new OpcValue(value);
                     }
                 }

@@ -542,7 +542,7 @@ namespace Opc.DaldaNix
                     {
                         value = new OpcValue(dataValue);
                     }
-                    else
+                    else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                     {
                         value = new OpcValue(value);
                     }

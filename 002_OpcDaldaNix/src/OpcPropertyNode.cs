@@ -469,10 +469,10 @@ namespace Opc.DaldaNix
                     {
                         value = new OpcValue(dataValue);
                     }
-                    else
+                    else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                     {
-                        // Non-DataValue input is still wrapped so the stored value is always an
-                        // OpcValue.
+                        // Other non-DataValue input is wrapped so the stored value is an OpcValue;
+                        // null and values already wrapped are stored as they are.
                         value = new OpcValue(value);
                     }
                 }
