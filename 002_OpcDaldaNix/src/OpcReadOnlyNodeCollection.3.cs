@@ -417,10 +417,10 @@ namespace Opc.DaldaNix
 
             var elementType = array.GetType().GetElementType();
             var sourceType = typeof(IOpcNode);
-            // The element type must be exactly IOpcNode, since it has to accept IOpcNode and be
-            // assignable to it; object[] or a concrete node array is rejected.
+            // The element type must either accept IOpcNode or be assignable to it; any other
+            // element type is rejected.
             var elementTypeIsCompatible =
-                elementType.IsAssignableFrom(sourceType) &&
+                elementType.IsAssignableFrom(sourceType) ||
                 sourceType.IsAssignableFrom(elementType);
 
             if (!elementTypeIsCompatible)
