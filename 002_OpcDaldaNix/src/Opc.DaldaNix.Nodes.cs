@@ -304,9 +304,8 @@ namespace Opc.DaldaNix
             var elementType = array.GetType().GetElementType();
             var nodeType = typeof(IOpcNode);
 
-            // Requires the element type to be exactly IOpcNode in both directions, so object[] or
-            // a concrete node array is rejected.
-            bool correctTargetArrayType = elementType.IsAssignableFrom(nodeType) && nodeType.IsAssignableFrom(elementType);
+            // The element type must be able to hold IOpcNode, so object[] is accepted too.
+            bool correctTargetArrayType = elementType.IsAssignableFrom(nodeType);
 
             if (!correctTargetArrayType)
             {

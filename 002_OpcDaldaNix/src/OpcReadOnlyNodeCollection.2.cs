@@ -486,9 +486,8 @@ namespace Opc.DaldaNix
             var elementType = array.GetType().GetElementType();
             var itemType = typeof(IOpcNode);
 
-            // The element type must be assignable both ways with IOpcNode, which in practice means
-            // an IOpcNode[] array.
-            var canCopyItems = elementType.IsAssignableFrom(itemType) && itemType.IsAssignableFrom(elementType);
+            // The element type must be able to hold IOpcNode, so object[] is accepted too.
+            var canCopyItems = elementType.IsAssignableFrom(itemType);
 
             if (!canCopyItems)
                 throw new ArgumentException();

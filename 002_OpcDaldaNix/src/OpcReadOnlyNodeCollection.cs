@@ -232,9 +232,8 @@ namespace Opc.DaldaNix
 			}
 			Type elementType = array.GetType().GetElementType();
 			Type typeFromHandle = typeof(IOpcNode);
-			// The element type must be exactly interchangeable with IOpcNode, both ways, so
-			// object[] is rejected too.
-			if (!(elementType.IsAssignableFrom(typeFromHandle) && typeFromHandle.IsAssignableFrom(elementType)))
+			// The element type must be able to hold IOpcNode, so object[] is accepted too.
+			if (!elementType.IsAssignableFrom(typeFromHandle))
 			{
 				throw new ArgumentException();
 			}
