@@ -1280,7 +1280,7 @@ namespace Opc.DaldaNix
 
             var encodingMaskCapacityBits = encodingMaskMemberSize * 8;
 
-            if (encodingMaskCapacityBits < encodingMaskBits)
+            if (encodingMaskCapacityBits < encodingBitsRequired)
             {
                 throw new ArgumentException(
                     $"The encoding mask defined for type '{type.GetName()}' is too small, its size does not match the defined encoding bits." + Environment.NewLine +
