@@ -70,8 +70,8 @@ namespace Opc.DaldaNix
             {
                 if (dataValue is Array array)
                 {
-                    dataValue = array.OfType<object>()
-                        .Select(element => dataProperty.GetValue(element))
+                    dataValue = array.Cast<object>()
+                        .Select(element => element == null ? null : dataProperty.GetValue(element))
                         .ToArray();
                 }
                 else if (dataValue != null)

@@ -81,11 +81,10 @@ namespace Opc.DaldaNix
             {
                 if (instanceValue is Array instanceValues)
                 {
-                    // OfType drops null elements, so the result can be shorter than the source
-                    // array.
+                    // Null elements stay null, so the result keeps the length of the source array.
                     instanceValue = instanceValues
-                        .OfType<object>()
-                        .Select(element => valueProperty.GetValue(element))
+                        .Cast<object>()
+                        .Select(element => element == null ? null : valueProperty.GetValue(element))
                         .ToArray();
                 }
                 else if (instanceValue != null)
