@@ -35,6 +35,11 @@ namespace Opc.DaldaNix
             {
                 var type = slim.Type;
 
+                if (type == null)
+                {
+                    return OpcNodeCategory.Unspecified;
+                }
+
                 // IsSubclassOf is false for the type itself, so a member typed exactly as
                 // OpcObjectNode reports Unspecified. Only derived types count.
                 if (type.IsSubclassOf(typeof(OpcObjectNode)))
