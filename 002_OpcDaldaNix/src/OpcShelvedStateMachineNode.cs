@@ -349,8 +349,8 @@ public class OpcShelvedStateMachineNode : OpcFiniteStateMachineNode, IStateHolde
     /// <exception cref="OpcException"/>
     public void TimedShelve(OpcContext context, TimeSpan duration)
     {
-        // Takes the same local-or-remote path as OneShotShelve; the duration is used only on the
-        // local path.
+        // Takes the same local-or-remote path as OneShotShelve; the duration is used on both
+        // paths.
         ArgumentGuard.AssertNotNull(context, nameof(context), false);
 
         if (context.Owner is not OpcClient client)
@@ -379,8 +379,8 @@ public class OpcShelvedStateMachineNode : OpcFiniteStateMachineNode, IStateHolde
         }
         else
         {
-            // The duration is not included in this remote call.
-            client.CallMethod(Id, (OpcNodeId)MethodIds.AlarmConditionType_ShelvingState_TimedShelve);
+            // The duration is sent as the shelving time argument, in milliseconds.
+            client.CallMethod(Id, (OpcNodeId)MethodIds.AlarmConditionType_ShelvingState_TimedShelve, duration.TotalMilliseconds);
         }
     }
 
