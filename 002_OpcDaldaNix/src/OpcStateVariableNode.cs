@@ -63,6 +63,7 @@ namespace Opc.DaldaNix
         public OpcStateVariableNode(IOpcNode parent, OpcName name, OpcNodeId id, OpcText value)
             : this((StateVariableState)new ValueConvertingState(parent), parent, name, id)
         {
+            this.Value = value;
         }
 
         /// <summary>
