@@ -356,7 +356,7 @@ namespace Opc.DaldaNix
         {
             // Equals, ==, !=, <, <=, > and >= all route through this method, so changing it
             // changes all of them.
-            return _statusCode.CompareTo(other);
+            return _statusCode.CompareTo(other?._statusCode);
         }
 
         /// <summary>
