@@ -242,6 +242,7 @@ namespace Opc.DaldaNix
         /// </example>
         public OpcTransitionVariableNode(IOpcNode parent, OpcName name, OpcNodeId id, OpcText value) : this(new OpcTransitionVariableNode.TransitionVariableStateNode(parent), parent, name, id)
         {
+            this.Value = value;
         }
 
         /// <summary>
