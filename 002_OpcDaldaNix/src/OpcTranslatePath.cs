@@ -195,6 +195,7 @@ namespace Opc.DaldaNix
         {
             ArgumentValidator.NotNull(browsePath, nameof(browsePath), false);
             base.SetNodeId((OpcNodeId)browsePath.StartingNode);
+            this.path = new OpcRelativePath(browsePath.RelativePath);
         }
 
         /// <summary>

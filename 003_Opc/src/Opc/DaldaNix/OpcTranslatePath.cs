@@ -124,8 +124,7 @@ namespace Opc.DaldaNix
         }
 
         /// <summary>
-        /// Builds a command from a stack browse path; only the starting node is taken over, so Path
-        /// stays null for commands created this way.
+        /// Builds a command from a stack browse path, taking over its starting node and relative path.
         /// </summary>
         internal OpcTranslatePath(BrowsePath other)
         {
@@ -133,6 +132,7 @@ namespace Opc.DaldaNix
             // The starting node goes through SetNodeId because the base constructor taking a node
             // id is not used here.
             SetNodeId((OpcNodeId)other.StartingNode);
+            this.path = new OpcRelativePath(other.RelativePath);
         }
 
         /// <summary>
