@@ -83,7 +83,7 @@ namespace Opc.DaldaNix
         internal OpcTwoStateDiscreteNode(OpcUa content, OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id) : base(content, model, parent, name, id) { }
 
 
-        protected OpcTwoStateDiscreteNode(OpcNodeModel model, OpcName name) : this(name, null) { }
+        protected OpcTwoStateDiscreteNode(OpcNodeModel model, OpcName name) : this(model, name, null) { }
 
         protected OpcTwoStateDiscreteNode(OpcNodeModel model, OpcName name, object value) : this(model, name, null, value) { }
 
