@@ -119,6 +119,7 @@ namespace Opc.DaldaNix
 		/// <param name="value">The inital value wrapped in a <see cref="OpcValue"/> object.</param>
 		public OpcTwoStateVariableNode( IOpcNode parent, OpcName name, OpcNodeId id, OpcText value ) : this( new TwoStateVariableStateAdapter( parent ), parent, name, id )
 		{
+			this.Value = value;
 		}
 
 		/// <summary>
