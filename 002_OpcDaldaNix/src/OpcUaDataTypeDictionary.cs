@@ -232,7 +232,7 @@ namespace Opc.DaldaNix
         {
             // The reader detects the encoding from a byte order mark, and with no XmlResolver no
             // external entities or documents are loaded while parsing.
-            return new XmlTextReader(new StreamReader(stream, true)) { XmlResolver = null };
+            return new XmlTextReader(new StreamReader(stream, true)) { XmlResolver = null, DtdProcessing = DtdProcessing.Prohibit };
         }
 
         private static OpcNamespace GetNamespace(TypeDictionary content)

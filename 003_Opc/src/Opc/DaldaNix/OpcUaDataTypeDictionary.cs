@@ -125,9 +125,9 @@ namespace Opc.DaldaNix
 
         private static XmlReader CreateXmlReader(Stream stream)
         {
-            // External entities and DTDs are never resolved because XmlResolver is null; the
+            // DTDs are refused and XmlResolver is null, so no entity is expanded or loaded; the
             // encoding is detected from the byte order mark.
-            return new XmlTextReader(new StreamReader(stream, true)) { XmlResolver = null };
+            return new XmlTextReader(new StreamReader(stream, true)) { XmlResolver = null, DtdProcessing = DtdProcessing.Prohibit };
         }
 
         /// <summary>
