@@ -15,13 +15,13 @@ namespace Opc.DaldaNix
             : this(new Opc.Ua.UpdateDataDetails { PerformInsertReplace = Opc.Ua.PerformUpdateType.Update })
         {
             ArgumentValidator.AssertArgument(nodeId, nameof(nodeId));
-            // Nulls are allowed by this check, yet the loop below still walks values.
+            // Nulls are allowed by this check; a null sequence leaves the values empty.
             ArgumentValidator.AssertArgument(values, nameof(values), allowNull: true);
 
             this.NodeId = nodeId;
             this.values = new OpcValueCollection(this.container.UpdateValues);
 
-            foreach (var value in values)
+            foreach (var value in values ?? new OpcValue[0])
             {
                 this.values.Add(value);
             }
