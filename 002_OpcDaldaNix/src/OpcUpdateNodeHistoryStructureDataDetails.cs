@@ -18,7 +18,7 @@ namespace Opc.DaldaNix
             // request directly.
             this.values = new OpcValueCollection(this.container.UpdateValues);
 
-            foreach (var value in values)
+            foreach (var value in values ?? new OpcValue[0])
             {
                 this.values.Add(value);
             }
