@@ -1077,8 +1077,9 @@ namespace Opc.DaldaNix
                 // A OneDimension rank gives a vector type such as Int32[], because
                 // MakeArrayType(1) would create a multi-dimensional rank-1 type. Other array ranks
                 // are passed as the rank, e.g. TwoDimensions yields Int32[,]. OneOrMoreDimensions
-                // also takes this branch with its own constant value.
-                if (valueRank == Opc.Ua.ValueRanks.OneDimension)
+                // also yields a vector type.
+                if (valueRank == Opc.Ua.ValueRanks.OneDimension ||
+                    valueRank == Opc.Ua.ValueRanks.OneOrMoreDimensions)
                 {
                     type = type.MakeArrayType();
                 }
