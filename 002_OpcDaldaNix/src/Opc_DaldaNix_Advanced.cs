@@ -180,7 +180,7 @@ internal static partial class ValueConversions
     public static Type GetContainedType<T>(this T value)
     {
         Type type = value.GetRuntimeType<T>();
-        if (type == typeof(Type))
+        if (typeof(Type).IsAssignableFrom(type))
         {
             Type type2 = (Type)(object)value;
             if (type2 == null)
@@ -461,7 +461,7 @@ internal sealed class AnsiConsole
             return string.Empty;
         }
 
-        return ResourceStringCache.Lookup(414883931) + (x + 1).ToString(CultureInfo.InvariantCulture) + ResourceStringCache.Lookup(414883964) + (y + 1).ToString(CultureInfo.InvariantCulture) + ResourceStringCache.Lookup(414883892);
+        return ResourceStringCache.Lookup(414883931) + (y + 1).ToString(CultureInfo.InvariantCulture) + ResourceStringCache.Lookup(414883964) + (x + 1).ToString(CultureInfo.InvariantCulture) + ResourceStringCache.Lookup(414883892);
     }
 
     private sealed class NativeConsole
