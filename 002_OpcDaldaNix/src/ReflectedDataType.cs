@@ -671,8 +671,9 @@ internal partial class ReflectedDataType : IOpcDataTypeInfo
             else
             {
                 var bitNumberLast = bitMembers
-                    .Where(x => x.NameEquals(memberSwitch.Name))
-                    .Select((x, index) => (Int32?)index)
+                    .Select((x, index) => new { Member = x, Index = (Int32?)index })
+                    .Where(x => x.Member.NameEquals(memberSwitch.Name))
+                    .Select(x => x.Index)
                     .FirstOrDefault();
 
                 if (bitNumberLast.HasValue && bitNumberLength < bitNumberLast + 1)
