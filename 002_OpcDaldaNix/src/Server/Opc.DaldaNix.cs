@@ -106,6 +106,11 @@ namespace Opc.DaldaNix.Server
                 throw new OpcException(SystemContext, ex);
             }
 
+            if (subscriptions == null)
+            {
+                yield break;
+            }
+
             foreach (Opc.Ua.Server.Subscription subscription in subscriptions)
             {
                 yield return (OpcSubscription)subscription;
