@@ -309,6 +309,7 @@ namespace Opc.DaldaNix.Server
             var key = LockoutRecord.GetKey(context.Socket, userIdentity);
             if (key == null)
             {
+                Interlocked.Decrement(ref this.concurrentAttempts);
                 return;
             }
 
@@ -365,6 +366,7 @@ namespace Opc.DaldaNix.Server
             var key = LockoutRecord.GetKey(context.Socket, userIdentity);
             if (key == null)
             {
+                Interlocked.Decrement(ref this.concurrentAttempts);
                 return;
             }
 
@@ -461,13 +463,33 @@ namespace Opc.DaldaNix.Server
         /// <param name="lastKey">The key of the record accessed last.</param>
         private void TrimIfNeeded(string lastKey)
         {
-            // Removes at most one record per call, and only the key just used.
+            // Removes at most one idle, unblocked record per call, never the key just used.
             if (this.lockoutRecords.Count <= this.MaxLockoutRecords)
             {
                 return;
             }
 
-            this.lockoutRecords.TryRemove(lastKey, out _);
+            var now = Stopwatch.GetTimestamp();
+            var windowTicks = TimeToTicks(this.DelayWindow);
+            foreach (var pair in this.lockoutRecords)
+            {
+                if (pair.Key == lastKey)
+                {
+                    continue;
+                }
+
+                var record = pair.Value;
+                lock (record.SyncRoot)
+                {
+                    if (record.ConcurrentAttempts == 0
+                        && record.NextAllowedTicks <= now
+                        && now - record.WindowStartTicks > windowTicks)
+                    {
+                        this.lockoutRecords.TryRemove(pair.Key, out _);
+                        return;
+                    }
+                }
+            }
         }
 
         /// <summary>
