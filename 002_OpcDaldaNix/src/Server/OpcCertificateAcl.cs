@@ -239,6 +239,7 @@ namespace Opc.DaldaNix.Server
             }
             
             var defaultValidator = new Opc.Ua.CertificateValidator();
+            defaultValidator.Update(trustList, trustList, null);
             var trustListValidator = defaultValidator.GetChannelValidator();
 
             CertificateValidator = new OpcCertificateValidator.CertificateValidatorContainer(trustListValidator);

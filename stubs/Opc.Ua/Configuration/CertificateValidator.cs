@@ -112,6 +112,20 @@ namespace Opc.Ua
             return Task.CompletedTask;
         }
 
+        /// <summary>
+        /// Trusts the given issuer and peer lists; a rejected certificate goes to the given store.
+        /// The other settings of this validator stay as they are.
+        /// </summary>
+        public Task Update(CertificateTrustList issuerStore, CertificateTrustList trustedStore, CertificateStoreIdentifier rejectedCertificateStore)
+        {
+            lock (syncRoot)
+            {
+                configuration = new SecurityConfiguration { TrustedIssuerCertificates = issuerStore, TrustedPeerCertificates = trustedStore, RejectedCertificateStore = rejectedCertificateStore };
+            }
+
+            return Task.CompletedTask;
+        }
+
         /// <summary>A validator for secure channels: this validator.</summary>
         public ICertificateValidator GetChannelValidator()
         {
