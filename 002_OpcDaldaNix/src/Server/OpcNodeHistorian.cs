@@ -519,17 +519,19 @@ namespace Opc.DaldaNix.Server {
         /// AutoUpdateHistory is on. A value with no timestamp, or a change that does not touch
         /// Value, is skipped. An existing entry with the same timestamp is replaced instead of
         /// added, so automatic archiving never yields BadEntryExists. Unlike the client-driven
-        /// methods, it writes nothing to ModifiedHistory and does not take syncRoot itself.
+        /// methods, it writes nothing to ModifiedHistory; like them, it takes syncRoot.
         /// </summary>
         private void OnNodeApplyChanges(object sender, OpcNodeChangesEventArgs e) {
-            DateTime? timestamp = node.Timestamp;
-            if (timestamp.HasValue && e.IsChangeOf(OpcNodeChanges.Value)) {
-                OpcHistoryValue newValue = new OpcHistoryValue(node.Value, timestamp.Value);
-                if (ValidateValue(newValue)) {
-                    if (this.history.Contains(newValue.Timestamp)) {
-                        this.history.Replace(newValue);
-                    } else {
-                        this.history.Add(newValue);
+            lock (syncRoot) {
+                DateTime? timestamp = node.Timestamp;
+                if (timestamp.HasValue && e.IsChangeOf(OpcNodeChanges.Value)) {
+                    OpcHistoryValue newValue = new OpcHistoryValue(node.Value, timestamp.Value);
+                    if (ValidateValue(newValue)) {
+                        if (this.history.Contains(newValue.Timestamp)) {
+                            this.history.Replace(newValue);
+                        } else {
+                            this.history.Add(newValue);
+                        }
                     }
                 }
             }
