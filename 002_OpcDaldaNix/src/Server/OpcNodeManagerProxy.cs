@@ -480,7 +480,7 @@ namespace Opc.DaldaNix.Server {
                 this.Target.ImplementNode(node);
             }
 
-            NodeState nodeState = node.GetNodeState();
+            NodeState nodeState = node?.GetNodeState();
             if ((nodeState != null) && !ReferenceEquals(nodeState, predefinedNode)) {
                 return nodeState;
             }
@@ -1077,7 +1077,7 @@ namespace Opc.DaldaNix.Server {
             // See also http://opcfoundation.org/UA/Part4/5.12.1.4/#Table78.
 
             BaseVariableState variable = handle.Node as BaseVariableState;
-            if (variable == null || ((variable.AccessLevel & AccessLevels.HistoryRead) == AccessLevels.HistoryRead) || monitoredItem.AttributeId != Attributes.Value) {
+            if (variable == null || ((variable.AccessLevel & AccessLevels.HistoryRead) != AccessLevels.HistoryRead) || monitoredItem.AttributeId != Attributes.Value) {
                 base.ReadInitialValue(context, handle, monitoredItem);
                 return;
             }
@@ -1168,7 +1168,7 @@ namespace Opc.DaldaNix.Server {
                 HistoryReadResult result = results[handle.Index];
 
                 try {
-                    if ((details.AggregateType.Count <= i) || !this.Server.AggregateManager.IsSupported(details.AggregateType[i])) {
+                    if ((details.AggregateType.Count <= handle.Index) || !this.Server.AggregateManager.IsSupported(details.AggregateType[handle.Index])) {
                         errors[handle.Index] = StatusCodes.BadAggregateNotSupported;
                         continue;
                     }
@@ -1178,7 +1178,7 @@ namespace Opc.DaldaNix.Server {
                         continue;
                     }
 
-                    errors[handle.Index] = this.HistoryReadProcessedCore(context, details, details.AggregateType[i], node, nodeToRead, result);
+                    errors[handle.Index] = this.HistoryReadProcessedCore(context, details, details.AggregateType[handle.Index], node, nodeToRead, result);
                 }
                 catch (OpcException ex) {
                     errors[handle.Index] = ServiceResult.Create(ex.GetContent(), StatusCodes.BadUnexpectedError, $"{nameof(OpcNodeManagerProxy)}.{nameof(this.HistoryReadProcessed)}");
@@ -2157,7 +2157,7 @@ namespace Opc.DaldaNix.Server {
         private OpcStatusCollection DeleteHistory(IOpcNode node, OpcHistoryModificationInfo modificationInfo, DateTime startTime, DateTime endTime, OpcDeleteHistoryOptions options) {
             DateTime? startTimeValue = new DateTime?(startTime);
             DateTime? endTimeValue = new DateTime?(endTime);
-            if (startTime > endTime) {
+            if (startTime > endTime && endTime != DateTime.MinValue) {
                 startTimeValue = new DateTime?(endTime);
                 endTimeValue = new DateTime?(startTime);
             }
