@@ -92,7 +92,7 @@ namespace Opc.DaldaNix.Server
             // The primary node set is put first so that its first namespace becomes the default
             // namespace. Distinct drops the primary set if it is repeated in nodeSets, along with
             // any other duplicates by equality.
-            nodeSets = new[] { nodeSet }.Concat(nodeSets).Distinct();
+            nodeSets = new[] { nodeSet }.Concat(nodeSets ?? Enumerable.Empty<OpcNodeSet>()).Distinct();
 
             // Namespaces are flattened in node-set order and deduplicated, so a namespace shared
             // by several sets is registered only once and keeps its first position.
