@@ -172,10 +172,14 @@ namespace Opc.DaldaNix.Server
                     // server.
                     exitEvent.WaitOne();
                 }
+                else
+                {
+                    return -1;
+                }
             }
 
-            // The result comes from Environment.ExitCode and is not derived from whether the start
-            // succeeded.
+            // Except for a failed start in service mode, the result comes from Environment.ExitCode
+            // and is not derived from whether the start succeeded.
             return Environment.ExitCode;
         }
     }
