@@ -852,6 +852,7 @@ namespace Opc.DaldaNix.Server
             configuration.ProductUri = currentConfiguration.ProductUri;
             configuration.SecurityConfiguration = currentConfiguration.SecurityConfiguration;
             configuration.ServerConfiguration = currentConfiguration.ServerConfiguration;
+            configuration.DiscoveryServerConfiguration = currentConfiguration.DiscoveryServerConfiguration;
             configuration.TraceConfiguration = currentConfiguration.TraceConfiguration;
             configuration.TransportConfigurations = currentConfiguration.TransportConfigurations;
             configuration.TransportQuotas = currentConfiguration.TransportQuotas;
