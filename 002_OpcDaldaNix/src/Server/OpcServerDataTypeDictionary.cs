@@ -61,7 +61,7 @@ namespace Opc.DaldaNix.Server
         {
             if (descriptionName == null) return null;
 
-            if (descriptionName.StartsWith("http://opcfoundation.org/UA/TypeDictionary=", StringComparison.OrdinalIgnoreCase)) {
+            if (descriptionName.StartsWith("//xs:element[@name='", StringComparison.OrdinalIgnoreCase)) {
                 descriptionName = descriptionName.Substring(20, descriptionName.Length - 22);
             }
 
