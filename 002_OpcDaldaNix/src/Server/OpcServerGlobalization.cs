@@ -261,10 +261,10 @@ namespace Opc.DaldaNix.Server
             ArgumentGuard.NotNull(resourceManager, "resourceManager", false);
 
             // Resource sets are only available when managed resources are compiled into an assembly.
-            ResourceSet resourceSet = resourceManager.GetResourceSet(culture, createIfNotExists: false, tryParents: false);
+            ResourceSet resourceSet = resourceManager.GetResourceSet(culture, createIfNotExists: true, tryParents: false);
 
-            // With createIfNotExists and tryParents false, only a set already loaded or present
-            // for exactly this culture counts; parent cultures are never used.
+            // With tryParents false, only a set loaded or present for exactly this culture
+            // counts; parent cultures are never used.
             if (resourceSet == null)
             {
                 throw new ArgumentException(OpcDaldaNixStatusCodes.Messages.ServerGlobalizationResourceMaganerHasNoResourceSet);
