@@ -781,6 +781,12 @@ namespace Opc.DaldaNix.Server
                     result = new ServiceResult(StatusCodes.BadRequestNotAllowed);
                 }
 
+                // end any impersonation started for this request
+                if (operationContext != null)
+                {
+                    OnRequestComplete(operationContext);
+                }
+
                 // wrap result in exception
                 throw new ServiceResultException(result);
             }
