@@ -23,6 +23,9 @@ namespace Opc.DaldaNix.Services
         {
             // One result is produced per status in the response, in the same order, so result
             // index matches the request index.
+            if (base.Results == null)
+                yield break;
+
             foreach (OpcStatus result in base.Results)
             {
                 // Only the status code is carried over, tagged with the AddReferences operation so
