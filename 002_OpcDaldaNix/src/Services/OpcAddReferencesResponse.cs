@@ -8,7 +8,7 @@ namespace Opc.DaldaNix.Services
     /// Represents the response that contains the status summary of the references to add.
     /// </summary>
     [CLSCompliant(false)]
-    public class OpcAddReferencesResponse : OpcServiceResponse<OpcStatusCollection>
+    public partial class OpcAddReferencesResponse : OpcServiceResponse<OpcStatusCollection>
     {
         /// <summary>
         /// Yields one result per status, in the same order as the references requested, each tagged
