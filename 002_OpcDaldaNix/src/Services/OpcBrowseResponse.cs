@@ -8,7 +8,7 @@ namespace Opc.DaldaNix.Services
     /// Represents the response that contains the node references for all browsed nodes.
     /// </summary>
     [CLSCompliant(false)]
-    public class OpcBrowseResponse : OpcServiceResponse<BrowseResultCollection>
+    public partial class OpcBrowseResponse : OpcServiceResponse<BrowseResultCollection>
     {
         /// <summary>
         /// Each browse result becomes one Browse-tagged result; the returned references are not
