@@ -7,7 +7,7 @@ namespace Opc.DaldaNix.Services
     /// The response for the <see cref="OpcDeleteNodesRequest"/>.
     /// </summary>
     [CLSCompliant(false)]
-    public class OpcDeleteNodesResponse : OpcServiceResponse<OpcStatusCollection>
+    public partial class OpcDeleteNodesResponse : OpcServiceResponse<OpcStatusCollection>
     {
         #region Public Override Methods
 
