@@ -54,9 +54,9 @@ namespace Opc.DaldaNix.Services
             if (detailsLock != null)
             {
                 // Order matters: the first matching type test wins, so a ReadRawModifiedDetails
-                // body always becomes raw details and the later ReadRawModifiedDetails branch is
-                // never reached.
-                if (detailsLock is ReadRawModifiedDetails rawModifiedDetails)
+                // body becomes raw details unless IsReadModified is set, in which case the later
+                // ReadRawModifiedDetails branch handles it.
+                if (detailsLock is ReadRawModifiedDetails rawModifiedDetails && !rawModifiedDetails.IsReadModified)
                 {
                     this.detailsCore = new OpcReadNodeHistoryRawDetails(rawModifiedDetails);
                 }
