@@ -61,14 +61,17 @@ namespace Opc.DaldaNix.Services
         {
             HistoryReadResultCollection results = Results;
             ResultsIterator iterator = new ResultsIterator(results);
+            int index = 0;
 
             while (iterator.Next())
             {
                 yield return new OpcResult
                 (
                     new OpcStatusCode(iterator.Current.StatusCode.Code, iterator.HasCurrentDiagnosticInfo ? OpcStatusCodeMask.DiagnosticTextKnown : 0),
-                    iterator.HasCurrentDiagnosticInfo ? (int?)results.Count() : (int?)null
+                    iterator.HasCurrentDiagnosticInfo ? (int?)index : (int?)null
                 );
+
+                index++;
             }
         }
     }
