@@ -66,16 +66,21 @@ namespace Opc.DaldaNix.Services
         {
             // Works on the stack form of the values so the iterator sees the same items as the
             // wire message.
+            if (Results == null)
+                yield break;
+
             DataValueCollection results = ((IOpcContainer<DataValueCollection>)Results).ToCore();
 
             ResultsIterator iterator = new ResultsIterator(results);
+            int index = -1;
 
             while (iterator.Next())
             {
+                index++;
                 yield return new OpcResult
                 (
                     new OpcStatusCode(iterator.Current.StatusCode.Code, iterator.HasCurrentDiagnosticInfo ? OpcStatusCodeMask.DiagnosticTextKnown : 0),
-                    iterator.HasCurrentDiagnosticInfo ? (int?)results.Count() : (int?)null
+                    iterator.HasCurrentDiagnosticInfo ? (int?)index : (int?)null
                 );
             }
         }

@@ -33,8 +33,7 @@ namespace Opc.DaldaNix.Services {
 		}
 
 		/// <summary>
-		/// Results remain null when the server sent none, and GetResults would then throw on
-		/// enumeration.
+		/// Results remain null when the server sent none; GetResults then yields nothing.
 		/// </summary>
 		internal OpcReadNodesResponse(Opc.Ua.ReadResponse response) : base(response) {
 			var results = response.Results;
@@ -58,6 +57,9 @@ namespace Opc.DaldaNix.Services {
 		/// Each value yields an OpcResult of its status code, tagged as a read.
 		/// </summary>
 		public override IEnumerable<OpcResult> GetResults() {
+			if (this.Results == null)
+				yield break;
+
 			foreach (var value in this.Results) {
 				yield return new OpcResult(value.Status.Code, ServiceKind.Read);
 			}
