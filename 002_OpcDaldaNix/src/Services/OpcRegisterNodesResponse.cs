@@ -61,7 +61,7 @@ namespace Opc.DaldaNix.Services
 
         public override IEnumerable<OpcResult> GetResults()
         {
-            return Enumerable.Repeat<OpcResult>(new OpcResult(OpcStatusCode.Good, ServiceKind.RegisterNodes), Results.Count);
+            return Enumerable.Repeat<OpcResult>(new OpcResult(OpcStatusCode.Good, ServiceKind.RegisterNodes), Results?.Count ?? 0);
         }
     }
 }

@@ -52,10 +52,10 @@ namespace Opc.DaldaNix.Services {
 
 		/// <summary>
 		/// The register response has no status codes for each node, so every registered id counts
-		/// as Good. Three ids give three Good results. A null Results throws here.
+		/// as Good. Three ids give three Good results; a null Results gives none.
 		/// </summary>
 		public override IEnumerable<OpcResult> GetResults() {
-			return Enumerable.Repeat(new OpcResult(OpcStatusCode.Good, ServiceId.RegisterNodes), this.Results.Count);
+			return Enumerable.Repeat(new OpcResult(OpcStatusCode.Good, ServiceId.RegisterNodes), this.Results?.Count ?? 0);
 		}
 
 		/// <summary>
