@@ -7,7 +7,7 @@ namespace Opc.DaldaNix.Services
     /// The response for the <see cref="OpcWriteNodesRequest"/>.
     /// </summary>
     [CLSCompliant(false)]
-    public class OpcWriteNodesResponse : OpcServiceResponse<OpcStatusCollection>
+    public partial class OpcWriteNodesResponse : OpcServiceResponse<OpcStatusCollection>
     {
         #region Public Override Methods
 
@@ -19,6 +19,9 @@ namespace Opc.DaldaNix.Services
         {
             // One result per status, in order, so each result lines up with the write at the same
             // index in the request.
+            if (this.Results == null)
+                yield break;
+
             foreach (OpcStatus status in this.Results)
             {
                 // Only the status code is kept; the service kind tags the result as a write-nodes
