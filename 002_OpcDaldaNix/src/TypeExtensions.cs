@@ -766,7 +766,7 @@ namespace Opc.DaldaNix
 				typeName = type.DeclaringType.Name + "+" + typeName;
 			}
 
-			return (typeName.StartsWith("Opc.DaldaNix.") || typeName.StartsWith("Opc."))
+			return (typeName.StartsWith("Opc") || typeName.StartsWith("IOpc"))
 				&& type.Assembly == typeof(TypeExtensions).Assembly;
 		}
 
@@ -840,7 +840,7 @@ namespace Opc.DaldaNix
 				typeName = type.DeclaringType.Name + "+" + typeName;
 			}
 
-			return !typeName.StartsWith("Opc.DaldaNix.") && !typeName.StartsWith("Opc.")
+			return !typeName.StartsWith("Opc") && !typeName.StartsWith("IOpc")
 				&& type.Assembly == typeof(TypeExtensions).Assembly;
 		}
 
