@@ -119,6 +119,10 @@ internal static class UaTypeConverter
         {
             type = typeof(object[,]);
         }
+        else
+        {
+            type = partType;
+        }
 
         // wrap value type in nullable.
         if (isOptional)
