@@ -46,7 +46,8 @@ internal static class ArrayExtensions
         }
         
         // With all results null, or mixed types, the TOutput array is returned as is.
-        if (resultType != null && resultType != typeof(TOutput))
+        if (resultType != null && resultType != typeof(TOutput)
+            && (!resultType.IsValueType || Array.TrueForAll(resultArray, r => r != null)))
         {
             Array anyArray = Array.CreateInstance(resultType, resultArray.Length);
 
@@ -76,6 +77,7 @@ internal static class ArrayExtensions
         long[] sourceIndices = new long[sourceDimensions];
 
         Type resultType = null;
+        bool hasNull = false;
         Array resultArray = Array.CreateInstance(typeof(object), sourceDimensionSizes);
 
         for (int length = 0; length < array.Length; length++)
@@ -83,10 +85,14 @@ internal static class ArrayExtensions
             // converter the source element
             object result = converter(array.GetValue(sourceIndices));
 
-            // The result element type is taken only from the first non-null result; later results
-            // must be assignable to it or the final copy fails.
+            // The result element type is taken from the first non-null result; a later result not
+            // assignable to it falls back to object.
             if (result != null && resultType == null)
                 resultType = result.GetType();
+            else if (result != null && !resultType.IsAssignableFrom(result.GetType()))
+                resultType = typeof(object);
+            else if (result == null)
+                hasNull = true;
 
             resultArray.SetValue(result, sourceIndices);
 
@@ -106,7 +112,7 @@ internal static class ArrayExtensions
             }
         }
 
-        if (resultType != null)
+        if (resultType != null && !(hasNull && resultType.IsValueType))
         {
             Array finalArray = Array.CreateInstance(resultType, sourceDimensionSizes);
 
