@@ -25,8 +25,8 @@ internal sealed class AttributeInfoEnumerator : IEnumerator<OpcAttributeInfo>
         _identifiers = identifiers;
 
         _position = -1;
-        // Starts from the node's existing attribute list; EnumerateInfos appends to this same
-        // list.
+        // Starts from the node's attribute cache, which EnumerateInfos fills in place when it is
+        // still empty.
         _infos = node.EnsureAttributes();
     }
 
@@ -74,8 +74,9 @@ internal sealed class AttributeInfoEnumerator : IEnumerator<OpcAttributeInfo>
 
     public Boolean MoveNext()
     {
-        // Position -1 means not started, so every Reset triggers a fresh server read.
-        if (_position == -1)
+        // Position -1 means not started; the server is read only while the list is empty, so a
+        // second enumeration does not append the attributes again. Reset clears the list.
+        if (_position == -1 && _infos.Count == 0)
         {
             EnumerateInfos();
         }
@@ -103,8 +104,8 @@ internal sealed class AttributeInfoEnumerator : IEnumerator<OpcAttributeInfo>
 
         // Prepare the nodes to read...
         var readNodes = new OpcReadNodeCollection();
-        // Every standard attribute is requested, not just the supplied identifiers.
-        foreach (var identifier in Opc.Ua.Attributes.GetIdentifiers())
+        // Only the supplied identifiers are requested.
+        foreach (var identifier in _identifiers)
         {
             readNodes.Add(new OpcReadNode(nodeId, (OpcAttribute)identifier));
         }
