@@ -396,7 +396,7 @@ namespace Opc.DaldaNix
         {
 
             private WrappedDictionary(OpcNamespace sourceNamespace, OpcDataTypeDictionary source)
-                : base(new TypeDictionary(), source.TypeSystem, source.NodeId, source.Name)
+                : base(new TypeDictionary(), source.TypeSystem, source.NodeId, source.Name, sourceNamespace)
             {
                 this.Source = source;
 

@@ -214,7 +214,7 @@ internal partial class BinaryTypeDictionary : Opc.DaldaNix.OpcDataTypeDictionary
         private readonly OpcDataTypeDictionary sourceDictionary;
 
         private ResolvedBinaryTypeDictionary(OpcNamespace ns, OpcDataTypeDictionary typeDictionary)
-            : base(new TypeDictionary(), typeDictionary.TypeSystem, typeDictionary.NodeId, typeDictionary.Name)
+            : base(new TypeDictionary(), typeDictionary.TypeSystem, typeDictionary.NodeId, typeDictionary.Name, ns)
         {
             sourceDictionary = typeDictionary;
             // The converted dictionary is always written little-endian with no imports, under the
