@@ -177,7 +177,7 @@ internal sealed partial class NodeBrowseEnumerator : IEnumerator<OpcNodeInfo>
     private void BrowseNodes(IEnumerable<(OpcNodeInfo Node, OpcBrowseNode[] TargetNodes)> browseNodes)
     {
         // Each pass browses one level of pending requests; only targets answered with
-        // BadNodeIdUnknown are queued again, so the loop ends once a level yields none.
+        // BadNoContinuationPoints are queued again, so the loop ends once a level yields none.
         while (browseNodes.Any())
         {
             var targetNodesToBrowse = new List<(OpcNodeInfo Node, OpcBrowseNode[] TargetNodes)>();
@@ -639,7 +639,7 @@ internal sealed partial class NodeBrowseEnumerator : IEnumerator<OpcNodeInfo>
 
     /// <summary>
     /// Returns true only for a non-bad result with references; done is false only for
-    /// BadNodeIdUnknown so that target is retried.
+    /// BadNoContinuationPoints so that target is retried.
     /// </summary>
     private Boolean ShouldFollowResult(BrowseResult browseResult, out Boolean done)
     {
@@ -647,7 +647,7 @@ internal sealed partial class NodeBrowseEnumerator : IEnumerator<OpcNodeInfo>
 
         if (StatusCode.IsBad(browseResult.StatusCode) || browseResult.References.Count == 0)
         {
-            if (browseResult.StatusCode == StatusCodes.BadNodeIdUnknown)
+            if (browseResult.StatusCode == StatusCodes.BadNoContinuationPoints)
             {
                 done = false;
             }
