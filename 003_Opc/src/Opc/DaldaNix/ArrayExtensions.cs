@@ -35,8 +35,9 @@ namespace Opc.DaldaNix
                 results[index] = item;
             }
 
-            // All-null or empty input keeps the TOutput array.
-            if (commonType != null && commonType != typeof(TOutput))
+            // All-null or empty input keeps the TOutput array, and so do value-typed results beside a null.
+            if (commonType != null && commonType != typeof(TOutput)
+                && !(commonType.IsValueType && Array.IndexOf((Array)results, null) >= 0))
             {
                 var typedResults = Array.CreateInstance(commonType, results.Length);
                 Array.Copy(results, typedResults, results.Length);
@@ -63,16 +64,26 @@ namespace Opc.DaldaNix
 
             var indices = new Int64[rank];
             Type elementType = null;
+            var hasNull = false;
             var buffer = Array.CreateInstance(typeof(Object), lengths);
 
             for (Int32 position = 0; position < array.Length; position++)
             {
                 var item = converter(array.GetValue(indices));
 
-                // The element type comes from the first non-null result only; a later result of
-                // another type makes Array.Copy throw.
-                if (item != null && elementType == null)
-                    elementType = item.GetType();
+                // The element type comes from the first non-null result; a later result that it
+                // cannot hold widens it to Object.
+                if (item != null)
+                {
+                    var itemType = item.GetType();
+
+                    if (elementType == null)
+                        elementType = itemType;
+                    else if (elementType != itemType && !elementType.IsAssignableFrom(itemType))
+                        elementType = typeof(Object);
+                }
+                else
+                    hasNull = true;
 
                 buffer.SetValue(item, indices);
 
@@ -93,7 +104,7 @@ namespace Opc.DaldaNix
                 }
             }
 
-            if (elementType != null)
+            if (elementType != null && !(hasNull && elementType.IsValueType))
             {
                 var typedResults = Array.CreateInstance(elementType, lengths);
                 Array.Copy(buffer, typedResults, buffer.Length);
