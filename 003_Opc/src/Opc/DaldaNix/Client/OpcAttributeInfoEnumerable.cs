@@ -45,8 +45,7 @@ namespace Opc.DaldaNix.Client
             => node;
 
         /// <summary>
-        /// The stored identifiers are passed on, but the enumerator reads all attribute identifiers
-        /// regardless.
+        /// The stored identifiers are passed on, and the enumerator reads only those attributes.
         /// </summary>
         public IEnumerator<OpcAttributeInfo> GetEnumerator()
             => new OpcAttributeInfoEnumerator(node, identifiers);

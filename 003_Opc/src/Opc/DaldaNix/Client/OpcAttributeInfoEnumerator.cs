@@ -7,7 +7,7 @@ using Opc.Ua;
 namespace Opc.DaldaNix.Client
 {
     /// <summary>
-    /// Enumerator that reads all attributes of a node in one batch on the first MoveNext and
+    /// Enumerator that reads the requested attributes of a node in one batch on the first MoveNext and
     /// appends the results to the node's own attribute list.
     /// </summary>
     internal class OpcAttributeInfoEnumerator
@@ -85,9 +85,9 @@ namespace Opc.DaldaNix.Client
         {
             var nodeId = this.node.NodeId;
             var readNodes = new OpcReadNodeCollection();
-            // Every attribute is requested, so results line up one to one with readNodes by
+            // Each given attribute is requested, so results line up one to one with readNodes by
             // position.
-            foreach (UInt32 attributeId in Attributes.GetIdentifiers())
+            foreach (Int32 attributeId in this.identifiers)
                 readNodes.Add(new OpcReadNode(nodeId, (OpcAttribute)attributeId));
 
             var results = this.node.Context.Client.ReadNodes(readNodes).ToArray();
