@@ -320,11 +320,8 @@ namespace Opc.DaldaNix.Client {
                 }
 
                 // A result with no per-value codes still yields one status, taken from the overall
-                // status of that command, so a node entry is never left empty when it has had at
-                // least one result. This only fires while the collection is still empty, so a
-                // second command on the same node with no per-value codes adds nothing once
-                // earlier codes are present.
-                if (statusCodes.Count == 0) {
+                // status of that command, also when earlier commands on the same node added codes.
+                if (resultCodes.Count == 0) {
                     statusCodes.Add(new OpcStatus(result.StatusCode, ServiceType.UpdateNodesHistory));
                 }
             }

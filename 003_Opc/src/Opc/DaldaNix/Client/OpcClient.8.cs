@@ -336,10 +336,10 @@ namespace Opc.DaldaNix.Client
                             operationResults[resultC],
                             ServiceId.HistoryUpdate));
 
-                    // The check reads the merged collection, not this one result. If an earlier
-                    // entry for the same node already added statuses, a later entry with no
-                    // operation results adds nothing, and its overall status code is lost.
-                    if (statuses.Count == 0)
+                    // The check reads this one result, not the merged collection. An entry with
+                    // no operation results adds its overall status code, even when an earlier
+                    // entry for the same node already added statuses.
+                    if (operationResults.Count == 0)
                     {
                         statuses.Add(new OpcStatus(
                             updateResult.StatusCode,
