@@ -481,13 +481,31 @@ namespace Opc.DaldaNix.Client
             // Start is one second after the stack's TimeBase and end is MinValue, with one value
             // requested.
             var details = new OpcReadNodeHistoryRawDetails(Opc.Ua.Utils.TimeBase.AddSeconds(1), DateTime.MinValue, 1);
-            return ReadBoundaryTimestamp(details, nodesToRead);
+            return ReadEarliestBoundaryTimestamp(details, nodesToRead);
         }
 
         private DateTime GetEarliestModifiedTimestamp(List<Opc.Ua.HistoryReadValueId> nodesToRead)
         {
             var details = new OpcReadNodeHistoryModifiedDetails(Opc.Ua.Utils.TimeBase.AddSeconds(1), DateTime.MinValue, 1);
-            return ReadBoundaryTimestamp(details, nodesToRead);
+            return ReadEarliestBoundaryTimestamp(details, nodesToRead);
+        }
+
+        /// <summary>
+        /// Reads each node's boundary value on its own and returns the earliest of them, or
+        /// DateTime.MinValue if no node gave a usable value.
+        /// </summary>
+        private DateTime ReadEarliestBoundaryTimestamp(OpcReadNodeHistoryDetails details, List<Opc.Ua.HistoryReadValueId> nodesToRead)
+        {
+            var earliest = DateTime.MinValue;
+            foreach (var node in nodesToRead)
+            {
+                var timestamp = ReadBoundaryTimestamp(details, new List<Opc.Ua.HistoryReadValueId> { node });
+                if (timestamp != DateTime.MinValue && (earliest == DateTime.MinValue || timestamp < earliest))
+                {
+                    earliest = timestamp;
+                }
+            }
+            return earliest;
         }
 
         /// <summary>
@@ -525,11 +543,15 @@ namespace Opc.DaldaNix.Client
                     }
                 }
 
-                // Looks at the continuation points of the request items, not the results, and
-                // sends a release call for them if any are set.
-                if (nodesToRead.Any(it => it.ContinuationPoint != null))
+                // Looks at the continuation points of the results and sends a release call for
+                // them if any are set.
+                var nodesToRelease = nodesToRead
+                    .Select((it, i) => new Opc.Ua.HistoryReadValueId { NodeId = it.NodeId, ContinuationPoint = readResults[i].ContinuationPoint })
+                    .Where(it => it.ContinuationPoint != null)
+                    .ToList();
+                if (nodesToRelease.Any())
                 {
-                    var request = new OpcReadNodesHistoryRequest(details, nodesToRead)
+                    var request = new OpcReadNodesHistoryRequest(details, nodesToRelease)
                     {
                         ReleaseContinuationPoints = true
                     };
