@@ -122,7 +122,8 @@ namespace Opc.DaldaNix.Client {
                 bool isConnected = true;
                 Exception connectException = null;
 
-                // A failed connect is caught so it can be reported instead of ending the host;
+                // A failed connect is caught so it can be reported interactively instead of ending
+                // the host, and gives the exit code -1 when running non-interactively;
                 // Started is raised only after a successful connect.
                 try {
                     client.Connect();
@@ -159,6 +160,9 @@ namespace Opc.DaldaNix.Client {
 
                     // Blocks until ExitCore signals the event after disconnecting.
                     exitEvent.WaitOne();
+                }
+                else {
+                    return -1;
                 }
             }
 
