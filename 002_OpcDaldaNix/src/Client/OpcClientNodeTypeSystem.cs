@@ -46,7 +46,8 @@ namespace Opc.DaldaNix.Client
                 {
                     foreach (var type in GetTypes(ObjectTypeIds.BaseEventType))
                     {
-                        this.eventTypes.Add(type.TypeId, type);
+                        // A type id reached twice while filling keeps the last type found for it.
+                        this.eventTypes[type.TypeId] = type;
                     }
                 }
 

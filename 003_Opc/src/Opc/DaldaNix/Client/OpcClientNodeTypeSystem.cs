@@ -38,9 +38,8 @@ namespace Opc.DaldaNix.Client {
                 // no event types it stays empty and the next call browses again.
                 if (this.eventTypes.Count == 0) {
                     foreach (OpcNodeTypeInfo type in this.GetTypes(ObjectTypeIds.BaseEventType)) {
-                        // Add throws on a duplicate key, so a type id reached twice while filling
-                        // fails the whole lookup.
-                        this.eventTypes.Add(type.TypeId, type);
+                        // A type id reached twice while filling keeps the last type found for it.
+                        this.eventTypes[type.TypeId] = type;
                     }
                 }
                 if (this.eventTypes.TryGetValue(typeId, out OpcNodeTypeInfo value)) {
