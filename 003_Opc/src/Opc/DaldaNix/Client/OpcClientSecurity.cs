@@ -46,11 +46,20 @@ public class OpcClientSecurity : OpcSecurity {
     }
 
     /// <summary>
-    /// Only the base settings are copied, so the six client-specific values here are not carried
-    /// over to the target.
+    /// The base settings are copied, and when the target is client security the six
+    /// client-specific values here are carried over to the target as well.
     /// </summary>
     internal override void CopySettingsTo(OpcSecurity target) {
         base.CopySettingsTo(target);
+
+        if (target is OpcClientSecurity clientTarget) {
+            clientTarget.autoUpgradeEndpointPolicy = autoUpgradeEndpointPolicy;
+            clientTarget.endpointPolicy = endpointPolicy;
+            clientTarget.useHighLevelEndpoints = useHighLevelEndpoints;
+            clientTarget.useOnlySecureEndpoints = useOnlySecureEndpoints;
+            clientTarget.userIdentity = userIdentity;
+            clientTarget.verifyServersCertificateDomains = verifyServersCertificateDomains;
+        }
     }
 
 }
