@@ -77,8 +77,11 @@ namespace Opc.DaldaNix.Client
                 return;
             }
 
-            // Results are matched to nodes by index, which assumes the translation returns one
-            // entry per node in the same order.
+            // Results are matched to nodes by index, so this needs one entry per node; otherwise
+            // each node loads its own namespace URI on first access.
+            if (properties.Length != nodes.Length)
+                return;
+
             var nodesToRead = new OpcReadNode[properties.Length];
             for (var i = 0; i < properties.Length; i++)
             {

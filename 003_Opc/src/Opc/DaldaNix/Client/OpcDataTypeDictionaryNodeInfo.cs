@@ -90,6 +90,12 @@ public class OpcDataTypeDictionaryNodeInfo : OpcVariableNodeInfo {
             return;
         }
 
+        // Without one found id per dictionary the ids cannot be matched by index; each dictionary
+        // then resolves its own on first access.
+        if (nodeIds.Length != nodes.Length) {
+            return;
+        }
+
         #endregion
 
         #region ReadNodes()
@@ -102,8 +108,8 @@ public class OpcDataTypeDictionaryNodeInfo : OpcVariableNodeInfo {
 
         var values = client.ReadNodes(readNodes).ToArray();
 
-        // Found ids are matched to dictionaries by index, e.g. three dictionaries with two found
-        // ids fill only nodes[0] and nodes[1].
+        // Found ids are matched to dictionaries by index; each dictionary has exactly one found id
+        // here.
         for (var i = 0; i < nodeIds.Length; i++) {
             var node = nodes[i];
             var value = values[i];
