@@ -87,7 +87,8 @@ namespace Opc.DaldaNix.Client
         /// Gets a collection of event values of the specified <paramref name="nodeId"/>.
         /// </summary>
         public IEnumerable<T> this[OpcNodeId nodeId] =>
-            this.isDisposed ? throw new ObjectDisposedException(typeof(OpcEventHistoryNavigator<T>).Name) : this.currentPage[nodeId];
+            this.isDisposed ? throw new ObjectDisposedException(typeof(OpcEventHistoryNavigator<T>).Name)
+                : this.currentPage == null ? Enumerable.Empty<T>() : this.currentPage[nodeId];
 
         /// <summary>
         /// Gets the client instance used for communication.
@@ -264,14 +265,15 @@ namespace Opc.DaldaNix.Client
                         var requestNode = requestNodes[i];
                         var nodeId = (OpcNodeId)requestNode.NodeId;
 
-                        // A null or bad result drops the node for the rest of this page; its
-                        // continuation point is left as it was and no count is recorded for it.
+                        // A null or bad result drops the node and its continuation point, and no
+                        // count is recorded for it.
                         var result = results[i];
                         if (result == null ||
                             Opc.Ua.StatusCode.IsBad(result.StatusCode))
                         {
                             // use this object as a "marker" this will
                             // be evaluated later in the loop!
+                            requestNode.ContinuationPoint = null;
                             requestNodes[i] = null;
                             continue;
                         }

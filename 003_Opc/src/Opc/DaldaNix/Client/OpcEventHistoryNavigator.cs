@@ -78,6 +78,9 @@ namespace Opc.DaldaNix.Client
                 if (this.isDisposed)
                     throw new ObjectDisposedException(typeof(OpcEventHistoryNavigator<T>).Name);
 
+                if (this.currentPage == null)
+                    return Enumerable.Empty<T>();
+
                 return this.currentPage[nodeId];
             }
         }
@@ -234,6 +237,7 @@ namespace Opc.DaldaNix.Client
                     {
                         // Entries are set to null rather than removed so later indexes still match
                         // the results.
+                        queryNode.ContinuationPoint = null;
                         queryNodes[i] = null;
                         continue;
                     }
