@@ -418,9 +418,12 @@ namespace Opc.DaldaNix.Client
             // use.
             var buffer = ReadAllBytes(client, fileNodeId);
 
-            // GetString does not remove a byte order mark, so one at the start of the file appears
-            // in the returned text.
-            return encoding.GetString(buffer);
+            // The reader skips a byte order mark of the given encoding at the start of the file,
+            // so it does not appear in the returned text.
+            using (var reader = new StreamReader(new MemoryStream(buffer), encoding, false))
+            {
+                return reader.ReadToEnd();
+            }
         }
     }
 }
