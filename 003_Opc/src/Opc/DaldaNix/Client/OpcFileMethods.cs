@@ -1337,7 +1337,10 @@ namespace Opc.DaldaNix.Client
                         }
                     }
 
-                    mi.MarkStepVerified(VerificationStep.InputArguments);
+                    if (valid)
+                    {
+                        mi.MarkStepVerified(VerificationStep.InputArguments);
+                    }
                 }
             }
 
