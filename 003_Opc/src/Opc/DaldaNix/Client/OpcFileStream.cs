@@ -331,6 +331,11 @@ namespace Opc.DaldaNix.Client
 
             var bytes = Array.Empty<byte>();
 
+            if (count == 0)
+            {
+                return 0;
+            }
+
             // One request never asks for more than the current limit, so a call may return fewer
             // bytes than requested even when more data exists.
             count = Math.Min(count, _maxLength);
@@ -367,9 +372,11 @@ namespace Opc.DaldaNix.Client
                     // which throws.
                     Seek(-count, SeekOrigin.Current);
 
-                    // Clearing the learned limit makes the next stream fall back to the channel or
-                    // quota limit.
-                    _maxLength = 0;
+                    // The learned limit is cleared: this stream and the next fall back to the
+                    // channel or quota limit.
+                    _maxLength =
+                        _info.Context.Client.Transport.MaxByteStringLength ??
+                        _info.Context.Client.Configuration.TransportQuotas.MaxByteStringLength;
                     _eof = false;
 
                     // Reset the calculated maximum message length of the transport channel.
