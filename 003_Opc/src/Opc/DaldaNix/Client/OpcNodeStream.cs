@@ -346,17 +346,18 @@ namespace Opc.DaldaNix.Client
                 else
                 {
                     _stream = new MemoryStream(bytes);
-                    // The whole value has just been handed to the caller, so the buffer is
-                    // positioned at its end and the next Read returns 0.
-                    _stream.Seek(bytes.Length, SeekOrigin.Begin);
+                    // The part handed to the caller is skipped, so the next Read continues
+                    // after it.
+                    _stream.Seek(Math.Min(count, bytes.Length), SeekOrigin.Begin);
                     _offset += bytes.Length;
                 }
 
-                // A whole-value read copies all its bytes, even beyond the count limit. If the
-                // value is longer than count, this write can go past the caller's range.
-                Array.Copy(bytes, 0, buffer, offset, bytes.Length);
+                // No more than count bytes are copied, so the write stays within the caller's
+                // range.
+                var copied = Math.Min(count, bytes.Length);
+                Array.Copy(bytes, 0, buffer, offset, copied);
 
-                return bytes.Length;
+                return copied;
             }
 
             return _stream.Read(buffer, offset, count);
@@ -392,8 +393,8 @@ namespace Opc.DaldaNix.Client
             switch (origin)
             {
                 case SeekOrigin.Begin:
-                    // An offset of 0 or less from Begin leaves the position where it is.
-                    if (offset > 0)
+                    // A negative offset from Begin leaves the position where it is.
+                    if (offset >= 0)
                     {
                         Position = offset;
                     }
@@ -544,7 +545,7 @@ namespace Opc.DaldaNix.Client
         }
 
         /// <summary>
-        /// Reads the chunk [_offset, _offset + chunkSize] and shrinks chunkSize eightfold on each
+        /// Reads the chunk [_offset, _offset + chunkSize - 1] and shrinks chunkSize eightfold on each
         /// BadEncodingLimitsExceeded. For example, 65536 becomes 8192, then 1024, then 128, and at
         /// 128 or below it throws.
         /// </summary>
@@ -558,7 +559,7 @@ namespace Opc.DaldaNix.Client
             // Read OPC value chunk-wise until finished.
             do
             {
-                (statusCode, bytes) = Read(_offset, _offset + chunkSize);
+                (statusCode, bytes) = Read(_offset, _offset + chunkSize - 1);
                 // NOTE: An empty or invalid index range ends the reading.
                 if (statusCode == Opc.Ua.StatusCodes.BadIndexRangeNoData || statusCode == Opc.Ua.StatusCodes.BadIndexRangeInvalid)
                 {
@@ -582,11 +583,13 @@ namespace Opc.DaldaNix.Client
                 }
                 else if (statusCode == Opc.Ua.StatusCodes.BadEncodingLimitsExceeded)
                 {
-                    _chunkSize = 0;
                     _chunkSizeReconfigured = false;
 
                     var client = Node.Context.Client;
                     var transport = client.Transport;
+
+                    // This stream falls back to the transport or quota limit for its later reads.
+                    _chunkSize = transport.MaxByteStringLength ?? client.Configuration.TransportQuotas.MaxByteStringLength;
 
                     // Clears the stored size so that later streams do not start from a value known
                     // to fail.
