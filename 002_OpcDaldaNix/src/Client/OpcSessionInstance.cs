@@ -13,6 +13,8 @@ namespace Opc.DaldaNix.Client
     /// </summary>
     internal sealed class OpcSessionInstance : Session
     {
+        private readonly CertificateValidator certificateValidator;
+
         #region Private Constructors
 
         private OpcSessionInstance(OpcClient owner, ITransportChannel channel, OpcApplicationConfiguration configuration, ConfiguredEndpoint endpoint, X509Certificate2 certificate)
@@ -25,6 +27,7 @@ namespace Opc.DaldaNix.Client
             Owner = owner;
 
             var certificateValidator = configuration.CertificateValidator;
+            this.certificateValidator = certificateValidator;
 
             if (certificateValidator != null)
             {
@@ -42,6 +45,20 @@ namespace Opc.DaldaNix.Client
         public OpcClient Owner { get; }
 
         #endregion
+
+        /// <summary>
+        /// Detaches this session's handlers from the shared validator.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && this.certificateValidator != null)
+            {
+                this.certificateValidator.CertificateJudgement -= HandleValidatorCertificateJudgement;
+                this.certificateValidator.CertificateValidation -= HandleValidatorCertificateValidation;
+            }
+
+            base.Dispose(disposing);
+        }
 
         #region Public Methods
 

@@ -11,6 +11,8 @@ namespace Opc.DaldaNix.Client
     /// </summary>
     internal sealed class OpcSessionInstance : Session
     {
+        private readonly CertificateValidator certificateValidator;
+
         private OpcSessionInstance(OpcClient owner, ITransportChannel channel, OpcApplicationConfiguration configuration, ConfiguredEndpoint endpoint, X509Certificate2 certificate)
             : base(channel, configuration, endpoint, certificate)
         {
@@ -19,6 +21,7 @@ namespace Opc.DaldaNix.Client
             this.Owner = owner;
 
             var validator = configuration.CertificateValidator;
+            this.certificateValidator = validator;
 
             if (validator != null)
             {
@@ -30,6 +33,17 @@ namespace Opc.DaldaNix.Client
         }
 
         public OpcClient Owner { get; }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && this.certificateValidator != null)
+            {
+                this.certificateValidator.CertificateJudgement -= HandleValidatorCertificateJudgement;
+                this.certificateValidator.CertificateValidation -= HandleValidatorCertificateValidation;
+            }
+
+            base.Dispose(disposing);
+        }
 
         public static OpcSessionInstance Create(OpcClient client, OpcSessionConfiguration sessionConfiguration)
         {
