@@ -798,10 +798,10 @@ namespace Opc.DaldaNix.Client
 
             lock (monitorLock)
             {
-                // Items owned by other subscriptions are removed through this subscription's own
-                // remove path. Null entries are skipped here and in every later pass over the
+                // Items owned by other subscriptions are removed through each owner's remove
+                // path. Null entries are skipped here and in every later pass over the
                 // sequence.
-                RemoveMonitoredItem(items
+                foreach (var group in items
                     .Where(t => t != null)
                     .Select(t => new
                     {
@@ -809,7 +809,9 @@ namespace Opc.DaldaNix.Client
                         Owner = t.Subscription
                     })
                     .Where(t => t.Owner != null && t.Owner != this)
-                    .Select(t => t.Item));
+                    .GroupBy(t => t.Owner)
+                    .ToArray())
+                    group.Key.RemoveMonitoredItem(group.Select(t => t.Item).ToArray());
 
                 var namespaceResolver = ObjectExtensions.Identity<IOpcNamespaceResolver>(Client);
                 
