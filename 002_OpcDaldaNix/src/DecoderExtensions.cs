@@ -188,8 +188,9 @@ internal static class DecoderExtensions
 
         if (valueType == typeof(Guid[]))
         {
-            // The decoder yields Uuid elements, and the cast turns each one into a System.Guid.
-            return decoder.ReadGuidArray(name).Cast<Guid>().ToArray();
+            // The decoder yields Uuid elements, and the conversion operator turns each one into a
+            // System.Guid.
+            return decoder.ReadGuidArray(name).Select((value) => (Guid)value).ToArray();
         }
 
         if (valueType == typeof(Uuid[]))
