@@ -422,9 +422,8 @@ namespace Opc.DaldaNix
                 // are loaded from the source into this one.
                 certificateStores.AutoCreateCertificate = this.AutoCreateCertificate;
                 this.ApplicationStore.LoadCertificates(certificateStores.ApplicationStore);
-                // This reads the source's cached field rather than its property, so the cache may
-                // still be null if RejectedStore was never read on the source.
-                this.RejectedStore.LoadCertificates(certificateStores.rejectedStore);
+                // This reads the source's property, so its cache is filled if it was never read.
+                this.RejectedStore.LoadCertificates(certificateStores.RejectedStore);
                 this.TrustedIssuerStore.LoadCertificates(certificateStores.TrustedIssuerStore);
                 this.TrustedPeerStore.LoadCertificates(certificateStores.TrustedPeerStore);
             }
