@@ -106,9 +106,9 @@ namespace Opc.DaldaNix
 
         IEnumerator<OpcEncodingStackFrame> IEnumerable<OpcEncodingStackFrame>.GetEnumerator()
         {
-            // Hands out the raw sequence, not m_frames_array, so enumerating a captured trace
-            // builds new frame objects each time.
-            return m_frames.GetEnumerator();
+            // Hands out the cached m_frames_array, so the deferred Capture query runs only once.
+            InitializeFrames();
+            return ((IEnumerable<OpcEncodingStackFrame>) m_frames_array).GetEnumerator();
         }
 
         #endregion
@@ -117,7 +117,8 @@ namespace Opc.DaldaNix
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            return m_frames.GetEnumerator();
+            InitializeFrames();
+            return m_frames_array.GetEnumerator();
         }
 
         #endregion
