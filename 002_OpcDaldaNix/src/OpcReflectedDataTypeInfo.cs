@@ -220,7 +220,7 @@ namespace Opc.DaldaNix
         {
             var encodings = type.GetEncodings();
 
-            var encoding = this.Encoding;
+            var encoding = ArrayHelpers.FirstElementOrDefault(OpcEncoding.Of(this.TypeDictionary.EncodingType, encodings));
 
             if (encoding == null)
             {

@@ -253,12 +253,10 @@ namespace Opc.DaldaNix
 
         private XmlQualifiedName GetXmlName(Type type)
         {
-            type.GetEncodings();
+            var encoding = EncodingSelector.Select<OpcEncoding>(OpcEncoding.Of(this.TypeDictionary.EncodingType, type.GetEncodings()));
 
-            var encoding = this.Encoding;
-
-            // Without an own encoding, the name is qualified by the dictionary; otherwise by the
-            // encoding's namespace.
+            // Without an encoding of the type's own, the name is qualified by the dictionary;
+            // otherwise by the encoding's namespace.
             if (encoding == null)
             {
                 return GetXmlName(type, this.TypeDictionary);
