@@ -198,7 +198,7 @@ namespace Opc.DaldaNix {
 
             content.TargetName = this.content.TargetName;
             content.IncludeSubtypes = this.content.IncludeSubtypes;
-            content.ReferenceTypeName = OpcContainerExtensions.ContentOrDefault<Opc.Ua.QualifiedName>(OpcReferenceTypes.GetReferenceTypeName(this.ReferenceTypeId));
+            content.ReferenceTypeName = OpcContainerExtensions.ContentOrDefault<Opc.Ua.QualifiedName>(this.ReferenceTypeName);
 
             if (this.content.IsInverse) {
                 content.ElementType = Opc.Ua.RelativePathFormatter.ElementType.InverseReference;
