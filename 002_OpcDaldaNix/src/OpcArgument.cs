@@ -748,7 +748,7 @@ namespace Opc.DaldaNix
             }
 
             ArgumentGuard.InclusiveBetween(dimension, ResourceStringCache.Lookup(414793893), 0, ArrayRank);
-            return ArrayDimensions[dimension] - 1;
+            return (long)ArrayDimensions[dimension] - 1;
         }
 
         /// <summary>

@@ -245,7 +245,7 @@ namespace Opc.DaldaNix.Client
 
             // The upper bound is the length minus one, so a dimension of length 5 gives an upper
             // bound of 4.
-            return this.ArrayDimensions[dimension] - 1;
+            return (long)this.ArrayDimensions[dimension] - 1;
         }
     }
 }

@@ -232,7 +232,7 @@ namespace Opc.DaldaNix.Client
             dimension.CheckArgumentRange(nameof(dimension), 0, ArrayRank);
 
             // Upper bound is the length minus one: for a length of 4 it returns 3.
-            return ArrayDimensions[dimension] - 1U;
+            return (long)ArrayDimensions[dimension] - 1;
         }
     }
 }

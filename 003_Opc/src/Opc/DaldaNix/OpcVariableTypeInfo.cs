@@ -136,9 +136,9 @@ namespace Opc.DaldaNix
                 throw new InvalidOperationException("The variable type is not an array.");
             }
             // This range allows ArrayRank itself. For dimensions {5}, upper bound index 0 returns
-            // 4, because 5 - 1 is computed in uint before being widened to long.
+            // 4; 5 - 1 is computed in long, so a length of 0 gives -1.
             Guard.ThrowIfOutOfRange<int>(dimension, "dimension", 0, this.ArrayRank);
-            return (long)(this.ArrayDimensions[dimension] - 1U);
+            return (long)this.ArrayDimensions[dimension] - 1;
         }
     }
 }

@@ -239,7 +239,7 @@ namespace Opc.DaldaNix.Client
             ArgumentGuard.ThrowIfOutOfRange(dimension, "dimension", 0, this.ArrayRank - 1);
             // A dimension length of 0 gives an upper bound of -1, because the uint is widened to
             // long before the subtraction.
-            return this.ArrayDimensions[dimension] - 1;
+            return (long)this.ArrayDimensions[dimension] - 1;
         }
     }
 }
