@@ -40,6 +40,17 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void NumbersOfDifferentTypesAreNotEqual()
+        {
+            Number integer = 1;
+            Number real = 1.0;
+
+            Assert.False(integer.Equals(real));
+            Assert.True(integer != real);
+            Assert.True(integer == (Number)1);
+        }
+
+        [Fact]
         public void ARangeBuiltOfDimensionsCountsThemAllAndOrdersByStartFirst()
         {
             var range = new OpcRange(1, 3, new OpcRange(5, new OpcRange(7)));
