@@ -38,6 +38,57 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void ClientWritesTheValueGivenForANodeValue()
+        {
+            using (var server = ExampleSettings.StartServer())
+            using (var client = new OpcClient(ExampleSettings.Address))
+            {
+                client.Connect();
+
+                Assert.True(client.WriteNodeValue(new OpcNodeValue<int>(Speed), 1600).IsGood);
+                Assert.Equal(1600, client.ReadNode(Speed).Value);
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void NodeStreamReadsAByteStringValueInPiecesAndRewinds()
+        {
+            using (var server = ExampleSettings.StartServer())
+            using (var client = new OpcClient(ExampleSettings.Address))
+            {
+                client.Connect();
+
+                using (var stream = new OpcNodeStream(client, Machine + "/Data"))
+                {
+                    var buffer = new byte[2];
+                    Assert.Equal(2, stream.Read(buffer, 0, 2));
+                    Assert.Equal(new byte[] { 1, 2 }, buffer);
+                    Assert.Equal(1, stream.Read(buffer, 0, 2));
+                    Assert.Equal(3, buffer[0]);
+                    Assert.Equal(0, stream.Read(buffer, 0, 2));
+
+                    stream.Seek(0, System.IO.SeekOrigin.Begin);
+                    Assert.Equal(1, stream.ReadByte());
+                }
+
+                // past the start the value is read in ranges, here of one byte each
+                using (var stream = new OpcNodeStream(client, Machine + "/Data"))
+                {
+                    stream.Seek(1, System.IO.SeekOrigin.Begin);
+                    Assert.Equal(2, stream.ReadByte());
+                    Assert.Equal(3, stream.ReadByte());
+                    Assert.Equal(-1, stream.ReadByte());
+                }
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void ClientGetsADataChangeAfterAWrite()
         {
             using (var server = ExampleSettings.StartServer())
