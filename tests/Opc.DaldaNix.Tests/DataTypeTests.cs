@@ -45,6 +45,36 @@ namespace Opc.DaldaNix.Tests
         public string Source { get; set; }
     }
 
+    [OpcDataType("Test.TrailingFlags", 2)]
+    [OpcDataTypeEncoding("Test.TrailingFlags-Binary", 2)]
+    public class TestTrailingFlags
+    {
+        public int Count { get; set; }
+
+        public Bit Ready { get; set; }
+
+        public Bit Busy { get; set; }
+    }
+
+    [OpcDataType("Test.Counter", 2)]
+    [OpcDataTypeEncoding("Test.Counter-Binary", 2)]
+    public class TestCounter : IEncodeable
+    {
+        public int Count { get; set; }
+
+        ExpandedNodeId IEncodeable.TypeId => null;
+
+        ExpandedNodeId IEncodeable.BinaryEncodingId => null;
+
+        ExpandedNodeId IEncodeable.XmlEncodingId => null;
+
+        void IEncodeable.Encode(IEncoder encoder) => encoder.WriteInt32("Count", this.Count);
+
+        void IEncodeable.Decode(IDecoder decoder) => this.Count = decoder.ReadInt32("Count");
+
+        bool IEncodeable.IsEqual(IEncodeable encodeable) => (encodeable as TestCounter)?.Count == this.Count;
+    }
+
     /// <summary>A node manager that publishes the shape data type and a variable of it.</summary>
     internal class ShapeNodeManager : OpcNodeManager
     {
@@ -104,6 +134,25 @@ namespace Opc.DaldaNix.Tests
 
             var present = RoundTrip(new TestReading { Size = 12, Unit = "cm", Note = "ok" }, out _);
             Assert.Equal(new object[] { 12, "cm", "ok", null }, new object[] { present.Size, present.Unit, present.Note, present.Source });
+        }
+
+        [Fact]
+        public void BitsAfterTheLastOtherFieldSurviveABinaryRoundTrip()
+        {
+            var flags = RoundTrip(new TestTrailingFlags { Count = 3, Ready = false, Busy = true }, out _);
+            Assert.Equal(new object[] { 3, false, true }, new object[] { flags.Count, (bool)flags.Ready, (bool)flags.Busy });
+        }
+
+        [Fact]
+        public void AStructureThatEncodesItselfKeepsItsDecodedValues()
+        {
+            // A wrapper around a value that encodes and decodes itself.
+            var context = new ServiceMessageContext();
+            var encoder = new BinaryEncoder(context);
+            encoder.WriteEncodeable(null, new OpcData.EncodeableWrapper<TestCounter> { Value = new TestCounter { Count = 9 } }, typeof(OpcData.EncodeableWrapper<TestCounter>));
+
+            var decoded = new BinaryDecoder(encoder.CloseAndReturnBuffer(), context).ReadEncodeable(null, typeof(OpcData.EncodeableWrapper<TestCounter>));
+            Assert.Equal(9, ((TestCounter)((OpcData.EncodeableWrapper<TestCounter>)decoded).Value).Count);
         }
 
         internal static T RoundTrip<T>(T value, out byte[] body)
