@@ -53,6 +53,26 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void DiscoveryServerAlsoListensOnTheBaseAddressesOfItsConfiguration()
+        {
+            const string DiscoveryAddress = "opc.tcp://localhost:48418/";
+            const string ConfiguredAddress = "opc.tcp://localhost:48420/";
+
+            using (var discoveryServer = new OpcDiscoveryServer(DiscoveryAddress))
+            {
+                discoveryServer.Configuration.DiscoveryServerConfiguration.BaseAddresses.Add(ConfiguredAddress);
+                discoveryServer.Start();
+
+                using (var discovery = new OpcDiscoveryClient(ConfiguredAddress))
+                {
+                    Assert.Contains(discovery.DiscoverEndpoints(), e => e.Url == new Uri(ConfiguredAddress));
+                }
+
+                discoveryServer.Stop();
+            }
+        }
+
+        [Fact]
         public void CertificateSavedAsPfxLoadsBackWithItsPrivateKey()
         {
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pfx");
