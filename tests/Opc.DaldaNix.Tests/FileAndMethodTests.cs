@@ -67,6 +67,96 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void ClientReadsTheTextOfAServerFileWithoutItsByteOrderMark()
+        {
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, "first\n", new System.Text.UTF8Encoding(true));
+
+            try
+            {
+                using (var server = new OpcServer(Address, new FileNodeManager(path)))
+                using (var client = new OpcClient(Address))
+                {
+                    server.Start();
+                    client.Connect();
+
+                    Assert.Equal("first\n", OpcFile.ReadAllText(client, "ns=2;s=Files/Log"));
+
+                    client.Disconnect();
+                    server.Stop();
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void ReadOfZeroBytesFromAServerFileDoesNotEndTheLaterReads()
+        {
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, "first\n");
+
+            try
+            {
+                using (var server = new OpcServer(Address, new FileNodeManager(path)))
+                using (var client = new OpcClient(Address))
+                {
+                    server.Start();
+                    client.Connect();
+
+                    using (var stream = OpcFile.OpenRead(client, "ns=2;s=Files/Log"))
+                    {
+                        var buffer = new byte[16];
+                        Assert.Equal(0, stream.Read(buffer, 0, 0));
+                        Assert.Equal(6, stream.Read(buffer, 0, buffer.Length));
+                    }
+
+                    client.Disconnect();
+                    server.Stop();
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void ClientWritesAServerFileAfterAFailedOpenInTheSameSession()
+        {
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, "first\n");
+
+            try
+            {
+                using (var server = new OpcServer(Address, new FileNodeManager(path)))
+                using (var client = new OpcClient(Address))
+                {
+                    server.Start();
+                    client.Connect();
+
+                    // The file is locked, so the session's first open fails.
+                    using (new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                    {
+                        Assert.ThrowsAny<Exception>(() => OpcFile.ReadAllText(client, "ns=2;s=Files/Log"));
+                    }
+
+                    OpcFile.AppendAllText(client, "ns=2;s=Files/Log", "second\n");
+                    Assert.Equal("first\nsecond\n", File.ReadAllText(path));
+
+                    client.Disconnect();
+                    server.Stop();
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void ClientReadsTheInputArgumentsOfAMethod()
         {
             var path = Path.GetTempFileName();
