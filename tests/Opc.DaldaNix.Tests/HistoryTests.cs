@@ -40,6 +40,38 @@ namespace Opc.DaldaNix.Tests
         }
     }
 
+    /// <summary>A node manager with two variables whose historians start an hour apart.</summary>
+    internal class TwoTanksNodeManager : OpcNodeManager
+    {
+        private readonly List<OpcNodeHistorian> historians = new List<OpcNodeHistorian>();
+
+        public TwoTanksNodeManager()
+            : base(Opc.DaldaNix.Example.ExampleNodeManager.Namespace)
+        {
+        }
+
+        protected internal override IEnumerable<IOpcNode> CreateNodes(OpcNodeReferenceCollection references)
+        {
+            var tank = new OpcFolderNode(new OpcName("Tank", this.DefaultNamespaceIndex));
+            references.Add(tank, OpcObjectTypes.ObjectsFolder);
+
+            foreach (var (name, start) in new[] { ("Level", TankNodeManager.Start), ("Flow", TankNodeManager.Start.AddHours(1)) })
+            {
+                var historian = new OpcNodeHistorian(this, new OpcDataVariableNode<int>(tank, name, 0));
+                for (var i = 0; i < 2; i++)
+                    historian.History.Add(new OpcHistoryValue(i + 1, start.AddMinutes(i)));
+                this.historians.Add(historian);
+            }
+
+            return new IOpcNode[] { tank };
+        }
+
+        protected override IOpcNodeHistoryProvider RetrieveNodeHistoryProvider(IOpcNode node)
+        {
+            return this.historians.FirstOrDefault(h => h.Node == node);
+        }
+    }
+
     [Collection(ServerCollection.Name)]
     public class HistoryTests
     {
@@ -103,6 +135,29 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void EachRejectedHistoryCommandOnTheSameNodeGivesItsStatus()
+        {
+            const string address = "opc.tcp://localhost:48128/";
+            const string missing = "ns=2;s=Tank/Missing";
+            var start = TankNodeManager.Start;
+            using (var server = new OpcServer(address, new TankNodeManager()))
+            using (var client = new OpcClient(address))
+            {
+                server.Start();
+                client.Connect();
+
+                // two commands on one node, each rejected as a whole: one status for each
+                var statuses = client.DeleteNodesHistory(
+                    new OpcDeleteNodeHistory(missing, start, start.AddMinutes(1)),
+                    new OpcDeleteNodeHistory(missing, start.AddMinutes(2), start.AddMinutes(3)))[missing];
+                Assert.Equal(new[] { OpcStatusCode.BadNodeIdUnknown, OpcStatusCode.BadNodeIdUnknown }, statuses.Select(s => s.Code).ToArray());
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void ClientPagesThroughHistoryTwoValuesAtATime()
         {
             const string address = "opc.tcp://localhost:48123/";
@@ -121,6 +176,45 @@ namespace Opc.DaldaNix.Tests
                 }
 
                 Assert.Equal(new[] { new object[] { 10, 20 }, new object[] { 30 } }, pages);
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void NavigatorOverARangeWithoutValuesGivesNoValuesForItsNode()
+        {
+            const string address = "opc.tcp://localhost:48128/";
+            using (var server = new OpcServer(address, new TankNodeManager()))
+            using (var client = new OpcClient(address))
+            {
+                server.Start();
+                client.Connect();
+
+                using (var navigator = client.ReadNodeHistory(TankNodeManager.Start.AddHours(5), TankNodeManager.Start.AddHours(6), 2, "ns=2;s=Tank/Level"))
+                    Assert.Empty(navigator["ns=2;s=Tank/Level"]);
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void HistoryOfTwoNodesWithoutATimeRangeStartsAtTheEarliestValueOfEither()
+        {
+            const string address = "opc.tcp://localhost:48129/";
+            using (var server = new OpcServer(address, new TwoTanksNodeManager()))
+            using (var client = new OpcClient(address))
+            {
+                server.Start();
+                client.Connect();
+
+                using (var navigator = client.ReadNodesHistory(10, "ns=2;s=Tank/Level", "ns=2;s=Tank/Flow"))
+                {
+                    Assert.Equal(new object[] { 1, 2 }, navigator["ns=2;s=Tank/Level"].Select(v => v.Value).ToArray());
+                    Assert.Equal(new object[] { 1, 2 }, navigator["ns=2;s=Tank/Flow"].Select(v => v.Value).ToArray());
+                }
 
                 client.Disconnect();
                 server.Stop();
