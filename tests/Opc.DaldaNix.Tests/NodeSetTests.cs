@@ -70,6 +70,16 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void NodeSetManagerIsCreatedFromANodeSetWithoutAdditionalNodeSets()
+        {
+            var nodeSet = OpcNodeSet.Parse("<UANodeSet xmlns='http://opcfoundation.org/UA/2011/03/UANodeSet.xsd'><NamespaceUris><Uri>urn:pumps</Uri></NamespaceUris></UANodeSet>");
+
+            var manager = OpcNodeSetManager.Create(nodeSet, (IEnumerable<OpcNodeSet>)null);
+
+            Assert.Equal(new[] { nodeSet }, manager.ImportNodes());
+        }
+
+        [Fact]
         public void LoadRejectsAStreamThatIsNoNodeSet()
         {
             var stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes("<NotANodeSet />"));
