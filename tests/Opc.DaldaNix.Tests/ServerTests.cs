@@ -125,6 +125,66 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void ServerKeepsAcceptingSessionsAfterManyConnects()
+        {
+            const string address = "opc.tcp://localhost:48125/";
+            using (var server = new OpcServer(address, new ExampleNodeManager()))
+            {
+                server.Start();
+
+                // More sessions one after another than the limiter allows at one time.
+                for (var i = 0; i < 40; i++)
+                {
+                    using (var client = new Opc.DaldaNix.Client.OpcClient(address))
+                    {
+                        client.Connect();
+                        Assert.Equal(OpcClientState.Connected, client.State);
+                        client.Disconnect();
+                    }
+                }
+
+                server.Stop();
+            }
+        }
+
+        /// <summary>A node manager with one array variable whose value rank is one or more dimensions.</summary>
+        private class SamplesNodeManager : OpcNodeManager
+        {
+            public SamplesNodeManager()
+                : base(ExampleNodeManager.Namespace)
+            {
+            }
+
+            protected internal override IEnumerable<IOpcNode> CreateNodes(OpcNodeReferenceCollection references)
+            {
+                var lab = new OpcFolderNode(new OpcName("Lab", this.DefaultNamespaceIndex));
+                references.Add(lab, OpcObjectTypes.ObjectsFolder);
+                new OpcDataVariableNode(lab, "Samples", new[] { 1, 2, 3 }) { ValueRank = ValueRanks.OneOrMoreDimensions };
+
+                return new IOpcNode[] { lab };
+            }
+        }
+
+        [Fact]
+        public void ServerReadsAnArrayWhoseValueRankIsOneOrMoreDimensions()
+        {
+            const string address = "opc.tcp://localhost:48128/";
+            using (var server = new OpcServer(address, new SamplesNodeManager()))
+            using (var client = new Opc.DaldaNix.Client.OpcClient(address))
+            {
+                server.Start();
+                client.Connect();
+
+                var value = client.ReadNode("ns=2;s=Lab/Samples");
+                Assert.Equal(OpcStatusCode.Good, value.Status.Code);
+                Assert.Equal(new[] { 1, 2, 3 }, (int[])value.Value);
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void ServerAnswersAnUnknownNodeWithBadNodeIdUnknown()
         {
             using (var server = ExampleSettings.StartServer())
@@ -178,6 +238,71 @@ namespace Opc.DaldaNix.Tests
                 var names = client.BrowseNode("ns=2;s=Machine").Children().Select(n => n.Name.ToString()).ToList();
                 Assert.DoesNotContain("Speed", names);
                 Assert.Contains("Temperature", names);
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        /// <summary>The example's node manager with translated display names of the machine.</summary>
+        private sealed class TranslatingNodeManager : ExampleNodeManager
+        {
+            protected override IEnumerable<IOpcNode> CreateNodes(OpcNodeReferenceCollection references)
+            {
+                var nodes = base.CreateNodes(references).ToList();
+                var machine = (OpcFolderNode)nodes.First(n => n.Name.Value == "Machine");
+                machine.DisplayNames.Add("de-DE", "Maschine");
+                machine.DisplayNames.Add("fr-FR", "Machine FR");
+                return nodes;
+            }
+        }
+
+        /// <summary>The example's node manager with node id variables on the machine.</summary>
+        private sealed class NodeIdNodeManager : ExampleNodeManager
+        {
+            protected override IEnumerable<IOpcNode> CreateNodes(OpcNodeReferenceCollection references)
+            {
+                var nodes = base.CreateNodes(references).ToList();
+                var machine = (OpcFolderNode)nodes.First(n => n.Name.Value == "Machine");
+                new OpcNodeIdVariableNode(machine, "Type", null, OpcNodeId.Parse("ns=2;s=Machine"));
+                new OpcNodeIdArrayVariableNode(machine, "Types", new[] { OpcNodeId.Parse("ns=2;s=Machine") });
+                return nodes;
+            }
+        }
+
+        [Theory]
+        [InlineData("de-AT", "fr-CA")]
+        [InlineData("zz-ZZ", "de-DE")]
+        public void ServerReadsTheDisplayNameInTheClientsFirstMatchingLocale(string first, string second)
+        {
+            using (var server = new OpcServer(ExampleSettings.Address, new TranslatingNodeManager()))
+            using (var client = new Client.OpcClient(ExampleSettings.Address))
+            {
+                server.Start();
+                client.Locales.Add(first);
+                client.Locales.Add(second);
+                client.Connect();
+
+                var value = client.ReadNode("ns=2;s=Machine", OpcAttribute.DisplayName);
+                Assert.True(value.Status.IsGood);
+                Assert.Equal("Maschine", value.Value.ToString());
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void ServerGivesNodeIdVariablesTheNodeIdDataType()
+        {
+            using (var server = new OpcServer(ExampleSettings.Address, new NodeIdNodeManager()))
+            using (var client = new Client.OpcClient(ExampleSettings.Address))
+            {
+                server.Start();
+                client.Connect();
+
+                Assert.Equal(OpcDataTypes.NodeId, (OpcNodeId)client.ReadNode("ns=2;s=Machine/Type", OpcAttribute.DataType).Value);
+                Assert.Equal(OpcDataTypes.NodeId, (OpcNodeId)client.ReadNode("ns=2;s=Machine/Types", OpcAttribute.DataType).Value);
 
                 client.Disconnect();
                 server.Stop();
