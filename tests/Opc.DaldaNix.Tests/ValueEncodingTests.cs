@@ -48,6 +48,16 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void ArraysOfStackAndSdkValuesAreConvertedElementByElement()
+        {
+            var nodeIds = ValueConversions.AsTypeWithOptionsChecked(new[] { new NodeId(5u) }, null, null, out _);
+            Assert.Equal(new[] { OpcNodeId.Parse("i=5") }, Assert.IsType<OpcNodeId[]>(nodeIds));
+
+            var dataValues = ValueConversions.AsTypeValueChecked(new[] { new OpcValue(7) }, null, out _);
+            Assert.Equal(7, Assert.IsType<DataValue[]>(dataValues)[0].Value);
+        }
+
+        [Fact]
         public void AStructuredValueIsEncodedAndDecodedBackEqual()
         {
             var point = new TestPoint { X = 3, Y = -1.5, Label = "corner" };
