@@ -35,11 +35,11 @@ namespace Opc.DaldaNix.Tests
     {
         private const string Address = "opc.tcp://localhost:48150/";
 
-        [Fact]
-        public void ClientAppendsToAndReadsBackAServerFile()
+        /// <summary>Runs a test against a server whose file node holds "first\n" (in the given encoding, else UTF-8 without a byte order mark).</summary>
+        private static void WithServerFile(System.Text.Encoding encoding, Action<OpcClient, string> test)
         {
             var path = Path.GetTempFileName();
-            File.WriteAllText(path, "first\n");
+            File.WriteAllText(path, "first\n", encoding ?? new System.Text.UTF8Encoding(false));
 
             try
             {
@@ -49,12 +49,7 @@ namespace Opc.DaldaNix.Tests
                     server.Start();
                     client.Connect();
 
-                    OpcFile.AppendAllText(client, "ns=2;s=Files/Log", "second\n");
-
-                    Assert.Equal("first\nsecond\n", OpcFile.ReadAllText(client, "ns=2;s=Files/Log"));
-                    Assert.Equal("first\nsecond\n", File.ReadAllText(path));
-                    Assert.Equal(13, new Opc.DaldaNix.Client.OpcFileInfo(client, "ns=2;s=Files/Log").Length);
-                    Assert.Throws<NotSupportedException>(() => OpcFile.ReadAllText(client, "ns=2;s=Files"));
+                    test(client, path);
 
                     client.Disconnect();
                     server.Stop();
@@ -64,125 +59,74 @@ namespace Opc.DaldaNix.Tests
             {
                 File.Delete(path);
             }
+        }
+
+        private static void WithServerFile(Action<OpcClient, string> test) => WithServerFile(null, test);
+
+        [Fact]
+        public void ClientAppendsToAndReadsBackAServerFile()
+        {
+            WithServerFile((client, path) =>
+            {
+                OpcFile.AppendAllText(client, "ns=2;s=Files/Log", "second\n");
+
+                Assert.Equal("first\nsecond\n", OpcFile.ReadAllText(client, "ns=2;s=Files/Log"));
+                Assert.Equal("first\nsecond\n", File.ReadAllText(path));
+                Assert.Equal(13, new Opc.DaldaNix.Client.OpcFileInfo(client, "ns=2;s=Files/Log").Length);
+                Assert.Throws<NotSupportedException>(() => OpcFile.ReadAllText(client, "ns=2;s=Files"));
+            });
         }
 
         [Fact]
         public void ClientReadsTheTextOfAServerFileWithoutItsByteOrderMark()
         {
-            var path = Path.GetTempFileName();
-            File.WriteAllText(path, "first\n", new System.Text.UTF8Encoding(true));
-
-            try
+            WithServerFile(new System.Text.UTF8Encoding(true), (client, path) =>
             {
-                using (var server = new OpcServer(Address, new FileNodeManager(path)))
-                using (var client = new OpcClient(Address))
-                {
-                    server.Start();
-                    client.Connect();
-
-                    Assert.Equal("first\n", OpcFile.ReadAllText(client, "ns=2;s=Files/Log"));
-
-                    client.Disconnect();
-                    server.Stop();
-                }
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+                Assert.Equal("first\n", OpcFile.ReadAllText(client, "ns=2;s=Files/Log"));
+            });
         }
 
         [Fact]
         public void ReadOfZeroBytesFromAServerFileDoesNotEndTheLaterReads()
         {
-            var path = Path.GetTempFileName();
-            File.WriteAllText(path, "first\n");
-
-            try
+            WithServerFile((client, path) =>
             {
-                using (var server = new OpcServer(Address, new FileNodeManager(path)))
-                using (var client = new OpcClient(Address))
+                using (var stream = OpcFile.OpenRead(client, "ns=2;s=Files/Log"))
                 {
-                    server.Start();
-                    client.Connect();
-
-                    using (var stream = OpcFile.OpenRead(client, "ns=2;s=Files/Log"))
-                    {
-                        var buffer = new byte[16];
-                        Assert.Equal(0, stream.Read(buffer, 0, 0));
-                        Assert.Equal(6, stream.Read(buffer, 0, buffer.Length));
-                    }
-
-                    client.Disconnect();
-                    server.Stop();
+                    var buffer = new byte[16];
+                    Assert.Equal(0, stream.Read(buffer, 0, 0));
+                    Assert.Equal(6, stream.Read(buffer, 0, buffer.Length));
                 }
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+            });
         }
 
         [Fact]
         public void ClientWritesAServerFileAfterAFailedOpenInTheSameSession()
         {
-            var path = Path.GetTempFileName();
-            File.WriteAllText(path, "first\n");
-
-            try
+            WithServerFile((client, path) =>
             {
-                using (var server = new OpcServer(Address, new FileNodeManager(path)))
-                using (var client = new OpcClient(Address))
+                // The file is locked, so the session's first open fails.
+                using (new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
                 {
-                    server.Start();
-                    client.Connect();
-
-                    // The file is locked, so the session's first open fails.
-                    using (new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
-                    {
-                        Assert.ThrowsAny<Exception>(() => OpcFile.ReadAllText(client, "ns=2;s=Files/Log"));
-                    }
-
-                    OpcFile.AppendAllText(client, "ns=2;s=Files/Log", "second\n");
-                    Assert.Equal("first\nsecond\n", File.ReadAllText(path));
-
-                    client.Disconnect();
-                    server.Stop();
+                    Assert.ThrowsAny<Exception>(() => OpcFile.ReadAllText(client, "ns=2;s=Files/Log"));
                 }
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+
+                OpcFile.AppendAllText(client, "ns=2;s=Files/Log", "second\n");
+                Assert.Equal("first\nsecond\n", File.ReadAllText(path));
+            });
         }
 
         [Fact]
         public void ClientReadsTheInputArgumentsOfAMethod()
         {
-            var path = Path.GetTempFileName();
-
-            try
+            WithServerFile((client, path) =>
             {
-                using (var server = new OpcServer(Address, new FileNodeManager(path)))
-                using (var client = new OpcClient(Address))
-                {
-                    server.Start();
-                    client.Connect();
+                var method = (OpcMethodNodeInfo)client.BrowseNode("ns=2;s=Files").Child("Scale");
+                var arguments = method.GetInputArguments();
 
-                    var method = (OpcMethodNodeInfo)client.BrowseNode("ns=2;s=Files").Child("Scale");
-                    var arguments = method.GetInputArguments();
-
-                    Assert.Equal(new[] { "value", "factor" }, arguments.Select(a => a.Name).ToArray());
-                    Assert.Equal(new[] { OpcDataType.Double, OpcDataType.Int32 }, arguments.Select(a => a.DataType.UnderlyingType).ToArray());
-
-                    client.Disconnect();
-                    server.Stop();
-                }
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+                Assert.Equal(new[] { "value", "factor" }, arguments.Select(a => a.Name).ToArray());
+                Assert.Equal(new[] { OpcDataType.Double, OpcDataType.Int32 }, arguments.Select(a => a.DataType.UnderlyingType).ToArray());
+            });
         }
     }
 }
