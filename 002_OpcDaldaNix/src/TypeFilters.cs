@@ -4,7 +4,7 @@ using System.Reflection;
 
 /// <summary>
 /// Lists the types of an assembly, nested types included. The type lists themselves stand in
-/// Opc.DaldaNix.Advanced.4.cs; the one member they read and nobody declared, GetAllTypes, is
+/// TypeFilters.LicenseProducts.cs; the one member they read and nobody declared, GetAllTypes, is
 /// written here.
 /// </summary>
 internal static partial class TypeFilters
