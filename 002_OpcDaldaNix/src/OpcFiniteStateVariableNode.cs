@@ -189,42 +189,42 @@ namespace Opc.DaldaNix
             /// </summary>
             protected override Opc.Ua.ServiceResult ReadValueAttribute(ISystemContext context, NumericRange indexRange, QualifiedName dataEncoding, ref object value, ref System.DateTime targetTimestamp)
             {
-                int num;
+                int index;
                 var sr = base.ReadValueAttribute(context, indexRange, dataEncoding, ref value, ref targetTimestamp);
                 if (value == null)
                 {
                     return sr;
                 }
 
-                Type type;
-                var type2 = type = value.GetType();
+                Type valueType;
+                var elementType = valueType = value.GetType();
                 // For arrays, the element type is inspected rather than the array type.
-                if (type2.IsArray)
+                if (elementType.IsArray)
                 {
-                    type2 = type2.GetElementType();
+                    elementType = elementType.GetElementType();
                 }
 
-                var @interface = type2.GetInterface(StringTable.Lookup(414791958));
+                var @interface = elementType.GetInterface(StringTable.Lookup(414791958));
                 if (@interface != null)
                 {
                     // The first generic argument of the matched interface is taken as the content
                     // type used for the result array.
-                    type2 = @interface.GetGenericArguments()[0];
-                    if (type.IsArray)
+                    elementType = @interface.GetGenericArguments()[0];
+                    if (valueType.IsArray)
                     {
-                        var value2 = (Array) value;
-                        var array = (Array) Activator.CreateInstance(type2.MakeArrayType(), value2.Length);
-                        for (num = 0; num < value2.Length; num++)
+                        var sourceArray = (Array) value;
+                        var contentArray = (Array) Activator.CreateInstance(elementType.MakeArrayType(), sourceArray.Length);
+                        for (index = 0; index < sourceArray.Length; index++)
                         {
                             // Elements that are not containers stay at their default value in the
                             // new array. Null elements are left as null.
-                            if (value2.GetValue(num) is IOpcContainer opcContainer)
+                            if (sourceArray.GetValue(index) is IOpcContainer opcContainer)
                             {
-                                array.SetValue(opcContainer.Content, num);
+                                contentArray.SetValue(opcContainer.Content, index);
                             }
                         }
 
-                        value = array;
+                        value = contentArray;
                     }
                     else
                     {

@@ -188,41 +188,41 @@ namespace Opc.DaldaNix
             /// </summary>
             protected override Opc.Ua.ServiceResult ReadValueAttribute(ISystemContext context, NumericRange indexRange, QualifiedName dataEncoding, ref object value, ref System.DateTime targetTimestamp)
             {
-                int num;
+                int index;
                 var sr = base.ReadValueAttribute(context, indexRange, dataEncoding, ref value, ref targetTimestamp);
                 if (value == null)
                 {
                     return sr;
                 }
 
-                Type type;
-                var type2 = type = value.GetType();
-                if (type2.IsArray)
+                Type valueType;
+                var elementType = valueType = value.GetType();
+                if (elementType.IsArray)
                 {
-                    type2 = type2.GetElementType();
+                    elementType = elementType.GetElementType();
                 }
 
                 // The interface is looked up on the element type, so arrays of wrappers are
                 // handled too.
-                var @interface = type2.GetInterface(StringTable.Lookup(414791958));
+                var @interface = elementType.GetInterface(StringTable.Lookup(414791958));
                 if (@interface != null)
                 {
-                    type2 = @interface.GetGenericArguments()[0];
-                    if (type.IsArray)
+                    elementType = @interface.GetGenericArguments()[0];
+                    if (valueType.IsArray)
                     {
-                        var value2 = (Array) value;
+                        var sourceArray = (Array) value;
                         // The result array is sized to the input. Entries that are not containers
                         // stay at their default value.
-                        var array = (Array) Activator.CreateInstance(type2.MakeArrayType(), value2.Length);
-                        for (num = 0; num < value2.Length; num++)
+                        var contentArray = (Array) Activator.CreateInstance(elementType.MakeArrayType(), sourceArray.Length);
+                        for (index = 0; index < sourceArray.Length; index++)
                         {
-                            if (value2.GetValue(num) is IOpcContainer opcContainer)
+                            if (sourceArray.GetValue(index) is IOpcContainer opcContainer)
                             {
-                                array.SetValue(opcContainer.Content, num);
+                                contentArray.SetValue(opcContainer.Content, index);
                             }
                         }
 
-                        value = array;
+                        value = contentArray;
                     }
                     else
                     {
