@@ -227,42 +227,42 @@ namespace Opc.DaldaNix
 				Opc.Ua.ServiceResult result = base.ReadValueAttribute(context, range, encoding, ref value, ref timestamp);
 				if (value != null)
 				{
-					Type type = value.GetType();
-					Type type2 = type;
-					if (type.IsArray)
+					Type valueType = value.GetType();
+					Type elementType = valueType;
+					if (valueType.IsArray)
 					{
-						type2 = type.GetElementType();
+						elementType = valueType.GetElementType();
 					}
 					// Only values whose element type implements the looked-up generic interface
 					// are converted; its first generic argument becomes the element type of the
 					// result.
-					Type @interface = type2.GetInterface(StringTable.Lookup(414791958));
+					Type @interface = elementType.GetInterface(StringTable.Lookup(414791958));
 					if (@interface != null)
 					{
-						type2 = @interface.GetGenericArguments()[0];
-						if (type.IsArray)
+						elementType = @interface.GetGenericArguments()[0];
+						if (valueType.IsArray)
 						{
-							Array array = (Array)value;
-							Array array2 = (Array)Activator.CreateInstance(type2.MakeArrayType(), new object[]
+							Array sourceArray = (Array)value;
+							Array contentArray = (Array)Activator.CreateInstance(elementType.MakeArrayType(), new object[]
 							{
-								array.Length
+								sourceArray.Length
 							});
-							for (int i = 0; i < array.Length; i++)
+							for (int i = 0; i < sourceArray.Length; i++)
 							{
-								IOpcContainer opcContainer = array.GetValue(i) as IOpcContainer;
+								IOpcContainer opcContainer = sourceArray.GetValue(i) as IOpcContainer;
 								if (opcContainer != null)
 								{
 									// Elements that are not containers stay at the default of the
 									// new array rather than being copied unconverted.
-									array2.SetValue(opcContainer.Content, i);
+									contentArray.SetValue(opcContainer.Content, i);
 								}
 							}
-							value = array2;
+							value = contentArray;
 						}
 						else
 						{
-							IOpcContainer opcContainer2 = value as IOpcContainer;
-							if (opcContainer2 == null)
+							IOpcContainer opcContainer = value as IOpcContainer;
+							if (opcContainer == null)
 							{
 								// A scalar that does not implement IOpcContainer is reported as
 								// null rather than returned in its wrapped form.
@@ -270,7 +270,7 @@ namespace Opc.DaldaNix
 							}
 							else
 							{
-								value = opcContainer2.Content;
+								value = opcContainer.Content;
 							}
 						}
 					}
@@ -284,8 +284,8 @@ namespace Opc.DaldaNix
 				// before storage; null array entries stay null.
 				if (this.DataType == Opc.Ua.DataTypeIds.DataValue)
 				{
-					Opc.Ua.DataValue[] array = value as Opc.Ua.DataValue[];
-					if (array == null)
+					Opc.Ua.DataValue[] dataValues = value as Opc.Ua.DataValue[];
+					if (dataValues == null)
 					{
 						Opc.Ua.DataValue dataValue = value as Opc.Ua.DataValue;
 						if (dataValue == null)
@@ -299,16 +299,16 @@ namespace Opc.DaldaNix
 					}
 					else
 					{
-						OpcValue[] array2 = new OpcValue[array.Length];
-						for (int i = 0; i < array.Length; i++)
+						OpcValue[] opcValues = new OpcValue[dataValues.Length];
+						for (int i = 0; i < dataValues.Length; i++)
 						{
-							Opc.Ua.DataValue dataValue2 = array[i];
-							if (dataValue2 != null)
+							Opc.Ua.DataValue dataValue = dataValues[i];
+							if (dataValue != null)
 							{
-								array2[i] = new OpcValue(dataValue2);
+								opcValues[i] = new OpcValue(dataValue);
 							}
 						}
-						value = array2;
+						value = opcValues;
 					}
 				}
 				return base.WriteValueAttribute(context, range, value, statusCode, timestamp);
