@@ -1439,15 +1439,15 @@ namespace Opc.DaldaNix {
         /// A string that represents the current OpcValue object.
         /// </returns>
         public virtual string ToString(string format, IFormatProvider formatProvider) {
-            var obj1 = this.nativeValue;
+            var content = this.nativeValue;
             // Only a non-null format triggers IFormattable formatting; with a null format plain
             // ToString is used.
-            if (format != null && obj1 is IFormattable) {
-                obj1 = ((IFormattable)obj1).ToString(format, formatProvider);
+            if (format != null && content is IFormattable) {
+                content = ((IFormattable)content).ToString(format, formatProvider);
             }
             // A null content returns a fixed resource string instead of an empty string.
-            if (obj1 == null) { return ResourceStringCache.Lookup(415119612); }
-            return obj1.ToString();
+            if (content == null) { return ResourceStringCache.Lookup(415119612); }
+            return content.ToString();
         }
 
         /// <summary>
