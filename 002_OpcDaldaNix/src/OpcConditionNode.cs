@@ -48,16 +48,16 @@ namespace Opc.DaldaNix
                 {
                     // The initializer only receives a NodeState, but the factory registered above
                     // always yields a ConditionState, so the cast holds for nodes made through it.
-                    ConditionState node2 = (ConditionState)node;
-                    TwoStateVariableState enabledState = node2.EnabledState;
+                    ConditionState condition = (ConditionState)node;
+                    TwoStateVariableState enabledState = condition.EnabledState;
                     // Remembers whether EnabledState had to be made here, because only a freshly
                     // made child is created below; an existing one keeps its browse name and
                     // children.
-                    bool flag = enabledState == null;
+                    bool isNewEnabledState = enabledState == null;
                     if (enabledState == null)
                     {
-                        enabledState = new TwoStateVariableState(node2);
-                        node2.EnabledState = enabledState;
+                        enabledState = new TwoStateVariableState(condition);
+                        condition.EnabledState = enabledState;
                     }
                     // The optional children are added even to an existing EnabledState, since
                     // enabling and disabling write the transition time and effective display name.
@@ -71,7 +71,7 @@ namespace Opc.DaldaNix
                     }
                     // Create is called after the optional children are attached so that they are
                     // part of the new child when it is created.
-                    if (flag)
+                    if (isNewEnabledState)
                     {
                         enabledState.Create(ContainerUnwrapper.ContentOrDefault<ISystemContext>(context), null, (QualifiedName)StringTable.Lookup(415048395), null, false);
                     }
