@@ -199,16 +199,16 @@ namespace Opc.DaldaNix.Client
                         {
                             // The count is stored even when it is zero, so pageCounts can hold
                             // nodes that have no entry in pageValues.
-                            int num = this.countResultCallback.Invoke(historyReadResult);
+                            int resultCount = this.countResultCallback.Invoke(historyReadResult);
                             if (pageCounts.ContainsKey(nodeId))
                             {
-                                pageCounts[nodeId] += num;
+                                pageCounts[nodeId] += resultCount;
                             }
                             else
                             {
-                                pageCounts.Add(nodeId, num);
+                                pageCounts.Add(nodeId, resultCount);
                             }
-                            if (num > 0)
+                            if (resultCount > 0)
                             {
                                 IEnumerable<T> enumerable = null;
                                 IEnumerable<T> second = this.convertResultCallback.Invoke(historyReadResult);
