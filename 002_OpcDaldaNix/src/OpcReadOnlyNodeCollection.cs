@@ -200,16 +200,16 @@ namespace Opc.DaldaNix
 			ArgumentCheck.Q(array, ResourceStrings.Q(231874616), false);
 			// The scratch array is sized to the destination, and the copy starts at the same index
 			// in both, so the destination must have room from index for every node.
-			NodeState[] array2 = new NodeState[array.Length];
+			NodeState[] states = new NodeState[array.Length];
 			if (this.nodes == null)
 			{
-				this.nodeMap.Values.CopyTo(array2, index);
+				this.nodeMap.Values.CopyTo(states, index);
 			}
 			else
 			{
-				this.nodes.CopyTo(array2, index);
+				this.nodes.CopyTo(states, index);
 			}
-			IOpcNode[] sourceArray = array2.Select((NodeState n) => OpcReadOnlyNodeCollection.ToOpcNode(n)).ToArray<IOpcNode>();
+			IOpcNode[] sourceArray = states.Select((NodeState n) => OpcReadOnlyNodeCollection.ToOpcNode(n)).ToArray<IOpcNode>();
 			// Copies array length minus index elements starting at index; for example a length of
 			// 10 and an index of 3 copies 7 elements into slots 3 to 9.
 			Array.Copy(sourceArray, index, array, index, sourceArray.Length - index);
