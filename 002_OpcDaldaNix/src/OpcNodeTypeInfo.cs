@@ -23,13 +23,11 @@ namespace Opc.DaldaNix
 			if (baseType != null)
 			{
 				OpcNodeMemberInfo[] members = baseType.GetMembers();
-				int num;
-				for (int i = 0; i < members.Length; i = num + 1)
+				for (int i = 0; i < members.Length; i++)
 				{
 					// Each inherited member is passed this type before it is yielded, so callers
 					// see it through the derived type.
 					yield return members[i].AsInherited(this);
-					num = i;
 				}
 			}
 			yield break;
