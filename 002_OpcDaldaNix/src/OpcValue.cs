@@ -1353,11 +1353,11 @@ namespace Opc.DaldaNix {
             // If the contents differ but this content is not IComparable, the result is 0, so such
             // values compare as equal.
             if (!Object.Equals(this.nativeValue, other.nativeValue)) {
-                var c1 = (this.nativeValue as IComparable);
-                if (c1 != null) {
+                var comparable = (this.nativeValue as IComparable);
+                if (comparable != null) {
                     // The content's own CompareTo decides here and may throw if the other content
                     // is of an incompatible type.
-                    return c1.CompareTo(other.nativeValue);
+                    return comparable.CompareTo(other.nativeValue);
                 }
             }
             return 0;
