@@ -151,19 +151,19 @@ namespace Opc.DaldaNix
         internal (OpcAddNode[], OpcWriteNode[]) GetDeferredNodes(Func<Func<String, OpcNodeId>> resolverHint)
         {
             Func<String, OpcNodeId> resolver = null;
-            var deferredNodes1 = GetChildNodes();
-            var deferredNodes2 = GetDeferredNodes(x =>
+            var childNodes = GetChildNodes();
+            var attributeNodes = GetDeferredNodes(x =>
             {
                 // The resolver is obtained only on first use, so nothing is resolved when the
                 // command lists no attributes.
                 resolver = resolver ?? resolverHint();
                 return resolver(x);
             });
-            var newNodes2 = deferredNodes2.Item1;
-            var relatedNodes = deferredNodes2.Item2;
+            var composedNodes = attributeNodes.Item1;
+            var relatedNodes = attributeNodes.Item2;
             // Children come first, followed by nodes composed for attributes that could not be
             // resolved.
-            return (deferredNodes1.Concat(newNodes2).ToArray(), relatedNodes.ToArray());
+            return (childNodes.Concat(composedNodes).ToArray(), relatedNodes.ToArray());
         }
 
         private (OpcAddNode[], OpcWriteNode[]) GetDeferredNodes(Func<String, OpcNodeId> resolver)
