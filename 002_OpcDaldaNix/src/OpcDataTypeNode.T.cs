@@ -134,14 +134,14 @@ namespace Opc.DaldaNix
             // namespace, or onto the id's own namespace when the node's is the default one.
             if (!id.IsFlagOneSet())
             {
-                var ns = this.Namespace;
-                var ns2 = id.Namespace;
+                var nodeNamespace = this.Namespace;
+                var idNamespace = id.Namespace;
 
-                var nsX = ns;
+                var targetNamespace = nodeNamespace;
 
-                if (ns.IsDefault && !ns2.IsDefault) nsX = ns2;
+                if (nodeNamespace.IsDefault && !idNamespace.IsDefault) targetNamespace = idNamespace;
 
-                id = nsX.GetId(id.Value).Resolve(context);
+                id = targetNamespace.GetId(id.Value).Resolve(context);
                 state.NodeId = ContainerUnwrapper.Unwrap<IOpcContainer<NodeId>>(id)?.Content;
             }
 
