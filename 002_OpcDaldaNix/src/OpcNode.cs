@@ -131,27 +131,27 @@ namespace Opc.DaldaNix
             add
             {
                 OpcNodeChangesEventHandler original;
-                OpcNodeChangesEventHandler value0 = this.afterApplyChangesHandlers;
+                OpcNodeChangesEventHandler current = this.afterApplyChangesHandlers;
                 do
                 {
-                    original = value0;
-                    OpcNodeChangesEventHandler value1 = (OpcNodeChangesEventHandler)Delegate.Combine(original, value);
-                    value0 = Interlocked.CompareExchange(ref this.afterApplyChangesHandlers, value1, original);
+                    original = current;
+                    OpcNodeChangesEventHandler updated = (OpcNodeChangesEventHandler)Delegate.Combine(original, value);
+                    current = Interlocked.CompareExchange(ref this.afterApplyChangesHandlers, updated, original);
                 }
-                while (value0 != original);
+                while (current != original);
             }
             // Lock-free remove using the same compare-and-swap retry as add.
             remove
             {
                 OpcNodeChangesEventHandler original;
-                OpcNodeChangesEventHandler value0 = this.afterApplyChangesHandlers;
+                OpcNodeChangesEventHandler current = this.afterApplyChangesHandlers;
                 do
                 {
-                    original = value0;
-                    OpcNodeChangesEventHandler value1 = (OpcNodeChangesEventHandler)Delegate.Remove(original, value);
-                    value0 = Interlocked.CompareExchange(ref this.afterApplyChangesHandlers, value1, original);
+                    original = current;
+                    OpcNodeChangesEventHandler updated = (OpcNodeChangesEventHandler)Delegate.Remove(original, value);
+                    current = Interlocked.CompareExchange(ref this.afterApplyChangesHandlers, updated, original);
                 }
-                while (value0 != original);
+                while (current != original);
             }
         }
 
@@ -164,27 +164,27 @@ namespace Opc.DaldaNix
             add
             {
                 OpcNodeChangesEventHandler original;
-                OpcNodeChangesEventHandler value0 = this.beforeApplyChangesHandlers;
+                OpcNodeChangesEventHandler current = this.beforeApplyChangesHandlers;
                 do
                 {
-                    original = value0;
-                    OpcNodeChangesEventHandler value1 = (OpcNodeChangesEventHandler)Delegate.Combine(original, value);
-                    value0 = Interlocked.CompareExchange(ref this.beforeApplyChangesHandlers, value1, original);
+                    original = current;
+                    OpcNodeChangesEventHandler updated = (OpcNodeChangesEventHandler)Delegate.Combine(original, value);
+                    current = Interlocked.CompareExchange(ref this.beforeApplyChangesHandlers, updated, original);
                 }
-                while (value0 != original);
+                while (current != original);
             }
             // Same lock-free compare-and-swap removal as AfterApplyChanges.
             remove
             {
                 OpcNodeChangesEventHandler original;
-                OpcNodeChangesEventHandler value0 = this.beforeApplyChangesHandlers;
+                OpcNodeChangesEventHandler current = this.beforeApplyChangesHandlers;
                 do
                 {
-                    original = value0;
-                    OpcNodeChangesEventHandler value1 = (OpcNodeChangesEventHandler)Delegate.Remove(original, value);
-                    value0 = Interlocked.CompareExchange(ref this.beforeApplyChangesHandlers, value1, original);
+                    original = current;
+                    OpcNodeChangesEventHandler updated = (OpcNodeChangesEventHandler)Delegate.Remove(original, value);
+                    current = Interlocked.CompareExchange(ref this.beforeApplyChangesHandlers, updated, original);
                 }
-                while (value0 != original);
+                while (current != original);
             }
         }
 
