@@ -159,27 +159,27 @@ namespace Opc.DaldaNix.Client {
         /// </summary>
         public event EventHandler SubscriptionsChanged {
             add {
-                EventHandler handler2;
-                EventHandler subscriptionsChanged = this.subscriptionsChangedHandler;
+                EventHandler original;
+                EventHandler current = this.subscriptionsChangedHandler;
                 // Lock-free add: the handler list is rebuilt from the last seen value and
                 // published with CompareExchange, and the loop retries whenever another thread
                 // changed the field in between, so no concurrent subscription is lost.
                 do {
-                    handler2 = subscriptionsChanged;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(handler2, value);
-                    subscriptionsChanged = Interlocked.CompareExchange(ref this.subscriptionsChangedHandler, value2, handler2);
-                } while ((object)subscriptionsChanged != (object)handler2);
+                    original = current;
+                    EventHandler updated = (EventHandler)Delegate.Combine(original, value);
+                    current = Interlocked.CompareExchange(ref this.subscriptionsChangedHandler, updated, original);
+                } while ((object)current != (object)original);
             }
             remove {
-                EventHandler handler2;
-                EventHandler subscriptionsChanged = this.subscriptionsChangedHandler;
+                EventHandler original;
+                EventHandler current = this.subscriptionsChangedHandler;
                 // Same compare-and-swap retry loop as add, using Delegate.Remove; removing a
                 // handler that was never added leaves the list unchanged.
                 do {
-                    handler2 = subscriptionsChanged;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(handler2, value);
-                    subscriptionsChanged = Interlocked.CompareExchange(ref this.subscriptionsChangedHandler, value2, handler2);
-                } while ((object)subscriptionsChanged != (object)handler2);
+                    original = current;
+                    EventHandler updated = (EventHandler)Delegate.Remove(original, value);
+                    current = Interlocked.CompareExchange(ref this.subscriptionsChangedHandler, updated, original);
+                } while ((object)current != (object)original);
             }
         }
 
