@@ -458,10 +458,9 @@ namespace Opc.DaldaNix {
                 if (ValueConversions.IsPrimitiveType<object>(value)) {
                     this.nativeValue = ValueConversions.AsWithOptions<object>(value, this.serviceKind);
                     if (value is global::Opc.Ua.Variant) {
-                        var value2 = (global::Opc.Ua.Variant)value;
                         // A Variant replaces the whole wrapped value, including its TypeInfo,
                         // instead of being boxed as the content of another Variant.
-                        this.dsp.WrappedValue = value2;
+                        this.dsp.WrappedValue = (global::Opc.Ua.Variant)value;
                     }
                     else {
                         this.dsp.Value = value;
@@ -471,13 +470,12 @@ namespace Opc.DaldaNix {
                     // Non-primitive inputs are kept as given for Value, and only their AsValue
                     // form is written into the DataValue.
                     this.nativeValue = value;
-                    var value2 = ValueConversions.AsValue<object>(value);
-                    if (value2 is global::Opc.Ua.Variant) {
-                        var value3 = (global::Opc.Ua.Variant)value2;
-                        this.dsp.WrappedValue = value3;
+                    var convertedValue = ValueConversions.AsValue<object>(value);
+                    if (convertedValue is global::Opc.Ua.Variant) {
+                        this.dsp.WrappedValue = (global::Opc.Ua.Variant)convertedValue;
                     }
                     else {
-                        this.dsp.Value = value2;
+                        this.dsp.Value = convertedValue;
                     }
                 }
             }
