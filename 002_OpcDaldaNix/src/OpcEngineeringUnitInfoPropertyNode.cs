@@ -179,13 +179,13 @@ namespace Opc.DaldaNix
 			// an exception.
 			OpcEngineeringUnitInfo opcEngineeringUnitInfo = value.Value as OpcEngineeringUnitInfo;
 			OpcPropertyValue<OpcEngineeringUnitInfo> opcPropertyValue = new OpcPropertyValue<OpcEngineeringUnitInfo>(opcEngineeringUnitInfo, (value.Timestamp != null) ? value.Timestamp.GetValueOrDefault() : DateTime.MinValue, value.Status);
-			OpcPropertyValue<OpcEngineeringUnitInfo> opcPropertyValue2 = this.ReadEngineeringUnitInfoPropertyValueCore(opcReadPropertyValueContext, opcPropertyValue);
+			OpcPropertyValue<OpcEngineeringUnitInfo> callbackValue = this.ReadEngineeringUnitInfoPropertyValueCore(opcReadPropertyValueContext, opcPropertyValue);
 			// Only a callback that returns a different instance causes a rebuild; otherwise the
 			// base result is returned untouched, including a null timestamp that the typed copy
 			// turned into DateTime.MinValue.
-			if ((object)opcPropertyValue != (object)opcPropertyValue2)
+			if ((object)opcPropertyValue != (object)callbackValue)
 			{
-				value = new OpcPropertyValue<object>(opcPropertyValue2.Value, (opcPropertyValue2.Timestamp != null) ? opcPropertyValue2.Timestamp.GetValueOrDefault() : DateTime.MinValue, opcPropertyValue2.Status);
+				value = new OpcPropertyValue<object>(callbackValue.Value, (callbackValue.Timestamp != null) ? callbackValue.Timestamp.GetValueOrDefault() : DateTime.MinValue, callbackValue.Status);
 			}
 			return value;
 		}
@@ -206,12 +206,12 @@ namespace Opc.DaldaNix
 			OpcWritePropertyValueContext<OpcEngineeringUnitInfoPropertyNode> opcWritePropertyValueContext = new OpcWritePropertyValueContext<OpcEngineeringUnitInfoPropertyNode>(context.Owner, ContainerUnwrapper.ContentOrDefault<M.ISystemContext>(context), this, context.Range);
 			OpcEngineeringUnitInfo opcEngineeringUnitInfo = value.Value as OpcEngineeringUnitInfo;
 			OpcPropertyValue<OpcEngineeringUnitInfo> opcPropertyValue = new OpcPropertyValue<OpcEngineeringUnitInfo>(opcEngineeringUnitInfo, (value.Timestamp != null) ? value.Timestamp.GetValueOrDefault() : DateTime.MinValue, value.Status);
-			OpcPropertyValue<OpcEngineeringUnitInfo> opcPropertyValue2 = this.WriteEngineeringUnitInfoPropertyValueCore(opcWritePropertyValueContext, opcPropertyValue);
+			OpcPropertyValue<OpcEngineeringUnitInfo> callbackValue = this.WriteEngineeringUnitInfoPropertyValueCore(opcWritePropertyValueContext, opcPropertyValue);
 			// As for reads, the untyped value is rebuilt only when the write callback returned a
 			// new instance.
-			if ((object)opcPropertyValue != (object)opcPropertyValue2)
+			if ((object)opcPropertyValue != (object)callbackValue)
 			{
-				value = new OpcPropertyValue<object>(opcPropertyValue2.Value, (opcPropertyValue2.Timestamp != null) ? opcPropertyValue2.Timestamp.GetValueOrDefault() : DateTime.MinValue, opcPropertyValue2.Status);
+				value = new OpcPropertyValue<object>(callbackValue.Value, (callbackValue.Timestamp != null) ? callbackValue.Timestamp.GetValueOrDefault() : DateTime.MinValue, callbackValue.Status);
 			}
 			return value;
 		}
