@@ -221,11 +221,11 @@ namespace Opc.DaldaNix
                 // description.
                 if (flags == 0) continue;
 
-                foreach (var definition1 in array)
+                foreach (var candidate in array)
                 {
-                    if (ReferenceEquals(definition1, definition)) continue;
+                    if (ReferenceEquals(candidate, definition)) continue;
 
-                    var value = definition1.GetNumericValue();
+                    var value = candidate.GetNumericValue();
 
                     // Zero-valued entries are skipped for the same reason, and partial overlaps
                     // are ignored: the candidate's bits must all be present in flags.
@@ -233,12 +233,12 @@ namespace Opc.DaldaNix
 
                     if (n == null)
                     {
-                        n = definition1.GetName();
+                        n = candidate.GetName();
 
                         continue;
                     }
 
-                    n += " | " + definition1.GetName();
+                    n += " | " + candidate.GetName();
                 }
 
                 // Entries with no contained flags keep a null description, because n stays null.
