@@ -89,8 +89,7 @@ internal sealed class ExceptionMonitor : IDisposable
 	protected void Dispose2(bool disposing)
 	{
 		// State zero marks the monitor as inactive, so a second Dispose skips the teardown call.
-		bool flag = disposing && this.IsActive();
-		if (flag)
+		if (disposing && this.IsActive())
 		{
 			// Cleared before the teardown call so that IsActive already reports false while that
 			// call runs.
@@ -117,20 +116,16 @@ internal partial class DataTypeInfoAdapter : OpcDataTypeInfo
 	{
 		get
 		{
-			bool flag = this.baseType == null;
-			if (flag)
+			if (this.baseType == null)
 			{
 				IOpcDataTypeInfo baseInfo = this.dataType.BaseType;
-				bool flag2 = baseInfo != null;
-				if (flag2)
+				if (baseInfo != null)
 				{
 					this.baseType = this.ResolveTypeInfo(baseInfo);
-					bool flag3 = this.baseType == null;
-					if (flag3)
+					if (this.baseType == null)
 					{
 						ReflectedDataType reflectedBase = baseInfo as ReflectedDataType;
-						bool flag4 = reflectedBase != null;
-						if (flag4)
+						if (reflectedBase != null)
 						{
 							this.baseType = this.CreateAdapter(reflectedBase);
 						}
@@ -222,12 +217,10 @@ internal partial class DataTypeInfoAdapter : OpcDataTypeInfo
 		OpcDataTypeInfo declaringInfo = this.ResolveTypeInfo(declaringType) ?? this;
 		IOpcDataTypeInfo fieldType = field.FieldType;
 		OpcDataTypeInfo fieldInfo = this.ResolveTypeInfo(fieldType);
-		bool flag = fieldInfo == null;
-		if (flag)
+		if (fieldInfo == null)
 		{
 			ReflectedDataType reflectedFieldType = fieldType as ReflectedDataType;
-			bool flag2 = reflectedFieldType != null;
-			if (flag2)
+			if (reflectedFieldType != null)
 			{
 				fieldInfo = this.CreateAdapter(reflectedFieldType);
 			}
@@ -252,20 +245,17 @@ internal partial class DataTypeInfoAdapter : OpcDataTypeInfo
 		Type elementType = UaTypeConverter.UnwrapElementType(type);
 		OpcDataTypeSystem typeSystem = base.TypeDictionary.TypeSystem;
 		OpcDataTypeInfo resolved = typeSystem.GetType(elementType);
-		bool flag = resolved == null;
-		if (flag)
+		if (resolved == null)
 		{
 			XmlQualifiedName qualifiedName = this.GetTypeXmlName(elementType);
 			resolved = typeSystem.GetType(qualifiedName);
 		}
-		bool flag2 = type.IsArray && resolved != null;
-		if (flag2)
+		if (type.IsArray && resolved != null)
 		{
 			int arrayRank = type.GetArrayRank();
 			// Rank 1 uses the vector form; any other rank passes the rank explicitly, as a
 			// single-dimension array and a rank-1 multidimensional array are distinct types.
-			bool flag3 = arrayRank == 1;
-			if (flag3)
+			if (arrayRank == 1)
 			{
 				resolved = resolved.MakeArrayType();
 			}
@@ -280,9 +270,8 @@ internal partial class DataTypeInfoAdapter : OpcDataTypeInfo
 	{
 		// Reference comparison: a type that refers to itself resolves to this adapter instead of
 		// recursing through the type system.
-		bool flag = this.dataType == info;
 		OpcDataTypeInfo result;
-		if (flag)
+		if (this.dataType == info)
 		{
 			result = this;
 		}
@@ -351,8 +340,7 @@ internal sealed class ExceptionCollector : IDisposable
 	}
 	protected void Dispose3(bool disposing)
 	{
-		bool flag = disposing;
-		if (flag)
+		if (disposing)
 		{
 			// A new delegate over the same target and method compares equal, so this removes the
 			// handler added in the constructor.
@@ -361,8 +349,7 @@ internal sealed class ExceptionCollector : IDisposable
 	}
 	private void OnFirstChanceException(object sender, FirstChanceExceptionEventArgs e)
 	{
-		bool flag = Thread.CurrentThread.ManagedThreadId == this.threadId;
-		if (flag)
+		if (Thread.CurrentThread.ManagedThreadId == this.threadId)
 		{
 			this.exceptions.Add(e.Exception);
 		}
@@ -466,17 +453,15 @@ internal sealed class DataFieldInfoAdapter : IOpcDataFieldInfo
 	{
 		MemberInfo member = this.metadata.GetMember();
 		FieldInfo field = member as FieldInfo;
-		bool flag = field != null;
 		object result;
-		if (flag)
+		if (field != null)
 		{
 			result = field.GetValue(instance);
 		}
 		else
 		{
 			PropertyInfo property = member as PropertyInfo;
-			bool flag2 = property != null && property.CanRead;
-			if (flag2)
+			if (property != null && property.CanRead)
 			{
 				result = property.GetValue(instance);
 			}
@@ -493,16 +478,14 @@ internal sealed class DataFieldInfoAdapter : IOpcDataFieldInfo
 		FieldInfo field = member as FieldInfo;
 		// Readonly fields and properties without a setter are skipped silently, so the value is
 		// dropped without error.
-		bool flag = field != null && !field.IsInitOnly;
-		if (flag)
+		if (field != null && !field.IsInitOnly)
 		{
 			field.SetValue(instance, value);
 		}
 		else
 		{
 			PropertyInfo property = member as PropertyInfo;
-			bool flag2 = property != null && property.CanWrite;
-			if (flag2)
+			if (property != null && property.CanWrite)
 			{
 				property.SetValue(instance, value);
 			}
@@ -511,17 +494,15 @@ internal sealed class DataFieldInfoAdapter : IOpcDataFieldInfo
 	public override string ToString()
 	{
 		Type type = this.FieldType.UnderlyingType;
-		bool flag = type == null;
 		string result;
-		if (flag)
+		if (type == null)
 		{
 			result = string.Format(ResourceStringCache.Lookup(415068578), this.FieldType, this.Name);
 		}
 		else
 		{
 			// Nullable types are shown by their underlying type with a separate format.
-			bool flag2 = UaTypeConverter.IsNullableType(type);
-			if (flag2)
+			if (UaTypeConverter.IsNullableType(type))
 			{
 				type = Nullable.GetUnderlyingType(type);
 				result = string.Format(ResourceStringCache.Lookup(414777563), type, this.Name);
@@ -565,14 +546,12 @@ internal sealed class DataFieldInfoAdapter : IOpcDataFieldInfo
 		}
 		public string GetDescription()
 		{
-			bool flag = this.description == null;
-			if (flag)
+			if (this.description == null)
 			{
 				MemberInfo memberInfo = this.GetMember();
 				OpcDataTypeMemberAttribute opcDataTypeMemberAttribute = AttributeExtensions.GetAttribute<OpcDataTypeMemberAttribute>(memberInfo);
 				this.description = ((opcDataTypeMemberAttribute != null) ? opcDataTypeMemberAttribute.Description : null);
-				bool flag2 = this.description == null;
-				if (flag2)
+				if (this.description == null)
 				{
 					DescriptionAttribute descriptionAttribute = AttributeExtensions.GetAttribute<DescriptionAttribute>(memberInfo);
 					this.description = ((descriptionAttribute != null) ? descriptionAttribute.Description : null);
@@ -584,8 +563,7 @@ internal sealed class DataFieldInfoAdapter : IOpcDataFieldInfo
 		{
 			// A missing attribute keeps the cache null, so the attribute is looked up again on
 			// every call.
-			bool flag = this.length == null;
-			if (flag)
+			if (this.length == null)
 			{
 				OpcDataTypeMemberLengthAttribute opcDataTypeMemberLengthAttribute = AttributeExtensions.GetAttribute<OpcDataTypeMemberLengthAttribute>(this.GetMember());
 				this.length = ((opcDataTypeMemberLengthAttribute != null) ? opcDataTypeMemberLengthAttribute.GetLength() : null);
@@ -620,17 +598,15 @@ internal sealed class DataFieldInfoAdapter : IOpcDataFieldInfo
 		{
 			MemberInfo memberInfo = this.GetMember();
 			FieldInfo field = memberInfo as FieldInfo;
-			bool flag = field != null;
 			Type result;
-			if (flag)
+			if (field != null)
 			{
 				result = field.FieldType;
 			}
 			else
 			{
 				PropertyInfo property = memberInfo as PropertyInfo;
-				bool flag2 = property != null;
-				if (flag2)
+				if (property != null)
 				{
 					result = property.PropertyType;
 				}
@@ -643,14 +619,12 @@ internal sealed class DataFieldInfoAdapter : IOpcDataFieldInfo
 		}
 		public string GetName()
 		{
-			bool flag = this.name == null;
-			if (flag)
+			if (this.name == null)
 			{
 				MemberInfo memberInfo = this.GetMember();
 				OpcDataTypeMemberAttribute opcDataTypeMemberAttribute = AttributeExtensions.GetAttribute<OpcDataTypeMemberAttribute>(memberInfo);
 				this.name = ((opcDataTypeMemberAttribute != null) ? opcDataTypeMemberAttribute.Name : null);
-				bool flag2 = this.name == null;
-				if (flag2)
+				if (this.name == null)
 				{
 					this.name = memberInfo.Name;
 				}
@@ -665,8 +639,7 @@ internal sealed class DataFieldInfoAdapter : IOpcDataFieldInfo
 		{
 			// Zero means not yet read; a missing attribute caches -1. An attribute offset of zero
 			// is re-read on each call but returns the same value.
-			bool flag = this.offset == 0;
-			if (flag)
+			if (this.offset == 0)
 			{
 				OpcDataTypeMemberOffsetAttribute opcDataTypeMemberOffsetAttribute = AttributeExtensions.GetAttribute<OpcDataTypeMemberOffsetAttribute>(this.GetMember());
 				this.offset = ((opcDataTypeMemberOffsetAttribute != null) ? opcDataTypeMemberOffsetAttribute.Offset : -1);
@@ -677,19 +650,16 @@ internal sealed class DataFieldInfoAdapter : IOpcDataFieldInfo
 		{
 			// Switches depend on the member position, so members built without an index never get
 			// one.
-			bool flag = this.memberSwitch == null && this.index != -1;
-			if (flag)
+			if (this.memberSwitch == null && this.index != -1)
 			{
 				OpcDataTypeMemberSwitchAttribute opcDataTypeMemberSwitchAttribute = AttributeExtensions.GetAttribute<OpcDataTypeMemberSwitchAttribute>(this.GetMember());
 				this.memberSwitch = ((opcDataTypeMemberSwitchAttribute != null) ? opcDataTypeMemberSwitchAttribute.GetSwitch(this.index) : null);
-				bool flag2 = this.memberSwitch == null;
-				if (flag2)
+				if (this.memberSwitch == null)
 				{
 					Type type = this.GetMemberType();
 					// A Nullable<T> member with no explicit switch becomes optional, switched by
 					// its own index bit.
-					bool flag3 = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>);
-					if (flag3)
+					if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>))
 					{
 						this.memberSwitch = new OpcMemberSwitch(this.index);
 					}
@@ -710,21 +680,18 @@ internal sealed class DataFieldInfoAdapter : IOpcDataFieldInfo
 		}
 		public Type GetDataType()
 		{
-			bool flag = this.dataType == null;
-			if (flag)
+			if (this.dataType == null)
 			{
 				OpcDataTypeMemberAttribute opcDataTypeMemberAttribute = AttributeExtensions.GetAttribute<OpcDataTypeMemberAttribute>(this.GetMember());
 				this.dataType = ((opcDataTypeMemberAttribute != null) ? opcDataTypeMemberAttribute.Type : null);
-				bool flag2 = this.dataType == null;
-				if (flag2)
+				if (this.dataType == null)
 				{
 					this.dataType = this.GetMemberType();
 				}
 				Type type = null;
 				// Collection types not marked as data types are normalized to a one-dimensional
 				// array of their element type.
-				bool flag3 = AttributeExtensions.GetAttribute<OpcDataTypeAttribute>(this.dataType) == null && UaTypeConverter.TryGetElementType(this.dataType, out type);
-				if (flag3)
+				if (AttributeExtensions.GetAttribute<OpcDataTypeAttribute>(this.dataType) == null && UaTypeConverter.TryGetElementType(this.dataType, out type))
 				{
 					this.dataType = type.MakeArrayType();
 				}
@@ -745,8 +712,7 @@ internal static class ExceptionExtensions
 	/// </summary>
 	public static bool FailFastIfOutOfMemory(this Exception exception)
 	{
-		bool flag = exception is OutOfMemoryException;
-		if (flag)
+		if (exception is OutOfMemoryException)
 		{
 			Environment.FailFast(exception.Message, exception);
 		}
