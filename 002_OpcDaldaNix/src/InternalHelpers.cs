@@ -14,14 +14,14 @@ internal static partial class ValueConversions
 {
     public static object AsObject<T>(this T value)
     {
-        bool flag;
-        return value.AsObjectChecked<T>(out flag);
+        bool resolveFailed;
+        return value.AsObjectChecked<T>(out resolveFailed);
     }
 
     public static object AsType<T>(this T value, Type expectedType)
     {
-        bool flag;
-        return value.AsTypeChecked<T>(expectedType, out flag);
+        bool resolveFailed;
+        return value.AsTypeChecked<T>(expectedType, out resolveFailed);
     }
 
     public static TExpected As<T, TExpected>(this T value)
@@ -29,8 +29,7 @@ internal static partial class ValueConversions
         object builtInValue = value.AsType<T>(typeof(TExpected));
         if (builtInValue is TExpected)
         {
-            TExpected expected = (TExpected)builtInValue;
-            return expected;
+            return (TExpected)builtInValue;
         }
 
         return default(TExpected);
@@ -51,8 +50,7 @@ internal static partial class ValueConversions
         object builtInValue = value.AsTypeChecked<T>(typeof(TExpected), out resolveFailed);
         if (builtInValue is TExpected)
         {
-            TExpected expected = (TExpected)builtInValue;
-            return expected;
+            return (TExpected)builtInValue;
         }
 
         return default(TExpected);
@@ -60,14 +58,14 @@ internal static partial class ValueConversions
 
     public static object AsWithOptions<T>(this T value, ServiceKind? backupFormatToUse)
     {
-        bool flag;
-        return value.AsWithOptionsChecked<T>(backupFormatToUse, out flag);
+        bool resolveFailed;
+        return value.AsWithOptionsChecked<T>(backupFormatToUse, out resolveFailed);
     }
 
     public static object AsTypeWithOptions<T>(this T value, Type expectedType, ServiceKind? backupFormatToUse)
     {
-        bool flag;
-        return value.AsTypeWithOptionsChecked<T>(expectedType, backupFormatToUse, out flag);
+        bool resolveFailed;
+        return value.AsTypeWithOptionsChecked<T>(expectedType, backupFormatToUse, out resolveFailed);
     }
 
     public static object AsFromTypeInfo<T>(this T bodyValue, Opc.Ua.TypeInfo typeDescription)
@@ -92,8 +90,8 @@ internal static partial class ValueConversions
             }
         }
 
-        bool flag;
-        return data.AsTypeWithOptionsChecked<T>(type, unknownFormatToUse, out flag);
+        bool resolveFailed;
+        return data.AsTypeWithOptionsChecked<T>(type, unknownFormatToUse, out resolveFailed);
     }
 
     public static TExpected AsWithOptionsOf<T, TExpected>(this T bodyValue, ServiceKind? unknownFormatToUse)
@@ -101,8 +99,7 @@ internal static partial class ValueConversions
         object builtInValue = bodyValue.AsTypeWithOptions<T>(typeof(TExpected), unknownFormatToUse);
         if (builtInValue is TExpected)
         {
-            TExpected expected = (TExpected)builtInValue;
-            return expected;
+            return (TExpected)builtInValue;
         }
 
         return default(TExpected);
@@ -118,8 +115,7 @@ internal static partial class ValueConversions
         object builtInValue = value.AsTypeWithOptionsChecked<T>(typeof(TExpected), backupFormatToUse, out resolveFailed);
         if (builtInValue is TExpected)
         {
-            TExpected expected = (TExpected)builtInValue;
-            return expected;
+            return (TExpected)builtInValue;
         }
 
         return default(TExpected);
@@ -127,14 +123,14 @@ internal static partial class ValueConversions
 
     public static object AsValue<T>(this T value)
     {
-        bool flag;
-        return value.AsValueChecked<T>(out flag);
+        bool resolveFailed;
+        return value.AsValueChecked<T>(out resolveFailed);
     }
 
     public static object AsTypeValue<T>(this T value, Type expectedType)
     {
-        bool flag;
-        return value.AsTypeValueChecked<T>(expectedType, out flag);
+        bool resolveFailed;
+        return value.AsTypeValueChecked<T>(expectedType, out resolveFailed);
     }
 
     public static TExpected AsValueOf<T, TExpected>(this T value)
@@ -142,8 +138,7 @@ internal static partial class ValueConversions
         object extensionValue = value.AsTypeValue<T>(typeof(TExpected));
         if (extensionValue is TExpected)
         {
-            TExpected expected = (TExpected)extensionValue;
-            return expected;
+            return (TExpected)extensionValue;
         }
 
         return default(TExpected);
@@ -159,8 +154,7 @@ internal static partial class ValueConversions
         object extensionValue = value.AsTypeValueChecked<T>(typeof(TExpected), out resolveFailed);
         if (extensionValue is TExpected)
         {
-            TExpected expected = (TExpected)extensionValue;
-            return expected;
+            return (TExpected)extensionValue;
         }
 
         return null;
@@ -182,13 +176,13 @@ internal static partial class ValueConversions
         Type type = value.GetRuntimeType<T>();
         if (typeof(Type).IsAssignableFrom(type))
         {
-            Type type2 = (Type)(object)value;
-            if (type2 == null)
+            Type typeValue = (Type)(object)value;
+            if (typeValue == null)
             {
                 return null;
             }
 
-            return UaTypeConverter.UnwrapElementType(type2);
+            return UaTypeConverter.UnwrapElementType(typeValue);
         }
 
         return UaTypeConverter.UnwrapElementType(type);
@@ -197,13 +191,13 @@ internal static partial class ValueConversions
     public static Type GetContainerElementType<T>(this T value)
     {
         Type type = value.GetContainedType<T>();
-        Type type2 = type != null ? UaTypeConverter.GetInterfaceTypeArgument(type, typeof(IOpcContainer<>)) : null;
-        if (type2 == null)
+        Type elementType = type != null ? UaTypeConverter.GetInterfaceTypeArgument(type, typeof(IOpcContainer<>)) : null;
+        if (elementType == null)
         {
-            type2 = type;
+            elementType = type;
         }
 
-        return type2;
+        return elementType;
     }
 
     public static bool IsContainer<T>(this T value)
@@ -369,17 +363,17 @@ internal sealed class AnsiConsole
 
     public static void EnableVirtualTerminal(bool useStandardError)
     {
-        int num;
+        int stdHandleId;
         if (!useStandardError)
         {
-            num = -11;
+            stdHandleId = -11;
         }
         else
         {
-            num = -12;
+            stdHandleId = -12;
         }
 
-        IntPtr std = NativeConsole.GetStdHandle(num);
+        IntPtr std = NativeConsole.GetStdHandle(stdHandleId);
         if (std == new IntPtr(-1))
         {
             throw new Win32Exception();
@@ -419,14 +413,14 @@ internal sealed class AnsiConsole
         return stringBuilder.ToString();
     }
 
-    public string BuildRgbSequence(byte b1, byte b2, byte b3, bool isFore)
+    public string BuildRgbSequence(byte red, byte green, byte blue, bool isFore)
     {
         if (!ansiEnabled)
         {
             return string.Empty;
         }
 
-        return ResourceStringCache.Lookup(414883931) + (isFore ? ResourceStringCache.Lookup(414883913) : ResourceStringCache.Lookup(414883920)) + ResourceStringCache.Lookup(414883910) + ((int)b1).ToString(CultureInfo.InvariantCulture) + ResourceStringCache.Lookup(414883964) + ((int)b2).ToString(CultureInfo.InvariantCulture) + ResourceStringCache.Lookup(414883964) + ((int)b3).ToString(CultureInfo.InvariantCulture) + ResourceStringCache.Lookup(414883956);
+        return ResourceStringCache.Lookup(414883931) + (isFore ? ResourceStringCache.Lookup(414883913) : ResourceStringCache.Lookup(414883920)) + ResourceStringCache.Lookup(414883910) + ((int)red).ToString(CultureInfo.InvariantCulture) + ResourceStringCache.Lookup(414883964) + ((int)green).ToString(CultureInfo.InvariantCulture) + ResourceStringCache.Lookup(414883964) + ((int)blue).ToString(CultureInfo.InvariantCulture) + ResourceStringCache.Lookup(414883956);
     }
 
     public string CursorVisibility(bool visible)
@@ -627,8 +621,7 @@ internal static class OpcContainerExtensions
         object content = container?.Content;
         if (content is T)
         {
-            T result = (T)content;
-            return result;
+            return (T)content;
         }
 
         return default(T);
