@@ -518,9 +518,9 @@ internal static class MimeTypes {
     private static string GetFileName(string path) {
         // The volume separator is included so that a drive-qualified name without a directory is
         // also cut down to the part after it.
-        int num = path.LastIndexOfAny(MimeTypes.separators);
-        if (num >= 0) {
-            return path.Substring(num);
+        int separatorIndex = path.LastIndexOfAny(MimeTypes.separators);
+        if (separatorIndex >= 0) {
+            return path.Substring(separatorIndex);
         }
         return path;
     }
