@@ -167,7 +167,7 @@ namespace Opc.DaldaNix.Client
         [CLSCompliant(false)]
         public static ulong GetPosition(OpcFileNodeContext context, uint fileHandle, OpcCallMethodOptions options)
         {
-            ulong num = 0;
+            ulong position = 0;
 
             ArgumentGuard.a((object)context, "context", false);
 
@@ -194,13 +194,11 @@ namespace Opc.DaldaNix.Client
 
                 if (value is ulong)
                 {
-                    ulong position = (ulong)value;
-
-                    num = position;
+                    position = (ulong)value;
                 }
             }
 
-            return num;
+            return position;
         }
         /// <summary>
         ///     Returns the current read or write position of the file.
@@ -276,26 +274,26 @@ namespace Opc.DaldaNix.Client
 
             OpcCallMethodOptions options = OpcCallMethodOptions.VerifyAllOnce;
 
-            bool flag = false;
+            bool throwOnError = false;
 
             // The checks stop at the first method that is missing or has mismatched arguments. The
             // remaining methods are then not browsed.
-            if (!ResolveOpenMethod(context, options, flag).AreStepsSatisfied(new VerificationSteps[] { VerificationSteps.Result }))
+            if (!ResolveOpenMethod(context, options, throwOnError).AreStepsSatisfied(new VerificationSteps[] { VerificationSteps.Result }))
                 return false;
 
-            if (!ResolveCloseMethod(context, options, flag).AreStepsSatisfied(new VerificationSteps[] { VerificationSteps.Result }))
+            if (!ResolveCloseMethod(context, options, throwOnError).AreStepsSatisfied(new VerificationSteps[] { VerificationSteps.Result }))
                 return false;
 
-            if (!ResolveGetPositionMethod(context, options, flag).AreStepsSatisfied(new VerificationSteps[] { VerificationSteps.Result }))
+            if (!ResolveGetPositionMethod(context, options, throwOnError).AreStepsSatisfied(new VerificationSteps[] { VerificationSteps.Result }))
                 return false;
 
-            if (!ResolveSetPositionMethod(context, options, flag).AreStepsSatisfied(new VerificationSteps[] { VerificationSteps.Result }))
+            if (!ResolveSetPositionMethod(context, options, throwOnError).AreStepsSatisfied(new VerificationSteps[] { VerificationSteps.Result }))
                 return false;
 
-            if (!ResolveReadMethod(context, options, flag).AreStepsSatisfied(new VerificationSteps[] { VerificationSteps.Result }))
+            if (!ResolveReadMethod(context, options, throwOnError).AreStepsSatisfied(new VerificationSteps[] { VerificationSteps.Result }))
                 return false;
 
-            if (!ResolveWriteMethod(context, options, flag).AreStepsSatisfied(new VerificationSteps[] { VerificationSteps.Result }))
+            if (!ResolveWriteMethod(context, options, throwOnError).AreStepsSatisfied(new VerificationSteps[] { VerificationSteps.Result }))
                 return false;
 
             return true;
@@ -358,7 +356,7 @@ namespace Opc.DaldaNix.Client
         [CLSCompliant(false)]
         public static uint Open(OpcFileNodeContext context, OpcFileMode mode, OpcCallMethodOptions options)
         {
-            uint num = 0;
+            uint handle = 0;
 
             ArgumentGuard.a((object)context, "context", false);
 
@@ -390,13 +388,11 @@ namespace Opc.DaldaNix.Client
 
                 if (value is uint)
                 {
-                    uint handle = (uint)value;
-
-                    num = handle;
+                    handle = (uint)value;
                 }
             }
 
-            return num;
+            return handle;
         }
         /// <summary>
         ///     Opens the file with the specified file access mode.
@@ -1006,7 +1002,7 @@ namespace Opc.DaldaNix.Client
 
             // Set when the options lack VerifyCached. In that case any cached entry is ignored and
             // the method node is looked up again on every call.
-            bool flag = !((options & OpcCallMethodOptions.VerifyCached) == OpcCallMethodOptions.VerifyCached);
+            bool ignoreCache = !((options & OpcCallMethodOptions.VerifyCached) == OpcCallMethodOptions.VerifyCached);
 
             lock (methodCallsLock)
             {
@@ -1014,15 +1010,15 @@ namespace Opc.DaldaNix.Client
                 {
                     dictionary = methodCalls[context.NodeId];
 
-                    if (!flag && dictionary.ContainsKey(methodName))
+                    if (!ignoreCache && dictionary.ContainsKey(methodName))
                     {
                         call = dictionary[methodName];
 
                         // A cached entry is reused only when its own options also asked for
                         // caching. Otherwise it is discarded and rebuilt with the current options.
-                        flag = call.NeedsRefresh();
+                        ignoreCache = call.NeedsRefresh();
 
-                        if (flag)
+                        if (ignoreCache)
                             call = null;
                     }
                 }
