@@ -13,21 +13,21 @@ internal sealed class Pair3<T0, T1>
     /// Hidden from the debugger so that ToString gives the only view of the pair.
     /// </summary>
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private readonly T0 item0;
+    private readonly T0 first;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private readonly T1 item1;
+    private readonly T1 second;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="Pair3{T0,T1}"/> class
     /// with the two specified values.
     /// </summary>
-    /// <param name="item0">The first value.</param>
-    /// <param name="item1">The second value.</param>
+    /// <param name="first">The first value.</param>
+    /// <param name="second">The second value.</param>
     [DebuggerHidden]
-    public Pair3(T0 item0, T1 item1)
+    public Pair3(T0 first, T1 second)
     {
-        this.item0 = item0;
-        this.item1 = item1;
+        this.first = first;
+        this.second = second;
     }
 
     /// <summary>
@@ -38,7 +38,7 @@ internal sealed class Pair3<T0, T1>
     /// </returns>
     public T0 GetFirst()
     {
-        return item0;
+        return first;
     }
 
     /// <summary>
@@ -49,7 +49,7 @@ internal sealed class Pair3<T0, T1>
     /// </returns>
     public T1 GetSecond()
     {
-        return item1;
+        return second;
     }
 
     [DebuggerHidden]
@@ -61,8 +61,8 @@ internal sealed class Pair3<T0, T1>
 
         return
             other                   != null &&
-            EqualityComparer<T0>.Default.Equals(this.item0, other.item0) &&
-            EqualityComparer<T1>.Default.Equals(this.item1, other.item1);
+            EqualityComparer<T0>.Default.Equals(this.first, other.first) &&
+            EqualityComparer<T1>.Default.Equals(this.second, other.second);
     }
 
     [DebuggerHidden]
@@ -72,8 +72,8 @@ internal sealed class Pair3<T0, T1>
         // Equal pairs give equal hashes because both use the same default comparers as Equals.
         unchecked
         {
-            int hashCode = 1240713595 + EqualityComparer<T0>.Default.GetHashCode(this.item0);
-            hashCode = hashCode * -1521134295 + EqualityComparer<T1>.Default.GetHashCode(this.item1);
+            int hashCode = 1240713595 + EqualityComparer<T0>.Default.GetHashCode(this.first);
+            hashCode = hashCode * -1521134295 + EqualityComparer<T1>.Default.GetHashCode(this.second);
 
             return hashCode;
         }
@@ -87,7 +87,7 @@ internal sealed class Pair3<T0, T1>
         return string.Format(
             CultureInfo.InvariantCulture,
             "{{ parent = {0}, browseName = {1} }}",
-            this.item0 != null ? this.item0.ToString() : null,
-            this.item1 != null ? this.item1.ToString() : null);
+            this.first != null ? this.first.ToString() : null,
+            this.second != null ? this.second.ToString() : null);
     }
 }
