@@ -83,9 +83,9 @@ internal sealed class NodeSetModelBuilder
         /// </summary>
         public static DescriptionVariable Create(NodeSetModelBuilder builder, UAVariable variable)
         {
-            string[] array = OpcNodeSet.GetReferenceValues(variable, builder.HasComponentNodeId(), false);
-            string[] values = OpcNodeSet.GetReferenceValues(variable, builder.HasDescriptionNodeId(), false);
-            return new DescriptionVariable(ArrayHelpers.FirstElementOrDefault(array), variable.NodeId, ReadName(variable), ArrayHelpers.FirstElementOrDefault(values));
+            string[] dictionaryNodeIds = OpcNodeSet.GetReferenceValues(variable, builder.HasComponentNodeId(), false);
+            string[] descriptionNodeIds = OpcNodeSet.GetReferenceValues(variable, builder.HasDescriptionNodeId(), false);
+            return new DescriptionVariable(ArrayHelpers.FirstElementOrDefault(dictionaryNodeIds), variable.NodeId, ReadName(variable), ArrayHelpers.FirstElementOrDefault(descriptionNodeIds));
         }
 
         /// <summary>
@@ -101,13 +101,13 @@ internal sealed class NodeSetModelBuilder
                 text = value.InnerText;
                 if (!string.IsNullOrEmpty(text))
                 {
-                    string value2 = "<Namespace>";
-                    string value3 = "</Namespace>";
+                    string openTag = "<Namespace>";
+                    string closeTag = "</Namespace>";
                     // The closing tag length is subtracted without checking that the text ends
                     // with it. For "<Namespace>urn:a</Namespace>" the result is "urn:a".
-                    if (text.StartsWith(value2, StringComparison.OrdinalIgnoreCase))
+                    if (text.StartsWith(openTag, StringComparison.OrdinalIgnoreCase))
                     {
-                        text = text.Substring(value2.Length, text.Length - (value2.Length + value3.Length));
+                        text = text.Substring(openTag.Length, text.Length - (openTag.Length + closeTag.Length));
                     }
                 }
             }
@@ -205,9 +205,9 @@ internal sealed class NodeSetModelBuilder
         /// </summary>
         public static TypeDictionaryNode Create(NodeSetModelBuilder builder, UAVariable variable)
         {
-            string[] array = OpcNodeSet.GetReferenceValues(variable, builder.HasComponentNodeId(), false);
-            string[] values = OpcNodeSet.GetReferenceValues(variable, builder.HasComponentNodeId(), true);
-            string[] aliases = OpcNodeSet.GetReferenceValues(variable, builder.HasPropertyNodeId(), true);
+            string[] typeSystemNodeIds = OpcNodeSet.GetReferenceValues(variable, builder.HasComponentNodeId(), false);
+            string[] componentNodeIds = OpcNodeSet.GetReferenceValues(variable, builder.HasComponentNodeId(), true);
+            string[] descriptionNodeIds = OpcNodeSet.GetReferenceValues(variable, builder.HasPropertyNodeId(), true);
             TypeDictionary typeDictionary = ReadTypeDictionary(variable);
             // Missing or unreadable dictionary content yields an empty TypeDictionary, so later
             // code can read Items without a null check on the dictionary.
@@ -216,7 +216,7 @@ internal sealed class NodeSetModelBuilder
                 typeDictionary = new TypeDictionary();
             }
 
-            return new TypeDictionaryNode(ArrayHelpers.FirstElementOrDefault(array), variable.NodeId, (OpcName)variable.BrowseName, ArrayHelpers.FirstElementOrDefault(aliases), typeDictionary, values);
+            return new TypeDictionaryNode(ArrayHelpers.FirstElementOrDefault(typeSystemNodeIds), variable.NodeId, (OpcName)variable.BrowseName, ArrayHelpers.FirstElementOrDefault(descriptionNodeIds), typeDictionary, componentNodeIds);
         }
 
         private static TypeDictionary ReadTypeDictionary(UAVariable variable)
@@ -319,9 +319,9 @@ internal sealed class NodeSetModelBuilder
 
         public static EncodingObject Create(NodeSetModelBuilder builder, UAObject node)
         {
-            string[] array = OpcNodeSet.GetReferenceValues(node, builder.HasEncodingNodeId(), false);
-            string[] values = OpcNodeSet.GetReferenceValues(node, builder.HasDescriptionNodeId(), true);
-            return new EncodingObject(node.NodeId, ArrayHelpers.FirstElementOrDefault(array), ArrayHelpers.FirstElementOrDefault(values), ReadEncodingType(node));
+            string[] dataTypeNodeIds = OpcNodeSet.GetReferenceValues(node, builder.HasEncodingNodeId(), false);
+            string[] descriptionNodeIds = OpcNodeSet.GetReferenceValues(node, builder.HasDescriptionNodeId(), true);
+            return new EncodingObject(node.NodeId, ArrayHelpers.FirstElementOrDefault(dataTypeNodeIds), ArrayHelpers.FirstElementOrDefault(descriptionNodeIds), ReadEncodingType(node));
         }
 
         /// <summary>
@@ -426,16 +426,16 @@ internal sealed class NodeSetModelBuilder
         {
             if (!allEncodingsResolved.HasValue)
             {
-                List<EncodingObject> list = GetEncodings();
-                string[] array = GetEncodingNodeIds();
+                List<EncodingObject> linkedEncodings = GetEncodings();
+                string[] encodingIds = GetEncodingNodeIds();
                 // When encoding ids exist but none were linked, the empty list makes All return
                 // true, so the type counts as resolved.
-                if (list.Count == 0 && array.Length == 0)
+                if (linkedEncodings.Count == 0 && encodingIds.Length == 0)
                 {
                     return false;
                 }
 
-                return list.Where(encoding => encoding.GetEncodingType().HasValue).All(encoding => encoding.GetDescription() != null);
+                return linkedEncodings.Where(encoding => encoding.GetEncodingType().HasValue).All(encoding => encoding.GetDescription() != null);
             }
 
             return allEncodingsResolved.GetValueOrDefault();
@@ -497,9 +497,9 @@ internal sealed class NodeSetModelBuilder
 
             // The first inverse HasSubtype target is kept as the supertype; the forward
             // HasEncoding targets are the encoding ids.
-            string[] array = OpcNodeSet.GetReferenceValues(node, builder.HasSubtypeNodeId(), false);
-            string[] values = OpcNodeSet.GetReferenceValues(node, builder.HasEncodingNodeId(), true);
-            return new DataTypeNode(ArrayHelpers.FirstElementOrDefault(array), node.NodeId, (OpcName)qualifiedName, namespaceIndex, text, dataTypeDefinition, values);
+            string[] supertypeNodeIds = OpcNodeSet.GetReferenceValues(node, builder.HasSubtypeNodeId(), false);
+            string[] encodingNodeIds = OpcNodeSet.GetReferenceValues(node, builder.HasEncodingNodeId(), true);
+            return new DataTypeNode(ArrayHelpers.FirstElementOrDefault(supertypeNodeIds), node.NodeId, (OpcName)qualifiedName, namespaceIndex, text, dataTypeDefinition, encodingNodeIds);
         }
 
         private static DataTypeDefinition ImportDefinition(NodeSetModelBuilder builder, UADataType node)
@@ -568,14 +568,14 @@ internal sealed class NodeSetModelBuilder
         /// </summary>
         public static TypeSystemInfo Parse(string text)
         {
-            if (OpcNodeId.TryParse(text, out var result))
+            if (OpcNodeId.TryParse(text, out var parsedNodeId))
             {
-                if (result == (OpcNodeId)ObjectIds.OPCBinarySchema_TypeSystem)
+                if (parsedNodeId == (OpcNodeId)ObjectIds.OPCBinarySchema_TypeSystem)
                 {
                     return new TypeSystemInfo(OpcEncodingType.Binary);
                 }
 
-                if (result == (OpcNodeId)ObjectIds.XmlSchema_TypeSystem)
+                if (parsedNodeId == (OpcNodeId)ObjectIds.XmlSchema_TypeSystem)
                 {
                     return new TypeSystemInfo(OpcEncodingType.Xml);
                 }
@@ -732,35 +732,35 @@ internal sealed class NodeSetModelBuilder
     /// </summary>
     private void CollectNodes()
     {
-        foreach (UANode item in nodeSet.GetExportedNodes())
+        foreach (UANode node in nodeSet.GetExportedNodes())
         {
-            if (TryCreate(item, out DataTypeNode value))
+            if (TryCreate(node, out DataTypeNode dataType))
             {
-                dataTypes.Add(item.NodeId, value);
+                dataTypes.Add(node.NodeId, dataType);
                 continue;
             }
 
-            if (TryCreate(item, out EncodingObject value2))
+            if (TryCreate(node, out EncodingObject encoding))
             {
-                encodings.Add(item.NodeId, value2);
+                encodings.Add(node.NodeId, encoding);
                 continue;
             }
 
-            if (TryCreate(item, out TypeDictionaryNode value3))
+            if (TryCreate(node, out TypeDictionaryNode dictionary))
             {
-                dictionaries.Add(item.NodeId, value3);
+                dictionaries.Add(node.NodeId, dictionary);
                 continue;
             }
 
-            if (TryCreate(item, out DescriptionVariable value4))
+            if (TryCreate(node, out DescriptionVariable description))
             {
-                descriptions.Add(item.NodeId, value4);
+                descriptions.Add(node.NodeId, description);
                 continue;
             }
 
-            if (TryGetDescriptionText(item, out string value5))
+            if (TryGetDescriptionText(node, out string descriptionText))
             {
-                descriptionTexts.Add(item.NodeId, value5);
+                descriptionTexts.Add(node.NodeId, descriptionText);
             }
         }
     }
@@ -772,34 +772,34 @@ internal sealed class NodeSetModelBuilder
     /// </summary>
     private void LinkOpaqueTypes()
     {
-        int num = 0;
-        DataTypeNode[] array = (from dataType in dataTypes.Values
+        int index = 0;
+        DataTypeNode[] typesWithoutEncodings = (from dataType in dataTypes.Values
                                 where dataType.GetEncodings().Count == 0
                                 select dataType).ToArray();
         // Without such types there is nothing to match, so scanning the dictionaries is skipped.
-        if (array.Length == 0)
+        if (typesWithoutEncodings.Length == 0)
         {
             return;
         }
 
-        foreach (TypeDictionaryNode value in dictionaries.Values)
+        foreach (TypeDictionaryNode dictionary in dictionaries.Values)
         {
-            Opc.Ua.Schema.Binary.TypeDescription[] items = value.GetTypeDictionary()?.Items;
+            Opc.Ua.Schema.Binary.TypeDescription[] items = dictionary.GetTypeDictionary()?.Items;
             if (items == null)
             {
                 continue;
             }
 
-            foreach (Opc.Ua.Schema.Binary.OpaqueType item in items.OfType<Opc.Ua.Schema.Binary.OpaqueType>())
+            foreach (Opc.Ua.Schema.Binary.OpaqueType opaqueType in items.OfType<Opc.Ua.Schema.Binary.OpaqueType>())
             {
                 // The outer counter is reused as the loop index, and every match is kept, so one
                 // type can be attached to several dictionaries.
-                for (num = 0; num < array.Length; num++)
+                for (index = 0; index < typesWithoutEncodings.Length; index++)
                 {
-                    DataTypeNode dataTypeNode = array[num];
-                    if (dataTypeNode.GetName() == item.Name)
+                    DataTypeNode dataTypeNode = typesWithoutEncodings[index];
+                    if (dataTypeNode.GetName() == opaqueType.Name)
                     {
-                        value.GetDataTypes().Add(dataTypeNode);
+                        dictionary.GetDataTypes().Add(dataTypeNode);
                         dataTypeNode.SetAllEncodingsResolved(true);
                     }
                 }
@@ -813,12 +813,12 @@ internal sealed class NodeSetModelBuilder
     /// </summary>
     private void AssignDescriptionTexts()
     {
-        foreach (TypeDictionaryNode value in dictionaries.Values)
+        foreach (TypeDictionaryNode dictionary in dictionaries.Values)
         {
-            string key = value.GetDescriptionNodeId();
-            if (key != null && descriptionTexts.TryGetValue(key, out var value2))
+            string descriptionNodeId = dictionary.GetDescriptionNodeId();
+            if (descriptionNodeId != null && descriptionTexts.TryGetValue(descriptionNodeId, out var descriptionText))
             {
-                value.SetDescriptionText(value2);
+                dictionary.SetDescriptionText(descriptionText);
             }
         }
     }
@@ -829,25 +829,25 @@ internal sealed class NodeSetModelBuilder
     /// </summary>
     private void LinkEncodings()
     {
-        foreach (EncodingObject value in encodings.Values)
+        foreach (EncodingObject encoding in encodings.Values)
         {
-            string key = value.GetDataTypeNodeId();
-            if (key != null && dataTypes.TryGetValue(key, out var value2))
+            string dataTypeNodeId = encoding.GetDataTypeNodeId();
+            if (dataTypeNodeId != null && dataTypes.TryGetValue(dataTypeNodeId, out var dataType))
             {
-                value.SetDataType(value2);
-                value2.GetEncodings().Add(value);
+                encoding.SetDataType(dataType);
+                dataType.GetEncodings().Add(encoding);
             }
 
-            string key2 = value.GetDescriptionNodeId();
-            if (key2 != null && descriptions.TryGetValue(key2, out var value3))
+            string descriptionNodeId = encoding.GetDescriptionNodeId();
+            if (descriptionNodeId != null && descriptions.TryGetValue(descriptionNodeId, out var description))
             {
-                value.SetDescription(value3);
-                value3.SetEncodingObject(value);
-                string key3 = value3.GetDictionaryNodeId();
-                if (key3 != null && dictionaries.TryGetValue(key3, out var value4))
+                encoding.SetDescription(description);
+                description.SetEncodingObject(encoding);
+                string dictionaryNodeId = description.GetDictionaryNodeId();
+                if (dictionaryNodeId != null && dictionaries.TryGetValue(dictionaryNodeId, out var dictionary))
                 {
-                    value3.SetDictionary(value4);
-                    value4.GetVariables().Add(value3);
+                    description.SetDictionary(dictionary);
+                    dictionary.GetVariables().Add(description);
                 }
             }
         }
@@ -860,21 +860,21 @@ internal sealed class NodeSetModelBuilder
     private void GroupByNamespace()
     {
         Dictionary<uint, NamespaceGroup> dictionary = namespaces;
-        foreach (DataTypeNode value in dataTypes.Values)
+        foreach (DataTypeNode dataType in dataTypes.Values)
         {
-            bool flag = value.GetDefinition() != null;
-            bool num = value.AreAllEncodingsResolved();
-            if (flag && !num)
+            bool hasDefinition = dataType.GetDefinition() != null;
+            bool allEncodingsResolved = dataType.AreAllEncodingsResolved();
+            if (hasDefinition && !allEncodingsResolved)
             {
-                uint num2 = value.GetNamespaceIndex();
-                string value2 = nodeSet.GetNamespaceUri(num2);
-                if (dictionary.TryGetValue(num2, out var value3))
+                uint namespaceIndex = dataType.GetNamespaceIndex();
+                string namespaceUri = nodeSet.GetNamespaceUri(namespaceIndex);
+                if (dictionary.TryGetValue(namespaceIndex, out var group))
                 {
-                    value3.GetDataTypes().Add(value);
+                    group.GetDataTypes().Add(dataType);
                 }
                 else
                 {
-                    dictionary.Add(num2, new NamespaceGroup(value2, num2, value));
+                    dictionary.Add(namespaceIndex, new NamespaceGroup(namespaceUri, namespaceIndex, dataType));
                 }
             }
         }
@@ -886,34 +886,34 @@ internal sealed class NodeSetModelBuilder
     /// </summary>
     private void CollectTypeSystems()
     {
-        foreach (string item in (from dictionary in dictionaries.Values
+        foreach (string typeSystemNodeId in (from dictionary in dictionaries.Values
                                  select new Pair<TypeDictionaryNode, string>(dictionary, dictionary.GetTypeSystemNodeId()) into pair
                                  where !string.IsNullOrEmpty(pair.Second())
                                  select pair.Second()).Distinct())
         {
-            TypeSystemInfo typeSystem = TypeSystemInfo.Parse(item);
+            TypeSystemInfo typeSystem = TypeSystemInfo.Parse(typeSystemNodeId);
             if (typeSystem != null)
             {
-                typeSystems.Add(item, typeSystem);
+                typeSystems.Add(typeSystemNodeId, typeSystem);
             }
         }
 
         // When no dictionary names a known type system, both binary and XML are added as defaults.
         if (typeSystems.Count == 0)
         {
-            TypeSystemInfo obj = new TypeSystemInfo(OpcEncodingType.Binary);
-            typeSystems.Add(obj.GetNodeId().ToString(), obj);
-            TypeSystemInfo obj2 = new TypeSystemInfo(OpcEncodingType.Xml);
-            typeSystems.Add(obj2.GetNodeId().ToString(), obj2);
+            TypeSystemInfo binaryTypeSystem = new TypeSystemInfo(OpcEncodingType.Binary);
+            typeSystems.Add(binaryTypeSystem.GetNodeId().ToString(), binaryTypeSystem);
+            TypeSystemInfo xmlTypeSystem = new TypeSystemInfo(OpcEncodingType.Xml);
+            typeSystems.Add(xmlTypeSystem.GetNodeId().ToString(), xmlTypeSystem);
         }
     }
 
     private bool TryCreate(UANode node, out DataTypeNode result)
     {
         result = null;
-        if (node is UADataType uADataType)
+        if (node is UADataType dataType)
         {
-            result = DataTypeNode.Create(this, uADataType);
+            result = DataTypeNode.Create(this, dataType);
         }
 
         return result != null;
@@ -922,9 +922,9 @@ internal sealed class NodeSetModelBuilder
     private bool TryCreate(UANode node, out DescriptionVariable result)
     {
         result = null;
-        if (node is UAVariable uAVariable && OpcNodeSet.HasMatchingReferences(node, new[] { DescriptionFilter }))
+        if (node is UAVariable variable && OpcNodeSet.HasMatchingReferences(node, new[] { DescriptionFilter }))
         {
-            result = DescriptionVariable.Create(this, uAVariable);
+            result = DescriptionVariable.Create(this, variable);
         }
 
         return result != null;
@@ -933,9 +933,9 @@ internal sealed class NodeSetModelBuilder
     private bool TryCreate(UANode node, out TypeDictionaryNode result)
     {
         result = null;
-        if (node is UAVariable uAVariable && OpcNodeSet.HasMatchingReferences(node, new[] { DictionaryFilter }))
+        if (node is UAVariable variable && OpcNodeSet.HasMatchingReferences(node, new[] { DictionaryFilter }))
         {
-            result = TypeDictionaryNode.Create(this, uAVariable);
+            result = TypeDictionaryNode.Create(this, variable);
         }
 
         return result != null;
@@ -948,9 +948,9 @@ internal sealed class NodeSetModelBuilder
     private bool TryGetDescriptionText(UANode node, out string result)
     {
         result = null;
-        if (node is UAVariable uAVariable)
+        if (node is UAVariable variable)
         {
-            XmlElement value = uAVariable.Value;
+            XmlElement value = variable.Value;
             if (value != null && value.LocalName == ResourceStringCache.Lookup(415235200) && OpcNodeSet.HasMatchingReferences(node, new[] { PropertyFilter }))
             {
                 result = value.InnerText;
@@ -963,9 +963,9 @@ internal sealed class NodeSetModelBuilder
     private bool TryCreate(UANode node, out EncodingObject result)
     {
         result = null;
-        if (node is UAObject uAObject && OpcNodeSet.HasMatchingReferences(node, new[] { EncodingFilter }))
+        if (node is UAObject uaObject && OpcNodeSet.HasMatchingReferences(node, new[] { EncodingFilter }))
         {
-            result = EncodingObject.Create(this, uAObject);
+            result = EncodingObject.Create(this, uaObject);
         }
 
         return result != null;
