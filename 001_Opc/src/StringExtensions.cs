@@ -80,7 +80,7 @@ internal static class StringExtensions {
         Guard.ValidateExclusiveRange(partitionSize, "partitionSize", 0, Int32.MaxValue);
 
         // Example: length 6, size 4 gives ceil(1.5) = 2 parts.
-        Int32 partitionCount = (Int32)Math.Ceiling((Double)value.Length / (Double)partitionSize);
+        Int32 partitionCount = (Int32)Math.Ceiling(value.Length / (Double)partitionSize);
         // Room for every part plus one separator each.
         StringBuilder builder = new StringBuilder(partitionCount * (partitionSize + 1));
 
