@@ -26,7 +26,7 @@ namespace Opc.DaldaNix.Client
         /// Initializes a new instance of the <see cref="OpcAttributeInfo"/> class.
         /// </summary>
         internal OpcAttributeInfo(int identifier)
-            : this(identifier, new OpcValue((DataValue)null))
+            : this(identifier, new OpcValue(null))
         {
 
         }

@@ -168,7 +168,7 @@ namespace Opc.DaldaNix.Client {
                     original = current;
                     EventHandler updated = (EventHandler)Delegate.Combine(original, value);
                     current = Interlocked.CompareExchange(ref this.subscriptionsChangedHandler, updated, original);
-                } while ((object)current != (object)original);
+                } while (current != (object)original);
             }
             remove {
                 EventHandler original;
@@ -179,7 +179,7 @@ namespace Opc.DaldaNix.Client {
                     original = current;
                     EventHandler updated = (EventHandler)Delegate.Remove(original, value);
                     current = Interlocked.CompareExchange(ref this.subscriptionsChangedHandler, updated, original);
-                } while ((object)current != (object)original);
+                } while (current != (object)original);
             }
         }
 

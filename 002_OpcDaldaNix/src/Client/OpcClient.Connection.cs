@@ -141,7 +141,7 @@ namespace Opc.DaldaNix.Client
             if (DiscoveryRequest.a(client.ServerAddress, out request))
             {
                 request.a(client.CertificateStores);
-                request.a((OpcSecurity)client.Security);
+                request.a(client.Security);
                 request.a(client.Transport);
 
                 var ci = client.Interfaces.DataAccess;
@@ -555,7 +555,7 @@ namespace Opc.DaldaNix.Client
             // A data type takes precedence over a node type with the same name; the node type
             // system is only asked when no data type matches.
             return this.GetDataType(name) as IOpcType ??
-                   this.GetNodeType(name) as IOpcType;
+                   this.GetNodeType(name);
         }
 
         /// <summary>
@@ -566,7 +566,7 @@ namespace Opc.DaldaNix.Client
         public IOpcType GetType(OpcName name)
         {
             return this.GetDataType(name) as IOpcType ??
-                   this.GetNodeType(name) as IOpcType;
+                   this.GetNodeType(name);
         }
 
         /// <summary>
@@ -583,7 +583,7 @@ namespace Opc.DaldaNix.Client
             typeId = typeId.Resolve(this);
 
             return this.GetDataType(typeId) as IOpcType ??
-                   this.GetNodeType(typeId) as IOpcType;
+                   this.GetNodeType(typeId);
         }
 
         /// <summary>
@@ -594,7 +594,7 @@ namespace Opc.DaldaNix.Client
         public IOpcType GetType(Type underlyingType)
         {
             return this.GetDataType(underlyingType) as IOpcType ??
-                   this.GetNodeType(underlyingType) as IOpcType;
+                   this.GetNodeType(underlyingType);
         }
 
         /// <summary>

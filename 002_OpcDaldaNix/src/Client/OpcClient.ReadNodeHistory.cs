@@ -1504,7 +1504,7 @@ namespace Opc.DaldaNix.Client
             {
                 // This checks that the server returned a result for each node sent, with matching
                 // counts.
-                Opc.Ua.ClientBase.ValidateResponse((System.Collections.IList)call.Results, (System.Collections.IList)call.Nodes);
+                Opc.Ua.ClientBase.ValidateResponse(call.Results, call.Nodes);
             }
             catch (Opc.Ua.ServiceResultException ex)
             {

@@ -1496,7 +1496,7 @@ namespace Opc.DaldaNix.Client
             request.TimestampsToReturn = timestampsToReturnValue ?? request.TimestampsToReturn;
 
             // Retrieve content of the history read details...
-            call.Details = OpcContainerExtensions.ContentOrDefault<HistoryReadDetails>((IOpcContainer<HistoryReadDetails>)request.Details);
+            call.Details = OpcContainerExtensions.ContentOrDefault<HistoryReadDetails>(request.Details);
 
             // Await response of node history service call...
             ResponseHeader responseHeader = InvokeSessionService(

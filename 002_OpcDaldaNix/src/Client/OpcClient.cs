@@ -415,7 +415,7 @@ typeof(OpcTripAlarmNode) }});
                 // redone.
                 current = Interlocked.CompareExchange(ref handler, combined, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != previous);
         }
 
         /// <summary>
@@ -433,7 +433,7 @@ typeof(OpcTripAlarmNode) }});
                 var reduced = (T)(object)Delegate.Remove((Delegate)(object)previous, (Delegate)(object)value);
                 current = Interlocked.CompareExchange(ref handler, reduced, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != previous);
         }
 
         /// <summary>
@@ -671,7 +671,7 @@ typeof(OpcTripAlarmNode) }});
                 {
                     context = null;
                 }
-                else if ((object)ContainerUnwrapper.ContentOrDefault<ISystemContext>(this.systemContextCache) != (object)currentSession.SystemContext)
+                else if (ContainerUnwrapper.ContentOrDefault<ISystemContext>(this.systemContextCache) != currentSession.SystemContext)
                 {
                     // The cache is replaced without a lock. Two racing readers may each create a
                     // context, and the last write wins.

@@ -53,7 +53,7 @@ namespace Opc.DaldaNix.Client
         /// <summary>
         /// Gets the application configuration.
         /// </summary>
-        public override OpcApplicationConfiguration Configuration => ((OpcApplicationInstance<OpcTransport, OpcClientSecurity>)this.client).Configuration;
+        public override OpcApplicationConfiguration Configuration => this.client.Configuration;
         
         #endregion
         #region Protected Methods
@@ -88,7 +88,7 @@ namespace Opc.DaldaNix.Client
         /// </param>
         protected override void LoadConfigurationCore(string configSectionName)
         {
-            ((OpcApplicationInstance<OpcTransport, OpcClientSecurity>)this.client).Configuration =
+            this.client.Configuration =
                 OpcApplicationConfiguration.LoadClientConfig(configSectionName ?? typeof(T).FullName);
         }
 

@@ -31,7 +31,7 @@ namespace Opc.DaldaNix.Client
             this.node = node;
             // Every type-level member below is delegated to this wrapper, so it must be built from
             // the same node and type system as the attribute-based members.
-            this.nodeType = new OpcClientNodeTypeInfo((OpcTypeNodeInfo)node, typeSystem);
+            this.nodeType = new OpcClientNodeTypeInfo(node, typeSystem);
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace Opc.DaldaNix.Client
             // built without a base type with one that carries the given base type; readonly fields
             // may still be reassigned inside a constructor.
             this.node = node;
-            this.nodeType = new OpcClientNodeTypeInfo((OpcTypeNodeInfo)node, baseType, typeSystem);
+            this.nodeType = new OpcClientNodeTypeInfo(node, baseType, typeSystem);
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace Opc.DaldaNix.Client
         [CLSCompliant(false)]
         public static void Close(OpcFileNodeContext context, uint fileHandle, OpcCallMethodOptions options)
         {
-            ArgumentGuard.a((object)context, "context", false);
+            ArgumentGuard.a(context, "context", false);
 
             FileMethodCall call = ResolveCloseMethod(context, options, true);
 
@@ -169,7 +169,7 @@ namespace Opc.DaldaNix.Client
         {
             ulong position = 0;
 
-            ArgumentGuard.a((object)context, "context", false);
+            ArgumentGuard.a(context, "context", false);
 
             FileMethodCall call = ResolveGetPositionMethod(context, options, true);
 
@@ -270,7 +270,7 @@ namespace Opc.DaldaNix.Client
             // Each file method is resolved with throwOnError false, so a node that is not a file
             // yields false instead of an exception. The Result step is ignored because no method
             // is actually invoked here.
-            ArgumentGuard.a((object)context, "context", false);
+            ArgumentGuard.a(context, "context", false);
 
             OpcCallMethodOptions options = OpcCallMethodOptions.VerifyAllOnce;
 
@@ -358,7 +358,7 @@ namespace Opc.DaldaNix.Client
         {
             uint handle = 0;
 
-            ArgumentGuard.a((object)context, "context", false);
+            ArgumentGuard.a(context, "context", false);
 
             FileMethodCall call = ResolveOpenMethod(context, options, true);
 
@@ -500,7 +500,7 @@ namespace Opc.DaldaNix.Client
             // Starts as an empty array, so callers never receive null from this method.
             byte[] result = Array.Empty<byte>();
 
-            ArgumentGuard.a((object)context, "context", false);
+            ArgumentGuard.a(context, "context", false);
 
             FileMethodCall call = ResolveReadMethod(context, options, true);
 
@@ -640,7 +640,7 @@ namespace Opc.DaldaNix.Client
         [CLSCompliant(false)]
         public static void SetPosition(OpcFileNodeContext context, uint fileHandle, ulong position, OpcCallMethodOptions options)
         {
-            ArgumentGuard.a((object)context, "context", false);
+            ArgumentGuard.a(context, "context", false);
 
             FileMethodCall call = ResolveSetPositionMethod(context, options, true);
 
@@ -750,7 +750,7 @@ namespace Opc.DaldaNix.Client
         [CLSCompliant(false)]
         public static void Write(OpcFileNodeContext context, uint fileHandle, byte[] data, OpcCallMethodOptions options)
         {
-            ArgumentGuard.a((object)context, "context", false);
+            ArgumentGuard.a(context, "context", false);
 
             FileMethodCall call = ResolveWriteMethod(context, options, true);
 
@@ -831,7 +831,7 @@ namespace Opc.DaldaNix.Client
         /// </summary>
         internal static OpcNodeInfo GetNodeInfo(OpcFileNodeContext context)
         {
-            ArgumentGuard.a((object)context, "context", false);
+            ArgumentGuard.a(context, "context", false);
 
             OpcNodeInfo info = null;
 
@@ -1375,7 +1375,7 @@ namespace Opc.DaldaNix.Client
         /// <seealso cref="OpcFileMethods.SecureOpen(OpcFileNodeContext, OpcFileMode)" />
         public static void SecureClose(SafeOpcFileHandle fileHandle, OpcCallMethodOptions options)
         {
-            ArgumentGuard.a((object)fileHandle, "fileHandle", false);
+            ArgumentGuard.a(fileHandle, "fileHandle", false);
 
             // The handle carries its own context, so this overload closes the file on the node it
             // was opened against.
@@ -1418,7 +1418,7 @@ namespace Opc.DaldaNix.Client
         /// <seealso cref="OpcFileMethods.SecureOpen(OpcFileNodeContext, OpcFileMode)" />
         public static void SecureClose(OpcFileNodeContext context, SafeOpcFileHandle fileHandle, OpcCallMethodOptions options)
         {
-            ArgumentGuard.a((object)fileHandle, "fileHandle", false);
+            ArgumentGuard.a(fileHandle, "fileHandle", false);
 
             // The context passed in is used instead of the handle's own context. The two must
             // refer to the same file node for the handle value to be meaningful.
@@ -1506,7 +1506,7 @@ namespace Opc.DaldaNix.Client
         /// <seealso cref="OpcFileMethods.SecureOpen(OpcFileNodeContext, OpcFileMode)" />
         public static long SecureGetPosition(SafeOpcFileHandle fileHandle, OpcCallMethodOptions options)
         {
-            ArgumentGuard.a((object)fileHandle, "fileHandle", false);
+            ArgumentGuard.a(fileHandle, "fileHandle", false);
 
             // The unsigned position is reinterpreted as signed. Values above long.MaxValue come
             // back negative; for example, 2^63 becomes -9223372036854775808.
@@ -1555,7 +1555,7 @@ namespace Opc.DaldaNix.Client
         /// <seealso cref="OpcFileMethods.SecureOpen(OpcFileNodeContext, OpcFileMode)" />
         public static long SecureGetPosition(OpcFileNodeContext context, SafeOpcFileHandle fileHandle, OpcCallMethodOptions options)
         {
-            ArgumentGuard.a((object)fileHandle, "fileHandle", false);
+            ArgumentGuard.a(fileHandle, "fileHandle", false);
 
             return (long)GetPosition(
                 context,
@@ -1749,7 +1749,7 @@ namespace Opc.DaldaNix.Client
         /// <seealso cref="OpcFileMethods.SecureOpen(OpcFileNodeContext, OpcFileMode)" />
         public static byte[] SecureRead(SafeOpcFileHandle fileHandle, int length, OpcCallMethodOptions options)
         {
-            ArgumentGuard.a((object)fileHandle, "fileHandle", false);
+            ArgumentGuard.a(fileHandle, "fileHandle", false);
 
             return Read(
                 fileHandle.Context,
@@ -1806,7 +1806,7 @@ namespace Opc.DaldaNix.Client
         /// <seealso cref="OpcFileMethods.SecureOpen(OpcFileNodeContext, OpcFileMode)" />
         public static byte[] SecureRead(OpcFileNodeContext context, SafeOpcFileHandle fileHandle, int length, OpcCallMethodOptions options)
         {
-            ArgumentGuard.a((object)fileHandle, "fileHandle", false);
+            ArgumentGuard.a(fileHandle, "fileHandle", false);
 
             return Read(
                 context,
@@ -1910,7 +1910,7 @@ namespace Opc.DaldaNix.Client
         /// <seealso cref="OpcFileMethods.SecureOpen(OpcFileNodeContext, OpcFileMode)" />
         public static void SecureSetPosition(SafeOpcFileHandle fileHandle, long position, OpcCallMethodOptions options)
         {
-            ArgumentGuard.a((object)fileHandle, "fileHandle", false);
+            ArgumentGuard.a(fileHandle, "fileHandle", false);
 
             SetPosition(
                 fileHandle.Context,
@@ -1959,7 +1959,7 @@ namespace Opc.DaldaNix.Client
         /// <seealso cref="OpcFileMethods.SecureOpen(OpcFileNodeContext, OpcFileMode)" />
         public static void SecureSetPosition(OpcFileNodeContext context, SafeOpcFileHandle fileHandle, long position, OpcCallMethodOptions options)
         {
-            ArgumentGuard.a((object)fileHandle, "fileHandle", false);
+            ArgumentGuard.a(fileHandle, "fileHandle", false);
 
             SetPosition(
                 context,
@@ -2055,7 +2055,7 @@ namespace Opc.DaldaNix.Client
         /// <seealso cref="OpcFileMethods.SecureOpen(OpcFileNodeContext, OpcFileMode)" />
         public static void SecureWrite(SafeOpcFileHandle fileHandle, byte[] data, OpcCallMethodOptions options)
         {
-            ArgumentGuard.a((object)fileHandle, "fileHandle", false);
+            ArgumentGuard.a(fileHandle, "fileHandle", false);
 
             Write(
                 fileHandle.Context,
@@ -2104,7 +2104,7 @@ namespace Opc.DaldaNix.Client
         /// <seealso cref="OpcFileMethods.SecureOpen(OpcFileNodeContext, OpcFileMode)" />
         public static void SecureWrite(OpcFileNodeContext context, SafeOpcFileHandle fileHandle, byte[] data, OpcCallMethodOptions options)
         {
-            ArgumentGuard.a((object)fileHandle, "fileHandle", false);
+            ArgumentGuard.a(fileHandle, "fileHandle", false);
 
             Write(
                 context,

@@ -34,7 +34,7 @@ namespace Opc.DaldaNix.Client {
                         // method.
                         yield return new OpcArgumentInfo(
                                 methodContext,
-                                ContainerUnwrapper.ContentOrDefault<Argument>((IOpcContainer<Argument>)argumentArray[i]));
+                                ContainerUnwrapper.ContentOrDefault<Argument>(argumentArray[i]));
                     }
                 }
             }

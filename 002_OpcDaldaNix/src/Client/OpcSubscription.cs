@@ -53,7 +53,7 @@ namespace Opc.DaldaNix.Client
                         Delegate.Combine(initial, value);
                     value_ = Interlocked.CompareExchange(ref this.changedDelegate, obj, initial);
                 }
-                while ((object)value_ != (object)initial);
+                while (value_ != (object)initial);
             }
             remove
             {
@@ -67,7 +67,7 @@ namespace Opc.DaldaNix.Client
                         Delegate.Remove(initial, value);
                     value_ = Interlocked.CompareExchange(ref this.changedDelegate, obj, initial);
                 }
-                while ((object)value_ != (object)initial);
+                while (value_ != (object)initial);
             }
         }
 
@@ -91,7 +91,7 @@ namespace Opc.DaldaNix.Client
                         Delegate.Combine(initial, value);
                     value_ = Interlocked.CompareExchange(ref this.dataChangeReceivedDelegate, obj, initial);
                 }
-                while ((object)value_ != (object)initial);
+                while (value_ != (object)initial);
             }
             remove
             {
@@ -105,7 +105,7 @@ namespace Opc.DaldaNix.Client
                         Delegate.Remove(initial, value);
                     value_ = Interlocked.CompareExchange(ref this.dataChangeReceivedDelegate, obj, initial);
                 }
-                while ((object)value_ != (object)initial);
+                while (value_ != (object)initial);
             }
         }
 
@@ -129,7 +129,7 @@ namespace Opc.DaldaNix.Client
                         Delegate.Combine(initial, value);
                     value_ = Interlocked.CompareExchange(ref this.eventReceivedDelegate, obj, initial);
                 }
-                while ((object)value_ != (object)initial);
+                while (value_ != (object)initial);
             }
             remove
             {
@@ -143,7 +143,7 @@ namespace Opc.DaldaNix.Client
                         Delegate.Remove(initial, value);
                     value_ = Interlocked.CompareExchange(ref this.eventReceivedDelegate, obj, initial);
                 }
-                while ((object)value_ != (object)initial);
+                while (value_ != (object)initial);
             }
         }
 
@@ -164,7 +164,7 @@ namespace Opc.DaldaNix.Client
                         Delegate.Combine(initial, value);
                     value_ = Interlocked.CompareExchange(ref this.isPublishingChangedDelegate, obj, initial);
                 }
-                while ((object)value_ != (object)initial);
+                while (value_ != (object)initial);
             }
             remove
             {
@@ -178,7 +178,7 @@ namespace Opc.DaldaNix.Client
                         Delegate.Remove(initial, value);
                     value_ = Interlocked.CompareExchange(ref this.isPublishingChangedDelegate, obj, initial);
                 }
-                while ((object)value_ != (object)initial);
+                while (value_ != (object)initial);
             }
         }
 
@@ -199,7 +199,7 @@ namespace Opc.DaldaNix.Client
                         Delegate.Combine(initial, value);
                     value_ = Interlocked.CompareExchange(ref this.notificationReceivedDelegate, obj, initial);
                 }
-                while ((object)value_ != (object)initial);
+                while (value_ != (object)initial);
             }
             remove
             {
@@ -213,7 +213,7 @@ namespace Opc.DaldaNix.Client
                         Delegate.Remove(initial, value);
                     value_ = Interlocked.CompareExchange(ref this.notificationReceivedDelegate, obj, initial);
                 }
-                while ((object)value_ != (object)initial);
+                while (value_ != (object)initial);
             }
         }
 
@@ -635,7 +635,7 @@ namespace Opc.DaldaNix.Client
 
         public OpcMonitoredItem AddMonitoredItem(OpcNodeId nodeId, OpcAttribute attribute, OpcDataChangeFilter filter, OpcDataChangeReceivedEventHandler received)
         {
-            var item = AddMonitoredItem(nodeId, attribute, (OpcMonitoringFilter)filter);
+            var item = AddMonitoredItem(nodeId, attribute, filter);
             if (received != null)
             {
                 item.DataChangeReceived += received;
@@ -645,7 +645,7 @@ namespace Opc.DaldaNix.Client
 
         public OpcMonitoredItem AddMonitoredItem(OpcNodeId nodeId, OpcAttribute attribute, OpcEventFilter filter, OpcEventReceivedEventHandler received)
         {
-            var item = AddMonitoredItem(nodeId, attribute, (OpcMonitoringFilter)filter);
+            var item = AddMonitoredItem(nodeId, attribute, filter);
             if (received != null)
             {
                 item.EventReceived += received;
@@ -671,7 +671,7 @@ namespace Opc.DaldaNix.Client
                                          .Where(p => p.Parent != null && p.Parent != this)
                                          .GroupBy(p => p.Parent, p => p.Item).ToArray())
                 {
-                    group.Key.RemoveMonitoredItem((IEnumerable<OpcMonitoredItem>)group);
+                    group.Key.RemoveMonitoredItem(group);
                 }
 
                 var namespaceResolver = ServiceLocator.Resolve<IOpcNamespaceResolver>(this.Client);
@@ -742,7 +742,7 @@ namespace Opc.DaldaNix.Client
         /// </summary>
         /// <param name="monitoringMode">The <see cref="OpcMonitoringMode"/> to set.</param>
         public void ChangeMonitoringMode(OpcMonitoringMode monitoringMode)
-            => ChangeMonitoringMode(monitoringMode, (IEnumerable<OpcMonitoredItem>)this.monitoredItems);
+            => ChangeMonitoringMode(monitoringMode, this.monitoredItems);
 
         /// <summary>
         /// Changes the monitoring mode for a collection of items.
@@ -778,7 +778,7 @@ namespace Opc.DaldaNix.Client
             // none of them.
             if (items.Length == 0)
             {
-                ChangeMonitoringMode(monitoringMode, (IEnumerable<OpcMonitoredItem>)this.monitoredItems);
+                ChangeMonitoringMode(monitoringMode, this.monitoredItems);
             }
             else
             {

@@ -126,7 +126,7 @@ namespace Opc.DaldaNix.Client
 
             // The mode is copied only when it is non-zero, so an unset value never overrides the
             // default of the details object.
-            if ((int)updateType != default(int))
+            if (updateType != default(int))
             {
                 details.UpdateType = updateType;
             }
