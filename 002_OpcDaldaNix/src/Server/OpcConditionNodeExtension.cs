@@ -36,7 +36,7 @@ namespace Opc.DaldaNix.Server
 
             try
             {
-                node.Activate(ContainerUnwrapper.ContentOrDefault((IOpcContainer<ISystemContext>)context));
+                node.Activate(ContainerUnwrapper.ContentOrDefault(context));
             }
             catch (Opc.Ua.ServiceResultException exception)
             {
@@ -85,7 +85,7 @@ namespace Opc.DaldaNix.Server
             {
                 // The OpcText value is converted to a LocalizedText before it is handed to the
                 // stack.
-                node.SetComment(ContainerUnwrapper.ContentOrDefault((IOpcContainer<ISystemContext>)context), (LocalizedText)value, clientUserId);
+                node.SetComment(ContainerUnwrapper.ContentOrDefault(context), (LocalizedText)value, clientUserId);
             }
             catch (Opc.Ua.ServiceResultException exception)
             {
@@ -120,7 +120,7 @@ namespace Opc.DaldaNix.Server
 
             try
             {
-                node.SetAcknowledgedState(ContainerUnwrapper.ContentOrDefault((IOpcContainer<ISystemContext>)context), value);
+                node.SetAcknowledgedState(ContainerUnwrapper.ContentOrDefault(context), value);
             }
             catch (Opc.Ua.ServiceResultException exception)
             {
@@ -155,7 +155,7 @@ namespace Opc.DaldaNix.Server
 
             try
             {
-                node.SetActiveState(ContainerUnwrapper.ContentOrDefault((IOpcContainer<ISystemContext>)context), value);
+                node.SetActiveState(ContainerUnwrapper.ContentOrDefault(context), value);
             }
             catch (Opc.Ua.ServiceResultException exception)
             {
@@ -190,7 +190,7 @@ namespace Opc.DaldaNix.Server
 
             try
             {
-                node.SetConfirmedState(ContainerUnwrapper.ContentOrDefault((IOpcContainer<ISystemContext>)context), value);
+                node.SetConfirmedState(ContainerUnwrapper.ContentOrDefault(context), value);
             }
             catch (Opc.Ua.ServiceResultException exception)
             {
@@ -225,7 +225,7 @@ namespace Opc.DaldaNix.Server
 
             try
             {
-                node.SetEnableState(ContainerUnwrapper.ContentOrDefault((IOpcContainer<ISystemContext>)context), value);
+                node.SetEnableState(ContainerUnwrapper.ContentOrDefault(context), value);
             }
             catch (Opc.Ua.ServiceResultException exception)
             {
@@ -260,7 +260,7 @@ namespace Opc.DaldaNix.Server
 
             try
             {
-                node.SetSuppressedState(ContainerUnwrapper.ContentOrDefault((IOpcContainer<ISystemContext>)context), value);
+                node.SetSuppressedState(ContainerUnwrapper.ContentOrDefault(context), value);
             }
             catch (Opc.Ua.ServiceResultException exception)
             {
@@ -296,7 +296,7 @@ namespace Opc.DaldaNix.Server
 
             try
             {
-                node.SetLimitState(ContainerUnwrapper.ContentOrDefault((IOpcContainer<ISystemContext>)context), (LimitAlarmStates)value);
+                node.SetLimitState(ContainerUnwrapper.ContentOrDefault(context), (LimitAlarmStates)value);
             }
             catch (Opc.Ua.ServiceResultException exception)
             {
@@ -335,7 +335,7 @@ namespace Opc.DaldaNix.Server
                 // Masks out unsupported limit flags, so a requested limit that the node lacks is
                 // dropped silently instead of being passed to the stack.
                 value &= conditionNode.SupportedLimits;
-                node.SetLimitState(ContainerUnwrapper.ContentOrDefault((IOpcContainer<ISystemContext>)context), (LimitAlarmStates)value);
+                node.SetLimitState(ContainerUnwrapper.ContentOrDefault(context), (LimitAlarmStates)value);
             }
             catch (Opc.Ua.ServiceResultException exception)
             {
@@ -370,7 +370,7 @@ namespace Opc.DaldaNix.Server
 
             try
             {
-                node.SetSeverity(ContainerUnwrapper.ContentOrDefault((IOpcContainer<ISystemContext>)context), (EventSeverity)value);
+                node.SetSeverity(ContainerUnwrapper.ContentOrDefault(context), (EventSeverity)value);
             }
             catch (Opc.Ua.ServiceResultException exception)
             {
@@ -429,7 +429,7 @@ namespace Opc.DaldaNix.Server
 
             try
             {
-                node.SetShelvingState(ContainerUnwrapper.ContentOrDefault((IOpcContainer<ISystemContext>)context), shelved, oneShot, shelvingTime.TotalMilliseconds);
+                node.SetShelvingState(ContainerUnwrapper.ContentOrDefault(context), shelved, oneShot, shelvingTime.TotalMilliseconds);
             }
             catch (Opc.Ua.ServiceResultException exception)
             {
@@ -464,7 +464,7 @@ namespace Opc.DaldaNix.Server
 
             try
             {
-                node.SetResponse(ContainerUnwrapper.ContentOrDefault((IOpcContainer<ISystemContext>)context), response);
+                node.SetResponse(ContainerUnwrapper.ContentOrDefault(context), response);
             }
             catch (Opc.Ua.ServiceResultException exception)
             {

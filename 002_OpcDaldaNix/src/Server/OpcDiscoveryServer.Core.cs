@@ -20,7 +20,7 @@ namespace Opc.DaldaNix.Server
         }
         public override OpcContext SystemContext {
             // Covers access during base construction, before Init has run.
-            get => _context ?? OpcContext.Empty.WithOwner((IOpcApplicationInstance)this);
+            get => _context ?? OpcContext.Empty.WithOwner(this);
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace Opc.DaldaNix.Server
         {
             // The conversion to ApplicationConfiguration relies on an explicit conversion defined
             // for OpcApplicationConfiguration.
-            this.Core.Start((ApplicationConfiguration)configuration);
+            this.Core.Start(configuration);
         }
 
         protected override void StopCore()
@@ -81,7 +81,7 @@ namespace Opc.DaldaNix.Server
         /// </summary>
         private void Init()
         {
-            _context = OpcContext.Empty.WithOwner((IOpcApplicationInstance)this);
+            _context = OpcContext.Empty.WithOwner(this);
             this.Core = new DiscoveryServerCore(this);
             this.CheckLicense();
         }

@@ -32,7 +32,7 @@ namespace Opc.DaldaNix.Server
 
                 // Compares by reference, and rebuilds the cached filter wrapper only when the
                 // stack filter object has been replaced.
-                if ((object)ContainerUnwrapper.ContentOrDefault((IOpcContainer<MonitoringFilter>)_filter) != (object)filter) {
+                if (ContainerUnwrapper.ContentOrDefault(_filter) != filter) {
                     // The most specific wrapper type is chosen. Unknown filter kinds get the
                     // generic wrapper.
                     if (filter == null)

@@ -49,7 +49,7 @@ namespace Opc.DaldaNix.Server
 
             public IEnumerator<OpcNodeSet> GetEnumerator()
             {
-                var systemContext = ((IOpcContainer<ISystemContext>)this.owner.SystemContext).ContentOrDefault();
+                var systemContext = this.owner.SystemContext.ContentOrDefault();
                 foreach (var nodeGroup in this.owner.Nodes.GroupBy(node => node.Namespace?.Value))
                 {
                     if (nodeGroup.Key != null)

@@ -212,7 +212,7 @@ namespace Opc.DaldaNix.Server
                     // Delegate.Remove drops the last matching entry from the invocation list. It
                     // returns the list unchanged if the handler is absent, and null when the last
                     // handler is removed.
-                    var value3 = (OpcNodeAccessEventHandler)Delegate.Remove((Delegate)source, (Delegate)value);
+                    var value3 = (OpcNodeAccessEventHandler)Delegate.Remove(source, value);
 
                     // Same compare-and-swap retry as in add, so an unsubscribe that races with a
                     // subscribe neither wins over nor drops the other.
@@ -260,7 +260,7 @@ namespace Opc.DaldaNix.Server
                     value2 = result;
 
                     var source = value2;
-                    var value3 = (OpcNodeAccessEventHandler)Delegate.Remove((Delegate)source, (Delegate)value);
+                    var value3 = (OpcNodeAccessEventHandler)Delegate.Remove(source, value);
 
                     result = Interlocked.CompareExchange(ref afterWriteHandler, value3, value2);
                 }
@@ -306,7 +306,7 @@ namespace Opc.DaldaNix.Server
                     value2 = result;
 
                     var source = value2;
-                    var value3 = (OpcNodeAccessEventHandler)Delegate.Remove((Delegate)source, (Delegate)value);
+                    var value3 = (OpcNodeAccessEventHandler)Delegate.Remove(source, value);
 
                     result = Interlocked.CompareExchange(ref beforeReadHandler, value3, value2);
                 }
@@ -346,7 +346,7 @@ namespace Opc.DaldaNix.Server
                     value2 = result;
 
                     var source = value2;
-                    var value3 = (OpcNodeAccessEventHandler)Delegate.Remove((Delegate)source, (Delegate)value);
+                    var value3 = (OpcNodeAccessEventHandler)Delegate.Remove(source, value);
 
                     result = Interlocked.CompareExchange(ref beforeWriteHandler, value3, value2);
                 }
@@ -386,7 +386,7 @@ namespace Opc.DaldaNix.Server
                     value2 = result;
 
                     var source = value2;
-                    var value3 = (OpcMonitoredItemEventHandler)Delegate.Remove((Delegate)source, (Delegate)value);
+                    var value3 = (OpcMonitoredItemEventHandler)Delegate.Remove(source, value);
 
                     result = Interlocked.CompareExchange(ref monitoredItemCreatedHandler, value3, value2);
                 }
@@ -426,7 +426,7 @@ namespace Opc.DaldaNix.Server
                     value2 = result;
 
                     var source = value2;
-                    var value3 = (OpcMonitoredItemEventHandler)Delegate.Remove((Delegate)source, (Delegate)value);
+                    var value3 = (OpcMonitoredItemEventHandler)Delegate.Remove(source, value);
 
                     result = Interlocked.CompareExchange(ref monitoredItemDeletedHandler, value3, value2);
                 }
@@ -466,7 +466,7 @@ namespace Opc.DaldaNix.Server
                     value2 = result;
 
                     var source = value2;
-                    var value3 = (OpcMonitoredItemEventHandler)Delegate.Remove((Delegate)source, (Delegate)value);
+                    var value3 = (OpcMonitoredItemEventHandler)Delegate.Remove(source, value);
 
                     result = Interlocked.CompareExchange(ref monitoredItemModifiedHandler, value3, value2);
                 }
@@ -506,7 +506,7 @@ namespace Opc.DaldaNix.Server
                     value2 = result;
 
                     var source = value2;
-                    var value3 = (OpcMonitoredItemsEventHandler)Delegate.Remove((Delegate)source, (Delegate)value);
+                    var value3 = (OpcMonitoredItemsEventHandler)Delegate.Remove(source, value);
 
                     result = Interlocked.CompareExchange(ref monitoredItemsCreatedHandler, value3, value2);
                 }
@@ -546,7 +546,7 @@ namespace Opc.DaldaNix.Server
                     value2 = result;
 
                     var source = value2;
-                    var value3 = (OpcMonitoredItemsEventHandler)Delegate.Remove((Delegate)source, (Delegate)value);
+                    var value3 = (OpcMonitoredItemsEventHandler)Delegate.Remove(source, value);
 
                     result = Interlocked.CompareExchange(ref monitoredItemsDeletedHandler, value3, value2);
                 }
@@ -586,7 +586,7 @@ namespace Opc.DaldaNix.Server
                     value2 = result;
 
                     var source = value2;
-                    var value3 = (OpcMonitoredItemsEventHandler)Delegate.Remove((Delegate)source, (Delegate)value);
+                    var value3 = (OpcMonitoredItemsEventHandler)Delegate.Remove(source, value);
 
                     result = Interlocked.CompareExchange(ref monitoredItemsModifiedHandler, value3, value2);
                 }
@@ -756,7 +756,7 @@ namespace Opc.DaldaNix.Server
             }
             else
             {
-                SetSystemContext(OpcContext.GetOrCreate((ISystemContext)internalManager.SystemContext, internalManager.Owner));
+                SetSystemContext(OpcContext.GetOrCreate(internalManager.SystemContext, internalManager.Owner));
             }
         }
 
@@ -2114,7 +2114,7 @@ namespace Opc.DaldaNix.Server
             var serverInternal = this.internalManager.InternalData;
             try
             {
-                serverInternal.ReportEvent((IFilterTarget)((IOpcContainer<InstanceStateSnapshot>)monitoredItemCreateRequest.DataStore).Content);
+                serverInternal.ReportEvent(((IOpcContainer<InstanceStateSnapshot>)monitoredItemCreateRequest.DataStore).Content);
             }
             catch (ServiceResultException ex)
             {

@@ -206,7 +206,7 @@ namespace Opc.DaldaNix.Server
             if (opContext == null && this.content is SystemContext sysContext) {
                 opContext = sysContext.OperationContext as OperationContext;
             }
-            opContext?.SetStatusCode((StatusCode)ContainerUnwrapper.a<StatusCode>((IOpcContainer<StatusCode>)OperationStatus).Code);
+            opContext?.SetStatusCode((StatusCode)ContainerUnwrapper.a<StatusCode>(OperationStatus).Code);
         }
 
         #endregion

@@ -293,7 +293,7 @@ namespace Opc.DaldaNix.Server
 
             // Goes through the neutral-culture check and the queue-or-add logic like every other
             // overload.
-            this.AddResources(culture, (IDictionary<String, String>)stringTable);
+            this.AddResources(culture, stringTable);
         }
 
         /// <summary>
