@@ -36,7 +36,7 @@ namespace Opc.DaldaNix.Services
         {
             return new HistoryReadResponse
             {
-                ResponseHeader = ContainerUnwrapper.ContentOrDefault((IOpcContainer<ResponseHeader>)(Header as OpcServiceResponseHeader)),
+                ResponseHeader = ContainerUnwrapper.ContentOrDefault(Header as OpcServiceResponseHeader),
                 Results = Results,
                 DiagnosticInfos = DiagnosticInfos,
             };

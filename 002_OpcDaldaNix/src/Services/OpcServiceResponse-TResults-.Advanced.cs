@@ -10,11 +10,11 @@ namespace Opc.DaldaNix.Services
 	{
 		private T results;
 
-		protected OpcServiceResponse() : this((IOpcServiceResponseHeader)new OpcServiceResponseHeader())
+		protected OpcServiceResponse() : this(new OpcServiceResponseHeader())
 		{
 		}
 
-		protected OpcServiceResponse(IOpcServiceResponseHeader header) : this(header, (DiagnosticInfoCollection)null)
+		protected OpcServiceResponse(IOpcServiceResponseHeader header) : this(header, null)
 		{
 		}
 

@@ -37,7 +37,7 @@ namespace Opc.DaldaNix.Services
 		{
 			return new UnregisterNodesResponse()
 			{
-				ResponseHeader = ContainerUnwrapper.Unwrap<ResponseHeader>((IOpcContainer<ResponseHeader>)(this.Header as OpcServiceResponseHeader))
+				ResponseHeader = ContainerUnwrapper.Unwrap<ResponseHeader>(this.Header as OpcServiceResponseHeader)
 			};
 		}
 	}

@@ -7,12 +7,12 @@ namespace Opc.DaldaNix.Services
 	public partial class OpcUpdateNodesHistoryResponse : OpcServiceResponse<HistoryUpdateResultCollection>
 	{
 		[System.CLSCompliant(false)]
-		public OpcUpdateNodesHistoryResponse(IOpcServiceResponseHeader header) : this(header, (HistoryUpdateResultCollection)null)
+		public OpcUpdateNodesHistoryResponse(IOpcServiceResponseHeader header) : this(header, null)
 		{
 		}
 
 		[System.CLSCompliant(false)]
-		public OpcUpdateNodesHistoryResponse(IOpcServiceResponseHeader header, HistoryUpdateResultCollection results) : this(header, results, (DiagnosticInfoCollection)null)
+		public OpcUpdateNodesHistoryResponse(IOpcServiceResponseHeader header, HistoryUpdateResultCollection results) : this(header, results, null)
 		{
 		}
 
@@ -59,7 +59,7 @@ namespace Opc.DaldaNix.Services
 		{
 			return new HistoryUpdateResponse()
 			{
-				ResponseHeader = ContainerUnwrapper.Unwrap<ResponseHeader>((IOpcContainer<ResponseHeader>)(this.Header as OpcServiceResponseHeader)),
+				ResponseHeader = ContainerUnwrapper.Unwrap<ResponseHeader>(this.Header as OpcServiceResponseHeader),
 				Results = Results,
 				DiagnosticInfos = DiagnosticInfos
 			};

@@ -8,12 +8,12 @@ namespace Opc.DaldaNix.Services
 	public partial class OpcWriteNodesResponse : OpcServiceResponse<OpcStatusCollection>
 	{
 		[System.CLSCompliant(false)]
-		public OpcWriteNodesResponse(IOpcServiceResponseHeader header) : this(header, (OpcStatusCollection)null)
+		public OpcWriteNodesResponse(IOpcServiceResponseHeader header) : this(header, null)
 		{
 		}
 
 		[System.CLSCompliant(false)]
-		public OpcWriteNodesResponse(IOpcServiceResponseHeader header, OpcStatusCollection results) : this(header, results, (DiagnosticInfoCollection)null)
+		public OpcWriteNodesResponse(IOpcServiceResponseHeader header, OpcStatusCollection results) : this(header, results, null)
 		{
 		}
 
@@ -70,12 +70,12 @@ namespace Opc.DaldaNix.Services
 			{
 				// Each status is unwrapped back to its stack StatusCode in the same order, so
 				// index i still matches write i.
-				statusCodeCollection = new StatusCodeCollection(results.Select<OpcStatus, StatusCode>((OpcStatus result) => ContainerUnwrapper.Unwrap<StatusCode>((IOpcContainer<StatusCode>)result)));
+				statusCodeCollection = new StatusCodeCollection(results.Select<OpcStatus, StatusCode>((OpcStatus result) => ContainerUnwrapper.Unwrap<StatusCode>(result)));
 			}
 
 			return new WriteResponse()
 			{
-				ResponseHeader = ContainerUnwrapper.Unwrap<ResponseHeader>((IOpcContainer<ResponseHeader>)(this.Header as OpcServiceResponseHeader)),
+				ResponseHeader = ContainerUnwrapper.Unwrap<ResponseHeader>(this.Header as OpcServiceResponseHeader),
 				Results = statusCodeCollection,
 				DiagnosticInfos = this.DiagnosticInfos
 			};
