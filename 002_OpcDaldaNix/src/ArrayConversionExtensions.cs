@@ -42,7 +42,7 @@ internal static class ArrayConversionExtensions
         }
 
         if (commonType != null && commonType != typeof(TOutput)
-            && !(commonType.IsValueType && Array.IndexOf((Array)result, null) >= 0))
+            && !(commonType.IsValueType && Array.IndexOf(result, null) >= 0))
         {
             var typedResult = Array.CreateInstance(commonType, result.Length);
             Array.Copy(result, typedResult, result.Length);

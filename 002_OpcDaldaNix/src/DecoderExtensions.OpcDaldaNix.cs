@@ -128,7 +128,7 @@ namespace Opc.DaldaNix
         /// </summary>
         public static Number ReadNumber(this IDecoder decoder, string fieldName, TypeCode typeCode)
         {
-            Verify.IsBetween((IComparable) typeCode, nameof(typeCode), TypeCode.SByte, TypeCode.Decimal);
+            Verify.IsBetween(typeCode, nameof(typeCode), TypeCode.SByte, TypeCode.Decimal);
 
             object value = null;
 
@@ -467,15 +467,15 @@ namespace Opc.DaldaNix
             else if (OpcData.IsDataType(elementType))
             {
                 var encodableType = OpcData.GetEncodableType(elementType);
-                return OpcData.Unwrap((object) decoder.ReadEncodeableArray(fieldName, encodableType), elementType);
+                return OpcData.Unwrap(decoder.ReadEncodeableArray(fieldName, encodableType), elementType);
             }
             else if (elementType.Implements(typeof(IEncodeable)))
             {
-                var values = (Array) decoder.ReadEncodeableArray(fieldName, elementType);
+                var values = decoder.ReadEncodeableArray(fieldName, elementType);
 
                 if (elementType.Implements(typeof(OpcData.IValueHolder)))
                 {
-                    return OpcData.Unwrap((object) values, targetValueType);
+                    return OpcData.Unwrap(values, targetValueType);
                 }
 
                 return values;
@@ -678,7 +678,7 @@ namespace Opc.DaldaNix
             else if (OpcData.IsDataType(valueType))
             {
                 var encodableType = OpcData.GetEncodableType(valueType);
-                return OpcData.Unwrap((object) decoder.ReadEncodeable(fieldName, encodableType, null));
+                return OpcData.Unwrap(decoder.ReadEncodeable(fieldName, encodableType, null));
             }
             else if (valueType.Implements(typeof(IEncodeable)))
             {
@@ -686,7 +686,7 @@ namespace Opc.DaldaNix
 
                 if (valueType.Implements(typeof(OpcData.IValueHolder)))
                 {
-                    return OpcData.Unwrap((object) value);
+                    return OpcData.Unwrap(value);
                 }
 
                 return value;

@@ -162,12 +162,12 @@ internal static class EncoderExtensions
         {
             // The cast selects the Guid overload of WriteGuidArray, which is otherwise ambiguous
             // with the Uuid overload.
-            encoder.WriteGuidArray(fieldName, (IList<Guid>) (value as Guid[]));
+            encoder.WriteGuidArray(fieldName, value as Guid[]);
         }
         else if (valueType == typeof(Uuid[]))
         {
             // The cast selects the Uuid overload of WriteGuidArray.
-            encoder.WriteGuidArray(fieldName, (IList<Uuid>) (value as Uuid[]));
+            encoder.WriteGuidArray(fieldName, value as Uuid[]);
         }
         else if (valueType == typeof(XmlElement[]))
         {
@@ -235,7 +235,7 @@ internal static class EncoderExtensions
             {
                 // if the arguments value is OpcName[].
                 encoder.WriteQualifiedNameArray(fieldName,
-                    valueArrayNameOpcs.Select(item => OpcContainerExtensions.ContentOrDefault((IOpcContainer<QualifiedName>) item)).ToArray());
+                    valueArrayNameOpcs.Select(item => OpcContainerExtensions.ContentOrDefault(item)).ToArray());
             }
             else
             {
@@ -253,7 +253,7 @@ internal static class EncoderExtensions
             {
                 // if the arguments value is OpcText[].
                 encoder.WriteLocalizedTextArray(fieldName,
-                    valueArrayTextOpcs.Select(item => OpcContainerExtensions.ContentOrDefault((IOpcContainer<LocalizedText>) item)).ToArray());
+                    valueArrayTextOpcs.Select(item => OpcContainerExtensions.ContentOrDefault(item)).ToArray());
             }
             else
             {
@@ -271,7 +271,7 @@ internal static class EncoderExtensions
             {
                 // if the arguments value is OpcValue[].
                 encoder.WriteDataValueArray(fieldName,
-                    valueArrayDataValueOpcs.Select(item => OpcContainerExtensions.ContentOrDefault((IOpcContainer<DataValue>) item)).ToArray());
+                    valueArrayDataValueOpcs.Select(item => OpcContainerExtensions.ContentOrDefault(item)).ToArray());
             }
             else
             {
@@ -543,7 +543,7 @@ internal static class EncoderExtensions
                     break;
                 case OpcName valueOpc:
                     // When value is a OpcName.
-                    encoder.WriteQualifiedName(fieldName, OpcContainerExtensions.ContentOrDefault((IOpcContainer<QualifiedName>) valueOpc));
+                    encoder.WriteQualifiedName(fieldName, OpcContainerExtensions.ContentOrDefault(valueOpc));
                     break;
                 default:
                     encoder.WriteQualifiedName(fieldName, null);
@@ -560,7 +560,7 @@ internal static class EncoderExtensions
                     break;
                 case OpcText valueOpc:
                     // When value is a OpcText.
-                    encoder.WriteLocalizedText(fieldName, OpcContainerExtensions.ContentOrDefault((IOpcContainer<LocalizedText>) valueOpc));
+                    encoder.WriteLocalizedText(fieldName, OpcContainerExtensions.ContentOrDefault(valueOpc));
                     break;
                 default:
                     encoder.WriteLocalizedText(fieldName, null);
@@ -577,7 +577,7 @@ internal static class EncoderExtensions
                     break;
                 case OpcValue valueOpc:
                     // When value is a OpcValue.
-                    encoder.WriteDataValue(fieldName, OpcContainerExtensions.ContentOrDefault((IOpcContainer<DataValue>) valueOpc));
+                    encoder.WriteDataValue(fieldName, OpcContainerExtensions.ContentOrDefault(valueOpc));
                     break;
                 default:
                     encoder.WriteDataValue(fieldName, null);

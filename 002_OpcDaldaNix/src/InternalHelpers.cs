@@ -596,7 +596,7 @@ internal static class OpcContainerExtensions
     [DebuggerStepThrough]
     public static T ContentOrDefault<T>(this IOpcContainer<T> container)
     {
-        if (container == null || (object)container.Content == null)
+        if (container == null || container.Content == null)
         {
             return default(T);
         }
@@ -630,12 +630,12 @@ internal static class OpcContainerExtensions
     [DebuggerStepThrough]
     public static T NodeContent<T>(this IStateHolder<T> contents) where T : NodeState
     {
-        return ContentOrDefault<T>((IOpcContainer<T>)contents);
+        return ContentOrDefault<T>(contents);
     }
 
     [DebuggerStepThrough]
     public static NodeState NodeStateContent(this IStateHolder<NodeState> contents)
     {
-        return ContentOrDefault<NodeState>((IOpcContainer<NodeState>)contents);
+        return ContentOrDefault<NodeState>(contents);
     }
 }

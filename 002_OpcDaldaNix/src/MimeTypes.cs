@@ -50,7 +50,7 @@ internal sealed class ValuePair<T0, T1> {
         array[1] = (secondValue != null) ? secondValue.ToString() : null;
         // A null provider means the current culture formats the arguments. Both have already been
         // turned into strings, so the format string only places them.
-        return string.Format((System.IFormatProvider)null, format, array);
+        return string.Format(null, format, array);
     }
 }
 
@@ -98,7 +98,7 @@ internal sealed class ReadOnlyValuePair<T0, T1> {
         array[0] = (firstValue != null) ? firstValue.ToString() : null;
         T1 secondValue = this.second;
         array[1] = (secondValue != null) ? secondValue.ToString() : null;
-        return string.Format((System.IFormatProvider)null, format, array);
+        return string.Format(null, format, array);
     }
 }
 
@@ -621,8 +621,8 @@ internal sealed class FramePacket {
         // The trailer stores kind and flags big-endian: byte 0 is the high byte of the kind and
         // byte 1 the low byte, so bytes 0x01 0x02 give 258. Bytes 4 to 31 are never read back
         // here.
-        short num2 = (short)((int)array2[0] << 8 | (int)array2[1]);
-        short num3 = (short)((int)array2[2] << 8 | (int)array2[3]);
+        short num2 = (short)(array2[0] << 8 | array2[1]);
+        short num3 = (short)(array2[2] << 8 | array2[3]);
         // An unknown kind is rejected here rather than cast blindly, so a FramePacket built by
         // Parse always carries a defined kind value.
         if (!System.Enum.IsDefined(typeof(MachineIdProvider.MachineIdSource), num2)) {

@@ -53,15 +53,15 @@ namespace Opc.DaldaNix
         /// Gets the system context of the stack the context stands for.
         /// </summary>
         internal static ISystemContext Implementation(this OpcContext context) =>
-            ((IOpcContainer<ISystemContext>)context).ContentOrDefault();
+            context.ContentOrDefault();
 
         #region Change Masks
 
         internal static void ClearChangeMasks(this NodeState node, OpcContext context) =>
-            node.ClearChangeMasks(((IOpcContainer<ISystemContext>)context).ContentOrDefault(), false);
+            node.ClearChangeMasks(context.ContentOrDefault(), false);
 
         internal static void ClearChangeMasksDeep(this NodeState node, OpcContext context, bool recursive) =>
-            node.ClearChangeMasks(((IOpcContainer<ISystemContext>)context).ContentOrDefault(), recursive);
+            node.ClearChangeMasks(context.ContentOrDefault(), recursive);
 
         internal static void PerformChangeMasksDeep(this NodeState node, OpcContext context, OpcNodeChanges changes, bool recursive)
         {
@@ -77,7 +77,7 @@ namespace Opc.DaldaNix
                 return;
 
             var children = new List<BaseInstanceState>();
-            node.GetChildren(((IOpcContainer<ISystemContext>)context).ContentOrDefault(), children);
+            node.GetChildren(context.ContentOrDefault(), children);
             foreach (var child in children)
                 child.PerformChangeMasksDeep(context, changes, true);
         }

@@ -27,7 +27,7 @@ namespace Opc.DaldaNix
             // SByte through Decimal are exactly the eleven numeric codes, so Boolean, Char,
             // DateTime and String are rejected. Nothing here checks that the code matches the
             // boxed value's type, so callers must pass a matching pair.
-            Guard.InRange((IComparable)typeCode, StringTable.Get(-2142982123), TypeCode.SByte, TypeCode.Decimal);
+            Guard.InRange(typeCode, StringTable.Get(-2142982123), TypeCode.SByte, TypeCode.Decimal);
 
             this.value = value;
             this.typeCode = typeCode;

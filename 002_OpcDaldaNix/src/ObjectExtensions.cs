@@ -90,7 +90,7 @@ namespace Opc.DaldaNix
         public static object AsDaldaNixObject<T>(this T value, Type expectedType, out Boolean isDaldaNixObject)
         {
             // Passing no service type means the conversion runs without a caller service context.
-            return value.AsDaldaNixObject(expectedType, (OpcServiceType?)null, out isDaldaNixObject);
+            return value.AsDaldaNixObject(expectedType, null, out isDaldaNixObject);
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace Opc.DaldaNix
         {
             // The cast picks the TypeInfo and service-type overload rather than recursing into
             // this one.
-            return value.AsDaldaNixObject(expectedType, (OpcServiceType?)null);
+            return value.AsDaldaNixObject(expectedType, null);
         }
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace Opc.DaldaNix
         {
             // The cast is needed to choose the Type overload over the TypeInfo one, since both
             // accept null.
-            return value.AsDaldaNixObject((Type)null, serviceType, out isDaldaNixObject);
+            return value.AsDaldaNixObject(null, serviceType, out isDaldaNixObject);
         }
 
         /// <summary>
@@ -329,7 +329,7 @@ namespace Opc.DaldaNix
         /// </returns>
         public static object AsUaObject<T>(this T value, out Boolean isUaObject)
         {
-            return value.AsUaObject((Type)null, out isUaObject);
+            return value.AsUaObject(null, out isUaObject);
         }
 
         /// <summary>

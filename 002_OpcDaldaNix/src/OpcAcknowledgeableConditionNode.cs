@@ -152,7 +152,7 @@ namespace Opc.DaldaNix
                 // and makes it null when the child is gone.
                 var state = ((IOpcContainer<AcknowledgeableConditionState>)this).Content?.Acknowledge;
 
-                if (!ReferenceEquals(OpcContainerExtensions.ContentOrDefault((IOpcContainer)m_acknowledgeNode), state))
+                if (!ReferenceEquals(OpcContainerExtensions.ContentOrDefault(m_acknowledgeNode), state))
                 {
                     m_acknowledgeNode = state != null ? new OpcAddCommentMethodNode(state, OnAcknowledgeCallback) : null;
                 }
@@ -180,7 +180,7 @@ namespace Opc.DaldaNix
                 // Rebuilt in the same way as AcknowledgeNode, but tracking the Confirm child.
                 var state = ((IOpcContainer<AcknowledgeableConditionState>)this).Content?.Confirm;
 
-                if (!ReferenceEquals(OpcContainerExtensions.ContentOrDefault((IOpcContainer)m_confirmNode), state))
+                if (!ReferenceEquals(OpcContainerExtensions.ContentOrDefault(m_confirmNode), state))
                 {
                     m_confirmNode = state != null ? new OpcAddCommentMethodNode(state, OnConfirmCallback) : null;
                 }
@@ -227,7 +227,7 @@ namespace Opc.DaldaNix
 
                 // Reference comparison here too, so a new wrapper is only made when the AckedState
                 // object itself changes.
-                if (!ReferenceEquals(OpcContainerExtensions.ContentOrDefault((IOpcContainer)m_isAckedNode), state))
+                if (!ReferenceEquals(OpcContainerExtensions.ContentOrDefault(m_isAckedNode), state))
                 {
                     m_isAckedNode = state != null ? new OpcTwoStateVariableNode(state) : null;
                 }
@@ -268,7 +268,7 @@ namespace Opc.DaldaNix
             {
                 var state = ((IOpcContainer<AcknowledgeableConditionState>)this).Content?.ConfirmedState;
 
-                if (!ReferenceEquals(OpcContainerExtensions.ContentOrDefault((IOpcContainer)m_isConfirmedNode), state))
+                if (!ReferenceEquals(OpcContainerExtensions.ContentOrDefault(m_isConfirmedNode), state))
                 {
                     m_isConfirmedNode = state != null ? new OpcTwoStateVariableNode(state) : null;
                 }
@@ -334,7 +334,7 @@ namespace Opc.DaldaNix
                     // changes for an acknowledge happen, not only the user callback.
                     // m_acknowledgeNode may still be null if PreserveAndCreate has not run.
                     var result = ((IOpcContainer<AcknowledgeableConditionState>)this).Content.OnAcknowledgeCalled(
-                        OpcContainerExtensions.ContentOrDefault((IOpcContainer<ISystemContext>)context),
+                        OpcContainerExtensions.ContentOrDefault(context),
                         OpcContainerExtensions.ContentOrDefault((IOpcContainer<MethodState>)m_acknowledgeNode),
                         global::ContainerUnwrapper.Unwrap((IOpcContainer<NodeId>)Id)?.Content,
                         eventId,
@@ -370,7 +370,7 @@ namespace Opc.DaldaNix
                 client.CallMethod(
                     Id,
                     (OpcNodeId)MethodIds.AcknowledgeableConditionType_Acknowledge,
-                    new Object[] { eventId, OpcContainerExtensions.ContentOrDefault((IOpcContainer<LocalizedText>)comment) });
+                    new Object[] { eventId, OpcContainerExtensions.ContentOrDefault(comment) });
             }
         }
 
@@ -422,7 +422,7 @@ namespace Opc.DaldaNix
                 try
                 {
                     var result = ((IOpcContainer<AcknowledgeableConditionState>)this).Content.OnConfirmCalled(
-                        OpcContainerExtensions.ContentOrDefault((IOpcContainer<ISystemContext>)context),
+                        OpcContainerExtensions.ContentOrDefault(context),
                         OpcContainerExtensions.ContentOrDefault((IOpcContainer<MethodState>)m_confirmNode),
                         global::ContainerUnwrapper.Unwrap((IOpcContainer<NodeId>)Id)?.Content,
                         eventId,
@@ -457,7 +457,7 @@ namespace Opc.DaldaNix
                 client.CallMethod(
                     Id,
                     (OpcNodeId)MethodIds.AcknowledgeableConditionType_Confirm,
-                    new Object[] { eventId, OpcContainerExtensions.ContentOrDefault((IOpcContainer<LocalizedText>)comment) });
+                    new Object[] { eventId, OpcContainerExtensions.ContentOrDefault(comment) });
             }
         }
 
@@ -565,8 +565,8 @@ namespace Opc.DaldaNix
 
             // The state's flags are set last, after the wrappers exist, so the cached values
             // become the state's starting values.
-            state.SetAcknowledgedState(OpcContainerExtensions.ContentOrDefault((IOpcContainer<ISystemContext>)context), m_isAcked);
-            state.SetConfirmedState(OpcContainerExtensions.ContentOrDefault((IOpcContainer<ISystemContext>)context), m_isConfirmed);
+            state.SetAcknowledgedState(OpcContainerExtensions.ContentOrDefault(context), m_isAcked);
+            state.SetConfirmedState(OpcContainerExtensions.ContentOrDefault(context), m_isConfirmed);
         }
 
         /// <summary>
@@ -599,7 +599,7 @@ namespace Opc.DaldaNix
             {
                 // An OpcException that carries no ServiceResult gives the default value from
                 // ContentOrDefault.
-                result = OpcContainerExtensions.ContentOrDefault((IOpcContainer<ServiceResult>)ex.Result);
+                result = OpcContainerExtensions.ContentOrDefault(ex.Result);
             }
             // Alter any other exception from the OPC UA service result.
             catch (Exception ex)
@@ -618,7 +618,7 @@ namespace Opc.DaldaNix
         {
             var state = ((IOpcContainer<AcknowledgeableConditionState>)this).Content;
             context.Result = (OpcResult)state.OnAcknowledgeCalled(
-                OpcContainerExtensions.ContentOrDefault((IOpcContainer<ISystemContext>)context),
+                OpcContainerExtensions.ContentOrDefault(context),
                 OpcContainerExtensions.ContentOrDefault((IOpcContainer<MethodState>)m_acknowledgeNode),
                 global::ContainerUnwrapper.Unwrap((IOpcContainer<NodeId>)Id)?.Content,
                 eventId,
@@ -652,7 +652,7 @@ namespace Opc.DaldaNix
             // Preserve and pass the service results from the OPC exceptions.
             catch (OpcException ex)
             {
-                result = OpcContainerExtensions.ContentOrDefault((IOpcContainer<ServiceResult>)ex.Result);
+                result = OpcContainerExtensions.ContentOrDefault(ex.Result);
             }
             // Alter any other exception from the OPC UA service result.
             catch (Exception ex)
@@ -671,7 +671,7 @@ namespace Opc.DaldaNix
         {
             var state = ((IOpcContainer<AcknowledgeableConditionState>)this).Content;
             context.Result = (OpcResult)state.OnConfirmCalled(
-                OpcContainerExtensions.ContentOrDefault((IOpcContainer<ISystemContext>)context),
+                OpcContainerExtensions.ContentOrDefault(context),
                 OpcContainerExtensions.ContentOrDefault((IOpcContainer<MethodState>)m_confirmNode),
                 global::ContainerUnwrapper.Unwrap((IOpcContainer<NodeId>)Id)?.Content,
                 eventId,

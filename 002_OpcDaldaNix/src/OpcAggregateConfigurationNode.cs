@@ -38,7 +38,7 @@ namespace Opc.DaldaNix
         { }
 
         public OpcAggregateConfigurationNode(OpcName name)
-           : this(name, (OpcNodeId) null)
+           : this(name, null)
         { }
 
         public OpcAggregateConfigurationNode(OpcName name, OpcNodeId id)
@@ -50,7 +50,7 @@ namespace Opc.DaldaNix
         { }
 
         public OpcAggregateConfigurationNode(IOpcNode parent, OpcName name)
-           : this(parent, name, (OpcNodeId) null)
+           : this(parent, name, null)
         { }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace Opc.DaldaNix
                                  PercentDataBad;
                 // Rebuilds the wrapper only when the underlying child state object changed, and
                 // drops it when the state has no such child. The wrapper is otherwise reused.
-                if (ContainerUnwrapper.ContentOrDefault(m_percentDataBadNode) != (Object) value) {
+                if (ContainerUnwrapper.ContentOrDefault(m_percentDataBadNode) != value) {
                     if (value == null) {
                         m_percentDataBadNode = null;
                     }
@@ -157,7 +157,7 @@ namespace Opc.DaldaNix
             get {
                 var value = this.GetState<AggregateConfigurationState>()?.
                                  PercentDataGood;
-                if (ContainerUnwrapper.ContentOrDefault(m_percentDataGoodNode) != (Object) value) {
+                if (ContainerUnwrapper.ContentOrDefault(m_percentDataGoodNode) != value) {
                     if (value == null) {
                         m_percentDataGoodNode = null;
                     }
@@ -196,7 +196,7 @@ namespace Opc.DaldaNix
             get {
                 var value = this.GetState<AggregateConfigurationState>()?.
                                  TreatUncertainAsBad;
-                if (ContainerUnwrapper.ContentOrDefault(m_useUncertainAsBadNode) != (Object) value) {
+                if (ContainerUnwrapper.ContentOrDefault(m_useUncertainAsBadNode) != value) {
                     if (value == null) {
                         m_useUncertainAsBadNode = null;
                     }
@@ -235,7 +235,7 @@ namespace Opc.DaldaNix
             get {
                 var value = this.GetState<AggregateConfigurationState>()?.
                                  UseSlopedExtrapolation;
-                if (ContainerUnwrapper.ContentOrDefault(m_useSlopedExtrapolationNode) != (Object) value) {
+                if (ContainerUnwrapper.ContentOrDefault(m_useSlopedExtrapolationNode) != value) {
                     if (value == null) {
                         m_useSlopedExtrapolationNode = null;
                     }

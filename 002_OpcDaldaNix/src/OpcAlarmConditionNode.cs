@@ -76,7 +76,7 @@ namespace Opc.DaldaNix
         /// </summary>
         /// <param name="name">The browse name of the node.</param>
         public OpcAlarmConditionNode(OpcName name)
-            : this(name, (OpcNodeId)null)
+            : this(name, null)
         {
         }
 
@@ -96,7 +96,7 @@ namespace Opc.DaldaNix
         /// <param name="parent">The parent of the node.</param>
         /// <param name="name">The browse name of the node.</param>
         public OpcAlarmConditionNode(IOpcNode parent, OpcName name)
-            : this(parent, name, (OpcNodeId)null)
+            : this(parent, name, null)
         {
         }
 
@@ -205,7 +205,7 @@ namespace Opc.DaldaNix
                 // Reuses the wrapper while it still wraps the same state object and builds a new
                 // one only after the underlying child was replaced or removed. The same pattern
                 // applies to the other node getters.
-                if (OpcContainerExtensions.ContentOrDefault((IOpcContainer)this.isActiveNode) != node)
+                if (OpcContainerExtensions.ContentOrDefault(this.isActiveNode) != node)
                 {
                     if (node == null)
                     {
@@ -260,7 +260,7 @@ namespace Opc.DaldaNix
             {
                 var node = this.GetState<AlarmConditionState>()?.SuppressedState;
 
-                if (OpcContainerExtensions.ContentOrDefault((IOpcContainer)this.isSuppressedNode) != node)
+                if (OpcContainerExtensions.ContentOrDefault(this.isSuppressedNode) != node)
                 {
                     if (node == null)
                     {
@@ -316,7 +316,7 @@ namespace Opc.DaldaNix
             {
                 var node = this.GetState<AlarmConditionState>()?.SuppressedOrShelved;
 
-                if (OpcContainerExtensions.ContentOrDefault((IOpcContainer)this.isSuppressedOrShelvedNode) != node)
+                if (OpcContainerExtensions.ContentOrDefault(this.isSuppressedOrShelvedNode) != node)
                 {
                     if (node == null)
                     {
@@ -400,7 +400,7 @@ namespace Opc.DaldaNix
             {
                 var node = this.GetState<AlarmConditionState>()?.InputNode;
 
-                if (OpcContainerExtensions.ContentOrDefault((IOpcContainer)this.inputNodeIdNode) != node)
+                if (OpcContainerExtensions.ContentOrDefault(this.inputNodeIdNode) != node)
                 {
                     if (node == null)
                     {
@@ -473,7 +473,7 @@ namespace Opc.DaldaNix
             {
                 var node = this.GetState<AlarmConditionState>()?.MaxTimeShelved;
 
-                if (OpcContainerExtensions.ContentOrDefault((IOpcContainer)this.maxTimeShelvedNode) != node)
+                if (OpcContainerExtensions.ContentOrDefault(this.maxTimeShelvedNode) != node)
                 {
                     if (node == null)
                     {
@@ -513,7 +513,7 @@ namespace Opc.DaldaNix
                 // changed. The old wrapper's callbacks are cleared first, so a stale wrapper can
                 // no longer route shelving calls to this node; the new wrapper then gets this
                 // node's handlers.
-                if (OpcContainerExtensions.ContentOrDefault((IOpcContainer)this.shelving) != node)
+                if (OpcContainerExtensions.ContentOrDefault(this.shelving) != node)
                 {
                     if (this.shelving != null)
                     {

@@ -40,7 +40,7 @@ namespace Opc.DaldaNix
         /// <paramref name="name"/>contains an unexpected format and is, therefore, invalid.
         /// </exception>
         public OpcAnalogItemNode(OpcName name)
-            : this(name, (OpcNodeId)null)
+            : this(name, null)
         {
         }
 
@@ -64,7 +64,7 @@ namespace Opc.DaldaNix
         /// <paramref name="name"/>contains an unexpected format and is, therefore, invalid.
         /// </exception>
         public OpcAnalogItemNode(OpcName name, T value)
-            : this(name, (OpcNodeId)null, value)
+            : this(name, null, value)
         {
         }
 
@@ -117,7 +117,7 @@ namespace Opc.DaldaNix
         /// <paramref name="name"/>contains an unexpected format and is, therefore, invalid.
         /// </exception>
         public OpcAnalogItemNode(OpcName name, OpcNodeId id, T value)
-            : this((IOpcNode)null, name, id, value)
+            : this(null, name, id, value)
         {
         }
 
@@ -168,7 +168,7 @@ namespace Opc.DaldaNix
         /// <paramref name="name"/>contains an unexpected format and is, therefore, invalid.
         /// </exception>
         public OpcAnalogItemNode(IOpcNode parent, OpcName name, T value)
-            : this(parent, name, (OpcNodeId)null, value)
+            : this(parent, name, null, value)
         {
         }
 
@@ -278,7 +278,7 @@ namespace Opc.DaldaNix
         /// below serves the public constructors, which build their state through the converter.
         /// </summary>
         internal OpcAnalogItemNode(AnalogItemState<T> content, IOpcNode parent, OpcName effectiveName, OpcNodeId effectiveId)
-            : base((AnalogItemState)content, parent, effectiveName, effectiveId)
+            : base(content, parent, effectiveName, effectiveId)
         {
         }
 

@@ -57,7 +57,7 @@ namespace Opc.DaldaNix
         /// <paramref name="name"/>contains an unexpected format and is, therefore, invalid.
         /// </exception>
         public OpcAnalogItemNode(OpcName name)
-            : this(name, (OpcNodeId)null)
+            : this(name, null)
         {
         }
 
@@ -134,7 +134,7 @@ namespace Opc.DaldaNix
         /// <paramref name="name"/>contains an unexpected format and is, therefore, invalid.
         /// </exception>
         public OpcAnalogItemNode(OpcName name, OpcNodeId id, object value)
-            : this((IOpcNode)null, name, id, value)
+            : this(null, name, id, value)
         {
         }
 
@@ -213,7 +213,7 @@ namespace Opc.DaldaNix
         /// <paramref name="name"/>contains an unexpected format and is, therefore, invalid.
         /// </exception>
         public OpcAnalogItemNode(IOpcNode parent, OpcName name, OpcNodeId id)
-            : this(parent, name, id, (object)null)
+            : this(parent, name, id, null)
         {
         }
 
@@ -382,7 +382,7 @@ namespace Opc.DaldaNix
                 // The property node wrapper is rebuilt whenever the state's property instance
                 // changes, and becomes null if the property is gone, so it never wraps a stale
                 // property.
-                if (OpcContainerExtensions.ContentOrDefault((IOpcContainer)engineeringUnitNode) != property)
+                if (OpcContainerExtensions.ContentOrDefault(engineeringUnitNode) != property)
                 {
                     engineeringUnitNode = property != null
                         ? new OpcEngineeringUnitInfoPropertyNode(property)
@@ -435,7 +435,7 @@ namespace Opc.DaldaNix
             get
             {
                 var property = GetState<AnalogItemState>()?.EURange;
-                if (OpcContainerExtensions.ContentOrDefault((IOpcContainer)engineeringUnitRangeNode) != property)
+                if (OpcContainerExtensions.ContentOrDefault(engineeringUnitRangeNode) != property)
                 {
                     engineeringUnitRangeNode = property != null
                         ? new OpcValueRangePropertyNode(property)
@@ -488,7 +488,7 @@ namespace Opc.DaldaNix
             get
             {
                 var property = GetState<AnalogItemState>()?.InstrumentRange;
-                if (OpcContainerExtensions.ContentOrDefault((IOpcContainer)instrumentRangeNode) != property)
+                if (OpcContainerExtensions.ContentOrDefault(instrumentRangeNode) != property)
                 {
                     instrumentRangeNode = property != null
                         ? new OpcValueRangePropertyNode(property)

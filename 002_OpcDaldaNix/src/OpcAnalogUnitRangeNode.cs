@@ -32,7 +32,7 @@ namespace Opc.DaldaNix
         ///   class using the specified <paramref name="name"/>.
         /// </summary>
         /// <param name="name">The name of this node.</param>
-        public OpcAnalogUnitRangeNode(OpcName name) : this(name, (OpcNodeId)null)
+        public OpcAnalogUnitRangeNode(OpcName name) : this(name, null)
         {
         }
 
@@ -42,7 +42,7 @@ namespace Opc.DaldaNix
         /// </summary>
         /// <param name="name">The name of this node.</param>
         /// <param name="value">The initial value of this node.</param>
-        public OpcAnalogUnitRangeNode(OpcName name, object value) : this(name, (OpcNodeId)null, value)
+        public OpcAnalogUnitRangeNode(OpcName name, object value) : this(name, null, value)
         {
         }
 
@@ -196,7 +196,7 @@ namespace Opc.DaldaNix
         /// </summary>
         /// <param name="model">The custom model of the new node.</param>
         /// <param name="name">The name of the new node.</param>
-        protected OpcAnalogUnitRangeNode(OpcNodeModel model, OpcName name) : this(model, name, (OpcNodeId)null)
+        protected OpcAnalogUnitRangeNode(OpcNodeModel model, OpcName name) : this(model, name, null)
         {
         }
 
@@ -207,7 +207,7 @@ namespace Opc.DaldaNix
         /// <param name="model">The custom model of the new node.</param>
         /// <param name="name">The name of the new node.</param>
         /// <param name="value">The initial value of the new node.</param>
-        protected OpcAnalogUnitRangeNode(OpcNodeModel model, OpcName name, object value) : this(model, name, (OpcNodeId)null, value)
+        protected OpcAnalogUnitRangeNode(OpcNodeModel model, OpcName name, object value) : this(model, name, null, value)
         {
         }
 
@@ -266,7 +266,7 @@ namespace Opc.DaldaNix
         /// <param name="parent">The parent node of the new node.</param>
         /// <param name="name">The name of the new node.</param>
         /// <param name="id">The identifier of the new node.</param>
-        protected OpcAnalogUnitRangeNode(OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id) : this(model, parent, name, id, (object)null)
+        protected OpcAnalogUnitRangeNode(OpcNodeModel model, IOpcNode parent, OpcName name, OpcNodeId id) : this(model, parent, name, id, null)
         {
         }
 

@@ -94,7 +94,7 @@ namespace Opc.DaldaNix
         /// otherwise, <c>false</c>.
         /// </param>
         public OpcArgument(string name, OpcDataType dataType, bool isArray)
-            : this(name, dataType, isArray, (string)null)
+            : this(name, dataType, isArray, null)
         {
         }
 
@@ -114,7 +114,7 @@ namespace Opc.DaldaNix
         /// argument is not an array.
         /// </param>
         public OpcArgument(string name, OpcDataType dataType, params uint[] arrayDimensions)
-            : this(name, dataType, arrayDimensions, (string)null)
+            : this(name, dataType, arrayDimensions, null)
         {
         }
 
@@ -133,7 +133,7 @@ namespace Opc.DaldaNix
         /// otherwise, <c>false</c>.
         /// </param>
         public OpcArgument(string name, OpcNodeId dataTypeId, bool isArray)
-            : this(name, dataTypeId, isArray, (string)null)
+            : this(name, dataTypeId, isArray, null)
         {
         }
 
@@ -153,7 +153,7 @@ namespace Opc.DaldaNix
         /// argument is not an array.
         /// </param>
         public OpcArgument(string name, OpcNodeId dataTypeId, params uint[] arrayDimensions)
-            : this(name, dataTypeId, arrayDimensions, (string)null)
+            : this(name, dataTypeId, arrayDimensions, null)
         {
         }
 
@@ -211,7 +211,7 @@ namespace Opc.DaldaNix
         /// The localized human readable description of the argument.
         /// </param>
         public OpcArgument(string name, OpcDataType dataType, bool isArray, string description)
-            : this(name, dataType, isArray, (object)null, description)
+            : this(name, dataType, isArray, null, description)
         {
         }
 
@@ -234,7 +234,7 @@ namespace Opc.DaldaNix
         /// The localized human readable description of the argument.
         /// </param>
         public OpcArgument(string name, OpcDataType dataType, uint[] arrayDimensions, string description)
-            : this(name, dataType, arrayDimensions, (object)null, description)
+            : this(name, dataType, arrayDimensions, null, description)
         {
         }
 
@@ -256,7 +256,7 @@ namespace Opc.DaldaNix
         /// The localized human readable description of the argument.
         /// </param>
         public OpcArgument(string name, OpcNodeId dataTypeId, bool isArray, string description)
-            : this(name, dataTypeId, isArray, (object)null, description)
+            : this(name, dataTypeId, isArray, null, description)
         {
         }
 
@@ -279,7 +279,7 @@ namespace Opc.DaldaNix
         /// The localized human readable description of the argument.
         /// </param>
         public OpcArgument(string name, OpcNodeId dataTypeId, uint[] arrayDimensions, string description)
-            : this(name, dataTypeId, arrayDimensions, (object)null, description)
+            : this(name, dataTypeId, arrayDimensions, null, description)
         {
         }
 
@@ -511,7 +511,7 @@ namespace Opc.DaldaNix
         /// The localized human readable description of the argument.
         /// </param>
         public OpcArgument(string name, Type type, string description)
-            : this(name, type, (object)null, description)
+            : this(name, type, null, description)
         {
         }
 

@@ -95,7 +95,7 @@ public class OpcCertificateSettings {
         get => this.keySize;
         set {
             // Sizes below 8 bits are rejected.
-            ArgumentValidator.IsInRangeOrEqual((IComparable<Int32>) value, nameof(value), 0x08, Int32.MaxValue);
+            ArgumentValidator.IsInRangeOrEqual(value, nameof(value), 0x08, Int32.MaxValue);
 
             // This only checks divisibility by 8, so a size such as 24 passes even though it is
             // not a power of two.
@@ -118,7 +118,7 @@ public class OpcCertificateSettings {
         set {
             // At least one month; the upper bound is only Int32.MaxValue, though creation later
             // casts it to ushort.
-            ArgumentValidator.IsInRangeOrEqual((IComparable<Int32>) value, nameof(value), 0x01, Int32.MaxValue);
+            ArgumentValidator.IsInRangeOrEqual(value, nameof(value), 0x01, Int32.MaxValue);
 
             this.lifetime = value;
         }

@@ -93,7 +93,7 @@ namespace Opc.DaldaNix {
         /// <summary>
         /// The untyped content returns whichever of the two identifiers Type selects.
         /// </summary>
-        object IOpcContainer.Content => Type == OpcCertificateStoreType.Application ? app : (object)trust;
+        object IOpcContainer.Content => Type == OpcCertificateStoreType.Application ? app : trust;
 
         /// <summary>
         /// Gets or sets the base storage path of the certificate store.

@@ -82,7 +82,7 @@ namespace Opc.DaldaNix
         /// </summary>
         /// <param name="name">The node name.</param>
         public OpcConditionNode(OpcName name)
-            : this(name, (OpcNodeId)null) { }
+            : this(name, null) { }
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcConditionNode"/> class.
         /// </summary>
@@ -96,7 +96,7 @@ namespace Opc.DaldaNix
         /// <param name="parent">The parent node the new node should be added to.</param>
         /// <param name="name">The node name.</param>
         public OpcConditionNode(IOpcNode parent, OpcName name)
-            : this(parent, name, (OpcNodeId)null) { }
+            : this(parent, name, null) { }
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcConditionNode"/> class.
         /// </summary>
@@ -116,7 +116,7 @@ namespace Opc.DaldaNix
         internal OpcConditionNode(ConditionState content, OpcName name)
             : this(content, name, content != null ? NodeIdConverter.ToOpcNodeId(content.NodeId) : null) { }
         internal OpcConditionNode(ConditionState content, OpcName name, OpcNodeId id)
-            : this(content, NodeStateBinder.GetParentNode((NodeState)content), name, id) { }
+            : this(content, NodeStateBinder.GetParentNode(content), name, id) { }
         internal OpcConditionNode(ConditionState content, IOpcNode parent, OpcName name)
             : this(content, parent, name, content != null ? NodeIdConverter.ToOpcNodeId(content.NodeId) : null) { }
         internal OpcConditionNode(ConditionState content, IOpcNode parent, OpcName name, OpcNodeId id)
@@ -143,7 +143,7 @@ namespace Opc.DaldaNix
             {
                 // GetState may yield null here, in which case any cached wrapper is dropped.
                 var methodExisted = GetState<ConditionState>()?.AddComment;
-                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault((IOpcContainer)m_addCommentNode), methodExisted))
+                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault(m_addCommentNode), methodExisted))
                 {
                     if (methodExisted == null)
                     {
@@ -181,7 +181,7 @@ namespace Opc.DaldaNix
                     // Compares by reference to the NodeId held inside the cached wrapper, so a new
                     // NodeId instance in the state always replaces the cache even when equal in
                     // value.
-                    if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault((IOpcContainer)m_branchId), valueExisted))
+                    if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault(m_branchId), valueExisted))
                     {
                         m_branchId = (OpcNodeId)valueExisted;
                     }
@@ -214,7 +214,7 @@ namespace Opc.DaldaNix
             get
             {
                 var variableExisted = GetState<ConditionState>()?.BranchId;
-                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault((IOpcContainer)m_branchIdNode), variableExisted))
+                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault(m_branchIdNode), variableExisted))
                 {
                     if (variableExisted == null)
                     {
@@ -262,7 +262,7 @@ namespace Opc.DaldaNix
             get
             {
                 var variableExisted = GetState<ConditionState>()?.ClientUserId;
-                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault((IOpcContainer)m_clientUserIdNode), variableExisted))
+                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault(m_clientUserIdNode), variableExisted))
                 {
                     if (variableExisted == null)
                     {
@@ -310,7 +310,7 @@ namespace Opc.DaldaNix
             get
             {
                 var variableExisted = GetState<ConditionState>()?.Comment;
-                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault((IOpcContainer)m_commentNode), variableExisted))
+                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault(m_commentNode), variableExisted))
                 {
                     if (variableExisted == null)
                     {
@@ -331,7 +331,7 @@ namespace Opc.DaldaNix
                 if (IsApplied())
                 {
                     var valueExisted = GetState<ConditionState>()?.ConditionClassId?.Value;
-                    if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault((IOpcContainer)m_conditionClassId), valueExisted))
+                    if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault(m_conditionClassId), valueExisted))
                     {
                         m_conditionClassId = (OpcNodeId)valueExisted;
                     }
@@ -356,7 +356,7 @@ namespace Opc.DaldaNix
             get
             {
                 var variableExisted = GetState<ConditionState>()?.ConditionClassId;
-                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault((IOpcContainer)m_conditionClassIdNode), variableExisted))
+                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault(m_conditionClassIdNode), variableExisted))
                 {
                     if (variableExisted == null)
                     {
@@ -402,7 +402,7 @@ namespace Opc.DaldaNix
             get
             {
                 var variableExisted = GetState<ConditionState>()?.ConditionClassName;
-                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault((IOpcContainer)m_conditionClassNameNode), variableExisted))
+                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault(m_conditionClassNameNode), variableExisted))
                 {
                     if (variableExisted == null)
                     {
@@ -449,7 +449,7 @@ namespace Opc.DaldaNix
             get
             {
                 var variableExisted = GetState<ConditionState>()?.ConditionName;
-                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault((IOpcContainer)m_conditionNameNode), variableExisted))
+                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault(m_conditionNameNode), variableExisted))
                 {
                     if (variableExisted == null)
                     {
@@ -485,7 +485,7 @@ namespace Opc.DaldaNix
             get
             {
                 var methodExisted = GetState<ConditionState>()?.Disable;
-                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault((IOpcContainer)m_disableNode), methodExisted))
+                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault(m_disableNode), methodExisted))
                 {
                     if (methodExisted == null)
                     {
@@ -515,7 +515,7 @@ namespace Opc.DaldaNix
             get
             {
                 var methodExisted = GetState<ConditionState>()?.Enable;
-                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault((IOpcContainer)m_enableNode), methodExisted))
+                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault(m_enableNode), methodExisted))
                 {
                     if (methodExisted == null)
                     {
@@ -555,7 +555,7 @@ namespace Opc.DaldaNix
             get
             {
                 var variableExisted = GetState<ConditionState>()?.EnabledState;
-                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault((IOpcContainer)m_isEnabledNode), variableExisted))
+                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault(m_isEnabledNode), variableExisted))
                 {
                     if (variableExisted == null)
                     {
@@ -602,7 +602,7 @@ namespace Opc.DaldaNix
             get
             {
                 var variableExisted = GetState<ConditionState>()?.Retain;
-                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault((IOpcContainer)m_isRetainedNode), variableExisted))
+                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault(m_isRetainedNode), variableExisted))
                 {
                     if (variableExisted == null)
                     {
@@ -652,7 +652,7 @@ namespace Opc.DaldaNix
             get
             {
                 var variableExisted = GetState<ConditionState>()?.LastSeverity;
-                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault((IOpcContainer)m_lastSeverityNode), variableExisted))
+                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault(m_lastSeverityNode), variableExisted))
                 {
                     if (variableExisted == null)
                     {
@@ -702,7 +702,7 @@ namespace Opc.DaldaNix
             get
             {
                 var variableExisted = GetState<ConditionState>()?.Quality;
-                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault((IOpcContainer)m_qualityNode), variableExisted))
+                if (!ReferenceEquals(ContainerUnwrapper.ContentOrDefault(m_qualityNode), variableExisted))
                 {
                     if (variableExisted == null)
                     {

@@ -29,7 +29,7 @@ namespace Opc.DaldaNix
         }
 
         public OpcConditionVariableNode(OpcName name)
-            : this(name, (OpcNodeId)null)
+            : this(name, null)
         {
         }
 
@@ -105,7 +105,7 @@ namespace Opc.DaldaNix
         }
 
         internal OpcConditionVariableNode(ConditionVariableState<T> node, IOpcNode parent, OpcName name, OpcNodeId id)
-            : base((ConditionVariableState)node, parent, name, id)
+            : base(node, parent, name, id)
         {
         }
 

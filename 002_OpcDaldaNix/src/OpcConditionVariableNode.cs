@@ -32,7 +32,7 @@ namespace Opc.DaldaNix
         }
 
         public OpcConditionVariableNode(OpcName name)
-            : this(name, (OpcNodeId)null)
+            : this(name, null)
         {
         }
 
@@ -71,7 +71,7 @@ namespace Opc.DaldaNix
         /// attached to the parent node state from the start.
         /// </summary>
         public OpcConditionVariableNode(IOpcNode parent, OpcName name, OpcNodeId id, object value)
-            : this((ConditionVariableState)new ConditionVariableStateAdapter(parent), parent, name, id)
+            : this(new ConditionVariableStateAdapter(parent), parent, name, id)
         {
             // Array dimensions and value rank are taken from the given value, so a null value
             // yields the rank and dimensions that OpcDataTypes reports for an untyped null.
@@ -174,7 +174,7 @@ namespace Opc.DaldaNix
             get
             {
                 var content = this.GetState<ConditionVariableState>()?.SourceTimestamp;
-                if (OpcContainerExtensions.ContentOrDefault((IOpcContainer)this.cachedSourceTimestampNode) != (object)content)
+                if (OpcContainerExtensions.ContentOrDefault(this.cachedSourceTimestampNode) != content)
                 {
                     if (content == null)
                     {

@@ -40,7 +40,7 @@ namespace Opc.DaldaNix
             var contentElements = content.Elements;
             foreach (var element in elements)
             {
-                contentElements.Add(OpcContainerExtensions.ContentOrDefault<ContentFilterElement>((IOpcContainer<ContentFilterElement>)element));
+                contentElements.Add(OpcContainerExtensions.ContentOrDefault<ContentFilterElement>(element));
                 this.elements.Add(element);
             }
         }
@@ -113,8 +113,8 @@ namespace Opc.DaldaNix
 
             var filter = new OpcContentFilter();
             filter.Create(FilterOperator.And,
-                OpcContainerExtensions.ContentOrDefault<ContentFilterElement>((IOpcContainer<ContentFilterElement>)element1),
-                OpcContainerExtensions.ContentOrDefault<ContentFilterElement>((IOpcContainer<ContentFilterElement>)element2));
+                OpcContainerExtensions.ContentOrDefault<ContentFilterElement>(element1),
+                OpcContainerExtensions.ContentOrDefault<ContentFilterElement>(element2));
 
             return filter;
         }
@@ -126,8 +126,8 @@ namespace Opc.DaldaNix
 
             var filter = new OpcContentFilter();
             filter.Create(FilterOperator.Or,
-                OpcContainerExtensions.ContentOrDefault<ContentFilterElement>((IOpcContainer<ContentFilterElement>)element1),
-                OpcContainerExtensions.ContentOrDefault<ContentFilterElement>((IOpcContainer<ContentFilterElement>)element2));
+                OpcContainerExtensions.ContentOrDefault<ContentFilterElement>(element1),
+                OpcContainerExtensions.ContentOrDefault<ContentFilterElement>(element2));
 
             return filter;
         }
@@ -140,14 +140,14 @@ namespace Opc.DaldaNix
         {
             ArgumentGuard.NotNull(element, nameof(element), false);
 
-            Create(FilterOperator.And, top ?? content.Elements.FirstOrDefault(), OpcContainerExtensions.ContentOrDefault<ContentFilterElement>((IOpcContainer<ContentFilterElement>)element));
+            Create(FilterOperator.And, top ?? content.Elements.FirstOrDefault(), OpcContainerExtensions.ContentOrDefault<ContentFilterElement>(element));
         }
 
         internal void AddOr(OpcContentFilterElement element)
         {
             ArgumentGuard.NotNull(element, nameof(element), false);
 
-            Create(FilterOperator.Or, top ?? content.Elements.FirstOrDefault(), OpcContainerExtensions.ContentOrDefault<ContentFilterElement>((IOpcContainer<ContentFilterElement>)element));
+            Create(FilterOperator.Or, top ?? content.Elements.FirstOrDefault(), OpcContainerExtensions.ContentOrDefault<ContentFilterElement>(element));
         }
 
         /// <summary>
@@ -212,7 +212,7 @@ namespace Opc.DaldaNix
 
             // Operands are copied into the stack element after all are collected, so the element
             // and its wrapper list agree.
-            content.SetOperands(elements.Select(x => OpcContainerExtensions.ContentOrDefault<FilterOperand>((IOpcContainer<FilterOperand>)x)));
+            content.SetOperands(elements.Select(x => OpcContainerExtensions.ContentOrDefault<FilterOperand>(x)));
         }
 
         /// <summary>

@@ -25,7 +25,7 @@ namespace Opc.DaldaNix
         /// </summary>
         /// <param name="name">The name of the node.</param>
         public OpcDataItemNode(OpcName name)
-            : this(name, (OpcNodeId)null) { }
+            : this(name, null) { }
 
         /// <summary>
         /// Initializes an instance of the <see cref="OpcDataItemNode"/> class.

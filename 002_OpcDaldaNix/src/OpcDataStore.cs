@@ -275,7 +275,7 @@ namespace Opc.DaldaNix
 			{
 				ArgumentGuard.a(decoder, "decoder", false);
 
-				var encodingNamespace = this.GetEncodingNamespace((IEncodingProcessor)decoder);
+				var encodingNamespace = this.GetEncodingNamespace(decoder);
 				// Push and Pop are paired through finally, so a failed decode leaves the namespace
 				// stack as it found it.
 				decoder.PushNamespace(encodingNamespace);
@@ -396,7 +396,7 @@ namespace Opc.DaldaNix
 				// The offset is absolute in the stream. For example, a field at offset 14 with the
 				// position at 12 skips 2 bytes.
 				int length = fieldOffset - blockLength;
-				global::DecoderExtensions.ReadArray(decoder, fieldContainer.GetName(), typeof(Byte), typeof(Byte), (long)length);
+				global::DecoderExtensions.ReadArray(decoder, fieldContainer.GetName(), typeof(Byte), typeof(Byte), length);
 			}
 			/// <summary>
 			/// Gets the encoding mask of binary encoded OPC data.
@@ -555,7 +555,7 @@ namespace Opc.DaldaNix
 			/// </summary>
 			private void DecodeField(IDecoder decoder, StructureField fieldContainer)
 			{
-				fieldContainer.ResolveDynamicType((IEncodingProcessor)decoder);
+				fieldContainer.ResolveDynamicType(decoder);
 				var fieldLength = fieldContainer.GetLength();
 				var fieldTypeSerialized = fieldContainer.GetWireType();
 				var fieldTypeActual = fieldContainer.GetClrType();
@@ -579,7 +579,7 @@ namespace Opc.DaldaNix
 			{
 				ArgumentGuard.a(encoder, "encoder", false);
 
-				var encodingNamespace = this.GetEncodingNamespace((IEncodingProcessor)encoder);
+				var encodingNamespace = this.GetEncodingNamespace(encoder);
 				encoder.PushNamespace(encodingNamespace);
 
 				try {
@@ -823,7 +823,7 @@ namespace Opc.DaldaNix
 			/// </summary>
 			private void EncodeField(IEncoder encoder, StructureField fieldContainer)
 			{
-				fieldContainer.ResolveDynamicType((IEncodingProcessor)encoder);
+				fieldContainer.ResolveDynamicType(encoder);
 				var length = fieldContainer.GetLength();
 				var encodingType = fieldContainer.GetWireType();
 				var actualType = fieldContainer.GetClrType();

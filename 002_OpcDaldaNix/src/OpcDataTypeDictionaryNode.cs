@@ -39,7 +39,7 @@ namespace Opc.DaldaNix {
         /// <param name="name">The qualified name of the node.</param>
         /// <param name="value">The value of the node.</param>
         public OpcDataTypeDictionaryNode(OpcName name, OpcDataTypeDictionary value)
-            : this(name, (OpcNodeId)null, value) {
+            : this(name, null, value) {
         }
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcDataTypeDictionaryNode"/> class.
@@ -49,7 +49,7 @@ namespace Opc.DaldaNix {
         /// When <see langword="null"/> the node id is assigned by code
         /// when the node is added to the server`s node manager.</param>
         public OpcDataTypeDictionaryNode(OpcName name, OpcNodeId id)
-            : this(name, id, (OpcDataTypeDictionary)OpcUaDataTypeDictionary.Empty) {
+            : this(name, id, OpcUaDataTypeDictionary.Empty) {
         }
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcDataTypeDictionaryNode"/> class.
@@ -60,7 +60,7 @@ namespace Opc.DaldaNix {
         /// when the node is added to the server`s node manager.</param>
         /// <param name="value">The dictionary value of the node.</param>
         public OpcDataTypeDictionaryNode(OpcName name, OpcNodeId id, OpcDataTypeDictionary value)
-            : this((IOpcNode)null, name, id, value) {
+            : this(null, name, id, value) {
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace Opc.DaldaNix {
         /// <param name="parent">The parent node.</param>
         /// <param name="name">The qualified name of the node.</param>
         public OpcDataTypeDictionaryNode(IOpcNode parent, OpcName name)
-            : this(parent, name, (OpcNodeId)null, (OpcDataTypeDictionary)OpcUaDataTypeDictionary.Empty) {
+            : this(parent, name, null, OpcUaDataTypeDictionary.Empty) {
         }
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcDataTypeDictionaryNode"/> class.
@@ -78,7 +78,7 @@ namespace Opc.DaldaNix {
         /// <param name="name">The qualified name of the node.</param>
         /// <param name="value">The dictionary value of the node.</param>
         public OpcDataTypeDictionaryNode(IOpcNode parent, OpcName name, OpcDataTypeDictionary value)
-            : this(parent, name, (OpcNodeId)null, value) {
+            : this(parent, name, null, value) {
         }
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcDataTypeDictionaryNode"/> class.
@@ -89,7 +89,7 @@ namespace Opc.DaldaNix {
         /// When <see langword="null"/> the node id is assigned by code
         /// when the node is added to the server`s node manager.</param>
         public OpcDataTypeDictionaryNode(IOpcNode parent, OpcName name, OpcNodeId id)
-            : this(parent, name, id, (OpcDataTypeDictionary)OpcUaDataTypeDictionary.Empty) {
+            : this(parent, name, id, OpcUaDataTypeDictionary.Empty) {
         }
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcDataTypeDictionaryNode"/> class.

@@ -24,7 +24,7 @@ namespace Opc.DaldaNix
         ///   The node identifier that identifies the node in the address space.
         /// </param>
         public OpcDataTypeNode(OpcNodeId id)
-            : this(id, (OpcName)null) { }
+            : this(id, null) { }
 
         public OpcDataTypeNode(OpcNodeId id, OpcName name)
             : this(new DataTypeState(), id ?? GetTypeNodeId(), name ?? GetTypeName((id ?? GetTypeNodeId())?.Namespace)) { }

@@ -75,7 +75,7 @@ namespace Opc.DaldaNix
         /// The specified <paramref name="id" /> parameter cannot be <c>null</c>.
         /// </exception>
         public OpcDataVariableNode(OpcName name, OpcNodeId id, T value)
-            : this((IOpcNode)null, name, id, value)
+            : this(null, name, id, value)
         {
         }
 

@@ -36,7 +36,7 @@ namespace Opc.DaldaNix
         }
 
         public OpcDataVariableNode(OpcName name, OpcNodeId id, Object value)
-          : this(null as IOpcNode, name, id, value)
+          : this(null, name, id, value)
         {
         }
 

@@ -50,7 +50,7 @@ namespace Opc.DaldaNix
         ///   <paramref name="name"/> is <see langword="null"/>, empty or contains invalid OPC characters.
         /// </exception>
         public OpcDialogConditionNode(OpcName name)
-            : this(name, (OpcNodeId)null) { }
+            : this(name, null) { }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcDialogConditionNode"/> class with the specified
@@ -84,7 +84,7 @@ namespace Opc.DaldaNix
         ///   <paramref name="name"/> is <see langword="null"/>, empty or contains invalid OPC characters.
         /// </exception>
         public OpcDialogConditionNode(IOpcNode parent, OpcName name)
-            : this(parent, name, (OpcNodeId)null) { }
+            : this(parent, name, null) { }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcDialogConditionNode"/> class with the specified
@@ -189,7 +189,7 @@ namespace Opc.DaldaNix
                 var content = this.GetState<DialogConditionState>()?.CancelResponse;
                 // The wrapper is rebuilt only when the underlying state object changes, so
                 // repeated reads return the same wrapper instance.
-                if (OpcContainerExtensions.ContentOrDefault((IOpcContainer)CancelResponseState) != (object)content)
+                if (OpcContainerExtensions.ContentOrDefault(CancelResponseState) != content)
                 {
                     if (content == null)
                     {
@@ -259,7 +259,7 @@ namespace Opc.DaldaNix
             get
             {
                 var content = this.GetState<DialogConditionState>()?.DefaultResponse;
-                if (OpcContainerExtensions.ContentOrDefault((IOpcContainer)DefaultResponseState) != (object)content)
+                if (OpcContainerExtensions.ContentOrDefault(DefaultResponseState) != content)
                 {
                     if (content == null)
                     {
@@ -312,7 +312,7 @@ namespace Opc.DaldaNix
             get
             {
                 var content = this.GetState<DialogConditionState>()?.DialogState;
-                if (OpcContainerExtensions.ContentOrDefault((IOpcContainer)IsActiveVariable) != (object)content)
+                if (OpcContainerExtensions.ContentOrDefault(IsActiveVariable) != content)
                 {
                     if (content == null)
                     {
@@ -378,7 +378,7 @@ namespace Opc.DaldaNix
             get
             {
                 var content = this.GetState<DialogConditionState>()?.LastResponse;
-                if (OpcContainerExtensions.ContentOrDefault((IOpcContainer)LastResponseState) != (object)content)
+                if (OpcContainerExtensions.ContentOrDefault(LastResponseState) != content)
                 {
                     if (content == null)
                     {
@@ -445,7 +445,7 @@ namespace Opc.DaldaNix
             get
             {
                 var content = this.GetState<DialogConditionState>()?.OkResponse;
-                if (OpcContainerExtensions.ContentOrDefault((IOpcContainer)OkResponseState) != (object)content)
+                if (OpcContainerExtensions.ContentOrDefault(OkResponseState) != content)
                 {
                     if (content == null)
                     {
@@ -476,7 +476,7 @@ namespace Opc.DaldaNix
                     var value = this.GetState<DialogConditionState>()?.Prompt?.Value;
                     // Compares the wrapped LocalizedText with the state value so a new OpcText is
                     // created only when the state text actually changed.
-                    if (OpcContainerExtensions.ContentOrDefault<LocalizedText>((IOpcContainer<LocalizedText>)prompt) != value)
+                    if (OpcContainerExtensions.ContentOrDefault<LocalizedText>(prompt) != value)
                     {
                         prompt = (OpcText)value;
                     }
@@ -511,7 +511,7 @@ namespace Opc.DaldaNix
             get
             {
                 var content = this.GetState<DialogConditionState>()?.Prompt;
-                if (OpcContainerExtensions.ContentOrDefault((IOpcContainer)TextState) != (object)content)
+                if (OpcContainerExtensions.ContentOrDefault(TextState) != content)
                 {
                     if (content == null)
                     {
@@ -552,7 +552,7 @@ namespace Opc.DaldaNix
             get
             {
                 var content = this.GetState<DialogConditionState>()?.Respond;
-                if (OpcContainerExtensions.ContentOrDefault((IOpcContainer)IsRespondMethod) != (object)content)
+                if (OpcContainerExtensions.ContentOrDefault(IsRespondMethod) != content)
                 {
                     if (content == null)
                     {
@@ -612,7 +612,7 @@ namespace Opc.DaldaNix
 
                         for (var i = 0; i < items.Length; i++)
                         {
-                            if (OpcContainerExtensions.ContentOrDefault<LocalizedText>((IOpcContainer<LocalizedText>)respondOptions[i]) != items[i])
+                            if (OpcContainerExtensions.ContentOrDefault<LocalizedText>(respondOptions[i]) != items[i])
                             {
                                 respondOptions[i] = new OpcText(items[i]);
                             }
@@ -642,7 +642,7 @@ namespace Opc.DaldaNix
                             items = new LocalizedText[value.Length];
                             for (var i = 0; i < value.Length; i++)
                             {
-                                items[i] = OpcContainerExtensions.ContentOrDefault<LocalizedText>((IOpcContainer<LocalizedText>)value[i]);
+                                items[i] = OpcContainerExtensions.ContentOrDefault<LocalizedText>(value[i]);
                             }
                         }
                         else
@@ -654,7 +654,7 @@ namespace Opc.DaldaNix
 
                             for (var i = 0; i < value.Length; i++)
                             {
-                                var item = OpcContainerExtensions.ContentOrDefault<LocalizedText>((IOpcContainer<LocalizedText>)value[i]);
+                                var item = OpcContainerExtensions.ContentOrDefault<LocalizedText>(value[i]);
                                 if (items[i] != item)
                                 {
                                     items[i] = item;
@@ -683,7 +683,7 @@ namespace Opc.DaldaNix
             get
             {
                 var content = this.GetState<DialogConditionState>()?.ResponseOptionSet;
-                if (OpcContainerExtensions.ContentOrDefault((IOpcContainer)TextArrayState) != (object)content)
+                if (OpcContainerExtensions.ContentOrDefault(TextArrayState) != content)
                 {
                     if (content == null)
                     {
@@ -734,9 +734,9 @@ namespace Opc.DaldaNix
                     // Runs the same path as a client call, so RespondCore and the callback see
                     // local responses too.
                     var result = this.GetState<DialogConditionState>().OnRespondCalled(
-                        OpcContainerExtensions.ContentOrDefault<ISystemContext>((IOpcContainer<ISystemContext>)context),
-                        OpcContainerExtensions.ContentOrDefault<MethodState>((IOpcContainer<MethodState>)IsRespondMethod),
-                        ContainerUnwrapper.AsContainer<IOpcContainer<NodeId>>((IOpcContainer<NodeId>)this.Id)?.Content,
+                        OpcContainerExtensions.ContentOrDefault<ISystemContext>(context),
+                        OpcContainerExtensions.ContentOrDefault<MethodState>(IsRespondMethod),
+                        ContainerUnwrapper.AsContainer<IOpcContainer<NodeId>>(this.Id)?.Content,
                         selectedResponse
                     );
 
@@ -799,7 +799,7 @@ namespace Opc.DaldaNix
             if (result.IsGood())
             {
                 this.GetState<DialogConditionState>().SetResponse(
-                    OpcContainerExtensions.ContentOrDefault<ISystemContext>((IOpcContainer<ISystemContext>)context),
+                    OpcContainerExtensions.ContentOrDefault<ISystemContext>(context),
                     selectedResponse);
             }
 
@@ -986,7 +986,7 @@ namespace Opc.DaldaNix
             }
             catch (OpcException exception)
             {
-                result = OpcContainerExtensions.ContentOrDefault<ServiceResult>((IOpcContainer<ServiceResult>)exception.Result);
+                result = OpcContainerExtensions.ContentOrDefault<ServiceResult>(exception.Result);
             }
             catch (Exception exception)
             {
@@ -1005,9 +1005,9 @@ namespace Opc.DaldaNix
             var c = this.GetState<DialogConditionState>();
 
             context.Result = (OpcResult)c.OnRespondCalled(
-                    OpcContainerExtensions.ContentOrDefault<ISystemContext>((IOpcContainer<ISystemContext>)context),
-                    OpcContainerExtensions.ContentOrDefault<MethodState>((IOpcContainer<MethodState>)IsRespondMethod),
-                    ContainerUnwrapper.AsContainer<IOpcContainer<NodeId>>((IOpcContainer<NodeId>)this.Id)?.Content,
+                    OpcContainerExtensions.ContentOrDefault<ISystemContext>(context),
+                    OpcContainerExtensions.ContentOrDefault<MethodState>(IsRespondMethod),
+                    ContainerUnwrapper.AsContainer<IOpcContainer<NodeId>>(this.Id)?.Content,
                     selectedResponse
                 );
         }

@@ -54,7 +54,7 @@ namespace Opc.DaldaNix
         ///   <paramref name="name"/> is <see langword="null"/>, empty or contains invalid OPC characters.
         /// </exception>
         public OpcDialogResponseMethodNode(OpcName name, DialogResponseCallback callback)
-            : this(name, (OpcNodeId)null, callback) { }
+            : this(name, null, callback) { }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcDialogResponseMethodNode"/> class with the specified
@@ -71,7 +71,7 @@ namespace Opc.DaldaNix
         ///   <paramref name="name"/> is <see langword="null"/>, empty or contains invalid OPC characters.
         /// </exception>
         public OpcDialogResponseMethodNode(OpcName name, DialogResponseExCallback callback)
-            : this(name, (OpcNodeId)null, callback) { }
+            : this(name, null, callback) { }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcDialogResponseMethodNode"/> class with the specified
@@ -134,7 +134,7 @@ namespace Opc.DaldaNix
         ///   <paramref name="name"/> is <see langword="null"/>, empty or contains invalid OPC characters.
         /// </exception>
         public OpcDialogResponseMethodNode(IOpcNode parent, OpcName name, DialogResponseCallback callback)
-            : this(parent, name, (OpcNodeId)null, callback) { }
+            : this(parent, name, null, callback) { }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcDialogResponseMethodNode"/> class with the specified
@@ -155,7 +155,7 @@ namespace Opc.DaldaNix
         ///   <paramref name="name"/> is <see langword="null"/>, empty or contains invalid OPC characters.
         /// </exception>
         public OpcDialogResponseMethodNode(IOpcNode parent, OpcName name, DialogResponseExCallback callback)
-            : this(parent, name, (OpcNodeId)null, callback) { }
+            : this(parent, name, null, callback) { }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcDialogResponseMethodNode"/> class with the specified
@@ -180,7 +180,7 @@ namespace Opc.DaldaNix
         ///   <paramref name="name"/> is <see langword="null"/>, empty or contains invalid OPC characters.
         /// </exception>
         public OpcDialogResponseMethodNode(IOpcNode parent, OpcName name, OpcNodeId id, DialogResponseCallback callback)
-            : this((DialogResponseMethodState)new ParentBoundResponseMethodState(parent), parent, name, id, callback) { }
+            : this(new ParentBoundResponseMethodState(parent), parent, name, id, callback) { }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="OpcDialogResponseMethodNode"/> class with the specified
@@ -205,7 +205,7 @@ namespace Opc.DaldaNix
         ///   <paramref name="name"/> is <see langword="null"/>, empty or contains invalid OPC characters.
         /// </exception>
         public OpcDialogResponseMethodNode(IOpcNode parent, OpcName name, OpcNodeId id, DialogResponseExCallback callback)
-            : this((DialogResponseMethodState)new ParentBoundResponseMethodState(parent), parent, name, id, callback) { }
+            : this(new ParentBoundResponseMethodState(parent), parent, name, id, callback) { }
 
         /// <summary>
         /// The internal constructors wrap an existing state, taking name and id from it when they

@@ -19,7 +19,7 @@ namespace Opc.DaldaNix
         
         /// <see cref="OpcDiscreteAlarmNode(IOpcNode, OpcName, OpcNodeId)"/>
         public OpcDiscreteAlarmNode(OpcName name)
-            : this(name, (OpcNodeId)null) {
+            : this(name, null) {
         }
 
         /// <see cref="OpcDiscreteAlarmNode(IOpcNode, OpcName, OpcNodeId)"/>
@@ -29,7 +29,7 @@ namespace Opc.DaldaNix
 
         /// <see cref="OpcDiscreteAlarmNode(IOpcNode, OpcName, OpcNodeId)"/>
         public OpcDiscreteAlarmNode(IOpcNode parent, OpcName name)
-            : this(parent, name, (OpcNodeId)null) {
+            : this(parent, name, null) {
         }
 
         /// <summary>

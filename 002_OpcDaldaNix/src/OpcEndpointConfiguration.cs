@@ -177,7 +177,7 @@ namespace Opc.DaldaNix
 
 			// Each call builds a new wrapper around settings derived from the converted
 			// application configuration.
-			return new OpcEndpointConfiguration( EndpointConfiguration.Create( (ApplicationConfiguration)configuration ) );
+			return new OpcEndpointConfiguration( EndpointConfiguration.Create(configuration) );
 		}
 	}
 }

@@ -114,7 +114,7 @@ namespace Opc.DaldaNix
 				// Compares references, not contents: if the state's value was replaced directly
 				// (for example by a server write), the cached wrapper is rebuilt from it so the
 				// getter never returns stale data.
-				if ((object)ContainerUnwrapper.ContentOrDefault<M.EUInformation>(this.value) != (object)content.Value)
+				if (ContainerUnwrapper.ContentOrDefault<M.EUInformation>(this.value) != content.Value)
 				{
 					this.value = (OpcEngineeringUnitInfo)content.Value;
 				}
@@ -183,7 +183,7 @@ namespace Opc.DaldaNix
 			// Only a callback that returns a different instance causes a rebuild; otherwise the
 			// base result is returned untouched, including a null timestamp that the typed copy
 			// turned into DateTime.MinValue.
-			if ((object)opcPropertyValue != (object)callbackValue)
+			if (opcPropertyValue != callbackValue)
 			{
 				value = new OpcPropertyValue<object>(callbackValue.Value, (callbackValue.Timestamp != null) ? callbackValue.Timestamp.GetValueOrDefault() : DateTime.MinValue, callbackValue.Status);
 			}
@@ -209,7 +209,7 @@ namespace Opc.DaldaNix
 			OpcPropertyValue<OpcEngineeringUnitInfo> callbackValue = this.WriteEngineeringUnitInfoPropertyValueCore(opcWritePropertyValueContext, opcPropertyValue);
 			// As for reads, the untyped value is rebuilt only when the write callback returned a
 			// new instance.
-			if ((object)opcPropertyValue != (object)callbackValue)
+			if (opcPropertyValue != callbackValue)
 			{
 				value = new OpcPropertyValue<object>(callbackValue.Value, (callbackValue.Timestamp != null) ? callbackValue.Timestamp.GetValueOrDefault() : DateTime.MinValue, callbackValue.Status);
 			}

@@ -62,7 +62,7 @@ namespace Opc.DaldaNix
         /// The array containing all the initial enumeration values of this <see cref="OpcEnumValuesPropertyNode"/>.
         /// </param>
         public OpcEnumValuesPropertyNode(OpcName name, OpcNodeId id, OpcEnumValue[] value)
-            : this((IOpcNode)null, name, id, value)
+            : this(null, name, id, value)
         {
         }
 

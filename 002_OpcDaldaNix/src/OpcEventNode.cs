@@ -189,7 +189,7 @@ namespace Opc.DaldaNix
 
                     // Compared against the wrapped native NodeId so a new OpcNodeId is only built
                     // when the underlying value changed.
-                    if (((IOpcContainer)m_eventTypeId)?.Content != (object)value)
+                    if (((IOpcContainer)m_eventTypeId)?.Content != value)
                     {
                         m_eventTypeId = (OpcNodeId)value;
                     }
@@ -497,7 +497,7 @@ namespace Opc.DaldaNix
                 {
                     var value = GetState<BaseEventState>()?.SourceNode?.Value;
 
-                    if (((IOpcContainer)m_sourceNodeId)?.Content != (object)value)
+                    if (((IOpcContainer)m_sourceNodeId)?.Content != value)
                     {
                         m_sourceNodeId = (OpcNodeId)value;
                     }

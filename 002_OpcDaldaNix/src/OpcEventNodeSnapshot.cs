@@ -36,7 +36,7 @@ namespace Opc.DaldaNix
 
             // The snapshot copies the node's native instance state through the context's system
             // context.
-            snapshot.Initialize(((IOpcContainer<ISystemContext>)context).Content, OpcContainerExtensions.NodeContent<BaseInstanceState>((IStateHolder<BaseInstanceState>)node));
+            snapshot.Initialize(((IOpcContainer<ISystemContext>)context).Content, OpcContainerExtensions.NodeContent<BaseInstanceState>(node));
 
             return new OpcEventNodeSnapshot(context, snapshot);
         }

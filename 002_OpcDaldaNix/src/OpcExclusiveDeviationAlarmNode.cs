@@ -47,7 +47,7 @@ namespace Opc.DaldaNix
         /// The <see cref="OpcLimitAlarmStates"/> value indicating the supported alarm limits.
         /// </param>
         public OpcExclusiveDeviationAlarmNode(OpcName name, OpcNodeId id, OpcLimitAlarmStates supportedLimits)
-            : this((IOpcNode)null, name, id, supportedLimits) { }
+            : this(null, name, id, supportedLimits) { }
         /// <summary>
         /// Creates an instance of an <see cref="OpcExclusiveDeviationAlarmNode"/> with the specified
         /// parent, name and limit alarms.
@@ -160,7 +160,7 @@ namespace Opc.DaldaNix
 
                     // Compared by reference against the unwrapped cached value, so a new wrapper
                     // is made only when the state's NodeId object changes.
-                    if (ContainerUnwrapper.ContentOrDefault(_setpointNodeId) != (object)nodeId) {
+                    if (ContainerUnwrapper.ContentOrDefault(_setpointNodeId) != nodeId) {
                         _setpointNodeId = (OpcNodeId)nodeId;
                     }
                 }
@@ -189,7 +189,7 @@ namespace Opc.DaldaNix
 
                 // The wrapper is rebuilt only when the state's property object differs from the
                 // one already wrapped.
-                if (ContainerUnwrapper.ContentOrDefault(_setpointNodeIdNode) != (object)setpointNodeIdValue) {
+                if (ContainerUnwrapper.ContentOrDefault(_setpointNodeIdNode) != setpointNodeIdValue) {
                     if (setpointNodeIdValue == null) {
                         _setpointNodeIdNode = null;
                     }

@@ -41,7 +41,7 @@ namespace Opc.DaldaNix
         /// The <see cref="OpcLimitAlarmStates"/> value indicating the supported alarm limits.
         /// </param>
         public OpcExclusiveLevelAlarmNode(OpcName name, OpcNodeId id, OpcLimitAlarmStates supportedLimits)
-            : this((IOpcNode)null, name, id, supportedLimits) { }
+            : this(null, name, id, supportedLimits) { }
         /// <summary>
         /// Creates an instance of an <see cref="OpcExclusiveLevelAlarmNode"/> with the specified
         /// parent, name and limit alarms.

@@ -10,7 +10,7 @@ namespace Opc.DaldaNix
         /// Initializes a new instance of the <see cref="OpcFileNode"/> class for the file specified.
         /// </summary>
         public OpcFileNode(IOpcNode parent, OpcName name, OpcNodeId id, FileInfo fileInfo)
-            : this(parent, name, id, (IOpcFileInfo)new OpcFileInfo(fileInfo))
+            : this(parent, name, id, new OpcFileInfo(fileInfo))
         {
         }
     }

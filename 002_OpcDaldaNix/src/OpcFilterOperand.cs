@@ -29,7 +29,7 @@ namespace Opc.DaldaNix
         {
             // A right-hand value that is not an operand is wrapped as a literal operand. For
             // example, "operand >= 5" compares against a literal 5.
-            return left >= (OpcFilterOperand) new OpcLiteralOperand(right);
+            return left >= new OpcLiteralOperand(right);
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace Opc.DaldaNix
 
         public static Opc.DaldaNix.OpcContentFilterElement operator >(OpcFilterOperand left, object right)
         {
-            return left > (OpcFilterOperand) new OpcLiteralOperand(right);
+            return left > new OpcLiteralOperand(right);
         }
 
         [SuppressMessage("Design", "CA1062:Validate arguments of public methods", Justification = "Is validated in GreaterThan(OpcFilterOperand)")]
@@ -57,7 +57,7 @@ namespace Opc.DaldaNix
 
         public static Opc.DaldaNix.OpcContentFilterElement operator <=(OpcFilterOperand left, object right)
         {
-            return left <= (OpcFilterOperand) new OpcLiteralOperand(right);
+            return left <= new OpcLiteralOperand(right);
         }
 
         [SuppressMessage("Design", "CA1062:Validate arguments of public methods", Justification = "Is validated in LessThanOrEqualsTo(OpcFilterOperand)")]
@@ -69,7 +69,7 @@ namespace Opc.DaldaNix
 
         public static Opc.DaldaNix.OpcContentFilterElement operator <(OpcFilterOperand left, object right)
         {
-            return left < (OpcFilterOperand) new OpcLiteralOperand(right);
+            return left < new OpcLiteralOperand(right);
         }
 
         [SuppressMessage("Design", "CA1062:Validate arguments of public methods", Justification = "Is validated in LessThan(OpcFilterOperand)")]
@@ -85,7 +85,7 @@ namespace Opc.DaldaNix
         /// </summary>
         public static Opc.DaldaNix.OpcContentFilterElement operator ==(OpcFilterOperand left, object right)
         {
-            return left == (OpcFilterOperand) new OpcLiteralOperand(right);
+            return left == new OpcLiteralOperand(right);
         }
 
         [SuppressMessage("Design", "CA1062:Validate arguments of public methods", Justification = "Is validated in constructor of OpcContentFilterElement")]
@@ -116,7 +116,7 @@ namespace Opc.DaldaNix
         /// </summary>
         public static Opc.DaldaNix.OpcContentFilterElement OfType(Opc.DaldaNix.OpcNodeId typeId)
         {
-            return new OpcLiteralOperand((object) typeId).OfType();
+            return new OpcLiteralOperand(typeId).OfType();
         }
 
         FilterOperand IOpcContainer<FilterOperand>.Content
@@ -131,8 +131,8 @@ namespace Opc.DaldaNix
 
         public OpcContentFilterElement Between(object lower, object upper)
         {
-            return this.Between((OpcFilterOperand) new OpcLiteralOperand(lower),
-                (OpcFilterOperand) new OpcLiteralOperand(upper));
+            return this.Between(new OpcLiteralOperand(lower),
+                 new OpcLiteralOperand(upper));
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace Opc.DaldaNix
 
         public OpcContentFilterElement Cast(object right)
         {
-            return this.Cast((OpcFilterOperand) new OpcLiteralOperand(right));
+            return this.Cast(new OpcLiteralOperand(right));
         }
 
         [SuppressMessage("Design", "CA1062:Validate arguments of public methods", Justification = "Is validated manually")]
@@ -172,7 +172,7 @@ namespace Opc.DaldaNix
 
         public OpcContentFilterElement EqualsTo(object right)
         {
-            return this.EqualsTo((OpcFilterOperand) new OpcLiteralOperand(right));
+            return this.EqualsTo(new OpcLiteralOperand(right));
         }
 
         [SuppressMessage("Design", "CA1062:Validate arguments of public methods", Justification = "Is validated manually")]
@@ -189,7 +189,7 @@ namespace Opc.DaldaNix
 
         public OpcContentFilterElement GreaterThan(object right)
         {
-            return this.GreaterThan((OpcFilterOperand) new OpcLiteralOperand(right));
+            return this.GreaterThan(new OpcLiteralOperand(right));
         }
 
         [SuppressMessage("Design", "CA1062:Validate arguments of public methods", Justification = "Is validated manually")]
@@ -201,7 +201,7 @@ namespace Opc.DaldaNix
 
         public OpcContentFilterElement GreaterThanOrEqualsTo(object right)
         {
-            return this.GreaterThanOrEqualsTo((OpcFilterOperand) new OpcLiteralOperand(right));
+            return this.GreaterThanOrEqualsTo(new OpcLiteralOperand(right));
         }
 
         [SuppressMessage("Design", "CA1062:Validate arguments of public methods", Justification = "Is validated manually")]
@@ -240,7 +240,7 @@ namespace Opc.DaldaNix
 
         public OpcContentFilterElement LessThan(object right)
         {
-            return this.LessThan((OpcFilterOperand) new OpcLiteralOperand(right));
+            return this.LessThan(new OpcLiteralOperand(right));
         }
 
         [SuppressMessage("Design", "CA1062:Validate arguments of public methods", Justification = "Is validated manually")]
@@ -252,7 +252,7 @@ namespace Opc.DaldaNix
 
         public OpcContentFilterElement LessThanOrEqualsTo(object right)
         {
-            return this.LessThanOrEqualsTo((OpcFilterOperand) new OpcLiteralOperand(right));
+            return this.LessThanOrEqualsTo(new OpcLiteralOperand(right));
         }
 
         [SuppressMessage("Design", "CA1062:Validate arguments of public methods", Justification = "Is validated manually")]
@@ -264,7 +264,7 @@ namespace Opc.DaldaNix
 
         public OpcContentFilterElement Like(object right)
         {
-            return this.Like((OpcFilterOperand) new OpcLiteralOperand(right));
+            return this.Like(new OpcLiteralOperand(right));
         }
 
         [SuppressMessage("Design", "CA1062:Validate arguments of public methods", Justification = "Is validated manually")]

@@ -42,7 +42,7 @@ namespace Opc.DaldaNix
         }
 
         public OpcFiniteStateMachineNode(OpcName name)
-            : this(name, (OpcNodeId) null)
+            : this(name, null)
         {
         }
 
@@ -52,7 +52,7 @@ namespace Opc.DaldaNix
         }
 
         public OpcFiniteStateMachineNode(IOpcNode parent, OpcName name)
-            : this(parent, name, (OpcNodeId) null)
+            : this(parent, name, null)
         {
         }
 
@@ -67,7 +67,7 @@ namespace Opc.DaldaNix
         }
 
         internal OpcFiniteStateMachineNode()
-            : this((Opc.Ua.FiniteStateMachineState) new OpcFiniteStateMachineNode.StateMachineStateAdapter(null))
+            : this(new OpcFiniteStateMachineNode.StateMachineStateAdapter(null))
         {
         }
 
@@ -85,7 +85,7 @@ namespace Opc.DaldaNix
         }
 
         internal OpcFiniteStateMachineNode(Opc.Ua.FiniteStateMachineState content, OpcName name, OpcNodeId id)
-            : this(content, NodeStateBinder.GetParentNode((NodeState) content), name, id)
+            : this(content, NodeStateBinder.GetParentNode(content), name, id)
         {
         }
 
@@ -116,7 +116,7 @@ namespace Opc.DaldaNix
                     var value = this.GetState<Opc.Ua.FiniteStateMachineState>()?.CurrentState?.Value;
                     // The cache is replaced only when the stored value differs, so repeated reads
                     // keep the same OpcText instance.
-                    if (ContainerUnwrapper.ContentOrDefault<LocalizedText>((IOpcContainer<LocalizedText>) this.state) != value)
+                    if (ContainerUnwrapper.ContentOrDefault<LocalizedText>(this.state) != value)
                     {
                         this.state = (OpcText) value; 
                     }
@@ -155,7 +155,7 @@ namespace Opc.DaldaNix
                 var value = this.GetState<Opc.Ua.FiniteStateMachineState>()?.CurrentState;
                 // A wrapper is rebuilt only when the stored CurrentState object has changed. The
                 // same child object keeps returning the same wrapper instance.
-                if (ContainerUnwrapper.ContentOrDefault((IOpcContainer) this.currentStateNode) != (object) value)
+                if (ContainerUnwrapper.ContentOrDefault(this.currentStateNode) != value)
                 {
                     if (value == null)
                     {
@@ -182,7 +182,7 @@ namespace Opc.DaldaNix
                     // Same read-through caching as CurrentState, applied to the LastTransition
                     // child.
                     var value = this.GetState<Opc.Ua.FiniteStateMachineState>()?.LastTransition?.Value;
-                    if (ContainerUnwrapper.ContentOrDefault<LocalizedText>((IOpcContainer<LocalizedText>) this.state2) != value)
+                    if (ContainerUnwrapper.ContentOrDefault<LocalizedText>(this.state2) != value)
                     {
                         this.state2 = (OpcText) value;
                     }
@@ -220,7 +220,7 @@ namespace Opc.DaldaNix
 
                 // The LastTransition wrapper is rebuilt only when the underlying child object
                 // changes, and a missing child gives null.
-                if (ContainerUnwrapper.ContentOrDefault((IOpcContainer) this.lastTransisionNode) != (object) @field)
+                if (ContainerUnwrapper.ContentOrDefault(this.lastTransisionNode) != @field)
                 {
                     if (@field == null)
                     {

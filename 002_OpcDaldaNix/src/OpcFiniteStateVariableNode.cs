@@ -40,7 +40,7 @@ namespace Opc.DaldaNix
         /// <param name="name">The name of the node.</param>
         /// <param name="value">The value of the node.</param>
         public OpcFiniteStateVariableNode(OpcName name, OpcText value)
-            : this(name, (OpcNodeId) null, value)
+            : this(name, null, value)
         {
         }
 
@@ -61,7 +61,7 @@ namespace Opc.DaldaNix
         /// <param name="id">The id of the node.</param>
         /// <param name="value">The value of the node.</param>
         public OpcFiniteStateVariableNode(OpcName name, OpcNodeId id, OpcText value)
-            : this((IOpcNode) null, name, id, value)
+            : this(null, name, id, value)
         {
         }
 
@@ -82,7 +82,7 @@ namespace Opc.DaldaNix
         /// <param name="name">The name of the node.</param>
         /// <param name="value">The value of the node.</param>
         public OpcFiniteStateVariableNode(IOpcNode parent, OpcName name, OpcText value)
-            : this(parent, name, (OpcNodeId) null, value)
+            : this(parent, name, null, value)
         {
         }
 
@@ -126,7 +126,7 @@ namespace Opc.DaldaNix
         }
 
         internal OpcFiniteStateVariableNode(Opc.Ua.FiniteStateVariableState content, OpcName name, OpcNodeId id)
-            : this(content, NodeStateBinder.GetParentNode((NodeState) content), name, id)
+            : this(content, NodeStateBinder.GetParentNode(content), name, id)
         {
         }
 

@@ -60,7 +60,7 @@ namespace Opc.DaldaNix
         /// The initial list of child nodes belonging to the new node.
         /// </param>
         public OpcFolderNode(OpcName name, params OpcInstanceNode[] children)
-            : this(name, (OpcNodeId)null, children)
+            : this(name, null, children)
         { }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace Opc.DaldaNix
         /// The initial list of child nodes belonging to the new node.
         /// </param>
         public OpcFolderNode(IOpcNode parent, OpcName name, params OpcInstanceNode[] children)
-            : this(parent, name, (OpcNodeId)null, children)
+            : this(parent, name, null, children)
         { }
 
         /// <summary>

@@ -78,7 +78,7 @@ namespace Opc.DaldaNix
         /// The browse name that uniquely identifies the node within the server.
         /// </param>
         public OpcHistoryConfigurationNode(OpcName name)
-            : this(name, (OpcNodeId)null)
+            : this(name, null)
         { }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace Opc.DaldaNix
         /// The browse name that uniquely identifies the node within the server.
         /// </param>
         public OpcHistoryConfigurationNode(IOpcNode parent, OpcName name)
-            : this(parent, name, (OpcNodeId)null)
+            : this(parent, name, null)
         { }
 
         /// <summary>

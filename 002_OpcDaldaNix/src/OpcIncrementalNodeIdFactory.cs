@@ -76,7 +76,7 @@ namespace Opc.DaldaNix
                     incrementalValues.Add(index, unchecked(++value + 1U));
                 }
 
-                return new OpcNodeId((uint)value, nodeNamespace);
+                return new OpcNodeId(value, nodeNamespace);
             }
         }
 

@@ -63,7 +63,7 @@ namespace Opc.DaldaNix
         private protected OpcInstanceNode(BaseInstanceState content, OpcName name, OpcNodeId id)
             : this(
                   content,
-                  ((NodeState)content).GetParentNode(),
+                  content.GetParentNode(),
                   name,
                   id)
         {
@@ -72,7 +72,7 @@ namespace Opc.DaldaNix
         private protected OpcInstanceNode(BaseInstanceState content, OpcName name, OpcNodeId id, params OpcInstanceNode[] children)
             : this(
                   content,
-                  ((NodeState)content).GetParentNode(),
+                  content.GetParentNode(),
                   name,
                   id,
                   children)
@@ -176,7 +176,7 @@ namespace Opc.DaldaNix
 
                 // Comparison is by reference: the wrapper is replaced only when the state holds a
                 // different NodeId object, so repeated reads return the same wrapper.
-                if (((IOpcContainer)this.modellingRuleId).ContentOrDefault() != (object)content.ModellingRuleId)
+                if (this.modellingRuleId.ContentOrDefault() != content.ModellingRuleId)
                 {
                     this.modellingRuleId = (OpcNodeId)content.ModellingRuleId;
                 }
@@ -223,7 +223,7 @@ namespace Opc.DaldaNix
             {
                 BaseInstanceState content = this.GetState<BaseInstanceState>();
 
-                if (((IOpcContainer)this.referenceTypeId).ContentOrDefault() != (object)content.ReferenceTypeId)
+                if (this.referenceTypeId.ContentOrDefault() != content.ReferenceTypeId)
                 {
                     this.referenceTypeId = (OpcNodeId)content.ReferenceTypeId;
                 }
@@ -248,7 +248,7 @@ namespace Opc.DaldaNix
             {
                 BaseInstanceState content = this.GetState<BaseInstanceState>();
 
-                if (((IOpcContainer)this.typeDefinitionId).ContentOrDefault() != (object)content.TypeDefinitionId)
+                if (this.typeDefinitionId.ContentOrDefault() != content.TypeDefinitionId)
                 {
                     this.typeDefinitionId = (OpcNodeId)content.TypeDefinitionId;
                 }
@@ -325,7 +325,7 @@ namespace Opc.DaldaNix
                     int eventNotifier = objectState.EventNotifier;
                     // Working in int and casting back to byte clears just that one bit and leaves
                     // the other EventNotifier bits as they were.
-                    eventNotifier &= ~(byte)EventNotifiers.SubscribeToEvents;
+                    eventNotifier &= ~EventNotifiers.SubscribeToEvents;
                     objectState.EventNotifier = (byte)eventNotifier;
                 }
             }

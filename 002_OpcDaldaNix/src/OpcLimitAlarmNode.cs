@@ -96,7 +96,7 @@ namespace Opc.DaldaNix
         }
 
         internal OpcLimitAlarmNode(LimitAlarmState content, OpcName name, OpcNodeId id)
-            : this(content, ((NodeState)content).GetParentNode(), name, id)
+            : this(content, content.GetParentNode(), name, id)
         {
         }
 
@@ -156,7 +156,7 @@ namespace Opc.DaldaNix
             get
             {
                 PropertyState<double> node = GetState<LimitAlarmState>()?.HighHighLimit;
-                if (((IOpcContainer)this.highHighLimitNode).ContentOrDefault() != node)
+                if (this.highHighLimitNode.ContentOrDefault() != node)
                 {
                     if (node != null)
                     {
@@ -204,7 +204,7 @@ namespace Opc.DaldaNix
             get
             {
                 PropertyState<double> node = GetState<LimitAlarmState>()?.HighLimit;
-                if (((IOpcContainer)this.highLimitNode).ContentOrDefault() != node)
+                if (this.highLimitNode.ContentOrDefault() != node)
                 {
                     if (node != null)
                     {
@@ -252,7 +252,7 @@ namespace Opc.DaldaNix
             get
             {
                 PropertyState<double> node = GetState<LimitAlarmState>()?.LowLimit;
-                if (((IOpcContainer)this.lowLimitNode).ContentOrDefault() != node)
+                if (this.lowLimitNode.ContentOrDefault() != node)
                 {
                     if (node != null)
                     {
@@ -300,7 +300,7 @@ namespace Opc.DaldaNix
             get
             {
                 PropertyState<double> node = GetState<LimitAlarmState>()?.LowLowLimit;
-                if (((IOpcContainer)this.lowLowLimitNode).ContentOrDefault() != node)
+                if (this.lowLowLimitNode.ContentOrDefault() != node)
                 {
                     if (node != null)
                     {

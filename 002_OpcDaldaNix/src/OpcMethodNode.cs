@@ -21,7 +21,7 @@ namespace Opc.DaldaNix
         /// <param name="name">The name of the currently created node.</param>
         /// <param name="callback">The callback to execute the currently created node as method.</param>
         public OpcMethodNode(OpcName name, Delegate callback)
-            : this(name, (OpcNodeId)null, callback)
+            : this(name, null, callback)
         {
         }
 
@@ -31,7 +31,7 @@ namespace Opc.DaldaNix
         /// <param name="name">The name of the currently created node.</param>
         /// <param name="command">The command to execute the currently created node as method.</param>
         public OpcMethodNode(OpcName name, IOpcMethodCommand command)
-            : this(name, (OpcNodeId)null, command)
+            : this(name, null, command)
         {
         }
 
@@ -42,7 +42,7 @@ namespace Opc.DaldaNix
         /// <param name="command">The command to execute the currently created node as method.</param>
         /// <param name="inputArguments">A list of input arguments which are passed to the method.</param>
         public OpcMethodNode(OpcName name, IOpcMethodCommand command, params OpcArgument[] inputArguments)
-            : this(name, (OpcNodeId)null, command, inputArguments)
+            : this(name, null, command, inputArguments)
         {
         }
 
@@ -54,7 +54,7 @@ namespace Opc.DaldaNix
         /// <param name="inputArguments">A list of input arguments which are passed to the method.</param>
         /// <param name="outputArguments">A list of output arguments which are retrieved from the method.</param>
         public OpcMethodNode(OpcName name, IOpcMethodCommand command, OpcArgument[] inputArguments, params OpcArgument[] outputArguments)
-            : this(name, (OpcNodeId)null, command, inputArguments, outputArguments)
+            : this(name, null, command, inputArguments, outputArguments)
         {
         }
 
@@ -76,7 +76,7 @@ namespace Opc.DaldaNix
         /// <param name="id">The unique identifier of the currently created node.</param>
         /// <param name="command">The command to execute the currently created node as method.</param>
         public OpcMethodNode(OpcName name, OpcNodeId id, IOpcMethodCommand command)
-            : this((IOpcNode)null, name, id, command)
+            : this(null, name, id, command)
         {
         }
 
@@ -88,7 +88,7 @@ namespace Opc.DaldaNix
         /// <param name="command">The command to execute the currently created node as method.</param>
         /// <param name="inputArguments">A list of input arguments which are passed to the method.</param>
         public OpcMethodNode(OpcName name, OpcNodeId id, IOpcMethodCommand command, params OpcArgument[] inputArguments)
-            : this((IOpcNode)null, name, id, command, inputArguments)
+            : this(null, name, id, command, inputArguments)
         {
         }
 
@@ -112,7 +112,7 @@ namespace Opc.DaldaNix
         /// <param name="name">The name of the currently created node.</param>
         /// <param name="callback">The callback to execute the currently created node as method.</param>
         public OpcMethodNode(IOpcNode parent, OpcName name, Delegate callback)
-            : this(parent, name, (OpcNodeId)null, callback)
+            : this(parent, name, null, callback)
         {
         }
 
@@ -123,7 +123,7 @@ namespace Opc.DaldaNix
         /// <param name="name">The name of the currently created node.</param>
         /// <param name="command">The command to execute the currently created node as method.</param>
         public OpcMethodNode(IOpcNode parent, OpcName name, IOpcMethodCommand command)
-            : this(parent, name, (OpcNodeId)null, command)
+            : this(parent, name, null, command)
         {
         }
 
@@ -135,7 +135,7 @@ namespace Opc.DaldaNix
         /// <param name="command">The command to execute the currently created node as method.</param>
         /// <param name="inputArguments">A list of input arguments which are passed to the method.</param>
         public OpcMethodNode(IOpcNode parent, OpcName name, IOpcMethodCommand command, params OpcArgument[] inputArguments)
-            : this(parent, name, (OpcNodeId)null, command, inputArguments)
+            : this(parent, name, null, command, inputArguments)
         {
         }
 
@@ -148,7 +148,7 @@ namespace Opc.DaldaNix
         /// <param name="inputArguments">A list of input arguments which are passed to the method.</param>
         /// <param name="outputArguments">A list of output arguments which are retrieved from the method.</param>
         public OpcMethodNode(IOpcNode parent, OpcName name, IOpcMethodCommand command, OpcArgument[] inputArguments, params OpcArgument[] outputArguments)
-            : this(parent, name, (OpcNodeId)null, command, inputArguments, outputArguments)
+            : this(parent, name, null, command, inputArguments, outputArguments)
         {
         }
 

@@ -72,7 +72,7 @@ namespace Opc.DaldaNix
         /// </value>
         public DateTime? PublicationDate
         {
-            get { return (modelEntry.PublicationDateSpecified ? modelEntry.PublicationDate : (DateTime?)null); }
+            get { return (modelEntry.PublicationDateSpecified ? modelEntry.PublicationDate : null); }
         }
 
         /// <summary>

@@ -116,7 +116,7 @@ namespace Opc.DaldaNix
         ModificationInfo IOpcContainer<ModificationInfo>.Content
         {
             // Returns the wrapped stack object, or its default when the wrapper has none.
-            get { return OpcContainerExtensions.ContentOrDefault<ModificationInfo>((IOpcContainer<ModificationInfo>)_modificationInfo); }
+            get { return OpcContainerExtensions.ContentOrDefault<ModificationInfo>(_modificationInfo); }
         }
 
         /// <summary>

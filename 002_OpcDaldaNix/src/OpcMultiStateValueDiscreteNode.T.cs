@@ -44,7 +44,7 @@ namespace Opc.DaldaNix
         /// The browse name of the variable.
         /// </param>
         public OpcMultiStateValueDiscreteNode(OpcName name)
-            : this(name, null as OpcNodeId)
+            : this(name, null)
         {
             /* NOOP */
         }
@@ -292,7 +292,7 @@ namespace Opc.DaldaNix
         /// The display name of the node.
         /// </param>
         protected OpcMultiStateValueDiscreteNode(OpcNodeModel model, OpcName name)
-            : this(model, name, null as OpcNodeId)
+            : this(model, name, null)
         {
             /* NOOP */
         }

@@ -269,7 +269,7 @@ namespace Opc.DaldaNix
 
                 // Re-reads from the node state because the server can write the value directly,
                 // leaving the cached name out of date.
-                if (OpcContainerExtensions.ContentOrDefault<QualifiedName>((IOpcContainer<QualifiedName>)_value) != knode.Value)
+                if (OpcContainerExtensions.ContentOrDefault<QualifiedName>(_value) != knode.Value)
                     _value = (OpcName)knode.Value;
 
                 return _value;
@@ -281,7 +281,7 @@ namespace Opc.DaldaNix
                 _value = value;
                 // The cached name and the node state are set together so the getter finds them
                 // equal and does not replace the name.
-                knode.Value = OpcContainerExtensions.ContentOrDefault<QualifiedName>((IOpcContainer<QualifiedName>)value);
+                knode.Value = OpcContainerExtensions.ContentOrDefault<QualifiedName>(value);
             }
         }
 
@@ -307,7 +307,7 @@ namespace Opc.DaldaNix
         {
             // Only the managed state created by this class accepts child nodes; states that came
             // from elsewhere do not.
-            return OpcContainerExtensions.ContentOrDefault((IOpcContainer)this) is NamePropertyState;
+            return OpcContainerExtensions.ContentOrDefault(this) is NamePropertyState;
         }
 
         /// <summary>
@@ -384,7 +384,7 @@ namespace Opc.DaldaNix
             value = base.ReadPropertyValueCore(context, value);
 
             var fullcontext = new OpcReadPropertyValueContext<OpcNamePropertyNode>(
-                context.Owner, OpcContainerExtensions.ContentOrDefault<ISystemContext>((IOpcContainer<ISystemContext>)context), this, context.Range);
+                context.Owner, OpcContainerExtensions.ContentOrDefault<ISystemContext>(context), this, context.Range);
 
             var plainValue = new OpcPropertyValue<OpcName>(
                 value.Value as OpcName, value.Timestamp ?? DateTime.MinValue, value.Status);
@@ -446,7 +446,7 @@ namespace Opc.DaldaNix
             value = base.WritePropertyValueCore(context, value);
 
             var fullcontext = new OpcWritePropertyValueContext<OpcNamePropertyNode>(
-                context.Owner, OpcContainerExtensions.ContentOrDefault<ISystemContext>((IOpcContainer<ISystemContext>)context), this, context.Range);
+                context.Owner, OpcContainerExtensions.ContentOrDefault<ISystemContext>(context), this, context.Range);
 
             var plainValue = new OpcPropertyValue<OpcName>(
                 value.Value as OpcName, value.Timestamp ?? DateTime.MinValue, value.Status);

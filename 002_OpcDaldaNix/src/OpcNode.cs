@@ -208,7 +208,7 @@ namespace Opc.DaldaNix
                 // The state may be changed directly. The cached wrapper is replaced only when it
                 // no longer wraps the state's current text, so repeated reads return the same
                 // instance.
-                if (((IOpcContainer<LocalizedText>)this.descriptionText).ContentOrDefault() != this.nodeState.Description)
+                if (this.descriptionText.ContentOrDefault() != this.nodeState.Description)
                 {
                     this.descriptionText = (OpcText)this.nodeState.Description;
                 }
@@ -219,7 +219,7 @@ namespace Opc.DaldaNix
                 this.descriptionText = value;
                 // The cache and the state are set together. A null value clears the state's
                 // description.
-                this.nodeState.Description = ((IOpcContainer<LocalizedText>)value).ContentOrDefault();
+                this.nodeState.Description = value.ContentOrDefault();
             }
         }
 
@@ -242,7 +242,7 @@ namespace Opc.DaldaNix
             get
             {
                 // Rewraps only when the state's display name was replaced behind this wrapper.
-                if (((IOpcContainer<LocalizedText>)this.displayNameText).ContentOrDefault() != this.nodeState.DisplayName)
+                if (this.displayNameText.ContentOrDefault() != this.nodeState.DisplayName)
                 {
                     this.displayNameText = (OpcText)this.nodeState.DisplayName;
                 }
@@ -251,7 +251,7 @@ namespace Opc.DaldaNix
             set
             {
                 this.displayNameText = value;
-                this.nodeState.DisplayName = ((IOpcContainer<LocalizedText>)value).ContentOrDefault();
+                this.nodeState.DisplayName = value.ContentOrDefault();
             }
         }
 
@@ -285,7 +285,7 @@ namespace Opc.DaldaNix
                 // When the state's NodeId no longer matches the cache, the wrapper is rebuilt with
                 // the same flag kind as the old one. Flag one gives an explicit id, flag two a
                 // name-derived id, and no flags a plain conversion.
-                if (((IOpcContainer)this.nodeId).ContentOrDefault() != (object)this.nodeState.NodeId)
+                if (this.nodeId.ContentOrDefault() != this.nodeState.NodeId)
                 {
                     if (this.nodeId == null || !this.nodeId.IsFlagOneSet())
                     {
@@ -314,7 +314,7 @@ namespace Opc.DaldaNix
             {
                 // Rebuilds the cached name only when the state's BrowseName changed. Flag one is
                 // kept so the name still counts as explicitly given.
-                if (((IOpcContainer<QualifiedName>)this.browseName).ContentOrDefault() != this.nodeState.BrowseName)
+                if (this.browseName.ContentOrDefault() != this.nodeState.BrowseName)
                 {
                     if (this.browseName == null || !this.browseName.IsFlagOneSet())
                     {
@@ -333,7 +333,7 @@ namespace Opc.DaldaNix
                 // A null value is stored as OpcName.Null, so the Name getter never returns null
                 // after this.
                 this.browseName = value ?? OpcName.Null;
-                this.nodeState.BrowseName = ((IOpcContainer<QualifiedName>)value).ContentOrDefault();
+                this.nodeState.BrowseName = value.ContentOrDefault();
             }
         }
 
@@ -645,7 +645,7 @@ namespace Opc.DaldaNix
                             }
                             // The template is created only after all initializers have run, so the
                             // creation sees their values.
-                            node.Create(((IOpcContainer<ISystemContext>)context).ContentOrDefault(), node.NodeId, node.BrowseName, node.DisplayName, false);
+                            node.Create(context.ContentOrDefault(), node.NodeId, node.BrowseName, node.DisplayName, false);
                             // Cached only after full creation, so other callers never see a
                             // half-built template while they hold cacheLock.
                             nodeCache.Add(type, node);
@@ -809,8 +809,8 @@ namespace Opc.DaldaNix
             // The link is made in both directions: the target gets an inverse HasEventSource
             // reference to this node, and this node gets a forward one to the target.
             var target = node.ToNodeState();
-            target.AddNotifier(((IOpcContainer<ISystemContext>)context).ContentOrDefault(), ReferenceTypeIds.HasEventSource, true, this.nodeState);
-            this.nodeState.AddNotifier(((IOpcContainer<ISystemContext>)context).ContentOrDefault(), ReferenceTypeIds.HasEventSource, false, target);
+            target.AddNotifier(context.ContentOrDefault(), ReferenceTypeIds.HasEventSource, true, this.nodeState);
+            this.nodeState.AddNotifier(context.ContentOrDefault(), ReferenceTypeIds.HasEventSource, false, target);
         }
 
         /// <inheritdoc/>
@@ -833,7 +833,7 @@ namespace Opc.DaldaNix
             var value = new DataValue();
             // Read with the empty context, so callers need no context. The value reflects what the
             // state holds, with no session or user applied.
-            this.nodeState.ReadAttribute(((IOpcContainer<ISystemContext>)OpcContext.Empty).ContentOrDefault(), (uint)attribute, NumericRange.Empty, null, value);
+            this.nodeState.ReadAttribute(OpcContext.Empty.ContentOrDefault(), (uint)attribute, NumericRange.Empty, null, value);
             return new OpcValue(value).Value;
         }
 
@@ -841,7 +841,7 @@ namespace Opc.DaldaNix
         public T AttributeValue<T>(OpcAttribute attribute)
         {
             var value = new DataValue();
-            this.nodeState.ReadAttribute(((IOpcContainer<ISystemContext>)OpcContext.Empty).ContentOrDefault(), (uint)attribute, NumericRange.Empty, null, value);
+            this.nodeState.ReadAttribute(OpcContext.Empty.ContentOrDefault(), (uint)attribute, NumericRange.Empty, null, value);
             // Falls back to default(T) when the value cannot be returned as T.
             return new OpcValue(value).As<T>(default);
         }
@@ -904,7 +904,7 @@ namespace Opc.DaldaNix
         IEnumerable<OpcReference> IOpcNodeInfo.References()
         {
             var references = new List<IReference>();
-            this.nodeState.GetReferences(((IOpcContainer<ISystemContext>)OpcContext.Empty).ContentOrDefault(), references);
+            this.nodeState.GetReferences(OpcContext.Empty.ContentOrDefault(), references);
             foreach (var reference in references)
                 yield return new OpcReference(reference);
         }
@@ -920,7 +920,7 @@ namespace Opc.DaldaNix
             ArgumentValidator.a(node, StringTable.a(414793813), false);
 
             var child = node.ToNodeState();
-            this.nodeState.RemoveNotifier(((IOpcContainer<ISystemContext>)context).ContentOrDefault(), child, true);
+            this.nodeState.RemoveNotifier(context.ContentOrDefault(), child, true);
         }
 
         /// <summary>
@@ -942,7 +942,7 @@ namespace Opc.DaldaNix
             // report is silently dropped.
             if (this.nodeState.AreEventsMonitored)
             {
-                this.nodeState.ReportEvent(((IOpcContainer<ISystemContext>)context).ContentOrDefault(), ((IOpcContainer<InstanceStateSnapshot>)instance).ContentOrDefault());
+                this.nodeState.ReportEvent(context.ContentOrDefault(), instance.ContentOrDefault());
             }
         }
 
@@ -1258,7 +1258,7 @@ namespace Opc.DaldaNix
         private protected virtual IOpcNode FindChildNode(OpcContext context, OpcName name)
         {
             // Returns the wrapper of the found child. A missing child gives null from FindChild.
-            var child = (NodeState)this.nodeState.FindChild(((IOpcContainer<ISystemContext>)context).ContentOrDefault(), ((IOpcContainer<QualifiedName>)name).ContentOrDefault());
+            var child = (NodeState)this.nodeState.FindChild(context.ContentOrDefault(), name.ContentOrDefault());
             return child.ToOpcNode();
         }
 
@@ -1308,14 +1308,14 @@ namespace Opc.DaldaNix
                 // a template they are made after copying, so the template's values do not
                 // overwrite them.
                 OnCreating(context);
-                this.nodeState.Create(((IOpcContainer<ISystemContext>)context).ContentOrDefault(),
+                this.nodeState.Create(context.ContentOrDefault(),
                     this.nodeState.NodeId,
                     this.nodeState.BrowseName,
                     this.nodeState.DisplayName, false);
             }
             else
             {
-                this.nodeState.Create(((IOpcContainer<ISystemContext>)context).ContentOrDefault(), cached);
+                this.nodeState.Create(context.ContentOrDefault(), cached);
                 OnCreating(context);
             }
 
@@ -1356,7 +1356,7 @@ namespace Opc.DaldaNix
             }
             catch (OpcException ex)
             {
-                result = ((IOpcContainer<ServiceResult>)ex.Result).ContentOrDefault();
+                result = ex.Result.ContentOrDefault();
             }
             catch (Exception ex)
             {
@@ -1388,7 +1388,7 @@ namespace Opc.DaldaNix
             }
             catch (OpcException ex)
             {
-                result = ((IOpcContainer<ServiceResult>)ex.Result).ContentOrDefault();
+                result = ex.Result.ContentOrDefault();
             }
             catch (Exception ex)
             {
@@ -1462,7 +1462,7 @@ namespace Opc.DaldaNix
             // The resolved id and name overwrite whatever the state held before.
             this.nodeState.NodeId = ContainerLookup.a((IOpcContainer<NodeId>)this.nodeId)?.Content;
 
-            this.nodeState.BrowseName = ((IOpcContainer<QualifiedName>)this.browseName).ContentOrDefault();
+            this.nodeState.BrowseName = this.browseName.ContentOrDefault();
 
             // The display name always starts as the browse name's text. SymbolicName and
             // Description get it only when they are empty.
@@ -1543,7 +1543,7 @@ namespace Opc.DaldaNix
 
                     // The wrapper is reused while the parent is the same object, so repeated reads
                     // return the same instance.
-                    if (this.cachedParent == null || (object)this.cachedParent.node != parent)
+                    if (this.cachedParent == null || this.cachedParent.node != parent)
                         this.cachedParent = new NodeInfoWrapper(parent);
 
                     return this.cachedParent;
@@ -1554,22 +1554,22 @@ namespace Opc.DaldaNix
                 this.node.SymbolicName;
 
             public OpcAttributeWriteAccess UserWriteAccess =>
-                ((IOpcNodeInfo)this.node).UserWriteAccess;
+                this.node.UserWriteAccess;
 
             public OpcAttributeWriteAccess WriteAccess =>
-                ((IOpcNodeInfo)this.node).WriteAccess;
+                this.node.WriteAccess;
 
             public object AttributeValue(OpcAttribute attribute) =>
-                ((IOpcNodeInfo)this.node).AttributeValue(attribute);
+                this.node.AttributeValue(attribute);
 
             public T AttributeValue<T>(OpcAttribute attribute) =>
-                ((IOpcNodeInfo)this.node).AttributeValue<T>(attribute);
+                this.node.AttributeValue<T>(attribute);
 
             public IOpcNodeInfo Child(string name) =>
-                ((IOpcNodeInfo)this.node).Child(name);
+                this.node.Child(name);
 
             public IOpcNodeInfo Child(OpcName name) =>
-                ((IOpcNodeInfo)this.node).Child(name);
+                this.node.Child(name);
 
             public IOpcNodeInfo Child(OpcNamePath path)
             {
@@ -1589,10 +1589,10 @@ namespace Opc.DaldaNix
             }
 
             public IEnumerable<IOpcNodeInfo> Children() =>
-                ((IOpcNodeInfo)this.node).Children();
+                this.node.Children();
 
             public IEnumerable<OpcReference> References() =>
-                ((IOpcNodeInfo)this.node).References();
+                this.node.References();
         }
 
         /// <summary>

@@ -337,7 +337,7 @@ namespace Opc.DaldaNix
             }
 
             // The explicit interface cast is required to reach the wrapped DataValue content.
-            return OpcContainerExtensions.ContentOrDefault<DataValue>((IOpcContainer<DataValue>)value);
+            return OpcContainerExtensions.ContentOrDefault<DataValue>(value);
         }
 
         #endregion

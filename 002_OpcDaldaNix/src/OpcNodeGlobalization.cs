@@ -197,10 +197,10 @@ namespace Opc.DaldaNix
                 {
                     // Get a list of preferredLocales, the translations, the locale
                     // and the translation information from the context.
-                    IList<string> preferredLocales = OpcContainerExtensions.ContentOrDefault<ISystemContext>((IOpcContainer<ISystemContext>)context).PreferredLocales;
+                    IList<string> preferredLocales = OpcContainerExtensions.ContentOrDefault<ISystemContext>(context).PreferredLocales;
                     // The underlying LocalizedText is taken so that its TranslationInfo can drive
                     // the lookup.
-                    var translations = OpcContainerExtensions.ContentOrDefault<LocalizedText>((IOpcContainer<LocalizedText>)text);
+                    var translations = OpcContainerExtensions.ContentOrDefault<LocalizedText>(text);
 
                     // The nested lock in the private Translate re-enters this lock, which works
                     // because Monitor locks are reentrant.

@@ -584,7 +584,7 @@ namespace Opc.DaldaNix
 		/// An <see cref="Opc.Ua.ExpandedNodeId"/> object that specifies the node.
 		/// </param>
 		[DebuggerStepThrough]
-		internal OpcNodeId(Opc.Ua.ExpandedNodeId wrapped) : this(wrapped, (OpcNamePath)null)
+		internal OpcNodeId(Opc.Ua.ExpandedNodeId wrapped) : this(wrapped, null)
 		{
 		}
 
@@ -909,7 +909,7 @@ namespace Opc.DaldaNix
                     {
                         // The owner namespace is looked up again from the kept index so that it
                         // matches the content.
-                        ownerNamespace = OpcNamespace.Get((int)content.NamespaceIndex);
+                        ownerNamespace = OpcNamespace.Get(content.NamespaceIndex);
                     }
                     // Namespace still default index -> if namespace has been deliberately defined by constructor & namespace is not default, use this value
                     else if (!this.ownerNamespace.IsDefault)
@@ -1110,7 +1110,7 @@ namespace Opc.DaldaNix
 		[CLSCompliant(false)]
 		public static implicit operator OpcNodeId(Opc.Ua.NodeId value)
 		{
-			if (value == (object)null)
+			if (value == null)
 			{
 				return null;
 			}
@@ -1141,7 +1141,7 @@ namespace Opc.DaldaNix
 		[DebuggerStepThrough]
 		public static implicit operator OpcNodeId(Opc.Ua.ExpandedNodeId value)
 		{
-			if (value == (object)null)
+			if (value == null)
 			{
 				return null;
 			}

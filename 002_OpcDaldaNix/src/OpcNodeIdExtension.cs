@@ -47,7 +47,7 @@ namespace Opc.DaldaNix
 
             // The null name path and false flag go to the constructor unchanged; unlike the fixed
             // and placeholder forms, no further conversion follows.
-            return new OpcNodeId(nodeId, (OpcNamePath)null, false);
+            return new OpcNodeId(nodeId, null, false);
         }
 
         /// <summary>

@@ -251,7 +251,7 @@ namespace Opc.DaldaNix
 
 				// Compares the stack's NodeId with the content of the cached wrapper by reference;
 				// only when the stack value was changed elsewhere is the cache rebuilt from it.
-				if (ContainerUnwrapper.ContentOrDefault((IOpcContainer)_nodeIdValue) != (object)array.Value)
+				if (ContainerUnwrapper.ContentOrDefault(_nodeIdValue) != array.Value)
 				{
 					// Rebuilds the cached wrapper from the stack's current value.
 					_nodeIdValue = (OpcNodeId)array.Value;
@@ -293,7 +293,7 @@ namespace Opc.DaldaNix
 		/// <c>true</c> if the node state is a <see cref="NodeIdPropertyState" />;
 		/// otherwise, <c>false</c>.
 		/// </returns>
-		internal override bool IsChildAttachable() => (ContainerUnwrapper.ContentOrDefault((IOpcContainer)this) is NodeIdPropertyState);
+		internal override bool IsChildAttachable() => (ContainerUnwrapper.ContentOrDefault(this) is NodeIdPropertyState);
 
 		/// <name node="OpcNodeIdPropertyNode.ReadValue_OpcReadContext">
 		/// <summary>
@@ -400,7 +400,7 @@ namespace Opc.DaldaNix
 
 			// Reference comparison: when no hook replaced the value, the original object goes back
 			// unchanged and keeps its nullable timestamp.
-			if ((object)inputValue != (object)outputValue)
+			if (inputValue != outputValue)
 			{
 				value = new OpcPropertyValue<object>(outputValue.Value, outputValue.Timestamp.GetValueOrDefault(), outputValue.Status);
 			}
@@ -472,7 +472,7 @@ namespace Opc.DaldaNix
 			var outputValue = this.WriteNodeIdPropertyValueCore(valueContext, inputValue);
 
 			// A new generic value is built only when the hook returned another object.
-			if ((object)inputValue != (object)outputValue)
+			if (inputValue != outputValue)
 			{
 				value = new OpcPropertyValue<object>(outputValue.Value, outputValue.Timestamp.GetValueOrDefault(), outputValue.Status);
 			}

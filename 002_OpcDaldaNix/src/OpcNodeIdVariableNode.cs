@@ -201,7 +201,7 @@ namespace Opc.DaldaNix
                 // This is a reference comparison. The wrapper is rebuilt only when the state holds
                 // a different object, so repeated reads return the same OpcNodeId. Values written
                 // straight into the state show up on the next read.
-                if (container.GetContent() != (object)content.Value)
+                if (container.GetContent() != content.Value)
                 {
                     this.value = (OpcNodeId)content.Value;
                 }

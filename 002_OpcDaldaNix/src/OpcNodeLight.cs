@@ -109,7 +109,7 @@ namespace Opc.DaldaNix
                     return node.Id;
                 }
 
-                if (((IOpcContainer)this.id).GetContent() != (object)this.content.NodeId)
+                if (this.id.GetContent() != this.content.NodeId)
                 {
                     // Ids use the presenter form, unlike the fixed form used for names in the node
                     // classes.
@@ -302,7 +302,7 @@ namespace Opc.DaldaNix
                 return null;
             }
 
-            IOpcNodeInfo node = (IOpcNodeInfo)this;
+            IOpcNodeInfo node = this;
             for (int i = 0; i < namePath.Length; i++)
             {
                 // Each step uses the current node's Child(OpcName); any missing segment ends the

@@ -868,7 +868,7 @@ namespace Opc.DaldaNix
             // A typeId that does not wrap a NodeId gives a null NodeId here, and that null is
             // passed on to the import.
             var nodeId = (dataTypeId as IOpcContainer<NodeId>)?.Content;
-            var namespaceUris = OpcContainerExtensions.ContentOrDefault<ISystemContext>((IOpcContainer<ISystemContext>)context).NamespaceUris;
+            var namespaceUris = OpcContainerExtensions.ContentOrDefault<ISystemContext>(context).NamespaceUris;
             return (OpcNodeId)this.exportedNodeSet.ImportNodeId(nodeId, namespaceUris);
         }
 
@@ -1028,7 +1028,7 @@ namespace Opc.DaldaNix
                     // With no definition, a type counts as an enum only when every field is a
                     // scalar BaseDataType without a nested definition.
                     return fields
-                        .Select(w => w.Definition == null && w.DataType == (object)DataTypes.BaseDataType && w.ValueRank == -1)
+                        .Select(w => w.Definition == null && w.DataType == DataTypes.BaseDataType && w.ValueRank == -1)
                         .All(w => w);
                 }
             }
@@ -1482,7 +1482,7 @@ namespace Opc.DaldaNix
                 if (qualifiedNamePath.Length == 0)
                     return null;
 
-                IOpcNodeInfo child = ((IOpcNodeInfo)this);
+                IOpcNodeInfo child = this;
                 for (int i = 0; i < qualifiedNamePath.Length; i++)
                 {
                     child = child.Child(qualifiedNamePath[i]);
@@ -1901,7 +1901,7 @@ namespace Opc.DaldaNix
                     var uaValue = OpcContainerExtensions.ContentAs<UAVariable>(this);
                     var variableValue = uaValue.Value;
 
-                    var systemContext = OpcContainerExtensions.ContentOrDefault<ISystemContext>((IOpcContainer<ISystemContext>)OpcContext.Empty);
+                    var systemContext = OpcContainerExtensions.ContentOrDefault<ISystemContext>(OpcContext.Empty);
                     var serviceContext = new ServiceMessageContext()
                     {
                         NamespaceUris = systemContext.NamespaceUris,
@@ -1913,7 +1913,7 @@ namespace Opc.DaldaNix
                     // The stored value is read as XML and decoded with the default empty context's
                     // namespace table. Namespace indexes in the value are resolved against that
                     // table, not against this node-set's table.
-                    var valueDecoder = new XmlDecoder((XmlElement)variableValue, serviceContext);
+                    var valueDecoder = new XmlDecoder(variableValue, serviceContext);
                     try
                     {
                         value = valueDecoder.ReadVariantContents(out var builtInType);
@@ -2015,7 +2015,7 @@ namespace Opc.DaldaNix
                 {
                     var variableValue = this.uaType.Value;
 
-                    var systemContext = OpcContainerExtensions.ContentOrDefault<ISystemContext>((IOpcContainer<ISystemContext>)OpcContext.Empty);
+                    var systemContext = OpcContainerExtensions.ContentOrDefault<ISystemContext>(OpcContext.Empty);
                     var serviceContext = new ServiceMessageContext()
                     {
                         NamespaceUris = systemContext.NamespaceUris,

@@ -32,7 +32,7 @@ namespace Opc.DaldaNix
         /// The <see cref="OpcLimitAlarmStates"/> representing the alarm aspects to support by the node.
         /// </param>
         public OpcNonExclusiveRateOfChangeAlarmNode(OpcName name, OpcLimitAlarmStates supportedLimits) :
-            this(name, (OpcNodeId)null, supportedLimits)
+            this(name, null, supportedLimits)
         {
         }
 
@@ -50,7 +50,7 @@ namespace Opc.DaldaNix
         /// The <see cref="OpcLimitAlarmStates"/> representing the alarm aspects to support by the node.
         /// </param>
         public OpcNonExclusiveRateOfChangeAlarmNode(OpcName name, OpcNodeId id, OpcLimitAlarmStates supportedLimits) :
-            this((IOpcNode)null, name, id, supportedLimits)
+            this(null, name, id, supportedLimits)
         {
         }
 
@@ -68,7 +68,7 @@ namespace Opc.DaldaNix
         /// The <see cref="OpcLimitAlarmStates"/> representing the alarm aspects to support by the node.
         /// </param>
         public OpcNonExclusiveRateOfChangeAlarmNode(IOpcNode parent, OpcName name, OpcLimitAlarmStates supportedLimits) :
-            this(parent, name, (OpcNodeId)null, supportedLimits)
+            this(parent, name, null, supportedLimits)
         {
         }
 

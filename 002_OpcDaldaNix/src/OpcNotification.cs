@@ -99,7 +99,7 @@ namespace Opc.DaldaNix
         /// specifying the monitored items using the <see cref="OpcMonitoredItemCollection"/>
         /// type.
         /// </remarks>
-        public long SequenceNumber => (long)this.content.SequenceNumber;
+        public long SequenceNumber => this.content.SequenceNumber;
 
         /// <summary>
         /// Returns a collection of the data change data set items contained in this instance.

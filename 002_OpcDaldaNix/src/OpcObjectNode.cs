@@ -48,7 +48,7 @@ namespace Opc.DaldaNix
         /// <param name="children">
         /// The array of <see cref="OpcInstanceNode"/> instances that should be with this instance.
         /// </param>
-        public OpcObjectNode(OpcName name, params OpcInstanceNode[] children) : this(name, (OpcNodeId)null, children) { }
+        public OpcObjectNode(OpcName name, params OpcInstanceNode[] children) : this(name, null, children) { }
 
         /// <summary>
         /// Initializes a new instance of <see cref="OpcObjectNode"/>
@@ -108,7 +108,7 @@ namespace Opc.DaldaNix
         /// The array of <see cref="OpcInstanceNode"/> instances that should be with this instance.
         /// </param>
         public OpcObjectNode(IOpcNode parent, OpcName name, params OpcInstanceNode[] children) :
-            this(parent, name, (OpcNodeId)null, children)
+            this(parent, name, null, children)
         {
         }
 
@@ -244,7 +244,7 @@ namespace Opc.DaldaNix
                 // Widens to int for the bitwise complement and narrows back to a byte, because
                 // EventNotifier is a byte. Only the SubscribeToEvents bit is cleared and the other
                 // bits stay as they were.
-                eventNotifier &= (int)~EventNotifiers.SubscribeToEvents;
+                eventNotifier &= ~EventNotifiers.SubscribeToEvents;
                 content.EventNotifier = (byte)eventNotifier;
             }
         }

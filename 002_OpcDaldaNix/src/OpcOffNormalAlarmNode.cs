@@ -140,7 +140,7 @@ namespace Opc.DaldaNix
                     var value = GetState<OffNormalAlarmState>()?.NormalState?.Value;
                     // Reference comparison against the wrapped NodeId, so the wrapper is rebuilt
                     // only when the state holds a different instance.
-                    if (ContainerUnwrapper.ContentOrDefault((IOpcContainer)normalStateId) != (object)value)
+                    if (ContainerUnwrapper.ContentOrDefault(normalStateId) != value)
                     {
                         normalStateId = (OpcNodeId)value;
                     }
@@ -177,7 +177,7 @@ namespace Opc.DaldaNix
                 var propertyState = GetState<OffNormalAlarmState>()?.NormalState;
                 // Rebuilds the wrapper only when the backing property state instance changed, so
                 // callers get the same wrapper between calls.
-                if (ContainerUnwrapper.ContentOrDefault((IOpcContainer)normalStateIdNode) != (object)propertyState)
+                if (ContainerUnwrapper.ContentOrDefault(normalStateIdNode) != propertyState)
                 {
                     // Null when the state has no NormalState child.
                     normalStateIdNode = (propertyState != null)

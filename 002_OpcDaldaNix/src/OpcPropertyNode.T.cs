@@ -34,7 +34,7 @@ namespace Opc.DaldaNix
         /// An object that specifies the <see cref="OpcName"/> of the node.
         /// </param>
         public OpcPropertyNode(OpcName name)
-            : this(name, (OpcNodeId)null)
+            : this(name, null)
         { }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace Opc.DaldaNix
         /// The value of the node.
         /// </param>
         public OpcPropertyNode(OpcName name, OpcNodeId id, T value)
-            : this((IOpcNode)null, name, id, value)
+            : this(null, name, id, value)
         { }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace Opc.DaldaNix
         /// The value of the node.
         /// </param>
         public OpcPropertyNode(IOpcNode parent, OpcName name, OpcNodeId id, T value)
-            : this(TypeNameHelper.CreateWithArguments<PropertyState, T>(typeof(OpcPropertyNode<>.ContainerPropertyState<>), new (Type, object)[] { (typeof(IOpcNode), (object)parent) }), parent, name, id)
+            : this(TypeNameHelper.CreateWithArguments<PropertyState, T>(typeof(OpcPropertyNode<>.ContainerPropertyState<>), new (Type, object)[] { (typeof(IOpcNode), parent) }), parent, name, id)
         {
             // Unlike the untyped constructor, a value equal to the type default is not assigned,
             // leaving InitializeDefaults to set it.
@@ -196,7 +196,7 @@ namespace Opc.DaldaNix
         { }
 
         internal OpcPropertyNode(PropertyState<T> content, IOpcNode parent, OpcName name, OpcNodeId id)
-            : base((PropertyState)content, parent, name, id)
+            : base(content, parent, name, id)
         { }
 
         /// <summary>
@@ -289,7 +289,7 @@ namespace Opc.DaldaNix
 
         /// <inheritdoc/>
         internal override bool IsChildAttachable()
-            => ContainerUnwrapper.ContentOrDefault((IOpcContainer)this) is ContainerPropertyState<T>;
+            => ContainerUnwrapper.ContentOrDefault(this) is ContainerPropertyState<T>;
 
         /// <summary>
         /// Reads the value of the variable in a generic typed manner.
@@ -372,7 +372,7 @@ namespace Opc.DaldaNix
             // Untyped hooks run first; the typed hook receives their result.
             value = base.ReadPropertyValueCore(context, value);
 
-            var contextAdapter = new OpcReadPropertyValueContext<OpcPropertyNode<T>>(context.Owner, ContainerUnwrapper.ContentOrDefault<ISystemContext>((IOpcContainer<ISystemContext>)context), this, context.Range);
+            var contextAdapter = new OpcReadPropertyValueContext<OpcPropertyNode<T>>(context.Owner, ContainerUnwrapper.ContentOrDefault<ISystemContext>(context), this, context.Range);
             // A value that is not a T reaches the typed hook as default(T), e.g. a string on an
             // int property becomes 0.
             var propertyValue = new OpcPropertyValue<T>((value.Value is T) ? (T)value.Value : default(T), value.Timestamp ?? DateTime.MinValue, value.Status);
@@ -421,7 +421,7 @@ namespace Opc.DaldaNix
             // Same order as reading: untyped hooks first, then the typed hook.
             value = base.WritePropertyValueCore(context, value);
 
-            var contextAdapter = new OpcWritePropertyValueContext<OpcPropertyNode<T>>(context.Owner, ContainerUnwrapper.ContentOrDefault<ISystemContext>((IOpcContainer<ISystemContext>)context), this, context.Range);
+            var contextAdapter = new OpcWritePropertyValueContext<OpcPropertyNode<T>>(context.Owner, ContainerUnwrapper.ContentOrDefault<ISystemContext>(context), this, context.Range);
             // Non-T values become default(T) for the typed hook, as on read.
             var propertyValue = new OpcPropertyValue<T>((value.Value is T) ? (T)value.Value : default(T), value.Timestamp ?? DateTime.MinValue, value.Status);
 

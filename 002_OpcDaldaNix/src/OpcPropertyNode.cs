@@ -18,7 +18,7 @@ namespace Opc.DaldaNix
         /// <c>true</c> if it could be cast; otherwise, <c>false</c>.
         /// </returns>
         internal override bool IsChildAttachable()
-            => ContainerUnwrapper.ContentOrDefault((IOpcContainer)this) is ContainerPropertyState;
+            => ContainerUnwrapper.ContentOrDefault(this) is ContainerPropertyState;
 
         /// <summary>
         /// Untyped hooks run before the typed hooks of OpcPropertyNode&lt;T&gt;.
@@ -173,7 +173,7 @@ namespace Opc.DaldaNix
         /// The value of the node.
         /// </param>
         public OpcPropertyNode(IOpcNode parent, OpcName name, OpcNodeId id, object value)
-            : this((PropertyState)new ContainerPropertyState(parent), parent, name, id)
+            : this(new ContainerPropertyState(parent), parent, name, id)
         {
             // Array shape and rank are taken from the value before it is assigned.
             ArrayDimensions = OpcDataTypes.GetArrayDimensions<object>(value);
@@ -306,7 +306,7 @@ namespace Opc.DaldaNix
             
             // Adapts the variable context into a property context carrying the same owner, system
             // context and range.
-            var contextAdapter = new OpcReadPropertyValueContext(context.Owner, ContainerUnwrapper.ContentOrDefault<ISystemContext>((IOpcContainer<ISystemContext>)context), this, context.Range);
+            var contextAdapter = new OpcReadPropertyValueContext(context.Owner, ContainerUnwrapper.ContentOrDefault<ISystemContext>(context), this, context.Range);
             // A missing timestamp becomes DateTime.MinValue.
             var propertyValue = new OpcPropertyValue<object>(value.Value, value.Timestamp ?? DateTime.MinValue, value.Status);
 
@@ -356,7 +356,7 @@ namespace Opc.DaldaNix
             // The base write hook runs first; the property hooks then see its result.
             value = base.WriteVariableValueCore(context, value);
 
-            var contextAdapter = new OpcWritePropertyValueContext(context.Owner, ContainerUnwrapper.ContentOrDefault<ISystemContext>((IOpcContainer<ISystemContext>)context), this, context.Range);
+            var contextAdapter = new OpcWritePropertyValueContext(context.Owner, ContainerUnwrapper.ContentOrDefault<ISystemContext>(context), this, context.Range);
             var propertyValue = new OpcPropertyValue<object>(value.Value, value.Timestamp ?? DateTime.MinValue, value.Status);
 
             var nextValue = WritePropertyValueCore(contextAdapter, propertyValue);

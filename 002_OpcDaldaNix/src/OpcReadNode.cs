@@ -182,7 +182,7 @@ namespace Opc.DaldaNix
 
         internal static OpcReadNode[] FromDescriptorArray(IOpcNodeDescriptor[] items)
         {
-            return FromDescriptors((IEnumerable<IOpcNodeDescriptor>)items);
+            return FromDescriptors(items);
         }
 
         #endregion

@@ -168,7 +168,7 @@ namespace Opc.DaldaNix {
             var path = default(Opc.Ua.RelativePath);
 
             try {
-                path = Opc.Ua.RelativePath.Parse(value, OpcContainerExtensions.ContentOrDefault<Opc.Ua.ISystemContext>((IOpcContainer<Opc.Ua.ISystemContext>)context).TypeTable);
+                path = Opc.Ua.RelativePath.Parse(value, OpcContainerExtensions.ContentOrDefault<Opc.Ua.ISystemContext>(context).TypeTable);
             }
             catch (Exception ex) {
                 throw new FormatException("Invalid path format.", ex);
@@ -247,11 +247,11 @@ namespace Opc.DaldaNix {
 
             // An empty context has no type table to format with, so the context-free form is used
             // instead.
-            if ((object)context == OpcContext.Empty) {
+            if (context == OpcContext.Empty) {
                 return this.ToString();
             }
 
-            return this.content.Format(OpcContainerExtensions.ContentOrDefault<Opc.Ua.ISystemContext>((IOpcContainer<Opc.Ua.ISystemContext>)context).TypeTable);
+            return this.content.Format(OpcContainerExtensions.ContentOrDefault<Opc.Ua.ISystemContext>(context).TypeTable);
         }
 
 

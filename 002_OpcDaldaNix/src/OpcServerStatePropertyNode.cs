@@ -19,11 +19,11 @@ namespace Opc.DaldaNix
         }
 
         public OpcServerStatePropertyNode(OpcName name)
-            : this(name, (OpcNodeId)null)
+            : this(name, null)
         { }
 
         public OpcServerStatePropertyNode(OpcName name, OpcServerState value)
-            : this(name, (OpcNodeId)null, value)
+            : this(name, null, value)
         { }
 
         public OpcServerStatePropertyNode(OpcName name, OpcNodeId id)
@@ -31,7 +31,7 @@ namespace Opc.DaldaNix
         { }
 
         public OpcServerStatePropertyNode(OpcName name, OpcNodeId id, OpcServerState value)
-            : this((IOpcNode)null, name, id, value)
+            : this(null, name, id, value)
         { }
 
         public OpcServerStatePropertyNode(IOpcNode parent, OpcName name)
@@ -39,7 +39,7 @@ namespace Opc.DaldaNix
         { }
 
         public OpcServerStatePropertyNode(IOpcNode parent, OpcName name, OpcServerState value)
-            : this(parent, name, (OpcNodeId)null, value)
+            : this(parent, name, null, value)
         { }
 
         public OpcServerStatePropertyNode(IOpcNode parent, OpcName name, OpcNodeId id)

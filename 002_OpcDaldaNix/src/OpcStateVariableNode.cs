@@ -37,7 +37,7 @@ namespace Opc.DaldaNix
         { }
 
         public OpcStateVariableNode(OpcName name, OpcNodeId id, OpcText value)
-            : this((IOpcNode)null, name, id, value)
+            : this(null, name, id, value)
         {
         }
 
@@ -61,7 +61,7 @@ namespace Opc.DaldaNix
         /// parent's state, so the node always carries the converting behaviour.
         /// </summary>
         public OpcStateVariableNode(IOpcNode parent, OpcName name, OpcNodeId id, OpcText value)
-            : this((StateVariableState)new ValueConvertingState(parent), parent, name, id)
+            : this(new ValueConvertingState(parent), parent, name, id)
         {
             this.Value = value;
         }
@@ -154,7 +154,7 @@ namespace Opc.DaldaNix
                 var content = GetState<StateVariableState>()
                     ?.EffectiveDisplayName;
 
-                if (ContainerUnwrapper.ToContent((IOpcContainer)_effectiveDisplayNameNode) != content)
+                if (ContainerUnwrapper.ToContent(_effectiveDisplayNameNode) != content)
                 {
                     if (content == null)
                     {
@@ -221,7 +221,7 @@ namespace Opc.DaldaNix
                 var content = GetState<StateVariableState>()
                     ?.Number;
 
-                if (ContainerUnwrapper.ToContent((IOpcContainer)_numberNode) != content)
+                if (ContainerUnwrapper.ToContent(_numberNode) != content)
                 {
                     if (content == null)
                     {
@@ -285,7 +285,7 @@ namespace Opc.DaldaNix
                 var content = GetState<StateVariableState>()
                     ?.Id;
 
-                if (ContainerUnwrapper.ToContent((IOpcContainer)_variableIdNode) != content)
+                if (ContainerUnwrapper.ToContent(_variableIdNode) != content)
                 {
                     if (content == null)
                     {
@@ -366,7 +366,7 @@ namespace Opc.DaldaNix
                 var content = GetState<StateVariableState>()
                     ?.Name;
 
-                if (ContainerUnwrapper.ToContent((IOpcContainer)_variableNameNode) != content)
+                if (ContainerUnwrapper.ToContent(_variableNameNode) != content)
                 {
                     if (content == null)
                     {

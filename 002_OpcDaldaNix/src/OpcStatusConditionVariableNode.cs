@@ -225,7 +225,7 @@ namespace Opc.DaldaNix
         ///   The id which uniquely identifies the node.
         /// </param>
         internal OpcStatusConditionVariableNode(ConditionVariableState<StatusCode> contents, IOpcNode parent, OpcName name, OpcNodeId id)
-            : base((ConditionVariableState)contents, parent, name, id)
+            : base(contents, parent, name, id)
         { }
 
         #region Internal APIs

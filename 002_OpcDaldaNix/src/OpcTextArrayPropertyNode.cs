@@ -56,7 +56,7 @@ namespace Opc.DaldaNix
         ///     The node ID of the property.
         /// </param>
         public OpcTextArrayPropertyNode(OpcName name, OpcNodeId id)
-            : this(name, id, (OpcText[]) null)
+            : this(name, id, null)
         {
         }
 
@@ -328,7 +328,7 @@ namespace Opc.DaldaNix
         {
             // Children can be attached only when the backing state is TextArrayState. States
             // created elsewhere as plain PropertyState do not allow it.
-            return OpcContainerExtensions.ContentOrDefault((IOpcContainer)this) is TextArrayState;
+            return OpcContainerExtensions.ContentOrDefault(this) is TextArrayState;
         }
 
         /// <summary>
@@ -417,7 +417,7 @@ namespace Opc.DaldaNix
             var typedValue  = new OpcPropertyValue<OpcText[]>(value.Value as OpcText[], value.Timestamp ?? DateTime.MinValue, value.Status);
             var newValue    = ReadTextArrayPropertyValueCore(propertyValueContext, typedValue);
             // Return original value (no allocation) if property value has not been updated.
-            if ((object)typedValue != (object)newValue)
+            if (typedValue != newValue)
             {
                 // The handler's timestamp is normalised the same way, so null becomes
                 // DateTime.MinValue in the result.
@@ -483,7 +483,7 @@ namespace Opc.DaldaNix
             var typedValue  = new OpcPropertyValue<OpcText[]>(value.Value as OpcText[], value.Timestamp ?? DateTime.MinValue, value.Status);
             var newValue    = WriteTextArrayPropertyValueCore(propertyValueContext, typedValue);
             // Return original value (no allocation) if property value has not been updated.
-            if ((object)typedValue != (object)newValue)
+            if (typedValue != newValue)
             {
                 value = new OpcPropertyValue<object>(newValue.Value, newValue.Timestamp ?? DateTime.MinValue, newValue.Status);
             }

@@ -123,7 +123,7 @@ namespace Opc.DaldaNix
         /// </summary>
         internal override bool IsChildAttachable()
         {
-            return OpcContainerExtensions.ContentOrDefault((IOpcContainer)this) is PropertyStateAdapter;
+            return OpcContainerExtensions.ContentOrDefault(this) is PropertyStateAdapter;
         }
 
         public OpcText ReadTextValue(OpcReadVariableValueContext context)
@@ -170,7 +170,7 @@ namespace Opc.DaldaNix
 
             // This is a reference check. If the hook returns the same instance, the base result is
             // kept as is, including a null timestamp. Only a new instance is copied back.
-            if ((object)tempValue != (object)resultValue)
+            if (tempValue != resultValue)
             {
                 value = new OpcPropertyValue<object>(resultValue.Value, resultValue.Timestamp ?? DateTime.MinValue, resultValue.Status);
             }
@@ -208,7 +208,7 @@ namespace Opc.DaldaNix
             var resultValue = this.WriteTextPropertyValueCore(tempContext, tempValue);
 
             // Only a different returned instance replaces the base result.
-            if ((object)tempValue != (object)resultValue)
+            if (tempValue != resultValue)
             {
                 value = new OpcPropertyValue<object>(resultValue.Value, resultValue.Timestamp ?? DateTime.MinValue, resultValue.Status);
             }

@@ -74,7 +74,7 @@ namespace Opc.DaldaNix
         ///     </code>
         /// </example>
         public OpcTimedShelveMethodNode(OpcName name, TimedShelveCallback callback)
-            : this(name, (OpcNodeId)null, callback)
+            : this(name, null, callback)
         { }
 
         /// <summary>
@@ -127,7 +127,7 @@ namespace Opc.DaldaNix
         ///     </code>
         /// </example>
         public OpcTimedShelveMethodNode(IOpcNode parent, OpcName name, TimedShelveCallback callback)
-            : this(parent, name, (OpcNodeId)null, callback) 
+            : this(parent, name, null, callback) 
         { }
 
         /// <summary>
@@ -180,7 +180,7 @@ namespace Opc.DaldaNix
         ///     </code>
         /// </example>
         public OpcTimedShelveMethodNode(OpcName name, TimedShelveExCallback callback)
-            : this(name, (OpcNodeId)null, callback)
+            : this(name, null, callback)
         { }
 
         /// <summary>
@@ -233,7 +233,7 @@ namespace Opc.DaldaNix
         ///     </code>
         /// </example>
         public OpcTimedShelveMethodNode(IOpcNode parent, OpcName name, TimedShelveExCallback callback)
-            : this(parent, name, (OpcNodeId)null, callback)
+            : this(parent, name, null, callback)
         { }
 
         /// <summary>
@@ -330,11 +330,11 @@ namespace Opc.DaldaNix
         /// its first parameter.
         /// </summary>
         internal OpcTimedShelveMethodNode(TimedShelveMethodState state, IOpcNode parent, OpcName name, OpcNodeId id, TimedShelveCallback callback)
-           : base(state, parent, name, id, (Delegate)callback)
+           : base(state, parent, name, id, callback)
         { }
 
         internal OpcTimedShelveMethodNode(TimedShelveMethodState state, IOpcNode parent, OpcName name, OpcNodeId id, TimedShelveExCallback callback)
-          : base(state, parent, name, id, (Delegate)callback)
+          : base(state, parent, name, id, callback)
         { }
 
         #endregion Internal Constructors

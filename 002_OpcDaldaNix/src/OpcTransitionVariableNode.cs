@@ -103,7 +103,7 @@ namespace Opc.DaldaNix
         ///     name: "Transition");
         ///     </code>
         /// </example>
-        public OpcTransitionVariableNode(OpcName name, OpcText value) : this(name, (OpcNodeId)null, value) { }
+        public OpcTransitionVariableNode(OpcName name, OpcText value) : this(name, null, value) { }
 
         /// <summary>
         ///     Initializes a new instance of the <see cref="OpcTransitionVariableNode" /> class
@@ -188,7 +188,7 @@ namespace Opc.DaldaNix
         ///     parent: null);
         ///     </code>
         /// </example>
-        public OpcTransitionVariableNode(IOpcNode parent, OpcName name, OpcText value) : this(parent, name, (OpcNodeId)null, value) { }
+        public OpcTransitionVariableNode(IOpcNode parent, OpcName name, OpcText value) : this(parent, name, null, value) { }
 
         /// <summary>
         ///    Initializes a new instance of the <see cref="OpcTransitionVariableNode" /> class
@@ -317,7 +317,7 @@ namespace Opc.DaldaNix
                 var content = this.GetState<TransitionVariableState>()?.EffectiveTransitionTime;
                 // Both sides are compared as object, so this is reference equality, not value
                 // equality.
-                if (((IOpcContainer)effectiveTransitionTimeNodeState).ContentOrDefault() != (object)content)
+                if (effectiveTransitionTimeNodeState.ContentOrDefault() != content)
                 {
                     effectiveTransitionTimeNodeState = content == null ? null : new OpcPropertyNode<DateTime>(content);
                 }
@@ -364,7 +364,7 @@ namespace Opc.DaldaNix
             get
             {
                 var content = this.GetState<TransitionVariableState>()?.TransitionTime;
-                if (((IOpcContainer)transitionTimeNodeState).ContentOrDefault() != (object)content)
+                if (transitionTimeNodeState.ContentOrDefault() != content)
                 {
                     transitionTimeNodeState = content == null ? null : new OpcPropertyNode<DateTime>(content);
                 }
@@ -412,7 +412,7 @@ namespace Opc.DaldaNix
             get
             {
                 var content = this.GetState<TransitionVariableState>()?.Number;
-                if (((IOpcContainer)numberNodeState).ContentOrDefault() != (object)content)
+                if (numberNodeState.ContentOrDefault() != content)
                 {
                     numberNodeState = content == null ? null : new OpcPropertyNode<UInt32>(content);
                 }
@@ -460,7 +460,7 @@ namespace Opc.DaldaNix
             get
             {
                 var content = this.GetState<TransitionVariableState>()?.Id;
-                if (((IOpcContainer)variableIdNodeState).ContentOrDefault() != (object)content)
+                if (variableIdNodeState.ContentOrDefault() != content)
                 {
                     variableIdNodeState = content == null ? null : new OpcPropertyNode(content);
                 }
@@ -474,7 +474,7 @@ namespace Opc.DaldaNix
             {
                 var content = this.GetState<TransitionVariableState>();
                 var current = ((IOpcContainer<PropertyState>)value).ContentOrDefault();
-                if (content != null && (object)content.Id != (object)current)
+                if (content != null && content.Id != current)
                 {
                     content.Id = current;
                 }
@@ -494,7 +494,7 @@ namespace Opc.DaldaNix
                     // The comparison is on the QualifiedName level. Any difference, including a
                     // null name in the state, is assigned through the explicit conversion.
                     QualifiedName current = this.GetState<TransitionVariableState>()?.Name?.Value;
-                    if (((IOpcContainer<QualifiedName>)this.variableNameState).ContentOrDefault() != current)
+                    if (this.variableNameState.ContentOrDefault() != current)
                         this.variableNameState = (OpcName)current;
                 }
 
@@ -507,7 +507,7 @@ namespace Opc.DaldaNix
                     // The state stores the QualifiedName inside value, not the OpcName itself.
                     var content = this.GetState<TransitionVariableState>()?.Name;
                     if (content != null)
-                        content.Value = ((IOpcContainer<QualifiedName>)value).ContentOrDefault();
+                        content.Value = value.ContentOrDefault();
                 }
 
                 this.variableNameState = value;
@@ -521,7 +521,7 @@ namespace Opc.DaldaNix
             get
             {
                 var content = this.GetState<TransitionVariableState>()?.Name;
-                if (((IOpcContainer)variableNameNodeState).ContentOrDefault() != (object)content)
+                if (variableNameNodeState.ContentOrDefault() != content)
                 {
                     variableNameNodeState = content == null ? null : new OpcNamePropertyNode(content);
                 }

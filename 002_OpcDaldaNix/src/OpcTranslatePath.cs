@@ -213,7 +213,7 @@ namespace Opc.DaldaNix
             return new Opc.Ua.BrowsePath()
             {
                 StartingNode = NodeId?.Resolve(resolver)?.ToNodeId(),
-                RelativePath = ((IOpcContainer<Opc.Ua.RelativePath>)Path).ContentOrDefault(),
+                RelativePath = Path.ContentOrDefault(),
             };
         }
     }

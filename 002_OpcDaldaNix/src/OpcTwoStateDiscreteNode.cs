@@ -8,7 +8,7 @@ namespace Opc.DaldaNix
     /// Boolean variable node of TwoStateDiscreteType with text labels for its false and true
     /// states.
     /// </summary>
-    [OpcNodeType((UInt32)VariableTypes.TwoStateDiscreteType)]
+    [OpcNodeType(VariableTypes.TwoStateDiscreteType)]
     public class OpcTwoStateDiscreteNode :
         OpcDiscreteItemNode<Boolean>,
         IOpcNodeContainer<OpcUa>
@@ -152,7 +152,7 @@ namespace Opc.DaldaNix
                 // and is null when the property is absent.
                 var state = GetContent<OpcUa>()?.FalseState;
 
-                if (((IOpcContainer)falseStateNode).GetContent() != (object)state)
+                if (((IOpcContainer)falseStateNode).GetContent() != state)
                 {
                     if (state == null)
                     {
@@ -211,7 +211,7 @@ namespace Opc.DaldaNix
                 // and is null when the property is absent.
                 var state = GetContent<OpcUa>()?.TrueState;
 
-                if (((IOpcContainer)trueStateNode).GetContent() != (object)state)
+                if (((IOpcContainer)trueStateNode).GetContent() != state)
                 {
                     if (state == null)
                     {

@@ -231,7 +231,7 @@ namespace Opc.DaldaNix
 				// repeated reads return the same object.
 				var propertyState = GetState<TwoStateVariableState>()?.EffectiveTransitionTime;
 
-				if (OpcContainerExtensions.ContentOrDefault( (IOpcContainer)effectiveTransitionTimeNodeBackingField ) != (object)propertyState)
+				if (OpcContainerExtensions.ContentOrDefault(effectiveTransitionTimeNodeBackingField) != propertyState)
 				{
 					effectiveTransitionTimeNodeBackingField =
 						propertyState == null ?
@@ -258,7 +258,7 @@ namespace Opc.DaldaNix
 				if (IsApplied())
 				{
 					var value = GetState<TwoStateVariableState>()?.FalseState?.Value;
-					if (OpcContainerExtensions.ContentOrDefault<LocalizedText>( (IOpcContainer<LocalizedText>)falseStateBackingField ) != value)
+					if (OpcContainerExtensions.ContentOrDefault<LocalizedText>(falseStateBackingField) != value)
 					{ 
 						falseStateBackingField = (OpcText)value;
 					}
@@ -291,7 +291,7 @@ namespace Opc.DaldaNix
 			{
 				var propertyState = GetState<TwoStateVariableState>()?.FalseState;
 
-				if (OpcContainerExtensions.ContentOrDefault( (IOpcContainer)falseStateNodeBackingField ) != (object)propertyState)
+				if (OpcContainerExtensions.ContentOrDefault(falseStateNodeBackingField) != propertyState)
 				{
 					falseStateNodeBackingField =
 						propertyState == null ?
@@ -349,7 +349,7 @@ namespace Opc.DaldaNix
 			{
 				var propertyState = GetState<TwoStateVariableState>()?.TransitionTime;
 
-				if (OpcContainerExtensions.ContentOrDefault( (IOpcContainer)transitionTimeNodeBackingField ) != (object)propertyState)
+				if (OpcContainerExtensions.ContentOrDefault(transitionTimeNodeBackingField) != propertyState)
 				{
 					transitionTimeNodeBackingField =
 						propertyState == null ?
@@ -374,7 +374,7 @@ namespace Opc.DaldaNix
 				if (IsApplied())
 				{
 					var value = GetState<TwoStateVariableState>()?.TrueState?.Value;
-					if (OpcContainerExtensions.ContentOrDefault<LocalizedText>( (IOpcContainer<LocalizedText>)trueStateBackingField ) != value)
+					if (OpcContainerExtensions.ContentOrDefault<LocalizedText>(trueStateBackingField) != value)
 					{ 
 						trueStateBackingField = (OpcText)value;
 					}
@@ -407,7 +407,7 @@ namespace Opc.DaldaNix
 			{
 				var propertyState = GetState<TwoStateVariableState>()?.TrueState;
 
-				if (OpcContainerExtensions.ContentOrDefault( (IOpcContainer)trueStateNodeBackingField ) != (object)propertyState)
+				if (OpcContainerExtensions.ContentOrDefault(trueStateNodeBackingField) != propertyState)
 				{
 					trueStateNodeBackingField =
 						propertyState == null ?

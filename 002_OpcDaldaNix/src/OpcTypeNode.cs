@@ -44,7 +44,7 @@ namespace Opc.DaldaNix
 
                 // The cached wrapper is rebuilt only when the state's super type no longer matches
                 // it by reference, so changes made directly on the state still show up here.
-                if (ContainerUnwrapper.ContentOrDefault(this.superTypeId) != (object)state.SuperTypeId)
+                if (ContainerUnwrapper.ContentOrDefault(this.superTypeId) != state.SuperTypeId)
                 {
                     this.superTypeId = (OpcNodeId)state.SuperTypeId;
                 }

@@ -182,7 +182,7 @@ namespace Opc.DaldaNix
                 if (baseType == null) {
                     var typeId = this.TypeId;
                     if (typeId.Namespace.IsDefault) {
-                        return typeId.Value is UInt32 id && id == (UInt32)Opc.Ua.DataTypes.Union;
+                        return typeId.Value is UInt32 id && id == DataTypes.Union;
                     }
                 }
 

@@ -113,7 +113,7 @@ namespace Opc.DaldaNix
         /// <summary>
         /// The cast makes the call bind to the base constructor that takes object.
         /// </summary>
-        internal OpcValue(Variant variant) : base((object) variant) { }
+        internal OpcValue(Variant variant) : base(variant) { }
 
         internal OpcValue(DataValue dataValue) : base(dataValue) { }
 

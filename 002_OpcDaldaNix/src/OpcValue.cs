@@ -1209,7 +1209,7 @@ namespace Opc.DaldaNix {
         public static implicit operator OpcValue(global::Opc.Ua.Variant value) {
            // The cast to object selects the public constructor, which keeps the Variant as it is
            // instead of treating it as a DataValue.
-           return new OpcValue((object)value);
+           return new OpcValue(value);
         }
         /// <summary>
         /// Converts a <see cref="OpcValue"/> to a <see cref="global::Opc.Ua.DataValue"/>.

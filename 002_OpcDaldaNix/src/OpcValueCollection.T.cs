@@ -140,7 +140,7 @@ namespace Opc.DaldaNix {
             base.InsertItem(index, item);
             // The same DataValue instance is inserted, not a copy, at the same index, so both
             // lists keep matching positions.
-            if (this.dataValues != null) { this.dataValues.Insert(index, (global::Opc.Ua.DataValue)(OpcValue)item); }
+            if (this.dataValues != null) { this.dataValues.Insert(index, (global::Opc.Ua.DataValue)item); }
         }
         /// <summary>
         /// Removes the element at the specified index of the collection.
@@ -169,7 +169,7 @@ namespace Opc.DaldaNix {
             base.SetItem(index, item);
             // The slot is replaced with the new item's own DataValue, so the two lists keep
             // referring to the same instances.
-            if (this.dataValues != null) { this.dataValues[index] = (global::Opc.Ua.DataValue)(OpcValue)item; }
+            if (this.dataValues != null) { this.dataValues[index] = (global::Opc.Ua.DataValue)item; }
         }
     }
 }

@@ -118,7 +118,7 @@ namespace Opc.DaldaNix
         /// <param name="value">
         /// The value range.
         /// </param>
-        public OpcValueRangePropertyNode(IOpcNode parent, OpcName name, OpcNodeId id, OpcValueRange value) : this((PropertyState<Range>) new RangeNodeState(parent), parent, name, id)
+        public OpcValueRangePropertyNode(IOpcNode parent, OpcName name, OpcNodeId id, OpcValueRange value) : this(new RangeNodeState(parent), parent, name, id)
         {
             // The node holds a single range, not an array of ranges.
             ValueRank = ValueRanks.Scalar;
@@ -208,7 +208,7 @@ namespace Opc.DaldaNix
         /// created by this class or its registered factories is one. A foreign
         /// PropertyState&lt;Range&gt; passed to an internal constructor is not.
         /// </summary>
-        internal override bool IsChildAttachable() => OpcContainerExtensions.ContentOrDefault((IOpcContainer) this) is RangeNodeState;
+        internal override bool IsChildAttachable() => OpcContainerExtensions.ContentOrDefault(this) is RangeNodeState;
 
 
         /// <summary>

@@ -232,7 +232,7 @@ namespace Opc.DaldaNix
         /// </summary>
         internal static OpcWriteNode CreateFromDescriptor(IOpcNodeDescriptor node)
         {
-            return CreateFromDescriptorAndValue(node, (object)node);
+            return CreateFromDescriptorAndValue(node, node);
         }
 
         internal static OpcWriteNode CreateFromDescriptorAndValue(IOpcNodeDescriptor node, object value)
@@ -262,7 +262,7 @@ namespace Opc.DaldaNix
 
         internal static OpcWriteNode[] CreateFromDescriptorArray(IOpcNodeDescriptor[] nodes)
         {
-            return CreateFromDescriptors((IEnumerable<IOpcNodeDescriptor>)nodes);
+            return CreateFromDescriptors(nodes);
         }
 
         internal static OpcWriteNode CreateFromPair(OpcNodeValuePair nodePair)
@@ -280,7 +280,7 @@ namespace Opc.DaldaNix
 
         internal static OpcWriteNode[] CreateFromPairArray(OpcNodeValuePair[] nodePairs)
         {
-            return CreateFromPairs((IEnumerable<OpcNodeValuePair>)nodePairs);
+            return CreateFromPairs(nodePairs);
         }
 
         #endregion

@@ -60,7 +60,7 @@ internal static class PropertyAccessors
     }
 
     public static PropertyAccessors.PropertyAccessor<T> CreateStaticAccessor<T>(Type type, string propertyName) {
-        ArgumentGuard.Check((object)type, ResourceStringCache.Lookup(414884743), false);
+        ArgumentGuard.Check(type, ResourceStringCache.Lookup(414884743), false);
         ArgumentGuard.Check(propertyName, ResourceStringCache.Lookup(414884581));
         var flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty | BindingFlags.SetProperty;
 

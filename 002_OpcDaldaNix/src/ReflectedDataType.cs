@@ -536,7 +536,7 @@ internal partial class ReflectedDataType : IOpcDataTypeInfo
     {
         return type.GetFields()
             .Where(x => x.FieldType.IsEnum)
-            .Select(x => new MemberMetadata((MemberInfo)x));
+            .Select(x => new MemberMetadata(x));
     }
 
     private static IEnumerable<MemberMetadata> GetStructureMembers(Type type)

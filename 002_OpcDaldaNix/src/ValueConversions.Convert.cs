@@ -108,7 +108,7 @@ internal static partial class ValueConversions
             case OpcData.IValueHolder holder:
                 return holder.Value;
             case byte[] bytes:
-                return expectedType == typeof(Opc.DaldaNix.ByteString) ? new Opc.DaldaNix.ByteString(bytes) : (object)bytes;
+                return expectedType == typeof(Opc.DaldaNix.ByteString) ? new Opc.DaldaNix.ByteString(bytes) : bytes;
             case Array array:
                 Type elementType = expectedType?.IsArray == true
                     ? expectedType.GetElementType()
