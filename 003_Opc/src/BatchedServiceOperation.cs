@@ -52,7 +52,7 @@ internal abstract class BatchedServiceOperation<TCommand, TService, TRequest, TR
         {
             // Ceiling division, done in long to avoid overflow; for example, 2500 commands at size
             // 1000 give 3 batches of 1000, 1000 and 500.
-            batchCount = (commands.Length + (long)batchSize - 1L) / batchSize;
+            batchCount = (commands.Length + batchSize - 1L) / batchSize;
         }
         // A size of zero means no limit, so everything goes in a single request, including an
         // empty command list.
@@ -65,7 +65,7 @@ internal abstract class BatchedServiceOperation<TCommand, TService, TRequest, TR
         for (long batchIndex = 0L; batchIndex < batchCount; batchIndex++)
         {
             // The last batch holds only the remainder, so it may be shorter than batchSize.
-            TCommand[] batch = new TCommand[global::System.Math.Min(commands.Length - batchIndex * batchSize, (long)batchSize)];
+            TCommand[] batch = new TCommand[global::System.Math.Min(commands.Length - batchIndex * batchSize, batchSize)];
             global::System.Array.Copy(commands, batchIndex * batchSize, batch, 0L, batch.Length);
             TRequest request = CreateRequest(batch);
             yield return service.Invoke(request);
@@ -96,7 +96,7 @@ internal abstract class BatchedServiceOperation<TCommand, TService, TRequest, TR
                     batchSize = global::System.Math.Min(batchSize, MaxBatchSize().Value);
                 }
                 // Stores the resolved size through the subclass so later calls can reuse it.
-                ApplyBatchSize((uint?)batchSize);
+                ApplyBatchSize(batchSize);
             }
         }
         return batchSize;

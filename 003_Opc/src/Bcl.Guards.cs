@@ -5,7 +5,7 @@ internal static partial class Guard
         string name)
     {
         // Null is rejected first, since IsDefined and GetType below would fail on a null value.
-        Guard.ThrowIfNullDeep((object)value, name, includeItems: false);
+        Guard.ThrowIfNullDeep(value, name, includeItems: false);
 
         if (!System.Enum.IsDefined(value.GetType(), value))
         {
@@ -53,7 +53,7 @@ internal static partial class Guard
         string value,
         string name)
     {
-        Guard.ThrowIfNullDeep((object)value, name, false);
+        Guard.ThrowIfNullDeep(value, name, false);
 
         // A string of only spaces has nonzero length and passes.
         if (value.Length is 0)

@@ -11,7 +11,7 @@ internal static class ContainerExtensions
     [DebuggerStepThrough]
     public static T GetContent<T>(this Opc.DaldaNix.IOpcContainer<T> container)
     {
-        if (container == null || (object) container.Content == null)
+        if (container == null || container.Content == null)
             return default(T);
         return container.Content;
     }
@@ -20,7 +20,7 @@ internal static class ContainerExtensions
     public static object GetContent(this Opc.DaldaNix.IOpcContainer container)
     {
         if (container == null)
-            return (object) null;
+            return null;
         return container.Content;
     }
 
@@ -39,12 +39,12 @@ internal static class ContainerExtensions
     [DebuggerStepThrough]
     public static T GetNodeContentAs<T>(this Opc.DaldaNix.IOpcNodeContainer<T> container) where T : NodeState
     {
-        return ContainerExtensions.GetContent<T>((Opc.DaldaNix.IOpcContainer<T>) container);
+        return ContainerExtensions.GetContent<T>(container);
     }
 
     [DebuggerStepThrough]
     public static NodeState GetNodeState(this Opc.DaldaNix.IOpcNodeContainer<NodeState> container)
     {
-        return ContainerExtensions.GetContent<NodeState>((Opc.DaldaNix.IOpcContainer<NodeState>) container);
+        return ContainerExtensions.GetContent<NodeState>(container);
     }
 }

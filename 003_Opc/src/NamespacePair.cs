@@ -42,10 +42,10 @@ internal sealed class NamespacePair<T0, T1>
     public override string ToString()
     {
         // "{{" and "}}" emit single literal braces in the formatted text.
-        return string.Format((IFormatProvider) null, "{{ <>h__TransparentIdentifier2 = {0}, dictionaryNamespace = {1} }}", new object[2]
+        return string.Format(null, "{{ <>h__TransparentIdentifier2 = {0}, dictionaryNamespace = {1} }}", new object[2]
         {
-            (object) this.transparentIdentifier,
-            (object) this.dictionaryNamespace
+             this.transparentIdentifier,
+             this.dictionaryNamespace
         });
     }
 }

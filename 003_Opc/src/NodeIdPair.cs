@@ -42,10 +42,10 @@ internal sealed class NodeIdPair<T0, T1>
     public override string ToString()
     {
         // Doubled braces print as literal braces around the two values.
-        return string.Format((IFormatProvider) null, "{{ <>h__TransparentIdentifier1 = {0}, dictionaryNodeId = {1} }}", new object[2]
+        return string.Format(null, "{{ <>h__TransparentIdentifier1 = {0}, dictionaryNodeId = {1} }}", new object[2]
         {
-            (object) this.transparentIdentifier,
-            (object) this.dictionaryNodeId
+             this.transparentIdentifier,
+             this.dictionaryNodeId
         });
     }
 }

@@ -12,7 +12,7 @@ internal static class RandomExtensions
 
     public static byte NextByte(this Random random, byte maxValue)
     {
-        return (byte) random.Next((int) maxValue);
+        return (byte) random.Next(maxValue);
     }
 
     /// <summary>
@@ -21,7 +21,7 @@ internal static class RandomExtensions
     /// </summary>
     public static byte NextByte(this Random random, byte minValue, byte maxValue)
     {
-        return (byte) random.Next((int) minValue, (int) maxValue);
+        return (byte) random.Next(minValue, maxValue);
     }
 
     /// <summary>
@@ -34,12 +34,12 @@ internal static class RandomExtensions
 
     public static short NextShort(this Random random, short maxValue)
     {
-        return (short) random.Next((int) maxValue);
+        return (short) random.Next(maxValue);
     }
 
     public static short NextShort(this Random random, short minValue, short maxValue)
     {
-        return (short) random.Next((int) minValue, (int) maxValue);
+        return (short) random.Next(minValue, maxValue);
     }
 
     public static int NextInt(this Random random)

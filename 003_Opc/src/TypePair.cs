@@ -40,10 +40,10 @@ internal sealed class TypePair<T0, T1>
     [DebuggerHidden]
     public override string ToString()
     {
-        return string.Format((IFormatProvider) null, "{{ type = {0}, uaType = {1} }}", new object[2]
+        return string.Format(null, "{{ type = {0}, uaType = {1} }}", new object[2]
         {
-            (object) this.type,
-            (object) this.uaType
+             this.type,
+             this.uaType
         });
     }
 }

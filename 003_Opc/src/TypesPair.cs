@@ -40,10 +40,10 @@ internal sealed class TypesPair<T0, T1>
     public override string ToString()
     {
         // Doubled braces in the format string print single literal braces.
-        return string.Format((IFormatProvider) null, "{{ <>h__TransparentIdentifier3 = {0}, dictionaryTypes = {1} }}", new object[2]
+        return string.Format(null, "{{ <>h__TransparentIdentifier3 = {0}, dictionaryTypes = {1} }}", new object[2]
         {
-            (object) this.transparentIdentifier,
-            (object) this.dictionaryTypes
+             this.transparentIdentifier,
+             this.dictionaryTypes
         });
     }
 }

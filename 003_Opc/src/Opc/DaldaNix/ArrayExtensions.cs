@@ -37,7 +37,7 @@ namespace Opc.DaldaNix
 
             // All-null or empty input keeps the TOutput array, and so do value-typed results beside a null.
             if (commonType != null && commonType != typeof(TOutput)
-                && !(commonType.IsValueType && Array.IndexOf((Array)results, null) >= 0))
+                && !(commonType.IsValueType && Array.IndexOf(results, null) >= 0))
             {
                 var typedResults = Array.CreateInstance(commonType, results.Length);
                 Array.Copy(results, typedResults, results.Length);

@@ -180,7 +180,7 @@ namespace Opc.DaldaNix
         internal virtual Opc.Ua.AddNodesItem ToServiceItem(IOpcNamespaceResolver resolver)
         {
             var value = new Opc.Ua.AddNodesItem();
-            value.BrowseName = ContainerExtensions.GetContent<Opc.Ua.QualifiedName>((IOpcContainer<Opc.Ua.QualifiedName>)this.Name);
+            value.BrowseName = ContainerExtensions.GetContent<Opc.Ua.QualifiedName>(this.Name);
             value.NodeClass = (Opc.Ua.NodeClass)this.Category;
             value.ParentNodeId = (Opc.Ua.ExpandedNodeId)((IOpcContainer<Opc.Ua.NodeId>)this.ParentNodeId?.Resolve(resolver))?.Content;
             // A null node id sends no requested id, so the server chooses one.

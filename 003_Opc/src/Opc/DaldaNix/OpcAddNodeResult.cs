@@ -142,7 +142,7 @@ namespace Opc.DaldaNix
             Guard.ThrowIfOutOfRange<Int32>(index, nameof(index), 0, results.Length - 1);
             Guard.ThrowIfOutOfRange<Int32>(length, nameof(length), 0, results.Length);
             for (Int32 i = index; i < length; i++)
-                this.results.Add((OpcResult)results[i]);
+                this.results.Add(results[i]);
         }
 
         /// <summary>

@@ -222,9 +222,9 @@ namespace Opc.DaldaNix {
             // enums must keep the same numeric values.
             return new AddReferencesItem {
                 IsForward = Direction == OpcReferenceDirection.ParentToChild,
-                SourceNodeId = NodeId is null ? null : ObjectExtensions.Identity<IOpcContainer<NodeId>>((IOpcContainer<NodeId>)NodeId.Resolve(namespaceResolver))?.Content,
-                TargetNodeId = TargetNodeId is null ? null : ObjectExtensions.Identity<IOpcContainer<NodeId>>((IOpcContainer<NodeId>)TargetNodeId.Resolve(namespaceResolver))?.Content,
-                ReferenceTypeId = ReferenceTypeId is null ? null : ObjectExtensions.Identity<IOpcContainer<NodeId>>((IOpcContainer<NodeId>)ReferenceTypeId.Resolve(namespaceResolver))?.Content,
+                SourceNodeId = NodeId is null ? null : ObjectExtensions.Identity<IOpcContainer<NodeId>>(NodeId.Resolve(namespaceResolver))?.Content,
+                TargetNodeId = TargetNodeId is null ? null : ObjectExtensions.Identity<IOpcContainer<NodeId>>(TargetNodeId.Resolve(namespaceResolver))?.Content,
+                ReferenceTypeId = ReferenceTypeId is null ? null : ObjectExtensions.Identity<IOpcContainer<NodeId>>(ReferenceTypeId.Resolve(namespaceResolver))?.Content,
                 TargetNodeClass = (NodeClass)TargetNodeCategory,
                 TargetServerUri = TargetServerUri?.ToString(),
             };

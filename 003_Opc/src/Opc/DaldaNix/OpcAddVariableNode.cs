@@ -205,7 +205,7 @@ namespace Opc.DaldaNix {
                         attributes.ArrayDimensions = null;
                     }
                     else {
-                        attributes.ArrayDimensions = new UInt32Collection((IEnumerable<uint>)value);
+                        attributes.ArrayDimensions = new UInt32Collection(value);
                     }
                 }, NodeAttributesMask.ArrayDimensions, value, null);
             }
@@ -243,7 +243,7 @@ namespace Opc.DaldaNix {
                         return;
                     }
 
-                    DataTypeId = (OpcNodeId)ObjectExtensions.Identity<IOpcContainer<NodeId>>((IOpcContainer<NodeId>)OpcDataTypes.GetNodeId(value.Value))?.Content;
+                    DataTypeId = (OpcNodeId)ObjectExtensions.Identity<IOpcContainer<NodeId>>(OpcDataTypes.GetNodeId(value.Value))?.Content;
                 }
             }
         }
@@ -255,7 +255,7 @@ namespace Opc.DaldaNix {
             get { return GetAttributeValue(GetDataType, NodeAttributesMask.DataType, null); }
             // Stores the stack NodeId held inside the OpcNodeId. Namespace resolution is left for
             // ToServiceItem.
-            set { SetAttributeValue(() => attributes.DataType = ObjectExtensions.Identity<IOpcContainer<NodeId>>((IOpcContainer<NodeId>)value)?.Content, NodeAttributesMask.DataType, value, null); }
+            set { SetAttributeValue(() => attributes.DataType = ObjectExtensions.Identity<IOpcContainer<NodeId>>(value)?.Content, NodeAttributesMask.DataType, value, null); }
         }
 
         /// <summary>
@@ -518,7 +518,7 @@ namespace Opc.DaldaNix {
             var dataTypeId = NodeIdConverter.ToOpcNodeId(attributes.DataType);
 
             if(dataTypeId != null) {
-                attributes.DataType = ObjectExtensions.Identity<IOpcContainer<NodeId>>((IOpcContainer<NodeId>)dataTypeId.Resolve(namespaceResolver))?.Content;
+                attributes.DataType = ObjectExtensions.Identity<IOpcContainer<NodeId>>(dataTypeId.Resolve(namespaceResolver))?.Content;
             }
 
             return base.ToServiceItem(namespaceResolver);
@@ -582,7 +582,7 @@ namespace Opc.DaldaNix {
                 Value = OpcDataTypes.GetDefaultValue(value);
             }
             else {
-                Value = (object)value;
+                Value = value;
             }
         }
 

@@ -189,7 +189,7 @@ namespace Opc.DaldaNix
         /// A collection of zero or more child nodes of this node.
         /// </param>
         public OpcAddVariableTypeNode(OpcVariableType superType, OpcName name, OpcNodeId nodeId, params OpcAddVariableNode[] children) 
-            : this(superType, name, nodeId, (object)null, children) 
+            : this(superType, name, nodeId, null, children) 
         { 
         }
 
@@ -226,7 +226,7 @@ namespace Opc.DaldaNix
         /// A collection of zero or more child nodes of this node.
         /// </param>
         public OpcAddVariableTypeNode(OpcNodeId superTypeId, OpcName name, OpcNodeId nodeId, params OpcAddVariableNode[] children) 
-            : this(superTypeId, name, nodeId, (object)null, children) 
+            : this(superTypeId, name, nodeId, null, children) 
         { 
         }
 

@@ -177,7 +177,7 @@ namespace Opc.DaldaNix
                 Ensure.IsNotNull(value, nameof(value));
 
                 // Only a different filter instance refreshes the stack filter.
-                if ((object)this.filter != value)
+                if (this.filter != value)
                 {
                     this.filter = value;
                     this.content.Filter = ((IOpcContainer<EventFilter>)this.filter).GetContent();

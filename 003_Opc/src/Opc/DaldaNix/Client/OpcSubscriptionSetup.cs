@@ -24,13 +24,13 @@ namespace Opc.DaldaNix.Client
             this.DisplayName = subscription.DisplayName;
             this.KeepAliveCount = subscription.KeepAliveCount;
             this.LifetimeCount = subscription.LifetimeCount;
-            this.MaxMessageCount = (int)subscription.MaxMessageCount;
-            this.MaxNotificationsPerPublish = (long)subscription.MaxNotificationsPerPublish;
-            this.MinLifetimeInterval = (long)subscription.MinLifetimeInterval;
+            this.MaxMessageCount = subscription.MaxMessageCount;
+            this.MaxNotificationsPerPublish = subscription.MaxNotificationsPerPublish;
+            this.MinLifetimeInterval = subscription.MinLifetimeInterval;
             this.Priority = subscription.Priority;
             this.PublishingInterval = subscription.PublishingInterval;
             this.PublishingIsEnabled = !subscription.PublishingStopped;
-            this.MinLifetimeInterval = (long)subscription.MinLifetimeInterval;
+            this.MinLifetimeInterval = subscription.MinLifetimeInterval;
             this.TimestampsToReturn = (OpcTimestampsToReturn)subscription.TimestampsToReturn;
             this.UseMonitoredItemDataCache = !subscription.DisableMonitoredItemCache;
 
@@ -133,12 +133,12 @@ namespace Opc.DaldaNix.Client
         public OpcMonitoredItem AddMonitoredItem(OpcNodeId nodeId, OpcAttribute attribute, OpcDataChangeReceivedEventHandler received)
         {
             // The cast picks the data change filter overload so the call is not ambiguous.
-            return AddMonitoredItem(nodeId, attribute, null as OpcDataChangeFilter, received);
+            return AddMonitoredItem(nodeId, attribute, null, received);
         }
 
         public OpcMonitoredItem AddMonitoredItem(OpcNodeId nodeId, OpcAttribute attribute, OpcEventReceivedEventHandler received)
         {
-            return AddMonitoredItem(nodeId, attribute, null as OpcEventFilter, received);
+            return AddMonitoredItem(nodeId, attribute, null, received);
         }
 
         public OpcMonitoredItem AddMonitoredItem(OpcNodeId nodeId, OpcMonitoringFilter filter)
@@ -169,7 +169,7 @@ namespace Opc.DaldaNix.Client
 
         public OpcMonitoredItem AddMonitoredItem(OpcNodeId nodeId, OpcAttribute attribute, OpcDataChangeFilter filter, OpcDataChangeReceivedEventHandler received)
         {
-            var item = AddMonitoredItem(nodeId, attribute, (OpcMonitoringFilter)filter);
+            var item = AddMonitoredItem(nodeId, attribute, filter);
 
             // A null handler is allowed; the item is still added, only without a subscriber.
             if (received != null)
@@ -182,7 +182,7 @@ namespace Opc.DaldaNix.Client
 
         public OpcMonitoredItem AddMonitoredItem(OpcNodeId nodeId, OpcAttribute attribute, OpcEventFilter filter, OpcEventReceivedEventHandler received)
         {
-            var item = AddMonitoredItem(nodeId, attribute, (OpcMonitoringFilter)filter);
+            var item = AddMonitoredItem(nodeId, attribute, filter);
 
             if (received != null)
             {

@@ -16,7 +16,7 @@ namespace Opc.DaldaNix.Services
         /// </summary>
         /// <param name="continuationPoints">The collection of indicators which mark the nodes to continue browsing.</param>
         public OpcBrowseNextRequest(IEnumerable<byte[]> continuationPoints)
-            : this((IOpcServiceRequestHeader)new OpcServiceRequestHeader(), continuationPoints)
+            : this(new OpcServiceRequestHeader(), continuationPoints)
         {
         }
 

@@ -43,7 +43,7 @@ namespace Opc.DaldaNix.Services
         /// <param name="view">The view description to apply to the browse operation.</param>
         /// <param name="commands">The collection of browse commands.</param>
         public OpcBrowseRequest(OpcViewDescription view, IEnumerable<OpcBrowseNode> commands)
-            : this((IOpcServiceRequestHeader)new OpcServiceRequestHeader(), view, commands)
+            : this(new OpcServiceRequestHeader(), view, commands)
         {
         }
 

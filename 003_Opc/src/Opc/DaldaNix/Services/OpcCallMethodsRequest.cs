@@ -15,7 +15,7 @@ namespace Opc.DaldaNix.Services
         /// </summary>
         /// <param name="commands">The collection of method call commands.</param>
         public OpcCallMethodsRequest(IEnumerable<OpcCallMethod> commands)
-            : this((IOpcServiceRequestHeader)new OpcServiceRequestHeader(), commands)
+            : this(new OpcServiceRequestHeader(), commands)
         {
         }
 

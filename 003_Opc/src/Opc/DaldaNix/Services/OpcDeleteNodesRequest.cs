@@ -15,7 +15,7 @@ namespace Opc.DaldaNix.Services
         /// </summary>
         /// <param name="commands">The collection of delete node commands.</param>
         public OpcDeleteNodesRequest(IEnumerable<OpcDeleteNode> commands)
-            : this((IOpcServiceRequestHeader)new OpcServiceRequestHeader(), commands)
+            : this(new OpcServiceRequestHeader(), commands)
         {
         }
 

@@ -14,7 +14,7 @@ namespace Opc.DaldaNix.Services
         /// </summary>
         /// <param name="commands">The collection of delete reference commands.</param>
         public OpcDeleteReferencesRequest(IEnumerable<OpcDeleteReference> commands)
-            : this((IOpcServiceRequestHeader)new OpcServiceRequestHeader(), commands)
+            : this(new OpcServiceRequestHeader(), commands)
         {
         }
 

@@ -60,7 +60,7 @@ namespace Opc.DaldaNix.Services
                 Guard.ThrowIfNullDeep(value, nameof(value), false);
                 // Only the status code is carried over; any other detail held by the assigned
                 // result is not kept in the header.
-                this.responseHeader.ServiceResult = ContainerExtensions.GetContent<ServiceResult>((IOpcContainer<ServiceResult>)value).StatusCode;
+                this.responseHeader.ServiceResult = ContainerExtensions.GetContent<ServiceResult>(value).StatusCode;
             }
         }
 
@@ -86,7 +86,7 @@ namespace Opc.DaldaNix.Services
             {
                 // The holder is cast to the contextual header type, so a holder that is not of
                 // that type throws here instead of returning null.
-                return ((ContextualHeader)container).GetContext();
+                return container.GetContext();
             }
 
             return null;
@@ -96,7 +96,7 @@ namespace Opc.DaldaNix.Services
         {
             if (this.responseHeader is IHeaderRequestResponseHolder container)
             {
-                ((ContextualHeader)container).SetContext(context);
+                container.SetContext(context);
             }
         }
 
