@@ -104,8 +104,8 @@ namespace Opc.Ua
             flags = (byte)(encoding & 0xC0);
             switch (encoding & 0x3F)
             {
-                case 0x00: return new NodeId((uint)ReadByte(null));
-                case 0x01: { ushort ns = ReadByte(null); return new NodeId((uint)ReadUInt16(null), ns); }
+                case 0x00: return new NodeId(ReadByte(null));
+                case 0x01: { ushort ns = ReadByte(null); return new NodeId(ReadUInt16(null), ns); }
                 case 0x02: { ushort ns = ReadUInt16(null); return new NodeId(ReadUInt32(null), ns); }
                 case 0x03: { ushort ns = ReadUInt16(null); return new NodeId(ReadString(null), ns); }
                 case 0x04: { ushort ns = ReadUInt16(null); return new NodeId((Guid)ReadGuid(null), ns); }

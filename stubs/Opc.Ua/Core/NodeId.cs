@@ -139,7 +139,7 @@ namespace Opc.Ua
         {
             int index = -1;
             if (namespaceTable is not null) index = namespaceTable.GetIndex(namespaceUri);
-            if (index < 0 && namespaceTable is not null) index = (int)namespaceTable.GetIndexOrAppend(namespaceUri);
+            if (index < 0 && namespaceTable is not null) index = namespaceTable.GetIndexOrAppend(namespaceUri);
             return new NodeId(identifier, (ushort)Math.Max(index, 0));
         }
 

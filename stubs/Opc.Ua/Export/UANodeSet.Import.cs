@@ -196,7 +196,7 @@ namespace Opc.Ua.Export
                 case UAVariable v:
                     bool isProperty = v.References?.Any(r => !r.IsForward && ImportNodeId(r.ReferenceType, ns) == ReferenceTypeIds.HasProperty) == true;
                     BaseVariableState variable = (nonGeneric ? CreateInstance(context, v, NodeClass.Variable, isProperty ? ReferenceTypeIds.HasProperty : null) as BaseVariableState : null)
-                        ?? (isProperty ? new PropertyState(null) : (BaseVariableState)new BaseDataVariableState(null));
+                        ?? (isProperty ? new PropertyState(null) : new BaseDataVariableState(null));
                     variable.DataType = ImportNodeId(v.DataType, ns);
                     variable.ValueRank = v.ValueRank;
                     var dimensions = ImportArrayDimensions(v.ArrayDimensions);

@@ -298,7 +298,7 @@ namespace Opc.Ua
                 if (ReferenceEquals(slot.Value, sourceChild))
                 {
                     m_slots.TryGetValue(slot.Key, out var child);
-                    return child as BaseInstanceState;
+                    return child;
                 }
             }
 

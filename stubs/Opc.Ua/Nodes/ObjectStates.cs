@@ -343,7 +343,7 @@ namespace Opc.Ua
                     var node = (BaseTypeState)context?.NodeStateFactory?.CreateInstance(context, null, nodeClass, null, null, null)
                         ?? (nodeClass == NodeClass.ObjectType ? new BaseObjectTypeState()
                             : nodeClass == NodeClass.VariableType ? new BaseVariableTypeState()
-                            : nodeClass == NodeClass.DataType ? (BaseTypeState)new DataTypeState() : new ReferenceTypeState());
+                            : nodeClass == NodeClass.DataType ? new DataTypeState() : new ReferenceTypeState());
 
                     node.NodeId = nodeId;
                     node.BrowseName = new QualifiedName(field.Name);

@@ -70,7 +70,7 @@ namespace Opc.Ua
                 case NodeClass.Variable:
                     return typeDefinitionId == VariableTypeIds.PropertyType || referenceTypeId == ReferenceTypeIds.HasProperty
                         ? new PropertyState(parent)
-                        : (NodeState)new BaseDataVariableState(parent);
+                        : new BaseDataVariableState(parent);
                 case NodeClass.Method: return new MethodState(parent);
                 case NodeClass.ObjectType: return new BaseObjectTypeState();
                 case NodeClass.VariableType: return new BaseVariableTypeState();

@@ -41,7 +41,7 @@ namespace Opc.Ua
                 case FilterOperator.GreaterThanOrEqual: return Compare(value(0), value(1)) >= 0;
                 case FilterOperator.LessThanOrEqual: { var c = Compare(value(0), value(1)); return c != null && c <= 0; }
                 case FilterOperator.Like: return IsLike(value(0), value(1));
-                case FilterOperator.Not: { var b = value(0) as bool?; return b == null ? (object)null : !b.Value; }
+                case FilterOperator.Not: { var b = value(0) as bool?; return b == null ? null : !b.Value; }
                 case FilterOperator.Between:
                 {
                     var v = value(0);
@@ -56,8 +56,8 @@ namespace Opc.Ua
                 case FilterOperator.Or: return value(0) as bool? == true || value(1) as bool? == true;
                 case FilterOperator.Cast: return Cast(value(0), value(1) as NodeId);
                 case FilterOperator.OfType: return value(0) is NodeId typeId && target.IsTypeOf(context, typeId);
-                case FilterOperator.BitwiseAnd: { var a = ToInteger(value(0)); var b = ToInteger(value(1)); return a != null && b != null ? (object)(a.Value & b.Value) : null; }
-                case FilterOperator.BitwiseOr: { var a = ToInteger(value(0)); var b = ToInteger(value(1)); return a != null && b != null ? (object)(a.Value | b.Value) : null; }
+                case FilterOperator.BitwiseAnd: { var a = ToInteger(value(0)); var b = ToInteger(value(1)); return a != null && b != null ? a.Value & b.Value : null; }
+                case FilterOperator.BitwiseOr: { var a = ToInteger(value(0)); var b = ToInteger(value(1)); return a != null && b != null ? a.Value | b.Value : null; }
                 default: return null; // InView and RelatedTo need the address space, which a reported event does not carry.
             }
         }
@@ -167,7 +167,7 @@ namespace Opc.Ua
 
         private static long? ToInteger(object value)
         {
-            return IsNumber(value) && !(value is float) && !(value is double) && !(value is decimal) ? Convert.ToInt64(value) : (long?)null;
+            return IsNumber(value) && !(value is float) && !(value is double) && !(value is decimal) ? Convert.ToInt64(value) : null;
         }
 
         /// <summary>Converts the value to the built-in data type given by its id (Boolean to Double and String).</summary>

@@ -23,7 +23,7 @@ namespace Opc.Ua.Server
 
         #region Constructors
         protected CustomNodeManager2(IServerInternal server, params string[] namespaceUris)
-            : this(server, (ApplicationConfiguration)null, namespaceUris)
+            : this(server, null, namespaceUris)
         {
         }
 
