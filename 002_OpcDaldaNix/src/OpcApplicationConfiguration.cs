@@ -80,8 +80,6 @@ namespace Opc.DaldaNix
             {
                 // The same result code is used by both loaders, so a trace entry does not show
                 // whether the section lookup or the file load failed.
-                const uint ResultIsIdCode = 0x80890000U;
-
                 var innerMessage = string.Concat(
                     ResourceStringCache.Lookup(414791812), Environment.NewLine,
                     ResourceStringCache.Lookup(414791761));
@@ -89,7 +87,7 @@ namespace Opc.DaldaNix
                 // The section name is passed as the message argument so the trace entry names what
                 // could not be loaded.
                 var serviceResult = ServiceResult.Create(
-                    exception, ResultIsIdCode, innerMessage, configSectionName);
+                    exception, StatusCodes.BadConfigurationError, innerMessage, configSectionName);
 
                 Utils.Trace(Utils.TraceMasks.Error, serviceResult.ToLongString());
             }
@@ -123,14 +121,12 @@ namespace Opc.DaldaNix
             }
             catch (Exception exception)
             {
-                const uint ResultIsIdCode = 0x80890000U;
-
                 var innerMessage = string.Concat(
                     ResourceStringCache.Lookup(414791812), Environment.NewLine,
                     ResourceStringCache.Lookup(414791788));
 
                 var serviceResult = ServiceResult.Create(
-                    exception, ResultIsIdCode, innerMessage, filePath);
+                    exception, StatusCodes.BadConfigurationError, innerMessage, filePath);
 
                 Utils.Trace(Utils.TraceMasks.Error, serviceResult.ToLongString());
             }

@@ -341,11 +341,11 @@ namespace Opc.DaldaNix
             // carrying sub-code bits in its low 16 bits, falls through to Invalid.
             switch ((uint)statusCode)
             {
-                case 0x80120000:
+                case StatusCodes.BadCertificateInvalid:
                 {
                     return OpcCertificateValidationResult.Invalid;
                 }
-                case 0x801A0000:
+                case StatusCodes.BadCertificateUntrusted:
                 {
                     return OpcCertificateValidationResult.Untrusted;
                 }
@@ -353,43 +353,43 @@ namespace Opc.DaldaNix
                 {
                     return OpcCertificateValidationResult.ChainIncomplete;
                 }
-                case 0x80170000:
+                case StatusCodes.BadCertificateUriInvalid:
                 {
                     return OpcCertificateValidationResult.UriInvalid;
                 }
-                case 0x80160000:
+                case StatusCodes.BadCertificateHostNameInvalid:
                 {
                     return OpcCertificateValidationResult.HostNameInvalid;
                 }
-                case 0x80180000:
+                case StatusCodes.BadCertificateUseNotAllowed:
                 {
                     return OpcCertificateValidationResult.UseNotAllowed;
                 }
-                case 0x801B0000:
+                case StatusCodes.BadCertificateRevocationUnknown:
                 {
                     return OpcCertificateValidationResult.RevocationUnknown;
                 }
-                case 0x801D0000:
+                case StatusCodes.BadCertificateRevoked:
                 {
                     return OpcCertificateValidationResult.Revoked;
                 }
-                case 0x80140000:
+                case StatusCodes.BadCertificateTimeInvalid:
                 {
                     return OpcCertificateValidationResult.TimeInvalid;
                 }
-                case 0x80190000:
+                case StatusCodes.BadCertificateIssuerUseNotAllowed:
                 {
                     return OpcCertificateValidationResult.IssuerUseNotAllowed;
                 }
-                case 0x801C0000:
+                case StatusCodes.BadCertificateIssuerRevocationUnknown:
                 {
                     return OpcCertificateValidationResult.IssuerRevocationUnknown;
                 }
-                case 0x801E0000:
+                case StatusCodes.BadCertificateIssuerRevoked:
                 {
                     return OpcCertificateValidationResult.IssuerRevoked;
                 }
-                case 0x80150000:
+                case StatusCodes.BadCertificateIssuerTimeInvalid:
                 {
                     return OpcCertificateValidationResult.IssuerTimeInvalid;
                 }
@@ -480,9 +480,9 @@ namespace Opc.DaldaNix
                     }
                     catch (ServiceResultException ex)
                     {
-                        // Only the 0x80890000 status triggers the self-signed fallback. Every
+                        // Only BadConfigurationError triggers the self-signed fallback. Every
                         // other service error is rethrown wrapped in an OpcException.
-                        if (ex.Result.Code != 0x80890000)
+                        if (ex.Result.Code != StatusCodes.BadConfigurationError)
                         {
                             throw new OpcException(this.application.SystemContext, ex);
                         }

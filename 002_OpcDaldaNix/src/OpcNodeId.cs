@@ -2040,7 +2040,7 @@ namespace Opc.DaldaNix
 			{
 				// Only this one status code means the text could not be parsed and yields false;
 				// every other service error is passed on to the caller.
-				if (e.StatusCode != 0x80330000)
+				if (e.StatusCode != Opc.Ua.StatusCodes.BadNodeIdInvalid)
 				{
 					throw;
 				}
@@ -2063,7 +2063,7 @@ namespace Opc.DaldaNix
 			{
 				// Same rule as the expanded parser: only this status is swallowed, others
 				// propagate.
-				if (e.StatusCode != 0x80330000)
+				if (e.StatusCode != Opc.Ua.StatusCodes.BadNodeIdInvalid)
 				{
 					throw;
 				}

@@ -625,7 +625,7 @@ namespace Opc.DaldaNix.Client
             {
                 // Only this exact status marks the description for another attempt instead of
                 // being final.
-                if (result.StatusCode == 0x804B0000)
+                if (result.StatusCode == Opc.Ua.StatusCodes.BadNoContinuationPoints)
                 {
                     isProcessed = false;
                 }

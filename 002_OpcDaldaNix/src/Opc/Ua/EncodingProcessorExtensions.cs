@@ -317,7 +317,7 @@ namespace Opc.Ua
         {
             // An explicit message always wins. Only for this status code with no message is the
             // fixed end-of-data text used. The result is null when both inputs are null.
-            if (message == null && exception is ServiceResultException sre && sre.StatusCode == 0x80080000u)
+            if (message == null && exception is ServiceResultException sre && sre.StatusCode == StatusCodes.BadEncodingLimitsExceeded)
             {
                 message = "Unexpected end of data stream.";
             }
