@@ -38,27 +38,27 @@ namespace Opc.DaldaNix
             {
                 // Lock-free add: retry until no other thread replaced the delegate between the
                 // read and the swap.
-                var eh = failed;
-                OpcPathProbingFailedEventHandler eh2;
+                var current = failed;
+                OpcPathProbingFailedEventHandler original;
                 do
                 {
-                    eh2 = eh;
-                    var eh3 = (OpcPathProbingFailedEventHandler)Delegate.Combine(eh2, value);
-                    eh = System.Threading.Interlocked.CompareExchange(ref failed, eh3, eh2);
-                } while (eh != eh2);
+                    original = current;
+                    var updated = (OpcPathProbingFailedEventHandler)Delegate.Combine(original, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref failed, updated, original);
+                } while (current != original);
             }
             remove
             {
                 // Same compare-and-swap loop as add, so concurrent add and remove never lose a
                 // handler.
-                var eh = failed;
-                OpcPathProbingFailedEventHandler eh2;
+                var current = failed;
+                OpcPathProbingFailedEventHandler original;
                 do
                 {
-                    eh2 = eh;
-                    var eh3 = (OpcPathProbingFailedEventHandler)Delegate.Remove(eh2, value);
-                    eh = System.Threading.Interlocked.CompareExchange(ref failed, eh3, eh2);
-                } while (eh != eh2);
+                    original = current;
+                    var updated = (OpcPathProbingFailedEventHandler)Delegate.Remove(original, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref failed, updated, original);
+                } while (current != original);
             }
 
         }
