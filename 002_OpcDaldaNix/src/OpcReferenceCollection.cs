@@ -53,16 +53,16 @@ namespace Opc.DaldaNix
                 base.AddRange(values);
                 return;
             }
-            foreach (var value1 in values)
+            foreach (var reference in values)
             {
                 bool sameFound = false;
 
                 // Values added during this loop are also compared, so later duplicates within
                 // values are skipped. Each value is checked against all held items, so the cost
                 // grows with the count of values times the count of items.
-                foreach (var value2 in this.Items)
+                foreach (var item in this.Items)
                 {
-                    if (value1.TargetNodeId == value2.TargetNodeId && value1.Direction == value2.Direction && value1.TypeId == value2.TypeId)
+                    if (reference.TargetNodeId == item.TargetNodeId && reference.Direction == item.Direction && reference.TypeId == item.TypeId)
                     {
                         sameFound = true;
                         break;
@@ -71,7 +71,7 @@ namespace Opc.DaldaNix
 
                 if (!sameFound)
                 {
-                    this.Add(value1);
+                    this.Add(reference);
                 }
             }
         }
