@@ -307,12 +307,12 @@ namespace Opc.DaldaNix {
 			var method = member as MethodInfo;
 
 			// Check if there is an attribute.
-			var a1 = member.GetCustomAttribute<OpcNodeTypeMemberAttribute>() != null;
+			var isNodeTypeMember = member.GetCustomAttribute<OpcNodeTypeMemberAttribute>() != null;
 
-			var a2 = default(Boolean);
-			var a3 = default(Boolean);
-			var a4 = default(Boolean);
-			var a5 = default(Boolean);
+			var isPublic = default(Boolean);
+			var isInternal = default(Boolean);
+			var isProtected = default(Boolean);
+			var isPrivate = default(Boolean);
 
 			if (field != null) {
 				// Readonly and const fields are dropped and can never match.
@@ -320,10 +320,10 @@ namespace Opc.DaldaNix {
 					field = null;
 				}
 				else {
-					a2 = field.IsPublic;
-					a3 = field.IsAssembly;
-					a4 = field.IsFamily;
-					a5 = field.IsPrivate;
+					isPublic = field.IsPublic;
+					isInternal = field.IsAssembly;
+					isProtected = field.IsFamily;
+					isPrivate = field.IsPrivate;
 				}
 			}
 			else if (property != null) {
@@ -336,48 +336,48 @@ namespace Opc.DaldaNix {
 				else {
 					// A visibility only counts when both accessors share it. A public getter with
 					// a private setter matches neither Public nor Private.
-					a2 = get.IsPublic && set.IsPublic;
-					a3 = get.IsAssembly && set.IsAssembly;
-					a4 = get.IsFamily && set.IsFamily;
-					a5 = get.IsPrivate && set.IsPrivate;
+					isPublic = get.IsPublic && set.IsPublic;
+					isInternal = get.IsAssembly && set.IsAssembly;
+					isProtected = get.IsFamily && set.IsFamily;
+					isPrivate = get.IsPrivate && set.IsPrivate;
 				}
 			}
 			else if (method != null) {
-				a2 = method.IsPublic;
-				a3 = method.IsAssembly;
-				a4 = method.IsFamily;
-				a5 = method.IsPrivate;
+				isPublic = method.IsPublic;
+				isInternal = method.IsAssembly;
+				isProtected = method.IsFamily;
+				isPrivate = method.IsPrivate;
 			}
 
-			var a6 = false;
+			var match = false;
 			if (field != null || property != null || method != null) {
-				var o2 = (origins & OpcMemberOrigins.Field) == OpcMemberOrigins.Field;
-				var o3 = (origins & OpcMemberOrigins.Property) == OpcMemberOrigins.Property;
-				var o4 = (origins & OpcMemberOrigins.Method) == OpcMemberOrigins.Method;
-				var o5 = (origins & OpcMemberOrigins.Explicit) == OpcMemberOrigins.Explicit;
+				var originField = (origins & OpcMemberOrigins.Field) == OpcMemberOrigins.Field;
+				var originProperty = (origins & OpcMemberOrigins.Property) == OpcMemberOrigins.Property;
+				var originMethod = (origins & OpcMemberOrigins.Method) == OpcMemberOrigins.Method;
+				var originExplicit = (origins & OpcMemberOrigins.Explicit) == OpcMemberOrigins.Explicit;
 
-				if (!a6) a6 = o2 && field !=  null;
-				if (!a6) a6 = o3 && property != null;
-				if (!a6) a6 = o4 && method != null;
+				if (!match) match = originField && field !=  null;
+				if (!match) match = originProperty && property != null;
+				if (!match) match = originMethod && method != null;
 
 				// When no member kind is selected, any field, property or method qualifies.
-				if (!o2 && !o3 && !o4) {
-					a6 = field != null || property != null || method != null;
+				if (!originField && !originProperty && !originMethod) {
+					match = field != null || property != null || method != null;
 				}
 
 				// An Explicit origin also requires the OpcNodeTypeMemberAttribute.
-				a6 = a6 && (!o5 || a1);
+				match = match && (!originExplicit || isNodeTypeMember);
 			}
 
 			// Any origins value below Public skips the visibility check.
-			var a7 = 
+			var matchAccess = 
 				origins < OpcMemberOrigins.Public ||
-				((origins & OpcMemberOrigins.Public) == OpcMemberOrigins.Public && a2) ||
-				((origins & OpcMemberOrigins.Internal) == OpcMemberOrigins.Internal && a3) ||
-				((origins & OpcMemberOrigins.Protected) == OpcMemberOrigins.Protected && a4) ||
-				((origins & OpcMemberOrigins.Private) == OpcMemberOrigins.Private && a5);
+				((origins & OpcMemberOrigins.Public) == OpcMemberOrigins.Public && isPublic) ||
+				((origins & OpcMemberOrigins.Internal) == OpcMemberOrigins.Internal && isInternal) ||
+				((origins & OpcMemberOrigins.Protected) == OpcMemberOrigins.Protected && isProtected) ||
+				((origins & OpcMemberOrigins.Private) == OpcMemberOrigins.Private && isPrivate);
 
-			return a6 && a7;
+			return match && matchAccess;
 		}
 
 		private static IEnumerable<OpcReflectedNodeTypeMember.Slim> ReflectMembers(Type type) {
