@@ -129,7 +129,7 @@ namespace Opc.DaldaNix
             // The base pipeline runs first, and the typed hook then sees the value it produced.
             value = base.ReadPropertyValueCore(context, value);
 
-            var context2 = new OpcReadPropertyValueContext<OpcServerStatePropertyNode>(
+            var typedContext = new OpcReadPropertyValueContext<OpcServerStatePropertyNode>(
                 context.Owner,
                 ContainerUnwrapper.Unwrap<ISystemContext>(context),
                 this,
@@ -141,7 +141,7 @@ namespace Opc.DaldaNix
                 value.Status);
             // The hook's result is used only if it returns a different object; mutating the value
             // it was given in place has no effect on the outcome.
-            var convertBack = ReadServerStatePropertyValueCore(context2, converted);
+            var convertBack = ReadServerStatePropertyValueCore(typedContext, converted);
 
             if (!ReferenceEquals(converted, convertBack)) {
                 value = new OpcPropertyValue<object>(
@@ -170,7 +170,7 @@ namespace Opc.DaldaNix
             // whose result replaces the value only if it is a new object.
             value = base.WritePropertyValueCore(context, value);
 
-            var context2 = new OpcWritePropertyValueContext<OpcServerStatePropertyNode>(
+            var typedContext = new OpcWritePropertyValueContext<OpcServerStatePropertyNode>(
                 context.Owner,
                 ContainerUnwrapper.Unwrap<ISystemContext>(context),
                 this,
@@ -180,7 +180,7 @@ namespace Opc.DaldaNix
                 (OpcServerState)value.Value,
                 value.Timestamp ?? DateTime.MinValue,
                 value.Status);
-            var convertBack = WriteServerStatePropertyValueCore(context2, converted);
+            var convertBack = WriteServerStatePropertyValueCore(typedContext, converted);
 
             if (!ReferenceEquals(converted, convertBack)) {
                 value = new OpcPropertyValue<object>(
