@@ -565,47 +565,47 @@ namespace Opc.DaldaNix
             // Base runs first, and the wrappers below bind to the state it leaves in place.
             base.PreserveAndCreate(context);
 
-            TransitionVariableState c = GetState<TransitionVariableState>();
-            var content1 = c.EffectiveTransitionTime;
-            if (content1 != null)
+            TransitionVariableState state = GetState<TransitionVariableState>();
+            var effectiveTransitionTimeProperty = state.EffectiveTransitionTime;
+            if (effectiveTransitionTimeProperty != null)
             {
                 // Seeded from the cached field, so a value set before the node was applied reaches
                 // the state.
                 effectiveTransitionTimeNodeState =
                     new OpcPropertyNode<DateTime>(
-                        content1, (OpcName)content1.BrowseName, OpcNodeId.Null) { Value = effectiveTransitionTimeState };
+                        effectiveTransitionTimeProperty, (OpcName)effectiveTransitionTimeProperty.BrowseName, OpcNodeId.Null) { Value = effectiveTransitionTimeState };
             }
-            var content2 = c.TransitionTime;
-            if (content2 != null)
+            var transitionTimeProperty = state.TransitionTime;
+            if (transitionTimeProperty != null)
             {
                 transitionTimeNodeState =
                     new OpcPropertyNode<DateTime>(
-                        content2, (OpcName)content2.BrowseName, OpcNodeId.Null) { Value = transitionTimeState };
+                        transitionTimeProperty, (OpcName)transitionTimeProperty.BrowseName, OpcNodeId.Null) { Value = transitionTimeState };
             }
-            var content3 = c.Number;
-            if (content3 != null)
+            var numberProperty = state.Number;
+            if (numberProperty != null)
             {
                 numberNodeState =
                     new OpcPropertyNode<UInt32>(
-                        content3, (OpcName)content3.BrowseName, OpcNodeId.Null) { Value = numberState };
+                        numberProperty, (OpcName)numberProperty.BrowseName, OpcNodeId.Null) { Value = numberState };
             }
-            var content4 = c.Id;
-            if (content4 != null)
+            var idProperty = state.Id;
+            if (idProperty != null)
             {
                 // Seeded with variableIdState as Object, so the value keeps whatever runtime type
                 // it was given.
                 variableIdNodeState = 
                     new OpcPropertyNode(
-                        content4, (OpcName)content4.BrowseName, OpcNodeId.Null) { Value = variableIdState };
+                        idProperty, (OpcName)idProperty.BrowseName, OpcNodeId.Null) { Value = variableIdState };
             }
-            var content5 = c.Name;
-            if (content5 != null)
+            var nameProperty = state.Name;
+            if (nameProperty != null)
             {
                 // Seeded with the OpcName held so far. The wrapper handles the conversion to
                 // QualifiedName.
                 variableNameNodeState = 
                     new OpcNamePropertyNode(
-                        content5, (OpcName)content5.BrowseName, OpcNodeId.Null) { Value = variableNameState };
+                        nameProperty, (OpcName)nameProperty.BrowseName, OpcNodeId.Null) { Value = variableNameState };
             }
         }
         /// <summary>
