@@ -191,7 +191,7 @@ namespace Opc.DaldaNix
 
             var context = TypeSystem.Context.GetContent();
 
-            var members2 = new Dictionary<OpcName, OpcNodeMemberInfo>();
+            var stateMembers = new Dictionary<OpcName, OpcNodeMemberInfo>();
 
             using ( var enumerator = content.GetChildren().GetEnumerator() )
             {
@@ -206,7 +206,7 @@ namespace Opc.DaldaNix
                         // so each name is yielded only once.
                         members.Remove( memberInfo.Name );
 
-                        members2[memberInfo.Name] =
+                        stateMembers[memberInfo.Name] =
                             memberInfo;
                     }
                 }
@@ -229,18 +229,18 @@ namespace Opc.DaldaNix
 
                     if ( context.TypeTable.IsTypeOf( referenceTypeId, ReferenceTypeIds.HierarchicalReferences ) )
                     {
-                        var member2 =
+                        var targetMember =
                             this.memberRetrieval( reference.TargetId );
 
-                        if ( member2 != null )
+                        if ( targetMember != null )
                         {
-                            var memberInfo2 =
-                                this.GetMemberCore( member2 );
+                            var targetMemberInfo =
+                                this.GetMemberCore( targetMember );
 
-                            members.Remove( memberInfo2.Name );
+                            members.Remove( targetMemberInfo.Name );
 
-                            members2[memberInfo2.Name] =
-                                memberInfo2;
+                            stateMembers[targetMemberInfo.Name] =
+                                targetMemberInfo;
                         }
                     }
                 }
@@ -253,9 +253,9 @@ namespace Opc.DaldaNix
                 yield return member;
             }
 
-            foreach ( var member2 in members2.Values )
+            foreach ( var stateMember in stateMembers.Values )
             {
-                yield return member2;
+                yield return stateMember;
             }
         }
     }
