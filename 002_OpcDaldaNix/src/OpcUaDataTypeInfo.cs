@@ -140,7 +140,7 @@ namespace Opc.DaldaNix
                         uint value = (uint)typeId.Value;
 
                         // Union
-                        if (value == 12756)
+                        if (value == Opc.Ua.DataTypes.Union)
                             return true;
                     }
                 }
