@@ -189,14 +189,14 @@ namespace Opc.DaldaNix {
 			}
 			// Members are built on the first call and then kept.
 			if (this.members == null) {
-				var q = this.metadata.Members
+				var membersWithTypeInfo = this.metadata.Members
 					.Select(member => new { Member = member, Type = OpcReflectedNodeType.Of(member.DeclaringType) })
 					.Select(info => new {
 						Info = info,
 						TypeInfo = GetTypeInfo(info.Member.Member, info.Member.Type)
 					});
-				this.members = q.Select(ar 
-					=> new OpcReflectedNodeTypeMember(ar.Info.Member, this, ar.Info.Type, ar.TypeInfo)).ToArray();
+				this.members = membersWithTypeInfo.Select(entry 
+					=> new OpcReflectedNodeTypeMember(entry.Info.Member, this, entry.Info.Type, entry.TypeInfo)).ToArray();
 			}
 			// A copy is returned so callers cannot alter the kept array.
 			return this.members.ToArray();
@@ -381,8 +381,8 @@ namespace Opc.DaldaNix {
 		}
 
 		private static IEnumerable<OpcReflectedNodeTypeMember.Slim> ReflectMembers(Type type) {
-			foreach (var pMember in GetMembers(type)) {
-				yield return new OpcReflectedNodeTypeMember.Slim(pMember);
+			foreach (var member in GetMembers(type)) {
+				yield return new OpcReflectedNodeTypeMember.Slim(member);
 			}
 		}
 
