@@ -53,15 +53,15 @@ namespace Opc.DaldaNix
             {
                 if ( this.memberLength == null )
                 {
-                    var lenghtField = this.content.LengthField;
+                    var lengthField = this.content.LengthField;
 
                     if ( this.content.LengthSpecified == true )
                     {
                         this.memberLength = new OpcMemberLength( this.content.Length );
                     }
-                    else if ( String.IsNullOrEmpty( lenghtField ) == false )
+                    else if ( String.IsNullOrEmpty( lengthField ) == false )
                     {
-                        this.memberLength = new OpcMemberLength( lenghtField );
+                        this.memberLength = new OpcMemberLength( lengthField );
                     }
                 }
 
