@@ -722,10 +722,10 @@ namespace Opc.DaldaNix
                 Opc.Ua.Attributes.Value,
                 context.Range, null, contentValue);
 
-            var contentValueValue = VariantConverter.AsType<Object>(
+            var convertedValue = VariantConverter.AsType<Object>(
                 contentValue.Value,
                 GetValueSystemType());
-            return new OpcVariableValue<Object>(contentValueValue,
+            return new OpcVariableValue<Object>(convertedValue,
                 contentValue.SourceTimestamp,
                 (OpcStatus)contentValue.StatusCode);
         }
