@@ -43,31 +43,31 @@ namespace Opc.DaldaNix.Client
             // so no concurrent add is lost. The same pattern is used for every event below.
             add
             {
-                OpcSubscriptionChangedEventHandler initial;
-                OpcSubscriptionChangedEventHandler value_ = this.changedDelegate;
+                OpcSubscriptionChangedEventHandler original;
+                OpcSubscriptionChangedEventHandler current = this.changedDelegate;
 
                 do
                 {
-                    initial = value_;
-                    OpcSubscriptionChangedEventHandler obj = (OpcSubscriptionChangedEventHandler)
-                        Delegate.Combine(initial, value);
-                    value_ = Interlocked.CompareExchange(ref this.changedDelegate, obj, initial);
+                    original = current;
+                    OpcSubscriptionChangedEventHandler updated = (OpcSubscriptionChangedEventHandler)
+                        Delegate.Combine(original, value);
+                    current = Interlocked.CompareExchange(ref this.changedDelegate, updated, original);
                 }
-                while (value_ != (object)initial);
+                while (current != (object)original);
             }
             remove
             {
-                OpcSubscriptionChangedEventHandler initial;
-                OpcSubscriptionChangedEventHandler value_ = this.changedDelegate;
+                OpcSubscriptionChangedEventHandler original;
+                OpcSubscriptionChangedEventHandler current = this.changedDelegate;
 
                 do
                 {
-                    initial = value_;
-                    OpcSubscriptionChangedEventHandler obj = (OpcSubscriptionChangedEventHandler)
-                        Delegate.Remove(initial, value);
-                    value_ = Interlocked.CompareExchange(ref this.changedDelegate, obj, initial);
+                    original = current;
+                    OpcSubscriptionChangedEventHandler updated = (OpcSubscriptionChangedEventHandler)
+                        Delegate.Remove(original, value);
+                    current = Interlocked.CompareExchange(ref this.changedDelegate, updated, original);
                 }
-                while (value_ != (object)initial);
+                while (current != (object)original);
             }
         }
 
@@ -81,31 +81,31 @@ namespace Opc.DaldaNix.Client
         {
             add
             {
-                OpcDataChangeReceivedEventHandler initial;
-                OpcDataChangeReceivedEventHandler value_ = this.dataChangeReceivedDelegate;
+                OpcDataChangeReceivedEventHandler original;
+                OpcDataChangeReceivedEventHandler current = this.dataChangeReceivedDelegate;
 
                 do
                 {
-                    initial = value_;
-                    OpcDataChangeReceivedEventHandler obj = (OpcDataChangeReceivedEventHandler)
-                        Delegate.Combine(initial, value);
-                    value_ = Interlocked.CompareExchange(ref this.dataChangeReceivedDelegate, obj, initial);
+                    original = current;
+                    OpcDataChangeReceivedEventHandler updated = (OpcDataChangeReceivedEventHandler)
+                        Delegate.Combine(original, value);
+                    current = Interlocked.CompareExchange(ref this.dataChangeReceivedDelegate, updated, original);
                 }
-                while (value_ != (object)initial);
+                while (current != (object)original);
             }
             remove
             {
-                OpcDataChangeReceivedEventHandler initial;
-                OpcDataChangeReceivedEventHandler value_ = this.dataChangeReceivedDelegate;
+                OpcDataChangeReceivedEventHandler original;
+                OpcDataChangeReceivedEventHandler current = this.dataChangeReceivedDelegate;
 
                 do
                 {
-                    initial = value_;
-                    OpcDataChangeReceivedEventHandler obj = (OpcDataChangeReceivedEventHandler)
-                        Delegate.Remove(initial, value);
-                    value_ = Interlocked.CompareExchange(ref this.dataChangeReceivedDelegate, obj, initial);
+                    original = current;
+                    OpcDataChangeReceivedEventHandler updated = (OpcDataChangeReceivedEventHandler)
+                        Delegate.Remove(original, value);
+                    current = Interlocked.CompareExchange(ref this.dataChangeReceivedDelegate, updated, original);
                 }
-                while (value_ != (object)initial);
+                while (current != (object)original);
             }
         }
 
@@ -119,31 +119,31 @@ namespace Opc.DaldaNix.Client
         {
             add
             {
-                OpcEventReceivedEventHandler initial;
-                OpcEventReceivedEventHandler value_ = this.eventReceivedDelegate;
+                OpcEventReceivedEventHandler original;
+                OpcEventReceivedEventHandler current = this.eventReceivedDelegate;
 
                 do
                 {
-                    initial = value_;
-                    OpcEventReceivedEventHandler obj = (OpcEventReceivedEventHandler)
-                        Delegate.Combine(initial, value);
-                    value_ = Interlocked.CompareExchange(ref this.eventReceivedDelegate, obj, initial);
+                    original = current;
+                    OpcEventReceivedEventHandler updated = (OpcEventReceivedEventHandler)
+                        Delegate.Combine(original, value);
+                    current = Interlocked.CompareExchange(ref this.eventReceivedDelegate, updated, original);
                 }
-                while (value_ != (object)initial);
+                while (current != (object)original);
             }
             remove
             {
-                OpcEventReceivedEventHandler initial;
-                OpcEventReceivedEventHandler value_ = this.eventReceivedDelegate;
+                OpcEventReceivedEventHandler original;
+                OpcEventReceivedEventHandler current = this.eventReceivedDelegate;
 
                 do
                 {
-                    initial = value_;
-                    OpcEventReceivedEventHandler obj = (OpcEventReceivedEventHandler)
-                        Delegate.Remove(initial, value);
-                    value_ = Interlocked.CompareExchange(ref this.eventReceivedDelegate, obj, initial);
+                    original = current;
+                    OpcEventReceivedEventHandler updated = (OpcEventReceivedEventHandler)
+                        Delegate.Remove(original, value);
+                    current = Interlocked.CompareExchange(ref this.eventReceivedDelegate, updated, original);
                 }
-                while (value_ != (object)initial);
+                while (current != (object)original);
             }
         }
 
@@ -154,31 +154,31 @@ namespace Opc.DaldaNix.Client
         {
             add
             {
-                EventHandler initial;
-                EventHandler value_ = this.isPublishingChangedDelegate;
+                EventHandler original;
+                EventHandler current = this.isPublishingChangedDelegate;
 
                 do
                 {
-                    initial = value_;
-                    EventHandler obj = (EventHandler)
-                        Delegate.Combine(initial, value);
-                    value_ = Interlocked.CompareExchange(ref this.isPublishingChangedDelegate, obj, initial);
+                    original = current;
+                    EventHandler updated = (EventHandler)
+                        Delegate.Combine(original, value);
+                    current = Interlocked.CompareExchange(ref this.isPublishingChangedDelegate, updated, original);
                 }
-                while (value_ != (object)initial);
+                while (current != (object)original);
             }
             remove
             {
-                EventHandler initial;
-                EventHandler value_ = this.isPublishingChangedDelegate;
+                EventHandler original;
+                EventHandler current = this.isPublishingChangedDelegate;
 
                 do
                 {
-                    initial = value_;
-                    EventHandler obj = (EventHandler)
-                        Delegate.Remove(initial, value);
-                    value_ = Interlocked.CompareExchange(ref this.isPublishingChangedDelegate, obj, initial);
+                    original = current;
+                    EventHandler updated = (EventHandler)
+                        Delegate.Remove(original, value);
+                    current = Interlocked.CompareExchange(ref this.isPublishingChangedDelegate, updated, original);
                 }
-                while (value_ != (object)initial);
+                while (current != (object)original);
             }
         }
 
@@ -189,31 +189,31 @@ namespace Opc.DaldaNix.Client
         {
             add
             {
-                OpcNotificationReceivedEventHandler initial;
-                OpcNotificationReceivedEventHandler value_ = this.notificationReceivedDelegate;
+                OpcNotificationReceivedEventHandler original;
+                OpcNotificationReceivedEventHandler current = this.notificationReceivedDelegate;
 
                 do
                 {
-                    initial = value_;
-                    OpcNotificationReceivedEventHandler obj = (OpcNotificationReceivedEventHandler)
-                        Delegate.Combine(initial, value);
-                    value_ = Interlocked.CompareExchange(ref this.notificationReceivedDelegate, obj, initial);
+                    original = current;
+                    OpcNotificationReceivedEventHandler updated = (OpcNotificationReceivedEventHandler)
+                        Delegate.Combine(original, value);
+                    current = Interlocked.CompareExchange(ref this.notificationReceivedDelegate, updated, original);
                 }
-                while (value_ != (object)initial);
+                while (current != (object)original);
             }
             remove
             {
-                OpcNotificationReceivedEventHandler initial;
-                OpcNotificationReceivedEventHandler value_ = this.notificationReceivedDelegate;
+                OpcNotificationReceivedEventHandler original;
+                OpcNotificationReceivedEventHandler current = this.notificationReceivedDelegate;
 
                 do
                 {
-                    initial = value_;
-                    OpcNotificationReceivedEventHandler obj = (OpcNotificationReceivedEventHandler)
-                        Delegate.Remove(initial, value);
-                    value_ = Interlocked.CompareExchange(ref this.notificationReceivedDelegate, obj, initial);
+                    original = current;
+                    OpcNotificationReceivedEventHandler updated = (OpcNotificationReceivedEventHandler)
+                        Delegate.Remove(original, value);
+                    current = Interlocked.CompareExchange(ref this.notificationReceivedDelegate, updated, original);
                 }
-                while (value_ != (object)initial);
+                while (current != (object)original);
             }
         }
 
