@@ -179,11 +179,11 @@ namespace Opc.DaldaNix.Client
 
                     if (userIdentity != null)
                     {
-                        var userIdentity2 = new Classic.OpcClassicIdentity(
+                        var classicIdentity = new Classic.OpcClassicIdentity(
                             userIdentity.UserName,
                             userIdentity.Password);
 
-                        request.a(userIdentity2);
+                        request.a(classicIdentity);
                     }
                 }
             }

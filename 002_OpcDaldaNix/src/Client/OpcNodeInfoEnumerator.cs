@@ -394,11 +394,11 @@ namespace Opc.DaldaNix.Client
                 // further continuation points.
                 if (continuationPoint != null)
                 {
-                    var results2 = ProceedBrowsing(continuationPoint);
+                    var nextResults = ProceedBrowsing(continuationPoint);
 
-                    for (var i = 0; i < results2.Count; i++)
+                    for (var i = 0; i < nextResults.Count; i++)
                     {
-                        ExpandNode(nodeToBrowse, results2[i]);
+                        ExpandNode(nodeToBrowse, nextResults[i]);
                     }
                 }
             }
