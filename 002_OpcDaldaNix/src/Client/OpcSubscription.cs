@@ -368,15 +368,15 @@ namespace Opc.DaldaNix.Client
                 // A wrapper is built only when the stack reports a different message than the one
                 // cached. Repeated reads of an unchanged message therefore return the same
                 // OpcNotification instance. A null message clears the cache.
-                var value_ = this.content.LastNotification;
+                var message = this.content.LastNotification;
 
-                if (value_ == null)
+                if (message == null)
                 {
                     this.cachedLastNotification = null;
                 }
-                else if (ContainerUnwrapper.ContentOrDefault<NotificationMessage>(this.cachedLastNotification) != value_)
+                else if (ContainerUnwrapper.ContentOrDefault<NotificationMessage>(this.cachedLastNotification) != message)
                 {
-                    this.cachedLastNotification = new OpcNotification(value_);
+                    this.cachedLastNotification = new OpcNotification(message);
                 }
 
                 return this.cachedLastNotification;
@@ -390,11 +390,11 @@ namespace Opc.DaldaNix.Client
         {
             get
             {
-                var value_ = this.content.LastNotificationTime;
+                var time = this.content.LastNotificationTime;
                 // DateTime.MinValue means that nothing has been received yet, and it is reported
                 // as null. PublishTime uses the same rule.
-                if (value_ == DateTime.MinValue) return null;
-                return value_;
+                if (time == DateTime.MinValue) return null;
+                return time;
             }
         }
 
@@ -490,9 +490,9 @@ namespace Opc.DaldaNix.Client
         {
             get
             {
-                var value_ = this.content.PublishTime;
-                if (value_ == DateTime.MinValue) return null;
-                return value_;
+                var time = this.content.PublishTime;
+                if (time == DateTime.MinValue) return null;
+                return time;
             }
         }
 
@@ -515,11 +515,11 @@ namespace Opc.DaldaNix.Client
         {
             get
             {
-                var value_ = this.content.SequenceNumber;
+                var sequenceNumber = this.content.SequenceNumber;
                 // A sequence number of 0 means that nothing has been published yet, and it is
                 // reported as null.
-                if (value_ == 0) return null;
-                return value_;
+                if (sequenceNumber == 0) return null;
+                return sequenceNumber;
             }
         }
 
@@ -1135,10 +1135,10 @@ namespace Opc.DaldaNix.Client
         {
             lock (this.syncRoot)
             {
-                var value_ = this.IsPublishing;
-                if (this.isPublishing != value_)
+                var current = this.IsPublishing;
+                if (this.isPublishing != current)
                 {
-                    this.isPublishing = value_;
+                    this.isPublishing = current;
                     this.OnIsPublishingChanged(EventArgs.Empty);
                 }
             }
