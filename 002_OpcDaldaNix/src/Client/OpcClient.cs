@@ -523,7 +523,7 @@ typeof(OpcTripAlarmNode) }});
         {
             // When the transport has no operation timeout set, this reports 120000 ms. That value
             // is not DefaultOperationTimeout (60000), which nothing here assigns.
-            get { return this.Transport.OperationTimeout ?? 120000; }
+            get { return this.Transport.OperationTimeout ?? OpcTransport.DefaultOperationTimeout; }
             set { this.Transport.OperationTimeout = value; }
         }
 
