@@ -41,7 +41,7 @@ namespace Opc.DaldaNix.Client {
         ///   of the browse paths.
         /// </returns>
         public IEnumerable<OpcNodeId> BrowseNodes(BrowsePathCollection browsePaths) {
-            var node_ids = default(BrowsePathResultCollection);
+            var results = default(BrowsePathResultCollection);
             var diagnostic_infos = default(DiagnosticInfoCollection);
 
             // The method is an iterator, so the scope is created only when enumeration starts and
@@ -52,12 +52,12 @@ namespace Opc.DaldaNix.Client {
                     this.session.TranslateBrowsePathsToNodeIds(
                         requestHeader: null,
                         browsePaths: browsePaths,
-                        results: out node_ids,
+                        results: out results,
                         diagnosticInfos: out diagnostic_infos);
 
                     // Validation runs before any result is yielded, so a count mismatch between
                     // paths and results raises here rather than producing a partial sequence.
-                    ClientBase.ValidateResponse(node_ids, browsePaths);
+                    ClientBase.ValidateResponse(results, browsePaths);
                     ClientBase.ValidateDiagnosticInfos(diagnostic_infos, browsePaths);
                 }
                 catch (ServiceResultException ex) {
@@ -69,15 +69,15 @@ namespace Opc.DaldaNix.Client {
 
                 // Iterate over all targets of the browse results and return the object
                 // identifiers as OPC UA node identifiers.
-                foreach (var node_id in node_ids) {
+                foreach (var result in results) {
                     // A path that did not resolve is skipped silently, so the output can hold
                     // fewer ids than there were paths and cannot be matched to its path by
                     // position.
-                    if (!StatusCode.IsGood(node_id.StatusCode)) {
+                    if (!StatusCode.IsGood(result.StatusCode)) {
                         continue;
                     }
 
-                    var targets = node_id.Targets;
+                    var targets = result.Targets;
                     foreach (var target in targets) {
                         var targetNodeId = target.TargetId;
                         var targetNamespaceUris = this.session.NamespaceUris;

@@ -164,9 +164,9 @@ namespace Opc.DaldaNix.Client
         public StreamWriter AppendText()
         {
             // Opening refreshes the file state and throws if the file is missing.
-            var buffer = m_context.Client.Configuration.TransportQuotas.MaxByteStringLength;
+            var bufferSize = m_context.Client.Configuration.TransportQuotas.MaxByteStringLength;
 
-            return new StreamWriter(Open(OpcFileMode.AppendWrite), Encoding.UTF8, buffer);
+            return new StreamWriter(Open(OpcFileMode.AppendWrite), Encoding.UTF8, bufferSize);
         }
 
         /// <summary>
@@ -203,10 +203,10 @@ namespace Opc.DaldaNix.Client
         /// <returns>A stream reader on the file.</returns>
         public StreamReader OpenText()
         {
-            var buffer = m_context.Client.Configuration.TransportQuotas.MaxByteStringLength;
+            var bufferSize = m_context.Client.Configuration.TransportQuotas.MaxByteStringLength;
 
             // Byte order marks are detected and override UTF-8 when present.
-            return new StreamReader(OpenRead(), Encoding.UTF8, true, buffer);
+            return new StreamReader(OpenRead(), Encoding.UTF8, true, bufferSize);
         }
 
         /// <summary>

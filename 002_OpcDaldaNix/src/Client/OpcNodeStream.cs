@@ -84,14 +84,14 @@ namespace Opc.DaldaNix.Client
 
             OpcClient opcClient = node.Context.Client;
 
-            OpcTransport connection = opcClient.Transport;
+            OpcTransport transport = opcClient.Transport;
             TransportQuotas quotas = opcClient.Configuration.TransportQuotas;
 
             // The chunk size learned by an earlier stream on the same transport wins, then the
             // transport's limit, then the configured quota, so each new stream does not have to
             // probe again.
-            _maxByteStringLength = connection.GetTransientValue()
-                                   ?? connection.MaxByteStringLength
+            _maxByteStringLength = transport.GetTransientValue()
+                                   ?? transport.MaxByteStringLength
                                    ?? quotas.MaxByteStringLength;
 
             _readValueId = new ReadValueId
