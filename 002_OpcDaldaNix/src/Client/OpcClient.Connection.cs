@@ -166,11 +166,11 @@ namespace Opc.DaldaNix.Client
                 }
 
                 {
-                    var x = request.ele();
+                    var interfaces = request.ele();
 
-                    foreach (var d in client.ServerInterfaces)
+                    foreach (var serverInterface in client.ServerInterfaces)
                     {
-                        x.Add(d);
+                        interfaces.Add(serverInterface);
                     }
 
                     // Only a user name and password identity is carried over, as a classic
@@ -1520,11 +1520,11 @@ namespace Opc.DaldaNix.Client
                 encodingType = OpcEncodingType.Binary;
             }
 
-            var oid = new OpcEncoding((OpcNodeId)encodingId, encodingType);
+            var encoding = new OpcEncoding((OpcNodeId)encodingId, encodingType);
 
             // Returns null when no data type system has been loaded yet, so the stack falls back
             // to its own handling.
-            return this.dataTypeSystem?.GetType(oid);
+            return this.dataTypeSystem?.GetType(encoding);
         }
 
         OpcDataTypeInfo ResolveExpandedTypeData(Opc.Ua.ExpandedNodeId expandedEncodingId)

@@ -363,10 +363,10 @@ namespace Opc.DaldaNix.Client
 
             // The new browse keeps the context's degree so the result has the same depth of detail
             // as the tree being explored.
-            var by = new OpcBrowseNode(this.NodeId, context.Degree, referenceType);
+            var browseNode = new OpcBrowseNode(this.NodeId, context.Degree, referenceType);
 
             return
-                (from child in context.Client.BrowseNode(@by).Children()
+                (from child in context.Client.BrowseNode(browseNode).Children()
                  let childReference = child.Reference
                  where 
                     !ContainerUnwrapper.a<Opc.Ua.ReferenceDescription>(childReference).NodeId.IsAbsolute
@@ -434,10 +434,10 @@ namespace Opc.DaldaNix.Client
                     .ToArray();
             }
 
-            var by = new OpcBrowseNode(this.NodeId, context.Degree, referenceType);
+            var browseNode = new OpcBrowseNode(this.NodeId, context.Degree, referenceType);
 
             return
-                (from parent in context.Client.BrowseNode(@by).Parents()
+                (from parent in context.Client.BrowseNode(browseNode).Parents()
                  let parentReference = parent.Reference
                  where
                     !ContainerUnwrapper.a<Opc.Ua.ReferenceDescription>(parentReference).NodeId.IsAbsolute
