@@ -170,7 +170,7 @@ namespace Opc.DaldaNix.Client
                 if (++this.currentPageRequestCount == MaxPageRequestCount)
                 {
                     TranslationInfo arg = new TranslationInfo("ClientApi", "en-US", "Runaway service call for history node values detected.");
-                    throw new OpcException(OpcContext.Empty, new ServiceResultException(new Opc.Ua.ServiceResult(2147811328u, "ClientApi", "Runaway service call for history node values detected.", new LocalizedText(arg))));
+                    throw new OpcException(OpcContext.Empty, new ServiceResultException(new Opc.Ua.ServiceResult(Opc.Ua.StatusCodes.BadCommunicationError, "ClientApi", "Runaway service call for history node values detected.", new LocalizedText(arg))));
                 }
                 HistoryReadResultCollection results = ((IOpcService<OpcReadNodesHistoryResponse, OpcReadNodesHistoryRequest>)client).Invoke(new OpcReadNodesHistoryRequest(details, _pNodes)).Results;
                 // An empty or missing result collection ends this page. Each node keeps the
