@@ -349,7 +349,7 @@ namespace Opc.DaldaNix
                 {
                     return OpcCertificateValidationResult.Untrusted;
                 }
-                case 0x810D0000:
+                case StatusCodes.BadCertificateChainIncomplete:
                 {
                     return OpcCertificateValidationResult.ChainIncomplete;
                 }

@@ -265,7 +265,7 @@ namespace Opc.DaldaNix
                 {
                     // Only a root type in the default namespace with numeric identifier 12756 is
                     // the union root. A string or other identifier kind never matches.
-                    return this.TypeId.Value is UInt32 id && id == 12756u;
+                    return this.TypeId.Value is UInt32 id && id == Opc.Ua.DataTypes.Union;
                 }
 
                 // NOTE:    The type is not union-based because it is part of 
