@@ -795,12 +795,12 @@ namespace Opc.DaldaNix
                 {
                     // A DataValue array becomes an OpcValue array of equal length. For example,
                     // [dv0, null, dv2] becomes [OpcValue(dv0), null, OpcValue(dv2)].
-                    if (value is DataValue[] fromArray1)
+                    if (value is DataValue[] fromArray)
                     {
-                        var toArray = new OpcValue[fromArray1.Length];
-                        for (int i = 0; i < fromArray1.Length; i++)
+                        var toArray = new OpcValue[fromArray.Length];
+                        for (int i = 0; i < fromArray.Length; i++)
                         {
-                            var item = fromArray1[i];
+                            var item = fromArray[i];
                             // Null elements stay null instead of being wrapped.
                             if (item != null)
                                 toArray[i] = new OpcValue(item);
