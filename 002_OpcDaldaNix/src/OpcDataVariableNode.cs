@@ -167,33 +167,33 @@ namespace Opc.DaldaNix
 
                 if (value != null)
                 {
-                    var o = value.GetType();
-                    var t = o;
+                    var valueType = value.GetType();
+                    var itemType = valueType;
                     
-                    if (o.IsArray) t = o.GetElementType();
+                    if (valueType.IsArray) itemType = valueType.GetElementType();
 
                     // Lookup is by interface name, so it matches any IOpcContainer<>
                     // implementation regardless of its type argument.
-                    var containerType = t.GetInterface(typeof(IOpcContainer<>).Name);
+                    var containerType = itemType.GetInterface(typeof(IOpcContainer<>).Name);
 
                     if (containerType != null)
                     {
-                        t = containerType.GetGenericArguments()[0];
+                        itemType = containerType.GetGenericArguments()[0];
 
-                        if (o.IsArray)
+                        if (valueType.IsArray)
                         {
                             var clipArray = (Array)value;
                             // The new array uses the wrapped content type; elements that are not
                             // containers stay at their default (null) value.
-                            var realArray = (Array)Activator.CreateInstance(t.MakeArrayType(), clipArray.Length);
+                            var realArray = (Array)Activator.CreateInstance(itemType.MakeArrayType(), clipArray.Length);
 
                             for (var i = 0; i < clipArray.Length; i++)
                             {
-                                var c = clipArray.GetValue(i) as IOpcContainer;
+                                var container = clipArray.GetValue(i) as IOpcContainer;
 
-                                if (c != null)
+                                if (container != null)
                                 {
-                                    realArray.SetValue(c.Content, i);
+                                    realArray.SetValue(container.Content, i);
                                 }
                             }
 
@@ -201,11 +201,11 @@ namespace Opc.DaldaNix
                         }
                         else
                         {
-                            var c = value as IOpcContainer;
+                            var container = value as IOpcContainer;
 
-                            if (c != null)
+                            if (container != null)
                             {
-                                value = c.Content;
+                                value = container.Content;
                             }
                             else
                             {
