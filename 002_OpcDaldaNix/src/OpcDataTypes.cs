@@ -554,7 +554,7 @@ namespace Opc.DaldaNix
         /// </summary>
         public static OpcArrayDimensions GetArrayDimensions<T>(T value)
         {
-            var o = default(OpcArrayDimensions);
+            var result = default(OpcArrayDimensions);
 
             if (value is Array array)
             {
@@ -565,9 +565,9 @@ namespace Opc.DaldaNix
                     dimensions[i] = (UInt32)array.GetLength(i);
                 }
 
-                o = new OpcArrayDimensions(dimensions);
+                result = new OpcArrayDimensions(dimensions);
 
-                return o;
+                return result;
             }
 
             // Without an array value only the rank is known, so each dimension is left as 0
@@ -579,22 +579,22 @@ namespace Opc.DaldaNix
             if (type.IsByRef) type = type.GetElementType();
 
             // A non-array type leaves the result at its default.
-            if (type.IsArray) o = new OpcArrayDimensions(new UInt32[type.GetArrayRank()]);
+            if (type.IsArray) result = new OpcArrayDimensions(new UInt32[type.GetArrayRank()]);
 
-            return o;
+            return result;
         }
 
         public static OpcArrayDimensions GetArrayDimensions(Type type)
         {
             if (type == null) throw new ArgumentNullException(nameof(type));
 
-            var o = default(OpcArrayDimensions);
+            var result = default(OpcArrayDimensions);
 
             if (type.IsByRef) type = type.GetElementType();
 
-            if (type.IsArray) o = new OpcArrayDimensions(new UInt32[type.GetArrayRank()]);
+            if (type.IsArray) result = new OpcArrayDimensions(new UInt32[type.GetArrayRank()]);
 
-            return o;
+            return result;
         }
 
         public static OpcArrayDimensions GetArrayDimensions(Type type, Object value)
