@@ -40,8 +40,8 @@ namespace Opc.DaldaNix
 				//  1. Get the field adapter
 				DataFieldInfoAdapter field = _info as DataFieldInfoAdapter;
 				if (field == null) {
-					if (_info is ResolvedFieldInfo field2) {
-						field = field2.GetField();
+					if (_info is ResolvedFieldInfo resolvedInfo) {
+						field = resolvedInfo.GetField();
 					}
 				}
 				var infoFieldType = _info.FieldType;
@@ -436,10 +436,10 @@ namespace Opc.DaldaNix
 			private bool IsNumericType()
 			{
 				var type = this.GetWireType();
-				var t = Type.GetTypeCode(Nullable.GetUnderlyingType(type) ?? type);
+				var typeCode = Type.GetTypeCode(Nullable.GetUnderlyingType(type) ?? type);
 				// The range Boolean to Int64 covers bool, char and the integers up to Int64;
 				// UInt64 and floating-point types are excluded.
-				return t >= TypeCode.Boolean && t <= TypeCode.Int64;
+				return typeCode >= TypeCode.Boolean && typeCode <= TypeCode.Int64;
 			}
 			/// <summary>
 			/// Returns the field with the specified name.
