@@ -100,16 +100,16 @@ namespace Opc.DaldaNix
 
             // Resolves all supported locales.
 
-            if (systemContext is SystemContext systemContext2)
+            if (systemContext is SystemContext uaSystemContext)
             {
-                var preferredLocales = systemContext2.OperationContext?.PreferredLocales;
+                var preferredLocales = uaSystemContext.OperationContext?.PreferredLocales;
                 // Locales from the current operation take precedence, and an empty operation list
                 // falls back to the context-wide list. When neither list exists, the collection is
                 // left empty rather than null.
                 if (preferredLocales == null ||
                     preferredLocales.Count == 0)
                 {
-                    preferredLocales = systemContext2.PreferredLocales;
+                    preferredLocales = uaSystemContext.PreferredLocales;
                 }
 
                 if (preferredLocales == null)

@@ -207,15 +207,15 @@ namespace Opc.DaldaNix
             {
                 if (this.IsApplied())
                 {
-                    var valueN = this.GetState<DataItemState>()?.ValuePrecision?.Value;
-                    var valueC = this.valuePrecision;
-                    if (valueC != valueN)
+                    var nodeValue = this.GetState<DataItemState>()?.ValuePrecision?.Value;
+                    var cachedValue = this.valuePrecision;
+                    if (cachedValue != nodeValue)
                     {
                         // A missing precision node keeps the cached value; it is never reset to
                         // zero.
-                        if (valueN != null)
+                        if (nodeValue != null)
                         {
-                            this.valuePrecision = valueN.Value;
+                            this.valuePrecision = nodeValue.Value;
                         }
                     }
                 }

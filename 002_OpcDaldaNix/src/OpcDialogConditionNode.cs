@@ -1002,9 +1002,9 @@ namespace Opc.DaldaNix
         /// </summary>
         private void Respond(OpcMethodContext context, int selectedResponse)
         {
-            var c = this.GetState<DialogConditionState>();
+            var state = this.GetState<DialogConditionState>();
 
-            context.Result = (OpcResult)c.OnRespondCalled(
+            context.Result = (OpcResult)state.OnRespondCalled(
                     OpcContainerExtensions.ContentOrDefault<ISystemContext>(context),
                     OpcContainerExtensions.ContentOrDefault<MethodState>(IsRespondMethod),
                     ContainerUnwrapper.AsContainer<IOpcContainer<NodeId>>(this.Id)?.Content,
