@@ -180,45 +180,44 @@ namespace Opc.DaldaNix.Server
         {
             add
             {
-                OpcNodeAccessEventHandler eventHandler;
+                OpcNodeAccessEventHandler original;
 
-                var result = afterReadHandler;
+                var current = afterReadHandler;
 
                 do
                 {
-                    eventHandler = result;
+                    original = current;
 
-                    var value2 = (OpcNodeAccessEventHandler)Delegate.Combine(eventHandler, value);
+                    var updated = (OpcNodeAccessEventHandler)Delegate.Combine(original, value);
 
                     // Lock-free subscribe: combine the new handler with the snapshot and publish
                     // it only if the field still holds that snapshot. If another thread changed
                     // the field in between, CompareExchange returns the newer list and the loop
                     // retries on it, so no concurrent add or remove is lost.
-                    result = Interlocked.CompareExchange(ref afterReadHandler, value2, eventHandler);
+                    current = Interlocked.CompareExchange(ref afterReadHandler, updated, original);
                 }
-                while (result != eventHandler);
+                while (current != original);
             }
             remove
             {
-                OpcNodeAccessEventHandler value2;
+                OpcNodeAccessEventHandler original;
 
-                var result = afterReadHandler;
+                var current = afterReadHandler;
 
                 do
                 {
-                    value2 = result;
+                    original = current;
 
-                    var source = value2;
                     // Delegate.Remove drops the last matching entry from the invocation list. It
                     // returns the list unchanged if the handler is absent, and null when the last
                     // handler is removed.
-                    var value3 = (OpcNodeAccessEventHandler)Delegate.Remove(source, value);
+                    var updated = (OpcNodeAccessEventHandler)Delegate.Remove(original, value);
 
                     // Same compare-and-swap retry as in add, so an unsubscribe that races with a
                     // subscribe neither wins over nor drops the other.
-                    result = Interlocked.CompareExchange(ref afterReadHandler, value3, value2);
+                    current = Interlocked.CompareExchange(ref afterReadHandler, updated, original);
                 }
-                while (result != value2);
+                while (current != original);
             }
         }
 
@@ -235,36 +234,35 @@ namespace Opc.DaldaNix.Server
         {
             add
             {
-                OpcNodeAccessEventHandler eventHandler;
+                OpcNodeAccessEventHandler original;
 
-                var result = afterWriteHandler;
+                var current = afterWriteHandler;
 
                 do
                 {
-                    eventHandler = result;
+                    original = current;
 
-                    var value2 = (OpcNodeAccessEventHandler)Delegate.Combine(eventHandler, value);
+                    var updated = (OpcNodeAccessEventHandler)Delegate.Combine(original, value);
 
-                    result = Interlocked.CompareExchange(ref afterWriteHandler, value2, eventHandler);
+                    current = Interlocked.CompareExchange(ref afterWriteHandler, updated, original);
                 }
-                while (result != eventHandler);
+                while (current != original);
             }
             remove
             {
-                OpcNodeAccessEventHandler value2;
+                OpcNodeAccessEventHandler original;
 
-                var result = afterWriteHandler;
+                var current = afterWriteHandler;
 
                 do
                 {
-                    value2 = result;
+                    original = current;
 
-                    var source = value2;
-                    var value3 = (OpcNodeAccessEventHandler)Delegate.Remove(source, value);
+                    var updated = (OpcNodeAccessEventHandler)Delegate.Remove(original, value);
 
-                    result = Interlocked.CompareExchange(ref afterWriteHandler, value3, value2);
+                    current = Interlocked.CompareExchange(ref afterWriteHandler, updated, original);
                 }
-                while (result != value2);
+                while (current != original);
             }
         }
 
@@ -281,36 +279,35 @@ namespace Opc.DaldaNix.Server
         {
             add
             {
-                OpcNodeAccessEventHandler eventHandler;
+                OpcNodeAccessEventHandler original;
 
-                var result = beforeReadHandler;
+                var current = beforeReadHandler;
 
                 do
                 {
-                    eventHandler = result;
+                    original = current;
 
-                    var value2 = (OpcNodeAccessEventHandler)Delegate.Combine(eventHandler, value);
+                    var updated = (OpcNodeAccessEventHandler)Delegate.Combine(original, value);
 
-                    result = Interlocked.CompareExchange(ref beforeReadHandler, value2, eventHandler);
+                    current = Interlocked.CompareExchange(ref beforeReadHandler, updated, original);
                 }
-                while (result != eventHandler);
+                while (current != original);
             }
             remove
             {
-                OpcNodeAccessEventHandler value2;
+                OpcNodeAccessEventHandler original;
 
-                var result = beforeReadHandler;
+                var current = beforeReadHandler;
 
                 do
                 {
-                    value2 = result;
+                    original = current;
 
-                    var source = value2;
-                    var value3 = (OpcNodeAccessEventHandler)Delegate.Remove(source, value);
+                    var updated = (OpcNodeAccessEventHandler)Delegate.Remove(original, value);
 
-                    result = Interlocked.CompareExchange(ref beforeReadHandler, value3, value2);
+                    current = Interlocked.CompareExchange(ref beforeReadHandler, updated, original);
                 }
-                while (result != value2);
+                while (current != original);
             }
         }
 
@@ -321,36 +318,35 @@ namespace Opc.DaldaNix.Server
         {
             add
             {
-                OpcNodeAccessEventHandler eventHandler;
+                OpcNodeAccessEventHandler original;
 
-                var result = beforeWriteHandler;
+                var current = beforeWriteHandler;
 
                 do
                 {
-                    eventHandler = result;
+                    original = current;
 
-                    var value2 = (OpcNodeAccessEventHandler)Delegate.Combine(eventHandler, value);
+                    var updated = (OpcNodeAccessEventHandler)Delegate.Combine(original, value);
 
-                    result = Interlocked.CompareExchange(ref beforeWriteHandler, value2, eventHandler);
+                    current = Interlocked.CompareExchange(ref beforeWriteHandler, updated, original);
                 }
-                while (result != eventHandler);
+                while (current != original);
             }
             remove
             {
-                OpcNodeAccessEventHandler value2;
+                OpcNodeAccessEventHandler original;
 
-                var result = beforeWriteHandler;
+                var current = beforeWriteHandler;
 
                 do
                 {
-                    value2 = result;
+                    original = current;
 
-                    var source = value2;
-                    var value3 = (OpcNodeAccessEventHandler)Delegate.Remove(source, value);
+                    var updated = (OpcNodeAccessEventHandler)Delegate.Remove(original, value);
 
-                    result = Interlocked.CompareExchange(ref beforeWriteHandler, value3, value2);
+                    current = Interlocked.CompareExchange(ref beforeWriteHandler, updated, original);
                 }
-                while (result != value2);
+                while (current != original);
             }
         }
 
@@ -361,36 +357,35 @@ namespace Opc.DaldaNix.Server
         {
             add
             {
-                OpcMonitoredItemEventHandler eventHandler;
+                OpcMonitoredItemEventHandler original;
 
-                var result = monitoredItemCreatedHandler;
+                var current = monitoredItemCreatedHandler;
 
                 do
                 {
-                    eventHandler = result;
+                    original = current;
 
-                    var value2 = (OpcMonitoredItemEventHandler)Delegate.Combine(eventHandler, value);
+                    var updated = (OpcMonitoredItemEventHandler)Delegate.Combine(original, value);
 
-                    result = Interlocked.CompareExchange(ref monitoredItemCreatedHandler, value2, eventHandler);
+                    current = Interlocked.CompareExchange(ref monitoredItemCreatedHandler, updated, original);
                 }
-                while (result != eventHandler);
+                while (current != original);
             }
             remove
             {
-                OpcMonitoredItemEventHandler value2;
+                OpcMonitoredItemEventHandler original;
 
-                var result = monitoredItemCreatedHandler;
+                var current = monitoredItemCreatedHandler;
 
                 do
                 {
-                    value2 = result;
+                    original = current;
 
-                    var source = value2;
-                    var value3 = (OpcMonitoredItemEventHandler)Delegate.Remove(source, value);
+                    var updated = (OpcMonitoredItemEventHandler)Delegate.Remove(original, value);
 
-                    result = Interlocked.CompareExchange(ref monitoredItemCreatedHandler, value3, value2);
+                    current = Interlocked.CompareExchange(ref monitoredItemCreatedHandler, updated, original);
                 }
-                while (result != value2);
+                while (current != original);
             }
         }
 
@@ -401,36 +396,35 @@ namespace Opc.DaldaNix.Server
         {
             add
             {
-                OpcMonitoredItemEventHandler eventHandler;
+                OpcMonitoredItemEventHandler original;
 
-                var result = monitoredItemDeletedHandler;
+                var current = monitoredItemDeletedHandler;
 
                 do
                 {
-                    eventHandler = result;
+                    original = current;
 
-                    var value2 = (OpcMonitoredItemEventHandler)Delegate.Combine(eventHandler, value);
+                    var updated = (OpcMonitoredItemEventHandler)Delegate.Combine(original, value);
 
-                    result = Interlocked.CompareExchange(ref monitoredItemDeletedHandler, value2, eventHandler);
+                    current = Interlocked.CompareExchange(ref monitoredItemDeletedHandler, updated, original);
                 }
-                while (result != eventHandler);
+                while (current != original);
             }
             remove
             {
-                OpcMonitoredItemEventHandler value2;
+                OpcMonitoredItemEventHandler original;
 
-                var result = monitoredItemDeletedHandler;
+                var current = monitoredItemDeletedHandler;
 
                 do
                 {
-                    value2 = result;
+                    original = current;
 
-                    var source = value2;
-                    var value3 = (OpcMonitoredItemEventHandler)Delegate.Remove(source, value);
+                    var updated = (OpcMonitoredItemEventHandler)Delegate.Remove(original, value);
 
-                    result = Interlocked.CompareExchange(ref monitoredItemDeletedHandler, value3, value2);
+                    current = Interlocked.CompareExchange(ref monitoredItemDeletedHandler, updated, original);
                 }
-                while (result != value2);
+                while (current != original);
             }
         }
 
@@ -441,36 +435,35 @@ namespace Opc.DaldaNix.Server
         {
             add
             {
-                OpcMonitoredItemEventHandler eventHandler;
+                OpcMonitoredItemEventHandler original;
 
-                var result = monitoredItemModifiedHandler;
+                var current = monitoredItemModifiedHandler;
 
                 do
                 {
-                    eventHandler = result;
+                    original = current;
 
-                    var value2 = (OpcMonitoredItemEventHandler)Delegate.Combine(eventHandler, value);
+                    var updated = (OpcMonitoredItemEventHandler)Delegate.Combine(original, value);
 
-                    result = Interlocked.CompareExchange(ref monitoredItemModifiedHandler, value2, eventHandler);
+                    current = Interlocked.CompareExchange(ref monitoredItemModifiedHandler, updated, original);
                 }
-                while (result != eventHandler);
+                while (current != original);
             }
             remove
             {
-                OpcMonitoredItemEventHandler value2;
+                OpcMonitoredItemEventHandler original;
 
-                var result = monitoredItemModifiedHandler;
+                var current = monitoredItemModifiedHandler;
 
                 do
                 {
-                    value2 = result;
+                    original = current;
 
-                    var source = value2;
-                    var value3 = (OpcMonitoredItemEventHandler)Delegate.Remove(source, value);
+                    var updated = (OpcMonitoredItemEventHandler)Delegate.Remove(original, value);
 
-                    result = Interlocked.CompareExchange(ref monitoredItemModifiedHandler, value3, value2);
+                    current = Interlocked.CompareExchange(ref monitoredItemModifiedHandler, updated, original);
                 }
-                while (result != value2);
+                while (current != original);
             }
         }
 
@@ -481,36 +474,35 @@ namespace Opc.DaldaNix.Server
         {
             add
             {
-                OpcMonitoredItemsEventHandler eventHandler;
+                OpcMonitoredItemsEventHandler original;
 
-                var result = monitoredItemsCreatedHandler;
+                var current = monitoredItemsCreatedHandler;
 
                 do
                 {
-                    eventHandler = result;
+                    original = current;
 
-                    var value2 = (OpcMonitoredItemsEventHandler)Delegate.Combine(eventHandler, value);
+                    var updated = (OpcMonitoredItemsEventHandler)Delegate.Combine(original, value);
 
-                    result = Interlocked.CompareExchange(ref monitoredItemsCreatedHandler, value2, eventHandler);
+                    current = Interlocked.CompareExchange(ref monitoredItemsCreatedHandler, updated, original);
                 }
-                while (result != eventHandler);
+                while (current != original);
             }
             remove
             {
-                OpcMonitoredItemsEventHandler value2;
+                OpcMonitoredItemsEventHandler original;
 
-                var result = monitoredItemsCreatedHandler;
+                var current = monitoredItemsCreatedHandler;
 
                 do
                 {
-                    value2 = result;
+                    original = current;
 
-                    var source = value2;
-                    var value3 = (OpcMonitoredItemsEventHandler)Delegate.Remove(source, value);
+                    var updated = (OpcMonitoredItemsEventHandler)Delegate.Remove(original, value);
 
-                    result = Interlocked.CompareExchange(ref monitoredItemsCreatedHandler, value3, value2);
+                    current = Interlocked.CompareExchange(ref monitoredItemsCreatedHandler, updated, original);
                 }
-                while (result != value2);
+                while (current != original);
             }
         }
 
@@ -521,36 +513,35 @@ namespace Opc.DaldaNix.Server
         {
             add
             {
-                OpcMonitoredItemsEventHandler eventHandler;
+                OpcMonitoredItemsEventHandler original;
 
-                var result = monitoredItemsDeletedHandler;
+                var current = monitoredItemsDeletedHandler;
 
                 do
                 {
-                    eventHandler = result;
+                    original = current;
 
-                    var value2 = (OpcMonitoredItemsEventHandler)Delegate.Combine(eventHandler, value);
+                    var updated = (OpcMonitoredItemsEventHandler)Delegate.Combine(original, value);
 
-                    result = Interlocked.CompareExchange(ref monitoredItemsDeletedHandler, value2, eventHandler);
+                    current = Interlocked.CompareExchange(ref monitoredItemsDeletedHandler, updated, original);
                 }
-                while (result != eventHandler);
+                while (current != original);
             }
             remove
             {
-                OpcMonitoredItemsEventHandler value2;
+                OpcMonitoredItemsEventHandler original;
 
-                var result = monitoredItemsDeletedHandler;
+                var current = monitoredItemsDeletedHandler;
 
                 do
                 {
-                    value2 = result;
+                    original = current;
 
-                    var source = value2;
-                    var value3 = (OpcMonitoredItemsEventHandler)Delegate.Remove(source, value);
+                    var updated = (OpcMonitoredItemsEventHandler)Delegate.Remove(original, value);
 
-                    result = Interlocked.CompareExchange(ref monitoredItemsDeletedHandler, value3, value2);
+                    current = Interlocked.CompareExchange(ref monitoredItemsDeletedHandler, updated, original);
                 }
-                while (result != value2);
+                while (current != original);
             }
         }
 
@@ -561,36 +552,35 @@ namespace Opc.DaldaNix.Server
         {
             add
             {
-                OpcMonitoredItemsEventHandler eventHandler;
+                OpcMonitoredItemsEventHandler original;
 
-                var result = monitoredItemsModifiedHandler;
+                var current = monitoredItemsModifiedHandler;
 
                 do
                 {
-                    eventHandler = result;
+                    original = current;
 
-                    var value2 = (OpcMonitoredItemsEventHandler)Delegate.Combine(eventHandler, value);
+                    var updated = (OpcMonitoredItemsEventHandler)Delegate.Combine(original, value);
 
-                    result = Interlocked.CompareExchange(ref monitoredItemsModifiedHandler, value2, eventHandler);
+                    current = Interlocked.CompareExchange(ref monitoredItemsModifiedHandler, updated, original);
                 }
-                while (result != eventHandler);
+                while (current != original);
             }
             remove
             {
-                OpcMonitoredItemsEventHandler value2;
+                OpcMonitoredItemsEventHandler original;
 
-                var result = monitoredItemsModifiedHandler;
+                var current = monitoredItemsModifiedHandler;
 
                 do
                 {
-                    value2 = result;
+                    original = current;
 
-                    var source = value2;
-                    var value3 = (OpcMonitoredItemsEventHandler)Delegate.Remove(source, value);
+                    var updated = (OpcMonitoredItemsEventHandler)Delegate.Remove(original, value);
 
-                    result = Interlocked.CompareExchange(ref monitoredItemsModifiedHandler, value3, value2);
+                    current = Interlocked.CompareExchange(ref monitoredItemsModifiedHandler, updated, original);
                 }
-                while (result != value2);
+                while (current != original);
             }
         }
 
