@@ -42,15 +42,15 @@ internal abstract class LifecycleComponent
         // Lock-free add: combine against a snapshot and publish with CompareExchange. If another
         // thread changed the field in between, the returned value differs from the snapshot and
         // the loop retries with it, so no concurrent add or remove is lost.
-        EventHandler invocationList = _started;
-        EventHandler comparand;
+        EventHandler current = _started;
+        EventHandler original;
         do
         {
-            comparand = invocationList;
-            EventHandler value2 = (EventHandler)Delegate.Combine(comparand, value);
-            invocationList = Interlocked.CompareExchange(ref _started, value2, comparand);
+            original = current;
+            EventHandler updated = (EventHandler)Delegate.Combine(original, value);
+            current = Interlocked.CompareExchange(ref _started, updated, original);
         }
-        while (!ReferenceEquals(invocationList, comparand));
+        while (!ReferenceEquals(current, original));
     }
 
     /// <summary>
@@ -61,15 +61,15 @@ internal abstract class LifecycleComponent
         // Same retry loop as the add. Delegate.Remove leaves the list unchanged when the handler
         // is absent, and yields null when the last handler goes, which the Raise methods allow
         // for.
-        EventHandler invocationList = _started;
-        EventHandler comparand;
+        EventHandler current = _started;
+        EventHandler original;
         do
         {
-            comparand = invocationList;
-            EventHandler value2 = (EventHandler)Delegate.Remove(comparand, value);
-            invocationList = Interlocked.CompareExchange(ref _started, value2, comparand);
+            original = current;
+            EventHandler updated = (EventHandler)Delegate.Remove(original, value);
+            current = Interlocked.CompareExchange(ref _started, updated, original);
         }
-        while (!ReferenceEquals(invocationList, comparand));
+        while (!ReferenceEquals(current, original));
     }
 
     /// <summary>
@@ -77,15 +77,15 @@ internal abstract class LifecycleComponent
     /// </summary>
     public void AddStartingHandler(EventHandler value)
     {
-        EventHandler invocationList = _starting;
-        EventHandler comparand;
+        EventHandler current = _starting;
+        EventHandler original;
         do
         {
-            comparand = invocationList;
-            EventHandler value2 = (EventHandler)Delegate.Combine(comparand, value);
-            invocationList = Interlocked.CompareExchange(ref _starting, value2, comparand);
+            original = current;
+            EventHandler updated = (EventHandler)Delegate.Combine(original, value);
+            current = Interlocked.CompareExchange(ref _starting, updated, original);
         }
-        while (!ReferenceEquals(invocationList, comparand));
+        while (!ReferenceEquals(current, original));
     }
 
     /// <summary>
@@ -93,15 +93,15 @@ internal abstract class LifecycleComponent
     /// </summary>
     public void RemoveStartingHandler(EventHandler value)
     {
-        EventHandler invocationList = _starting;
-        EventHandler comparand;
+        EventHandler current = _starting;
+        EventHandler original;
         do
         {
-            comparand = invocationList;
-            EventHandler value2 = (EventHandler)Delegate.Remove(comparand, value);
-            invocationList = Interlocked.CompareExchange(ref _starting, value2, comparand);
+            original = current;
+            EventHandler updated = (EventHandler)Delegate.Remove(original, value);
+            current = Interlocked.CompareExchange(ref _starting, updated, original);
         }
-        while (!ReferenceEquals(invocationList, comparand));
+        while (!ReferenceEquals(current, original));
     }
 
     /// <summary>
@@ -109,15 +109,15 @@ internal abstract class LifecycleComponent
     /// </summary>
     public void AddStoppedHandler(EventHandler value)
     {
-        EventHandler invocationList = _stopped;
-        EventHandler comparand;
+        EventHandler current = _stopped;
+        EventHandler original;
         do
         {
-            comparand = invocationList;
-            EventHandler value2 = (EventHandler)Delegate.Combine(comparand, value);
-            invocationList = Interlocked.CompareExchange(ref _stopped, value2, comparand);
+            original = current;
+            EventHandler updated = (EventHandler)Delegate.Combine(original, value);
+            current = Interlocked.CompareExchange(ref _stopped, updated, original);
         }
-        while (!ReferenceEquals(invocationList, comparand));
+        while (!ReferenceEquals(current, original));
     }
 
     /// <summary>
@@ -125,15 +125,15 @@ internal abstract class LifecycleComponent
     /// </summary>
     public void RemoveStoppedHandler(EventHandler value)
     {
-        EventHandler invocationList = _stopped;
-        EventHandler comparand;
+        EventHandler current = _stopped;
+        EventHandler original;
         do
         {
-            comparand = invocationList;
-            EventHandler value2 = (EventHandler)Delegate.Remove(comparand, value);
-            invocationList = Interlocked.CompareExchange(ref _stopped, value2, comparand);
+            original = current;
+            EventHandler updated = (EventHandler)Delegate.Remove(original, value);
+            current = Interlocked.CompareExchange(ref _stopped, updated, original);
         }
-        while (!ReferenceEquals(invocationList, comparand));
+        while (!ReferenceEquals(current, original));
     }
 
     /// <summary>
@@ -141,15 +141,15 @@ internal abstract class LifecycleComponent
     /// </summary>
     public void AddStoppingHandler(EventHandler value)
     {
-        EventHandler invocationList = _stopping;
-        EventHandler comparand;
+        EventHandler current = _stopping;
+        EventHandler original;
         do
         {
-            comparand = invocationList;
-            EventHandler value2 = (EventHandler)Delegate.Combine(comparand, value);
-            invocationList = Interlocked.CompareExchange(ref _stopping, value2, comparand);
+            original = current;
+            EventHandler updated = (EventHandler)Delegate.Combine(original, value);
+            current = Interlocked.CompareExchange(ref _stopping, updated, original);
         }
-        while (!ReferenceEquals(invocationList, comparand));
+        while (!ReferenceEquals(current, original));
     }
 
     /// <summary>
@@ -157,15 +157,15 @@ internal abstract class LifecycleComponent
     /// </summary>
     public void RemoveStoppingHandler(EventHandler value)
     {
-        EventHandler invocationList = _stopping;
-        EventHandler comparand;
+        EventHandler current = _stopping;
+        EventHandler original;
         do
         {
-            comparand = invocationList;
-            EventHandler value2 = (EventHandler)Delegate.Remove(comparand, value);
-            invocationList = Interlocked.CompareExchange(ref _stopping, value2, comparand);
+            original = current;
+            EventHandler updated = (EventHandler)Delegate.Remove(original, value);
+            current = Interlocked.CompareExchange(ref _stopping, updated, original);
         }
-        while (!ReferenceEquals(invocationList, comparand));
+        while (!ReferenceEquals(current, original));
     }
 
     /// <summary>
