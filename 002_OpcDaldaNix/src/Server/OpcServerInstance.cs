@@ -466,23 +466,23 @@ namespace Opc.DaldaNix.Server
                 return null;
             }
 
-            var nodeManager = InternalData;
-            var uri = nodeManager.NamespaceUris.GetString(nodeId.NamespaceIndex);
+            var serverInternal = InternalData;
+            var uri = serverInternal.NamespaceUris.GetString(nodeId.NamespaceIndex);
 
             if (String.IsNullOrEmpty(uri))
             {
                 return null;
             }
 
-            foreach (var nodeManager2 in nodeManager.NodeManager.NodeManagers)
+            foreach (var nodeManager in serverInternal.NodeManager.NodeManagers)
             {
-                foreach (var ns in nodeManager2.NamespaceUris)
+                foreach (var ns in nodeManager.NamespaceUris)
                 {
                     if (String.Equals(ns, uri, StringComparison.Ordinal))
                     {
                         // The first manager listing the URI wins, even if it is not a
                         // CustomNodeManager2. The cast then yields null.
-                        return nodeManager2 as CustomNodeManager2;
+                        return nodeManager as CustomNodeManager2;
                     }
                 }
             }
