@@ -466,15 +466,15 @@ namespace Opc.DaldaNix.Server
                 return null;
             }
 
-            var serverInternal = InternalData;
-            var uri = serverInternal.NamespaceUris.GetString(nodeId.NamespaceIndex);
+            var internalData = InternalData;
+            var uri = internalData.NamespaceUris.GetString(nodeId.NamespaceIndex);
 
             if (String.IsNullOrEmpty(uri))
             {
                 return null;
             }
 
-            foreach (var nodeManager in serverInternal.NodeManager.NodeManagers)
+            foreach (var nodeManager in internalData.NodeManager.NodeManagers)
             {
                 foreach (var ns in nodeManager.NamespaceUris)
                 {
@@ -804,7 +804,7 @@ namespace Opc.DaldaNix.Server
             // counters below. They reach the caller as thrown.
             var systemContext = ValidateRequest(request, RequestType.AddNodes);
             var validation = systemContext.OperationContext;
-            var nodeManager = InternalData;
+            var internalData = InternalData;
 
             results = new AddNodesResultCollection();
             diagnosticInfos = new DiagnosticInfoCollection();
@@ -820,9 +820,9 @@ namespace Opc.DaldaNix.Server
             {
                 // The rejection counters are shared by all requests and are changed only while
                 // holding the diagnostics lock.
-                lock (nodeManager.DiagnosticsLock)
+                lock (internalData.DiagnosticsLock)
                 {
-                    var diagnosticsData = nodeManager.ServerDiagnostics;
+                    var diagnosticsData = internalData.ServerDiagnostics;
                     diagnosticsData.RejectedRequestsCount++;
                     // Security-related codes also raise the separate security rejection count.
                     if (IsSecurityError((StatusCode)ex.Code))
@@ -834,9 +834,9 @@ namespace Opc.DaldaNix.Server
             }
             catch (ServiceResultException ex)
             {
-                lock (nodeManager.DiagnosticsLock)
+                lock (internalData.DiagnosticsLock)
                 {
-                    var diagnosticsData = nodeManager.ServerDiagnostics;
+                    var diagnosticsData = internalData.ServerDiagnostics;
                     diagnosticsData.RejectedRequestsCount++;
                     if (IsSecurityError(ex.StatusCode))
                     {
@@ -855,7 +855,7 @@ namespace Opc.DaldaNix.Server
                 {
                     if (serviceResult != null && serviceResult.Code != StatusCodes.Good)
                     {
-                        var diagnosticInfo = ServerUtils.CreateDiagnosticInfo(nodeManager, validation, serviceResult);
+                        var diagnosticInfo = ServerUtils.CreateDiagnosticInfo(internalData, validation, serviceResult);
                         diagnosticInfos.Add(diagnosticInfo);
                     }
                 }
@@ -1556,7 +1556,7 @@ namespace Opc.DaldaNix.Server
             // below.
             var systemContext = ValidateRequest(request, RequestType.AddReferences);
             var validation = systemContext.OperationContext;
-            var nodeManager = InternalData;
+            var internalData = InternalData;
 
             results = new StatusCodeCollection();
             diagnosticInfos = new DiagnosticInfoCollection();
@@ -1568,9 +1568,9 @@ namespace Opc.DaldaNix.Server
             }
             catch (OpcException ex)
             {
-                lock (nodeManager.DiagnosticsLock)
+                lock (internalData.DiagnosticsLock)
                 {
-                    var diagnosticsData = nodeManager.ServerDiagnostics;
+                    var diagnosticsData = internalData.ServerDiagnostics;
                     diagnosticsData.RejectedRequestsCount++;
                     if (IsSecurityError((StatusCode)ex.Code))
                     {
@@ -1581,9 +1581,9 @@ namespace Opc.DaldaNix.Server
             }
             catch (ServiceResultException ex)
             {
-                lock (nodeManager.DiagnosticsLock)
+                lock (internalData.DiagnosticsLock)
                 {
-                    var diagnosticsData = nodeManager.ServerDiagnostics;
+                    var diagnosticsData = internalData.ServerDiagnostics;
                     diagnosticsData.RejectedRequestsCount++;
                     if (IsSecurityError(ex.StatusCode))
                     {
@@ -1599,7 +1599,7 @@ namespace Opc.DaldaNix.Server
                 {
                     if (serviceResult != null && serviceResult.Code != StatusCodes.Good)
                     {
-                        var diagnosticInfo = ServerUtils.CreateDiagnosticInfo(nodeManager, validation, serviceResult);
+                        var diagnosticInfo = ServerUtils.CreateDiagnosticInfo(internalData, validation, serviceResult);
                         diagnosticInfos.Add(diagnosticInfo);
                     }
                 }
@@ -1618,7 +1618,7 @@ namespace Opc.DaldaNix.Server
         private void AddReferences(ServerSystemContext systemContext, AddReferencesItemCollection commands, StatusCodeCollection results, DiagnosticInfoCollection diagnosticInfos)
         {
             var validation = systemContext.OperationContext;
-            var nodeManager = InternalData;
+            var internalData = InternalData;
 
             foreach (var command in commands)
             {
@@ -1637,7 +1637,7 @@ namespace Opc.DaldaNix.Server
                         // The reference is marked inverse when IsForward is false, so the
                         // direction matches the duplicate check in TryPrepareCommand.
                         var references = new List<IReference> { new NodeStateReference(command.ReferenceTypeId, !command.IsForward, command.TargetNodeId) };
-                        nodeManager.NodeManager.AddReferences(sourceNodeId, references);
+                        internalData.NodeManager.AddReferences(sourceNodeId, references);
                     }
                 }
                 results.Add(statusCode);
@@ -1645,7 +1645,7 @@ namespace Opc.DaldaNix.Server
                 // report the error via diagnostic info
                 if ((systemContext.DiagnosticsMask & DiagnosticsMasks.OperationAll) != 0 && ServiceResult.IsBad(statusCode))
                 {
-                    var diagnosticInfo = ServerUtils.CreateDiagnosticInfo(nodeManager, validation, statusCode);
+                    var diagnosticInfo = ServerUtils.CreateDiagnosticInfo(internalData, validation, statusCode);
                     diagnosticInfos.Add(diagnosticInfo);
                 }
             }
@@ -1863,7 +1863,7 @@ namespace Opc.DaldaNix.Server
             // below.
             var systemContext = ValidateRequest(request, RequestType.DeleteNodes);
             var validation = systemContext.OperationContext;
-            var nodeManager = InternalData;
+            var internalData = InternalData;
 
             results = new StatusCodeCollection();
             diagnosticInfos = new DiagnosticInfoCollection();
@@ -1875,9 +1875,9 @@ namespace Opc.DaldaNix.Server
             }
             catch (OpcException ex)
             {
-                lock (nodeManager.DiagnosticsLock)
+                lock (internalData.DiagnosticsLock)
                 {
-                    var diagnosticsData = nodeManager.ServerDiagnostics;
+                    var diagnosticsData = internalData.ServerDiagnostics;
                     diagnosticsData.RejectedRequestsCount++;
                     if (IsSecurityError((StatusCode)ex.Code))
                     {
@@ -1888,9 +1888,9 @@ namespace Opc.DaldaNix.Server
             }
             catch (ServiceResultException ex)
             {
-                lock (nodeManager.DiagnosticsLock)
+                lock (internalData.DiagnosticsLock)
                 {
-                    var diagnosticsData = nodeManager.ServerDiagnostics;
+                    var diagnosticsData = internalData.ServerDiagnostics;
                     diagnosticsData.RejectedRequestsCount++;
                     if (IsSecurityError(ex.StatusCode))
                     {
@@ -1906,7 +1906,7 @@ namespace Opc.DaldaNix.Server
                 {
                     if (serviceResult != null && serviceResult.Code != StatusCodes.Good)
                     {
-                        var diagnosticInfo = ServerUtils.CreateDiagnosticInfo(nodeManager, validation, serviceResult);
+                        var diagnosticInfo = ServerUtils.CreateDiagnosticInfo(internalData, validation, serviceResult);
                         diagnosticInfos.Add(diagnosticInfo);
                     }
                 }
@@ -2002,7 +2002,7 @@ namespace Opc.DaldaNix.Server
             // below.
             var systemContext = ValidateRequest(request, RequestType.DeleteReferences);
             var validation = systemContext.OperationContext;
-            var nodeManager = InternalData;
+            var internalData = InternalData;
 
             results = new StatusCodeCollection();
             diagnosticInfos = new DiagnosticInfoCollection();
@@ -2014,9 +2014,9 @@ namespace Opc.DaldaNix.Server
             }
             catch (OpcException ex)
             {
-                lock (nodeManager.DiagnosticsLock)
+                lock (internalData.DiagnosticsLock)
                 {
-                    var diagnosticsData = nodeManager.ServerDiagnostics;
+                    var diagnosticsData = internalData.ServerDiagnostics;
                     diagnosticsData.RejectedRequestsCount++;
                     if (IsSecurityError((StatusCode)ex.Code))
                     {
@@ -2027,9 +2027,9 @@ namespace Opc.DaldaNix.Server
             }
             catch (ServiceResultException ex)
             {
-                lock (nodeManager.DiagnosticsLock)
+                lock (internalData.DiagnosticsLock)
                 {
-                    var diagnosticsData = nodeManager.ServerDiagnostics;
+                    var diagnosticsData = internalData.ServerDiagnostics;
                     diagnosticsData.RejectedRequestsCount++;
                     if (IsSecurityError(ex.StatusCode))
                     {
@@ -2045,7 +2045,7 @@ namespace Opc.DaldaNix.Server
                 {
                     if (serviceResult != null && serviceResult.Code != StatusCodes.Good)
                     {
-                        var diagnosticInfo = ServerUtils.CreateDiagnosticInfo(nodeManager, validation, serviceResult);
+                        var diagnosticInfo = ServerUtils.CreateDiagnosticInfo(internalData, validation, serviceResult);
                         diagnosticInfos.Add(diagnosticInfo);
                     }
                 }
@@ -2064,7 +2064,7 @@ namespace Opc.DaldaNix.Server
         private void DeleteReferences(ServerSystemContext systemContext, DeleteReferencesItemCollection commands, StatusCodeCollection results, DiagnosticInfoCollection diagnosticInfos)
         {
             var validation = systemContext.OperationContext;
-            var nodeManager = InternalData;
+            var internalData = InternalData;
 
             foreach (var command in commands)
             {
@@ -2076,14 +2076,14 @@ namespace Opc.DaldaNix.Server
                     var sourceNodeId = command.SourceNodeId;
                     var references = new List<IReference> { new ReferenceNode(command.ReferenceTypeId, !command.IsForward, command.TargetNodeId) };
                     var deleteBidirectional = command.DeleteBidirectional;
-                    nodeManager.NodeManager.DeleteReferences(sourceNodeId, references, deleteBidirectional);
+                    internalData.NodeManager.DeleteReferences(sourceNodeId, references, deleteBidirectional);
                 }
                 results.Add(statusCode);
 
                 // report the error via diagnostic info
                 if ((systemContext.DiagnosticsMask & DiagnosticsMasks.OperationAll) != 0 && ServiceResult.IsBad(statusCode))
                 {
-                    var diagnosticInfo = ServerUtils.CreateDiagnosticInfo(nodeManager, validation, statusCode);
+                    var diagnosticInfo = ServerUtils.CreateDiagnosticInfo(internalData, validation, statusCode);
                     diagnosticInfos.Add(diagnosticInfo);
                 }
             }
