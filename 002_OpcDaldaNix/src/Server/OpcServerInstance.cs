@@ -89,7 +89,7 @@ namespace Opc.DaldaNix.Server
                 "The user denied the requested operation '{0}'.",
                 requestType);
 
-            return new ServiceResult(0x801F0000, "DaldaNix.UserAccessDenied", "BadUserAccessDenied", new LocalizedText(translationInfo));
+            return new ServiceResult(StatusCodes.BadUserAccessDenied, "DaldaNix.UserAccessDenied", "BadUserAccessDenied", new LocalizedText(translationInfo));
         }
 
         /// <summary>
