@@ -790,8 +790,7 @@ namespace Opc.DaldaNix.Server
         /// </returns>
         public IEnumerable<OpcNodeSet> ExportNodes(OpcNodeExportOptions options)
         {
-            var owner = this;
-            return new ExportNodesIterator(-2) { owner = owner, initialOptions = options };
+            return new ExportNodesIterator(-2) { owner = this, initialOptions = options };
         }
 
         #endregion
