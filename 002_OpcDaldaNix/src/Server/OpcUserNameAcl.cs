@@ -252,9 +252,9 @@ namespace Opc.DaldaNix.Server {
                             new Opc.Ua.LocalizedText(message)));
                     // Uses the owning server's system context so that the status and localized
                     // text reach the client through the normal service fault path.
-                    var statusCode = new OpcException(Owner.SystemContext, exception);
+                    var opcException = new OpcException(Owner.SystemContext, exception);
 
-                    throw statusCode;
+                    throw opcException;
                 }
 
                 // When no identity matches, the method returns null, the same as for a foreign
