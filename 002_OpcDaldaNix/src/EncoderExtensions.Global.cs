@@ -662,10 +662,10 @@ internal static class EncoderExtensions
                 // When value is an IEncodeable.
                 encoder.WriteEncodeable(fieldName, encodeable, valueType);
             }
-            else if (OpcData.WrapValue(value) is IEncodeable encodeable2)
+            else if (OpcData.WrapValue(value) is IEncodeable wrappedEncodeable)
             {
                 // When value is an OpcObject.
-                encoder.WriteEncodeable(fieldName, encodeable2, valueType);
+                encoder.WriteEncodeable(fieldName, wrappedEncodeable, valueType);
             }
         }
     }

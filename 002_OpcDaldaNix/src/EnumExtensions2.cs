@@ -29,10 +29,10 @@ internal static class EnumExtensions2
 
         // Widening to Int64 gives one mask test across all underlying types. Convert.ToInt64
         // throws OverflowException for a ulong-based value above Int64.MaxValue.
-        Int64 values1 = Convert.ToInt64(enumValue);
-        Int64 values2 = Convert.ToInt64(valueFlags);
+        Int64 enumNumber = Convert.ToInt64(enumValue);
+        Int64 flagsNumber = Convert.ToInt64(valueFlags);
         // An empty flags value of zero always yields true. For example, 0b0110 & 0b0100 equals
         // 0b0100 and yields true, while 0b0110 & 0b0101 yields false.
-        return (values1 & values2) == values2;
+        return (enumNumber & flagsNumber) == flagsNumber;
     }
 }

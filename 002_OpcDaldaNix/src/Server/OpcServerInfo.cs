@@ -267,18 +267,18 @@ namespace Opc.DaldaNix.Server
 			{
 				// ProductVersion often carries suffixes such as "-beta", which Version.TryParse
 				// rejects, hence the prefix attempt below.
-				if (Version.TryParse(productVersionText, out var productVersion1))
+				if (Version.TryParse(productVersionText, out var productVersion))
 				{
-					return productVersion1;
+					return productVersion;
 				}
 
 				// Any failure here falls through to the FileVersion attempt.
 				try
 				{
 					var productVersionMatch = versionRegex.Match(productVersionText);
-					if (productVersionMatch.Success && Version.TryParse(productVersionMatch.Value, out var productVersion2))
+					if (productVersionMatch.Success && Version.TryParse(productVersionMatch.Value, out var productVersionPrefix))
 					{
-						return productVersion2;
+						return productVersionPrefix;
 					}
 				}
 				catch (Exception)
