@@ -16,7 +16,7 @@ namespace Opc.DaldaNix
         /// This field caches the text of the current state. It is returned as-is when the node is
         /// not applied, and is copied into the CurrentState child when that child is created.
         /// </summary>
-        private OpcText state;
+        private OpcText currentState;
 
         private OpcFiniteStateVariableNode currentStateNode;
 
@@ -24,7 +24,7 @@ namespace Opc.DaldaNix
         /// This field caches the text of the last transition, following the same rules as the
         /// current-state cache.
         /// </summary>
-        private OpcText state2;
+        private OpcText lastTransition;
 
         private OpcFiniteTransitionVariableNode lastTransisionNode;
 
@@ -116,13 +116,13 @@ namespace Opc.DaldaNix
                     var value = this.GetState<Opc.Ua.FiniteStateMachineState>()?.CurrentState?.Value;
                     // The cache is replaced only when the stored value differs, so repeated reads
                     // keep the same OpcText instance.
-                    if (ContainerUnwrapper.ContentOrDefault<LocalizedText>(this.state) != value)
+                    if (ContainerUnwrapper.ContentOrDefault<LocalizedText>(this.currentState) != value)
                     {
-                        this.state = (OpcText) value; 
+                        this.currentState = (OpcText) value; 
                     }
                 }
 
-                return this.state;
+                return this.currentState;
             }
             set
             {
@@ -130,14 +130,14 @@ namespace Opc.DaldaNix
                 // class are always updated, so the value survives even before the node is applied.
                 if (this.IsApplied())
                 {
-                    var @field = this.GetState<Opc.Ua.FiniteStateMachineState>()?.CurrentState;
-                    if (@field != null)
+                    var currentStateVariable = this.GetState<Opc.Ua.FiniteStateMachineState>()?.CurrentState;
+                    if (currentStateVariable != null)
                     {
-                        @field.Value = (LocalizedText) value;
+                        currentStateVariable.Value = (LocalizedText) value;
                     }
                 }
 
-                this.state = value;
+                this.currentState = value;
                 base.CurrentState = value;
             }
         }
@@ -182,26 +182,26 @@ namespace Opc.DaldaNix
                     // Same read-through caching as CurrentState, applied to the LastTransition
                     // child.
                     var value = this.GetState<Opc.Ua.FiniteStateMachineState>()?.LastTransition?.Value;
-                    if (ContainerUnwrapper.ContentOrDefault<LocalizedText>(this.state2) != value)
+                    if (ContainerUnwrapper.ContentOrDefault<LocalizedText>(this.lastTransition) != value)
                     {
-                        this.state2 = (OpcText) value;
+                        this.lastTransition = (OpcText) value;
                     }
                 }
 
-                return this.state2;
+                return this.lastTransition;
             }
             set
             {
                 if (this.IsApplied())
                 {
-                    var @field = this.GetState<Opc.Ua.FiniteStateMachineState>()?.LastTransition;
-                    if (@field != null)
+                    var lastTransitionVariable = this.GetState<Opc.Ua.FiniteStateMachineState>()?.LastTransition;
+                    if (lastTransitionVariable != null)
                     {
-                        @field.Value = (LocalizedText) value;
+                        lastTransitionVariable.Value = (LocalizedText) value;
                     }
                 }
 
-                this.state2 = value;
+                this.lastTransition = value;
                 base.LastTransition = value;
             }
         }
@@ -216,19 +216,19 @@ namespace Opc.DaldaNix
         {
             get
             {
-                var @field = this.GetState<Opc.Ua.FiniteStateMachineState>()?.LastTransition;
+                var lastTransitionVariable = this.GetState<Opc.Ua.FiniteStateMachineState>()?.LastTransition;
 
                 // The LastTransition wrapper is rebuilt only when the underlying child object
                 // changes, and a missing child gives null.
-                if (ContainerUnwrapper.ContentOrDefault(this.lastTransisionNode) != @field)
+                if (ContainerUnwrapper.ContentOrDefault(this.lastTransisionNode) != lastTransitionVariable)
                 {
-                    if (@field == null)
+                    if (lastTransitionVariable == null)
                     {
                         this.lastTransisionNode = null;
                     }
                     else
                     {
-                        this.lastTransisionNode = new OpcFiniteTransitionVariableNode(@field);
+                        this.lastTransisionNode = new OpcFiniteTransitionVariableNode(lastTransitionVariable);
                     }
                 }
 
@@ -268,21 +268,21 @@ namespace Opc.DaldaNix
         private protected override void PreserveAndCreate(OpcContext context)
         {
             base.PreserveAndCreate(context);
-            var field = this.GetState<Opc.Ua.FiniteStateMachineState>();
-            var field2 = field.CurrentState;
-            if (field2 != null)
+            var machineState = this.GetState<Opc.Ua.FiniteStateMachineState>();
+            var currentStateVariable = machineState.CurrentState;
+            if (currentStateVariable != null)
             {
                 // The child is created with a null id, and the cached text is then pushed into it.
                 // A value set before creation is carried over this way.
-                this.currentStateNode = new OpcFiniteStateVariableNode(field2, (OpcName) field2.BrowseName, OpcNodeId.Null);
-                this.currentStateNode.Value = this.state;
+                this.currentStateNode = new OpcFiniteStateVariableNode(currentStateVariable, (OpcName) currentStateVariable.BrowseName, OpcNodeId.Null);
+                this.currentStateNode.Value = this.currentState;
             }
 
-            var field3 = field.LastTransition;
-            if (field3 != null)
+            var lastTransitionVariable = machineState.LastTransition;
+            if (lastTransitionVariable != null)
             {
-                this.lastTransisionNode = new OpcFiniteTransitionVariableNode(field3, (OpcName) field3.BrowseName, OpcNodeId.Null);
-                this.lastTransisionNode.Value = this.state2;
+                this.lastTransisionNode = new OpcFiniteTransitionVariableNode(lastTransitionVariable, (OpcName) lastTransitionVariable.BrowseName, OpcNodeId.Null);
+                this.lastTransisionNode.Value = this.lastTransition;
             }
         }
 
