@@ -227,15 +227,15 @@ namespace Opc.DaldaNix
 			// and the source becomes the target's child.
 			if (!direction.HasValue)
 			{
-				var reference1 = this.Add(sourceNode, new OpcReference(targetNodeId, OpcReferenceDirection.ChildToParent, referenceTypeId));
+				var sourceReference = this.Add(sourceNode, new OpcReference(targetNodeId, OpcReferenceDirection.ChildToParent, referenceTypeId));
 				// The second entry is keyed by the target id, so its references merge with any
 				// existing entry for the target.
-				var reference2 = this.Add(targetNodeId, new OpcReference(sourceNode, OpcReferenceDirection.ParentToChild, referenceTypeId));
+				var targetReference = this.Add(targetNodeId, new OpcReference(sourceNode, OpcReferenceDirection.ParentToChild, referenceTypeId));
 
 				return new OpcNodeReference[]
 				{
-					reference1,
-					reference2
+					sourceReference,
+					targetReference
 				};
 			}
 			else
@@ -367,13 +367,13 @@ namespace Opc.DaldaNix
 			if (!direction.HasValue)
 			{
 				// Same pairing as the node overload, keyed purely by ids.
-				var reference1 = this.Add(sourceNodeId, new OpcReference(targetNodeId, OpcReferenceDirection.ChildToParent, referenceTypeId));
-				var reference2 = this.Add(targetNodeId, new OpcReference(sourceNodeId, OpcReferenceDirection.ParentToChild, referenceTypeId));
+				var sourceReference = this.Add(sourceNodeId, new OpcReference(targetNodeId, OpcReferenceDirection.ChildToParent, referenceTypeId));
+				var targetReference = this.Add(targetNodeId, new OpcReference(sourceNodeId, OpcReferenceDirection.ParentToChild, referenceTypeId));
 
 				return new OpcNodeReference[]
 				{
-					reference1,
-					reference2
+					sourceReference,
+					targetReference
 				};
 			}
 			else
