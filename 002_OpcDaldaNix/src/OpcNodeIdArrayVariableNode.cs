@@ -512,19 +512,18 @@ namespace Opc.DaldaNix
 
             // The cast yields null when the base value is not an OpcNodeId array, so the callback
             // then sees a null value.
-            var @object = value.Value as OpcNodeId[];
+            var nodeIds = value.Value as OpcNodeId[];
             // A missing timestamp is passed on as DateTime.MinValue.
-            var currentArrayOfName = new OpcVariableValue<OpcNodeId[]>(@object, value.Timestamp ?? DateTime.MinValue, value.Status);
-            var resultArrayOfName = this.ReadNodeIdArrayVariableValueCore(nodeContext, currentArrayOfName);
+            var currentValue = new OpcVariableValue<OpcNodeId[]>(nodeIds, value.Timestamp ?? DateTime.MinValue, value.Status);
+            var resultValue = this.ReadNodeIdArrayVariableValueCore(nodeContext, currentValue);
 
             // When the callback result differs from the wrapper passed in, the result replaces the
             // value. Otherwise the base value, with its original timestamp, is returned.
-            if (currentArrayOfName != resultArrayOfName)
+            if (currentValue != resultValue)
             {
-                var resultOfName = resultArrayOfName.Value;
-                var resultAny = resultOfName;
-                var resultTimestamp = resultArrayOfName.Timestamp;
-                value = new OpcVariableValue<object>(resultAny, resultTimestamp ?? DateTime.MinValue, resultArrayOfName.Status);
+                var resultNodeIds = resultValue.Value;
+                var resultTimestamp = resultValue.Timestamp;
+                value = new OpcVariableValue<object>(resultNodeIds, resultTimestamp ?? DateTime.MinValue, resultValue.Status);
             }
 
             return value;
@@ -583,18 +582,17 @@ namespace Opc.DaldaNix
                 context.Range);
 
             // A value that is not an OpcNodeId array reaches the callback as null.
-            var @object = value.Value as OpcNodeId[];
-            var currentArrayOfName = new OpcVariableValue<OpcNodeId[]>(@object, value.Timestamp ?? DateTime.MinValue, value.Status);
-            var resultArrayOfName = this.WriteNodeIdArrayVariableValueCore(nodeContext, currentArrayOfName);
+            var nodeIds = value.Value as OpcNodeId[];
+            var currentValue = new OpcVariableValue<OpcNodeId[]>(nodeIds, value.Timestamp ?? DateTime.MinValue, value.Status);
+            var resultValue = this.WriteNodeIdArrayVariableValueCore(nodeContext, currentValue);
 
             // The value is rebuilt only when the callback returned something different. A missing
             // timestamp then becomes DateTime.MinValue.
-            if (currentArrayOfName != resultArrayOfName)
+            if (currentValue != resultValue)
             {
-                var resultOfName = resultArrayOfName.Value;
-                var resultAny = resultOfName;
-                var resultTimestamp = resultArrayOfName.Timestamp;
-                value = new OpcVariableValue<object>(resultAny, resultTimestamp ?? DateTime.MinValue, resultArrayOfName.Status);
+                var resultNodeIds = resultValue.Value;
+                var resultTimestamp = resultValue.Timestamp;
+                value = new OpcVariableValue<object>(resultNodeIds, resultTimestamp ?? DateTime.MinValue, resultValue.Status);
             }
 
             return value;
