@@ -344,13 +344,13 @@ namespace Opc.DaldaNix
                     // Matching by the generic definition's name finds any closed IOpcContainer<X>.
                     // A type implementing two such closed interfaces makes the lookup throw an
                     // ambiguity error.
-                    var genericTypeDefinition = elementType.GetInterface(typeof(IOpcContainer<>).Name);
+                    var containerInterface = elementType.GetInterface(typeof(IOpcContainer<>).Name);
 
-                    if (genericTypeDefinition != null)
+                    if (containerInterface != null)
                     {
                         // The result uses X, the content type, so an array of containers is
                         // returned as X[].
-                        elementType = genericTypeDefinition.GetGenericArguments()[0];
+                        elementType = containerInterface.GetGenericArguments()[0];
 
                         if (type.IsArray)
                         {
@@ -373,11 +373,11 @@ namespace Opc.DaldaNix
                         }
                         else
                         {
-                            var ua = value as IOpcContainer;
+                            var container = value as IOpcContainer;
 
                             // Yields null if the value doesn't also implement the non-generic
                             // IOpcContainer.
-                            value = ua?.Content;
+                            value = container?.Content;
                         }
                     }
                 }

@@ -511,11 +511,11 @@ namespace Opc.DaldaNix
 
                     // Matches any closed IOpcContainer<X> by name. Two such interfaces on one type
                     // make the lookup throw.
-                    var genericTypeDefinition = elementType.GetInterface(typeof(IOpcContainer<>).Name);
+                    var containerInterface = elementType.GetInterface(typeof(IOpcContainer<>).Name);
 
-                    if (genericTypeDefinition != null)
+                    if (containerInterface != null)
                     {
-                        elementType = genericTypeDefinition.GetGenericArguments()[0];
+                        elementType = containerInterface.GetGenericArguments()[0];
 
                         if (type.IsArray)
                         {
@@ -536,10 +536,10 @@ namespace Opc.DaldaNix
                         }
                         else
                         {
-                            var ua = value as IOpcContainer;
+                            var container = value as IOpcContainer;
 
                             // Becomes null if the value lacks the non-generic IOpcContainer.
-                            value = ua?.Content;
+                            value = container?.Content;
                         }
                     }
                 }
