@@ -265,23 +265,23 @@ namespace Opc.DaldaNix
         {
             get
             {
-                var knode = GetState<PropertyState<QualifiedName>>();
+                var content = GetState<PropertyState<QualifiedName>>();
 
                 // Re-reads from the node state because the server can write the value directly,
                 // leaving the cached name out of date.
-                if (OpcContainerExtensions.ContentOrDefault<QualifiedName>(_value) != knode.Value)
-                    _value = (OpcName)knode.Value;
+                if (OpcContainerExtensions.ContentOrDefault<QualifiedName>(_value) != content.Value)
+                    _value = (OpcName)content.Value;
 
                 return _value;
             }
             set
             {
-                var knode = GetState<PropertyState<QualifiedName>>();
+                var content = GetState<PropertyState<QualifiedName>>();
 
                 _value = value;
                 // The cached name and the node state are set together so the getter finds them
                 // equal and does not replace the name.
-                knode.Value = OpcContainerExtensions.ContentOrDefault<QualifiedName>(value);
+                content.Value = OpcContainerExtensions.ContentOrDefault<QualifiedName>(value);
             }
         }
 
