@@ -1592,14 +1592,14 @@ namespace Opc.DaldaNix
 			System.Type left = this.content.Identifier.GetType();
 			System.Type right = other.content.Identifier.GetType();
 
-			TypeCode code = System.Type.GetTypeCode(left);
-			TypeCode type = System.Type.GetTypeCode(right);
+			TypeCode leftCode = System.Type.GetTypeCode(left);
+			TypeCode rightCode = System.Type.GetTypeCode(right);
 
-			if (code != type)
+			if (leftCode != rightCode)
 			{
 				// Identifiers of different runtime types never compare equal; the type code alone
 				// decides their order.
-				return (code > type) ? 1 : -1;
+				return (leftCode > rightCode) ? 1 : -1;
 			}
 
 			Opc.Ua.IdType lvalue = this.content.IdType;
@@ -1610,22 +1610,22 @@ namespace Opc.DaldaNix
 				return (lvalue > rvalue) ? 1 : -1;
 			}
 
-			IComparable icon = (this.content.Identifier as IComparable);
-			IComparable icot = (other.content.Identifier as IComparable);
+			IComparable leftComparable = (this.content.Identifier as IComparable);
+			IComparable rightComparable = (other.content.Identifier as IComparable);
 
-			if (icon != null && icot != null)
+			if (leftComparable != null && rightComparable != null)
 			{
 				result = 0;
 				// Strings compare case sensitively under the current culture here, unlike the
 				// ordinal comparison used for namespace values in the equality with comparison
 				// rule.
-				if (icon is String cons && icot is String cost)
+				if (leftComparable is String leftString && rightComparable is String rightString)
 				{
-					result = String.Compare(cons, cost, false);
+					result = String.Compare(leftString, rightString, false);
 				}
 				else
 				{
-					result = icon.CompareTo(icot);
+					result = leftComparable.CompareTo(rightComparable);
 				}
 
 				if (result != 0)
@@ -1636,11 +1636,11 @@ namespace Opc.DaldaNix
 
 			// Byte arrays are not IComparable, so opaque identifiers are ordered lexicographically
 			// by their bytes here; a shorter prefix sorts first.
-			var buffn = this.content.Identifier as Byte[];
-			var buffo = other.content.Identifier as Byte[];
-			if (buffn != null && buffo != null)
+			var leftBytes = this.content.Identifier as Byte[];
+			var rightBytes = other.content.Identifier as Byte[];
+			if (leftBytes != null && rightBytes != null)
 			{
-				var seq = new ReadOnlySpan<byte>(buffn).SequenceCompareTo(new ReadOnlySpan<byte>(buffo));
+				var seq = new ReadOnlySpan<byte>(leftBytes).SequenceCompareTo(new ReadOnlySpan<byte>(rightBytes));
 				if (seq != 0)
 					return seq;
 			}
@@ -1720,37 +1720,37 @@ namespace Opc.DaldaNix
 			System.Type left = this.content.Identifier.GetType();
 			System.Type right = other.content.Identifier.GetType();
 
-			TypeCode code = System.Type.GetTypeCode(left);
-			TypeCode type = System.Type.GetTypeCode(right);
+			TypeCode leftCode = System.Type.GetTypeCode(left);
+			TypeCode rightCode = System.Type.GetTypeCode(right);
 
-			if (code != type)
+			if (leftCode != rightCode)
 			{
 				// Unlike CompareTo, only equality is needed here, so differing types end the check
 				// at once.
 				return false;
 			}
 
-			Opc.Ua.IdType wn = this.content.IdType;
-			Opc.Ua.IdType wo = other.content.IdType;
+			Opc.Ua.IdType lvalue = this.content.IdType;
+			Opc.Ua.IdType rvalue = other.content.IdType;
 
-			if (wn != wo)
+			if (lvalue != rvalue)
 			{
 				return false;
 			}
 
-			IComparable wcn = (this.content.Identifier as IComparable);
-			IComparable wco = (other.content.Identifier as IComparable);
+			IComparable leftComparable = (this.content.Identifier as IComparable);
+			IComparable rightComparable = (other.content.Identifier as IComparable);
 
-			if (wcn != null && wco != null)
+			if (leftComparable != null && rightComparable != null)
 			{
 				int result = 0;
-				if (wcn is String scn && wco is String sco)
+				if (leftComparable is String leftString && rightComparable is String rightString)
 				{
-					result = String.Compare(scn, sco, ignoreCase);
+					result = String.Compare(leftString, rightString, ignoreCase);
 				}
 				else
 				{
-					result = wcn.CompareTo(wco);
+					result = leftComparable.CompareTo(rightComparable);
 				}
 
 				if (result != 0)
@@ -1759,11 +1759,11 @@ namespace Opc.DaldaNix
 				}
 			}
 
-			var buffn = this.content.Identifier as Byte[];
-			var buffo = other.content.Identifier as Byte[];
-			if (buffn != null && buffo != null)
+			var leftBytes = this.content.Identifier as Byte[];
+			var rightBytes = other.content.Identifier as Byte[];
+			if (leftBytes != null && rightBytes != null)
 			{
-				var seq = new ReadOnlySpan<byte>(buffn).SequenceCompareTo(new ReadOnlySpan<byte>(buffo));
+				var seq = new ReadOnlySpan<byte>(leftBytes).SequenceCompareTo(new ReadOnlySpan<byte>(rightBytes));
 				if (seq != 0)
 					return false;
 			}
