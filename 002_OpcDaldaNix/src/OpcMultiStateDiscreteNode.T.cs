@@ -354,14 +354,14 @@ namespace Opc.DaldaNix
 
                         if (type.IsArray)
                         {
-                            var nodeArray = ((System.Array)value);
+                            var valueArray = ((System.Array)value);
                             // Same length as the source. Slots not filled below keep the default
                             // of X.
-                            var uaArray = (System.Array)System.Activator.CreateInstance(elementType.MakeArrayType(), nodeArray.Length);
+                            var uaArray = (System.Array)System.Activator.CreateInstance(elementType.MakeArrayType(), valueArray.Length);
 
-                            for (var i = 0; i < nodeArray.Length; i++)
+                            for (var i = 0; i < valueArray.Length; i++)
                             {
-                                var item = nodeArray.GetValue(i) as IOpcContainer;
+                                var item = valueArray.GetValue(i) as IOpcContainer;
 
                                 // Null or non-container elements leave their slot empty. Example:
                                 // [c0, null, c2] reads as [c0.Content, null, c2.Content].

@@ -519,12 +519,12 @@ namespace Opc.DaldaNix
 
                         if (type.IsArray)
                         {
-                            var nodeArray = ((System.Array)value);
-                            var uaArray = (System.Array)System.Activator.CreateInstance(elementType.MakeArrayType(), nodeArray.Length);
+                            var valueArray = ((System.Array)value);
+                            var uaArray = (System.Array)System.Activator.CreateInstance(elementType.MakeArrayType(), valueArray.Length);
 
-                            for (var i = 0; i < nodeArray.Length; i++)
+                            for (var i = 0; i < valueArray.Length; i++)
                             {
-                                var item = nodeArray.GetValue(i) as IOpcContainer;
+                                var item = valueArray.GetValue(i) as IOpcContainer;
 
                                 // Null or non-container elements leave a null slot at the same
                                 // index in the X[] result.
