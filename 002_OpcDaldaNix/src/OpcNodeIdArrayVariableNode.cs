@@ -325,39 +325,39 @@ namespace Opc.DaldaNix
             get
             {
                 var content = GetContent<BaseDataVariableState<NodeId[]>>();
-                var arrayForName = content.Value;
+                var contentNodeIds = content.Value;
 
                 // Null content value drops the cache, so the getter returns null.
-                if (arrayForName == null)
+                if (contentNodeIds == null)
                 {
                     value = null;
                 }
                 else if (value == null)
                 {
                     // The first read after the cache was empty builds one wrapper per NodeId.
-                    value = new OpcNodeId[arrayForName.Length];
+                    value = new OpcNodeId[contentNodeIds.Length];
 
-                    for (int i = 0; i < arrayForName.Length; i++)
+                    for (int i = 0; i < contentNodeIds.Length; i++)
                     {
-                        value[i] = new OpcNodeId(arrayForName[i]);
+                        value[i] = new OpcNodeId(contentNodeIds[i]);
                     }
                 }
                 else
                 {
                     // Array.Resize allocates a new array, so arrays returned by earlier reads keep
                     // their old length.
-                    if (value.Length != arrayForName.Length)
+                    if (value.Length != contentNodeIds.Length)
                     {
-                        Array.Resize(ref value, arrayForName.Length);
+                        Array.Resize(ref value, contentNodeIds.Length);
                     }
 
-                    for (int i = 0; i < arrayForName.Length; i++)
+                    for (int i = 0; i < contentNodeIds.Length; i++)
                     {
                         // Entries whose underlying NodeId is unchanged keep their existing wrapper
                         // objects.
-                        if (value[i] == null || value[i].GetContent() != arrayForName[i])
+                        if (value[i] == null || value[i].GetContent() != contentNodeIds[i])
                         {
-                            value[i] = new OpcNodeId(arrayForName[i]);
+                            value[i] = new OpcNodeId(contentNodeIds[i]);
                         }
                     }
                 }
@@ -371,30 +371,30 @@ namespace Opc.DaldaNix
                 this.value = value;
 
                 var content = GetContent<BaseDataVariableState<NodeId[]>>();
-                var arrayForName = content.Value;
+                var contentNodeIds = content.Value;
 
                 // A null value clears the content value as well.
                 if (this.value == null)
                 {
-                    arrayForName = null;
+                    contentNodeIds = null;
                 }
-                else if (arrayForName == null)
+                else if (contentNodeIds == null)
                 {
                     // With no existing content array, a new one is built from the wrappers.
-                    arrayForName = new NodeId[this.value.Length];
+                    contentNodeIds = new NodeId[this.value.Length];
 
                     for (int i = 0; i < this.value.Length; i++)
                     {
-                        arrayForName[i] = this.value[i].GetUaNodeId();
+                        contentNodeIds[i] = this.value[i].GetUaNodeId();
                     }
                 }
                 else
                 {
                     // Without a length change, the existing content array is updated in place, so
                     // anyone holding it sees the new elements.
-                    if (arrayForName.Length != this.value.Length)
+                    if (contentNodeIds.Length != this.value.Length)
                     {
-                        Array.Resize(ref arrayForName, this.value.Length);
+                        Array.Resize(ref contentNodeIds, this.value.Length);
                     }
 
                     for (int i = 0; i < this.value.Length; i++)
@@ -403,15 +403,15 @@ namespace Opc.DaldaNix
 
                         // Only differing entries are replaced; equal ones keep their existing
                         // NodeId objects.
-                        if (arrayForName[i] != nodeId)
+                        if (contentNodeIds[i] != nodeId)
                         {
-                            arrayForName[i] = nodeId;
+                            contentNodeIds[i] = nodeId;
                         }
                     }
                 }
 
                 // Always written back, so a new or resized array reaches the content state.
-                content.Value = arrayForName;
+                content.Value = contentNodeIds;
             }
         }
 
