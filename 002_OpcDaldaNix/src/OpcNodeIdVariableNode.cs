@@ -350,8 +350,8 @@ namespace Opc.DaldaNix
                     var values = value as Opc.Ua.DataValue[];
                     if (values == null)
                     {
-                        var copy = value as Opc.Ua.DataValue;
-                        if (copy == null)
+                        var dataValue = value as Opc.Ua.DataValue;
+                        if (dataValue == null)
                         {
                             // A value that is not a DataValue is wrapped as the payload of a new
                             // OpcValue.
@@ -359,7 +359,7 @@ namespace Opc.DaldaNix
                         }
                         else
                         {
-                            value = new OpcValue(copy);
+                            value = new OpcValue(dataValue);
                         }
                     }
                     else
