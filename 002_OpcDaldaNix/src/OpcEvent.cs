@@ -80,26 +80,26 @@ namespace Opc.DaldaNix
             add
             {
                 OpcTypeResolveEventHandler original;
-                OpcTypeResolveEventHandler computed;
+                OpcTypeResolveEventHandler updated;
 
                 do
                 {
                     // Re-read on each pass, because another thread may have changed the delegate
                     // since the last attempt.
                     original = _resolve;
-                    computed = (OpcTypeResolveEventHandler)Delegate.Combine(original, value);
-                } while (original != Interlocked.CompareExchange(ref _resolve, computed, original));
+                    updated = (OpcTypeResolveEventHandler)Delegate.Combine(original, value);
+                } while (original != Interlocked.CompareExchange(ref _resolve, updated, original));
             }
             remove
             {
                 OpcTypeResolveEventHandler original;
-                OpcTypeResolveEventHandler computed;
+                OpcTypeResolveEventHandler updated;
 
                 do
                 {
                     original = _resolve;
-                    computed = (OpcTypeResolveEventHandler)Delegate.Remove(original, value);
-                } while (original != Interlocked.CompareExchange(ref _resolve, computed, original));
+                    updated = (OpcTypeResolveEventHandler)Delegate.Remove(original, value);
+                } while (original != Interlocked.CompareExchange(ref _resolve, updated, original));
             }
         }
 
