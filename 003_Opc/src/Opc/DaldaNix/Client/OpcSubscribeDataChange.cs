@@ -166,13 +166,11 @@ namespace Opc.DaldaNix.Client {
 
             // A data change subscription is always marked as targeting a Variable node, whatever
             // attribute was chosen.
-            var nodeCategory = OpcNodeCategory.Variable;
-            monitoredItem.NodeCategory = nodeCategory;
+            monitoredItem.NodeCategory = OpcNodeCategory.Variable;
 
             // The long literal 1000L sets a fixed queue of 1000 entries. Changes beyond that
             // between deliveries are not kept by this size.
-            var queueSize = 1000L;
-            monitoredItem.QueueSize = queueSize;
+            monitoredItem.QueueSize = 1000L;
 
 
             // The handler is attached only after all settings above are in place, so the returned

@@ -108,8 +108,7 @@ namespace Opc.DaldaNix.Client {
             OpcMonitoredItem monitoredItem = base.CreateMonitoredItem(client);
 
             // Event subscriptions are always marked as targeting an Object node.
-            var nodeCategory = OpcNodeCategory.Object;
-            monitoredItem.NodeCategory = nodeCategory;
+            monitoredItem.NodeCategory = OpcNodeCategory.Object;
 
             // Display name, relative path, index range and encoding are cleared one after another.
             // None of them is kept from the base configuration for an event item.
@@ -130,8 +129,7 @@ namespace Opc.DaldaNix.Client {
 
             // 0xFFFFFFFFu is UInt32.MaxValue, which is 4294967295. So the event queue size is set
             // to the largest unsigned 32-bit value, unlike the fixed 1000 used for data changes.
-            var queueSize = 0xFFFFFFFFu;
-            monitoredItem.QueueSize = queueSize;
+            monitoredItem.QueueSize = 0xFFFFFFFFu;
 
 
             // Attached last, after every setting is applied, so the returned item is complete
