@@ -49,11 +49,11 @@ internal static class ArrayExtensions
         if (resultType != null && resultType != typeof(TOutput)
             && (!resultType.IsValueType || Array.TrueForAll(resultArray, r => r != null)))
         {
-            Array anyArray = Array.CreateInstance(resultType, resultArray.Length);
+            Array typedArray = Array.CreateInstance(resultType, resultArray.Length);
 
-            Array.Copy(resultArray, anyArray, resultArray.Length);
+            Array.Copy(resultArray, typedArray, resultArray.Length);
 
-            return anyArray;
+            return typedArray;
         }
 
         return resultArray;
@@ -80,7 +80,7 @@ internal static class ArrayExtensions
         bool hasNull = false;
         Array resultArray = Array.CreateInstance(typeof(object), sourceDimensionSizes);
 
-        for (int length = 0; length < array.Length; length++)
+        for (int position = 0; position < array.Length; position++)
         {
             // converter the source element
             object result = converter(array.GetValue(sourceIndices));
