@@ -1205,15 +1205,15 @@ namespace Opc.DaldaNix
                 // access.
                 if (this.memberLength == null)
                 {
-                    var length = this.content.ArrayDimensions;
+                    var arrayDimensions = this.content.ArrayDimensions;
                     // A length hint is given only for one-dimensional arrays. A null dimension
                     // list, an empty list, or a multi-dimensional list all yield null, and callers
                     // must use GetLength for those.
-                    if (length != null && length.Count == 1)
+                    if (arrayDimensions != null && arrayDimensions.Count == 1)
                     {
                         // The single dimension value is passed through unchanged. Its conversion
                         // and any meaning of zero are left to OpcMemberLength.
-                        this.memberLength = new OpcMemberLength(length[0]);
+                        this.memberLength = new OpcMemberLength(arrayDimensions[0]);
                     }
                 }
                 // The result may be null for fields without exactly one array dimension.
@@ -1307,15 +1307,15 @@ namespace Opc.DaldaNix
             // such as an out-of-range index, fails here before the zero fallback below is reached.
             ValidateDimension(dimension);
 
-            var length = this.content.ArrayDimensions;
+            var arrayDimensions = this.content.ArrayDimensions;
             // A missing dimension list, or an index at or past its count, returns 0 instead of
             // throwing. For a one-dimensional field, GetLength(1) therefore returns 0.
-            if (length == null || dimension >= length.Count)
+            if (arrayDimensions == null || dimension >= arrayDimensions.Count)
                 return 0;
 
             // The stored dimension is converted through ToLength, so the returned size follows
             // that conversion and is not necessarily the raw dimension value.
-            return ToLength(length[dimension]);
+            return ToLength(arrayDimensions[dimension]);
         }
 
         /// <summary>
