@@ -704,12 +704,12 @@ namespace Opc.DaldaNix
             if (other == null)
                 return 1;
 
-            var a = this.Index;
-            var b = other.Index;
+            var index = this.Index;
+            var otherIndex = other.Index;
 
-            if (a != b)
+            if (index != otherIndex)
             {
-                if (a > b)
+                if (index > otherIndex)
                     return 1;
 
                 return -1;

@@ -309,9 +309,9 @@ namespace Opc.DaldaNix
                 matches = Regex.Matches(value);
             }
 
-            if (matches != null && matches.Count != 0 && Create(matches) is OpcRange by)
+            if (matches != null && matches.Count != 0 && Create(matches) is OpcRange range)
             {
-                result = by;
+                result = range;
                 parsed = true;
             }
 
