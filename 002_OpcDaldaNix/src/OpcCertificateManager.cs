@@ -45,26 +45,26 @@ public static class OpcCertificateManager {
         // Lock-free subscribe: combine with the snapshot and publish only if no other thread
         // changed the field meanwhile, otherwise retry with the newer value.
         add {
-            var original = queryInstance;
-            OpcCertificateQueryInstanceEventHandler? previous;
+            var current = queryInstance;
+            OpcCertificateQueryInstanceEventHandler? original;
             do {
-                previous = original;
-                var combined = (OpcCertificateQueryInstanceEventHandler) Delegate.Combine(previous, value);
+                original = current;
+                var updated = (OpcCertificateQueryInstanceEventHandler) Delegate.Combine(original, value);
                 // CompareExchange returns the value it found, so a mismatch with the snapshot
                 // means a concurrent add or remove happened and the loop repeats.
-                original = Interlocked.CompareExchange(ref queryInstance, combined, previous);
-            } while (original != previous);
+                current = Interlocked.CompareExchange(ref queryInstance, updated, original);
+            } while (current != original);
         }
         // Same retry loop as add. Removing a handler that is not subscribed leaves the list
         // unchanged.
         remove {
-            var original = queryInstance;
-            OpcCertificateQueryInstanceEventHandler? previous;
+            var current = queryInstance;
+            OpcCertificateQueryInstanceEventHandler? original;
             do {
-                previous = original;
-                var combined = (OpcCertificateQueryInstanceEventHandler) Delegate.Remove(previous, value);
-                original = Interlocked.CompareExchange(ref queryInstance, combined, previous);
-            } while (original != previous);
+                original = current;
+                var updated = (OpcCertificateQueryInstanceEventHandler) Delegate.Remove(original, value);
+                current = Interlocked.CompareExchange(ref queryInstance, updated, original);
+            } while (current != original);
         }
     }
 
