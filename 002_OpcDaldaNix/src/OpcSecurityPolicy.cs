@@ -23,17 +23,17 @@ namespace Opc.DaldaNix
         public OpcSecurityPolicy(OpcSecurityMode mode, OpcSecurityAlgorithm algorithm)
             : this(new ServerSecurityPolicy())
         {
-            // Auto is taken to be the enum default; it is resolved from the mode, for example Sign
-            // becomes Basic256, giving BaseUri#Basic256.
+            // Auto is taken to be the enum default; it is resolved from the mode, for example
+            // SignAndEncrypt becomes Basic256, giving BaseUri#Basic256.
             if (algorithm == default) {
                 if (mode == OpcSecurityMode.None) {
                     algorithm = OpcSecurityAlgorithm.None;
                 }
                 else if (mode == OpcSecurityMode.Sign) {
-                    algorithm = OpcSecurityAlgorithm.Basic256;
+                    algorithm = OpcSecurityAlgorithm.Basic128Rsa15;
                 }
                 else if (mode == OpcSecurityMode.SignAndEncrypt) {
-                    algorithm = OpcSecurityAlgorithm.Basic128Rsa15;
+                    algorithm = OpcSecurityAlgorithm.Basic256;
                 }
             }
 

@@ -28,6 +28,15 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void AutomaticSecurityPolicyGivesSignAndEncryptTheStrongerAlgorithm()
+        {
+            var sign = new OpcSecurityPolicy(OpcSecurityMode.Sign);
+            var signAndEncrypt = new OpcSecurityPolicy(OpcSecurityMode.SignAndEncrypt);
+            Assert.Equal(OpcSecurityAlgorithm.Basic256, signAndEncrypt.Algorithm);
+            Assert.True(signAndEncrypt.Level > sign.Level);
+        }
+
+        [Fact]
         public void ServerRegistersWithTheDiscoveryServerWhereADiscoveryClientFindsIt()
         {
             const string DiscoveryAddress = "opc.tcp://localhost:48418/";

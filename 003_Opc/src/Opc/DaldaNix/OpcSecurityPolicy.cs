@@ -52,9 +52,9 @@ namespace Opc.DaldaNix
                 if (mode == OpcSecurityMode.None)
                     algorithm = OpcSecurityAlgorithm.None;
                 else if (mode == OpcSecurityMode.Sign)
-                    algorithm = OpcSecurityAlgorithm.Basic256;
-                else if (mode == OpcSecurityMode.SignAndEncrypt)
                     algorithm = OpcSecurityAlgorithm.Basic128Rsa15;
+                else if (mode == OpcSecurityMode.SignAndEncrypt)
+                    algorithm = OpcSecurityAlgorithm.Basic256;
             }
 
             // Custom has no standard name to build a URI from.
