@@ -369,10 +369,10 @@ namespace Opc.DaldaNix {
             => $"{this.Type}.{this.PathType} = {this.Path}";
 
         /// <summary>
-        /// Copies this instance's location onto the given one, not the reverse; a null argument or
-        /// a different store Type leaves it unchanged.
+        /// Copies this instance's location onto the given one; a null argument or a different
+        /// store Type leaves it unchanged.
         /// </summary>
-        internal void CopyLocationFrom(OpcCertificateStoreInfo storeInfo) {
+        internal void CopyLocationTo(OpcCertificateStoreInfo storeInfo) {
             if (storeInfo != null && storeInfo.Type == this.Type) {
                 storeInfo.Path = this.Path;
                 // PathType is set after Path so the store type matches the new location.
