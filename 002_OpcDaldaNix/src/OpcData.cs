@@ -225,9 +225,13 @@ namespace Opc.DaldaNix
 		/// <returns>A a new object that is a copy of this instance.</returns>
 		protected internal virtual object DeepCopy()
 		{
-			// MemberwiseClone shares _dataStore between the original and the copy, so field values
-			// set through either show in both.
-			return this.MemberwiseClone();
+			// The copy gets a store of its own, so field values set through either stay apart.
+			var copy = (OpcData)this.MemberwiseClone();
+			var dataStore = this._dataStore as DynamicStructure;
+			if (dataStore != null) {
+				copy.SetDataStore(dataStore.Copy());
+			}
+			return copy;
 		}
 		/// <summary>
 		/// Creates a shallow copy of the current <see cref="OpcData"/> object.

@@ -143,6 +143,15 @@ namespace Opc.DaldaNix {
         #endregion
 
         /// <summary>
+        /// The copy's fields are built from its own store, not taken from this object's cache.
+        /// </summary>
+        protected internal override object DeepCopy() {
+            var copy = (OpcDataObject)base.DeepCopy();
+            copy.cachedFields = null;
+            return copy;
+        }
+
+        /// <summary>
         /// Gets the typeinfo of the data object.
         /// </summary>
         /// <returns>

@@ -286,6 +286,13 @@ namespace Opc.DaldaNix
 				return null;
 			}
 			/// <summary>
+			/// Creates a copy of this field holding the same value.
+			/// </summary>
+			public StructureField Copy()
+			{
+				return (StructureField)this.MemberwiseClone();
+			}
+			/// <summary>
 			/// Gets the actual value of the field.
 			/// </summary>
 			public object GetFieldValue()

@@ -193,6 +193,17 @@ namespace Opc.DaldaNix
 				}
 			}
 			/// <summary>
+			/// Creates a store of the same data type holding copies of this store's fields.
+			/// </summary>
+			public DynamicStructure Copy()
+			{
+				var copy = new DynamicStructure(this._dataType);
+				for (int index = 0; index < this._fieldContainers.Length; index++) {
+					copy._fieldContainers[index] = this._fieldContainers[index].Copy();
+				}
+				return copy;
+			}
+			/// <summary>
 			/// Gets an iterator that enumerates all field containers using the specified selector.
 			/// </summary>
 			public IEnumerable<T> SelectFields<T>(Func<StructureField, T> action)
