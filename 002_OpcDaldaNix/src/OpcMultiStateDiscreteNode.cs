@@ -604,7 +604,8 @@ namespace Opc.DaldaNix
             protected override Opc.Ua.ServiceResult WriteValueAttribute(Opc.Ua.ISystemContext context, Opc.Ua.NumericRange indexRange, object value, Opc.Ua.StatusCode statusCode, System.DateTime sourceTimestamp)
             {
                 // When the data type is 'DataValue', a single 'DataValue', an array of 'DataValue'
-                // items or any other value is wrapped by new 'OpcValue' instances.
+                // items or any other value except null and values already wrapped is wrapped by new
+                // 'OpcValue' instances.
                 if (this.DataType == Opc.Ua.DataTypeIds.DataValue) {
                     // Null entries stay null. For example, a DataValue array of two entries with
                     // the second one null becomes an OpcValue array whose second entry is also
@@ -621,11 +622,11 @@ namespace Opc.DaldaNix
                         value = dataValueItems;
                     }
                     else {
-                        // A lone DataValue is wrapped as is. Any other value, including null,
-                        // becomes the content of a new OpcValue.
+                        // A lone DataValue is wrapped as is. Null, an OpcValue or an OpcValue array
+                        // is stored as it is; any other value becomes the content of a new OpcValue.
                         value = value is Opc.Ua.DataValue dataValue
                             ? new OpcValue(dataValue)
-                            : new OpcValue(value);
+                            : value == null || value is OpcValue || value is OpcValue[] ? value : new OpcValue(value);
                     }
                 }
 

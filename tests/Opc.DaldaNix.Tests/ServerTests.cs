@@ -309,6 +309,34 @@ namespace Opc.DaldaNix.Tests
             }
         }
 
+        /// <summary>The example's node manager with a multi-state discrete variable of the DataValue data type.</summary>
+        private sealed class DataValueStateNodeManager : ExampleNodeManager
+        {
+            protected override IEnumerable<IOpcNode> CreateNodes(OpcNodeReferenceCollection references)
+            {
+                var nodes = base.CreateNodes(references).ToList();
+                new OpcMultiStateDiscreteNode(nodes.First(n => n.Name.Value == "Machine"), "Mode") { DataTypeId = OpcDataTypes.Value };
+                return nodes;
+            }
+        }
+
+        [Fact]
+        public void ServerStoresANullWrittenToADataValueMultiStateNode()
+        {
+            using (var server = new OpcServer(ExampleSettings.Address, new DataValueStateNodeManager()))
+            using (var client = new Client.OpcClient(ExampleSettings.Address))
+            {
+                server.Start();
+                client.Connect();
+
+                Assert.True(client.WriteNode("ns=2;s=Machine/Mode", null).IsGood);
+                Assert.Null(client.ReadNode("ns=2;s=Machine/Mode").Value);
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
         [Fact]
         public void ServerRefusesARequestWithoutSession()
         {
