@@ -34,12 +34,12 @@ namespace Opc.DaldaNix
             // ranges or units are simply not written to the node.
             if (EngineeringUnit != null)
             {
-                yield return (nameof(EngineeringUnit), OpcAttribute.Value, EngineeringUnit, null);
+                yield return ("EngineeringUnits", OpcAttribute.Value, EngineeringUnit, null);
             }
 
             if (EngineeringUnitRange != null)
             {
-                yield return (nameof(EngineeringUnitRange), OpcAttribute.Value, EngineeringUnitRange, null);
+                yield return ("EURange", OpcAttribute.Value, EngineeringUnitRange, null);
             }
 
             if (InstrumentRange != null)

@@ -30,7 +30,7 @@ namespace Opc.DaldaNix
             {
                 // Unlike the analog properties, these carry a factory to create the property node
                 // from an id.
-                yield return ("DataTypeDefinition", OpcAttribute.Value, this.Definition, this.CreateDefinitionNode);
+                yield return ("Definition", OpcAttribute.Value, this.Definition, this.CreateDefinitionNode);
             }
 
             if (this.ValuePrecision != null)
