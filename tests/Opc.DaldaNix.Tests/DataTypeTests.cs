@@ -155,6 +155,16 @@ namespace Opc.DaldaNix.Tests
             Assert.Equal(9, ((TestCounter)((OpcData.EncodeableWrapper<TestCounter>)decoded).Value).Count);
         }
 
+        [Fact]
+        public void ADeepCopyOfADataObjectKeepsFieldValuesApartFromTheOriginal()
+        {
+            var original = OpcData.New(OpcData.GetTypeInfo(typeof(TestPoint)));
+            original["X"].Value = 1;
+            var copy = (OpcDataObject)original.DeepCopy();
+            copy["X"].Value = 2;
+            Assert.Equal(new object[] { 1, 2 }, new[] { original["X"].Value, copy["X"].Value });
+        }
+
         internal static T RoundTrip<T>(T value, out byte[] body)
         {
             var encodeable = (IEncodeable)OpcData.Wrap(value);
