@@ -27,9 +27,9 @@ namespace Opc.DaldaNix
         /// <param name="nodeId">The <see cref="OpcNodeId"/> of the node for
         /// which history values should be deleted.</param>
         protected OpcDeleteNodeHistoryDetails(OpcNodeId nodeId) :
-            this(new DeleteRawModifiedDetails())
+            this(new DeleteRawModifiedDetails { StartTime = DateTime.MinValue, EndTime = DateTime.MaxValue })
         {
-            // Runs after the content constructor has set the open-ended defaults.
+            // The new stack object starts open-ended; the content constructor keeps its times.
             Guard.ThrowIfNullDeep(nodeId, "nodeId", false);
 
             // Setup detail properties.
@@ -82,11 +82,8 @@ namespace Opc.DaldaNix
         protected internal OpcDeleteNodeHistoryDetails(DeleteRawModifiedDetails content) :
             base(content)
         {
-            // Open-ended defaults overwrite any times already set on passed-in content, so
-            // internally wrapped stack objects lose their times.
+            // The passed-in content keeps its times, so wrapped stack objects keep their range.
             _details               = content;
-            _details.StartTime = DateTime.MinValue;
-            _details.EndTime   = DateTime.MaxValue;
         }
 
         // IOpcContainer<DeleteRawModifiedDetails> Members:
