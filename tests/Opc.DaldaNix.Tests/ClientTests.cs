@@ -158,5 +158,11 @@ namespace Opc.DaldaNix.Tests
                 server.Stop();
             }
         }
+
+        [Fact]
+        public void WriteNodesResourcesAreFound()
+        {
+            Assert.Equal("BadNotWritable", Content.Core.Services.Generic.WriteNodes.OpcWriteNodesResources.BadNotWritable);
+        }
     }
 }
