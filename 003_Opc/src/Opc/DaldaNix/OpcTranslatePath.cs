@@ -155,8 +155,7 @@ namespace Opc.DaldaNix
             // than throwing.
             var resolvedNodeId = this.NodeId?.Resolve(resolver);
             browsePath.StartingNode = resolvedNodeId is null ? null : NodeIdConverter.ToNodeId(resolvedNodeId);
-            // The relative path is handed over as its underlying stack object; a command built
-            // from a BrowsePath has a null Path here.
+            // The relative path is handed over as its underlying stack object.
             browsePath.RelativePath = ContainerExtensions.GetContent<RelativePath>(this.Path);
 
             return browsePath;
