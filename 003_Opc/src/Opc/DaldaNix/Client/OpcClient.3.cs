@@ -1105,8 +1105,8 @@ namespace Opc.DaldaNix.Client
 
         uint? IOpcReadNodesService.MaxNodesPerRead
         {
-            get => defaultKeepAliveCount;
-            set => defaultKeepAliveCount = value;
+            get => maxNodesPerRead;
+            set => maxNodesPerRead = value;
         }
         uint? IOpcReadNodesService.UsedMaxNodesPerRead => ResultHelper;
 

@@ -116,7 +116,7 @@ namespace Opc.DaldaNix.Client {
             /// server limit.
             /// </summary>
             public override uint? MaxBatchSize() {
-                return this.client.defaultKeepAliveCount;
+                return this.client.maxNodesPerRead;
             }
             /// <summary>
             /// Server variable holding the read operation limit.

@@ -123,7 +123,7 @@ namespace Opc.DaldaNix.Client
 
         private uint? defaultLifetimeCount;
 
-        private uint? defaultKeepAliveCount;
+        private uint? maxNodesPerRead;
 
         private uint? ResultHelper;
 
