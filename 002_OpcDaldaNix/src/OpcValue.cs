@@ -1330,20 +1330,20 @@ namespace Opc.DaldaNix {
         public virtual int CompareTo(OpcValue other) {
             // Any instance sorts after null.
             if (other == null) { return 1; }
-            // The ordering keys are, in sequence: server picoseconds, server timestamp, source
-            // picoseconds, source timestamp, status code, then the content. The first key that
+            // The ordering keys are, in sequence: server timestamp, server picoseconds, source
+            // timestamp, source picoseconds, status code, then the content. The first key that
             // differs decides the result.
-            if (this.dsp.ServerPicoseconds != other.dsp.ServerPicoseconds) {
-                return (this.dsp.ServerPicoseconds > other.dsp.ServerPicoseconds ? 1 : -1);
-            }
             if (this.dsp.ServerTimestamp != other.dsp.ServerTimestamp) {
                 return (this.dsp.ServerTimestamp > other.dsp.ServerTimestamp ? 1 : -1);
             }
-            if (this.dsp.SourcePicoseconds != other.dsp.SourcePicoseconds) {
-                return (this.dsp.SourcePicoseconds > other.dsp.SourcePicoseconds ? 1 : -1);
+            if (this.dsp.ServerPicoseconds != other.dsp.ServerPicoseconds) {
+                return (this.dsp.ServerPicoseconds > other.dsp.ServerPicoseconds ? 1 : -1);
             }
             if (this.dsp.SourceTimestamp != other.dsp.SourceTimestamp) {
                 return (this.dsp.SourceTimestamp > other.dsp.SourceTimestamp ? 1 : -1);
+            }
+            if (this.dsp.SourcePicoseconds != other.dsp.SourcePicoseconds) {
+                return (this.dsp.SourcePicoseconds > other.dsp.SourcePicoseconds ? 1 : -1);
             }
             if (this.dsp.StatusCode.Code != other.dsp.StatusCode.Code) {
                 return (this.dsp.StatusCode.Code > other.dsp.StatusCode.Code ? 1 : -1);

@@ -48,6 +48,16 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void AnEarlierServerTimestampSortsFirstWhateverItsPicoseconds()
+        {
+            var time = new DateTime(2026, 12, 1, 8, 30, 0, DateTimeKind.Utc);
+            var earlier = new OpcValue(1, time, time) { ServerPicoseconds = 500 };
+            var later = new OpcValue(1, time, time.AddSeconds(1));
+
+            Assert.True(earlier < later);
+        }
+
+        [Fact]
         public void ArraysOfStackAndSdkValuesAreConvertedElementByElement()
         {
             var nodeIds = ValueConversions.AsTypeWithOptionsChecked(new[] { new NodeId(5u) }, null, null, out _);
