@@ -894,18 +894,9 @@ namespace Opc.DaldaNix
             if (other == null)
                 return 1;
 
-            // Readings are ordered by server picoseconds, server timestamp, source picoseconds,
-            // source timestamp, status code, and last by value. Picoseconds are compared before
-            // the timestamp they refine.
-            if (dataValue.ServerPicoseconds != other.dataValue.ServerPicoseconds)
-            {
-                if (dataValue.ServerPicoseconds > other.dataValue.ServerPicoseconds)
-                {
-                    return 1;
-                }
-                return -1;
-            }
-
+            // Readings are ordered by server timestamp, server picoseconds, source timestamp,
+            // source picoseconds, status code, and last by value. Picoseconds are compared only
+            // after the timestamp they refine.
             if (dataValue.ServerTimestamp != other.dataValue.ServerTimestamp)
             {
                 if (dataValue.ServerTimestamp > other.dataValue.ServerTimestamp)
@@ -915,9 +906,9 @@ namespace Opc.DaldaNix
                 return -1;
             }
 
-            if (dataValue.SourcePicoseconds != other.dataValue.SourcePicoseconds)
+            if (dataValue.ServerPicoseconds != other.dataValue.ServerPicoseconds)
             {
-                if (dataValue.SourcePicoseconds > other.dataValue.SourcePicoseconds)
+                if (dataValue.ServerPicoseconds > other.dataValue.ServerPicoseconds)
                 {
                     return 1;
                 }
@@ -927,6 +918,15 @@ namespace Opc.DaldaNix
             if (dataValue.SourceTimestamp != other.dataValue.SourceTimestamp)
             {
                 if (dataValue.SourceTimestamp > other.dataValue.SourceTimestamp)
+                {
+                    return 1;
+                }
+                return -1;
+            }
+
+            if (dataValue.SourcePicoseconds != other.dataValue.SourcePicoseconds)
+            {
+                if (dataValue.SourcePicoseconds > other.dataValue.SourcePicoseconds)
                 {
                     return 1;
                 }
