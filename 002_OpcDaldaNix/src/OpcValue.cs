@@ -1662,10 +1662,14 @@ namespace Opc.DaldaNix {
                     }
                     else if (source is IConvertible convertibleSource) {
                         // The invariant culture makes string-to-number conversion independent of
-                        // the current culture; unsupported conversions throw instead of returning
-                        // false.
-                        value = (T)convertibleSource.ToType(typeT, CultureInfo.InvariantCulture);
-                        succeeded = true;
+                        // the current culture; a conversion that cannot be done, such as a
+                        // non-numeric string to a number, returns false.
+                        try {
+                            value = (T)convertibleSource.ToType(typeT, CultureInfo.InvariantCulture);
+                            succeeded = true;
+                        }
+                        catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException) {
+                        }
                     }
                 }
             }

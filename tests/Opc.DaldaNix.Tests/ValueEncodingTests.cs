@@ -58,6 +58,12 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void ANonNumericStringAsANumberGivesTheDefault()
+        {
+            Assert.Equal(-1, new OpcValue("open").As<int>(-1));
+        }
+
+        [Fact]
         public void ArraysOfStackAndSdkValuesAreConvertedElementByElement()
         {
             var nodeIds = ValueConversions.AsTypeWithOptionsChecked(new[] { new NodeId(5u) }, null, null, out _);
