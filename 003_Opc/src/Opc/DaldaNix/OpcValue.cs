@@ -615,8 +615,7 @@ namespace Opc.DaldaNix
         /// <returns>The value converted to the specified value type.</returns>
         public T As<T>(T defaultValue = default)
         {
-            // Failure yields defaultValue, but an IConvertible conversion that throws is not
-            // caught and the exception reaches the caller.
+            // Failure yields defaultValue, also when a scalar IConvertible conversion cannot be done.
             if (TryConvert<T>(currentValue, out T converted))
             {
                 return converted;
@@ -647,8 +646,7 @@ namespace Opc.DaldaNix
         }
 
         /// <summary>
-        /// Returns false for a null value; an exception thrown by IConvertible.ToType is not caught
-        /// here.
+        /// Returns false for a null value, and for a scalar that IConvertible.ToType cannot convert.
         /// </summary>
         private static bool TryConvert<T>(object value, out T converted)
         {
@@ -863,9 +861,16 @@ namespace Opc.DaldaNix
                     else if (value is IConvertible convertible)
                     {
                         // Values that are not IConvertible and not already of type T leave
-                        // converted false.
-                        converted = (T)convertible.ToType(valueType, CultureInfo.InvariantCulture);
-                        converted2 = true;
+                        // converted false, and so does a conversion that cannot be done, such as
+                        // a non-numeric string to a number.
+                        try
+                        {
+                            converted = (T)convertible.ToType(valueType, CultureInfo.InvariantCulture);
+                            converted2 = true;
+                        }
+                        catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException)
+                        {
+                        }
                     }
                 }
             }
