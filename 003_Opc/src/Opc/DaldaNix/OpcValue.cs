@@ -325,9 +325,9 @@ namespace Opc.DaldaNix
             // sent to the server.
             set
             {
-                // A value the converter can unwrap is stored in converted (retained) form for
+                // A value the converter need not unwrap is stored in converted (retained) form for
                 // reading, while the DataValue gets the raw value or Variant.
-                if (ValueConverter.IsUnwrappableValue<object>(value))
+                if (!ValueConverter.IsUnwrappableValue<object>(value))
                 {
                     currentValue = ValueConverter.ToRetainedValue<object>(value, conversionOptions);
 
@@ -345,8 +345,8 @@ namespace Opc.DaldaNix
                 }
                 else
                 {
-                    // Values that cannot be unwrapped are returned exactly as given, while the
-                    // DataValue still gets the unwrapped form.
+                    // A wrapper value, such as another OpcValue, is returned exactly as given,
+                    // while the DataValue gets its unwrapped form.
                     currentValue = value;
 
                     var unwrapped = ValueConverter.ToUnwrappedValue<object>(value);
