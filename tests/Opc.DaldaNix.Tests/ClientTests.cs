@@ -160,9 +160,11 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
-        public void WriteNodesResourcesAreFound()
+        public void ServiceResourcesAreFound()
         {
             Assert.Equal("BadNotWritable", Content.Core.Services.Generic.WriteNodes.OpcWriteNodesResources.BadNotWritable);
+            Assert.Equal("BadNodeIdUnknown", Content.Core.Services.Specialized.SubscribeNodes.OpcSubscribeNodesResources.BadNodeIdUnknown);
+            Assert.Equal("BadBrowseNameInvalid", Services.OpcAddNodesResources.BadBrowseNameInvalid);
         }
     }
 }
