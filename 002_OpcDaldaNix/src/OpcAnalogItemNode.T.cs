@@ -454,8 +454,8 @@ namespace Opc.DaldaNix
 
             protected override ServiceResult WriteValueAttribute(ISystemContext context, NumericRange indexRange, object value, StatusCode statusCode, DateTime timestamp)
             {
-                // A DataValue-typed node always stores OpcValue objects; null array entries are
-                // kept as nulls.
+                // A DataValue-typed node stores null, OpcValue objects or arrays of them; null
+                // array entries are kept as nulls.
                 if (DataType == DataTypeIds.DataValue)
                 {
                     // wrap incoming OPC UA DataValue objects inside an OpcValue object because this
@@ -467,7 +467,8 @@ namespace Opc.DaldaNix
                         var valueInSingle = value as DataValue;
                         if (valueInSingle == null)
                         {
-                            value = new OpcValue(value);
+                            if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
+                                value = new OpcValue(value);
                         }
                         else
                         {

@@ -686,9 +686,10 @@ namespace Opc.DaldaNix
                         var valueInSingle = value as DataValue;
                         if (valueInSingle == null)
                         {
-                            // A value that is not a DataValue is wrapped as well, so a DataValue
-                            // node always stores OpcValue objects.
-                            value = new OpcValue(value);
+                            // A value that is not a DataValue is wrapped as well, except null and
+                            // values already wrapped, which are stored as they are.
+                            if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
+                                value = new OpcValue(value);
                         }
                         else
                         {

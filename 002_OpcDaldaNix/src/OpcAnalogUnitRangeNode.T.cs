@@ -462,9 +462,9 @@ namespace Opc.DaldaNix
                         // A single DataValue is wrapped on its own.
                         value = new OpcValue(uaValue);
                     }
-                    else
+                    else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                     {
-                        // Any other payload, including null, is wrapped as is.
+                        // Any other payload, except null and values already wrapped, is wrapped as is.
                         value = new OpcValue(value);
                     }
                 }

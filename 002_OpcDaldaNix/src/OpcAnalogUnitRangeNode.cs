@@ -414,11 +414,11 @@ namespace Opc.DaldaNix
                         // A single DataValue is wrapped on its own.
                         value = new OpcValue(uaValue);
                     }
-                    else
+                    else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                     {
-                        // Any other payload, including null, is wrapped as is. The base write
-                        // therefore receives either an OpcValue or an OpcValue[] for this data
-                        // type.
+                        // Any other payload, except null and values already wrapped, is wrapped as
+                        // is. The base write therefore receives null, an OpcValue or an OpcValue[]
+                        // for this data type.
                         value = new OpcValue(value);
                     }
                 }

@@ -287,7 +287,8 @@ namespace Opc.DaldaNix
                         var singleValue = value as DataValue;
                         if (singleValue == null)
                         {
-                            value = new OpcValue(value);
+                            if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
+                                value = new OpcValue(value);
                         }
                         else
                         {

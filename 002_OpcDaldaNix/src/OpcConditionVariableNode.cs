@@ -320,8 +320,9 @@ namespace Opc.DaldaNix
                 StatusCode statusCode, 
                 DateTime timestamp)
             {
-                // Only for a DataValue data type: each DataValue, or any other single value, is
-                // wrapped in OpcValue before the base stores it, and null array entries stay null.
+                // Only for a DataValue data type: each DataValue, or any other single value but null
+                // and values already wrapped, is wrapped in OpcValue before the base stores it, and
+                // null array entries stay null.
                 if (DataType == DataTypeIds.DataValue)
                 {
                     var values = value as DataValue[];
@@ -330,7 +331,8 @@ namespace Opc.DaldaNix
                         var singleValue = value as DataValue;
                         if (singleValue == null)
                         {
-                            value = new OpcValue(value);
+                            if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
+                                value = new OpcValue(value);
                         }
                         else
                         {

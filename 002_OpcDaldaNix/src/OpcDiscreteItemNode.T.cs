@@ -812,10 +812,10 @@ namespace Opc.DaldaNix
                     {
                         value = new OpcValue(fromValue);
                     }
-                    else
+                    else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                     {
-                        // Anything else, null and OpcValue included, is wrapped in a new OpcValue.
-                        // The base write then receives only an OpcValue or an OpcValue[].
+                        // Anything else, except null, OpcValue and OpcValue[], is wrapped in a new
+                        // OpcValue. The base write then receives only null, an OpcValue or an OpcValue[].
                         value = new OpcValue(value);
                     }
                 }

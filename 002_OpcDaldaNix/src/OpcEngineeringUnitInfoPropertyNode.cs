@@ -290,7 +290,8 @@ namespace Opc.DaldaNix
 						Opc.Ua.DataValue dataValue = value as Opc.Ua.DataValue;
 						if (dataValue == null)
 						{
-							value = new OpcValue(value);
+							if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
+								value = new OpcValue(value);
 						}
 						else
 						{

@@ -650,9 +650,10 @@ namespace Opc.DaldaNix
                     {
                         value = new OpcValue(dataValue);
                     }
-                    else
+                    else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                     {
-                        // Any other value, including null, is wrapped as a single OpcValue.
+                        // Any other value, except null and values already wrapped, is wrapped as a
+                        // single OpcValue.
                         value = new OpcValue(value);
                     }
                 }

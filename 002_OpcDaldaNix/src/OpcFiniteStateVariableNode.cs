@@ -262,7 +262,7 @@ namespace Opc.DaldaNix
                     {
                         value = new OpcValue(first);
                     }
-                    else
+                    else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                     {
                         // A plain value that is not a DataValue is wrapped as an OpcValue as well.
                         value = new OpcValue(value);

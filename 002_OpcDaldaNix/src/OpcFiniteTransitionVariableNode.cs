@@ -259,10 +259,10 @@ namespace Opc.DaldaNix
                     {
                         value = new OpcValue(first);
                     }
-                    else
+                    else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                     {
                         // Values that are not DataValue are also wrapped in OpcValue before the
-                        // base write.
+                        // base write, unless they are null or already wrapped.
                         value = new OpcValue(value);
                     }
                 }

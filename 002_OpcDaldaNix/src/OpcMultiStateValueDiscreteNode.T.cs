@@ -665,9 +665,9 @@ namespace Opc.DaldaNix
                         {
                             value = new OpcValue(dataValueItem);
                         }
-                        else
+                        else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                         {
-                            // Anything that is not a DataValue, including null, is wrapped as is.
+                            // Anything that is not a DataValue, null or already wrapped, is wrapped as is.
                             value = new OpcValue(value);
                         }
                     }

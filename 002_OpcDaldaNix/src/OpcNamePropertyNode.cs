@@ -543,7 +543,7 @@ namespace Opc.DaldaNix
                     else
                     if (value is DataValue dataValue)
                         value = new OpcValue(dataValue);
-                    else
+                    else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                         value = new OpcValue(value);
                 }
 

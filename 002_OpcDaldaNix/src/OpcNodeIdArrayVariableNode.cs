@@ -718,9 +718,10 @@ namespace Opc.DaldaNix
                         {
                             value = new OpcValue(dataValueItem);
                         }
-                        else
+                        else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                         {
-                            // Any non-DataValue input, null included, is wrapped as is.
+                            // Any non-DataValue input, except null and values already wrapped, is
+                            // wrapped as is.
                             value = new OpcValue(value);
                         }
                     }

@@ -346,7 +346,7 @@ namespace Opc.DaldaNix
                 if (this.DataType == Opc.Ua.DataTypeIds.DataValue)
                 {
                     // Three shapes are handled: a DataValue array, a single DataValue, and any
-                    // other object. Each ends as an OpcValue or an OpcValue[].
+                    // other object. Each ends as null, an OpcValue or an OpcValue[].
                     var values = value as Opc.Ua.DataValue[];
                     if (values == null)
                     {
@@ -354,8 +354,9 @@ namespace Opc.DaldaNix
                         if (dataValue == null)
                         {
                             // A value that is not a DataValue is wrapped as the payload of a new
-                            // OpcValue.
-                            value = new OpcValue(value);
+                            // OpcValue, unless it is null or already wrapped.
+                            if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
+                                value = new OpcValue(value);
                         }
                         else
                         {

@@ -249,7 +249,8 @@ namespace Opc.DaldaNix
                 // write; entries of a DataValue array that are null stay null.
                 if (DataType == DataTypeIds.DataValue) {
                     if (!(value is DataValue[] valueArray)) {
-                        value = value is DataValue valueItem ? new OpcValue(valueItem) : new OpcValue(value);
+                        value = value is DataValue valueItem ? new OpcValue(valueItem)
+                            : value == null || value is OpcValue || value is OpcValue[] ? value : new OpcValue(value);
                     }
                     else {
                         var convert = new OpcValue[valueArray.Length];

@@ -583,11 +583,12 @@ namespace Opc.DaldaNix
                         // Extract `DataValue` from `value`.
                         var dataValue = value as DataValue;
 
-                        // A value that is not a DataValue, including null, is still wrapped, so a
-                        // single value stored for this data type is always an OpcValue.
+                        // A value that is not a DataValue is still wrapped, unless it is null or
+                        // already wrapped, which is stored as it is.
                         if (dataValue == null)
                         {
-                            value = new OpcValue(value);
+                            if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
+                                value = new OpcValue(value);
                         }
                         else
                         {

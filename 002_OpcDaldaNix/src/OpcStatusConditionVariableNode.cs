@@ -378,10 +378,10 @@ namespace Opc.DaldaNix
                         value = new OpcValue(sample);
                     }
                     // wrap other values
-                    else
+                    else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                     {
-                        // Anything else, null included, is wrapped in a new OpcValue, since null
-                        // matches neither pattern above.
+                        // Anything else, except null and values already wrapped, is wrapped in a
+                        // new OpcValue.
                         value = new OpcValue(value);
                     }
                 }

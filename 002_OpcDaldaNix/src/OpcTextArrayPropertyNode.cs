@@ -610,9 +610,11 @@ namespace Opc.DaldaNix
                             value = new OpcValue(valueElement);
                             break;
                         default:
-                            // Any other value, null included, is wrapped as a single OpcValue, so
-                            // the stored value is never a bare non-DataValue object in this mode.
-                            value = new OpcValue(value);
+                            // Any other value, except null and values already wrapped, is wrapped
+                            // as a single OpcValue, so the stored value is never a bare
+                            // non-DataValue object in this mode.
+                            if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
+                                value = new OpcValue(value);
                             break;
                     }
                 }

@@ -216,7 +216,7 @@ namespace Opc.DaldaNix
                     {
                         value = new OpcValue(temporaryValue);
                     }
-                    else
+                    else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                     {
                         value = new OpcValue(value);
                     }

@@ -718,9 +718,10 @@ namespace Opc.DaldaNix
                     {
                         value = new OpcValue(dataValue);
                     }
-                    else
+                    else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                     {
-                        // Anything else, including null, is wrapped in a new OpcValue.
+                        // Anything else, except null and values already wrapped, is wrapped in a
+                        // new OpcValue.
                         value = new OpcValue(value);
                     }
                 }

@@ -400,9 +400,10 @@ namespace Opc.DaldaNix
                         {
                             value = new OpcValue(single);
                         }
-                        else
+                        else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                         {
-                            // Values that are not DataValue are wrapped as they are.
+                            // Values that are not DataValue, null or already wrapped are wrapped
+                            // as they are.
                             value = new OpcValue(value);
                         }
                     }

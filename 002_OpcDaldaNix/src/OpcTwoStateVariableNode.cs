@@ -623,10 +623,11 @@ namespace Opc.DaldaNix
 					{
 						var containerValue = value as DataValue;
 						// A single value that is not a DataValue is still wrapped, so
-						// non-DataValue input is not rejected here.
+						// non-DataValue input is not rejected here; null and values already
+						// wrapped are stored as they are.
 						value =
 							containerValue == null ?
-							new OpcValue( value ) :
+							(value == null || value is OpcValue || value is OpcValue[] ? value : new OpcValue( value )) :
 							new OpcValue( containerValue );
 					}
 					else

@@ -412,9 +412,10 @@ namespace Opc.DaldaNix
                     }
                     else
                     {
-                        // A raw DataValue keeps its own timestamps and status. Any other value is
-                        // wrapped as a plain value.
-                        value = value is DataValue dataValue ? new OpcValue(dataValue) : new OpcValue(value);
+                        // A raw DataValue keeps its own timestamps and status. Null and values
+                        // already wrapped are kept; any other value is wrapped as a plain value.
+                        value = value is DataValue dataValue ? new OpcValue(dataValue)
+                            : value == null || value is OpcValue || value is OpcValue[] ? value : new OpcValue(value);
                     }
                 }
 

@@ -1554,8 +1554,8 @@ namespace Opc.DaldaNix
                 DateTime sourceTimestamp)
             {
                 // For DataValue-typed variables, incoming values are wrapped in OpcValue before
-                // the base write. Null entries in a DataValue[] stay null, and any other value is
-                // wrapped as a whole.
+                // the base write. Null entries in a DataValue[] stay null, null and values already
+                // wrapped are stored as they are, and any other value is wrapped as a whole.
                 if (this.DataType == Opc.Ua.DataTypeIds.DataValue)
                 {
                     if (value is Opc.Ua.DataValue[] dataValues)
@@ -1578,7 +1578,7 @@ namespace Opc.DaldaNix
                         {
                             value = new OpcValue(dataValue);
                         }
-                        else
+                        else if (value != null && !(value is OpcValue) && !(value is OpcValue[]))
                         {
                             value = new OpcValue(value);
                         }

@@ -337,6 +337,40 @@ namespace Opc.DaldaNix.Tests
             }
         }
 
+        /// <summary>A variable node made by the base class's own constructors, as a plain subclass makes it.</summary>
+        private sealed class PlainVariableNode : OpcVariableNode
+        {
+            public PlainVariableNode(IOpcNode parent, OpcName name) : base(parent, name) { }
+        }
+
+        /// <summary>The example's node manager with such a variable of the DataValue data type.</summary>
+        private sealed class DataValueVariableNodeManager : ExampleNodeManager
+        {
+            protected override IEnumerable<IOpcNode> CreateNodes(OpcNodeReferenceCollection references)
+            {
+                var nodes = base.CreateNodes(references).ToList();
+                new PlainVariableNode(nodes.First(n => n.Name.Value == "Machine"), "Record") { DataTypeId = OpcDataTypes.Value };
+                return nodes;
+            }
+        }
+
+        [Fact]
+        public void ServerStoresANullWrittenToADataValueVariableNode()
+        {
+            using (var server = new OpcServer(ExampleSettings.Address, new DataValueVariableNodeManager()))
+            using (var client = new Client.OpcClient(ExampleSettings.Address))
+            {
+                server.Start();
+                client.Connect();
+
+                Assert.True(client.WriteNode("ns=2;s=Machine/Record", null).IsGood);
+                Assert.Null(client.ReadNode("ns=2;s=Machine/Record").Value);
+
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
         [Fact]
         public void ServerRefusesARequestWithoutSession()
         {
