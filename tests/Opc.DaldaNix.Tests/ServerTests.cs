@@ -309,53 +309,29 @@ namespace Opc.DaldaNix.Tests
             }
         }
 
-        /// <summary>The example's node manager with a multi-state discrete variable of the DataValue data type.</summary>
-        private sealed class DataValueStateNodeManager : ExampleNodeManager
-        {
-            protected override IEnumerable<IOpcNode> CreateNodes(OpcNodeReferenceCollection references)
-            {
-                var nodes = base.CreateNodes(references).ToList();
-                new OpcMultiStateDiscreteNode(nodes.First(n => n.Name.Value == "Machine"), "Mode") { DataTypeId = OpcDataTypes.Value };
-                return nodes;
-            }
-        }
-
-        [Fact]
-        public void ServerStoresANullWrittenToADataValueMultiStateNode()
-        {
-            using (var server = new OpcServer(ExampleSettings.Address, new DataValueStateNodeManager()))
-            using (var client = new Client.OpcClient(ExampleSettings.Address))
-            {
-                server.Start();
-                client.Connect();
-
-                Assert.True(client.WriteNode("ns=2;s=Machine/Mode", null).IsGood);
-                Assert.Null(client.ReadNode("ns=2;s=Machine/Mode").Value);
-
-                client.Disconnect();
-                server.Stop();
-            }
-        }
-
         /// <summary>A variable node made by the base class's own constructors, as a plain subclass makes it.</summary>
         private sealed class PlainVariableNode : OpcVariableNode
         {
             public PlainVariableNode(IOpcNode parent, OpcName name) : base(parent, name) { }
         }
 
-        /// <summary>The example's node manager with such a variable of the DataValue data type.</summary>
+        /// <summary>The example's node manager with a plain and a multi-state discrete variable of the DataValue data type.</summary>
         private sealed class DataValueVariableNodeManager : ExampleNodeManager
         {
             protected override IEnumerable<IOpcNode> CreateNodes(OpcNodeReferenceCollection references)
             {
                 var nodes = base.CreateNodes(references).ToList();
-                new PlainVariableNode(nodes.First(n => n.Name.Value == "Machine"), "Record") { DataTypeId = OpcDataTypes.Value };
+                var machine = nodes.First(n => n.Name.Value == "Machine");
+                new PlainVariableNode(machine, "Record") { DataTypeId = OpcDataTypes.Value };
+                new OpcMultiStateDiscreteNode(machine, "Mode") { DataTypeId = OpcDataTypes.Value };
                 return nodes;
             }
         }
 
-        [Fact]
-        public void ServerStoresANullWrittenToADataValueVariableNode()
+        [Theory]
+        [InlineData("ns=2;s=Machine/Record")]
+        [InlineData("ns=2;s=Machine/Mode")]
+        public void ServerStoresANullWrittenToADataValueVariable(string nodeId)
         {
             using (var server = new OpcServer(ExampleSettings.Address, new DataValueVariableNodeManager()))
             using (var client = new Client.OpcClient(ExampleSettings.Address))
@@ -363,8 +339,8 @@ namespace Opc.DaldaNix.Tests
                 server.Start();
                 client.Connect();
 
-                Assert.True(client.WriteNode("ns=2;s=Machine/Record", null).IsGood);
-                Assert.Null(client.ReadNode("ns=2;s=Machine/Record").Value);
+                Assert.True(client.WriteNode(nodeId, null).IsGood);
+                Assert.Null(client.ReadNode(nodeId).Value);
 
                 client.Disconnect();
                 server.Stop();
