@@ -332,8 +332,8 @@ namespace Opc.DaldaNix
             return Equals(other as OpcNodeAttribute<T>);
         }
         /// <summary>
-        /// This override adds no node or attribute test of its own. Equality is decided entirely by
-        /// the base OpcValue&lt;T&gt; comparison of the same instance.
+        /// This override adds no node or attribute test of its own. The base OpcValue&lt;T&gt;
+        /// equality uses CompareTo, whose override here compares node id and attribute first.
         /// </summary>
         public virtual bool Equals(OpcNodeAttribute<T> other)
         {
@@ -341,9 +341,8 @@ namespace Opc.DaldaNix
         }
         public override int GetHashCode()
         {
-            // Equals only delegates to the base comparison, so two attributes on different nodes
-            // can be equal while this hash still mixes in NodeId and Attribute. Equal objects must
-            // hash alike, so keep the two members consistent when changing either one.
+            // Equal attributes share node id, attribute and value (see CompareTo), so mixing in
+            // NodeId and Attribute keeps equal objects hashing alike.
             return NodeId.GetHashCode() ^ Attribute.GetHashCode() ^ base.GetHashCode();
         }
 
