@@ -619,13 +619,15 @@ namespace Opc.DaldaNix {
                 if (!knownType.TryGetValue(xmlName, out typeInfo)) {
                     var xmlNsp = xmlName.Namespace;
                     if (xmlNamespace.StartsWith(xmlNsp)) {
-                        // Reassigns xmlName, so the next cache is searched with the rewritten
-                        // name.
-                        xmlName = new XmlQualifiedName(xmlName.Name, xmlNamespace);
-                        // The loop does not stop on a hit, so a miss in cachedTypes can overwrite
-                        // a match already found in typesByXmlName with null.
-                        knownType.TryGetValue(xmlName, out typeInfo);
+                        // The requested name stays as given, so the next cache is searched with
+                        // it too.
+                        knownType.TryGetValue(new XmlQualifiedName(xmlName.Name, xmlNamespace), out typeInfo);
                     }
+                }
+                // The first hit wins, so a miss in cachedTypes cannot overwrite a match already
+                // found in typesByXmlName.
+                if (typeInfo != null) {
+                    return typeInfo;
                 }
             }
             return typeInfo;

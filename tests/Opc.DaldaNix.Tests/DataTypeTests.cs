@@ -165,6 +165,15 @@ namespace Opc.DaldaNix.Tests
             Assert.Equal(new object[] { 1, 2 }, new[] { original["X"].Value, copy["X"].Value });
         }
 
+        [Fact]
+        public void ADictionaryFindsATypeByTheXmlNameItIsStoredUnder()
+        {
+            var dictionary = OpcDataTypeDictionary.CreateNamed(OpcDataTypeSystem.Empty, OpcNodeId.Parse("i=1"), new OpcName("Types"));
+            var xmlName = new System.Xml.XmlQualifiedName("Shape", "http://opcfoundation.org/");
+            dictionary.AddType(OpcDataTypeInfo.CreateAlias(OpcDataTypes.Int32, dictionary, OpcNodeId.Parse("i=2"), new OpcName("Shape"), null, xmlName));
+            Assert.Equal("Shape", dictionary.GetType(xmlName)?.Name.Value);
+        }
+
         internal static T RoundTrip<T>(T value, out byte[] body)
         {
             var encodeable = (IEncodeable)OpcData.Wrap(value);

@@ -753,10 +753,9 @@ namespace Opc.DaldaNix
                     // StartsWith(string) without a comparison argument is culture-sensitive.
                     if (namespaceUriAsString.StartsWith(xmlNamespace))
                     {
-                        // The rewritten name is kept for later sets, so the next set is searched
-                        // with the expanded namespace.
-                        xmlName = new XmlQualifiedName(xmlName.Name, namespaceUriAsString);
-                        typeDictionary.TryGetValue(xmlName, out type);
+                        // The requested name stays as given, so the next set is searched with
+                        // it too.
+                        typeDictionary.TryGetValue(new XmlQualifiedName(xmlName.Name, namespaceUriAsString), out type);
                     }
                 }
 
