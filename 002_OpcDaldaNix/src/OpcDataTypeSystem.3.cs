@@ -22,15 +22,15 @@ namespace Opc.DaldaNix
             IList<OpcDataTypeDictionary> dictionaries = null;
 
             // Lock the collection of type dictionaries so that no other thread
-            // can read at the same time.
+            // can change it while it is copied.
             lock (dictionariesLock)
             {
-                dictionaries = RetrieveDictionariesCore();
-
-                // Yielding while holding dictionariesLock keeps it locked until the caller moves
-                // past this item or disposes the iterator.
-                yield return dictionaries;
+                dictionaries = new List<OpcDataTypeDictionary>(RetrieveDictionariesCore());
             }
+
+            // The copy is yielded after the lock is released, so no lock is held while the
+            // caller works on this item.
+            yield return dictionaries;
 
             lock (cacheLock)
             {
@@ -60,10 +60,11 @@ namespace Opc.DaldaNix
                     }
                 }
 
-                // The cache list itself is yielded, not a copy, so it is only protected while the
-                // caller stays on this item.
-                yield return cacheEntries;
+                // A copy of the cache list is taken under the lock and yielded after it.
+                dictionaries = new List<OpcDataTypeDictionary>(cacheEntries);
             }
+
+            yield return dictionaries;
         }
         #endregion
 

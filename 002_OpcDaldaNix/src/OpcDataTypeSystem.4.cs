@@ -16,11 +16,13 @@ namespace Opc.DaldaNix
         {
             IList<OpcDataTypeDictionary> dataTypeDictionaries = null;
 
+            // Each list is copied under its lock and yielded after the lock is released, so no
+            // lock is held while the consumer works on it.
             lock (this._dictionariesLock)
             {
-                dataTypeDictionaries = this.GetDictionariesCore();
-                yield return dataTypeDictionaries;
+                dataTypeDictionaries = new List<OpcDataTypeDictionary>(this.GetDictionariesCore());
             }
+            yield return dataTypeDictionaries;
 
             lock (this._cachingLock)
             {
@@ -44,8 +46,9 @@ namespace Opc.DaldaNix
                         this._hasCachingCompleted = true;
                     }
                 }
-                yield return this._cachedDictionaries;
+                dataTypeDictionaries = new List<OpcDataTypeDictionary>(this._cachedDictionaries);
             }
+            yield return dataTypeDictionaries;
         }
         private IEnumerable<OpcDataTypeDictionary> GetDictionariesImpl()
         {

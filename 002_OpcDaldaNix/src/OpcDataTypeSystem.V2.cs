@@ -15,11 +15,12 @@ namespace Opc.DaldaNix
 
             lock (retrieveLock)
             {
-                dictionaries1 = RetrieveDictionariesCore();
-                // The yield happens inside the lock, so retrieveLock stays held until the caller
-                // moves on or disposes the enumerator.
-                yield return dictionaries1;
+                dictionaries1 = new List<OpcDataTypeDictionary>(RetrieveDictionariesCore());
             }
+
+            // The copy is yielded after the lock is released, so retrieveLock is not held while
+            // the caller works on it.
+            yield return dictionaries1;
 
             lock (cacheLock)
             {
@@ -47,8 +48,10 @@ namespace Opc.DaldaNix
                     }
                 }
 
-                yield return m_dictionaries;
+                dictionaries1 = new List<OpcDataTypeDictionary>(m_dictionaries);
             }
+
+            yield return dictionaries1;
         }
 
         private IEnumerable<OpcDataTypeDictionary> SingleDictionarySequence(IList<OpcDataTypeDictionary> dictionaries)

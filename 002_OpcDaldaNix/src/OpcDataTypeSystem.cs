@@ -13,17 +13,18 @@ namespace Opc.DaldaNix {
     /// </remarks>
     public abstract partial class OpcDataTypeSystem : OpcTypeSystem<OpcDataTypeInfo> {
         /// <summary>
-        /// Yields the current dictionaries first, then the cached list. Each lock is held only
-        /// while the consumer is paused at its yield.
+        /// Yields the current dictionaries first, then the cached list. Each list is copied under
+        /// its lock and yielded after the lock is released, so no lock is held while the consumer
+        /// works on it.
         /// </summary>
         private IEnumerable<IList<OpcDataTypeDictionary>> GetDictionaryLists() {
             IList<OpcDataTypeDictionary> dictionaries = null;
 
             lock (this.m_stateLock) {
-                dictionaries = this.RetrieveDictionariesCore();
-
-                yield return dictionaries;
+                dictionaries = new List<OpcDataTypeDictionary>(this.RetrieveDictionariesCore());
             }
+
+            yield return dictionaries;
 
             // Retrieval runs once, while the cache is empty, and receives the list from the first
             // step.
@@ -49,8 +50,10 @@ namespace Opc.DaldaNix {
                     }
                 }
 
-                yield return this.m_cachedDictionaries;
+                dictionaries = new List<OpcDataTypeDictionary>(this.m_cachedDictionaries);
             }
+
+            yield return dictionaries;
         }
 
         protected virtual IEnumerable<OpcDataTypeDictionary> RetrieveDictionariesCore(IList<OpcDataTypeDictionary> dictionaries) {

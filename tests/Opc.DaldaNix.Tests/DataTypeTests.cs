@@ -174,6 +174,32 @@ namespace Opc.DaldaNix.Tests
             Assert.Equal("Shape", dictionary.GetType(xmlName)?.Name.Value);
         }
 
+        [Fact]
+        public void NoLockOfTheTypeSystemIsHeldWhileItsDictionariesAreSearched()
+        {
+            var typeSystem = new TestTypeSystem();
+            typeSystem.AddDictionary(new ListingDictionary(typeSystem));
+            Assert.Equal("Listed", typeSystem.GetType("Shape")?.Name.Value);
+        }
+
+        private sealed class TestTypeSystem : OpcDataTypeSystem
+        {
+            public TestTypeSystem() : base(OpcNodeId.Null, OpcName.Null, OpcEncodingType.Binary) { }
+        }
+
+        /// <summary>A dictionary whose lookup waits for another thread that lists the type system's dictionaries.</summary>
+        private sealed class ListingDictionary : OpcDataTypeDictionary
+        {
+            public ListingDictionary(OpcDataTypeSystem typeSystem) : base(typeSystem, OpcNodeId.Parse("i=1"), new OpcName("Types")) { }
+
+            protected override OpcDataTypeInfo GetTypeCore(string name)
+            {
+                var other = new System.Threading.Thread(() => this.TypeSystem.GetDictionaries());
+                other.Start();
+                return other.Join(5000) ? OpcDataTypeInfo.CreateAlias(OpcDataTypes.Int32, this, OpcNodeId.Parse("i=2"), new OpcName("Listed"), null, null) : null;
+            }
+        }
+
         internal static T RoundTrip<T>(T value, out byte[] body)
         {
             var encodeable = (IEncodeable)OpcData.Wrap(value);

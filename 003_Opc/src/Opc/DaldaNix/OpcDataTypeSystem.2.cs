@@ -27,14 +27,14 @@ namespace Opc.DaldaNix
 
             lock (dictionariesLock)
             {
-                // Retrieved under the lock and kept in a local so the second stage can hand this
+                // Copied under the lock and kept in a local so the second stage can hand this
                 // same list on to the cached retrieval.
-                dictionaries = RetrieveDictionariesCore();
-
-                // dictionariesLock stays held while the caller works on this list, until the
-                // enumerator is advanced or disposed.
-                yield return dictionaries;
+                dictionaries = new List<OpcDataTypeDictionary>(RetrieveDictionariesCore());
             }
+
+            // The copy is yielded after the lock is released, so dictionariesLock is not held
+            // while the caller works on this list.
+            yield return dictionaries;
 
             lock (cachedDictionariesLock)
             {
@@ -71,9 +71,11 @@ namespace Opc.DaldaNix
                 }
 
                 // Callers reach the cached list only when the first yielded list did not resolve
-                // the name.
-                yield return cachedDictionaries;
+                // the name. A copy is taken under the lock and yielded after it.
+                dictionaries = new List<OpcDataTypeDictionary>(cachedDictionaries);
             }
+
+            yield return dictionaries;
         }
 
         /// <summary>

@@ -546,27 +546,32 @@ namespace Opc.DaldaNix
         }
 
         /// <summary>
-        /// Holds dictionariesLock while the caller consumes the first list and releases it before
-        /// taking cachedDictionariesLock, so the two locks are never held together here. The lock
-        /// lasts only as long as the caller's enumeration stays on that element; an enumeration
-        /// that stops early releases it when the iterator is disposed.
+        /// Copies each list under its lock and yields the copy after the lock is released, so no
+        /// lock is held while the caller works on an element, and the two locks are never held
+        /// together here.
         /// </summary>
         private IEnumerable<IList<OpcDataTypeDictionary>> EnumerateDictionaryLists()
         {
+            IList<OpcDataTypeDictionary> dictionaries;
+
             lock (this.dictionariesLock)
             {
-                // The registered list itself is handed out, so it may only be read while
-                // dictionariesLock is held, which is while the enumeration is paused here.
-                yield return RetrieveDictionariesCore();
+                // A copy of the registered list is handed out, so it can be read after the lock
+                // is released.
+                dictionaries = RetrieveDictionariesCore().ToList();
             }
+
+            yield return dictionaries;
 
             lock (this.cachedDictionariesLock)
             {
                 // The override's result is materialized under the lock so that later filtering
                 // works on a fixed list and not on a lazy sequence that would run after the lock
                 // is released.
-                yield return RetrieveDictionariesCore(this.dictionaries).ToList();
+                dictionaries = RetrieveDictionariesCore(this.dictionaries).ToList();
             }
+
+            yield return dictionaries;
         }
 
         /// <summary>
