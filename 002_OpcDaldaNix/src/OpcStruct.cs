@@ -197,18 +197,18 @@ namespace Opc.DaldaNix
                     memberType = type;
                 }
 
+                // Array and non-array fields alike are checked for an unknown type here.
+                if (memberType == null)
+                {
+                    throw new InvalidOperationException(
+                        $"Field type {field.FieldTypeId} is unknown. A structure cannot " +
+                        $"contain a field of an unknown type. Check that the data type system " +
+                        $"that was used to create the type {field.Name} from {Name} is the same " +
+                        $"as the one used for creating the type {Name}.");
+                }
+
                 if (field.IsArray)
                 {
-                    // Only array fields are checked for an unknown type here.
-                    if (memberType == null)
-                    {
-                        throw new InvalidOperationException(
-                            $"Field type {field.FieldTypeId} is unknown. A structure cannot " +
-                            $"contain a field of an unknown type. Check that the data type system " +
-                            $"that was used to create the type {field.Name} from {Name} is the same " +
-                            $"as the one used for creating the type {Name}.");
-                    }
-
                     var rank = field.ArrayRank;
 
                     // Rank 1 uses the single-dimension overload; higher ranks pass the rank on.

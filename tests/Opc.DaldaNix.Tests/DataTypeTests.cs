@@ -182,6 +182,15 @@ namespace Opc.DaldaNix.Tests
             Assert.Equal("Listed", typeSystem.GetType("Shape")?.Name.Value);
         }
 
+        [Fact]
+        public void AStructureFieldOfAnUnknownTypeIsRefused()
+        {
+            var known = OpcStruct.DefineType(new OpcName("Pair"), new OpcStructField("Left", OpcDataTypes.Int32));
+            Assert.Single(known.CreateTypeInfo(OpcContext.Empty, OpcNodeId.Parse("ns=2;s=Pair")).GetFields());
+            var unknown = OpcStruct.DefineType(new OpcName("Pair"), new OpcStructField("Left", OpcNodeId.Parse("ns=2;s=Unknown")));
+            Assert.Throws<System.InvalidOperationException>(() => unknown.CreateTypeInfo(OpcContext.Empty, OpcNodeId.Parse("ns=2;s=Pair")));
+        }
+
         private sealed class TestTypeSystem : OpcDataTypeSystem
         {
             public TestTypeSystem() : base(OpcNodeId.Null, OpcName.Null, OpcEncodingType.Binary) { }
