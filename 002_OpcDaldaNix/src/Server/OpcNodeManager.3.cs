@@ -54,10 +54,9 @@ namespace Opc.DaldaNix.Server
             var context = this.manager.SystemContext;
             var nodeDefinitions = this.Nodes;
 
-            // Groups nodes based on their NodeVersion property.
-            var nodeDefinitionsInNamespaces = nodeDefinitions.GroupBy(e => e.NodeVersion);
-            // Grouping is by version only, so two namespaces sharing a version feed one group and
-            // only the first matching namespace gets the node set.
+            // Groups nodes based on their namespace index, so each namespace gets a node set of
+            // its own.
+            var nodeDefinitionsInNamespaces = nodeDefinitions.GroupBy(e => e.NamespaceIndex);
             foreach (var nodeDefinitionGroup in nodeDefinitionsInNamespaces)
             {
                 // Ensure that the group contains nodes.
@@ -68,16 +67,16 @@ namespace Opc.DaldaNix.Server
                     continue;
                 }
 
-                // Get the URI of the first namespace that has the same version as the group.
+                // Get the URI of the namespace that has the same index as the group.
                 var nodes = nodeDefinitionGroup;
                 // Because this is a deferred iterator, the namespace lookup happens per group as
                 // the caller enumerates, not when the method is called.
                 var namespaceUri
                     = (from e in namespaces
-                       where e.Version == nodeDefinitionGroup.Key
+                       where e.Index == nodeDefinitionGroup.Key
                        select e.Uri)
                       .FirstOrDefault();
-                // Groups whose version matches no registered namespace are skipped silently, so
+                // Groups whose index matches no registered namespace are skipped silently, so
                 // their nodes never appear in any exported set.
                 if (namespaceUri != null)
                 {
