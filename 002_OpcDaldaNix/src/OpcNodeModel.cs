@@ -346,9 +346,9 @@ namespace Opc.DaldaNix
         {
             Guard.NotNull(predicate);
 
-            // The predicate is given only the first name of the path, converted back to a path,
-            // including during recursive descent.
-            OpcNodeModel.SetDirectiveIf(this, OpcNamePath.Empty, path => predicate((OpcNamePath)path.FirstOrDefault()), OpcModellingDirective.Create, recursive);
+            // The predicate is given the whole path from this model down to the child, including
+            // during recursive descent.
+            OpcNodeModel.SetDirectiveIf(this, OpcNamePath.Empty, predicate, OpcModellingDirective.Create, recursive);
 
             return this;
         }

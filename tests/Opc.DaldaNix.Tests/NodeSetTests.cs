@@ -70,6 +70,27 @@ namespace Opc.DaldaNix.Tests
         }
 
         [Fact]
+        public void ARecursiveCreateIfGivesThePredicateTheWholePath()
+        {
+            var nodeType = OpcNodeSet.Parse("<UANodeSet xmlns='http://opcfoundation.org/UA/2011/03/UANodeSet.xsd'><NamespaceUris><Uri>urn:pumps</Uri></NamespaceUris>"
+                + "<UAObjectType NodeId='ns=1;i=1000' BrowseName='1:PumpType'><DisplayName>PumpType</DisplayName>"
+                + "<References><Reference ReferenceType='i=45' IsForward='false'>i=58</Reference></References></UAObjectType></UANodeSet>").GetNodeTypes().Single();
+
+            using (var server = new OpcServer(ExampleSettings.Address, new ExampleNodeManager()))
+            using (var client = new OpcClient(ExampleSettings.Address))
+            {
+                server.Start();
+                client.Connect();
+                var paths = new List<string>();
+                OpcNodeModel.Of(nodeType).CreateLike(client.BrowseNode("ns=2;s=Machine"))
+                    .CreateIf(path => { paths.Add(string.Join("/", path.Select(name => name.Value))); return true; }, true);
+                Assert.Contains("Add/InputArguments", paths);
+                client.Disconnect();
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void NodeSetManagerIsCreatedFromANodeSetWithoutAdditionalNodeSets()
         {
             var nodeSet = OpcNodeSet.Parse("<UANodeSet xmlns='http://opcfoundation.org/UA/2011/03/UANodeSet.xsd'><NamespaceUris><Uri>urn:pumps</Uri></NamespaceUris></UANodeSet>");
