@@ -41,6 +41,15 @@ namespace Opc.DaldaNix
 			}
 
 			/// <summary>
+			/// Initializes a new instance of the <see cref="DynamicStructure"/> class that holds the given fields.
+			/// </summary>
+			private DynamicStructure(IOpcDataTypeInfo typeInfo, StructureField[] fieldContainers)
+			{
+				this._dataType = typeInfo;
+				this._fieldContainers = fieldContainers;
+			}
+
+			/// <summary>
 			/// Provides the object that actually stores the data.
 			/// </summary>
 			IEncodeable IOpcContainer<IEncodeable>.Content {
@@ -197,11 +206,7 @@ namespace Opc.DaldaNix
 			/// </summary>
 			public DynamicStructure Copy()
 			{
-				var copy = new DynamicStructure(this._dataType);
-				for (int index = 0; index < this._fieldContainers.Length; index++) {
-					copy._fieldContainers[index] = this._fieldContainers[index].Copy();
-				}
-				return copy;
+				return new DynamicStructure(this._dataType, this._fieldContainers.Select(field => field.Copy()).ToArray());
 			}
 			/// <summary>
 			/// Gets an iterator that enumerates all field containers using the specified selector.
