@@ -122,7 +122,7 @@ namespace Opc.DaldaNix.Server
                 throw new InvalidOperationException(ResourceStrings.Get(231852188));
             }
 
-            // States other than Unknown and Stopped skip the start and only return the exit code.
+            // States other than Created and Stopped skip the start and only return the exit code.
             if (state == OpcServerState.Created || state == OpcServerState.Stopped)
             {
                 this.OnStarting(EventArgs.Empty);
