@@ -11,10 +11,10 @@ namespace Opc.DaldaNix.Services
     [CLSCompliant(false)]
     public class OpcDeleteReferencesResponse : OpcServiceResponse<OpcStatusCollection>
     {
-        #region Protected Methods
+        #region Public Methods
 
         /// <inheritdoc/>
-        protected override IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             // One result per status entry, in server order, so the index of a result matches the
             // index of the reference in the request.

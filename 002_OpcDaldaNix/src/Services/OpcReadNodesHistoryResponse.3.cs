@@ -11,10 +11,10 @@ namespace Opc.DaldaNix.Services
     [CLSCompliant(false)]
     public class OpcReadNodesHistoryResponse : OpcServiceResponse<HistoryReadResultCollection>
     {
-        #region Protected Methods
+        #region Public Methods
 
         /// <inheritdoc/>
-        protected override IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             // The status code is cast to a ServiceResult so history reads report through the same
             // result type as the other responses.

@@ -11,10 +11,10 @@ namespace Opc.DaldaNix.Services
     [CLSCompliant(false)]
     public class OpcReadNodesResponse : OpcServiceResponse<OpcValueCollection>
     {
-        #region Protected Methods
+        #region Public Methods
 
         /// <inheritdoc/>
-        protected override IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             // Only the status of each value is reported; the value itself stays in Results and
             // does not affect error collection.

@@ -41,7 +41,7 @@ namespace Opc.DaldaNix.Services
         internal sealed class EmptyResultsResponse : OpcServiceResponse
         {
             /// <inheritdoc/>
-            protected override IEnumerable<OpcResult> GetResults()
+            public override IEnumerable<OpcResult> GetResults()
             {
                 // Returns an empty sequence, so EnumerateExceptions never yields an exception for
                 // this response.

@@ -11,10 +11,10 @@ namespace Opc.DaldaNix.Services
     [CLSCompliant(false)]
     public class OpcUnregisterNodesResponse : OpcServiceResponse
     {
-        #region Protected Methods
+        #region Public Methods
 
         /// <inheritdoc/>
-        protected override IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             // The unregister response carries no per-node results, so it never reports a failure
             // through EnumerateExceptions.

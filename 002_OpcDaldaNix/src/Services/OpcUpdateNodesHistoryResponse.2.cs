@@ -11,10 +11,10 @@ namespace Opc.DaldaNix.Services
     [CLSCompliant(false)]
     public class OpcUpdateNodesHistoryResponse : OpcServiceResponse<HistoryUpdateResultCollection>
     {
-        #region Protected Methods
+        #region Public Methods
 
         /// <inheritdoc/>
-        protected override IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             // The status code is cast to a ServiceResult so history updates report the same way as
             // history reads.

@@ -14,7 +14,7 @@ namespace Opc.DaldaNix.Services
         /// Yields one result per history entry, in response order, each scoped as a history read so
         /// callers can tell its origin.
         /// </summary>
-        protected override IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             // The stack status code is cast to a service result before wrapping.
             foreach (HistoryReadResult historyReadResult in Results)

@@ -12,7 +12,7 @@ namespace Opc.DaldaNix.Services
         /// <summary>
         /// Yields one result per read value, in order, taking the status carried by each value.
         /// </summary>
-        protected override IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             // An empty collection yields no results.
             foreach (OpcValue opcValue in Results)

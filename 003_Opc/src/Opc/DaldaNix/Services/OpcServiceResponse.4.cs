@@ -34,7 +34,7 @@ namespace Opc.DaldaNix.Services
             /// <summary>
             /// Stands for a response without items, so it never yields a result or an exception.
             /// </summary>
-            protected override IEnumerable<OpcResult> GetResults()
+            public override IEnumerable<OpcResult> GetResults()
             {
                 yield break;
             }

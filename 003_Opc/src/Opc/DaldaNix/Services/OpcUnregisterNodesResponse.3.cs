@@ -14,7 +14,7 @@ namespace Opc.DaldaNix.Services
         /// Unregistering reports no per-item status here, so the response always yields no results
         /// and no exceptions.
         /// </summary>
-        protected override IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             yield break;
         }

@@ -14,7 +14,7 @@ namespace Opc.DaldaNix.Services
         /// Yields one result per history update entry, in response order, scoped as history rather
         /// than history read.
         /// </summary>
-        protected override IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             // The stack status code is cast to a service result before wrapping.
             foreach (HistoryUpdateResult historyUpdateResult in Results)

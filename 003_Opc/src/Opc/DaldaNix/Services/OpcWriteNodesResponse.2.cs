@@ -12,7 +12,7 @@ namespace Opc.DaldaNix.Services
         /// <summary>
         /// Yields one result per written item, in request order, scoped as a write.
         /// </summary>
-        protected override IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             // An empty collection yields no results.
             foreach (OpcStatus result in Results)
