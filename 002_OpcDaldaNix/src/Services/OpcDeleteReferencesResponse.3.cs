@@ -14,7 +14,7 @@ namespace Opc.DaldaNix.Services {
             // One result per status, in the order the server returned them, so the index matches
             // the requested reference. The results are built lazily on each enumeration.
             foreach (var item in this.Results) {
-                yield return new OpcResult(item.Code, HistoryValueOptions.DeleteReferences);
+                yield return new OpcResult(item.Code, ServiceKind.DeleteReferences);
             }
         }
 

@@ -16,7 +16,7 @@ namespace Opc.DaldaNix.Services {
             foreach (var item in this.Results) {
                 // The cast turns the status code into a ServiceResult so that OpcResult receives
                 // the same kind of value as the other responses.
-                yield return new OpcResult((ServiceResult)item.StatusCode, HistoryValueOptions.ReadNodesHistory);
+                yield return new OpcResult((ServiceResult)item.StatusCode, ServiceKind.ReadNodesHistory);
             }
         }
 

@@ -13,7 +13,7 @@ namespace Opc.DaldaNix.Services {
             // Each value read contributes only its status, so a value that came back carries no
             // data in this sequence and is reported by status alone.
             foreach (var item in this.Results) {
-                yield return new OpcResult(item.Status.Code, HistoryValueOptions.ReadNodes);
+                yield return new OpcResult(item.Status.Code, ServiceKind.ReadNodes);
             }
         }
 

@@ -14,7 +14,7 @@ namespace Opc.DaldaNix.Services {
             // Each update result yields only its overall status; any per-value outcomes inside it
             // are not included here.
             foreach (var item in this.Results) {
-                yield return new OpcResult((ServiceResult)item.StatusCode, HistoryValueOptions.UpdateNodesHistory);
+                yield return new OpcResult((ServiceResult)item.StatusCode, ServiceKind.UpdateNodesHistory);
             }
         }
 

@@ -14,7 +14,7 @@ namespace Opc.DaldaNix.Services {
             // One result per written attribute, in request order, so the position of a failure
             // shows which write it belongs to.
             foreach (var item in this.Results) {
-                yield return new OpcResult(item.Code, HistoryValueOptions.WriteNodes);
+                yield return new OpcResult(item.Code, ServiceKind.WriteNodes);
             }
         }
     }
