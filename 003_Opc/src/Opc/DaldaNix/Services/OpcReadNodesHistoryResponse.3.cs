@@ -18,7 +18,7 @@ namespace Opc.DaldaNix.Services
         {
             // The stack status code is cast to a service result before wrapping.
             foreach (HistoryReadResult historyReadResult in Results)
-                yield return new OpcResult((ServiceResult)historyReadResult.StatusCode, OpcResultScope.ReadHistory);
+                yield return new OpcResult((ServiceResult)historyReadResult.StatusCode, ServiceKind.ReadNodesHistory);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Opc.DaldaNix.Services
         {
             // An empty collection yields no results.
             foreach (OpcValue opcValue in Results)
-                yield return new OpcResult(opcValue.Status.Code, OpcResultScope.Read);
+                yield return new OpcResult(opcValue.Status.Code, ServiceKind.Read);
         }
     }
 }

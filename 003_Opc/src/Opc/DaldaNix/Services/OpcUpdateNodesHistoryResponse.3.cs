@@ -11,14 +11,14 @@ namespace Opc.DaldaNix.Services
     public class OpcUpdateNodesHistoryResponse : OpcServiceResponse<HistoryUpdateResultCollection>
     {
         /// <summary>
-        /// Yields one result per history update entry, in response order, scoped as history rather
+        /// Yields one result per history update entry, in response order, scoped as a history update rather
         /// than history read.
         /// </summary>
         public override IEnumerable<OpcResult> GetResults()
         {
             // The stack status code is cast to a service result before wrapping.
             foreach (HistoryUpdateResult historyUpdateResult in Results)
-                yield return new OpcResult((ServiceResult)historyUpdateResult.StatusCode, OpcResultScope.History);
+                yield return new OpcResult((ServiceResult)historyUpdateResult.StatusCode, ServiceKind.UpdateNodesHistory);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Opc.DaldaNix.Services
         {
             // An empty collection yields no results.
             foreach (OpcStatus result in Results)
-                yield return new OpcResult(result.Code, OpcResultScope.Write);
+                yield return new OpcResult(result.Code, ServiceKind.Write);
         }
     }
 }
