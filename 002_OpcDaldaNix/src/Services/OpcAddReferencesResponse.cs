@@ -14,7 +14,7 @@ namespace Opc.DaldaNix.Services
         /// Yields one result per status, in the same order as the references requested, each tagged
         /// as an AddReferences result.
         /// </summary>
-        private IEnumerable<OpcResult> GetModifyReferencesResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             foreach (var status in this.Results)
             {

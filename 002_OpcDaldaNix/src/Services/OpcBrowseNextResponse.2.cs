@@ -19,7 +19,7 @@ namespace Opc.DaldaNix.Services
         /// The <see cref="IEnumerable{T}"/> that acts as a data source for a query or
         /// an empty one if there are no results available.
         /// </returns>
-        public IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             // Results keep the order of the continuation points sent, one per browse result; the
             // references themselves are not included.

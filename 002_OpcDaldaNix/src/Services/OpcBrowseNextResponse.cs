@@ -14,7 +14,7 @@ namespace Opc.DaldaNix.Services
         /// Yields one result per browse result, in request order, using only its status code and
         /// not its references.
         /// </summary>
-        private IEnumerable<OpcResult> GetBrowseNextResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             foreach (var result in this.Results)
             {

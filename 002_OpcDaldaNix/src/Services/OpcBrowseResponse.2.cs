@@ -19,7 +19,7 @@ namespace Opc.DaldaNix.Services
         /// The <see cref="IEnumerable{T}"/> that acts as a data source for a query or
         /// an empty one if there are no results available.
         /// </returns>
-        public IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             // One result per node browsed, in request order; only each result's status is kept,
             // not the references found.

@@ -14,7 +14,7 @@ namespace Opc.DaldaNix.Services
         /// Each browse result becomes one Browse-tagged result; the returned references are not
         /// carried over.
         /// </summary>
-        private IEnumerable<OpcResult> GetBrowseResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             foreach (var result in this.Results)
             {

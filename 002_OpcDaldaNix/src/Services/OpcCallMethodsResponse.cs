@@ -14,7 +14,7 @@ namespace Opc.DaldaNix.Services
         /// One result per method call, in request order; results remain tagged with the Call
         /// service.
         /// </summary>
-        private IEnumerable<OpcResult> GetCallMethodsResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             foreach (var result in this.Results)
             {

@@ -9,7 +9,7 @@ namespace Opc.DaldaNix.Services
         /// <summary>
         /// Yields one result per status, in response order, tagged AddReferences.
         /// </summary>
-        private IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             foreach (OpcStatus current in this.Results)
             {

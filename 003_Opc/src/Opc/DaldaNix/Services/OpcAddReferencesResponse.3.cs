@@ -21,7 +21,7 @@ namespace Opc.DaldaNix.Services
         /// <returns>
         /// An enumeration that can be used to iterate through the results.
         /// </returns>
-        public IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             // Results are produced lazily in the server's order, one per requested reference, so
             // position maps back to the request.

@@ -10,7 +10,7 @@ namespace Opc.DaldaNix.Services
         /// Yields one result per browse result, in order, tagged BrowseNext so it can be told apart
         /// from Browse.
         /// </summary>
-        private IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             foreach (Opc.Ua.BrowseResult current in base.Results)
             {

@@ -22,7 +22,7 @@ namespace Opc.DaldaNix.Services
         /// <returns>
         /// An enumeration that can be used to iterate through the results.
         /// </returns>
-        public IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             // Only the status code of each browse result is surfaced here; the result order
             // matches the order of the continuation points sent.

@@ -11,7 +11,7 @@ namespace Opc.DaldaNix.Services
         /// Yields one result per browse result, in order, tagged Browse so it can be told apart
         /// from BrowseNext.
         /// </summary>
-        private IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             foreach (Opc.Ua.BrowseResult current in base.Results)
             {

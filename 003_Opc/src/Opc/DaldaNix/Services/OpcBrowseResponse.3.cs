@@ -21,7 +21,7 @@ namespace Opc.DaldaNix.Services
         /// <returns>
         /// An enumeration that can be used to iterate through the results.
         /// </returns>
-        public IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             // Each browse result becomes one entry in request order; only the status code is
             // carried over.

@@ -10,7 +10,7 @@ namespace Opc.DaldaNix.Services
         /// <summary>
         /// Yields one result per call result, in order, tagged CallMethods.
         /// </summary>
-        private IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             foreach (Opc.Ua.CallMethodResult current in base.Results)
             {

@@ -21,7 +21,7 @@ namespace Opc.DaldaNix.Services
         /// <returns>
         /// An enumeration that can be used to iterate through the results.
         /// </returns>
-        public IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             foreach (var result in this.Results)
             {

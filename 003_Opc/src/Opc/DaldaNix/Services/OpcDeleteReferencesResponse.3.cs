@@ -23,7 +23,7 @@ namespace Opc.DaldaNix.Services
         /// <returns>
         /// An enumeration that can be used to iterate through the results.
         /// </returns>
-        public IEnumerable<OpcResult> GetResults()
+        public override IEnumerable<OpcResult> GetResults()
         {
             // One result per reference deletion, in request order, built lazily from each status
             // code.
